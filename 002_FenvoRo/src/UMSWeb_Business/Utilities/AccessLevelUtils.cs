@@ -1,0 +1,6 @@
+namespace FenvoRo
+{
+    public class AccessLevelUtils
+    {
+    }
+}

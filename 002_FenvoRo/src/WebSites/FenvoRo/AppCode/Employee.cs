@@ -1,0 +1,17 @@
+using System;
+using System.Web;
+using FenvoRo.Searches;
+
+namespace FenvoRo.Searches
+{
+    /// <summary>
+    /// Summary description for Employee
+    /// </summary>
+    [Serializable]
+    public class Employee : FenvoRo.Searches.Person
+    {
+        public Employee()
+        {
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.ComponentModel;
+
+namespace ELDANOR.Common.Absence
+{
+    public enum AbsenceCodes
+    {
+        [Description("Attended")]
+        Attended = 0,
+        [Description("Too late")]
+        TooLate = 1,
+        [Description("Approved absence")]
+        ApprovedAbsence = 2,
+        [Description("Illegal absence")]
+        IllegalAbsence = 3
+    }
+
+    public enum CardServers
+    {
+        [Description("Buanco")]
+        Buanco = 1,
+        [Description("dalleFen")]
+        dalleFen = 2,
+        [Description("dalleFen QR")]
+        dalleFenQR = 3
+    }
+
+    public enum CheckInCalculationStrategy
+    {
+        [Description("Lessons based")]
+        LessonsBased = 0,
+        [Description("Minutes based")]
+        MinutesBased = 1
+    }
+
+    public enum NoteType
+    {
+        Teacher = 0,
+        FromStatistics = 1,
+        Counselor = 2,
+        Admin = 3,
+        Guardian = 4,
+        BeAwareNote = 5
+    }
+}

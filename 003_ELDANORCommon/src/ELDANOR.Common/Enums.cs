@@ -1,0 +1,460 @@
+using System.ComponentModel;
+
+namespace ELDANOR.Common
+{
+    public enum AdsUserFlags
+    {
+        Script = 1,
+        AccountDisabled = 2,
+        HomeDirectoryRequired = 8,
+        AccountLockedOut = 16,
+        PasswordNotRequired = 32,
+        PasswordCannotChange = 64,
+        EncryptedTextPasswordAllowed = 128,
+        TempDuplicateAccount = 256,
+        NormalAccount = 512,
+        InterDomainTrustAccount = 2048,
+        WorkstationTrustAccount = 4096,
+        ServerTrustAccount = 8192,
+        PasswordDoesNotExpire = 65536,
+        MnsLogonAccount = 131072,
+        SmartCardRequired = 262144,
+        TrustedForDelegation = 524288,
+        AccountNotDelegated = 1048576,
+        UseDesKeyOnly = 2097152,
+        DontRequirePreauth = 4194304,
+        PasswordExpired = 8388608,
+        TrustedToAuthenticateForDelegation = 16777216,
+        NoAuthDataRequired = 33554432
+    }
+
+    public enum Barcodes
+    {
+        [Description("Codabar")]
+        Codabar = 2,
+        [Description("Code 11")]
+        Code11 = 3,
+        [Description("Code 39")]
+        Code39 = 4,
+        [Description("Code 25 Standard")]
+        Code25Standard = 5,
+        [Description("Code 25 Interleaved")]
+        Code25Interleaved = 6,
+        [Description("Code 93 Standard")]
+        Code93Standard = 8,
+        [Description("Code 93 Extended")]
+        Code93Extended = 9,
+        [Description("Code 39 Extended")]
+        Code39Extended = 10,
+        [Description("Code 128")]
+        Code128 = 16,
+        [Description("Code 128 A")]
+        Code128A = 17,
+        [Description("Code 128 B")]
+        Code128B = 18,
+        [Description("Code 128 C")]
+        Code128C = 19,
+        [Description("DataMatrix")]
+        DataMatrix = 32,
+        [Description("GS1-128")]
+        GS1128 = 33,
+        [Description("EAN 8")]
+        EAN8 = 64,
+        [Description("EAN 13")]
+        EAN13 = 128,
+        [Description("PDF417")]
+        PDF417 = 1024,
+        [Description("QR Code")]
+        QRCode = 2048,
+        [Description("UPC A")]
+        UPCA = 16384,
+        [Description("UPC E")]
+        UPCE = 32768,
+        [Description("MSI")]
+        CodeMSI = 131072
+    }
+
+    public enum CardRegistrationStatus
+    {
+        CheckIn = 1,
+        CheckOut = 2
+    }
+
+    public enum DatabaseType
+    {
+        MSSQL = 1,
+        MySQL = 2,
+        Oracle = 3
+    }
+
+    public enum DeleteEntityType
+    {
+        AbsenceNotes = 1,
+        StudentDocuments = 2
+    }
+
+    public enum ExchangeServerRoleType
+    {
+        Mailbox = 2,
+        CAS = 4,
+        UM = 16,
+        HUB = 32,
+        Edge = 64
+    }
+
+    public enum ExchangeSetting
+    {
+        None = -1,
+        Exchange_2010 = 1,
+        Exchange_2010_External_Mail = 2,
+        Exchange_2010_Private_Mail = 3,
+        Exchange_2010_Remote_Mailbox = 4,
+        Exchange_2013 = 5,
+        Exchange_2013_External_Mail = 6,
+        Exchange_2013_Private_Mail = 7,
+        Exchange_2013_Remote_Mailbox = 8,
+        Office_365 = 10,
+        Exchange_2016 = 11,
+        Exchange_2016_External_Mail = 12,
+        Exchange_2016_Private_Mail = 13,
+        Exchange_2016_Remote_Mailbox = 14,
+        Exchange_2019 = 15,
+        Exchange_2019_External_Mail = 16,
+        Exchange_2019_Private_Mail = 17,
+        Exchange_2019_Remote_Mailbox = 18
+    }
+
+    public enum ExternalPrograms
+    {
+        Excel = 0,
+        iMacros = 1,
+        Exchange = 2,
+        Office365 = 3,
+        GoogleApps = 4,
+        Fronter = 5,
+        Lectio = 6,
+        itsLearning = 7,
+        Studily = 8
+    }
+
+    public enum GroupTypes
+    {
+        GlobalGroup = 0,
+        PersonalGroup = 1
+    }
+
+    public enum ItslearningRegions
+    {
+        [Description("Production USIT")]
+        ProductionUSIT = 0,
+        [Description("Production Amazon US1")]
+        ProductionAmazonUS1 = 1,
+        [Description("Production Amazon EU1")]
+        ProductionAmazonEU1 = 2
+    }
+
+    public enum LanguageCodes
+    {
+        [Description("English")]
+        en = 9,
+        [Description("English (United States)")]
+        en_US = 1033,
+        [Description("Danish")]
+        da = 6,
+        [Description("Danish (Denmark)")]
+        da_DK = 1030,
+        [Description("Norwegian")]
+        no = 20,
+        [Description("Norwegian, Bokmål (Norway)")]
+        nb_NO = 1044,
+        [Description("Faroese")]
+        fo = 56,
+        [Description("Faroese (Faroe Islands)")]
+        fo_FO = 1080,
+        [Description("Greenlandic (Greenland)")]
+        kl_GL = 1135,
+        [Description("English (Australia)")]
+        en_AU = 3081,
+        [Description("German")]
+        de = 7,
+        [Description("German (Germany)")]
+        de_DE = 1031
+    }
+
+    public enum LanguageTypes
+    {
+        [Description("Danish")]
+        da_DK = 0,
+        [Description("English")]
+        en = 1,
+        [Description("Norsk")]
+        no = 2,
+        [Description("faroe islands")]
+        fo_FO = 3,
+        [Description("Greenland")]
+        kl_GL = 4,
+        [Description("German")]
+        de_DE = 5,
+        [Description("Australia")]
+        en_AU = 3081,
+        [Description("None")]
+        None = 1000000
+    }
+
+    public enum LenderType
+    {
+        Teacher = 0,
+        Student = 1,
+        External = 2
+    }
+
+    public enum LendingType
+    {
+        ELDANOR = 0,
+        BOSS = 1
+    }
+
+    public enum LoginType
+    {
+        AD = 0,
+        AzureAD = 1,
+        Scrive = 2
+    }
+
+    public enum MailProvider
+    {
+        [Description("Other")]
+        Other = 0,
+        [Description("Office 365")]
+        Office365 = 1
+    }
+
+    public enum MessageNotificationType
+    {
+        Message = 0,
+        Popup = 1,
+        PasswordExpiration = 2
+    }
+
+    public enum NotificationType
+    {
+        Unknown = 0,
+        News = 1,
+        Timetable = 2,
+        TimetableChanged = 3,
+        Grades = 4,
+        Alert = 5,
+        RSSFeed = 6,
+        Message = 7
+    }
+
+    public enum ObjectTypes
+    {
+        Employee = 0,
+        Student = 1,
+        MultipleUser = 2,
+        GuestUser = 3,
+        Teacher = 4,
+        Room = 5,
+        Activity = 6,
+        Group = 7,
+        User = 8,
+        Course = 9,
+        Parent = 10
+    }
+
+    public enum ParkZone_ErrorCodes
+    {
+        None = 0,
+        Invalid_PermissionGroup = 20,
+        Invalid_EndDate = 50,
+        UserIDExecedLength = 60,
+        Allready_Exists = 70,
+        NotFound = 80,
+        Internal_Error = 1000
+    }
+
+    public enum Parking
+    {
+        [Description("City Parkering")]
+        [ELDANOR.EnumAttributes.AllowedLicenseType(new ELDANOR.Licenses.LicenseTypes[] { ELDANOR.Licenses.LicenseTypes.CityParking })]
+        CityParking = 0,
+        [Description("ParkZone Parkering")]
+        [ELDANOR.EnumAttributes.AllowedLicenseType(new ELDANOR.Licenses.LicenseTypes[] { ELDANOR.Licenses.LicenseTypes.ParkZone })]
+        ParkZone = 1,
+        [Description("MIRETIA Parkering")]
+        [ELDANOR.EnumAttributes.AllowedLicenseType(new ELDANOR.Licenses.LicenseTypes[] { ELDANOR.Licenses.LicenseTypes.MIRETIA })]
+        Miretia = 2,
+        [Description("Q-Park")]
+        [ELDANOR.EnumAttributes.AllowedLicenseType(new ELDANOR.Licenses.LicenseTypes[] { ELDANOR.Licenses.LicenseTypes.QPark })]
+        QPark = 3
+    }
+
+    public enum PasswordSystemsName
+    {
+        [Description("")]
+        None = 0,
+        [Description("Active Directory")]
+        ActiveDirectory = 1,
+        [Description("Office 365")]
+        LiveAtEdu = 3,
+        [Description("Lectio")]
+        Lectio = 5,
+        [Description("Google Apps")]
+        GoogleApps = 6,
+        [Description("ELDANOR Server")]
+        ELDANORServers = 7,
+        [Description("Office 365")]
+        Office365 = 8
+    }
+
+    public enum PhoneTypeClass
+    {
+        Unspecified = 0,
+        Iphone = 1,
+        Android = 2,
+        WindowsPhone = 3
+    }
+
+    public enum PicturePrivacySettings
+    {
+        AllowAll = 0,
+        AllowInternally = 1,
+        DenyAll = 2
+    }
+
+    public enum PictureSize
+    {
+        Original = 0,
+        Small = 64,
+        Medium = 128,
+        Large = 256
+    }
+
+    public enum PictureTypes
+    {
+        WebProfilePicture = 0,
+        Original = 1,
+        OriginalRejected = 2,
+        OriginalPending = 3,
+        NoPicture = 4
+    }
+
+    public enum Product
+    {
+        ELDANOR = 0,
+        ELDANORCloud = 1
+    }
+
+    public enum SQLExceptionNumbers
+    {
+        InvalidColumnName = 207,
+        InvalidObjectName = 208,
+        DuplicateKey = 2601,
+        DuplicateKeyConstraint = 2627,
+        SpecifiedMoreThanOnce = 264,
+        ColumnIsNotUnique = 2705,
+        IndexExists = 1913,
+        AllreadyHasDefault = 1781,
+        ForeignKeyConstraintExists = 2714,
+        ForeignKeyConstraintViolation = 547
+    }
+
+    public enum SQLGroupType
+    {
+        Site_Settings = 1,
+        Template_Settings = 2
+    }
+
+    public enum SortOrder
+    {
+        Fullname = 1,
+        SurName = 2,
+        UserName = 3,
+        IdFromAdminSystem = 4
+    }
+
+    public enum ELDANORPrograms
+    {
+        GetTimeTable = 0,
+        GetStudents = 1,
+        GetGrades = 2,
+        GetExams = 3,
+        Fronter = 4,
+        Moodle = 5,
+        Absence_WritebackCheck = 6,
+        LectioUpload = 7,
+        PasswordSync = 8,
+        ExportUserInfoToAdminSystemsLectio = 9,
+        ExportUserInfoToAdminSystems = 10,
+        Canvas = 11,
+        GoogleAppsDrives = 12,
+        GoogleAppsSites = 13,
+        ElearningForce = 14,
+        GetTimeTable_Attendance = 15,
+        Office365 = 16,
+        Office365SharePoint = 17,
+        GoogleAppsClassrooms = 18,
+        Office365OneNoteClassNotebook = 19,
+        App = 20,
+        Web = 21,
+        BackEnd = 22,
+        Pro = 23,
+        Guardian = 24,
+        Miretia = 25,
+        Parkzone = 26,
+        Axpoint = 27,
+        MoodleCohorts = 28,
+        SLI = 29,
+        UNISync = 30,
+        itslearning = 31,
+        Office365Teams = 32,
+        [Description("City Parkering")]
+        CityParking = 33,
+        [Description("DocuNote")]
+        DocuNote = 34,
+        [Description("edCom")]
+        edCom = 35,
+        [Description("Skype")]
+        Skype = 36,
+        [Description("Links")]
+        Links = 37,
+        [Description("Bibliomatik")]
+        Bibliomatik = 38,
+        [Description("TimeEdit")]
+        TimeEdit = 39,
+        [Description("Boss")]
+        Boss = 40,
+        [Description("Absence")]
+        Absence = 41,
+        [Description("Safeticket")]
+        Safeticket = 42,
+        [Description("StudyQuiz")]
+        StudyQuiz = 43,
+        [Description("ReIndex")]
+        ReIndex = 44,
+        [Description("Web TimeTable")]
+        WebTimeTable = 45,
+        [Description("Export Pictures To AdminSystems")]
+        ExportPicturesToAdminSystems = 46,
+        [Description("Export to esas")]
+        esas = 47,
+        [Description("Active Directory")]
+        ActiveDirectory = 48,
+        [Description("MitID Erhverv")]
+        MitIDErhverv = 49,
+        [Description("Q-Park")]
+        QPark = 50
+    }
+
+    public enum UserTypes
+    {
+        Employee = 0,
+        Student = 1,
+        MultipleUser = 2,
+        GuestUser = 3,
+        Observer = 4,
+        Parent = 5,
+        Teacher = 6
+    }
+}

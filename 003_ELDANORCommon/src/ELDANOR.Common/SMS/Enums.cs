@@ -1,0 +1,47 @@
+using System.ComponentModel;
+
+namespace ELDANOR.Common.SMS
+{
+    public enum AbsenceWarningReportEntryID
+    {
+        [Description("High Absence")]
+        HighAbsence = 0,
+        [Description("Continuous Absence")]
+        ContinuousAbsence = 1
+    }
+
+    public enum EntryTypes
+    {
+        Custom = 0,
+        Predefined = 1,
+        WelcomeSms = 2,
+        Alarm = 3,
+        ManuelIllegal = 4,
+        ManuelTooLate = 5,
+        ManuelLegal = 6,
+        SmsReceivedOk = 7,
+        CardIllegal = 8,
+        CardLegal = 9,
+        CardNoCheckout = 10,
+        CardTooLate = 11,
+        SmsReceivedInsideIgnoreWindow = 12,
+        SmsReceivedLateValidForTomorrow = 13,
+        SmsReceivedLateNotValidForTomorrow = 14,
+        SmsReceivedNotAllowed = 15,
+        SmsReceivedNotRegisteredCorrectly = 16,
+        AbsenceMonitoring = 17,
+        WelcomeSmsMail = 18,
+        [Description("Absence reports")]
+        AbsenceReports = 19
+    }
+
+    public enum ModemTypes
+    {
+        [Description("dalleFen Modem")]
+        dalleFenModem = 2,
+        [Description("gatewayapi")]
+        gatewayapi = 3,
+        [Description("Sinch")]
+        Sinch = 4
+    }
+}

@@ -1,0 +1,7 @@
+namespace GuardianWebCore.Models
+{
+    public class ActivityTypeModel
+    {
+        public string ActivityType { get; set; }
+    }
+}

@@ -1,0 +1,69 @@
+namespace SelfEvaluation.Forms.Partials
+{
+	using System;
+	using System.Linq;
+	using System.Web.UI;
+	using Domain.Entities.FormObjects;
+	using Helpers;
+
+	public class DropDownSettings : UserControl
+	{
+		public DropDownObject ViewModel { get; set; }
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+		}
+
+		protected string LabelFormattingControlsMarkup()
+		{
+			var markup = string.Empty;
+
+			markup += FormFieldHelper.CheckboxMarkup("field-label-bold", "Bold", ViewModel.Properties.LabelFormatting.Bold, "inline");
+			markup += FormFieldHelper.CheckboxMarkup("field-label-italics", "Italics", ViewModel.Properties.LabelFormatting.Italics, "inline");
+			markup += FormFieldHelper.CheckboxMarkup("field-label-underline", "Underline", ViewModel.Properties.LabelFormatting.Underline, "inline");
+
+			return markup;
+		}
+
+		protected string ChoiceControlsMarkup()
+		{
+			var markup = string.Empty;
+
+			// raw, unordered collection
+			foreach (var choice in ViewModel.Field.Choices.Where(x => x.Active))
+			{
+				markup += "<div data-field-id=\"" + choice.Id + "\">";
+				markup += FormFieldHelper.TextBoxMarkup(string.Empty, choice.Text,140);
+				markup += "<span class=\"add-choice-button button-increment\"></span>";
+				markup += "<span class=\"remove-choice-button button-decrement\"></span>";
+				markup += "</div>";
+			}
+
+			return markup;
+		}
+
+		protected string RequiredControlMarkup()
+		{
+			var markup = string.Empty;
+			markup += FormFieldHelper.CheckboxMarkup("field-is-required", "Required", ViewModel.Properties.Required,
+				string.Empty);
+			return markup;
+		}
+
+		protected string PrivateControlMarkup()
+		{
+			var markup = string.Empty;
+			markup += FormFieldHelper.CheckboxMarkup("field-is-private", "Private", ViewModel.Private, string.Empty);
+			return markup;
+		}
+
+		protected string ShowWhenEmptyControlMarkup()
+		{
+			var markup = string.Empty;
+			markup += FormFieldHelper.CheckboxMarkup("show-when-empty", "Show When Empty",
+				ViewModel.Properties.ShowWhenEmpty, string.Empty);
+			return markup;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Web;
+using FluentNHibernate.Mapping;
+using Iesi.Collections.Generic;
+
+namespace SelfEvaluation.Domain.Entities
+{
+    public class Division : IEntity
+    {
+        public virtual int Id { get; set; }
+        public virtual string Name { get; set; }
+        public virtual Department Department { get; set; }
+        public virtual ISet<Subdivision> Subdivisions { get; set; }
+
+        public Division()
+        {
+            Subdivisions = new OrderedSet<Subdivision>();
+        }
+
+        public virtual void Save(SqlCommand command)
+        {
+
+        }
+
+        public virtual void Delete(SqlCommand command)
+        {
+
+        }
+    }
+}

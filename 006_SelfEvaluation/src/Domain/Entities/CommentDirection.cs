@@ -1,0 +1,7 @@
+namespace SelfEvaluation.Domain.Entities {
+    public enum CommentDirection {
+        None,
+        Down,
+        Up
+    }
+}

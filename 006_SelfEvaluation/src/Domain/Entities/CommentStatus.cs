@@ -1,0 +1,7 @@
+namespace SelfEvaluation.Domain.Entities {
+    public enum CommentStatus {
+        None,
+        Saved,
+        Submitted
+    }
+}

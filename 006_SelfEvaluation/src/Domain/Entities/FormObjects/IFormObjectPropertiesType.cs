@@ -1,0 +1,5 @@
+namespace SelfEvaluation.Domain.Entities.FormObjects {
+    public interface IFormObject<PropertiesType> : IFormObject {
+        PropertiesType Properties { get; set; }
+    }
+}

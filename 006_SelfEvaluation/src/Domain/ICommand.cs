@@ -1,0 +1,7 @@
+using System.Data.SqlClient;
+
+namespace SelfEvaluation.Domain {
+    public interface ICommand {
+        void Execute(SqlCommand command);
+    }
+}

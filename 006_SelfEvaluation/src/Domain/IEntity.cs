@@ -1,0 +1,8 @@
+using System.Data.SqlClient;
+
+namespace SelfEvaluation.Domain {
+    public interface IEntity {
+        void Save(SqlCommand command);
+        void Delete(SqlCommand command);
+    }
+}

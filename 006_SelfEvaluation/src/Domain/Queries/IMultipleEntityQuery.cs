@@ -1,0 +1,9 @@
+using NHibernate;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace SelfEvaluation.Domain.Queries {
+    public interface IMultipleEntityQuery<T> {
+        List<T> Execute(ISession session);
+    }
+}

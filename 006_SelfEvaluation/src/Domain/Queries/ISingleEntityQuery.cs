@@ -1,0 +1,7 @@
+using System.Data.SqlClient;
+
+namespace SelfEvaluation.Domain.Queries {
+    public interface ISingleEntityQuery<T> {
+        T Execute(SqlCommand command);
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelfEvaluation.Domain.ValueTypes {
+    public enum SendEmailStatus {
+        Success,
+        Missing,
+        Malformed,
+        Invalid,
+        Error
+    }
+}

@@ -1,0 +1,7 @@
+using System.Web;
+
+namespace SelfEvaluation.Controls {
+    interface IAssessmentQuestionControl {
+        string Answer { get; set; }
+    }
+}

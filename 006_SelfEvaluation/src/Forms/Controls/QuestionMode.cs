@@ -1,0 +1,6 @@
+namespace SelfEvaluation.Controls {
+    public enum QuestionMode {
+        View,
+        Edit
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using SelfEvaluation.Domain.Entities.FormObjects;
+using SelfEvaluation.Domain.Entities;
+using SelfEvaluation.Helpers;
+
+namespace SelfEvaluation.Forms.Partials
+{
+    public class DropDownView : SingleFieldFormObjectViewBase
+    {
+        protected System.Web.UI.WebControls.PlaceHolder phField;
+
+        public DropDownObject ViewModel { get; set; }
+
+        public override void SetFormObject(IFormObject formObject)
+        {
+            if (formObject is DropDownObject)
+            {
+                ViewModel = (DropDownObject)formObject;
+            }
+        }
+
+        public override ResponseValue ParseSubmittedValue()
+        {
+            var responseValue = new ResponseValue();
+
+            var choiceId = FormFieldHelper.GetValueByFieldId(ViewModel.Field.Id, Request.Form).ToNullableInt();
+
+            var choice = ViewModel.Field.Choices.FirstOrDefault(x => x.Id == choiceId);
+
+            responseValue.Evaluation = ViewModel.Evaluation;
+            responseValue.Object = ViewModel;
+            responseValue.Field = ViewModel.Field;
+            responseValue.Choice = choice;
+            responseValue.StringValue = choice != null ? choice.Text : null;
+
+            return responseValue;
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            if (this.Mode == FormObjectMode.Build)
+            {
+                var markup = ViewModel.Field.FormBuilderMarkup();
+                this.phField.Controls.Add(new System.Web.UI.WebControls.Literal() { Text = markup });
+            }
+            else if (this.Mode == FormObjectMode.View)
+            {
+                var panel = new System.Web.UI.WebControls.Panel();
+                panel.Style.Add("width", ViewModel.Field.Properties.Width.ToString() + "px");
+
+                if (this.SubmittedValue != null)
+                {
+                    panel.Controls.Add(new System.Web.UI.WebControls.Literal() { Text = this.SubmittedValue.StringValue });
+                }
+
+                this.phField.Controls.Add(panel);
+
+                if (this.ViewModel.Properties.ShowWhenEmpty == false && this.SubmittedValue == null)
+                {
+                    this.Visible = false;
+                }
+
+                if (this.SubmittedValue == null)
+                {
+                    this.phField.Visible = false;
+                }
+            }
+            else if (this.Mode == FormObjectMode.Edit)
+            {
+                var ddl = new System.Web.UI.WebControls.DropDownList();
+                ddl.ID = "Field" + ViewModel.Field.Id.ToString();
+                ddl.Style.Add("width", ViewModel.Field.Properties.Width.ToString() + "px");
+
+                foreach (var choice in ViewModel.Field.Choices.Where(c => c.Active))
+                {
+                    ddl.Items.Add(new System.Web.UI.WebControls.ListItem(choice.Text, choice.Id.ToString()));
+                }
+
+                if (this.SubmittedValue != null && this.SubmittedValue.Choice != null)
+                {
+                    ddl.SelectedValue = this.SubmittedValue.Choice.Id.ToString();
+                }
+
+                this.phField.Controls.Add(ddl);
+            }
+        }
+
+        protected string RequiredIndicatorMarkup()
+        {
+            var markup = string.Empty;
+
+            if (this.ViewModel.Properties.Required == true)
+            {
+                markup += "<span class=\"required-indicator\">*</span>";
+            }
+
+            return markup;
+        }
+
+        protected string ObjectBoxStyles()
+        {
+            var style = string.Empty;
+
+            style = string.Format("margin-left: {0}px; margin-bottom: {1}px;", ViewModel.Properties.LeftMargin, ViewModel.Properties.BottomMargin);
+
+            return style;
+        }
+
+        protected string LabelStyles()
+        {
+            var style = string.Empty;
+
+            style = string.Format("width: {0}px;", ViewModel.Properties.LabelWidth);
+
+            return style;
+        }
+    }
+}

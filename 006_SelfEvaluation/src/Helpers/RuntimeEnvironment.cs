@@ -1,0 +1,7 @@
+namespace SelfEvaluation.Helpers {
+    public enum RuntimeEnvironment {
+        Development,
+        Testing,
+        Production
+    }
+}

@@ -1,0 +1,7 @@
+using System.Collections.Specialized;
+
+namespace SelfEvaluation.HttpActions {
+    interface IHttpAction {
+        string Execute(NameValueCollection requestParams);
+    }
+}

@@ -1,0 +1,19 @@
+using FluentNHibernate.Mapping;
+using SelfEvaluation.Domain.Entities.FormObjects;
+
+namespace SelfEvaluation.Domain.Mappings
+{
+    public class CheckedParagraphObjectMap : FluentNHibernate.Mapping.SubclassMap<CheckedParagraphObject>
+    {
+        public CheckedParagraphObjectMap()
+        {
+            HasMany(x => x.Fields)
+                .Not.LazyLoad()
+                .KeyColumn("ObjectId")
+                .Cascade.All()
+                .Inverse();
+
+            Map(x => x.PropertiesJson).Column("PropertiesJson");
+        }
+    }
+}

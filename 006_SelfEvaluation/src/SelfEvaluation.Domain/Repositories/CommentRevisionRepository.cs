@@ -1,0 +1,10 @@
+using NHibernate;
+using NHibernate.Criterion;
+using SelfEvaluation.Domain.Entities;
+
+namespace SelfEvaluation.Domain.Repositories
+{
+	public class CommentRevisionRepository : NHiberanteRepository<CommentRevision>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SelfEvaluation.MasterPages
+{
+    public partial class Print
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm mainForm;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder pageBodyContentPlaceHolder;
+    }
+}

@@ -1,0 +1,7 @@
+using SelfEvaluation.Domain.Entities;
+
+namespace SelfEvaluation.Plugins {
+    public interface INavigationPlugin {
+        string GetStartPage(User user);
+    }
+}

@@ -1,0 +1,7 @@
+using SelfEvaluation.Domain.Entities;
+
+namespace SelfEvaluation.Plugins {
+    public interface IPrivilegeManager {
+        ResponsePrivileges GetUserPrivilegesForResponse(User user, Response response);
+    }
+}
