@@ -171,7 +171,8 @@ namespace ComponentSpace.SAML2
 
         private static void Redirect(HttpResponse httpResponse, string url)
         {
-            httpResponse.Redirect(url, false);
+            httpResponse.StatusCode = 302;
+            httpResponse.RedirectLocation = url;
             HttpContext.Current?.ApplicationInstance?.CompleteRequest();
         }
     }
