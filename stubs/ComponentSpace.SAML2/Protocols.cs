@@ -138,6 +138,11 @@ namespace ComponentSpace.SAML2.Protocols
     {
         private const string RsaSha256 = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
         private const string RsaSha1 = "http://www.w3.org/2000/09/xmldsig#rsa-sha1";
+        private static readonly string[] AllowedTransforms =
+        {
+            SignedXml.XmlDsigEnvelopedSignatureTransformUrl, SignedXml.XmlDsigExcC14NTransformUrl, SignedXml.XmlDsigExcC14NWithCommentsTransformUrl,
+            SignedXml.XmlDsigC14NTransformUrl, SignedXml.XmlDsigC14NWithCommentsTransformUrl
+        };
 
         public static XmlElement Child(XmlElement parent, string localName, string ns)
             => parent.ChildNodes.OfType<XmlElement>().FirstOrDefault(e => e.LocalName == localName && e.NamespaceURI == ns);
@@ -272,7 +277,10 @@ namespace ComponentSpace.SAML2.Protocols
                 return false;
             var signed = new SignedXml(element.OwnerDocument);
             signed.LoadXml(signatureElement);
-            if (signed.SignedInfo.References.Count != 1 || ((Reference)signed.SignedInfo.References[0]).Uri != "#" + id)
+            if (signed.SignedInfo.References.Count != 1)
+                return false;
+            var reference = (Reference)signed.SignedInfo.References[0];
+            if (reference.Uri != "#" + id || Enumerable.Range(0, reference.TransformChain.Count).Any(i => !AllowedTransforms.Contains(reference.TransformChain[i].Algorithm)))
                 return false;
             return certificates.Any(c => signed.CheckSignature(c, true));
         }
