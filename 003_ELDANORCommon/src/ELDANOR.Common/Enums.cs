@@ -271,7 +271,10 @@ namespace ELDANOR.Common
         UserIDExecedLength = 60,
         Allready_Exists = 70,
         NotFound = 80,
-        Internal_Error = 1000
+        Internal_Error = 1000,
+        OK = None,
+        USERID_already_exists = Allready_Exists,
+        Invalid_UserID = 40
     }
 
     public enum Parking
@@ -287,7 +290,8 @@ namespace ELDANOR.Common
         Miretia = 2,
         [Description("Q-Park")]
         [ELDANOR.EnumAttributes.AllowedLicenseType(new ELDANOR.Licenses.LicenseTypes[] { ELDANOR.Licenses.LicenseTypes.QPark })]
-        QPark = 3
+        QPark = 3,
+        None = -1
     }
 
     public enum PasswordSystemsName
@@ -444,7 +448,10 @@ namespace ELDANOR.Common
         [Description("MitID Erhverv")]
         MitIDErhverv = 49,
         [Description("Q-Park")]
-        QPark = 50
+        QPark = 50,
+        Udeni = 51,
+        API_ParkingController = 52,
+        SelfService = 53
     }
 
     public enum UserTypes

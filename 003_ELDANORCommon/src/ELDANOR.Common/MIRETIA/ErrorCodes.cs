@@ -8,6 +8,7 @@ namespace ELDANOR.Common.MIRETIA
         User_allready_exists = 101,
         User_With_email_allready_exists = 102,
         Invalid_ValidFrom_ValidTo = 103,
+        NoLicensePlateFound = 104,
         Groupname_Not_valid = 105,
         GroupId_Not_valid = 106,
         Invalid_number_of_plates = 107

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using ELDANOR.Common.Utility;
 using ELDANOR.Data.Models;
 
 namespace ELDANOR.Data.Controllers

@@ -1,4 +1,3 @@
-using SkoleQuavinoApp.WebUI.Umbraco.Handlers;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +8,6 @@ using ELDANOR.Common;
 using ELDANOR.Common.Absence;
 using ELDANOR.Data.Models.Absence;
 using ELDANOR.Data.Models.Helpers;
-using AbsenceHandler = ELDANOR.Common.Helpers.AbsenceHandler;
 
 namespace ELDANOR.Data.Controllers.Absence
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using SkoleQuavinoApp.WebUI.Umbraco.Handlers;
 using System.Data;
 using System.Data.Common;
 using TimeTableDLL;

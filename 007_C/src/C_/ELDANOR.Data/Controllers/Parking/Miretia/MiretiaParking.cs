@@ -1,11 +1,10 @@
 using System;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Threading.Tasks;
 using ELDANOR.Data.Models.Parking;
 using ELDANOR.Data.Models.Parking.Commands;
 using ELDANOR.Data.Utilities;
-using ELDANOR.Data.Utilities.Extensions;
 using ELDANOR.Common;
 
 namespace ELDANOR.Data.Controllers.Parking.Miretia

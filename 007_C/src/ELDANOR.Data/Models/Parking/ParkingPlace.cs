@@ -1,0 +1,23 @@
+using System;
+
+namespace ELDANOR.Data.Models.Parking
+{
+    public class ParkingPlace
+    {
+        public int ID { get; set; }
+        public ELDANOR.Common.Parking System { get; set; }
+        public string Description { get; set; }
+        public int MaxLicensePlates { get; set; }
+        public string ExternalParkingPlaceID { get; set; }
+    }
+
+    public class ParkingPlate
+    {
+        public int ID { get; set; }
+        public string LicensePlate { get; set; }
+        public DateTime? WhenCreated { get; set; }
+        public DateTime? WhenUpdated { get; set; }
+        public int PlaceID { get; set; }
+        public ELDANOR.Common.Parking System { get; set; }
+    }
+}

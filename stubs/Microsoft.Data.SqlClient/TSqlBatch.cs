@@ -1,0 +1,560 @@
+// Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
+// by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
+// date-part keywords, IDENTITY columns, case-insensitive text columns, 'True'/'False' written to bit columns).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Microsoft.Data.Sqlite;
+
+namespace Microsoft.Data.SqlClient
+{
+    internal enum TokenKind { Word, Variable, String, Number, Symbol }
+
+    internal sealed class Token
+    {
+        public TokenKind Kind;
+        public string Text;
+        public Token(TokenKind kind, string text) { Kind = kind; Text = text; }
+        public bool Is(string word) => Kind == TokenKind.Word && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase);
+        public bool IsSymbol(string s) => Kind == TokenKind.Symbol && Text == s;
+        public override string ToString() => Text;
+    }
+
+    internal sealed class ResultSet
+    {
+        public string[] Names;
+        public Type[] Types;
+        public List<object[]> Rows = new List<object[]>();
+    }
+
+    internal sealed class TSqlBatch
+    {
+        private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "IF", "ELSE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "BEGIN", "END", "RETURN" };
+
+        private static readonly HashSet<string> DateParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "year", "yy", "yyyy", "quarter", "qq", "q", "month", "mm", "m", "dayofyear", "dy", "y", "day", "dd", "d", "week", "wk", "ww", "weekday", "dw", "hour", "hh", "minute", "mi", "n", "second", "ss", "s", "millisecond", "ms" };
+
+        private static readonly HashSet<string> TableHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "NOLOCK", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "READPAST", "READUNCOMMITTED", "READCOMMITTED", "TABLOCK", "TABLOCKX", "XLOCK", "PAGLOCK", "NOWAIT", "SERIALIZABLE", "REPEATABLEREAD" };
+
+        private static readonly HashSet<string> TextTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "CHAR", "NCHAR", "VARCHAR", "NVARCHAR", "NTEXT", "SYSNAME" };
+
+        private readonly SqliteConnection connection;
+        private readonly SqliteTransaction transaction;
+        private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private long rowCount;
+
+        public List<ResultSet> Results { get; } = new List<ResultSet>();
+        public int RecordsAffected { get; private set; } = -1;
+
+        public TSqlBatch(SqliteConnection connection, SqliteTransaction transaction, IEnumerable<SqlParameter> parameters)
+        {
+            this.connection = connection;
+            this.transaction = transaction;
+            foreach (var p in parameters) variables[p.SqlName] = p.StorageValue();
+        }
+
+        public void Run(string sql)
+        {
+            var statements = Split(Tokenize(sql));
+            for (var i = 0; i < statements.Count; i++)
+            {
+                i = RunStatement(statements, i);
+            }
+        }
+
+        /// <summary>Runs statement i (with its body when it is an IF) and returns the index of the last statement used.</summary>
+        private int RunStatement(List<List<Token>> statements, int i)
+        {
+            var s = statements[i];
+            var first = s[0];
+            if (first.Is("IF"))
+            {
+                var holds = Convert.ToInt64(Scalar(new[] { new Token(TokenKind.Word, "SELECT"), new Token(TokenKind.Word, "CASE"), new Token(TokenKind.Word, "WHEN") }
+                    .Concat(s.Skip(1)).Concat(new[] { new Token(TokenKind.Word, "THEN"), new Token(TokenKind.Number, "1"), new Token(TokenKind.Word, "ELSE"), new Token(TokenKind.Number, "0"), new Token(TokenKind.Word, "END") }).ToList()), CultureInfo.InvariantCulture) == 1;
+                var last = holds ? RunStatement(statements, i + 1) : Skip(statements, i + 1);
+                if (last + 1 < statements.Count && statements[last + 1][0].Is("ELSE"))
+                {
+                    // ELSE stands alone; its body is the statement after it
+                    return holds ? Skip(statements, last + 2) : RunStatement(statements, last + 2);
+                }
+                return last;
+            }
+            if (first.Is("BEGIN"))
+            {
+                var j = i + 1;
+                while (j < statements.Count && !statements[j][0].Is("END")) j = RunStatement(statements, j) + 1;
+                return j;
+            }
+            if (first.Is("END")) return i;
+            if (first.Is("DECLARE"))
+            {
+                Declare(s);
+                return i;
+            }
+            if (first.Is("SET") && s.Count > 1 && s[1].Kind == TokenKind.Variable)
+            {
+                var name = s[1].Text;
+                variables[name] = Scalar(new[] { new Token(TokenKind.Word, "SELECT") }.Concat(s.Skip(3)).ToList());
+                return i;
+            }
+            if (first.Is("SET")) return i; // SET NOCOUNT ON and the like
+            if (first.Is("EXEC") || first.Is("EXECUTE"))
+            {
+                throw new SqlException($"Could not find stored procedure '{(s.Count > 1 ? s[1].Text : "")}'.", 2812);
+            }
+            Execute(s, true);
+            return i;
+        }
+
+        /// <summary>Skips statement i (and its body when it is an IF or a BEGIN block).</summary>
+        private static int Skip(List<List<Token>> statements, int i)
+        {
+            if (i >= statements.Count) return i;
+            if (statements[i][0].Is("IF")) return Skip(statements, i + 1);
+            if (statements[i][0].Is("BEGIN"))
+            {
+                var depth = 0;
+                for (var j = i; j < statements.Count; j++)
+                {
+                    if (statements[j][0].Is("BEGIN")) depth++;
+                    if (statements[j][0].Is("END") && --depth == 0) return j;
+                }
+            }
+            return i;
+        }
+
+        private void Declare(List<Token> s)
+        {
+            // DECLARE @a [AS] type[(n)] [= expr] [, @b ...]
+            var parts = SplitTopLevel(s.Skip(1).ToList(), ",");
+            foreach (var part in parts)
+            {
+                var name = part[0].Text;
+                var k = 1;
+                if (k < part.Count && part[k].Is("AS")) k++;
+                var type = k < part.Count ? part[k].Text : "";
+                var eq = part.FindIndex(t => t.IsSymbol("="));
+                object value = DBNull.Value;
+                if (eq > 0)
+                {
+                    value = Scalar(new[] { new Token(TokenKind.Word, "SELECT") }.Concat(part.Skip(eq + 1)).ToList());
+                    var clr = TSqlValues.TypeOfDeclared(type);
+                    if (clr != null && !(value is DBNull)) value = TSqlValues.ToStorage(TSqlValues.FromStorage(value, clr));
+                }
+                variables[name] = value;
+            }
+        }
+
+        private object Scalar(List<Token> select)
+        {
+            var result = Execute(select, false);
+            return result != null && result.Rows.Count > 0 ? result.Rows[0][0] : DBNull.Value;
+        }
+
+        /// <summary>Runs one statement on SQLite; a statement that returns rows gives a result set (kept when <paramref name="keep"/>).</summary>
+        private ResultSet Execute(List<Token> tokens, bool keep)
+        {
+            var text = Translate(tokens);
+            using (var cmd = connection.CreateCommand())
+            {
+                cmd.Transaction = transaction;
+                cmd.CommandText = text;
+                foreach (var t in tokens.Where(t => t.Kind == TokenKind.Variable && !t.Text.StartsWith("@@")).Select(t => t.Text).Distinct(StringComparer.OrdinalIgnoreCase))
+                {
+                    if (!variables.TryGetValue(t, out var value))
+                    {
+                        throw new SqlException($"Must declare the scalar variable \"{t}\".", 137);
+                    }
+                    cmd.Parameters.AddWithValue(t, value ?? DBNull.Value);
+                }
+                try
+                {
+                    using (var reader = cmd.ExecuteReader())
+                    {
+                        if (reader.FieldCount == 0)
+                        {
+                            rowCount = reader.RecordsAffected;
+                            if (keep) RecordsAffected = (RecordsAffected < 0 ? 0 : RecordsAffected) + reader.RecordsAffected;
+                            return null;
+                        }
+                        var result = Read(reader);
+                        rowCount = result.Rows.Count;
+                        if (keep) Results.Add(result);
+                        return result;
+                    }
+                }
+                catch (SqliteException ex)
+                {
+                    throw new SqlException(ex.Message + " [" + text.Trim() + "]", ex.SqliteErrorCode, ex);
+                }
+            }
+        }
+
+        private static ResultSet Read(SqliteDataReader reader)
+        {
+            var n = reader.FieldCount;
+            var result = new ResultSet { Names = new string[n], Types = new Type[n] };
+            var declared = new Type[n];
+            var raw = new List<object[]>();
+            for (var i = 0; i < n; i++)
+            {
+                result.Names[i] = reader.GetName(i);
+                declared[i] = DeclaredType(reader, i);
+            }
+            while (reader.Read())
+            {
+                var row = new object[n];
+                for (var i = 0; i < n; i++) row[i] = reader.IsDBNull(i) ? DBNull.Value : reader.GetValue(i);
+                raw.Add(row);
+            }
+            for (var i = 0; i < n; i++)
+            {
+                var type = declared[i];
+                // an expression mixing 'True'/'False' with 0/1 is a bit value, as SQL Server types it
+                if (type == null && raw.Any(r => TSqlValues.IsBoolText(r[i])) && raw.All(r => r[i] is DBNull || TSqlValues.IsBoolText(r[i]) || r[i] is long l && (l == 0 || l == 1)))
+                {
+                    type = typeof(bool);
+                }
+                result.Types[i] = type;
+            }
+            foreach (var row in raw)
+            {
+                result.Rows.Add(row.Select((v, i) => TSqlValues.FromStorage(v, result.Types[i])).ToArray());
+            }
+            for (var i = 0; i < n; i++)
+            {
+                if (result.Types[i] == null)
+                {
+                    result.Types[i] = result.Rows.Select(r => r[i]).FirstOrDefault(v => !(v is DBNull))?.GetType() ?? typeof(object);
+                }
+            }
+            return result;
+        }
+
+        private static Type DeclaredType(SqliteDataReader reader, int i)
+        {
+            string name;
+            try
+            {
+                name = reader.GetDataTypeName(i);
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
+            }
+            // SQLite names the storage class (INTEGER, REAL, TEXT, BLOB) when a column has no declared type
+            if (name == "REAL" || name == "TEXT" || name == "BLOB") return null;
+            if (name == "INTEGER") return null;
+            return TSqlValues.TypeOfDeclared(name);
+        }
+
+        // ---- T-SQL to SQLite ----
+
+        private string Translate(List<Token> input)
+        {
+            var t = new List<Token>(input);
+            var isCreateTable = t.Count > 1 && t[0].Is("CREATE") && t[1].Is("TABLE");
+            if (t[0].Is("DELETE") && t.Count > 1 && !t[1].Is("FROM"))
+            {
+                t.Insert(1, new Token(TokenKind.Word, "FROM"));
+            }
+            for (var i = 0; i < t.Count; i++)
+            {
+                var tok = t[i];
+                if (tok.Kind == TokenKind.Variable && tok.Text.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase))
+                {
+                    t[i] = new Token(TokenKind.Number, rowCount.ToString(CultureInfo.InvariantCulture));
+                }
+                else if (tok.Kind == TokenKind.Variable && tok.Text.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase))
+                {
+                    t[i] = new Token(TokenKind.Word, "last_insert_rowid()");
+                }
+                else if (tok.Is("WITH") && i + 2 < t.Count && t[i + 1].IsSymbol("(") && TableHints.Contains(t[i + 2].Text))
+                {
+                    var close = Close(t, i + 1);
+                    t.RemoveRange(i, close - i + 1);
+                    i--;
+                }
+                else if (tok.Is("ISNULL") && Next(t, i, "("))
+                {
+                    t[i] = new Token(TokenKind.Word, "IFNULL");
+                }
+                else if (tok.Is("SCOPE_IDENTITY") && Next(t, i, "("))
+                {
+                    t[i] = new Token(TokenKind.Word, "last_insert_rowid");
+                }
+                else if ((tok.Is("DATEADD") || tok.Is("DATEDIFF") || tok.Is("DATEPART")) && Next(t, i, "(") && i + 2 < t.Count && DateParts.Contains(t[i + 2].Text))
+                {
+                    t[i + 2] = new Token(TokenKind.String, "'" + t[i + 2].Text + "'");
+                }
+                else if (tok.Is("CONVERT") && Next(t, i, "(") && i + 2 < t.Count && t[i + 2].Kind == TokenKind.Word)
+                {
+                    t[i + 2] = new Token(TokenKind.String, "'" + t[i + 2].Text + "'");
+                    if (i + 3 < t.Count && t[i + 3].IsSymbol("(")) t.RemoveRange(i + 3, Close(t, i + 3) - (i + 3) + 1);
+                }
+                else if (tok.Is("TOP") && i > 0 && (t[i - 1].Is("SELECT") || t[i - 1].Is("DISTINCT")))
+                {
+                    i = MoveTopToLimit(t, i);
+                }
+                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String)))
+                {
+                    t[i] = new Token(TokenKind.Symbol, "||");
+                }
+                else if (tok.Kind == TokenKind.String && TSqlValues.IsBoolText(tok.Text.Trim('\'')) && WritesValue(t, i))
+                {
+                    t[i] = new Token(TokenKind.Number, TSqlValues.ToBool(tok.Text.Trim('\'')) ? "1" : "0");
+                }
+                else if (isCreateTable && tok.Is("IDENTITY"))
+                {
+                    // INT IDENTITY(1,1) -> INTEGER PRIMARY KEY AUTOINCREMENT
+                    var end = i + 1 < t.Count && t[i + 1].IsSymbol("(") ? Close(t, i + 1) : i;
+                    t.RemoveRange(i, end - i + 1);
+                    t[i - 1] = new Token(TokenKind.Word, "INTEGER");
+                    t.InsertRange(i, new[] { new Token(TokenKind.Word, "PRIMARY"), new Token(TokenKind.Word, "KEY"), new Token(TokenKind.Word, "AUTOINCREMENT") });
+                    for (var j = i + 3; j + 1 < t.Count && !t[j].IsSymbol(",") && !t[j].IsSymbol(")"); j++)
+                    {
+                        if (t[j].Is("PRIMARY") && t[j + 1].Is("KEY")) { t.RemoveRange(j, 2); break; }
+                    }
+                    i += 2;
+                }
+                else if (isCreateTable && TextTypes.Contains(tok.Text) && tok.Kind == TokenKind.Word && i > 0 && t[i - 1].Kind != TokenKind.Symbol)
+                {
+                    // SQL Server compares text without regard to case
+                    var end = i + 1 < t.Count && t[i + 1].IsSymbol("(") ? Close(t, i + 1) : i;
+                    t.InsertRange(end + 1, new[] { new Token(TokenKind.Word, "COLLATE"), new Token(TokenKind.Word, "NOCASE") });
+                    i = end + 2;
+                }
+            }
+            var sb = new StringBuilder();
+            foreach (var tok in t) sb.Append(tok.Text).Append(' ');
+            return sb.ToString();
+        }
+
+        private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);
+
+        /// <summary>'True'/'False' compared with or written to a column (after =, &lt;&gt; or inside VALUES) is a bit 1/0.</summary>
+        private static bool WritesValue(List<Token> t, int i)
+        {
+            if (i > 0 && (t[i - 1].IsSymbol("=") || t[i - 1].IsSymbol("<>") || t[i - 1].IsSymbol("!="))) return true;
+            var depth = 0;
+            for (var j = i - 1; j >= 0; j--)
+            {
+                if (t[j].IsSymbol(")")) depth++;
+                else if (t[j].IsSymbol("("))
+                {
+                    if (depth == 0) return j > 0 && (t[j - 1].Is("VALUES") || t[j - 1].IsSymbol(","));
+                    depth--;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Index of the parenthesis closing the one at <paramref name="open"/>.</summary>
+        private static int Close(List<Token> t, int open)
+        {
+            var depth = 0;
+            for (var j = open; j < t.Count; j++)
+            {
+                if (t[j].IsSymbol("(")) depth++;
+                else if (t[j].IsSymbol(")") && --depth == 0) return j;
+            }
+            return t.Count - 1;
+        }
+
+        /// <summary>SELECT [DISTINCT] TOP n ... -> SELECT [DISTINCT] ... LIMIT n, at the end of that SELECT.</summary>
+        private static int MoveTopToLimit(List<Token> t, int i)
+        {
+            var countTokens = new List<Token>();
+            var end = i + 1;
+            if (t[end].IsSymbol("("))
+            {
+                var close = Close(t, end);
+                countTokens.AddRange(t.GetRange(end, close - end + 1));
+                end = close;
+            }
+            else
+            {
+                countTokens.Add(t[end]);
+            }
+            var removeCount = end - i + 1;
+            if (end + 1 < t.Count && t[end + 1].Is("PERCENT")) throw new SqlException("TOP ... PERCENT is not supported by the SQLite stand-in.", 102);
+            t.RemoveRange(i, removeCount);
+            var depth = 0;
+            var j = i;
+            for (; j < t.Count; j++)
+            {
+                if (t[j].IsSymbol("(")) depth++;
+                else if (t[j].IsSymbol(")")) { if (depth == 0) break; depth--; }
+                else if (depth == 0 && (t[j].Is("UNION") || t[j].Is("EXCEPT") || t[j].Is("INTERSECT"))) break;
+            }
+            t.Insert(j, new Token(TokenKind.Word, "LIMIT"));
+            t.InsertRange(j + 1, countTokens);
+            return i - 1;
+        }
+
+        // ---- tokens and statements ----
+
+        internal static List<Token> Tokenize(string sql)
+        {
+            var tokens = new List<Token>();
+            var i = 0;
+            while (i < sql.Length)
+            {
+                var c = sql[i];
+                if (char.IsWhiteSpace(c)) { i++; continue; }
+                if (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-')
+                {
+                    while (i < sql.Length && sql[i] != '\n') i++;
+                    continue;
+                }
+                if (c == '/' && i + 1 < sql.Length && sql[i + 1] == '*')
+                {
+                    var end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = end < 0 ? sql.Length : end + 2;
+                    continue;
+                }
+                if (c == '\'' || ((c == 'N' || c == 'n') && i + 1 < sql.Length && sql[i + 1] == '\''))
+                {
+                    var start = c == '\'' ? i : i + 1;
+                    var j = start + 1;
+                    while (j < sql.Length)
+                    {
+                        if (sql[j] == '\'' && j + 1 < sql.Length && sql[j + 1] == '\'') { j += 2; continue; }
+                        if (sql[j] == '\'') break;
+                        j++;
+                    }
+                    tokens.Add(new Token(TokenKind.String, sql.Substring(start, Math.Min(j, sql.Length - 1) - start + 1)));
+                    i = j + 1;
+                    continue;
+                }
+                if (c == '[')
+                {
+                    var j = sql.IndexOf(']', i);
+                    if (j < 0) j = sql.Length - 1;
+                    tokens.Add(new Token(TokenKind.Word, "\"" + sql.Substring(i + 1, j - i - 1) + "\""));
+                    i = j + 1;
+                    continue;
+                }
+                if (c == '"')
+                {
+                    var j = sql.IndexOf('"', i + 1);
+                    if (j < 0) j = sql.Length - 1;
+                    tokens.Add(new Token(TokenKind.Word, sql.Substring(i, j - i + 1)));
+                    i = j + 1;
+                    continue;
+                }
+                if (c == '@' || char.IsLetter(c) || c == '_' || c == '#')
+                {
+                    var j = i + 1;
+                    while (j < sql.Length && (char.IsLetterOrDigit(sql[j]) || sql[j] == '_' || sql[j] == '@' || sql[j] == '#' || sql[j] == '$')) j++;
+                    var word = sql.Substring(i, j - i);
+                    tokens.Add(new Token(c == '@' ? TokenKind.Variable : TokenKind.Word, word));
+                    i = j;
+                    continue;
+                }
+                if (char.IsDigit(c) || (c == '.' && i + 1 < sql.Length && char.IsDigit(sql[i + 1])))
+                {
+                    var j = i + 1;
+                    while (j < sql.Length && (char.IsDigit(sql[j]) || sql[j] == '.')) j++;
+                    tokens.Add(new Token(TokenKind.Number, sql.Substring(i, j - i)));
+                    i = j;
+                    continue;
+                }
+                if (i + 1 < sql.Length)
+                {
+                    var two = sql.Substring(i, 2);
+                    if (two == "<>" || two == "!=" || two == "<=" || two == ">=" || two == "||")
+                    {
+                        tokens.Add(new Token(TokenKind.Symbol, two));
+                        i += 2;
+                        continue;
+                    }
+                }
+                tokens.Add(new Token(TokenKind.Symbol, c.ToString()));
+                i++;
+            }
+            return tokens;
+        }
+
+        /// <summary>Splits a batch into statements: at ';' and where a statement keyword begins at the top level.</summary>
+        internal static List<List<Token>> Split(List<Token> tokens)
+        {
+            var statements = new List<List<Token>>();
+            var current = new List<Token>();
+            var depth = 0;
+            var caseDepth = 0;
+            for (var i = 0; i < tokens.Count; i++)
+            {
+                var t = tokens[i];
+                if (t.IsSymbol("(")) depth++;
+                if (t.IsSymbol(")")) depth--;
+                if (t.Is("CASE")) caseDepth++;
+                if (depth == 0 && t.IsSymbol(";"))
+                {
+                    if (current.Count > 0) statements.Add(current);
+                    current = new List<Token>();
+                    continue;
+                }
+                if (depth == 0 && caseDepth == 0 && t.Kind == TokenKind.Word && Starters.Contains(t.Text) && current.Count > 0 && StartsStatement(current, tokens, i))
+                {
+                    statements.Add(current);
+                    current = new List<Token>();
+                }
+                if (t.Is("END") && caseDepth > 0) caseDepth--;
+                current.Add(t);
+                // IF takes its condition only: the next statement keyword begins its body
+                // (BEGIN and END stand alone)
+                if (depth == 0 && (t.Is("BEGIN") || (t.Is("END") && current.Count == 1) || (t.Is("ELSE") && current.Count == 1)))
+                {
+                    statements.Add(current);
+                    current = new List<Token>();
+                }
+            }
+            if (current.Count > 0) statements.Add(current);
+            return statements;
+        }
+
+        private static bool StartsStatement(List<Token> current, List<Token> tokens, int i)
+        {
+            var t = tokens[i];
+            var prev = current[current.Count - 1];
+            if (t.Is("SELECT"))
+            {
+                if (prev.Is("UNION") || prev.Is("ALL") || prev.Is("EXCEPT") || prev.Is("INTERSECT")) return false;
+                if (current[0].Is("INSERT") && !current.Any(x => x.Is("VALUES") || x.Is("SELECT"))) return false;
+                if (current[0].Is("IF") && prev.Is("EXISTS")) return false;
+                return true;
+            }
+            if (t.Is("SET")) return i + 1 < tokens.Count && tokens[i + 1].Kind == TokenKind.Variable || !current[0].Is("UPDATE");
+            if (t.Is("END")) return true;
+            if (t.Is("CREATE") || t.Is("DROP") || t.Is("ALTER")) return true;
+            return true;
+        }
+
+        private static List<List<Token>> SplitTopLevel(List<Token> tokens, string separator)
+        {
+            var parts = new List<List<Token>>();
+            var current = new List<Token>();
+            var depth = 0;
+            foreach (var t in tokens)
+            {
+                if (t.IsSymbol("(")) depth++;
+                if (t.IsSymbol(")")) depth--;
+                if (depth == 0 && t.IsSymbol(separator))
+                {
+                    parts.Add(current);
+                    current = new List<Token>();
+                    continue;
+                }
+                current.Add(t);
+            }
+            if (current.Count > 0) parts.Add(current);
+            return parts;
+        }
+    }
+}

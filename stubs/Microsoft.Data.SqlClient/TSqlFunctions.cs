@@ -1,0 +1,108 @@
+// Stands in for SQL Server: the T-SQL built-in functions that SQLite lacks, registered on each connection.
+using System;
+using System.Globalization;
+using Microsoft.Data.Sqlite;
+
+namespace Microsoft.Data.SqlClient
+{
+    internal static class TSqlFunctions
+    {
+        internal static void Register(SqliteConnection c)
+        {
+            c.CreateFunction("GETDATE", () => TSqlValues.ToStorage(DateTime.Now), false);
+            c.CreateFunction("SYSDATETIME", () => TSqlValues.ToStorage(DateTime.Now), false);
+            c.CreateFunction("GETUTCDATE", () => TSqlValues.ToStorage(DateTime.UtcNow), false);
+            c.CreateFunction("SYSDATETIMEOFFSET", () => TSqlValues.ToStorage(DateTimeOffset.Now), false);
+            c.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
+            c.CreateFunction("LEN", (object s) => IsNull(s) ? (object)DBNull.Value : (long)Convert.ToString(s, CultureInfo.InvariantCulture).TrimEnd(' ').Length, true);
+            c.CreateFunction("DATEADD", (object part, object n, object d) => IsNull(n) || IsNull(d) ? DBNull.Value : TSqlValues.ToStorage(DateAdd((string)part, Convert.ToInt32(n, CultureInfo.InvariantCulture), TSqlValues.ToDateTime(d))), true);
+            c.CreateFunction("DATEDIFF", (object part, object a, object b) => IsNull(a) || IsNull(b) ? (object)DBNull.Value : DateDiff((string)part, TSqlValues.ToDateTime(a), TSqlValues.ToDateTime(b)), true);
+            c.CreateFunction("DATEPART", (object part, object d) => IsNull(d) ? (object)DBNull.Value : DatePart((string)part, TSqlValues.ToDateTime(d)), true);
+            c.CreateFunction("YEAR", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Year, true);
+            c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
+            c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
+            c.CreateFunction("CONVERT", (object type, object v) => Convert_((string)type, v), true);
+            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, v), true);
+            c.CreateFunction("SWITCHOFFSET", (object v, object offset) => IsNull(v) ? DBNull.Value : TSqlValues.ToStorage(SwitchOffset(v, (string)offset)), true);
+        }
+
+        private static bool IsNull(object v) => v == null || v is DBNull;
+
+        private static DateTime DateAdd(string part, int n, DateTime d)
+        {
+            switch (part.ToLowerInvariant())
+            {
+                case "year": case "yy": case "yyyy": return d.AddYears(n);
+                case "quarter": case "qq": case "q": return d.AddMonths(3 * n);
+                case "month": case "mm": case "m": return d.AddMonths(n);
+                case "week": case "wk": case "ww": return d.AddDays(7 * n);
+                case "hour": case "hh": return d.AddHours(n);
+                case "minute": case "mi": case "n": return d.AddMinutes(n);
+                case "second": case "ss": case "s": return d.AddSeconds(n);
+                case "millisecond": case "ms": return d.AddMilliseconds(n);
+                default: return d.AddDays(n); // day, dd, d, dayofyear, dy, y, weekday, dw
+            }
+        }
+
+        /// <summary>The number of boundaries of the part crossed between a and b, as DATEDIFF counts.</summary>
+        private static long DateDiff(string part, DateTime a, DateTime b)
+        {
+            switch (part.ToLowerInvariant())
+            {
+                case "year": case "yy": case "yyyy": return b.Year - a.Year;
+                case "quarter": case "qq": case "q": return (b.Year - a.Year) * 4 + (b.Month - 1) / 3 - (a.Month - 1) / 3;
+                case "month": case "mm": case "m": return (b.Year - a.Year) * 12 + b.Month - a.Month;
+                case "week": case "wk": case "ww": return (long)Math.Floor((b.Date.AddDays(-(int)b.DayOfWeek) - a.Date.AddDays(-(int)a.DayOfWeek)).TotalDays / 7);
+                case "hour": case "hh": return (long)(Trunc(b, TimeSpan.TicksPerHour) - Trunc(a, TimeSpan.TicksPerHour)) / TimeSpan.TicksPerHour;
+                case "minute": case "mi": case "n": return (long)(Trunc(b, TimeSpan.TicksPerMinute) - Trunc(a, TimeSpan.TicksPerMinute)) / TimeSpan.TicksPerMinute;
+                case "second": case "ss": case "s": return (long)(Trunc(b, TimeSpan.TicksPerSecond) - Trunc(a, TimeSpan.TicksPerSecond)) / TimeSpan.TicksPerSecond;
+                case "millisecond": case "ms": return (long)(Trunc(b, TimeSpan.TicksPerMillisecond) - Trunc(a, TimeSpan.TicksPerMillisecond)) / TimeSpan.TicksPerMillisecond;
+                default: return (long)(b.Date - a.Date).TotalDays;
+            }
+        }
+
+        private static long Trunc(DateTime d, long unit) => d.Ticks - d.Ticks % unit;
+
+        private static long DatePart(string part, DateTime d)
+        {
+            switch (part.ToLowerInvariant())
+            {
+                case "year": case "yy": case "yyyy": return d.Year;
+                case "quarter": case "qq": case "q": return (d.Month - 1) / 3 + 1;
+                case "month": case "mm": case "m": return d.Month;
+                case "dayofyear": case "dy": case "y": return d.DayOfYear;
+                case "weekday": case "dw": return (int)d.DayOfWeek + 1;
+                case "hour": case "hh": return d.Hour;
+                case "minute": case "mi": case "n": return d.Minute;
+                case "second": case "ss": case "s": return d.Second;
+                case "millisecond": case "ms": return d.Millisecond;
+                default: return d.Day;
+            }
+        }
+
+        private static DateTimeOffset SwitchOffset(object v, string offset)
+        {
+            var source = v is string s ? DateTimeOffset.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal) : new DateTimeOffset(TSqlValues.ToDateTime(v), TimeSpan.Zero);
+            var sign = offset.StartsWith("-") ? -1 : 1;
+            var span = TimeSpan.Parse(offset.TrimStart('+', '-'), CultureInfo.InvariantCulture);
+            return source.ToOffset(sign < 0 ? span.Negate() : span);
+        }
+
+        private static object Convert_(string type, object v)
+        {
+            if (IsNull(v)) return DBNull.Value;
+            var t = type.ToUpperInvariant();
+            if (t == "DATETIMEOFFSET")
+            {
+                return TSqlValues.ToStorage(v is string s ? DateTimeOffset.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal) : new DateTimeOffset(TSqlValues.ToDateTime(v), TimeSpan.Zero));
+            }
+            if (t == "DATE") return TSqlValues.ToStorage(TSqlValues.ToDateTime(v).Date);
+            var clr = TSqlValues.TypeOfDeclared(t);
+            if (clr == null || clr == typeof(string))
+            {
+                return v is string ? v : Convert.ToString(v, CultureInfo.InvariantCulture);
+            }
+            return TSqlValues.ToStorage(TSqlValues.FromStorage(v, clr));
+        }
+    }
+}
