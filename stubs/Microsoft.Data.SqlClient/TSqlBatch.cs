@@ -326,6 +326,11 @@ namespace Microsoft.Data.SqlClient
                 {
                     // SQL Server compares text without regard to case
                     var end = i + 1 < t.Count && t[i + 1].IsSymbol("(") ? Close(t, i + 1) : i;
+                    if (end == i + 3 && t[i + 2].Is("MAX"))
+                    {
+                        t.RemoveRange(i + 1, 3); // (MAX): SQLite text has no length
+                        end = i;
+                    }
                     t.InsertRange(end + 1, new[] { new Token(TokenKind.Word, "COLLATE"), new Token(TokenKind.Word, "NOCASE") });
                     i = end + 2;
                 }
