@@ -282,7 +282,22 @@ namespace Microsoft.Data.SqlClient
                 }
                 else if (tok.Is("ISNULL") && Next(t, i, "("))
                 {
-                    t[i] = new Token(TokenKind.Word, "IFNULL");
+                    var close = Close(t, i + 1);
+                    if (close - 2 > i + 1 && t[close - 1].Kind == TokenKind.String && TSqlValues.IsBoolText(t[close - 1].Text.Trim('\'')) && t[close - 2].IsSymbol(","))
+                    {
+                        // ISNULL(bit, 'False') is a bit: hand it back as 'True'/'False', which the reader types as bool
+                        var inner = t.GetRange(i + 2, close - i - 2);
+                        var rewritten = Tokenize("(CASE WHEN upper(IFNULL(");
+                        rewritten.AddRange(inner);
+                        rewritten.AddRange(Tokenize(")) IN ('1', 'TRUE') THEN 'True' ELSE 'False' END)"));
+                        t.RemoveRange(i, close - i + 1);
+                        t.InsertRange(i, rewritten);
+                        i += 5;
+                    }
+                    else
+                    {
+                        t[i] = new Token(TokenKind.Word, "IFNULL");
+                    }
                 }
                 else if (tok.Is("SCOPE_IDENTITY") && Next(t, i, "("))
                 {
@@ -352,7 +367,7 @@ namespace Microsoft.Data.SqlClient
                 if (t[j].IsSymbol(")")) depth++;
                 else if (t[j].IsSymbol("("))
                 {
-                    if (depth == 0) return j > 0 && (t[j - 1].Is("VALUES") || t[j - 1].IsSymbol(","));
+                    if (depth == 0) return j > 0 && (t[j - 1].Is("VALUES") || (t[j - 1].IsSymbol(",") && t.Take(j).Any(x => x.Is("VALUES"))));
                     depth--;
                 }
             }

@@ -16,6 +16,11 @@ namespace Root.Reports
         internal readonly List<Page> Pages = new List<Page>();
         private bool created;
 
+        protected Report()
+        {
+            SystemFontResolver.Install();
+        }
+
         protected internal Page page_Cur;
 
         /// <summary>Builds the report's pages.</summary>
