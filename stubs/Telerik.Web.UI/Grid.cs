@@ -1,0 +1,549 @@
+// Stands in for Telerik.Web.UI (Telerik UI for ASP.NET AJAX), which no registry serves:
+// the data grid. It asks the page for its data (NeedDataSource), renders one table row per
+// data item with a cell per column (declared or generated from the data), raises
+// ItemDataBound and ItemCommand, and pages and sorts through post backs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace Telerik.Web.UI
+{
+    public abstract class GridColumn
+    {
+        private string uniqueName;
+
+        public virtual string UniqueName
+        {
+            get => uniqueName ?? "";
+            set => uniqueName = value;
+        }
+
+        public string HeaderText { get; set; } = "";
+
+        public virtual string SortExpression { get; set; } = "";
+
+        public bool Visible { get; set; } = true;
+
+        public TableItemStyle HeaderStyle { get; } = new TableItemStyle();
+
+        public TableItemStyle ItemStyle { get; } = new TableItemStyle();
+
+        /// <summary>Fills the column's cell of a data item.</summary>
+        internal abstract void FillCell(TableCell cell, object dataItem);
+    }
+
+    /// <summary>Shows one field of each data item.</summary>
+    public class GridBoundColumn : GridColumn
+    {
+        public string DataField { get; set; } = "";
+
+        public string DataFormatString { get; set; }
+
+        public override string UniqueName
+        {
+            get => base.UniqueName.Length > 0 ? base.UniqueName : DataField;
+            set => base.UniqueName = value;
+        }
+
+        public override string SortExpression
+        {
+            get => base.SortExpression.Length > 0 ? base.SortExpression : DataField;
+            set => base.SortExpression = value;
+        }
+
+        internal override void FillCell(TableCell cell, object dataItem)
+        {
+            var value = DataBinder.Eval(dataItem, DataField);
+            cell.Text = value == null || value == DBNull.Value ? "&nbsp;"
+                : System.Web.HttpUtility.HtmlEncode(string.IsNullOrEmpty(DataFormatString)
+                    ? Convert.ToString(value, CultureInfo.CurrentCulture)
+                    : string.Format(CultureInfo.CurrentCulture, DataFormatString, value));
+        }
+    }
+
+    /// <summary>Shows its item template for each data item.</summary>
+    public class GridTemplateColumn : GridColumn
+    {
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridItem)), Browsable(false)]
+        public ITemplate ItemTemplate { get; set; }
+
+        internal override void FillCell(TableCell cell, object dataItem) => ItemTemplate?.InstantiateIn(cell);
+    }
+
+    public class GridColumnCollection : List<GridColumn> { }
+
+    public enum GridItemType { Header, Item, AlternatingItem, Pager, NoRecords }
+
+    /// <summary>A row of the grid; its cells are kept by the unique name of their column.</summary>
+    public class GridItem : TableRow, INamingContainer, IDataItemContainer
+    {
+        internal readonly Dictionary<string, TableCell> CellsByColumn = new Dictionary<string, TableCell>();
+
+        internal GridItem(GridTableView ownerTableView, GridItemType itemType, int itemIndex, object dataItem)
+        {
+            OwnerTableView = ownerTableView;
+            ItemType = itemType;
+            ItemIndex = itemIndex;
+            DataItem = dataItem;
+        }
+
+        public GridTableView OwnerTableView { get; }
+
+        public GridItemType ItemType { get; }
+
+        public int ItemIndex { get; }
+
+        public object DataItem { get; set; }
+
+        int IDataItemContainer.DataItemIndex => ItemIndex;
+
+        int IDataItemContainer.DisplayIndex => ItemIndex;
+    }
+
+    public class GridEditableItem : GridItem
+    {
+        internal GridEditableItem(GridTableView owner, GridItemType type, int index, object dataItem) : base(owner, type, index, dataItem) { }
+
+        public TableCell this[string columnUniqueName] => CellsByColumn[columnUniqueName];
+    }
+
+    public class GridDataItem : GridEditableItem
+    {
+        internal GridDataItem(GridTableView owner, int index, object dataItem)
+            : base(owner, index % 2 == 0 ? GridItemType.Item : GridItemType.AlternatingItem, index, dataItem) { }
+    }
+
+    public class GridHeaderItem : GridItem
+    {
+        internal GridHeaderItem(GridTableView owner) : base(owner, GridItemType.Header, -1, null) { }
+    }
+
+    public class GridPagerItem : GridItem
+    {
+        internal GridPagerItem(GridTableView owner) : base(owner, GridItemType.Pager, -1, null) { }
+    }
+
+    /// <summary>The table of a grid: its columns, paging settings and rows.</summary>
+    [ParseChildren(true), PersistChildren(false)]
+    public class GridTableView : WebControl
+    {
+        private readonly RadGrid owner;
+
+        internal readonly List<GridColumn> AutoGeneratedColumns = new List<GridColumn>();
+
+        internal GridTableView(RadGrid owner) : base(HtmlTextWriterTag.Table)
+        {
+            this.owner = owner;
+            ID = "ctl00";
+        }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public GridColumnCollection Columns { get; } = new GridColumnCollection();
+
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridPagerItem)), Browsable(false)]
+        public ITemplate PagerTemplate { get; set; }
+
+        public bool AllowPaging
+        {
+            get => (bool)(owner.State["AllowPaging"] ?? false);
+            set => owner.State["AllowPaging"] = value;
+        }
+
+        public int PageSize
+        {
+            get => (int)(owner.State["PageSize"] ?? 10);
+            set => owner.State["PageSize"] = value;
+        }
+
+        public int CurrentPageIndex
+        {
+            get => (int)(owner.State["CurrentPageIndex"] ?? 0);
+            set => owner.State["CurrentPageIndex"] = value;
+        }
+
+        public int PageCount { get; internal set; }
+
+        public string NoMasterRecordsText { get; set; } = "No records to display.";
+
+        public string NoDetailRecordsText { get; set; } = "No child records to display.";
+
+        /// <summary>The columns in the order they are shown: the declared ones, then the generated ones.</summary>
+        public IList<GridColumn> RenderColumns
+        {
+            get
+            {
+                var all = Columns.Concat(AutoGeneratedColumns).ToList();
+                if (owner.State["ColumnOrder"] is string[] order)
+                    all = all.OrderBy(c => Array.IndexOf(order, c.UniqueName) is int i && i >= 0 ? i : order.Length + all.IndexOf(c)).ToList();
+                return all;
+            }
+        }
+
+        public GridColumn GetColumn(string columnUniqueName) =>
+            RenderColumns.FirstOrDefault(c => c.UniqueName == columnUniqueName)
+            ?? throw new GridException("Cannot find a column with UniqueName '" + columnUniqueName + "'");
+
+        /// <summary>Swaps the places of two columns; the order is kept across post backs.</summary>
+        public void SwapColumns(GridColumn column1, GridColumn column2)
+        {
+            var order = RenderColumns.Select(c => c.UniqueName).ToArray();
+            int a = Array.IndexOf(order, column1.UniqueName), b = Array.IndexOf(order, column2.UniqueName);
+            order[a] = column2.UniqueName;
+            order[b] = column1.UniqueName;
+            owner.State["ColumnOrder"] = order;
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            var columns = RenderColumns.Where(c => c.Visible).ToList();
+            foreach (GridItem item in Controls)
+            {
+                item.RenderBeginTag(writer);
+                if (item.CellsByColumn.Count == 0)
+                {
+                    foreach (TableCell cell in item.Cells)
+                    {
+                        cell.ColumnSpan = Math.Max(1, columns.Count);
+                        cell.RenderControl(writer);
+                    }
+                }
+                else
+                {
+                    foreach (var column in columns)
+                    {
+                        var cell = item.CellsByColumn[column.UniqueName];
+                        if (item is GridHeaderItem)
+                        {
+                            cell.MergeStyle(column.HeaderStyle);
+                            cell.MergeStyle(owner.HeaderStyle);
+                        }
+                        else
+                            cell.MergeStyle(column.ItemStyle);
+                        cell.RenderControl(writer);
+                    }
+                }
+                item.RenderEndTag(writer);
+            }
+        }
+    }
+
+    public class GridException : Exception
+    {
+        public GridException(string message) : base(message) { }
+    }
+
+    public class GridNeedDataSourceEventArgs : EventArgs { }
+
+    public class GridItemEventArgs : EventArgs
+    {
+        public GridItemEventArgs(GridItem item) => Item = item;
+
+        public GridItem Item { get; }
+    }
+
+    public class GridCommandEventArgs : CommandEventArgs
+    {
+        public GridCommandEventArgs(GridItem item, object commandSource, CommandEventArgs originalArgs) : base(originalArgs)
+        {
+            Item = item;
+            CommandSource = commandSource;
+        }
+
+        public GridItem Item { get; }
+
+        public object CommandSource { get; }
+    }
+
+    public class GridPageChangedEventArgs : EventArgs
+    {
+        public GridPageChangedEventArgs(int newPageIndex) => NewPageIndex = newPageIndex;
+
+        public int NewPageIndex { get; }
+    }
+
+    public class GridPageSizeChangedEventArgs : EventArgs
+    {
+        public GridPageSizeChangedEventArgs(int newPageSize) => NewPageSize = newPageSize;
+
+        public int NewPageSize { get; }
+    }
+
+    public class GridSortCommandEventArgs : EventArgs
+    {
+        public GridSortCommandEventArgs(string sortExpression, bool descending)
+        {
+            SortExpression = sortExpression;
+            Descending = descending;
+        }
+
+        public string SortExpression { get; }
+
+        public bool Descending { get; }
+    }
+
+    public delegate void GridNeedDataSourceEventHandler(object sender, GridNeedDataSourceEventArgs e);
+
+    public delegate void GridItemEventHandler(object sender, GridItemEventArgs e);
+
+    public delegate void GridCommandEventHandler(object sender, GridCommandEventArgs e);
+
+    public delegate void GridPageChangedEventHandler(object sender, GridPageChangedEventArgs e);
+
+    public delegate void GridPageSizeChangedEventHandler(object sender, GridPageSizeChangedEventArgs e);
+
+    public delegate void GridSortCommandEventHandler(object sender, GridSortCommandEventArgs e);
+
+    /// <summary>The functions offered in a column's filter menu.</summary>
+    public class GridFilterMenu
+    {
+        public GridFilterMenu()
+        {
+            foreach (var name in new[] { "NoFilter", "Contains", "DoesNotContain", "StartsWith", "EndsWith", "EqualTo",
+                "NotEqualTo", "GreaterThan", "LessThan", "GreaterThanOrEqualTo", "LessThanOrEqualTo", "Between",
+                "NotBetween", "IsEmpty", "NotIsEmpty", "IsNull", "NotIsNull" })
+                Items.Add(new RadMenuItem { Text = name, Value = name });
+        }
+
+        public RadMenuItemCollection Items { get; } = new RadMenuItemCollection();
+    }
+
+    [ParseChildren(true), PersistChildren(false)]
+    public class RadGrid : WebControl, INamingContainer, IPostBackEventHandler
+    {
+        private bool bound;
+
+        public RadGrid() : base(HtmlTextWriterTag.Div)
+        {
+            MasterTableView = new GridTableView(this);
+        }
+
+        internal StateBag State => ViewState;
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public GridTableView MasterTableView { get; }
+
+        public object DataSource { get; set; }
+
+        public bool AutoGenerateColumns { get; set; } = true;
+
+        public bool AllowSorting { get; set; }
+
+        public bool AllowPaging
+        {
+            get => MasterTableView.AllowPaging;
+            set => MasterTableView.AllowPaging = value;
+        }
+
+        public int PageSize
+        {
+            get => MasterTableView.PageSize;
+            set => MasterTableView.PageSize = value;
+        }
+
+        public GridFilterMenu FilterMenu { get; } = new GridFilterMenu();
+
+        public TableItemStyle HeaderStyle { get; } = new TableItemStyle();
+
+        public string LocalizationPath { get; set; }
+
+        public event GridNeedDataSourceEventHandler NeedDataSource;
+
+        public event GridItemEventHandler ItemDataBound;
+
+        public event GridCommandEventHandler ItemCommand;
+
+        public event GridPageChangedEventHandler PageIndexChanged;
+
+        public event GridPageSizeChangedEventHandler PageSizeChanged;
+
+        public event GridSortCommandEventHandler SortCommand;
+
+        /// <summary>Asks the page for its data again and binds to it.</summary>
+        public void Rebind()
+        {
+            NeedDataSource?.Invoke(this, new GridNeedDataSourceEventArgs());
+            DataBind();
+        }
+
+        public override void DataBind()
+        {
+            OnDataBinding(EventArgs.Empty);
+            CreateItems();
+            bound = true;
+        }
+
+        protected override void CreateChildControls()
+        {
+            if (!Controls.Contains(MasterTableView)) Controls.Add(MasterTableView);
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            // rows (and the controls in their templates) are made again so that their events reach the page
+            if (Page.IsPostBack && !bound) Rebind();
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            if (!bound) Rebind();
+            base.OnPreRender(e);
+        }
+
+        private void CreateItems()
+        {
+            var view = MasterTableView;
+            view.Controls.Clear();
+            var rows = DataRows.Of(DataSource).Cast<object>().ToList();
+
+            view.AutoGeneratedColumns.Clear();
+            if (AutoGenerateColumns && rows.Count > 0)
+            {
+                var names = rows[0] is DataRowView drv
+                    ? drv.Row.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName)
+                    : TypeDescriptor.GetProperties(rows[0]).Cast<PropertyDescriptor>().Select(p => p.Name);
+                foreach (var name in names.Where(n => view.Columns.All(c => c.UniqueName != n)))
+                    view.AutoGeneratedColumns.Add(new GridBoundColumn { DataField = name, HeaderText = name });
+            }
+
+            if (ViewState["SortExpression"] is string sort && sort.Length > 0)
+            {
+                var keyed = rows.Select(r => new { Row = r, Key = DataBinder.Eval(r, sort) });
+                var comparer = Comparer<object>.Create(CompareValues);
+                rows = ((bool)(ViewState["SortDescending"] ?? false)
+                    ? keyed.OrderByDescending(k => k.Key, comparer) : keyed.OrderBy(k => k.Key, comparer)).Select(k => k.Row).ToList();
+            }
+
+            var columns = view.RenderColumns;
+            var header = new GridHeaderItem(view);
+            foreach (var column in columns)
+            {
+                var cell = new TableHeaderCell();
+                if (AllowSorting && column.SortExpression.Length > 0)
+                    cell.Controls.Add(new HyperLink
+                    {
+                        Text = System.Web.HttpUtility.HtmlEncode(column.HeaderText),
+                        NavigateUrl = Page.ClientScript.GetPostBackClientHyperlink(this, "Sort$" + column.SortExpression)
+                    });
+                else
+                    cell.Text = System.Web.HttpUtility.HtmlEncode(column.HeaderText);
+                header.Cells.Add(cell);
+                header.CellsByColumn[column.UniqueName] = cell;
+            }
+            view.Controls.Add(header);
+
+            var pageRows = rows;
+            if (view.AllowPaging)
+            {
+                view.PageCount = Math.Max(1, (rows.Count + view.PageSize - 1) / view.PageSize);
+                if (view.CurrentPageIndex >= view.PageCount) view.CurrentPageIndex = view.PageCount - 1;
+                pageRows = rows.Skip(view.CurrentPageIndex * view.PageSize).Take(view.PageSize).ToList();
+            }
+            else
+                view.PageCount = 1;
+
+            if (pageRows.Count == 0)
+            {
+                var empty = new GridItem(view, GridItemType.NoRecords, -1, null);
+                empty.Cells.Add(new TableCell { Text = System.Web.HttpUtility.HtmlEncode(view.NoMasterRecordsText) });
+                view.Controls.Add(empty);
+            }
+
+            for (int i = 0; i < pageRows.Count; i++)
+            {
+                var item = new GridDataItem(view, i, pageRows[i]);
+                foreach (var column in columns)
+                {
+                    var cell = new TableCell();
+                    item.Cells.Add(cell);
+                    item.CellsByColumn[column.UniqueName] = cell;
+                }
+                view.Controls.Add(item);
+                foreach (var column in columns) column.FillCell(item.CellsByColumn[column.UniqueName], pageRows[i]);
+                item.DataBind();
+                ItemDataBound?.Invoke(this, new GridItemEventArgs(item));
+            }
+
+            if (view.AllowPaging)
+            {
+                var pager = new GridPagerItem(view);
+                var cell = new TableCell();
+                pager.Cells.Add(cell);
+                view.Controls.Add(pager);
+                if (view.PagerTemplate != null)
+                    view.PagerTemplate.InstantiateIn(cell);
+                else
+                    for (int p = 0; p < view.PageCount; p++)
+                        cell.Controls.Add(p == view.CurrentPageIndex
+                            ? (Control)new Label { Text = (p + 1).ToString() }
+                            : new HyperLink { Text = (p + 1).ToString(), NavigateUrl = Page.ClientScript.GetPostBackClientHyperlink(this, "Page$" + p) });
+                pager.DataBind();
+                ItemDataBound?.Invoke(this, new GridItemEventArgs(pager));
+            }
+        }
+
+        private static int CompareValues(object a, object b)
+        {
+            bool aNull = a == null || a == DBNull.Value, bNull = b == null || b == DBNull.Value;
+            if (aNull || bNull) return aNull == bNull ? 0 : aNull ? -1 : 1;
+            return Comparer.Default.Compare(a, b);
+        }
+
+        /// <summary>"Page$n" shows page n, "PageSize$n" shows n rows a page, "Sort$field" sorts by field.</summary>
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            var parts = eventArgument.Split(new[] { '$' }, 2);
+            if (parts.Length < 2) return;
+            switch (parts[0])
+            {
+                case "Page":
+                    int page = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                    MasterTableView.CurrentPageIndex = page;
+                    bound = false;
+                    PageIndexChanged?.Invoke(this, new GridPageChangedEventArgs(page));
+                    break;
+                case "PageSize":
+                    int size = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                    MasterTableView.PageSize = size;
+                    MasterTableView.CurrentPageIndex = 0;
+                    bound = false;
+                    PageSizeChanged?.Invoke(this, new GridPageSizeChangedEventArgs(size));
+                    break;
+                case "Sort":
+                    bool descending = (string)ViewState["SortExpression"] == parts[1] && !(bool)(ViewState["SortDescending"] ?? false);
+                    ViewState["SortExpression"] = parts[1];
+                    ViewState["SortDescending"] = descending;
+                    bound = false;
+                    SortCommand?.Invoke(this, new GridSortCommandEventArgs(parts[1], descending));
+                    break;
+            }
+        }
+
+        protected override bool OnBubbleEvent(object source, EventArgs args)
+        {
+            if (!(args is CommandEventArgs command)) return false;
+            var item = source as Control;
+            while (item != null && !(item is GridItem)) item = item.Parent;
+            ItemCommand?.Invoke(this, new GridCommandEventArgs(item as GridItem, source, command));
+            return true;
+        }
+    }
+}
+
+namespace Telerik.Web.UI.GridExcelBuilder
+{
+    // Some pages import this namespace without using a type of it; this keeps the namespace present.
+    internal static class NamespaceMarker { }
+}
