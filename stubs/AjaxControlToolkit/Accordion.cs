@@ -10,7 +10,7 @@ using System.Web.UI.WebControls;
 namespace AjaxControlToolkit
 {
     [ParseChildren(true), PersistChildren(false)]
-    public class AccordionPane : WebControl
+    public class AccordionPane : WebControl, INamingContainer
     {
         public AccordionPane() : base(HtmlTextWriterTag.Div) { }
 
@@ -34,6 +34,12 @@ namespace AjaxControlToolkit
             Content?.InstantiateIn(contentContainer);
             Controls.Add(headerContainer);
             Controls.Add(contentContainer);
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
         }
     }
 

@@ -28,7 +28,8 @@ namespace AjaxControlToolkit
             var control = FindNear(id);
             if (control == null || Page == null || !Page.IsPostBack) return false;
             var form = Page.Request.Form;
-            return form["__EVENTTARGET"] == control.UniqueID || form[control.UniqueID] != null || form[control.UniqueID + ".x"] != null;
+            return form["__EVENTTARGET"] == control.UniqueID ||
+                   (control is IButtonControl && (form[control.UniqueID] != null || form[control.UniqueID + ".x"] != null));
         }
     }
 
@@ -135,6 +136,8 @@ namespace AjaxControlToolkit
             base.OnPreRender(e);
             if (!(TargetControl is TextBox target)) return;
             target.TextMode = TextBoxMode.Range;
+            // Mono's TextBox writes no type for the HTML5 modes
+            if (Type.GetType("Mono.Runtime") != null) target.Attributes["type"] = "range";
             target.Attributes["min"] = Minimum.ToString(System.Globalization.CultureInfo.InvariantCulture);
             target.Attributes["max"] = Maximum.ToString(System.Globalization.CultureInfo.InvariantCulture);
             if (string.IsNullOrEmpty(target.Text)) target.Text = Minimum.ToString(System.Globalization.CultureInfo.InvariantCulture);

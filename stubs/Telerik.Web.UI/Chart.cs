@@ -248,7 +248,7 @@ namespace Telerik.Web.UI
                 Format = format,
                 Options = new ZXing.Common.EncodingOptions { Width = width, Height = height, Margin = 1 }
             }.Write(Text);
-            writer.Write(svg.Content);
+            writer.Write(svg.Content.Substring(svg.Content.IndexOf("<svg", StringComparison.Ordinal)));
         }
     }
 }

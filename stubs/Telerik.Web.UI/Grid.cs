@@ -78,7 +78,7 @@ namespace Telerik.Web.UI
 
     public class GridColumnCollection : List<GridColumn> { }
 
-    public enum GridItemType { Header, Item, AlternatingItem, Pager, NoRecords }
+    internal enum GridItemType { Header, Item, AlternatingItem, Pager, NoRecords }
 
     /// <summary>A row of the grid; its cells are kept by the unique name of their column.</summary>
     public class GridItem : TableRow, INamingContainer, IDataItemContainer
@@ -95,7 +95,7 @@ namespace Telerik.Web.UI
 
         public GridTableView OwnerTableView { get; }
 
-        public GridItemType ItemType { get; }
+        internal GridItemType ItemType { get; }
 
         public int ItemIndex { get; }
 
@@ -131,7 +131,7 @@ namespace Telerik.Web.UI
 
     /// <summary>The table of a grid: its columns, paging settings and rows.</summary>
     [ParseChildren(true), PersistChildren(false)]
-    public class GridTableView : WebControl
+    public class GridTableView : WebControl, INamingContainer
     {
         private readonly RadGrid owner;
 
@@ -174,7 +174,7 @@ namespace Telerik.Web.UI
         public string NoDetailRecordsText { get; set; } = "No child records to display.";
 
         /// <summary>The columns in the order they are shown: the declared ones, then the generated ones.</summary>
-        public IList<GridColumn> RenderColumns
+        internal IList<GridColumn> RenderColumns
         {
             get
             {

@@ -32,7 +32,7 @@ namespace Telerik.Web.UI
 
         internal DateInput(RadDatePicker owner) => this.owner = owner;
 
-        public string DisplayText => owner.SelectedDate?.ToShortDateString() ?? "";
+        public string DisplayText => owner.SelectedDate?.ToString("d", owner.Culture) ?? "";
     }
 
     /// <summary>A date input whose value must lie between MinDate and MaxDate.</summary>
@@ -43,6 +43,16 @@ namespace Telerik.Web.UI
         public RadDatePicker() : base(HtmlTextWriterTag.Input) => DateInput = new DateInput(this);
 
         public DateInput DateInput { get; }
+
+        /// <summary>The month calendar of the picker, with the settings the page gives it.</summary>
+        public RadCalendar Calendar { get; } = new RadCalendar();
+
+        /// <summary>The button that opens the calendar; its tool tip is the input's title.</summary>
+        public HyperLink DatePopupButton { get; } = new HyperLink();
+
+        public CultureInfo Culture { get; set; } = CultureInfo.CurrentCulture;
+
+        public string LocalizationPath { get; set; }
 
         public DateTime MinDate
         {
@@ -87,6 +97,7 @@ namespace Telerik.Web.UI
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "date");
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, SelectedDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? "");
+            if (!string.IsNullOrEmpty(DatePopupButton.ToolTip)) writer.AddAttribute(HtmlTextWriterAttribute.Title, DatePopupButton.ToolTip);
             if (!SkipMinMaxDateValidationOnServer)
             {
                 writer.AddAttribute("min", MinDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
@@ -151,7 +162,18 @@ namespace Telerik.Web.UI
         public void RaisePostDataChangedEvent() { }
     }
 
-    /// <summary>A month calendar: choosing a day raises SelectionChanged, moving to another month DefaultViewChanged.</summary>
+    public class FastNavigationSettings
+    {
+        public string TodayButtonCaption { get; set; } = "Today";
+
+        public string CancelButtonCaption { get; set; } = "Cancel";
+    }
+
+    /// <summary>
+    /// A month calendar in the calendar's culture: choosing a day raises SelectionChanged, moving to
+    /// another month DefaultViewChanged; days outside RangeMinDate..RangeMaxDate (and weekends when
+    /// EnableWeekends is false) cannot be chosen.
+    /// </summary>
     public class RadCalendar : WebControl, INamingContainer
     {
         private readonly System.Web.UI.WebControls.Calendar month = new System.Web.UI.WebControls.Calendar { ID = "Month" };
@@ -160,6 +182,63 @@ namespace Telerik.Web.UI
         {
             month.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, new SelectedDatesEventArgs(month.SelectedDate));
             month.VisibleMonthChanged += (s, e) => DefaultViewChanged?.Invoke(this, new DefaultViewChangedEventArgs(e.PreviousDate, e.NewDate));
+            month.DayRender += (s, e) =>
+            {
+                var day = e.Day.Date;
+                if (day < RangeMinDate || day > RangeMaxDate ||
+                    (!EnableWeekends && (day.DayOfWeek == DayOfWeek.Saturday || day.DayOfWeek == DayOfWeek.Sunday)))
+                    e.Day.IsSelectable = false;
+            };
+        }
+
+        public CultureInfo CultureInfo { get; set; } = CultureInfo.CurrentCulture;
+
+        public CultureInfo Culture
+        {
+            get => CultureInfo;
+            set => CultureInfo = value;
+        }
+
+        public string LocalizationPath { get; set; }
+
+        public DateTime RangeMinDate { get; set; } = DateTime.MinValue;
+
+        public DateTime RangeMaxDate { get; set; } = DateTime.MaxValue;
+
+        public bool EnableWeekends { get; set; } = true;
+
+        public FastNavigationSettings FastNavigationSettings { get; } = new FastNavigationSettings();
+
+        public string FastNavigationNextText { get; set; }
+
+        public string FastNavigationNextToolTip { get; set; }
+
+        public string FastNavigationPrevText { get; set; }
+
+        public string FastNavigationPrevToolTip { get; set; }
+
+        public string NavigationNextText
+        {
+            get => month.NextMonthText;
+            set => month.NextMonthText = value;
+        }
+
+        public string NavigationPrevText
+        {
+            get => month.PrevMonthText;
+            set => month.PrevMonthText = value;
+        }
+
+        public string NavigationNextToolTip { get; set; }
+
+        public string NavigationPrevToolTip { get; set; }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo;
+            try { base.RenderContents(writer); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         public DateTime SelectedDate

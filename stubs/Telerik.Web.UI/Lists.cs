@@ -214,11 +214,7 @@ namespace Telerik.Web.UI
             set => SelectedIndex = Items.FindIndex(i => i.Text == value);
         }
 
-        public event EventHandler SelectedIndexChanged;
-
         protected override bool ReadPostData(NameValueCollection form) => ReadSelect(form);
-
-        protected override void OnSelectionChanged() => SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
 
         protected override void RenderContents(HtmlTextWriter writer) => RenderSelect(writer, EmptyMessage);
     }
@@ -260,7 +256,7 @@ namespace Telerik.Web.UI
     /// A list box with a header, optional check boxes and, with TransferToID, buttons that move
     /// the selected items to the other list box and back.
     /// </summary>
-    public class RadListBox : RadListControlBase<RadListBoxItem>, IPostBackEventHandler
+    public class RadListBox : RadListControlBase<RadListBoxItem>, IPostBackEventHandler, INamingContainer
     {
         private readonly Panel header = new Panel { ID = "Header" };
 
@@ -290,6 +286,12 @@ namespace Telerik.Web.UI
             Controls.Clear();
             HeaderTemplate?.InstantiateIn(header);
             Controls.Add(header);
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
         }
 
         /// <summary>"Transfer" moves the selected items to TransferToID's list box, "TransferBack" moves them back.</summary>

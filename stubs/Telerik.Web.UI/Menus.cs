@@ -91,29 +91,14 @@ namespace Telerik.Web.UI
         public RadToolBarButton FindItemByValue(string value) => Find(b => b.Value == value);
     }
 
-    public class RadToolBarButtonClickEventArgs : System.EventArgs
-    {
-        public RadToolBarButtonClickEventArgs(RadToolBarButton item) => Item = item;
-
-        public RadToolBarButton Item { get; }
-    }
-
-    /// <summary>A row of buttons; a click posts back and raises ButtonClick with the button.</summary>
-    public class RadToolBar : WebControl, IPostBackEventHandler
+    /// <summary>A row of buttons; a click calls the page's function OnClientButtonClicked with the button.</summary>
+    public class RadToolBar : WebControl
     {
         public RadToolBar() : base(HtmlTextWriterTag.Div) { }
 
         public RadToolBarItemCollection Items { get; } = new RadToolBarItemCollection();
 
         public string OnClientButtonClicked { get; set; }
-
-        public event System.EventHandler<RadToolBarButtonClickEventArgs> ButtonClick;
-
-        public void RaisePostBackEvent(string eventArgument)
-        {
-            if (int.TryParse(eventArgument, out int index) && index >= 0 && index < Items.Count)
-                ButtonClick?.Invoke(this, new RadToolBarButtonClickEventArgs(Items[index]));
-        }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
@@ -122,7 +107,10 @@ namespace Telerik.Web.UI
                 if (Items[i] == null) continue;
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "button");
                 if (!string.IsNullOrEmpty(Items[i].ToolTip)) writer.AddAttribute(HtmlTextWriterAttribute.Title, Items[i].ToolTip);
-                writer.AddAttribute(HtmlTextWriterAttribute.Onclick, Page.ClientScript.GetPostBackEventReference(this, i.ToString()));
+                writer.AddAttribute("data-command", Items[i].CommandName ?? "");
+                writer.AddAttribute("data-argument", Items[i].CommandArgument ?? "");
+                if (!string.IsNullOrEmpty(OnClientButtonClicked))
+                    writer.AddAttribute(HtmlTextWriterAttribute.Onclick, OnClientButtonClicked + "(this, event);");
                 writer.RenderBeginTag(HtmlTextWriterTag.Button);
                 writer.WriteEncodedText(Items[i].Text);
                 writer.RenderEndTag();

@@ -26,8 +26,6 @@ namespace Telerik.Web.UI
 
         public int ContentLength => file.ContentLength;
 
-        public Stream InputStream => file.InputStream;
-
         public string GetExtension() => Path.GetExtension(FileName);
 
         public void SaveAs(string fileName) => SaveAs(fileName, false);
@@ -129,7 +127,8 @@ namespace Telerik.Web.UI
         {
             if (!Enabled) return false;
             UploadedFiles.Clear();
-            var files = Page.Request.Files.GetMultiple(UniqueID)
+            var posted = Page.Request.Files;
+            var files = Enumerable.Range(0, posted.Count).Where(i => posted.AllKeys[i] == UniqueID).Select(i => posted[i])
                 .Where(f => f.ContentLength > 0 && !string.IsNullOrEmpty(f.FileName))
                 .Select(f => new UploadedFile(f))
                 .Where(f => AllowedFileExtensions.Length == 0 ||
@@ -154,8 +153,8 @@ namespace Telerik.Web.UI
             }
         }
 
-        private string Folder(string folder) =>
-            folder.StartsWith("~") || folder.StartsWith("/") ? Page.Server.MapPath(folder) : folder;
+        /// <summary>A folder given as "~/..." lies in the site; any other is a path on disk.</summary>
+        private string Folder(string folder) => folder.StartsWith("~") ? Page.Server.MapPath(folder) : folder;
     }
 
     public class FileExplorerConfiguration

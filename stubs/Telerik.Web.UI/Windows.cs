@@ -13,8 +13,6 @@ namespace Telerik.Web.UI
     [ParseChildren(true), PersistChildren(false)]
     public class RadWindow : WebControl, INamingContainer
     {
-        private readonly PlaceHolder content = new PlaceHolder();
-
         public RadWindow() : base(HtmlTextWriterTag.Div) { }
 
         public string Title { get; set; } = "";
@@ -28,13 +26,16 @@ namespace Telerik.Web.UI
         [PersistenceMode(PersistenceMode.InnerProperty), TemplateInstance(TemplateInstance.Single), Browsable(false)]
         public ITemplate ContentTemplate { get; set; }
 
-        public Control ContentContainer { get { EnsureChildControls(); return content; } }
-
         protected override void CreateChildControls()
         {
             Controls.Clear();
-            ContentTemplate?.InstantiateIn(content);
-            Controls.Add(content);
+            ContentTemplate?.InstantiateIn(this);
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
         }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
@@ -131,6 +132,12 @@ namespace Telerik.Web.UI
             Controls.Clear();
             ContentTemplate?.InstantiateIn(content);
             Controls.Add(content);
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            EnsureChildControls();
         }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
@@ -230,7 +237,7 @@ namespace Telerik.Web.UI
     /// manager with a target's value raises AjaxUpdate, and the content the handler puts in the
     /// panel is rendered with the response.
     /// </summary>
-    public class RadToolTipManager : WebControl, IPostBackEventHandler
+    public class RadToolTipManager : WebControl, IPostBackEventHandler, INamingContainer
     {
         public RadToolTipManager() : base(HtmlTextWriterTag.Div) { }
 
