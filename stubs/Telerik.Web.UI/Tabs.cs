@@ -65,6 +65,7 @@ namespace Telerik.Web.UI
     }
 
     /// <summary>Holds page views and shows the selected one.</summary>
+    [ParseChildren(false), PersistChildren(true)]
     public class RadMultiPage : WebControl
     {
         public RadMultiPage() : base(HtmlTextWriterTag.Div) { }

@@ -62,20 +62,8 @@ namespace Telerik.Web.UI
         }
     }
 
-    /// <summary>Holds the windows of a page.</summary>
-    [ParseChildren(true), PersistChildren(false)]
-    public class RadWindowManager : WebControl
-    {
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public List<RadWindow> Windows { get; } = new List<RadWindow>();
-
-        protected override void CreateChildControls()
-        {
-            foreach (var window in Windows) Controls.Add(window);
-        }
-
-        protected override void Render(HtmlTextWriter writer) => RenderChildren(writer);
-    }
+    /// <summary>Holds the windows of a page, placed in it as its children.</summary>
+    public class RadWindowManager : PlaceHolder { }
 
     public enum NotificationPosition { TopLeft, TopCenter, TopRight, MiddleLeft, Center, MiddleRight, BottomLeft, BottomCenter, BottomRight }
 
