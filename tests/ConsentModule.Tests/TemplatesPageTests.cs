@@ -8,6 +8,7 @@ using ConsentModule.Pages;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Localization;
 using Telerik.Blazor.Components;
 using Xunit;
 
@@ -180,7 +181,7 @@ namespace ConsentModule.Tests
             Assert.Empty(cut.FindAll(".k-window"));
             Assert.Equal(new[] { "Billeder", "Ekskursioner", "Kørsel" }, Headings(cut));
             var posted = Save(cut);
-            Assert.Equal("success", Services.GetRequiredService<NotificationManager>().ThemeColor);
+            Assert.Equal(Services.GetRequiredService<IStringLocalizer<Templates>>()["QuestionSaved"].Value, Services.GetRequiredService<NotificationManager>().Text);
             var added = posted.GetProperty("Questions").EnumerateArray().Single(x => x.GetProperty("TemplateQuestionId").GetInt32() < 0);
             var id = added.GetProperty("TemplateQuestionId").GetInt32();
             Assert.Equal(1, added.GetProperty("TemplateId").GetInt32());
