@@ -20,7 +20,7 @@ namespace FenvoRo
         public int SMSMaxNationalNumberLength { get; set; } = 8;
         public int SMSMinInternationalNumberLength { get; set; } = 8;
         public int SMSMaxInternationalNumberLength { get; set; } = 11;
-        public LanguageTypes LanguageID { get; set; } = LanguageTypes.Formal_Danish;
+        public LanguageTypes LanguageID { get; set; } = LanguageTypes.da_DK;
         public string DefaultDomain { get; set; } = "";
         public string HostHeaderName { get; set; } = "";
         public string USMHomePageTitleDK { get; set; } = "";

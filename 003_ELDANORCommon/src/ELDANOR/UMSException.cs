@@ -31,6 +31,8 @@ namespace ELDANOR
         ObjectNotFound,
         XmlBadlyFormed,
         ParkingLicensePlateAlreadyExists,
-        ParkingAllLicensePlatesReached
+        ParkingAllLicensePlatesReached,
+        UserNotFound,
+        UserLoginFailed
     }
 }

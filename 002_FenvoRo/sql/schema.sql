@@ -1,0 +1,14 @@
+-- Tables of the UMS database that the site's start and log-in use, on top of 007_C/sql/schema.sql
+-- (which holds Students and LicenseKeys).
+CREATE TABLE UMSWebGeneralSettings (ID INT PRIMARY KEY, HostHeaderName NVARCHAR(500), LanguageID INT, DefaultDomain NVARCHAR(100),
+    SchoolName NVARCHAR(200), DisplayName NVARCHAR(200), USMHomePageTitleDK NVARCHAR(200), USMHomePageTitleUS NVARCHAR(200),
+    HeadLineDK NVARCHAR(200), HeadLineUS NVARCHAR(200), Address NVARCHAR(200), SupportMail NVARCHAR(200), PhoneNumber NVARCHAR(50),
+    LogoFileName NVARCHAR(200), ShowLogoOnLogin BIT, Auth_Forms BIT, Auth_WIA BIT, ShowRememberMe BIT, UseLoginFrom INT,
+    LicenseKeys_ID INT);
+
+CREATE TABLE Translations (ID INT IDENTITY(1,1) PRIMARY KEY, TextKey NVARCHAR(200), LanguageID INT, Text NVARCHAR(MAX));
+
+CREATE TABLE ErrorMessages (ID INT PRIMARY KEY, MessageDK NVARCHAR(MAX), MessageUS NVARCHAR(MAX));
+
+ALTER TABLE Students ADD UserType NVARCHAR(50);
+ALTER TABLE Students ADD InitialPassword NVARCHAR(100);

@@ -1,0 +1,15 @@
+-- What the site needs to start: one web site (no licence key: the site shows its licence refusal),
+-- the error messages the start and log-in pages show, and users to log in with.
+INSERT INTO UMSWebGeneralSettings (ID, HostHeaderName, LanguageID, DefaultDomain, SchoolName, DisplayName, USMHomePageTitleDK,
+    USMHomePageTitleUS, HeadLineDK, HeadLineUS, Address, SupportMail, PhoneNumber, LogoFileName, ShowLogoOnLogin, Auth_Forms, Auth_WIA,
+    ShowRememberMe, UseLoginFrom, LicenseKeys_ID)
+VALUES (1, '127.0.0.1:8085,localhost:8085', 1, 'SCHOOL', 'school', 'The School', 'UMS - Skolen', 'UMS - The School',
+    'Log ind på UMS', 'Log in to UMS', 'School Street 1', 'support@school.invalid', '12345678', '/logo.png', 1, 1, 0, 1, 1, NULL);
+
+INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES
+    (1, 'Der kunne ikke oprettes forbindelse til databasen', 'Could not connect to the database'),
+    (33, 'Hjemmesiden kunne ikke findes ud fra adressen, eller dens licens er ikke gyldig', 'The web site could not be found from its address, or its licence is not valid');
+
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserType, InitialPassword) VALUES
+    (1, 'teacher1', 'SCHOOL', 'Tina', 'Teacher', 'Tina Teacher', 'employee', 'Teacher-2024'),
+    (2, 'student1', 'SCHOOL', 'Sam', 'Student', 'Sam Student', 'student', 'Student-2024');

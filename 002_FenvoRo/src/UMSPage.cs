@@ -1,0 +1,33 @@
+using System;
+using System.Web;
+using System.Web.Security;
+
+namespace FenvoRo
+{
+    public partial class Global_asax
+    {
+        /// <summary>
+        /// The base of the site's pages. A page built with needsAuthentication = true is shown only to a user who
+        /// has logged in; anyone else is sent to the log-in page and back afterwards.
+        /// </summary>
+        public class UMSPage : System.Web.UI.Page
+        {
+            private readonly bool needsAuthentication;
+
+            public UMSPage(bool needsAuthentication)
+            {
+                this.needsAuthentication = needsAuthentication;
+            }
+
+            protected override void OnPreInit(EventArgs e)
+            {
+                if (needsAuthentication && (!Request.IsAuthenticated || Session["UserVariables"] == null))
+                {
+                    Response.Redirect(FormsAuthentication.LoginUrl + "?ReturnUrl=" + HttpUtility.UrlEncode(Request.RawUrl), true);
+                    return;
+                }
+                base.OnPreInit(e);
+            }
+        }
+    }
+}

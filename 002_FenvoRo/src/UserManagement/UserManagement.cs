@@ -1,0 +1,79 @@
+using System;
+using System.Data.Common;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+
+namespace UserManagement
+{
+    /// <summary>
+    /// The UMS routines the web site shares (Global_asax.userManagement): the connection to the UMS database
+    /// named by the site's settings, and small helpers.
+    /// </summary>
+    public class UserManagement
+    {
+        public string StudentsServer { get; set; } = "";
+        public string StudentsServerDataBaseName { get; set; } = "";
+        public string StudentsServerUser { get; set; } = "";
+        public string StudentsServerPassword { get; set; } = "";
+        public bool SQLConnectionEncryption { get; set; }
+        public bool SQLConnectionTrustServerCertificate { get; set; }
+        public int CommandTimeOut { get; set; } = 30;
+        public string PrivateBinPath { get; set; } = "";
+
+        private string ConnectionString(string applicationName)
+        {
+            // A server given as a relative path lies under the site's folder.
+            string server = StudentsServer;
+            if (!string.IsNullOrEmpty(server) && !Path.IsPathRooted(server))
+            {
+                server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, server);
+            }
+
+            var builder = new DbConnectionStringBuilder
+            {
+                ["Server"] = server,
+                ["Database"] = StudentsServerDataBaseName,
+                ["Encrypt"] = SQLConnectionEncryption,
+                ["TrustServerCertificate"] = SQLConnectionTrustServerCertificate
+            };
+            if (!string.IsNullOrEmpty(StudentsServerUser))
+            {
+                builder["User ID"] = StudentsServerUser;
+                builder["Password"] = StudentsServerPassword;
+            }
+            if (!string.IsNullOrEmpty(applicationName))
+            {
+                builder["Application Name"] = applicationName;
+            }
+            return builder.ConnectionString;
+        }
+
+        /// <summary>Opens a connection to the UMS database; errors are left to the caller.</summary>
+        public SqlConnection Connect2SQLServerNoErrorHandling(string applicationName = "")
+        {
+            var connection = new SqlConnection(ConnectionString(applicationName));
+            connection.Open();
+            return connection;
+        }
+
+        public async Task<SqlConnection> Connect2SQLServerNoErrorHandlingAsync(string applicationName = "")
+        {
+            var connection = new SqlConnection(ConnectionString(applicationName));
+            await connection.OpenAsync();
+            return connection;
+        }
+
+        /// <summary>The name of the calling method, for log entries written from async methods.</summary>
+        public string GetActualAsyncMethodName([CallerMemberName] string name = null)
+        {
+            return name;
+        }
+
+        public bool IsNumeric(string value)
+        {
+            return long.TryParse(value, out _);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ELDANOR.Common
+{
+    /// <summary>A service account of a domain, as the settings hold it (e.g. the exam share's account).</summary>
+    public class DomainAccount
+    {
+        public string Domain { get; set; } = "";
+        public string Username { get; set; } = "";
+        public string Password { get; set; } = "";
+    }
+}

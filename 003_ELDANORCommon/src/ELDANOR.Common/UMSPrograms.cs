@@ -1,0 +1,9 @@
+namespace ELDANOR.Common
+{
+    /// <summary>The UMS programs a user logs in to.</summary>
+    public enum UMSPrograms
+    {
+        Login,
+        UMSWebCore
+    }
+}

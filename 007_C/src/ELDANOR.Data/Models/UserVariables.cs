@@ -1,0 +1,25 @@
+using System;
+using ELDANOR.Common;
+using ELDANOR.Common.SSO;
+
+namespace ELDANOR.Data.Models
+{
+    /// <summary>
+    /// The logged-in user of a web site, kept in the session (Session["UserVariables"]) from the log-in on.
+    /// </summary>
+    [Serializable]
+    public class UserVariables
+    {
+        public string UserName { get; set; } = "";
+        public string Domain { get; set; } = "";
+        public string FullName { get; set; } = "";
+        public string UserType { get; set; } = "";
+        public int? SLI_ID { get; set; }
+        public int WebSiteID { get; set; }
+        public LanguageTypes LanguageID { get; set; }
+        public bool GlobalAdmin { get; set; }
+        public string[] ADGroups { get; set; } = new string[0];
+        public LoginFrom LoginFrom { get; set; }
+        public LoginProvider? LoginProvider { get; set; }
+    }
+}
