@@ -12,3 +12,7 @@ CREATE TABLE ErrorMessages (ID INT PRIMARY KEY, MessageDK NVARCHAR(MAX), Message
 
 ALTER TABLE Students ADD UserType NVARCHAR(50);
 ALTER TABLE Students ADD InitialPassword NVARCHAR(100);
+ALTER TABLE Students ADD LanguageID INT;
+
+CREATE TABLE Languages (LCID INT PRIMARY KEY, Description NVARCHAR(100), Culture NVARCHAR(20), AllowedOnWeb BIT);
+CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebGeneralSettings_ID INT, Languages_LCID INT);

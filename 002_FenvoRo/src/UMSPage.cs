@@ -7,8 +7,8 @@ namespace FenvoRo
     public partial class Global_asax
     {
         /// <summary>
-        /// The base of the site's pages. A page built with needsAuthentication = true is shown only to a user who
-        /// has logged in; anyone else is sent to the log-in page and back afterwards.
+        /// The base of the site's pages. A page built with needsAuthentication = true is shown only in a session
+        /// where a user has logged in (Session["UserVariables"]); anyone else is sent to the log-in page and back afterwards.
         /// </summary>
         public class UMSPage : System.Web.UI.Page
         {
@@ -21,7 +21,7 @@ namespace FenvoRo
 
             protected override void OnPreInit(EventArgs e)
             {
-                if (needsAuthentication && (!Request.IsAuthenticated || Session["UserVariables"] == null))
+                if (needsAuthentication && Session["UserVariables"] == null)
                 {
                     Response.Redirect(FormsAuthentication.LoginUrl + "?ReturnUrl=" + HttpUtility.UrlEncode(Request.RawUrl), true);
                     return;

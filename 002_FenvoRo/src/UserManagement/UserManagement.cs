@@ -75,5 +75,11 @@ namespace UserManagement
         {
             return long.TryParse(value, out _);
         }
+
+        /// <summary>Whether the text is a whole number (with a minus sign only when negative numbers are allowed).</summary>
+        public bool IsNumber(string value, bool allowNegative)
+        {
+            return long.TryParse(value, out long number) && (allowNegative || number >= 0);
+        }
     }
 }

@@ -198,7 +198,16 @@ namespace ELDANOR.Common
         [Description("Australia")]
         en_AU = 3081,
         [Description("None")]
-        None = 1000000
+        None = 1000000,
+        [Description("English (United Kingdom)")]
+        UK_English = 2057,
+        // The names the web site's pages use for the same languages
+        Danish = da_DK,
+        English = en,
+        Norwegian = no,
+        Faroese = fo_FO,
+        Greenlandic = kl_GL,
+        German = de_DE
     }
 
     public enum LenderType

@@ -18,6 +18,7 @@ namespace ELDANOR.Data.Models
         public int WebSiteID { get; set; }
         public LanguageTypes LanguageID { get; set; }
         public bool GlobalAdmin { get; set; }
+        public bool SchemaActive { get; set; }
         public string[] ADGroups { get; set; } = new string[0];
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }

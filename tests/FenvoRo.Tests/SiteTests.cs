@@ -1,0 +1,42 @@
+using System.Net;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace FenvoRo.Tests
+{
+    // What a visitor of the started site gets from the error page and the log-out.
+    [Collection("Site")]
+    public class SiteTests
+    {
+        private readonly SiteFixture site;
+
+        public SiteTests(SiteFixture site) => this.site = site;
+
+        [Fact]
+        public async Task Error_page_shows_the_message_it_is_sent_in_the_site_language()
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + "/ErrorMessage.aspx?ErrorMsg=" + WebUtility.UrlEncode("License not found in database"));
+                string html = await response.Content.ReadAsStringAsync();
+
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains("<span id=\"ErrorMessageBox\">License not found in database</span>", html);
+                Assert.Contains("WHOOPS - You have discovered a BUG in our system", html);
+            }
+        }
+
+        [Fact]
+        public async Task Log_out_signs_out_and_sends_to_the_no_logout_page()
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + "/SAMLSSO/SLOService.aspx");
+
+                Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+                Assert.Equal("/no_logout.aspx", response.Headers.Location.OriginalString);
+                Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.Contains("AUTH=;"));
+            }
+        }
+    }
+}
