@@ -203,6 +203,7 @@ namespace ELDANOR.Common
         UK_English = 2057,
         // The names the web site's pages use for the same languages
         Danish = da_DK,
+        DK = da_DK,
         English = en,
         Norwegian = no,
         Faroese = fo_FO,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ELDANOR.Common;
 using ELDANOR.Common.SSO;
 
@@ -19,6 +20,14 @@ namespace ELDANOR.Data.Models
         public LanguageTypes LanguageID { get; set; }
         public bool GlobalAdmin { get; set; }
         public bool SchemaActive { get; set; }
+        public bool WelcomeAdmin { get; set; }
+        public bool EmployeeSick_Admin { get; set; }
+        public bool EmployeeSick_Statistics_Group { get; set; }
+        public bool LinkCollectionAdmin { get; set; }
+        public bool SmsCsvAdmin { get; set; }
+        public bool KioskMode { get; set; }
+        public bool PhotoBoothMode { get; set; }
+        public List<string> STIL_Groups { get; set; } = new List<string>();
         public string[] ADGroups { get; set; } = new string[0];
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }
