@@ -14,7 +14,7 @@ namespace SelfEvaluation.Domain.Entities
 
         public Department()
         {
-            Divisions = new OrderedSet<Division>();
+            Divisions = new LinkedHashSet<Division>();
         }
 
         public virtual void AddDivision(Division division)

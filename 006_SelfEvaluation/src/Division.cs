@@ -15,7 +15,7 @@ namespace SelfEvaluation.Domain.Entities
 
         public Division()
         {
-            Subdivisions = new OrderedSet<Subdivision>();
+            Subdivisions = new LinkedHashSet<Subdivision>();
         }
 
         public virtual void Save(SqlCommand command)

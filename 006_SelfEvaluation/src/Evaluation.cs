@@ -7,7 +7,6 @@ using Iesi.Collections.Generic;
 using SelfEvaluation.Helpers;
 using SelfEvaluation.Domain.Entities.FormObjects;
 using SelfEvaluation.Domain.ValueTypes;
-using SelfEvaluation.Helpers.Repositories;
 using AutoMapper;
 using Newtonsoft.Json;
 
@@ -39,7 +38,7 @@ namespace SelfEvaluation.Domain.Entities
 
         public Evaluation()
         {
-            FormObjects = new OrderedSet<FormObjectBase>();
+            FormObjects = new LinkedHashSet<FormObjectBase>();
         }
 
         public Evaluation(SqlDataReader reader)
@@ -50,7 +49,7 @@ namespace SelfEvaluation.Domain.Entities
             Status = reader["Status"].ToString();
             LastFormScopeUniqueId = reader["LastFormScopeUniqueId"].ToNullableInt().Value;
 
-            FormObjects = new OrderedSet<FormObjectBase>();
+            FormObjects = new LinkedHashSet<FormObjectBase>();
         }
 
         public virtual void Save(SqlCommand command)

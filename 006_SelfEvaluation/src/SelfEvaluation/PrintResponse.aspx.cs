@@ -11,7 +11,6 @@ using SelfEvaluation.Domain.Entities.FormObjects;
 using SelfEvaluation.Domain.Repositories;
 using SelfEvaluation.Helpers;
 using SelfEvaluation.Plugins;
-using Syncfusion.DocIO;
 using System.Web.Configuration;
 using ExpertPdf.HtmlToPdf;
 

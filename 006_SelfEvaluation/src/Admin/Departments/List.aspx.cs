@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 
 using SelfEvaluation.Configuration;
 using SelfEvaluation.Domain;
-using SelfEvaluation.Domain.Helpers;
 using SelfEvaluation.Domain.Repositories;
 using SelfEvaluation.Helpers;
 

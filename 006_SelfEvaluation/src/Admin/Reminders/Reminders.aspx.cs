@@ -96,7 +96,7 @@ namespace SelfEvaluation.Admin.Reminders
                     plugin.SaveReminderToSubmittersTemplate(template);
                     List<SendEmailResult> results = plugin.SendReminderToSubmitters(currentUser, selectedDepartmentId, selectedDivisionId, selectedSubdivisionId, template);
 
-                    allResults.AddRange(results.Where(x => x.Status != SendEmailResultStatus.Success));
+                    allResults.AddRange(results.Where(x => x.Status != SendEmailStatus.Success));
                 }
 
                 if (cbReviewers.Checked)
@@ -105,7 +105,7 @@ namespace SelfEvaluation.Admin.Reminders
                     plugin.SaveReminderToReviewersTemplate(tbReviewersTemplate.Text);
                     List<SendEmailResult> results = plugin.SendReminderToReviewers(currentUser, selectedDepartmentId, selectedDivisionId, selectedSubdivisionId, template);
                     
-                    allResults.AddRange(results.Where(x => x.Status != SendEmailResultStatus.Success));
+                    allResults.AddRange(results.Where(x => x.Status != SendEmailStatus.Success));
                 }
 
                 pnlSetup.Visible = false;

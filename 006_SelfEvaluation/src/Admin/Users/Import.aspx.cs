@@ -1,7 +1,6 @@
 using SelfEvaluation.Configuration;
 using SelfEvaluation.Domain;
 using SelfEvaluation.Domain.Entities;
-using SelfEvaluation.Domain.Helpers;
 using SelfEvaluation.Domain.Repositories;
 using SelfEvaluation.Helpers;
 using System;

@@ -2,7 +2,6 @@ using System;
 using SelfEvaluation.Domain.Entities.FormObjects;
 using SelfEvaluation.Domain.Entities;
 using SelfEvaluation.Helpers;
-using SelfEvaluation.Domain.Services;
 using SelfEvaluation.Plugins;
 
 namespace SelfEvaluation.Forms.Partials

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using SelfEvaluation.Domain.Entities;
 using SelfEvaluation.Domain.Entities.FormObjects;
-using SelfEvaluation.Domain.Services;
 using SelfEvaluation.Helpers;
-using SelfEvaluation.Helpers.Web;
 using SelfEvaluation.Plugins;
 
 namespace SelfEvaluation.Forms.Partials

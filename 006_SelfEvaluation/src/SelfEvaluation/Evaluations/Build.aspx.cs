@@ -335,7 +335,7 @@ namespace SelfEvaluation.Evaluations
 		private void ActivateEvaluation(Evaluation evaluation)
 		{
 			var userRepository = new UserRepository();
-			var users = userRepository.GetAll(departmentId: evaluation.Department.Id, divisionId: ((evaluation.Division != null) ? (int?)evaluation.Division.Id : null));
+			var users = userRepository.GetAll(departmentId: evaluation.Department.Id, divisionId: ((evaluation.Division != null) ? (int?)evaluation.Division.Id : null), subdivisionId: null, name: null);
 			
 			var responseRepository = new ResponseRepository();
 			var responses = responseRepository.GetResponsesForEvaluation(evaluation.Id);

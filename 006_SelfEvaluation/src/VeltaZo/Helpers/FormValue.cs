@@ -3,7 +3,7 @@ namespace SelfEvaluation.Helpers;
 using System.Collections.Specialized;
 using System;
 
-public class FormValue
+public static class FormValue
 {
     public static bool ToBool(NameValueCollection fields, string fieldName)
     {
@@ -16,7 +16,7 @@ public class FormValue
         return false;
     }
 
-    public static int? ToNullableInt(NameValueCollection fields, string fieldName)
+    public static int? ToNullableInt(this NameValueCollection fields, string fieldName)
     {
         int value = 0;
         if (int.TryParse(fields[fieldName], out value))

@@ -50,6 +50,16 @@ public class AuditEventListener : IPreUpdateEventListener, IPreInsertEventListen
         return false;
     }
     
+    public System.Threading.Tasks.Task<bool> OnPreUpdateAsync(PreUpdateEvent @event, System.Threading.CancellationToken cancellationToken)
+    {
+        return System.Threading.Tasks.Task.FromResult(OnPreUpdate(@event));
+    }
+
+    public System.Threading.Tasks.Task<bool> OnPreInsertAsync(PreInsertEvent @event, System.Threading.CancellationToken cancellationToken)
+    {
+        return System.Threading.Tasks.Task.FromResult(OnPreInsert(@event));
+    }
+
     private void Set(IEntityPersister persister, object[] state, string propertyName, object value)
     {
         var index = Array.IndexOf(persister.PropertyNames, propertyName);

@@ -105,7 +105,7 @@ public class FormFieldHelper
 
     public static Type GetFormObjectTypeFromString(string value)
     {
-        return Assembly.GetExecutingAssembly().GetType("WelvirioGrantManager.App.Models." + value);
+        return Assembly.GetExecutingAssembly().GetType("SelfEvaluation.Domain.Entities.FormObjects." + value);
     }
 
     private static string ParseFormObjectTypeFromJson(string value)

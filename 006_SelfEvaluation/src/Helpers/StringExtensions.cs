@@ -1,0 +1,31 @@
+using System.Text.RegularExpressions;
+
+namespace SelfEvaluation.Helpers
+{
+    public static class StringExtensions
+    {
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+
+        public static bool IsNotNullOrEmpty(this string value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
+
+        // drops scripts, styles, comments and event-handler attributes from posted rich text
+        public static string CleanHtml(this string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+
+            var html = Regex.Replace(value, @"<(script|style)[^>]*>.*?</\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            html = Regex.Replace(html, @"<!--.*?-->", string.Empty, RegexOptions.Singleline);
+            html = Regex.Replace(html, @"\s+on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", string.Empty, RegexOptions.IgnoreCase);
+            return html;
+        }
+    }
+}
