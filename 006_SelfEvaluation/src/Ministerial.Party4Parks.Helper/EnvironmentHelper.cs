@@ -22,7 +22,7 @@ public static class EnvironmentHelper
 
     public static string MainAssemblyPath()
     {
-        return BinFolderPath() + "\\" + Assembly.GetExecutingAssembly().ManifestModule.Name;
+        return Path.Combine(BinFolderPath(), Assembly.GetExecutingAssembly().ManifestModule.Name);
     }
 
     public static RuntimeEnvironment CurrentRuntimeEnvironment()

@@ -45,7 +45,7 @@ public sealed class SessionFactory
 
         if (configuration == null)
         {
-            var dbProvider = MsSqlConfiguration.MsSql2005.ConnectionString(c => c.FromConnectionStringWithKey("SelfEvalDb")).DefaultSchema(schema);
+            var dbProvider = SQLiteConfiguration.Standard.Driver<SqliteDriver>().ConnectionString(c => c.FromConnectionStringWithKey("SelfEvalDb")).DefaultSchema(schema);
 
             configuration = Fluently
                 .Configure()
@@ -64,14 +64,28 @@ public sealed class SessionFactory
         // for DEBUGGING TEST PURPOSES ONLY
         configuration.SetProperty("show_sql", "true");
 
-        return configuration.BuildSessionFactory();
+        // SQLite's provider lists no reserved words
+        configuration.SetProperty("hbm2ddl.keywords", "none");
+
+        var sessionFactory = configuration.BuildSessionFactory();
+
+        // a new database file gets the tables the mappings name
+        using (var session = sessionFactory.OpenSession())
+        {
+            if (session.CreateSQLQuery("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'").UniqueResult<long>() == 0)
+            {
+                new NHibernate.Tool.hbm2ddl.SchemaExport(configuration).Execute(false, true, false, session.Connection, null);
+            }
+        }
+
+        return sessionFactory;
     }
 
     private static bool IsConfigurationFileValid
     {
         get
         {
-            var serializedConfigurationFile = new FileInfo(EnvironmentHelper.BinFolderPath() + "\\" + serializedConfigurationName);
+            var serializedConfigurationFile = new FileInfo(Path.Combine(EnvironmentHelper.BinFolderPath(), serializedConfigurationName));
             var mainAssemblyFile = new FileInfo(EnvironmentHelper.MainAssemblyPath());
 
             return serializedConfigurationFile.Exists && (serializedConfigurationFile.LastWriteTime > mainAssemblyFile.LastWriteTime);
@@ -80,7 +94,7 @@ public sealed class SessionFactory
 
     private static void SaveConfigurationToFile(Configuration configuration)
     {
-        var filePath = EnvironmentHelper.BinFolderPath() + "\\" + serializedConfigurationName;
+        var filePath = Path.Combine(EnvironmentHelper.BinFolderPath(), serializedConfigurationName);
 
         using (var fileStream = System.IO.File.Open(filePath, FileMode.Create))
         {
@@ -94,7 +108,7 @@ public sealed class SessionFactory
         if(!IsConfigurationFileValid)
             return null;
 
-        var filePath = EnvironmentHelper.BinFolderPath() + "\\" + serializedConfigurationName;
+        var filePath = Path.Combine(EnvironmentHelper.BinFolderPath(), serializedConfigurationName);
 
         using (var fileStream = System.IO.File.OpenRead(filePath))
         {
