@@ -1,0 +1,9 @@
+<%@ Control Language="C#" Inherits="SelfEvaluation.Forms.Partials.CheckboxesSettings" %>
+<div class="form-object-settings">
+  <div class="setting"><%= LabelFormattingControlsMarkup() %></div>
+  <div class="setting"><%= LayoutControlMarkup() %></div>
+  <div class="setting"><%= ChoiceControlsMarkup() %></div>
+  <div class="setting"><%= RequiredControlMarkup() %></div>
+  <div class="setting"><%= PrivateControlMarkup() %></div>
+  <div class="setting"><%= ShowWhenEmptyControlMarkup() %></div>
+</div>

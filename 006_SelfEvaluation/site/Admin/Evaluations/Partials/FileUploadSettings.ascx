@@ -1,0 +1,6 @@
+<%@ Control Language="C#" Inherits="SelfEvaluation.Forms.Partials.FileUploadSettings" %>
+<div class="form-object-settings">
+  <div class="setting"><%= LabelFormattingControlsMarkup() %></div>
+  <div class="setting"><%= RequiredControlMarkup() %></div>
+  <div class="setting"><%= PrivateControlMarkup() %></div>
+</div>

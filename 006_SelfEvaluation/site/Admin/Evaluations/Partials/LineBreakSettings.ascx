@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="SelfEvaluation.Forms.Partials.LineBreakSettings" %>
+<div class="form-object-settings">
+</div>

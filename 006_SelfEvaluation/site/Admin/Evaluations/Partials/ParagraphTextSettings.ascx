@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="SelfEvaluation.Forms.Partials.ParagraphTextSettings" %>
+<div class="form-object-settings">
+  <div class="setting"><%= LabelFormattingControlsMarkup() %></div>
+  <div class="setting"><%= RequiredControlMarkup() %></div>
+  <div class="setting"><%= PrivateControlMarkup() %></div>
+  <div class="setting"><%= ShowWhenEmptyControlMarkup() %></div>
+</div>

@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="SelfEvaluation.Forms.Partials.PredefinedTextSettings" %>
+<div class="form-object-settings">
+</div>

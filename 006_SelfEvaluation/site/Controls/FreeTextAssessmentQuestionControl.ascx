@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelfEvaluation.Controls.FreeTextAssessmentQuestionControl" %>
