@@ -11,8 +11,10 @@ namespace SelfEvaluation.Tests
         static Site()
         {
             // the test folder stands as the application root: its Web.config is the site's configuration
-            var root = Path.GetDirectoryName(typeof(Site).Assembly.Location);
+            var root = Path.GetDirectoryName(new System.Uri(typeof(Site).Assembly.CodeBase).LocalPath);
             Directory.SetCurrentDirectory(root);
+            Root = root + Path.DirectorySeparatorChar;
+            ClientConfiguration = ConfigSystemField.GetValue(null);
             File.Delete(Path.Combine(root, "selfeval-tests.db"));
             System.AppDomain.CurrentDomain.SetData(".appPath", root + Path.DirectorySeparatorChar);
             System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
@@ -20,10 +22,19 @@ namespace SelfEvaluation.Tests
             System.AppDomain.CurrentDomain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location));
         }
 
-        public static ISession Request(string url = "http://localhost/Default.aspx", string query = "")
+        public static string Root { get; private set; }
+
+        // System.Web swaps in its own configuration system, which outside a hosted site finds only machine.config:
+        // the tests keep reading the test folder's configuration file
+        private static readonly System.Reflection.FieldInfo ConfigSystemField =
+            typeof(System.Configuration.ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        private static readonly object ClientConfiguration;
+
+        public static ISession Request(string page = "Default.aspx", string query = "", TextWriter output = null)
         {
             var factory = SessionFactory.Instance;
-            HttpContext.Current = new HttpContext(new HttpRequest("", url, query), new HttpResponse(new StringWriter()));
+            HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", Root, page, query, output ?? new StringWriter()));
+            ConfigSystemField.SetValue(null, ClientConfiguration);
             var session = factory.OpenSession();
             HttpContext.Current.Items["NHibernateSession"] = session;
             return session;

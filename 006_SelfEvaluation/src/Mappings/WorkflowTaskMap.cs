@@ -9,7 +9,7 @@ namespace SelfEvaluation.Domain.Mappings
         {
             Table("WorkflowTasks");
 
-            Id(x => x.Id);
+            Id(x => x.Id).GeneratedBy.Native();
 
             Map(x => x.Task);
             Map(x => x.CreatedOn);
