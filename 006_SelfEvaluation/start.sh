@@ -3,7 +3,7 @@
 # when absent and serves it with fastcgi-mono-server4 behind nginx on http://127.0.0.1:8016/ .
 set -euo pipefail
 part=$(cd "$(dirname "$0")" && pwd)
-run="$part/run"; site="$run/site"
+run="${SELFEVAL_RUN:-$part/run}"; site="$run/site"
 http_port=${SELFEVAL_PORT:-8016}; fcgi_port=${SELFEVAL_FASTCGI_PORT:-9016}
 
 if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v nginx >/dev/null || ! command -v mono >/dev/null; then

@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ClosedXML.Excel;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace SelfEvaluation.Tests
+{
+    // what a user does in the browser, against the site that start.sh serves
+    public class SiteTests : IClassFixture<RunningSite>
+    {
+        private readonly RunningSite site;
+
+        public SiteTests(RunningSite site)
+        {
+            this.site = site;
+        }
+
+        private Browser Administrator()
+        {
+            var browser = site.Browser();
+            browser.Post("Login.aspx", new Dictionary<string, string> { { "tbLogin", "usr0001" }, { "tbPassword", RunningSite.AdminPassword }, { "btnLogin", "Sign in" } });
+            Assert.Equal("/Admin/Home.aspx", browser.Location);
+            return browser;
+        }
+
+        private static string CreateDepartment(Browser browser)
+        {
+            var name = Data.Unique("Department");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "tbDepartmentName", name }, { "btnSaveDepartment", "Save" } });
+            return name;
+        }
+
+        private static string IdOf(Browser browser, string kind, string name)
+        {
+            return Regex.Match(browser.Body, "data-" + kind + "-id=\"(\\d+)\">" + Regex.Escape(name)).Groups[1].Value;
+        }
+
+        private static byte[] UsersWorkbook(params string[][] rows)
+        {
+            using (var workbook = new XLWorkbook())
+            using (var stream = new MemoryStream())
+            {
+                var sheet = workbook.Worksheets.Add("Users");
+                sheet.Cell(1, 1).Value = "Username";
+                for (var r = 0; r < rows.Length; r++)
+                {
+                    for (var c = 0; c < rows[r].Length; c++)
+                    {
+                        sheet.Cell(r + 2, c + 1).Value = rows[r][c];
+                    }
+                }
+                workbook.SaveAs(stream);
+                return stream.ToArray();
+            }
+        }
+
+        // login, e-mail, number, first, middle, last, role, delegate-eligible, excluded, evaluation required, reason, details, department, division, subdivision, rank, delegates...
+        private static string[] UserRow(string login, string role, string department, string division, params string[] delegates)
+        {
+            return new[] { login, login + "@example.org", "E" + login, "First", "", "Last" + login, role, "No", "No", "Yes", "", "", department, division, "", "Professor" }.Concat(delegates).ToArray();
+        }
+
+        [Fact]
+        public void SigningInNeedsTheRightPasswordAndOpensTheStartPageOfTheRole()
+        {
+            var browser = site.Browser();
+            browser.Get("Default.aspx");
+            Assert.Equal("/Login.aspx", browser.Location);
+
+            browser.Post("Login.aspx", new Dictionary<string, string> { { "tbLogin", "usr0001" }, { "tbPassword", "wrong" }, { "btnLogin", "Sign in" } });
+            Assert.Equal(200, browser.Status);
+            Assert.Contains("not correct", browser.Body);
+
+            browser = Administrator();
+            browser.Get("Admin/Home.aspx");
+            Assert.Contains("Departments and divisions", browser.Body);
+            Assert.Contains("SystemQueue.aspx", browser.Body);
+        }
+
+        [Fact]
+        public void DepartmentsAndDivisionsAreAddedOnTheOrganisationPage()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            Assert.NotEqual(string.Empty, departmentId);
+
+            var division = Data.Unique("Division");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
+            Assert.NotEqual(string.Empty, IdOf(browser, "division", division));
+        }
+
+        [Fact]
+        public void UsersAreImportedFromExcelWithTheirDelegatesAndExportedAgain()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var chief = Data.Unique("chief");
+            var faculty = Data.Unique("fac");
+            var wizard = Data.Unique("wiz");
+            var workbook = UsersWorkbook(UserRow(chief, "Division Chief", department, ""), UserRow(faculty, "Faculty", department, "", chief), UserRow(wizard, "Wizard", department, ""));
+
+            browser.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx", workbook);
+            Assert.Contains("The users were imported", browser.Body);
+
+            browser.Get("Admin/Users/Export.aspx");
+            using (var exported = new XLWorkbook(new MemoryStream(browser.Bytes)))
+            {
+                var rows = exported.Worksheet(1).RowsUsed().ToList();
+                var row = rows.Single(r => r.Cell("A").GetString() == faculty);
+                Assert.Equal(department, row.Cell("M").GetString());
+                Assert.Equal(chief, row.Cell("Q").GetString());
+                Assert.DoesNotContain(rows, r => r.Cell("A").GetString() == wizard);
+            }
+        }
+
+        [Fact]
+        public void AnActiveTemplateGivesEligibleUsersResponsesThatTheQueuesAndReportsShow()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            var division = Data.Unique("Division");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
+            var chief = Data.Unique("chief");
+            var faculty = Data.Unique("fac");
+            browser.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx",
+                UsersWorkbook(UserRow(chief, "Division Chief", department, division), UserRow(faculty, "Faculty", department, division, chief)));
+            Query("UPDATE Users SET ReviewType = 'Annual' WHERE Login = '" + faculty + "'");
+
+            var template = "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
+                + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}}]";
+            browser.Post("Evaluations/Build.aspx", new Dictionary<string, string>
+            {
+                { "hfFormObjectsJson", template }, { "hfLastFormScopeUniqueId", "2" }, { "ddlDepartment", departmentId },
+                { "ddlYear", "2026" }, { "ddlReviewType", "Annual" }, { "ddlStatus", "Active" }, { "btnSaveForm", "Save" }
+            });
+            Assert.Equal("/Admin/Evaluations/List.aspx", browser.Location);
+
+            browser.Get("SystemQueue.aspx");
+            Assert.Contains("Last" + faculty, browser.Body);
+            Assert.DoesNotContain("Last" + chief, browser.Body);
+            Assert.Equal("Not Started", Query("SELECT r.Status FROM Responses r JOIN Users u ON u.Id = r.UserId WHERE u.Login = '" + faculty + "'"));
+
+            browser.Post("Admin/Reports/UserCount.aspx?departmentId=" + departmentId, new Dictionary<string, string> { { "ddlShowUsers", "Yes" }, { "btnRun", "Run" } });
+            Assert.Contains("Last" + faculty, browser.Body);
+
+            site.AddPassword(chief, "Chief-pass-1");
+            var reviewer = site.Browser();
+            reviewer.Post("Login.aspx", new Dictionary<string, string> { { "tbLogin", chief }, { "tbPassword", "Chief-pass-1" }, { "btnLogin", "Sign in" } });
+            Assert.Equal("/DelegateQueue.aspx", reviewer.Location);
+            reviewer.Get("DelegateQueue.aspx");
+            Assert.Contains("Last" + faculty, reviewer.Body);
+            reviewer.Get("Admin/Home.aspx");
+            Assert.Equal("/Error.aspx?errorKey=permissionError", reviewer.Location);
+        }
+
+        [Fact]
+        public void ASavedTemplateIsPreviewedAndASecondOneForTheSameYearIsRefused()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            var template = "[{\"id\":-1,\"objectType\":\"DropDownObject\",\"objectKey\":\"rank\",\"position\":1,\"properties\":{\"labelText\":\"Academic rank\",\"labelFormatting\":{}},"
+                + "\"field\":{\"id\":-2,\"fieldType\":\"DropDownField\",\"key\":\"rank\",\"properties\":{\"width\":200},\"choices\":[{\"id\":-3,\"text\":\"Associate Professor\",\"position\":1,\"active\":true}]}}]";
+            var form = new Dictionary<string, string>
+            {
+                { "hfFormObjectsJson", template }, { "hfLastFormScopeUniqueId", "3" }, { "ddlDepartment", departmentId },
+                { "ddlYear", "2027" }, { "ddlReviewType", "Annual" }, { "ddlStatus", "Pending" }, { "btnSaveForm", "Save" }
+            };
+            browser.Post("Evaluations/Build.aspx", form);
+            Assert.Equal("/Admin/Evaluations/List.aspx", browser.Location);
+
+            browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + departmentId));
+            Assert.Contains("Academic rank", browser.Body);
+            Assert.Contains("Associate Professor</option>", browser.Body);
+
+            browser.Post("Evaluations/Build.aspx", form);
+            Assert.Null(browser.Location);
+            Assert.Contains("An evaluation already exists", browser.Body);
+        }
+
+        private object Query(string sql)
+        {
+            new SelfEvaluation.Helpers.SqliteDriver();
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(site.RunFolder, "site/App_Data/selfeval.db")))
+            {
+                db.Open();
+                var command = db.CreateCommand();
+                command.CommandText = sql;
+                return command.ExecuteScalar();
+            }
+        }
+    }
+}
