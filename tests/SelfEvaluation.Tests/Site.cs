@@ -30,11 +30,15 @@ namespace SelfEvaluation.Tests
             typeof(System.Configuration.ConfigurationManager).GetField("configSystem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
         private static readonly object ClientConfiguration;
 
-        public static ISession Request(string page = "Default.aspx", string query = "", TextWriter output = null)
+        public static ISession Request(string page = "Default.aspx", string query = "", TextWriter output = null, string login = null)
         {
             var factory = SessionFactory.Instance;
             HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", Root, page, query, output ?? new StringWriter()));
             ConfigSystemField.SetValue(null, ClientConfiguration);
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer(
+                "tests", new System.Web.SessionState.SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
+                HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            HttpContext.Current.Session["UserLogin"] = login;
             var session = factory.OpenSession();
             HttpContext.Current.Items["NHibernateSession"] = session;
             return session;
