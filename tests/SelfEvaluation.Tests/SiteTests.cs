@@ -148,6 +148,12 @@ namespace SelfEvaluation.Tests
             browser.Post("Admin/Reports/UserCount.aspx?departmentId=" + departmentId, new Dictionary<string, string> { { "ddlShowUsers", "Yes" }, { "btnRun", "Run" } });
             Assert.Contains("Last" + faculty, browser.Body);
 
+            browser.Post("HttpActionHandler.aspx", new Dictionary<string, string>
+            {
+                { "action", "GetCustomReportResults" }, { "departmentId", departmentId }, { "excludeSecondary", "false" }, { "expressions", "[]" }
+            });
+            Assert.Contains("\"userDisplayName\":\"First Last" + faculty + "\"", browser.Body);
+
             site.AddPassword(chief, "Chief-pass-1");
             var reviewer = site.Browser();
             reviewer.Post("Login.aspx", new Dictionary<string, string> { { "tbLogin", chief }, { "tbPassword", "Chief-pass-1" }, { "btnLogin", "Sign in" } });
