@@ -6,8 +6,8 @@ part=$(cd "$(dirname "$0")" && pwd)
 run="${SELFEVAL_RUN:-$part/run}"; site="$run/site"
 http_port=${SELFEVAL_PORT:-8016}; fcgi_port=${SELFEVAL_FASTCGI_PORT:-9016}
 
-if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v nginx >/dev/null || ! command -v mono >/dev/null; then
-  apt-get update && apt-get install -y mono-complete mono-fastcgi-server4 nginx-light libsqlite3-0
+if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v nginx >/dev/null || ! command -v mono >/dev/null || ! command -v python3 >/dev/null || ! command -v curl >/dev/null; then
+  apt-get update && apt-get install -y mono-complete mono-fastcgi-server4 nginx-light libsqlite3-0 python3 curl
 fi
 
 dotnet build "$part/SelfEvaluation.Plugins.Standard/SelfEvaluation.Plugins.Standard.csproj" -nologo -v q
