@@ -4,6 +4,7 @@ using FluentNHibernate.Cfg;
 using FluentNHibernate.Cfg.Db;
 using NHibernate;
 using NHibernate.Cfg;
+using Configuration = NHibernate.Cfg.Configuration;
 using System.Configuration;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -44,7 +45,7 @@ public sealed class SessionFactory
 
         if (configuration == null)
         {
-            var dbProvider = MsSqlConfiguration.MsSql2005.ConnectionString(c => c.FromConnectionStringWithKey("SelfEvalDb")).DefaultSchema(schema);
+            var dbProvider = SQLiteConfiguration.Standard.Driver<SqliteDriver>().ConnectionString(c => c.FromConnectionStringWithKey("SelfEvalDb")).DefaultSchema(schema);
 
             configuration = Fluently
                 .Configure()
@@ -63,14 +64,28 @@ public sealed class SessionFactory
         // for DEBUGGING TEST PURPOSES ONLY
         configuration.SetProperty("show_sql", "true");
 
-        return configuration.BuildSessionFactory();
+        // SQLite's provider lists no reserved words
+        configuration.SetProperty("hbm2ddl.keywords", "none");
+
+        var sessionFactory = configuration.BuildSessionFactory();
+
+        // a new database file gets the tables the mappings name
+        using (var session = sessionFactory.OpenSession())
+        {
+            if (session.CreateSQLQuery("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'").UniqueResult<long>() == 0)
+            {
+                new NHibernate.Tool.hbm2ddl.SchemaExport(configuration).Execute(false, true, false, session.Connection, null);
+            }
+        }
+
+        return sessionFactory;
     }
 
     private static bool IsConfigurationFileValid
     {
         get
         {
-            var serializedConfigurationFile = new FileInfo(EnvironmentHelper.BinFolderPath() + "\\" + serializedConfigurationName);
+            var serializedConfigurationFile = new FileInfo(Path.Combine(EnvironmentHelper.BinFolderPath(), serializedConfigurationName));
             var mainAssemblyFile = new FileInfo(EnvironmentHelper.MainAssemblyPath());
 
             return serializedConfigurationFile.Exists && (serializedConfigurationFile.LastWriteTime > mainAssemblyFile.LastWriteTime);
@@ -79,7 +94,7 @@ public sealed class SessionFactory
 
     private static void SaveConfigurationToFile(Configuration configuration)
     {
-        var filePath = EnvironmentHelper.BinFolderPath() + "\\" + serializedConfigurationName;
+        var filePath = Path.Combine(EnvironmentHelper.BinFolderPath(), serializedConfigurationName);
 
         using (var fileStream = System.IO.File.Open(filePath, FileMode.Create))
         {
@@ -93,7 +108,7 @@ public sealed class SessionFactory
         if(!IsConfigurationFileValid)
             return null;
 
-        var filePath = EnvironmentHelper.BinFolderPath() + "\\" + serializedConfigurationName;
+        var filePath = Path.Combine(EnvironmentHelper.BinFolderPath(), serializedConfigurationName);
 
         using (var fileStream = System.IO.File.OpenRead(filePath))
         {
