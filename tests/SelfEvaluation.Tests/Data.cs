@@ -2,6 +2,9 @@ using System;
 using NHibernate;
 using SelfEvaluation.Domain.Entities;
 
+// the site keeps one static unit of work, so the tests run one at a time
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelfEvaluation.Tests
 {
     // rows the tests need, saved through the site's mappings; logins are unique per call
