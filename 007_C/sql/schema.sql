@@ -2,9 +2,14 @@
 -- T-SQL as for SQL Server; the SQL Server stand-in (stubs/Microsoft.Data.SqlClient) runs it on SQLite.
 
 CREATE TABLE Students (SLI_ID INT, Studienr NVARCHAR(100), UserDomain NVARCHAR(100), GivenName NVARCHAR(100), SurName NVARCHAR(100),
-    Fullname NVARCHAR(200), PrivateMail NVARCHAR(200), Template NVARCHAR(50), TemplateNumber INT, ELEV_I_SKOLEFORLOB_StartDato DATETIME);
+    Fullname NVARCHAR(200), PrivateMail NVARCHAR(200), Template NVARCHAR(50), TemplateNumber INT, ELEV_I_SKOLEFORLOB_StartDato DATETIME,
+    UserTypes_ID INT, AdminSystems_ID INT, RowType NVARCHAR(100), Internship_MunicipalCode NVARCHAR(100), Internship_CategoryCode NVARCHAR(100),
+    Internship_ContactName NVARCHAR(100), Internship_ContactSurName NVARCHAR(100), ExtraDateField1 DATETIME, Current_Education_StartDate DATETIME,
+    skolefag NVARCHAR(100), SkoleFag_betegnelse NVARCHAR(200), slutdato NVARCHAR(20));
 CREATE TABLE Employees (UserName NVARCHAR(100), UserDomain NVARCHAR(100), Template NVARCHAR(50));
-CREATE TABLE SLI (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID_Student NVARCHAR(100), SLI_ID_Employee NVARCHAR(100));
+CREATE TABLE SLI (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID_Student NVARCHAR(100), SLI_ID_Employee NVARCHAR(100), CPR NVARCHAR(20),
+    GivenName NVARCHAR(100), SurName NVARCHAR(100), BirthDay NVARCHAR(20), Adresse NVARCHAR(200), City NVARCHAR(100), PostNummer NVARCHAR(20),
+    PhoneNumber NVARCHAR(50), MobilePhone NVARCHAR(50), IDFromAdministrativeSystem NVARCHAR(100));
 CREATE TABLE ConfigurationTable (Number INT, Template NVARCHAR(50), Absence_ID INT, MIRETIASettings_ID INT, ParkZoneSettings_ID INT);
 
 CREATE TABLE AbsenceSettings (ID INT IDENTITY(1,1) PRIMARY KEY, AllowStudentsReason BIT, TooLate INT, ShowPercentOnStudentStat BIT,
@@ -18,7 +23,7 @@ CREATE TABLE Absence_MobileAdminAccess (UserName NVARCHAR(100), Page INT);
 CREATE TABLE Absence_TimeTableNewEntries (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, Subject NVARCHAR(200),
     Teacher NVARCHAR(100), RealStartDate DATETIME, RealEndDate DATETIME, verified BIT);
 CREATE TABLE Absence_Stat_TimeTableNewEntries (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, Subject NVARCHAR(200),
-    Teacher NVARCHAR(100), RealStartDate DATETIME, RealEndDate DATETIME, verified BIT);
+    Teacher NVARCHAR(100), RealStartDate DATETIME, RealEndDate DATETIME, verified BIT, Activity NVARCHAR(200), ActivityType NVARCHAR(50));
 CREATE TABLE Absence_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT);
 CREATE TABLE Absence_Stat_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT);
 CREATE TABLE Absence_Register (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVARCHAR(100), ownerdomain NVARCHAR(100), SLI_ID INT,

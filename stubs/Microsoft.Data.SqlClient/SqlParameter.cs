@@ -80,6 +80,8 @@ namespace Microsoft.Data.SqlClient
         }
 
         public override int Size { get; set; }
+        /// <summary>The table type of a table-valued parameter (its value is a DataTable).</summary>
+        public string TypeName { get; set; } = "";
         public override string SourceColumn { get; set; } = "";
         public override bool SourceColumnNullMapping { get; set; }
         public override object Value { get; set; }

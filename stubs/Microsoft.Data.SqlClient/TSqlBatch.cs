@@ -1,6 +1,7 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
-// date-part keywords, IDENTITY columns, case-insensitive text columns, 'True'/'False' written to bit columns).
+// date-part keywords, IDENTITY columns, case-insensitive text columns, 'True'/'False' written to bit columns,
+// table-valued parameters as temporary tables).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,6 +47,7 @@ namespace Microsoft.Data.SqlClient
         private readonly SqliteConnection connection;
         private readonly SqliteTransaction transaction;
         private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> tableVariables = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private long rowCount;
 
         public List<ResultSet> Results { get; } = new List<ResultSet>();
@@ -55,7 +57,32 @@ namespace Microsoft.Data.SqlClient
         {
             this.connection = connection;
             this.transaction = transaction;
-            foreach (var p in parameters) variables[p.SqlName] = p.StorageValue();
+            foreach (var p in parameters)
+            {
+                if (p.Value is System.Data.DataTable table) FillTableVariable(p.SqlName, table);
+                else variables[p.SqlName] = p.StorageValue();
+            }
+        }
+
+        /// <summary>A table-valued parameter becomes a temporary table named as the variable ("@IDs"), read where the T-SQL reads the variable.</summary>
+        private void FillTableVariable(string name, System.Data.DataTable table)
+        {
+            tableVariables.Add(name);
+            var quoted = "temp.\"" + name + "\"";
+            var columns = table.Columns.Cast<System.Data.DataColumn>().Select(c => "\"" + c.ColumnName + "\"").ToList();
+            using (var cmd = connection.CreateCommand())
+            {
+                cmd.Transaction = transaction;
+                cmd.CommandText = "DROP TABLE IF EXISTS " + quoted + "; CREATE TEMP TABLE " + quoted + " (" + string.Join(", ", columns) + ")";
+                cmd.ExecuteNonQuery();
+                cmd.CommandText = "INSERT INTO " + quoted + " VALUES (" + string.Join(", ", columns.Select((c, i) => "$p" + i)) + ")";
+                foreach (System.Data.DataRow row in table.Rows)
+                {
+                    cmd.Parameters.Clear();
+                    for (var i = 0; i < columns.Count; i++) cmd.Parameters.AddWithValue("$p" + i, TSqlValues.ToStorage(row[i]));
+                    cmd.ExecuteNonQuery();
+                }
+            }
         }
 
         public void Run(string sql)
@@ -164,7 +191,7 @@ namespace Microsoft.Data.SqlClient
             {
                 cmd.Transaction = transaction;
                 cmd.CommandText = text;
-                foreach (var t in tokens.Where(t => t.Kind == TokenKind.Variable && !t.Text.StartsWith("@@")).Select(t => t.Text).Distinct(StringComparer.OrdinalIgnoreCase))
+                foreach (var t in tokens.Where(t => t.Kind == TokenKind.Variable && !t.Text.StartsWith("@@") && !tableVariables.Contains(t.Text)).Select(t => t.Text).Distinct(StringComparer.OrdinalIgnoreCase))
                 {
                     if (!variables.TryGetValue(t, out var value))
                     {
@@ -266,7 +293,11 @@ namespace Microsoft.Data.SqlClient
             for (var i = 0; i < t.Count; i++)
             {
                 var tok = t[i];
-                if (tok.Kind == TokenKind.Variable && tok.Text.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase))
+                if (tok.Kind == TokenKind.Variable && tableVariables.Contains(tok.Text))
+                {
+                    t[i] = new Token(TokenKind.Word, "temp.\"" + tok.Text + "\"");
+                }
+                else if (tok.Kind == TokenKind.Variable && tok.Text.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase))
                 {
                     t[i] = new Token(TokenKind.Number, rowCount.ToString(CultureInfo.InvariantCulture));
                 }

@@ -63,5 +63,44 @@ namespace ELDANOR.Data.Controllers
             }
             return list;
         }
+    
+
+        /// <summary>Runs the query with its parameters and returns every result set.</summary>
+        public static DataSet ReadSqlDataset(this DbConnection connection, string sql, List<SqlParameter> parameters)
+        {
+            var command = connection.CreateCommand();
+            command.CommandText = sql;
+            if (parameters != null)
+            {
+                foreach (var parameter in parameters) command.Parameters.Add(parameter);
+            }
+            return FillDataSet(command);
+        }
+
+        /// <summary>The column's text, or null when the row holds NULL there.</summary>
+        public static string SafeGetString(this DataRow row, string columnName)
+        {
+            return row[columnName] == DBNull.Value ? null : row[columnName].ToString();
+        }
+
+        public static bool IsDBNull(DataRow row, int ordinal)
+        {
+            return row.IsNull(ordinal);
+        }
+
+        /// <summary>
+        /// Puts a site's WHERE text (an activity type filter made for <paramref name="activityType"/>) where the query marks it
+        /// with /*SqlWhere*/. The filter names the statistics tables (Absence_Stat_...); when <paramref name="statTables"/>
+        /// is false the query reads the current tables, and the filter is pointed at them.
+        /// </summary>
+        public static string InjectSqlWhere(string sql, string sqlWhere, string activityType, bool statTables)
+        {
+            sqlWhere = sqlWhere ?? "";
+            if (!statTables)
+            {
+                sqlWhere = sqlWhere.Replace("Absence_Stat_", "Absence_");
+            }
+            return sql.Replace("/*SqlWhere*/", " " + sqlWhere + " ");
+        }
     }
 }

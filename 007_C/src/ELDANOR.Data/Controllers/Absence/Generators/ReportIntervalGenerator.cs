@@ -6,6 +6,17 @@ namespace ELDANOR.Data.Controllers.Absence.Generators
 {
     public static class ReportIntervalGenerator
     {
+        public static ReportInterval Everything => GetStudentInterval(null, null, ReportIntervalEnum.Everything);
+        public static ReportInterval ThisMonth => GetStudentInterval(null, null, ReportIntervalEnum.ThisMonth);
+        public static ReportInterval LastMonth => GetStudentInterval(null, null, ReportIntervalEnum.LastMonth);
+        public static ReportInterval Last7Days => GetStudentInterval(null, null, ReportIntervalEnum.Last7Days);
+        public static ReportInterval Last30Days => GetStudentInterval(null, null, ReportIntervalEnum.Last30Days);
+        public static ReportInterval Last8Weeks => GetStudentInterval(null, null, ReportIntervalEnum.Last8Weeks);
+
+        public static ReportInterval EducationPeriod(DbConnection conn, string username) => GetStudentInterval(conn, username, ReportIntervalEnum.EducationPeriod);
+        public static ReportInterval SchoolPeriod(DbConnection conn, string username) => GetStudentInterval(conn, username, ReportIntervalEnum.SchoolPeriod);
+        public static ReportInterval CurrentSemester(DbConnection conn) => GetStudentInterval(conn, null, ReportIntervalEnum.CurrentSemester);
+
         /// <summary>The period a student's absence is counted over, for the interval kind of the settings.</summary>
         public static ReportInterval GetStudentInterval(DbConnection conn, string username, ReportIntervalEnum type)
         {
