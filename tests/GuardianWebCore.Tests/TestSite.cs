@@ -1,0 +1,113 @@
+using System.Security.Claims;
+using ELDANOR.Data.Models.Absence;
+using GuardianWebCore;
+using GuardianWebCore.Models;
+using GuardianWebCore.Providers;
+using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Routing;
+using Microsoft.AspNetCore.Mvc.ViewFeatures;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Data.SqlClient;
+using Microsoft.Extensions.DependencyInjection;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GuardianWebCore.Tests
+{
+    /// <summary>
+    /// The guardian site's database on the SQL Server stand-in, made from the schema and seed files once for all tests,
+    /// with two guardians and their students, and the settings a licensed site holds after start.
+    /// </summary>
+    public static class TestSite
+    {
+        private static readonly Lazy<string> Database = new Lazy<string>(Create);
+
+        public static void Open()
+        {
+            SQLFunctions.ConnectionString = Database.Value;
+            Settings.WebSettings = new List<WebsiteSettings>
+            {
+                new WebsiteSettings
+                {
+                    DisplayName = "Skolen",
+                    ReportLegalNotice = "Udskrevet af skolen",
+                    SQLSentence = "And (1 = 1)",
+                    UseCPR = true,
+                    ReportIntervalEnum = ReportIntervalEnum.ThisMonth,
+                }
+            };
+        }
+
+        private static string Create()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "guardian-" + Guid.NewGuid().ToString("N") + ".db");
+            var connectionString = "Data Source=" + file;
+            using var connection = new SqlConnection(connectionString);
+            connection.Open();
+            foreach (var sql in new[] { "sql/eldanor-schema.sql", "sql/schema.sql", "sql/seed.sql" })
+            {
+                new SqlCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, sql)), connection).ExecuteNonQuery();
+            }
+            new SqlCommand(@"
+INSERT INTO PAP_Users (UserName, Password, MobilePhone, Email, LanguageID, GivenName, SurName, IsAdmin) VALUES ('anna', 'anna-pw', '11111111', 'anna@kommune.dk', 0, 'Anna', 'Holm', 'False')
+INSERT INTO PAP_Users (UserName, Password, MobilePhone, Email, LanguageID, GivenName, SurName, IsAdmin) VALUES ('bo', 'bo-pw', '22222222', 'bo@kommune.dk', 0, 'Bo', 'Lund', 'False')
+INSERT INTO PAP_GroupingCodes (Code) VALUES ('0101')
+INSERT INTO PAP_GroupingCodes (Code) VALUES ('0202')
+INSERT INTO PAP_Users_Xref_PAP_GroupingCodes VALUES (1, 1, 'False')
+INSERT INTO PAP_Users_Xref_PAP_GroupingCodes VALUES (2, 2, 'False')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud1', '0101901234', 'Anne', 'Andersen', '01-01-1990')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud2', '0202925678', 'Bent', 'Berg', '02-02-1992')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud3', '0303934321', 'Carl', 'Clausen', '03-03-1993')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud4', '0404944444', 'Dorte', 'Dam', '04-04-1994')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud5', '0505955555', 'Erik', 'Eriksen', '05-05-1995')
+INSERT INTO PAP_Users_Xref_SLI VALUES (1, 1, 1, 'K1', 'True')
+INSERT INTO PAP_Users_Xref_SLI VALUES (1, 2, 1, 'K1', 'True')
+INSERT INTO PAP_Users_Xref_SLI VALUES (1, 3, 1, 'K2', 'True')
+INSERT INTO PAP_Users_Xref_SLI VALUES (2, 4, 2, 'K2', 'True')
+INSERT INTO PAP_Users_Xref_SLI VALUES (2, 5, 2, 'K2', 'False')
+INSERT INTO Absence_Stat_TimeTableNewEntries VALUES ('L1', 1, 'Dansk', 'tea', '2026-11-02 08:00', '2026-11-02 09:30', 'True', 'DU1 hold A', 'DU')
+INSERT INTO Absence_Stat_TimeTableNewEntries VALUES ('L2', 1, 'Dansk', 'tea', '2026-11-03 08:00', '2026-11-03 09:30', 'True', 'DU1 hold A', 'DU')
+INSERT INTO Absence_Stat_TimeTableNewEntries VALUES ('L3', 1, 'Matematik', 'tea', '2026-11-03 10:00', '2026-11-03 11:00', 'True', 'FVU hold B', 'FVU')
+INSERT INTO Absence_Stat_TimeTable_Students VALUES ('L1', 1, 1, 0)
+INSERT INTO Absence_Stat_TimeTable_Students VALUES ('L2', 1, 1, 0)
+INSERT INTO Absence_Stat_TimeTable_Students VALUES ('L1', 1, 2, 0)
+INSERT INTO Absence_Stat_TimeTable_Students VALUES ('L2', 1, 2, 0)
+INSERT INTO Absence_Stat_TimeTable_Students VALUES ('L3', 1, 2, 0)
+INSERT INTO Absence_Stat_TimeTable_Students VALUES ('L3', 1, 4, 0)
+INSERT INTO Absence_Stat_Register (owner, SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, status, TooLate, StudentReason) VALUES ('tea', 1, 'L1', 1, 3, 0, 'Syg')
+INSERT INTO Absence_Stat_Register (owner, SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, status, TooLate, StudentReason) VALUES ('tea', 2, 'L2', 1, 1, 15, '')
+INSERT INTO Absence_Stat_Register (owner, SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, status, TooLate, StudentReason) VALUES ('tea', 2, 'L3', 1, 1, 75, '')
+INSERT INTO Absence_Notes (SLI_ID, note, note_date, note_type, owner) VALUES (1, 'Ringede ind', '2026-11-02', 1, 'tea')
+", connection).ExecuteNonQuery();
+            return connectionString;
+        }
+
+        /// <summary>A controller as MVC hands it a request: signed in as <paramref name="username"/> (or anonymous), with the site's services.</summary>
+        public static T Controller<T>(T controller, string username = null, string query = "") where T : Controller
+        {
+            var services = new ServiceCollection();
+            services.AddLogging();
+            services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme).AddCookie();
+            var httpContext = new DefaultHttpContext { RequestServices = services.BuildServiceProvider() };
+            httpContext.Request.QueryString = new QueryString(query);
+            if (username != null)
+            {
+                httpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, username) }, CookieAuthenticationDefaults.AuthenticationScheme));
+            }
+            var actionContext = new ActionContext(httpContext, new RouteData(), new Microsoft.AspNetCore.Mvc.Controllers.ControllerActionDescriptor());
+            controller.ControllerContext = new ControllerContext(actionContext);
+            controller.Url = new UrlHelper(actionContext);
+            controller.TempData = new TempDataDictionary(httpContext, new MemoryTempData());
+            return controller;
+        }
+
+        private sealed class MemoryTempData : ITempDataProvider
+        {
+            private IDictionary<string, object> values = new Dictionary<string, object>();
+            public IDictionary<string, object> LoadTempData(HttpContext context) => values;
+            public void SaveTempData(HttpContext context, IDictionary<string, object> values) => this.values = values;
+        }
+    }
+}
