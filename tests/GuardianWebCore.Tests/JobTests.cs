@@ -20,6 +20,8 @@ namespace GuardianWebCore.Tests
         [Fact]
         public async Task A_guardian_logs_in_with_the_password_stored_for_the_user()
         {
+            var loginPage = TestSite.Controller(new AccountController());
+            var page = await TestSite.Render(loginPage, loginPage.Login("/Reports/Index"), "Login");
             var account = TestSite.Controller(new AccountController());
 
             var result = await account.Login(new User { Username = "anna", Password = "anna-pw " }, null);
@@ -28,6 +30,8 @@ namespace GuardianWebCore.Tests
             Assert.Equal(("Index", "Home"), (redirect.ActionName, redirect.ControllerName));
             Assert.Contains(".AspNetCore.Cookies=", account.Response.Headers.SetCookie.ToString());
             Assert.Equal("anna", account.User.Identity.Name);
+            Assert.Contains("<form method=\"post\" action=\"/Account/Login\">", page);
+            Assert.Contains("name=\"returnUrl\" value=\"/Reports/Index\"", page);
         }
 
         [Fact]
@@ -37,13 +41,15 @@ namespace GuardianWebCore.Tests
 
             await home.Index(1, 2, null, null, "All", null, ReportIntervalEnum.Default, "2026-11-01", "2026-11-30");
             var firstPage = (IPagedList<Student>)home.ViewBag.OnePageOfProducts;
-            await home.Index(2, 2, null, null, "All", null, ReportIntervalEnum.Default, "2026-11-01", "2026-11-30");
+            var page = await TestSite.Render(home, await home.Index(2, 2, null, null, "All", null, ReportIntervalEnum.Default, "2026-11-01", "2026-11-30"));
             var secondPage = (IPagedList<Student>)home.ViewBag.OnePageOfProducts;
 
             Assert.Equal(3, firstPage.TotalItemCount);
             Assert.Equal(new[] { "Anne Andersen", "Bent Berg" }, firstPage.Select(s => s.FullName));
             Assert.Equal(new[] { "Carl Clausen" }, secondPage.Select(s => s.FullName));
             Assert.Equal(50f, firstPage[0].AbsencePercent);
+            Assert.Contains("<td>Carl Clausen</td>", page);
+            Assert.Contains("Side 2 af 2", page);
         }
 
         [Fact]
@@ -64,7 +70,8 @@ namespace GuardianWebCore.Tests
 
             var result = await reports.Index(null, null, ReportIntervalEnum.Specific, "2026-11-01", "2026-11-30");
 
-            Assert.IsType<ViewResult>(result);
+            var page = await TestSite.Render(reports, result);
+            Assert.Contains("<input type=\"hidden\" name=\"username\" value=\"bo\" />", page);
             Assert.Equal("DU", reports.ViewBag.SelectedActivityType);
             Assert.Equal(new[] { "FVU" }, ((IEnumerable<ActivityTypeModel>)reports.ViewBag.ActivityTypeList).Select(a => a.ActivityType));
             Assert.Equal("bo", ((User)reports.ViewBag.User).Username);

@@ -1,6 +1,7 @@
 using System.Security.Claims;
 using ELDANOR.Data.Models.Absence;
 using GuardianWebCore;
+using GuardianWebCore.Controllers;
 using GuardianWebCore.Models;
 using GuardianWebCore.Providers;
 using Microsoft.AspNetCore.Authentication.Cookies;
@@ -90,6 +91,10 @@ INSERT INTO Absence_Notes (SLI_ID, note, note_date, note_type, owner) VALUES (1,
             var services = new ServiceCollection();
             services.AddLogging();
             services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme).AddCookie();
+            services.AddSingleton(new System.Diagnostics.DiagnosticListener("GuardianWebCore.Tests"));
+            services.AddSingleton<System.Diagnostics.DiagnosticSource>(p => p.GetRequiredService<System.Diagnostics.DiagnosticListener>());
+            services.AddSingleton<Microsoft.AspNetCore.Hosting.IWebHostEnvironment>(new WebHostEnvironment());
+            services.AddControllersWithViews().AddApplicationPart(typeof(HomeController).Assembly);
             var httpContext = new DefaultHttpContext { RequestServices = services.BuildServiceProvider() };
             httpContext.Request.QueryString = new QueryString(query);
             if (username != null)
@@ -101,6 +106,27 @@ INSERT INTO Absence_Notes (SLI_ID, note, note_date, note_type, owner) VALUES (1,
             controller.Url = new UrlHelper(actionContext);
             controller.TempData = new TempDataDictionary(httpContext, new MemoryTempData());
             return controller;
+        }
+
+        /// <summary>The page the action's <paramref name="result"/> renders, as the site sends it.</summary>
+        public static async Task<string> Render(Controller controller, IActionResult result, string action = "Index")
+        {
+            var body = new MemoryStream();
+            controller.Response.Body = body;
+            controller.RouteData.Values["controller"] = controller.GetType().Name.Replace("Controller", "");
+            controller.RouteData.Values["action"] = action;
+            await result.ExecuteResultAsync(controller.ControllerContext);
+            return System.Text.Encoding.UTF8.GetString(body.ToArray());
+        }
+
+        private sealed class WebHostEnvironment : Microsoft.AspNetCore.Hosting.IWebHostEnvironment
+        {
+            public string WebRootPath { get; set; } = AppContext.BaseDirectory;
+            public Microsoft.Extensions.FileProviders.IFileProvider WebRootFileProvider { get; set; } = new Microsoft.Extensions.FileProviders.NullFileProvider();
+            public string ApplicationName { get; set; } = "GuardianWebCore";
+            public Microsoft.Extensions.FileProviders.IFileProvider ContentRootFileProvider { get; set; } = new Microsoft.Extensions.FileProviders.NullFileProvider();
+            public string ContentRootPath { get; set; } = AppContext.BaseDirectory;
+            public string EnvironmentName { get; set; } = "Production";
         }
 
         private sealed class MemoryTempData : ITempDataProvider
