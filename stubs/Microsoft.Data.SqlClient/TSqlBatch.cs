@@ -44,6 +44,9 @@ namespace Microsoft.Data.SqlClient
         private static readonly HashSet<string> TextTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "CHAR", "NCHAR", "VARCHAR", "NVARCHAR", "NTEXT", "SYSNAME" };
 
+        private static readonly System.Text.RegularExpressions.Regex DateText =
+            new System.Text.RegularExpressions.Regex(@"^\d{4}-\d{2}-\d{2}( \d{2}:\d{2}(:\d{2}(\.\d{1,7})?)?)?$");
+
         private readonly SqliteConnection connection;
         private readonly SqliteTransaction transaction;
         private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -246,6 +249,11 @@ namespace Microsoft.Data.SqlClient
                 if (type == null && raw.Any(r => TSqlValues.IsBoolText(r[i])) && raw.All(r => r[i] is DBNull || TSqlValues.IsBoolText(r[i]) || r[i] is long l && (l == 0 || l == 1)))
                 {
                     type = typeof(bool);
+                }
+                // an expression over dates (MIN of a datetime column, CONVERT to datetime) is a datetime, as SQL Server types it
+                if (type == null && raw.Any(r => r[i] is string) && raw.All(r => r[i] is DBNull || r[i] is string s && DateText.IsMatch(s)))
+                {
+                    type = typeof(DateTime);
                 }
                 result.Types[i] = type;
             }

@@ -22,7 +22,7 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
             c.CreateFunction("CONVERT", (object type, object v) => Convert_((string)type, v), true);
-            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, v), true);
+            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, DayFirst((string)type, v, style)), true);
             c.CreateFunction("SWITCHOFFSET", (object v, object offset) => IsNull(v) ? DBNull.Value : TSqlValues.ToStorage(SwitchOffset(v, (string)offset)), true);
         }
 
@@ -86,6 +86,14 @@ namespace Microsoft.Data.SqlClient
             var sign = offset.StartsWith("-") ? -1 : 1;
             var span = TimeSpan.Parse(offset.TrimStart('+', '-'), CultureInfo.InvariantCulture);
             return source.ToOffset(sign < 0 ? span.Negate() : span);
+        }
+
+        /// <summary>Text converted to a date by a day-first style (103 dd/mm/yyyy, 104 dd.mm.yyyy, 105 dd-mm-yyyy) as the date it names.</summary>
+        private static object DayFirst(string type, object v, object style)
+        {
+            if (!(v is string s) || IsNull(style) || TSqlValues.TypeOfDeclared(type) != typeof(DateTime)) return v;
+            var format = Convert.ToInt32(style, CultureInfo.InvariantCulture) switch { 103 => "dd/MM/yyyy", 104 => "dd.MM.yyyy", 105 => "dd-MM-yyyy", _ => null };
+            return format != null && DateTime.TryParseExact(s.Trim(), format, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? (object)d : v;
         }
 
         private static object Convert_(string type, object v)

@@ -68,6 +68,18 @@ namespace GuardianWebCore.Tests
         }
 
         [Fact]
+        public async Task A_language_centre_lists_its_students_without_the_appended_hold_and_with_their_DU_dates_and_current_module()
+        {
+            Settings.WebSettings[0].LanguageCenterFeatures = true;
+
+            var frida = (await StudentList("cia")).Single();
+
+            Assert.Equal(("Frida Friis ", "Friis "), (frida.FullName, frida.LastName));
+            Assert.Equal(("31-01-2027", "01-08-2026"), (frida.DURetEndDate, frida.DURetStartDate));
+            Assert.Equal("Dansk modul 315-12-2099", frida.CurrentModule);
+        }
+
+        [Fact]
         public async Task The_list_sorts_by_the_chosen_column_with_name_asc_written_as_descending()
         {
             var byAbsence = await StudentList("anna", "absence desc");

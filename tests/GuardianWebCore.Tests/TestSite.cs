@@ -19,7 +19,7 @@ namespace GuardianWebCore.Tests
 {
     /// <summary>
     /// The guardian site's database on the SQL Server stand-in, made from the schema and seed files once for all tests,
-    /// with two guardians and their students, and the settings a licensed site holds after start.
+    /// with three guardians and their students, and the settings a licensed site holds after start.
     /// </summary>
     public static class TestSite
     {
@@ -81,6 +81,12 @@ INSERT INTO Absence_Stat_Register (owner, SLI_ID, SkemaBegivenhed_ID, SkemaBrikk
 INSERT INTO Absence_Stat_Register (owner, SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, status, TooLate, StudentReason) VALUES ('tea', 2, 'L2', 1, 1, 15, '')
 INSERT INTO Absence_Stat_Register (owner, SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, status, TooLate, StudentReason) VALUES ('tea', 2, 'L3', 1, 1, 75, '')
 INSERT INTO Absence_Notes (SLI_ID, note, note_date, note_type, owner) VALUES (1, 'Ringede ind', '2026-11-02', 1, 'tea')
+INSERT INTO PAP_Users (UserName, Password, MobilePhone, Email, LanguageID, GivenName, SurName, IsAdmin) VALUES ('cia', 'cia-pw', '33333333', 'cia@kommune.dk', 0, 'Cia', 'Krog', 'False')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud6', '0606966666', 'Frida', 'Friis (DU2)', '06-06-1996')
+INSERT INTO PAP_Users_Xref_SLI VALUES (3, 6, 2, 'K3', 'True')
+INSERT INTO Students (SLI_ID, Studienr, RowType, AdminSystems_ID, ExtraDateField1, Current_Education_StartDate) VALUES (6, 'stud6', 'WebHold.ludusHoldId DU', 2, '2027-01-31 00:00:00', '2026-08-01 00:00:00')
+INSERT INTO Students (SLI_ID, Studienr, skolefag, SkoleFag_betegnelse, slutdato) VALUES (6, 'stud6', 'DA', 'Dansk modul 3', '15-12-2099')
+INSERT INTO Students (SLI_ID, Studienr, skolefag, SkoleFag_betegnelse, slutdato) VALUES (6, 'stud6', 'DA', 'Dansk modul 2', '15-06-2026')
 ", connection).ExecuteNonQuery();
             return connectionString;
         }
