@@ -45,6 +45,7 @@ namespace GuardianWebCore.Tests
         {
             var file = Path.Combine(Path.GetTempPath(), "guardian-" + Guid.NewGuid().ToString("N") + ".db");
             var connectionString = "Data Source=" + file;
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => File.Delete(file);
             using var connection = new SqlConnection(connectionString);
             connection.Open();
             foreach (var sql in new[] { "sql/eldanor-schema.sql", "sql/schema.sql", "sql/seed.sql" })
