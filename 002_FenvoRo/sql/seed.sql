@@ -3,7 +3,7 @@
 INSERT INTO UMSWebGeneralSettings (ID, HostHeaderName, LanguageID, DefaultDomain, SchoolName, DisplayName, USMHomePageTitleDK,
     USMHomePageTitleUS, HeadLineDK, HeadLineUS, Address, SupportMail, PhoneNumber, LogoFileName, ShowLogoOnLogin, Auth_Forms, Auth_WIA,
     ShowRememberMe, UseLoginFrom, LicenseKeys_ID)
-VALUES (1, '127.0.0.1:8085,localhost:8085', 1, 'SCHOOL', 'school', 'The School', 'UMS - Skolen', 'UMS - The School',
+VALUES (1, '127.0.0.1,localhost', 1, 'SCHOOL', 'school', 'The School', 'UMS - Skolen', 'UMS - The School',
     'Log ind på UMS', 'Log in to UMS', 'School Street 1', 'support@school.invalid', '12345678', '/logo.png', 1, 1, 0, 1, 1, NULL);
 
 INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES

@@ -253,7 +253,7 @@ namespace FenvoRo
                 // AzureAD
                 ssoSetting AzureAD = WebSiteSettings[websiteID].ssoSettings.
                             FirstOrDefault(x =>
-                            x.SSOType == SSOTypes.AzureAD &&
+                            x.SSOType == SSOTypes.AzureAd &&
                             x.Enabled);
                 if (AzureAD != null)
                 {

@@ -81,5 +81,8 @@ namespace UserManagement
         {
             return long.TryParse(value, out long number) && (allowNegative || number >= 0);
         }
+
+        /// <summary>The connection string of the UMS database, for the code that opens its own connections.</summary>
+        public string GetConnectionString(string applicationName = "") => ConnectionString(applicationName);
     }
 }

@@ -33,6 +33,9 @@ namespace ELDANOR
         ParkingLicensePlateAlreadyExists,
         ParkingAllLicensePlatesReached,
         UserNotFound,
-        UserLoginFailed
+        UserLoginFailed,
+        PasswordExpired,
+        PasswordChangeRequired,
+        DoLoginFail
     }
 }

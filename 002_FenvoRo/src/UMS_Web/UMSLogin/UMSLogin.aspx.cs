@@ -1,7 +1,7 @@
 using ComponentSpace.SAML2;
 using Microsoft.Data.SqlClient;
 using Microsoft.IdentityModel.Tokens;
-using SMSActions;
+using static SMSActions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

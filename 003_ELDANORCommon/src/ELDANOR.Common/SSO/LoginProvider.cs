@@ -18,6 +18,8 @@ namespace ELDANOR.Common.SSO
         MitID,
 
         [Description("MitID Erhverv")]
-        MitIDErhverv
+        MitIDErhverv,
+
+        Unknown
     }
 }

@@ -1,0 +1,7 @@
+// Namespaces of the UMS API that Global.2.asax.cs and the log-in page import without using a type of them.
+namespace UMS.API.Controllers { }
+namespace UMS.API.ControllersV2 { }
+namespace UMS.API.Helper { }
+namespace UMS.API.Models.ExternalAPIModels.Entities { }
+namespace UMS.API.Models.ExternalAPIModels.QueryParams { }
+namespace UMS.API.Models.ExternalAPIModels.Responses { }
