@@ -9,12 +9,12 @@ using Xunit;
 namespace FenvoRo.Tests
 {
     /// <summary>
-    /// The UMS site started by its start command (002_FenvoRo/start.sh) in a folder of its own, on 127.0.0.1:8185,
+    /// The UMS site started by its start command (002_FenvoRo/start.sh) in a folder of its own, on a free port of 127.0.0.1,
     /// with a database made from the seed; stopped when the tests are done. Waits at most three minutes for it.
     /// </summary>
     public sealed class SiteFixture : IDisposable
     {
-        public const string Address = "http://127.0.0.1:8185";
+        public static readonly string Address = "http://127.0.0.1:" + FreePort();
         private readonly Process process;
         private readonly string outDir = Path.Combine(Path.GetTempPath(), "fenvoro-site-" + Guid.NewGuid().ToString("N"));
 
@@ -22,7 +22,8 @@ namespace FenvoRo.Tests
         {
             string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_FenvoRo/start.sh"));
             var start = new ProcessStartInfo("bash", "\"" + script + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            start.EnvironmentVariables["PORT"] = "8185";
+            start.EnvironmentVariables["PORT"] = new Uri(Address).Port.ToString();
+            start.EnvironmentVariables["FCGI_PORT"] = FreePort().ToString();
             start.EnvironmentVariables["OUT_DIR"] = outDir;
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { };
@@ -48,6 +49,15 @@ namespace FenvoRo.Tests
                     Thread.Sleep(1000);
                 }
             }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         public HttpClient NewClient() => new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = true }) { Timeout = TimeSpan.FromSeconds(60) };
