@@ -16,3 +16,15 @@ ALTER TABLE Students ADD LanguageID INT;
 
 CREATE TABLE Languages (LCID INT PRIMARY KEY, Description NVARCHAR(100), Culture NVARCHAR(20), AllowedOnWeb BIT);
 CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebGeneralSettings_ID INT, Languages_LCID INT);
+
+-- Shared search (issue 6): user type and activity rows of Students, guest and multiple users, sick-employee departments, timetable activities
+ALTER TABLE Students ADD UserTypes_ID INT;
+ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
+ALTER TABLE Students ADD Kort_betegnelse NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS GuestUsers (UserName NVARCHAR(100), FirstName NVARCHAR(100), LastName NVARCHAR(100), UserDomain NVARCHAR(100),
+    MailAddress NVARCHAR(200), CompanyName NVARCHAR(200), Remarks NVARCHAR(500), StartDato DATETIME, EndDato DATETIME, ConfigurationTable_ID INT);
+CREATE TABLE IF NOT EXISTS MultipleUsers (UserName NVARCHAR(100), UserDomain NVARCHAR(100), GroupName NVARCHAR(100), StartDato DATETIME, EndDato DATETIME,
+    ConfigurationTable_ID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_Departments (DepartmentID NVARCHAR(50), Description NVARCHAR(200), ShowOnWeb BIT, Manager NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Activity NVARCHAR(100),
+    ActivityShortDescription NVARCHAR(200));

@@ -553,6 +553,7 @@ namespace Microsoft.Data.SqlClient
             if (t.Is("SET")) return i + 1 < tokens.Count && tokens[i + 1].Kind == TokenKind.Variable || !current[0].Is("UPDATE");
             if (t.Is("END")) return true;
             if (t.Is("CREATE") || t.Is("DROP") || t.Is("ALTER")) return true;
+            if (t.Is("IF") && prev.Is("TABLE")) return false; // CREATE TABLE IF NOT EXISTS, which SQLite runs itself
             return true;
         }
 
