@@ -197,6 +197,28 @@ From Sick_Employee_Departments
 Where (ShowOnWeb = 1) And {Match("Description", "DepartmentID", precise)}
 Order By Description", text, r => new SickEmployeeDepartment { DepartmentID = Str(r, "DepartmentID"), Description = Str(r, "Description") });
 
+            /// <summary>Takes a deleted multiple user out of what the search finds.</summary>
+            public static async Task DeleteMultipleUser(string userName)
+            {
+                using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+                {
+                    var command = new SqlCommand("Delete From MultipleUsers Where UserName = @UserName; Delete From Students Where Studienr = @UserName", connection);
+                    command.Parameters.AddWithValue("@UserName", userName ?? "");
+                    await command.ExecuteNonQueryAsync();
+                }
+            }
+
+            /// <summary>Takes a deleted group of multiple users out of what the search finds.</summary>
+            public static async Task DeleteMultipleUsersGroup(string groupName)
+            {
+                using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+                {
+                    var command = new SqlCommand($"Delete From Students Where (UserTypes_ID = {(int)UserTypes.MultipleUser}) And (Aktivitet = @Group)", connection);
+                    command.Parameters.AddWithValue("@Group", groupName ?? "");
+                    await command.ExecuteNonQueryAsync();
+                }
+            }
+
             // A manager is an employee that a sick-employee department names as its manager.
             public static Task<List<SickEmployeeBoss>> GetSickEmployeeBosses(string text, bool precise = false) =>
                 Read($@"

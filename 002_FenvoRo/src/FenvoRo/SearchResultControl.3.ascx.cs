@@ -6,7 +6,7 @@ using System.Web.UI.HtmlControls;
 using System.Data;
 using Microsoft.Data.SqlClient;
 using ELDANOR.Common;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 using System.Collections;
 using ELDANOR.Data.Models;
 using System.Collections.Generic;
@@ -17,33 +17,8 @@ namespace FenvoRo
 {
     public partial class SearchResultControl : System.Web.UI.UserControl
     {
-        public dataBindGridCls dataBindGrid;
 
         #region Controls
-        protected System.Web.UI.HtmlControls.HtmlGenericControl Wrapper;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl SearchResults;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl LeftContentDiv;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl HeaderLeftSideDiv;
-        protected System.Web.UI.WebControls.Label searchResultPrefixLbl;
-        protected System.Web.UI.WebControls.Label hitCountLbl;
-        protected System.Web.UI.WebControls.Label searchResultPostfixLbl;
-        protected System.Web.UI.HtmlControls.HtmlAnchor A1;
-        protected System.Web.UI.WebControls.Label idHeaderLbl;
-        protected System.Web.UI.HtmlControls.HtmlImage A1_image;
-        protected System.Web.UI.HtmlControls.HtmlAnchor A2;
-        protected System.Web.UI.WebControls.Label PeriodHeaderLbl;
-        protected System.Web.UI.HtmlControls.HtmlImage A2_image;
-        protected System.Web.UI.WebControls.DataList SearchDataList;
-        protected System.Web.UI.WebControls.DataList PaperCutDataList;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl FunctionPanelHeaderDiv;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl RightSideContentDiv;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl FunctionPanel;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl AbsenceProtocolDiv;
-        protected System.Web.UI.WebControls.CheckBox DrillDown;
-        protected System.Web.UI.WebControls.CheckBox Precise;
-        protected System.Web.UI.WebControls.TextBox hiddenCatIDs;
-        protected System.Web.UI.WebControls.TextBox PrevSearch;
-        protected System.Web.UI.WebControls.CheckBox AllSelected;
         #endregion Controls
 
         #region Private Methods

@@ -97,9 +97,9 @@ And Students.StudieNr = @SearchName
                         Searches.ActivityType ifAsMultipleUser;
 
                         if (dataBindGrid.SearchScope.ToLower() == "mass")
-                            ifAsMultipleUser = await Search.GetMultipleUsersGroup(Row["LOGIN"].ToString());
+                            ifAsMultipleUser = await Global_asax.Search.GetMultipleUsersGroup(Row["LOGIN"].ToString());
                         else
-                            ifAsMultipleUser = await Search.GetActivity(Row["LOGIN"].ToString());
+                            ifAsMultipleUser = await Global_asax.Search.GetActivity(Row["LOGIN"].ToString());
 
                         if (ifAsMultipleUser != null)
                         {
@@ -424,7 +424,7 @@ Delete Students Where (StudieNr = @Username)
                 await cmd.ExecuteNonQueryAsync();
             }
 
-            await Search.DeleteMultipleUser(UserName);
+            await Global_asax.Search.DeleteMultipleUser(UserName);
 
             DeleteUserInAd(UserName, Template);
         }

@@ -27,37 +27,6 @@ namespace FenvoRo
 {
     public partial class SearchResultControl : System.Web.UI.UserControl
     {
-        protected void Page_Load(Object sender, EventArgs e)
-        {
-            Page.Form.DefaultButton = noEnter.UniqueID;
-
-            if (!Page.IsPostBack)
-            {
-                // Check and see if session object "UserVariables" exists
-                // If not - return user to login page
-                if (Session["UserVariables"] == null)
-                {
-                    Session["ErrorMessage"] = Global_asax.SetErrorMessage(6);
-                    Response.Redirect("/ErrorMessage.aspx", false);
-                    this.Context.ApplicationInstance.CompleteRequest();
-                    return;
-                }
-
-                // If the user just clicked on a link from our responsive front page then do a search.
-                if (Convert.ToBoolean(Session["FromFrontPage"]))
-                {
-                    Session.Remove("FromFrontPage"); // We don't need this object anymore
-                    dataBindGrid.SearchObject = Convert.ToString(Session["SearchObject"]);
-                    dataBindGrid.SearchScope = Convert.ToString(Session["SearchScope"]);
-                    Precise.Checked = Convert.ToBoolean(Session["Precise"]);
-                    this.GetSearchType().Value = dataBindGrid.SearchScope;
-                    this.GetSearchText().Text = dataBindGrid.SearchObject;
-                }
-                this.ManageCardEntriesWindow.Title = GetTranslationText("card_registrations");
-                this.btnCloseCardEntries.Text = GetTranslationText("close");
-            }
-        }
-
         private void ShowShoppingCartMethod()
         {
             DataTable Source = (Session["UserVariables"] as UserVariables).ShoppingCart;

@@ -81,5 +81,36 @@ namespace UserManagement
         {
             return long.TryParse(value, out long number) && (allowNegative || number >= 0);
         }
+
+        /// <summary>The name of the programs' command-line parameter that names their ini file.</summary>
+        public const string IniFileParameterName = "inifile";
+
+        /// <summary>The site's offset from UTC as T-SQL's SWITCHOFFSET takes it (+01:00).</summary>
+        public string TimeZoneOffsetString => ELDANOR.Data.Models.Helpers.DateTimeHelper.GetTimeZoneOffsetAsString();
+
+        /// <summary>The condition (And ...) a search adds to find the users on an activity.</summary>
+        public string UsersOnActivityStr { get; set; } = "";
+
+        /// <summary>A service account of the DomainAccounts table.</summary>
+        public ELDANOR.Common.DomainAccount GetDomainAccount(int domainAccountsID)
+        {
+            using (var connection = Connect2SQLServerNoErrorHandling("UMS Web"))
+            {
+                var command = new SqlCommand("Select Domain, UserName, Password From DomainAccounts Where DomainAccounts_ID = @ID", connection);
+                command.Parameters.AddWithValue("@ID", domainAccountsID);
+                using (var reader = command.ExecuteReader())
+                    return reader.Read()
+                        ? new ELDANOR.Common.DomainAccount { Domain = Convert.ToString(reader["Domain"]), Username = Convert.ToString(reader["UserName"]), Password = Convert.ToString(reader["Password"]) }
+                        : null;
+            }
+        }
+
+        /// <summary>The picture of a user as an image tag served by GetImage.ashx (with returnDefault the no-picture image when there is none).</summary>
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, bool returnDefault) =>
+            GetImage(pictureType, userName, ELDANOR.Common.PictureSize.Original, returnDefault);
+
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool returnDefault) =>
+            "<img src=\"/GetImage.ashx?type=" + (int)pictureType + "&username=" + System.Web.HttpUtility.UrlEncode(userName ?? "") +
+            (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + (int)pictureSize) + "&returndefault=" + returnDefault + "\" alt=\"\" />";
     }
 }

@@ -326,7 +326,7 @@ MultipleUsers.GroupName = @GroupName
                 ScriptManager.RegisterStartupScript(this, GetType(), "OpenSchemaInNewTab", "OpenSchemaInNewTab();", true);
         }
 
-        private (int selectedObjectsCount, bool groupsSelected) CountSelectedObjects(DataTable selectedObjects, PageFunctions pageFunction)
+        private (int Count, bool Error) CountSelectedObjects(DataTable selectedObjects, PageFunctions pageFunction)
         {
             int selectedObjectsCount = 0;
             bool groupsSelected = false;

@@ -77,7 +77,10 @@ namespace ELDANOR.Common
     public enum CardRegistrationStatus
     {
         CheckIn = 1,
-        CheckOut = 2
+        CheckOut = 2,
+        // The names the search result's card functions use
+        Checkin = CheckIn,
+        Checkout = CheckOut
     }
 
     public enum DatabaseType
@@ -178,7 +181,15 @@ namespace ELDANOR.Common
         [Description("German")]
         de = 7,
         [Description("German (Germany)")]
-        de_DE = 1031
+        de_DE = 1031,
+        // The names the search result uses
+        Danish = da,
+        English = en,
+        English_UK = 2057,
+        Faroese = fo,
+        German = de,
+        Norwegian = no,
+        NorwegianNy = 2068
     }
 
     public enum LanguageTypes
@@ -208,7 +219,13 @@ namespace ELDANOR.Common
         Norwegian = no,
         Faroese = fo_FO,
         Greenlandic = kl_GL,
-        German = de_DE
+        German = de_DE,
+        British = UK_English,
+        EnglishAustralia = en_AU,
+        English_US = 1033,
+        BritishCaribbean = 9225,
+        Swedish = 1053,
+        Finnish = 1035
     }
 
     public enum LenderType
@@ -270,7 +287,13 @@ namespace ELDANOR.Common
         Group = 7,
         User = 8,
         Course = 9,
-        Parent = 10
+        Parent = 10,
+        // The names the search result uses
+        Elev = Student,
+        Laerer = Teacher,
+        Aktivitet = Activity,
+        Administrator = 11,
+        Leader = 12
     }
 
     public enum ParkZone_ErrorCodes
@@ -334,7 +357,8 @@ namespace ELDANOR.Common
     {
         AllowAll = 0,
         AllowInternally = 1,
-        DenyAll = 2
+        DenyAll = 2,
+        Deny = DenyAll
     }
 
     public enum PictureSize
@@ -342,7 +366,8 @@ namespace ELDANOR.Common
         Original = 0,
         Small = 64,
         Medium = 128,
-        Large = 256
+        Large = 256,
+        large = Large
     }
 
     public enum PictureTypes
@@ -351,7 +376,10 @@ namespace ELDANOR.Common
         Original = 1,
         OriginalRejected = 2,
         OriginalPending = 3,
-        NoPicture = 4
+        NoPicture = 4,
+        // The picture of a student, of any user
+        Student = 5,
+        User = 6
     }
 
     public enum Product

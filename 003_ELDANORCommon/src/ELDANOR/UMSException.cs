@@ -12,6 +12,11 @@ namespace ELDANOR
             ExceptionCode = exceptionCode;
         }
 
+        public UMSException(UMSExceptionCode exceptionCode, Exception innerException) : base(exceptionCode.ToString(), innerException)
+        {
+            ExceptionCode = exceptionCode;
+        }
+
         public UMSException(string message, UMSExceptionCode exceptionCode) : base(message)
         {
             ExceptionCode = exceptionCode;
@@ -33,6 +38,13 @@ namespace ELDANOR
         ParkingLicensePlateAlreadyExists,
         ParkingAllLicensePlatesReached,
         UserNotFound,
-        UserLoginFailed
+        UserLoginFailed,
+        // The picture (photo) and absence errors the search result's functions report
+        StudentNotSelected,
+        NoPictureTaken,
+        InvalidImageData,
+        PictureSaved,
+        UnknownErrorSaving,
+        CantTakePhotoOnAbsenceEntry
     }
 }

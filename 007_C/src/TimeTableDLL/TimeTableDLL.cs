@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Data.SqlClient;
+
 namespace TimeTableDLL
 {
     /// <summary>The timetable reader of the students' database (its server and login).</summary>
@@ -19,6 +23,65 @@ namespace TimeTableDLL
         public string Password { get; }
         public bool Encryption { get; }
         public bool TrustServerCertificate { get; }
+
+        /// <summary>
+        /// The lessons (absence timetable blocks) the options' SQL criteria select, with their teachers and activity,
+        /// from the statistics tables when the options say so; in start order.
+        /// </summary>
+        public List<ELDANOR.Data.Models.TimetableItem> TimeTable(ControlOptions options)
+        {
+            string entries = options.UseAbsence_Stat_TimeTable ? "Absence_Stat_TimetableNewEntries" : "Absence_TimetableNewEntries";
+            string teachers = options.UseAbsence_Stat_TimeTable ? "Absence_Stat_Timetable_Teachers" : "Absence_Timetable_Teachers";
+            string students = options.UseAbsence_Stat_TimeTable ? "Absence_Stat_Timetable_Students" : "Absence_Timetable_Students";
+            var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = Server, ["Database"] = DatabaseName };
+            if (!string.IsNullOrEmpty(User))
+            {
+                builder["User ID"] = User;
+                builder["Password"] = Password;
+            }
+            var items = new List<ELDANOR.Data.Models.TimetableItem>();
+            using (var connection = new SqlConnection(builder.ConnectionString))
+            {
+                connection.Open();
+                var command = new SqlCommand($@"
+Select Distinct {entries}.SkemaBegivenhed_ID, {entries}.SkemaBrikkerAdminServers_ID, {entries}.Subject, {entries}.Teacher,
+    IsNull({entries}.Activity, '') As Activity, IsNull({entries}.ActivityDescription, '') As ActivityDescription, IsNull({entries}.LessonNumber, '') As LessonNumber,
+    {entries}.RealStartDateTime, {entries}.RealEndDateTime, IsNull({entries}.verified, 0) As verified,
+    {(options.InternetBlock ? $"(Case When Exists (Select ID From InternetBlock Where InternetBlock.SkemaBegivenhed_ID = {entries}.SkemaBegivenhed_ID And InternetBlock.SkemaBrikkerAdminServers_ID = {entries}.SkemaBrikkerAdminServers_ID) Then 1 Else 0 End)" : "0")} As Blocked
+From {entries}
+Left Join {teachers} On ({teachers}.SkemaBegivenhed_ID = {entries}.SkemaBegivenhed_ID And {teachers}.SkemaBrikkerAdminServers_ID = {entries}.SkemaBrikkerAdminServers_ID)
+Left Join {students} On ({students}.SkemaBegivenhed_ID = {entries}.SkemaBegivenhed_ID And {students}.SkemaBrikkerAdminServers_ID = {entries}.SkemaBrikkerAdminServers_ID)
+Where
+{(string.IsNullOrWhiteSpace(options.SQLCriteria) ? "1 = 1" : options.SQLCriteria)}
+Order By {entries}.RealStartDateTime", connection);
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        string lesson = Convert.ToString(reader["LessonNumber"]);
+                        DateTime start = Convert.ToDateTime(reader["RealStartDateTime"]), end = Convert.ToDateTime(reader["RealEndDateTime"]);
+                        items.Add(new ELDANOR.Data.Models.TimetableItem
+                        {
+                            TimetableId = Convert.ToString(reader["SkemaBegivenhed_ID"]),
+                            AdminServerId = Convert.ToInt32(reader["SkemaBrikkerAdminServers_ID"]),
+                            Subject = Convert.ToString(reader["Subject"]),
+                            Teacher = Convert.ToString(reader["Teacher"]),
+                            Activity = Convert.ToString(reader["Activity"]),
+                            ActivityDescription = Convert.ToString(reader["ActivityDescription"]),
+                            LessonNumberStr = (options.Prefix && lesson != "" ? "<br>" : "") + lesson,
+                            TimeTableRealStartDateTime = start,
+                            TimeTableRealEndDateTime = end,
+                            StartTime = start.ToString("HH:mm"),
+                            EndTime = end.ToString("HH:mm"),
+                            Body = Convert.ToString(reader["Subject"]) + (Convert.ToString(reader["Activity"]) == "" ? "" : "<br>" + Convert.ToString(reader["Activity"])),
+                            TimeTableBlocked = Convert.ToInt32(reader["Blocked"]) == 1,
+                            Verified = Convert.ToBoolean(reader["verified"])
+                        });
+                    }
+                }
+            }
+            return items;
+        }
     }
 
     /// <summary>Which timetable records are read.</summary>
@@ -26,5 +89,12 @@ namespace TimeTableDLL
     {
         public bool Absence_Verified { get; set; }
         public bool UseAbsence_TimeTable { get; set; }
+        public bool UseAbsence_Stat_TimeTable { get; set; }
+        public string SQLCriteria { get; set; } = "";
+        public ELDANOR.Common.ObjectTypes ObjectType { get; set; }
+        public ELDANOR.Common.LanguageTypes Language { get; set; }
+        public bool Prefix { get; set; }
+        public string CallerSystemName { get; set; } = "";
+        public bool InternetBlock { get; set; }
     }
 }

@@ -26,26 +26,8 @@ namespace FenvoRo
 {
     public partial class SearchResultControl : UserControl
     {
-        private const string GroupByActivityCookieName = "AbsenceGroupByActivity";
-        public Global_asax.dataBindGridCls dataBindGrid;
-        protected RadToolTipManager RadToolTipManager_AbsenceDetails;
-        protected RadDatePicker radGotoDate;
-        protected CheckBox chkShowPictures;
-        protected TableCell PresentPaintCell;
-        protected TableCell LatePaintCell;
-        protected TableCell LegalAbsencePaintCell;
-        protected TableCell IllegalAbsencePaintCell;
-        protected CheckBox chkGroupByActivity;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl ClassThingy;
-        protected Repeater ClassListRepeater;
-        protected System.Web.UI.HtmlControls.HtmlGenericControl ActivityGroupWrapper;
-        protected Repeater ActivityGroupRepeater;
-        protected TextBox txtNote;
-        protected CheckBox chkNoteVisibleForStudent;
-        protected HiddenField hfvSLI_ID;
-        readonly string Seperator = "============================================";
 
-        private List<ActivityGroup> BuildActivityGroups(List<ELDANORAppointment> selectedAppointment, List<StudentElement> students)
+        private List<ActivityGroup> BuildActivityGroups(List<UMSAppointment> selectedAppointment, List<StudentElement> students)
         {
             var activityGroups = new List<ActivityGroup>();
 
@@ -305,7 +287,7 @@ namespace FenvoRo
             using (var SQLCmd = new Microsoft.Data.SqlClient.SqlCommand())
             {
                 var counter = 0;
-                foreach (var Item in (List<ELDANORAppointment>)Session["SelectedAppointmentsNew"])
+                foreach (var Item in (List<UMSAppointment>)Session["SelectedAppointmentsNew"])
                 {
                     if (Item.Verified == false)
                     {
@@ -444,7 +426,7 @@ Declare @GetDate As DateTime = SWITCHOFFSET(Convert(DatetimeOffset, GetUTCDate()
             dataBindGrid.RanFunction = true;
             PersistGroupByActivityPreference(chkGroupByActivity.Checked);
 
-            var selectedAppointments = Session["SelectedAppointmentsNew"] as List<ELDANORAppointment>;
+            var selectedAppointments = Session["SelectedAppointmentsNew"] as List<UMSAppointment>;
             var fullStudentList = Session["AbsenceListItem"] as List<StudentElement>;
 
             if (selectedAppointments == null || fullStudentList == null || selectedAppointments.Count <= 1)
@@ -543,7 +525,7 @@ If @@ROWCOUNT = 0
             }
             if (Session["SelectedAppointmentsNew"] != null)
             {
-                var selectedAppointments = (List<ELDANORAppointment>)Session["SelectedAppointmentsNew"];
+                var selectedAppointments = (List<UMSAppointment>)Session["SelectedAppointmentsNew"];
                 if (selectedAppointments.Count > 0 && !string.IsNullOrWhiteSpace(hfvSLI_ID.Value))
                 {
                     if (txtNote.Text.Count() > 500)

@@ -17,7 +17,6 @@ namespace FenvoRo
 
     public partial class SearchResultControl : System.Web.UI.UserControl
     {
-        public dataBindGridCls dataBindGrid;
 
         public void GetAppointmentsForSpecificDay(DateTime currentDate, UserVariables UserVariablesObject)
         {

@@ -14,7 +14,7 @@ using Telerik.Web.UI;
 using Microsoft.Data.SqlClient;
 using ELDANOR;
 using ELDANOR.Data.Models;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 using ELDANOR.Common;
 using static ELDANOR.Common.GlobalUMSVariables;
 using ELDANOR.Data.Controllers;

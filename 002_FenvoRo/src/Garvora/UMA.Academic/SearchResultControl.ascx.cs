@@ -307,7 +307,7 @@ Order By timestamp
 
                                 foreach (var row in _dataTable)
                                 {
-                                    AbsenceListItem.CardRows.Add(new StudentElement.CardRecord()
+                                    AbsenceListItem.CardRows.Add(new CardRecord()
                                     {
                                         ID = Convert.ToInt32(row["ID"]),
                                         Absence_CardServersSettings_ID = (row["Absence_CardServersSettings_ID"] == DBNull.Value ? 0 : Convert.ToInt32(row["Absence_CardServersSettings_ID"])),

@@ -11,7 +11,13 @@ namespace ELDANOR.Common.Absence
         [Description("Approved absence")]
         ApprovedAbsence = 2,
         [Description("Illegal absence")]
-        IllegalAbsence = 3
+        IllegalAbsence = 3,
+        // The names the absence registration pages use
+        Present = Attended,
+        Late = TooLate,
+        LegalAbsence = ApprovedAbsence,
+        Absence = IllegalAbsence,
+        Absent = IllegalAbsence
     }
 
     public enum CardServers

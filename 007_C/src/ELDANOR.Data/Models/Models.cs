@@ -12,6 +12,15 @@ namespace ELDANOR.Data.Models
         public DateTime TimeTableRealStartDateTime { get; set; }
         public DateTime TimeTableRealEndDateTime { get; set; }
         public bool Verified { get; set; }
+        public string Teacher { get; set; }
+        public string Activity { get; set; }
+        public string ActivityDescription { get; set; }
+        public string LessonNumberStr { get; set; } = "";
+        public int AbsenceStatus { get; set; }
+        public string StartTime { get; set; }
+        public string EndTime { get; set; }
+        public string Body { get; set; }
+        public bool TimeTableBlocked { get; set; }
     }
 
     /// <summary>A timetable block with the absence registered for its participants.</summary>

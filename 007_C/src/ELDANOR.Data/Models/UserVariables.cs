@@ -9,17 +9,15 @@ namespace ELDANOR.Data.Models
     /// The logged-in user of a web site, kept in the session (Session["UserVariables"]) from the log-in on.
     /// </summary>
     [Serializable]
-    public class UserVariables
+    public class UserVariables : UserVariablesCore
     {
         public string UserName { get; set; } = "";
         public string Domain { get; set; } = "";
         public string FullName { get; set; } = "";
-        public string UserType { get; set; } = "";
         public int? SLI_ID { get; set; }
         public int WebSiteID { get; set; }
-        public LanguageTypes LanguageID { get; set; }
         public bool GlobalAdmin { get; set; }
-        public bool SchemaActive { get; set; }
+        public System.Data.DataTable SchemaActive { get; set; }
         public bool WelcomeAdmin { get; set; }
         public bool EmployeeSick_Admin { get; set; }
         public bool EmployeeSick_Statistics_Group { get; set; }
@@ -31,5 +29,38 @@ namespace ELDANOR.Data.Models
         public string[] ADGroups { get; set; } = new string[0];
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }
+
+        // What the search result list and the absence registration keep of the user
+        public UserVariablesAbsence Absence { get; set; } = new UserVariablesAbsence();
+        public bool AbsenceRegisterGroup { get; set; }
+        public bool AbsenceStatTeacherGroup { get; set; }
+        public bool AbsenceStatStandardGroup { get; set; }
+        public bool AbsenceStatCounselorGroup { get; set; }
+        public bool AbsenceStatHeadmasterGroup { get; set; }
+        public List<string> AllowedAbsenceActivities { get; set; }
+        public Dictionary<int, string> AllowedAbsenceUsers { get; set; }
+        public List<TimetableItem> Appointments { get; set; }
+        public List<string> AL_Groups { get; set; }
+        public List<string> CSP_Groups { get; set; }
+        public List<string> DisableEnable_Groups { get; set; }
+        public List<string> GU_Groups { get; set; } = new List<string>();
+        public List<string> MU_Groups { get; set; } = new List<string>();
+        public string FullNameDisplay { get; set; } = "";
+        public bool SMSSendAccess { get; set; }
+        public string SearchAccessGroupsSQL { get; set; } = "";
+        public System.Data.DataTable ShoppingCart { get; set; }
+        public bool ShowShoppingCart { get; set; }
+    }
+
+    /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
+    [Serializable]
+    public class UserVariablesAbsence
+    {
+        public bool AbsenceShowPicts { get; set; }
+        public bool AllowEmployeesToChangeAbsenceStatus { get; set; }
+        public List<TimetableItem> Appointments { get; set; }
+        public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
+        public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
+        public ObjectTypes selectedType { get; set; }
     }
 }

@@ -474,7 +474,7 @@ Declare @UserDomain NvarChar(100) = (Select Top 1 UserDomain From Students Where
             return daysBack;
         }
 
-        public async static Task QrCheckIn(DbConnection conn, int sliId)
+        public async static Task QrCheckIn(DbConnection conn, int sliId, DateTime? registrationTime = null)
         {
             // start med at clear
             var clearSql = Helper.LoadResourceAsString("Resources.Sql.Absence.Qr.QrCheckInReasonClear.sql");
@@ -486,10 +486,10 @@ Declare @UserDomain NvarChar(100) = (Select Top 1 UserDomain From Students Where
 
             await clearSqlCmd.ExecuteNonQueryAsync();
 
-            await QrCheckInOut(conn, sliId, CardRegistrationStatus.CheckIn);
+            await QrCheckInOut(conn, sliId, CardRegistrationStatus.CheckIn, registrationTime);
         }
 
-        public async static Task QrCheckOut(DbConnection conn, int sliId, string absenceReason)
+        public async static Task QrCheckOut(DbConnection conn, int sliId, string absenceReason, DateTime? registrationTime = null)
         {
             // først sætter vi absence reason
             if (!String.IsNullOrEmpty(absenceReason))
@@ -504,7 +504,7 @@ Declare @UserDomain NvarChar(100) = (Select Top 1 UserDomain From Students Where
                 await absenceSqlCmd.ExecuteNonQueryAsync();
             }
 
-            await QrCheckInOut(conn, sliId, CardRegistrationStatus.CheckOut);
+            await QrCheckInOut(conn, sliId, CardRegistrationStatus.CheckOut, registrationTime);
         }
 
         public enum CardRegistrationStatus
@@ -513,11 +513,11 @@ Declare @UserDomain NvarChar(100) = (Select Top 1 UserDomain From Students Where
             CheckOut = 2
         }
 
-        private async static Task QrCheckInOut(DbConnection conn, int sliId, CardRegistrationStatus status)
+        private async static Task QrCheckInOut(DbConnection conn, int sliId, CardRegistrationStatus status, DateTime? registrationTime = null)
         {
             // Vi registrerer
             var registerSql = @"
-Declare @GetDate As DateTime = SWITCHOFFSET(Convert(DatetimeOffset, GetUTCDate()), '" + DateTimeHelper.GetTimeZoneOffsetAsString() + @"')
+Declare @GetDate As DateTime = IsNull(@registrationTime, SWITCHOFFSET(Convert(DatetimeOffset, GetUTCDate()), '" + DateTimeHelper.GetTimeZoneOffsetAsString() + @"'))
 
 INSERT INTO Absence_CardLog (SLI_ID, action, timestamp, create_timestamp)
 VALUES (@sliId, @status, @GetDate, @GetDate)
@@ -528,6 +528,7 @@ VALUES (@sliId, @status, @GetDate, @GetDate)
 
             registerSqlCmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@sliId", sliId));
             registerSqlCmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@status", (int)status));
+            registerSqlCmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@registrationTime", (object)registrationTime ?? DBNull.Value));
 
             await registerSqlCmd.ExecuteNonQueryAsync();
 

@@ -1,0 +1,6 @@
+namespace UserManagement.Classes
+{
+    public static class UserManagementFunctions
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ELDANOR.Common
+{
+    public static class EnumExtansions
+    {
+    }
+}
