@@ -31,3 +31,4 @@ namespace ELDANOR.Common.SNS { }
 namespace BlockFunctions { }
 namespace SMSFunctions { }
 namespace WebComponents { }
+namespace ELDANOR.Data.Models.Models { }
