@@ -180,6 +180,20 @@ Order By FullName", connection);
             }
         }
 
+        /// <summary>Look-ups of users in the directory (Active Directory).</summary>
+        public static class AD_WEB
+        {
+            public static SearchResult GetUserInfoNew(string loginName, DirectoryEntry domain) =>
+                new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + loginName + "))").FindOne();
+
+            public static bool IsUserDisabledInAD(string loginName, DirectoryEntry domain)
+            {
+                var user = GetUserInfoNew(loginName, domain);
+                // ACCOUNTDISABLE is bit 2 of userAccountControl
+                return user != null && user.Properties["userAccountControl"].Count > 0 && (Convert.ToInt32(user.Properties["userAccountControl"][0]) & 2) != 0;
+            }
+        }
+
         /// <summary>The civil registration number (CPR) of a user.</summary>
         public static async Task<string> GetCPR(string userName)
         {
@@ -217,19 +231,5 @@ namespace Dallefen.Common
     {
         public string Username { get; set; }
         public string MobilePhone { get; set; }
-    }
-}
-
-namespace FenvoRo
-{
-    /// <summary>Look-ups of users in the directory (Active Directory).</summary>
-    public static class AD_WEB
-    {
-        public static bool IsUserDisabledInAD(string loginName, DirectoryEntry domain)
-        {
-            var user = new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + loginName + "))", new[] { "userAccountControl" }).FindOne();
-            // ACCOUNTDISABLE is bit 2 of userAccountControl
-            return user != null && (Convert.ToInt32(user.Properties["userAccountControl"][0]) & 2) != 0;
-        }
     }
 }

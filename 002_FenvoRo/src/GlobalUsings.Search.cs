@@ -32,3 +32,4 @@ namespace BlockFunctions { }
 namespace SMSFunctions { }
 namespace WebComponents { }
 namespace ELDANOR.Data.Models.Models { }
+namespace ELDANOR.Data.Database { }

@@ -105,12 +105,26 @@ namespace UserManagement
             }
         }
 
-        /// <summary>The picture of a user as an image tag served by GetImage.ashx (with returnDefault the no-picture image when there is none).</summary>
-        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, bool returnDefault) =>
-            GetImage(pictureType, userName, ELDANOR.Common.PictureSize.Original, returnDefault);
+        /// <summary>The address (GetImage.ashx) of a user's picture, the small one with useThumbnail.</summary>
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, bool useThumbnail) =>
+            GetImage(pictureType, userName, useThumbnail ? ELDANOR.Common.PictureSize.Small : ELDANOR.Common.PictureSize.Original, useThumbnail);
 
-        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool returnDefault) =>
-            "<img src=\"/GetImage.ashx?type=" + (int)pictureType + "&username=" + System.Web.HttpUtility.UrlEncode(userName ?? "") +
-            (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + (int)pictureSize) + "&returndefault=" + returnDefault + "\" alt=\"\" />";
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool useThumbnail) =>
+            "/GetImage.ashx?type=" + (int)pictureType + "&username=" + System.Web.HttpUtility.UrlEncode(userName ?? "") +
+            (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + (int)pictureSize);
+
+        /// <summary>The length a text is cut to: the maximum, or the text's own length when shorter.</summary>
+        public int LowestLength(int maximum, string text) => Math.Min(maximum, (text ?? "").Length);
+
+        /// <summary>A user's mobile phone number.</summary>
+        public async Task<string> GetPhoneNumber(string userName)
+        {
+            using (var connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 MobilePhone From Students Where Studienr = @UserName", connection);
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                return Convert.ToString(await command.ExecuteScalarAsync());
+            }
+        }
     }
 }

@@ -358,7 +358,8 @@ namespace ELDANOR.Common
         AllowAll = 0,
         AllowInternally = 1,
         DenyAll = 2,
-        Deny = DenyAll
+        Deny = DenyAll,
+        Hide = DenyAll
     }
 
     public enum PictureSize
@@ -367,7 +368,12 @@ namespace ELDANOR.Common
         Small = 64,
         Medium = 128,
         Large = 256,
-        large = Large
+        large = Large,
+        // The sizes the picture pop-up offers
+        Size_64 = Small,
+        Size_90 = 90,
+        Size_128 = Medium,
+        Size_256 = Large
     }
 
     public enum PictureTypes
@@ -500,6 +506,7 @@ namespace ELDANOR.Common
         GuestUser = 3,
         Observer = 4,
         Parent = 5,
-        Teacher = 6
+        Teacher = 6,
+        Guest = GuestUser
     }
 }

@@ -50,6 +50,18 @@ namespace ELDANOR.Data.Models
         public string SearchAccessGroupsSQL { get; set; } = "";
         public System.Data.DataTable ShoppingCart { get; set; }
         public bool ShowShoppingCart { get; set; }
+        // What the info card of a search result may show of a user
+        public bool ShowMobilephoneStudent { get; set; }
+        public bool ShowMobilephoneEmployee { get; set; }
+        public bool ShowWorkphoneEmployee { get; set; }
+        public bool ShowWorkmobilephoneEmployee { get; set; }
+        public bool ShowUniLoginEmployees { get; set; }
+        public bool ShowUniLoginStudents { get; set; }
+        public bool ShowEmployeeSSN { get; set; }
+        public bool ShowCPR { get; set; }
+        public bool ShowBirthdayEmployees { get; set; }
+        public bool ShowBirthdayStudents { get; set; }
+        public bool ShowUPN { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
