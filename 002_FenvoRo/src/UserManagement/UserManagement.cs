@@ -84,5 +84,49 @@ namespace UserManagement
 
         /// <summary>The connection string of the UMS database, for the code that opens its own connections.</summary>
         public string GetConnectionString(string applicationName = "") => ConnectionString(applicationName);
+        /// <summary>The name of the programs' command-line parameter that names their ini file.</summary>
+        public const string IniFileParameterName = "inifile";
+
+        /// <summary>The site's offset from UTC as T-SQL's SWITCHOFFSET takes it (+01:00).</summary>
+        public string TimeZoneOffsetString => ELDANOR.Data.Models.Helpers.DateTimeHelper.GetTimeZoneOffsetAsString();
+
+        /// <summary>The condition (And ...) a search adds to find the users on an activity.</summary>
+        public string UsersOnActivityStr { get; set; } = "";
+
+        /// <summary>A service account of the DomainAccounts table.</summary>
+        public ELDANOR.Common.DomainAccount GetDomainAccount(int domainAccountsID)
+        {
+            using (var connection = Connect2SQLServerNoErrorHandling("UMS Web"))
+            {
+                var command = new SqlCommand("Select Domain, UserName, Password From DomainAccounts Where DomainAccounts_ID = @ID", connection);
+                command.Parameters.AddWithValue("@ID", domainAccountsID);
+                using (var reader = command.ExecuteReader())
+                    return reader.Read()
+                        ? new ELDANOR.Common.DomainAccount { Domain = Convert.ToString(reader["Domain"]), Username = Convert.ToString(reader["UserName"]), Password = Convert.ToString(reader["Password"]) }
+                        : null;
+            }
+        }
+
+        /// <summary>The address (GetImage.ashx) of a user's picture, the small one with useThumbnail.</summary>
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, bool useThumbnail) =>
+            GetImage(pictureType, userName, useThumbnail ? ELDANOR.Common.PictureSize.Small : ELDANOR.Common.PictureSize.Original, useThumbnail);
+
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool useThumbnail) =>
+            "/GetImage.ashx?type=" + (int)pictureType + "&username=" + System.Web.HttpUtility.UrlEncode(userName ?? "") +
+            (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + (int)pictureSize);
+
+        /// <summary>The length a text is cut to: the maximum, or the text's own length when shorter.</summary>
+        public int LowestLength(int maximum, string text) => Math.Min(maximum, (text ?? "").Length);
+
+        /// <summary>A user's mobile phone number.</summary>
+        public async Task<string> GetPhoneNumber(string userName)
+        {
+            using (var connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 MobilePhone From Students Where Studienr = @UserName", connection);
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                return Convert.ToString(await command.ExecuteScalarAsync());
+            }
+        }
     }
 }

@@ -12,6 +12,11 @@ namespace ELDANOR
             ExceptionCode = exceptionCode;
         }
 
+        public UMSException(UMSExceptionCode exceptionCode, Exception innerException) : base(exceptionCode.ToString(), innerException)
+        {
+            ExceptionCode = exceptionCode;
+        }
+
         public UMSException(string message, UMSExceptionCode exceptionCode) : base(message)
         {
             ExceptionCode = exceptionCode;
@@ -37,5 +42,12 @@ namespace ELDANOR
         PasswordExpired,
         PasswordChangeRequired,
         DoLoginFail
+        // The picture (photo) and absence errors the search result's functions report
+        StudentNotSelected,
+        NoPictureTaken,
+        InvalidImageData,
+        PictureSaved,
+        UnknownErrorSaving,
+        CantTakePhotoOnAbsenceEntry
     }
 }
