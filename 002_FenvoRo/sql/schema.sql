@@ -17,8 +17,7 @@ ALTER TABLE Students ADD LanguageID INT;
 CREATE TABLE Languages (LCID INT PRIMARY KEY, Description NVARCHAR(100), Culture NVARCHAR(20), AllowedOnWeb BIT);
 CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebGeneralSettings_ID INT, Languages_LCID INT);
 
--- Shared search (issue 6): user type and activity rows of Students, guest and multiple users, sick-employee departments, timetable activities
-ALTER TABLE Students ADD UserTypes_ID INT;
+-- Shared search (issue 6): activity rows of Students, guest and multiple users, sick-employee departments, timetable activities
 ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
 ALTER TABLE Students ADD Kort_betegnelse NVARCHAR(200);
 ALTER TABLE Students ADD CPR NVARCHAR(20);

@@ -41,7 +41,7 @@ namespace ELDANOR
         UserLoginFailed,
         PasswordExpired,
         PasswordChangeRequired,
-        DoLoginFail
+        DoLoginFail,
         // The picture (photo) and absence errors the search result's functions report
         StudentNotSelected,
         NoPictureTaken,

@@ -69,6 +69,9 @@ Group By Absence_Stat_TimeTable_Students.SLI_ID, Absence_Stat_TimeTableNewEntrie
                 AvailableMinutes = Convert.ToDouble(row["AvailableMinutes"]),
                 AbsenceMinutes = Convert.ToDouble(row["AbsenceMinutes"]),
             });
+        }
+
+        /// <summary>
         /// The student's lesson minutes from fromDate to toDate (both days included): all counted minutes and the minutes
         /// present (a late arrival takes its minutes off). Null when the student has no counted lesson in the period.
         /// </summary>
