@@ -71,11 +71,15 @@ for i in $(seq 1 60); do
   if curl -sf -o /dev/null "http://127.0.0.1:$http_port/Login.aspx"; then break; fi
   sleep 1
 done
-python3 - "$site/App_Data/selfeval.db" "$part/seed.sql" <<'PY'
+python3 - "$site/App_Data/selfeval.db" "$part/seed.sql" "$part/schema.sql" "$site/App_Data/caps.db" "$part/caps.sql" <<'PY'
 import sqlite3, sys
 db = sqlite3.connect(sys.argv[1])
 if db.execute("SELECT COUNT(*) FROM sqlite_master WHERE name = 'Users'").fetchone()[0] and not db.execute("SELECT COUNT(*) FROM Users").fetchone()[0]:
     db.executescript(open(sys.argv[2]).read())
+db.executescript(open(sys.argv[3]).read())
 db.commit()
+caps = sqlite3.connect(sys.argv[4])
+caps.executescript(open(sys.argv[5]).read())
+caps.commit()
 PY
 echo "SelfEvaluation: http://127.0.0.1:$http_port/"

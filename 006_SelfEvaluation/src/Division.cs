@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Web;
 using FluentNHibernate.Mapping;
 using Iesi.Collections.Generic;

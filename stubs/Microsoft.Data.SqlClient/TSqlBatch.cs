@@ -1,6 +1,6 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
-// date-part keywords, IDENTITY columns, case-insensitive text columns, 'True'/'False' written to bit columns).
+// date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written to bit columns).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,6 +39,8 @@ namespace Microsoft.Data.SqlClient
 
         private static readonly HashSet<string> TableHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "NOLOCK", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "READPAST", "READUNCOMMITTED", "READCOMMITTED", "TABLOCK", "TABLOCKX", "XLOCK", "PAGLOCK", "NOWAIT", "SERIALIZABLE", "REPEATABLEREAD" };
+
+        private static readonly HashSet<string> SqliteSchemas = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "main", "temp" };
 
         private static readonly HashSet<string> TextTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "CHAR", "NCHAR", "VARCHAR", "NVARCHAR", "NTEXT", "SYSNAME" };
@@ -298,6 +300,12 @@ namespace Microsoft.Data.SqlClient
                     {
                         t[i] = new Token(TokenKind.Word, "IFNULL");
                     }
+                }
+                else if ((tok.Is("FROM") || tok.Is("JOIN") || tok.Is("INTO") || tok.Is("UPDATE")) && i + 3 < t.Count && t[i + 1].Kind == TokenKind.Word
+                    && t[i + 2].IsSymbol(".") && t[i + 3].Kind == TokenKind.Word && !SqliteSchemas.Contains(t[i + 1].Text.Trim('"')))
+                {
+                    // a SQL Server schema ([dbo].Table) has no place in one SQLite file: the table is named alone
+                    t.RemoveRange(i + 1, 2);
                 }
                 else if (tok.Is("SCOPE_IDENTITY") && Next(t, i, "("))
                 {

@@ -22,7 +22,7 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
             c.CreateFunction("CONVERT", (object type, object v) => Convert_((string)type, v), true);
-            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, v), true);
+            c.CreateFunction("CONVERT", (object type, object v, object style) => IsNull(style) ? Convert_((string)type, v) : ConvertWithStyle((string)type, v, Convert.ToInt32(style, CultureInfo.InvariantCulture)), true);
             c.CreateFunction("SWITCHOFFSET", (object v, object offset) => IsNull(v) ? DBNull.Value : TSqlValues.ToStorage(SwitchOffset(v, (string)offset)), true);
         }
 
@@ -86,6 +86,23 @@ namespace Microsoft.Data.SqlClient
             var sign = offset.StartsWith("-") ? -1 : 1;
             var span = TimeSpan.Parse(offset.TrimStart('+', '-'), CultureInfo.InvariantCulture);
             return source.ToOffset(sign < 0 ? span.Negate() : span);
+        }
+
+        /// <summary>A date written as text in one of SQL Server's date styles (101 mm/dd/yyyy, 103 dd/mm/yyyy, 104 dd.mm.yyyy, 112 yyyymmdd, 120 yyyy-mm-dd hh:mi:ss).</summary>
+        private static object ConvertWithStyle(string type, object v, int style)
+        {
+            var formats = new System.Collections.Generic.Dictionary<int, string> { { 101, "MM/dd/yyyy" }, { 103, "dd/MM/yyyy" }, { 104, "dd.MM.yyyy" }, { 112, "yyyyMMdd" }, { 120, "yyyy-MM-dd HH:mm:ss" } };
+            if (IsNull(v) || TSqlValues.TypeOfDeclared(type.ToUpperInvariant()) != typeof(string) || !formats.ContainsKey(style)) return Convert_(type, v);
+            DateTime date;
+            try
+            {
+                date = TSqlValues.ToDateTime(v);
+            }
+            catch (FormatException)
+            {
+                return Convert_(type, v);
+            }
+            return date.ToString(formats[style], CultureInfo.InvariantCulture);
         }
 
         private static object Convert_(string type, object v)

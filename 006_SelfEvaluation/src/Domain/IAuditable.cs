@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Web;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 namespace SelfEvaluation.Domain {
     interface IAuditable {

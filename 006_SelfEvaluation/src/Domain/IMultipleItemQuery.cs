@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 namespace SelfEvaluation.Domain {
     public interface IMultipleItemQuery<T> {

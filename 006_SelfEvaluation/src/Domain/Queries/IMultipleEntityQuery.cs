@@ -1,6 +1,6 @@
 using NHibernate;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 namespace SelfEvaluation.Domain.Queries {
     public interface IMultipleEntityQuery<T> {

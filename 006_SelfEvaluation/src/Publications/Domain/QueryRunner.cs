@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using NHibernate;
 using NHibernate.Criterion;
 using SelfEvaluation.Domain;

@@ -1,5 +1,5 @@
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Collections.Generic;
 using SelfEvaluation.Domain.Entities;
 using SelfEvaluation.Helpers;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Configuration;
 using System.Web.UI;
 using Newtonsoft.Json;

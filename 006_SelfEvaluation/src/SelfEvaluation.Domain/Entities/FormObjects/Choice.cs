@@ -1,4 +1,4 @@
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
 
 namespace SelfEvaluation.Domain.Entities.FormObjects

@@ -1,4 +1,4 @@
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using NHibernate.Util;
 using SelfEvaluation.Domain.Entities;
 using SelfEvaluation.Helpers;
