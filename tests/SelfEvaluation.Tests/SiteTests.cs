@@ -9,7 +9,7 @@ using Xunit;
 namespace SelfEvaluation.Tests
 {
     // what a user does in the browser, against the site that start.sh serves
-    public class SiteTests : IClassFixture<RunningSite>
+    public partial class SiteTests : IClassFixture<RunningSite>
     {
         private readonly RunningSite site;
 

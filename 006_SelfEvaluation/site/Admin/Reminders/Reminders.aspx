@@ -19,7 +19,15 @@
     <asp:Panel ID="pnlErrors" runat="server" Visible="false">
       <p>These reminders could not be sent:</p>
       <telerik:RadScriptManager ID="rsmScripts" runat="server" />
-      <telerik:RadGrid ID="rgErrors" runat="server" />
+      <telerik:RadGrid ID="rgErrors" runat="server" AutoGenerateColumns="false">
+        <MasterTableView>
+          <Columns>
+            <telerik:GridBoundColumn DataField="User.DisplayName" HeaderText="Name" />
+            <telerik:GridBoundColumn DataField="User.Email" HeaderText="E-mail" />
+            <telerik:GridBoundColumn DataField="Status" HeaderText="Problem" />
+          </Columns>
+        </MasterTableView>
+      </telerik:RadGrid>
     </asp:Panel>
     <asp:Button ID="btnDone" runat="server" Text="Done" OnClick="btnDone_Click" />
   </asp:Panel>
