@@ -188,6 +188,7 @@ namespace SelfEvaluation.Tests
             var row = Regex.Match(admin.Body, "<tr[^>]*data-id=\"" + chiefId + "\".*?</tr>", RegexOptions.Singleline).Value;
             admin.Post("Admin/Users/List.aspx", new Dictionary<string, string> { { "__EVENTTARGET", Regex.Match(row, "__doPostBack\\(&#39;([^&]*lbImpersonate)&#39;").Groups[1].Value } });
             Assert.Equal("/Login.aspx", admin.Location);
+            Assert.Equal("/FacultyProfile.aspx", admin.Get("Login.aspx").Location);
             Assert.Contains("<span id=\"ctl00_pageBodyContentPlaceHolder_lblUsername\">" + e.Chief + "</span>", admin.Get("FacultyProfile.aspx").Body);
         }
 

@@ -29,6 +29,13 @@ namespace SelfEvaluation
                 return;
             }
 
+            // a session that holds a user already (as after impersonating one) goes on to his start page
+            var signedIn = UserSession.Current.LoginUser;
+            if (!IsPostBack && signedIn != null)
+            {
+                Response.Redirect(PluginLoader.GetNavigationPlugin().GetStartPage(signedIn));
+            }
+
             var autoLoginUserId = EnvironmentHelper.AutoLoginUserId();
             if (!IsPostBack && autoLoginUserId.HasValue && EnvironmentHelper.CurrentRuntimeEnvironment() == RuntimeEnvironment.Development)
             {
