@@ -82,6 +82,19 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void AnAutosaveThatWouldClearEveryAnswerIsNotSaved()
+        {
+            var e = Evaluation(Administrator());
+            var faculty = SignIn(e.Faculty, "Faculty-pass-1");
+            var field = TitleField(faculty, e);
+            faculty.Post("EditResponse.aspx?responseId=" + e.ResponseId, new Dictionary<string, string> { { "action", "SaveValues" }, { field, "Professor" } });
+            Assert.Contains("Response saved successfully", faculty.Body);
+            faculty.Post("EditResponse.aspx?responseId=" + e.ResponseId, new Dictionary<string, string> { { "action", "SaveValues" }, { field, "" } });
+            Assert.Equal("Professor", Query("SELECT StringValue FROM ResponseValues WHERE ResponseId = " + e.ResponseId));
+            Assert.Equal(1L, Query("SELECT COUNT(*) FROM AuditEntries WHERE Action = 'PreventClearingValues' AND UserId = (SELECT Id FROM Users WHERE Login = '" + e.Faculty + "')"));
+        }
+
+        [Fact]
         public void TheFacultyQueueRecallsASubmittedEvaluation()
         {
             var e = Evaluation(Administrator());
