@@ -22,8 +22,7 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
             c.CreateFunction("CONVERT", (object type, object v) => Convert_((string)type, v), true);
-            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, DayFirst((string)type, v, style)), true);
-            c.CreateFunction("CONVERT", (object type, object v, object style) => IsNull(style) ? Convert_((string)type, v) : ConvertWithStyle((string)type, v, Convert.ToInt32(style, CultureInfo.InvariantCulture)), true);
+            c.CreateFunction("CONVERT", (object type, object v, object style) => ConvertWithStyle((string)type, v, style), true);
             c.CreateFunction("SWITCHOFFSET", (object v, object offset) => IsNull(v) ? DBNull.Value : TSqlValues.ToStorage(SwitchOffset(v, (string)offset)), true);
         }
 
@@ -89,27 +88,34 @@ namespace Microsoft.Data.SqlClient
             return source.ToOffset(sign < 0 ? span.Negate() : span);
         }
 
-        /// <summary>Text converted to a date by a day-first style (103 dd/mm/yyyy, 104 dd.mm.yyyy, 105 dd-mm-yyyy) as the date it names.</summary>
-        private static object DayFirst(string type, object v, object style)
+        /// <summary>
+        /// CONVERT with one of SQL Server's date styles (101 mm/dd/yyyy, 103 dd/mm/yyyy, 104 dd.mm.yyyy, 105 dd-mm-yyyy,
+        /// 112 yyyymmdd, 120 yyyy-mm-dd hh:mi:ss): text to a date reads the date it names, a date to text is written in the style.
+        /// </summary>
+        private static object ConvertWithStyle(string type, object v, object style)
         {
-            if (!(v is string s) || IsNull(style) || TSqlValues.TypeOfDeclared(type) != typeof(DateTime)) return v;
-            var format = Convert.ToInt32(style, CultureInfo.InvariantCulture) switch { 103 => "dd/MM/yyyy", 104 => "dd.MM.yyyy", 105 => "dd-MM-yyyy", _ => null };
-            return format != null && DateTime.TryParseExact(s.Trim(), format, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? (object)d : v;
-        /// <summary>A date written as text in one of SQL Server's date styles (101 mm/dd/yyyy, 103 dd/mm/yyyy, 104 dd.mm.yyyy, 112 yyyymmdd, 120 yyyy-mm-dd hh:mi:ss).</summary>
-        private static object ConvertWithStyle(string type, object v, int style)
-        {
-            var formats = new System.Collections.Generic.Dictionary<int, string> { { 101, "MM/dd/yyyy" }, { 103, "dd/MM/yyyy" }, { 104, "dd.MM.yyyy" }, { 112, "yyyyMMdd" }, { 120, "yyyy-MM-dd HH:mm:ss" } };
-            if (IsNull(v) || TSqlValues.TypeOfDeclared(type.ToUpperInvariant()) != typeof(string) || !formats.ContainsKey(style)) return Convert_(type, v);
-            DateTime date;
-            try
+            var format = IsNull(style) ? null : Convert.ToInt32(style, CultureInfo.InvariantCulture) switch
             {
-                date = TSqlValues.ToDateTime(v);
-            }
-            catch (FormatException)
+                101 => "MM/dd/yyyy", 103 => "dd/MM/yyyy", 104 => "dd.MM.yyyy", 105 => "dd-MM-yyyy", 112 => "yyyyMMdd", 120 => "yyyy-MM-dd HH:mm:ss", _ => null
+            };
+            if (format == null || IsNull(v)) return Convert_(type, v);
+            var target = TSqlValues.TypeOfDeclared(type.ToUpperInvariant());
+            if (target == typeof(DateTime) && v is string s)
             {
-                return Convert_(type, v);
+                return DateTime.TryParseExact(s.Trim(), format, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? Convert_(type, d) : Convert_(type, v);
             }
-            return date.ToString(formats[style], CultureInfo.InvariantCulture);
+            if (target == typeof(string))
+            {
+                try
+                {
+                    return TSqlValues.ToDateTime(v).ToString(format, CultureInfo.InvariantCulture);
+                }
+                catch (FormatException)
+                {
+                    // text that names no date is converted as it is
+                }
+            }
+            return Convert_(type, v);
         }
 
         private static object Convert_(string type, object v)
