@@ -7,6 +7,7 @@ cd "$(dirname "$0")"
 HERE=$PWD
 PORT=${PORT:-8085}
 FCGI_PORT=${FCGI_PORT:-$((PORT + 1000))}
+SMS_GATEWAY_PORT=${SMS_GATEWAY_PORT:-$((PORT + 12))}
 OUT=${OUT_DIR:-$HERE/out}
 SITE=$OUT/site
 
@@ -21,10 +22,13 @@ dotnet build FenvoRo.csproj -nologo -v q
 mkdir -p "$SITE/bin" "$SITE/App_Data" "$OUT/eventlog" "$OUT/nginx"
 cp -r site/. "$SITE/"
 cp bin/Debug/net48/*.dll "$SITE/bin/"
+# The SMS gateway stand-in (stubs/SmsGateway) the site's SMS settings point at.
+dotnet build ../stubs/SmsGateway/SmsGateway.csproj -nologo -v q -o "$OUT/smsgateway"
+echo "UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:$SMS_GATEWAY_PORT/send';" > "$OUT/sms-gateway.sql"
 
 if [ ! -f "$SITE/App_Data/UMS.db" ]; then
   (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" \
-    UMS_SQL="$HERE/../007_C/sql/schema.sql $HERE/sql/schema.sql $HERE/sql/seed.sql" \
+    UMS_SQL="$HERE/../007_C/sql/schema.sql $HERE/sql/schema.sql $HERE/sql/seed.sql $OUT/sms-gateway.sql" \
     csharp -r:Microsoft.Data.SqlClient.dll "$HERE/sql/createdb.cs")
 fi
 
@@ -55,6 +59,8 @@ fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT > 
 FCGI_PID=$!
 /usr/sbin/nginx -c "$OUT/nginx/nginx.conf" -p "$OUT/nginx" &
 NGINX_PID=$!
-trap 'kill $NGINX_PID $FCGI_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
-echo "UMS site: http://127.0.0.1:$PORT/"
+mono "$OUT/smsgateway/SmsGateway.exe" $SMS_GATEWAY_PORT "$OUT/sms-sent.txt" "http://127.0.0.1:$PORT/FenvoRo/dalleFenModem/dalleFenModem.asmx" > "$OUT/smsgateway.log" 2>&1 &
+GATEWAY_PID=$!
+trap 'kill $NGINX_PID $FCGI_PID $GATEWAY_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
+echo "UMS site: http://127.0.0.1:$PORT/ (SMS gateway stand-in: http://127.0.0.1:$SMS_GATEWAY_PORT/send, messages in $OUT/sms-sent.txt)"
 wait -n $FCGI_PID $NGINX_PID

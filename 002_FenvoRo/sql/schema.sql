@@ -16,3 +16,25 @@ ALTER TABLE Students ADD LanguageID INT;
 
 CREATE TABLE Languages (LCID INT PRIMARY KEY, Description NVARCHAR(100), Culture NVARCHAR(20), AllowedOnWeb BIT);
 CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebGeneralSettings_ID INT, Languages_LCID INT);
+
+-- SMS: the modem/gateway settings, the SMS log, incoming SMS, templates, users' numbers and subscriptions, app push hubs
+CREATE TABLE IF NOT EXISTS SMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, ModemType INT, ModemURL NVARCHAR(500), LocalCountryCode NVARCHAR(10),
+    BlackListet NVARCHAR(MAX), AllowUCS2 BIT, SendTimeOut INT);
+CREATE TABLE IF NOT EXISTS SMSLog (ID INT IDENTITY(1,1) PRIMARY KEY, SMS_ID NVARCHAR(100), SendToPhone NVARCHAR(50), SendToUserName NVARCHAR(100),
+    SendToDomain NVARCHAR(100), SendFromUserName NVARCHAR(100), SendFromDomain NVARCHAR(200), Message NVARCHAR(MAX), ModemType INT,
+    WhenSubmitted DATETIME, WhenSent DATETIME, SendStartTime DATETIME, SendEndTime DATETIME, AllowAnswerBack BIT, Confidential BIT,
+    EntryType INT, UMSWebGeneralSettings_ID INT, Status INT);
+CREATE TABLE IF NOT EXISTS SMSReceiveLog (ID INT IDENTITY(1,1) PRIMARY KEY, ReceivedFrom NVARCHAR(50), UserName NVARCHAR(100), Domain NVARCHAR(100),
+    Message NVARCHAR(MAX), ReceivedFromGateway DATETIME, WhenWritten2DB DATETIME, OrgMessage NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS SMSTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), TemplateText NVARCHAR(MAX), ADGroup NVARCHAR(200),
+    EntryType INT, LanguageID INT, EntryID INT, DaysBeforeStart INT, confidential BIT);
+CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), PhoneNumber NVARCHAR(50), Email NVARCHAR(200), NeverReceiveSMS BIT,
+    Language INT, SubNews BIT, SubTimeTable BIT, SubTimeTableChanges BIT, SubGrades BIT, SubTimeTableHoursbefore INT,
+    SMSSendCopyChecked BIT, SMSAllowReplyChecked BIT);
+CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
+ALTER TABLE Students ADD MobilePhone NVARCHAR(50);
+ALTER TABLE Students ADD NeverReceiveSMS BIT;
+ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
+ALTER TABLE Students ADD Kort_Betegnelse NVARCHAR(200);
+ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
+ALTER TABLE Students ADD PrimaryTemplateNumber INT;

@@ -13,3 +13,7 @@ INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserType, InitialPassword) VALUES
     (1, 'teacher1', 'SCHOOL', 'Tina', 'Teacher', 'Tina Teacher', 'employee', 'Teacher-2024'),
     (2, 'student1', 'SCHOOL', 'Sam', 'Student', 'Sam Student', 'student', 'Student-2024');
+
+-- SMS: the modem is the gateway stand-in that start.sh runs on 127.0.0.1:8097 (stubs/SmsGateway).
+INSERT INTO SMSSettings (ModemType, ModemURL, LocalCountryCode, BlackListet, AllowUCS2, SendTimeOut)
+VALUES (2, 'http://127.0.0.1:8097/send', '+45', '112;1813', 0, 30);

@@ -552,6 +552,7 @@ namespace Microsoft.Data.SqlClient
             }
             if (t.Is("SET")) return i + 1 < tokens.Count && tokens[i + 1].Kind == TokenKind.Variable || !current[0].Is("UPDATE");
             if (t.Is("END")) return true;
+            if (t.Is("IF") && (prev.Is("TABLE") || prev.Is("INDEX"))) return false; // CREATE TABLE IF NOT EXISTS, DROP TABLE IF EXISTS
             if (t.Is("CREATE") || t.Is("DROP") || t.Is("ALTER")) return true;
             return true;
         }

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Mail;
+using ELDANOR.Common;
 using System.Data.Common;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using System.Xml.Serialization;
 using Microsoft.Data.SqlClient;
 
 namespace UserManagement
@@ -81,5 +86,197 @@ namespace UserManagement
         {
             return long.TryParse(value, out long number) && (allowNegative || number >= 0);
         }
+            // ---- SMS: recipients, phone numbers and the modem's XML ----
+
+        /// <summary>The longest SMS text a user may write (three joined messages).</summary>
+        public const int MaxSMSLength = 459;
+
+        /// <summary>The users on an activity that count: those of their primary template.</summary>
+        public string UsersOnActivityStr { get; set; } = "And (Students.PrimaryTemplateNumber = Students.TemplateNumber)";
+
+        /// <summary>What GenerateSMS takes besides the recipients: whether users who have not started yet are included, SQL added to the activity's user query.</summary>
+        public class GenerateSMSOptions
+        {
+            public bool FutureUsers { get; set; }
+            public string AddOnSQL { get; set; } = "";
+        }
+
+        public int LowestLength(int length, string text)
+        {
+            return Math.Min(length, text.Length);
+        }
+
+        /// <summary>
+        /// One SMS for each of the users named (or, when no users are named, for each user on the activity), with the user's
+        /// mobile number (empty when none is registered), mail address and never-receive choice, the text's user variables filled in.
+        /// </summary>
+        public async Task<List<SMS>> GenerateSMS(string fromUserName, string message, string[] userNames, string activity, GenerateSMSOptions options)
+        {
+            var result = new List<SMS>();
+            options = options ?? new GenerateSMSOptions();
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("", connection) { CommandTimeout = CommandTimeOut };
+                string where;
+                if (userNames != null)
+                {
+                    var names = new List<string>();
+                    for (int i = 0; i < userNames.Length; i++)
+                    {
+                        names.Add("@UserName" + i);
+                        command.Parameters.AddWithValue("@UserName" + i, userNames[i] ?? "");
+                    }
+                    if (names.Count == 0)
+                    {
+                        return result;
+                    }
+                    where = "(Students.StudieNr In (" + string.Join(", ", names) + "))";
+                }
+                else
+                {
+                    where = "(Students.Aktivitet = @Activity) " + UsersOnActivityStr + " " + options.AddOnSQL;
+                }
+                command.Parameters.AddWithValue("@Activity", activity ?? "");
+                if (!options.FutureUsers)
+                {
+                    where += " And ((Students.ELEV_I_SKOLEFORLOB_StartDato Is Null) Or (Students.ELEV_I_SKOLEFORLOB_StartDato <= GETDATE()))";
+                }
+                command.CommandText = @"
+Select Students.StudieNr, Students.UserDomain, Students.FullName, IsNull(Students.MobilePhone, '') As MobilePhone
+, IsNull(Students.NeverReceiveSMS, 0) As NeverReceiveSMS, IsNull(Students.PrivateMail, '') As PrivateMail
+, IsNull(Students.Kort_Betegnelse, '') As Kort_Betegnelse
+From Students
+Where " + where + @"
+Order By Students.StudieNr";
+                var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                using (SqlDataReader reader = await command.ExecuteReaderAsync())
+                {
+                    while (reader.Read())
+                    {
+                        string userName = Convert.ToString(reader["StudieNr"]);
+                        if (!seen.Add(userName))
+                        {
+                            continue;
+                        }
+                        string text = message
+                            .Replace("<Username>", userName)
+                            .Replace("<Domain>", Convert.ToString(reader["UserDomain"]))
+                            .Replace("<Name>", Convert.ToString(reader["FullName"]));
+                        if (!string.IsNullOrEmpty(activity))
+                        {
+                            text = text.Replace("<Activity>", activity).Replace("<Activity description>", Convert.ToString(reader["Kort_Betegnelse"]));
+                        }
+                        result.Add(new SMS
+                        {
+                            Username = userName,
+                            Domain = Convert.ToString(reader["UserDomain"]),
+                            PhoneNumber = Convert.ToString(reader["MobilePhone"]),
+                            EMail = Convert.ToString(reader["PrivateMail"]),
+                            NeverReceiveSMS = Convert.ToBoolean(reader["NeverReceiveSMS"]),
+                            Message = text
+                        });
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>The mobile number a user has registered for SMS, else the one the user's record holds; empty when none.</summary>
+        public async Task<string> GetPhoneNumber(string userName)
+        {
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand(@"
+Select IsNull((Select Top 1 PhoneNumber From ActivitiesSMSPhoneNumbers Where (UserName = @UserName) And (IsNull(PhoneNumber, '') <> '')),
+    IsNull((Select Top 1 MobilePhone From Students Where (StudieNr = @UserName) And (IsNull(MobilePhone, '') <> '')), ''))", connection);
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                return Convert.ToString(await command.ExecuteScalarAsync());
+            }
+        }
+
+        /// <summary>The user (user name, domain) a mobile number is registered to; empty texts when nobody.</summary>
+        public async Task<(string, string)> GetUsernameAndDomainFromMobilePhoneNumber(string phoneNumber)
+        {
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand(@"
+Select Top 1 StudieNr, UserDomain From Students
+Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From ActivitiesSMSPhoneNumbers Where PhoneNumber = @PhoneNumber))", connection);
+                command.Parameters.AddWithValue("@PhoneNumber", phoneNumber ?? "");
+                using (SqlDataReader reader = await command.ExecuteReaderAsync())
+                {
+                    return reader.Read() ? (Convert.ToString(reader["StudieNr"]), Convert.ToString(reader["UserDomain"])) : ("", "");
+                }
+            }
+        }
+
+        /// <summary>Reads an XML text into an object of the type of the one given.</summary>
+        public object ConvertToClass(string xml, object template)
+        {
+            using (var reader = new StringReader(xml))
+            {
+                return new XmlSerializer(template.GetType()).Deserialize(reader);
+            }
+        }
+
+        public string ConvertObjectToXmlString(object value)
+        {
+            using (var writer = new StringWriter())
+            {
+                new XmlSerializer(value.GetType()).Serialize(writer, value);
+                return writer.ToString();
+            }
+        }
+
+        /// <summary>A text that came inside XML with its entities written out.</summary>
+        public string ConvertXML2String(string text)
+        {
+            return (text ?? "").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
+        }
+
+        // ---- Mail ----
+
+        /// <summary>Whether the settings the site keeps in the database are stored encrypted, and the salt they are encrypted with.</summary>
+        public bool Encryption { get; set; }
+        public byte[] LoginSaltBytes { get; set; } = new byte[0];
+
+        /// <summary>Sends a mail through the mail account with the id given (Global_asax's domain or mail accounts), by SMTP or into a pickup folder.</summary>
+        public async Task SendMailAsync(int mailAccountID, string from, string to, string subject, string body, bool isHtml)
+        {
+            MailAccount account = FenvoRo.Global_asax.domainAccounts.Select(x => x.MailAccount).Concat(FenvoRo.Global_asax.mailAccounts)
+                .FirstOrDefault(x => x != null && x.ID == mailAccountID) ?? throw new Exception("Mail account " + mailAccountID + " not found");
+            using (var client = new SmtpClient())
+            using (var message = new MailMessage(from, to, subject, body) { IsBodyHtml = isHtml })
+            {
+                // A mail server given as a folder is a pickup folder: the mail is written there as a file.
+                if (Path.IsPathRooted(account.MailServer))
+                {
+                    client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                    client.PickupDirectoryLocation = account.MailServer;
+                }
+                else
+                {
+                    client.Host = account.MailServer;
+                    client.Port = account.MailServerPort;
+                }
+                if (!string.IsNullOrEmpty(account.MailServerPassword))
+                {
+                    client.Credentials = new System.Net.NetworkCredential(account.MailServerUserName, account.MailServerPassword);
+                }
+                await client.SendMailAsync(message);
+            }
+        }
+    }
+
+    /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>
+    public class SMS
+    {
+        public string Username { get; set; } = "";
+        public string Domain { get; set; } = "";
+        public string PhoneNumber { get; set; } = "";
+        public string EMail { get; set; } = "";
+        public string Message { get; set; } = "";
+        public bool NeverReceiveSMS { get; set; }
+        public bool ToSelf { get; set; }
     }
 }

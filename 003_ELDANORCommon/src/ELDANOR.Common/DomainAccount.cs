@@ -6,5 +6,7 @@ namespace ELDANOR.Common
         public string Domain { get; set; } = "";
         public string Username { get; set; } = "";
         public string Password { get; set; } = "";
+        /// <summary>The mail account the domain's users send through; null when the domain has none.</summary>
+        public MailAccount MailAccount { get; set; }
     }
 }

@@ -178,7 +178,12 @@ namespace ELDANOR.Common
         [Description("German")]
         de = 7,
         [Description("German (Germany)")]
-        de_DE = 1031
+        de_DE = 1031,
+        // The names the web site's pages use for the same languages
+        Danish = da_DK,
+        German = de_DE,
+        Norwegian = nb_NO,
+        Faroese = fo_FO
     }
 
     public enum LanguageTypes

@@ -33,6 +33,11 @@ namespace ELDANOR
         ParkingLicensePlateAlreadyExists,
         ParkingAllLicensePlatesReached,
         UserNotFound,
-        UserLoginFailed
+        UserLoginFailed,
+        // The SMS modem/gateway
+        NoSMSPhoneNumberFound,
+        OptedOutOfSms,
+        SMSModemTimeOutException,
+        SendSMSNoResponse
     }
 }

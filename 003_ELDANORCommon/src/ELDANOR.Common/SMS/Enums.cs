@@ -32,7 +32,12 @@ namespace ELDANOR.Common.SMS
         AbsenceMonitoring = 17,
         WelcomeSmsMail = 18,
         [Description("Absence reports")]
-        AbsenceReports = 19
+        AbsenceReports = 19,
+        // Names the SMS pages give the entries they write.
+        SMS = 20,
+        UserAdHoc = 21,
+        Manual = 22,
+        AbsenceRegistration = 23
     }
 
     public enum ModemTypes

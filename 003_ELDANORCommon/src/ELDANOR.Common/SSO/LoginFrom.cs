@@ -8,6 +8,9 @@ namespace ELDANOR.Common.SSO
         InternalAD,
         ExternalAD,
         AzureAd,
-        Scrive
+        Scrive,
+        // The names the web site's pages use for the same log-in sources
+        ActiveDirectory = InternalAD,
+        Office365 = AzureAd
     }
 }

@@ -31,5 +31,16 @@ namespace ELDANOR.Data.Models
         public string[] ADGroups { get; set; } = new string[0];
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }
+        // SMS: whether the user may send SMS, the choices kept from the send pop-up, the log and subscription rights
+        public bool SMSSendAccess { get; set; }
+        public bool smsAllowReplyChecked { get; set; }
+        public bool smsSendCopyChecked { get; set; }
+        public bool DomainAdmin { get; set; }
+        public bool SMSLogFullAccess { get; set; }
+        public bool ShowMobilephoneStudent { get; set; }
+        public bool Subscription_ShowNews { get; set; }
+        public bool Subscription_ShowTimeTable { get; set; }
+        public bool Subscription_ShowTimeTableChanges { get; set; }
+        public bool Subscription_ShowGrades { get; set; }
     }
 }

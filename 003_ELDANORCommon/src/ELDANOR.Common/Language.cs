@@ -1,0 +1,9 @@
+namespace ELDANOR.Common
+{
+    /// <summary>The languages an SMS subscriber can choose for the SMS texts; the numbers are those of LanguageTypes.</summary>
+    public enum Language
+    {
+        Danish = LanguageTypes.da_DK,
+        English = LanguageTypes.en
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ELDANOR.Common;
+using ELDANOR.Common.SMS;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+namespace FenvoRo.Tests.Sms
+{
+    // The send pop-up (/Popups/SendSMS.aspx, class SendSMS): the users selected in the search result get the SMS through
+    // the modem, each send is logged, and a user without a mobile number is told of and mailed instead.
+    [Collection("Global_asax")]
+    public class SendSmsTests : IDisposable
+    {
+        private readonly SmsSite site = new SmsSite();
+
+        public void Dispose() => site.Dispose();
+
+        private (SendSMS page, PageDriver driver) OpenWithSelected(params string[] userNames)
+        {
+            var driver = new PageDriver("Popups/SendSMS.aspx");
+            driver.Session["UserVariables"] = site.Teacher();
+            driver.Session["UserName"] = "teacher1";
+            var selected = new DataTable();
+            selected.Columns.Add("UserName");
+            selected.Columns.Add("Type");
+            foreach (string userName in userNames) selected.Rows.Add(userName, "S");
+            driver.Session["SelectedObjects"] = selected;
+            var page = driver.Make<SendSMS>();
+            page.Init_ResultView();
+            driver.Run(() => ((Task)PageDriver.Call(page, "MakeRecipientList")).GetAwaiter().GetResult());
+            return (page, driver);
+        }
+
+        [Fact]
+        public void Sms_to_two_users_goes_through_the_modem_and_the_log_and_the_user_without_a_number_is_mailed()
+        {
+            site.AddUser("student1", "Sam Student", "20000001");
+            site.AddUser("student2", "Sue Student", "20000002");
+            site.AddUser("student3", "Nick Nonumber", null, "nick@school.test");
+            string pickup = Path.Combine(site.Folder, "mail");
+            Directory.CreateDirectory(pickup);
+            Global_asax.domainAccounts.Add(new DomainAccount { Domain = "SCHOOL", MailAccount = new MailAccount { ID = 1, MailServer = pickup, MailServerUserName = "ums@school.test" } });
+
+            var (page, driver) = OpenWithSelected("student1", "student2", "student3");
+            Assert.True(GetControl<System.Web.UI.HtmlControls.HtmlTableRow>(page, "MissingNumberRow").Visible);
+            Assert.Equal("info_the_selected_user_does_not_have_a_mobile_number_listed_the_user_will_receive_an_email_instead",
+                GetControl<System.Web.UI.WebControls.Label>(page, "MissingNumbersLbl").Text);
+
+            GetControl<System.Web.UI.WebControls.TextBox>(page, "SMSText").Text = "Hello <Username>, from <School displayname>";
+            driver.Run(() => PageDriver.Call(page, "SendSMSButton_Click", null, EventArgs.Empty));
+
+            // The modem got one SMS for each user with a number.
+            Assert.Equal(new[] { "20000001|Hello student1, from The School", "20000002|Hello student2, from The School" },
+                site.Gateway.Sent.Select(x => x.To + "|" + x.Message).OrderBy(x => x));
+            // Each is in the SMS log as sent, under the id the modem gave it.
+            var log = Query("Select SMS_ID, SendToUserName, SendFromUserName, Status From SMSLog Order By SendToUserName");
+            Assert.Equal(2, log.Rows.Count);
+            Assert.Equal(site.Gateway.Sent.Single(x => x.To == "20000001").Id, log.Rows[0]["SMS_ID"]);
+            Assert.Equal("student1", log.Rows[0]["SendToUserName"]);
+            Assert.Equal("teacher1", log.Rows[0]["SendFromUserName"]);
+            Assert.Equal((int)SMSStatus.Sent, log.Rows[0]["Status"]);
+            // The user without a number is mailed the text instead.
+            string mail = File.ReadAllText(Assert.Single(Directory.GetFiles(pickup)));
+            Assert.Contains("To: nick@school.test", mail);
+            Assert.Contains("there_is 2 sms_messages_queued_check_the_log_for_status_", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
+            Assert.Contains("there_is_sent 1 emails_hashave_been_sent", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
+        }
+
+        private static T GetControl<T>(object page, string name) =>
+            (T)page.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page);
+
+        private DataTable Query(string sql)
+        {
+            using (var connection = new SqlConnection("Data Source=" + site.Db.File))
+            {
+                connection.Open();
+                var table = new DataTable();
+                new SqlDataAdapter(new SqlCommand(sql, connection)).Fill(table);
+                return table;
+            }
+        }
+    }
+}
