@@ -3,7 +3,7 @@
 // in its record file and in Sent), answers with the message's id, and then reports the message as sent to the site's
 // modem status callback (UpdateStatus), as the modem does. An incoming message posted to it (/incoming: from, message)
 // is handed to the site's incoming-SMS callback (IncomingSMS) the way the modem posts it.
-// Run: mono SmsGateway.exe <port> <record file> [<callback base URL, e.g. http://127.0.0.1:8085/FenvoRo/dalleFenModem/dalleFenModem.asmx>]
+// Run: mono SmsGateway.exe <port> <record file> [<the site's modem web service, e.g. http://127.0.0.1:8085/FenvoRo/dalleFenModem/dalleFenModem.asmx>]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,7 +81,13 @@ namespace SmsGateway
                     Answer(context, 200, sms.Id);
                     if (callback != null)
                     {
-                        Post("UpdateStatus", "<SMS><id>" + sms.Id + "</id><status>0</status><sent>" + DateTime.Now.ToString("s") + "</sent></SMS>");
+                        // The modem reports the delivery a moment later.
+                        new Thread(() =>
+                        {
+                            Thread.Sleep(1000);
+                            try { Post("UpdateStatus", "<SMS><id>" + sms.Id + "</id><status>0</status><sent>" + DateTime.Now.ToString("s") + "</sent></SMS>"); }
+                            catch (Exception) { }
+                        }) { IsBackground = true }.Start();
                     }
                     return;
                 case "/incoming":
@@ -95,10 +101,14 @@ namespace SmsGateway
             }
         }
 
+        // The modem calls the site's web service by SOAP: the method's one argument SMS holds the message as XML text.
         private HttpStatusCode Post(string method, string xml)
         {
-            var content = new FormUrlEncodedContent(new Dictionary<string, string> { ["SMS"] = xml });
-            return client.PostAsync(callback + "/" + method, content).Result.StatusCode;
+            string envelope = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+                + "<" + method + " xmlns=\"http://dalleFenModem.dalleFen.dk/\"><SMS>" + Escape(xml) + "</SMS></" + method + "></soap:Body></soap:Envelope>";
+            var request = new HttpRequestMessage(HttpMethod.Post, callback) { Content = new StringContent(envelope, System.Text.Encoding.UTF8, "text/xml") };
+            request.Headers.Add("SOAPAction", "\"http://dalleFenModem.dalleFen.dk/" + method + "\"");
+            return client.SendAsync(request).Result.StatusCode;
         }
 
         private static string Escape(string text) => System.Security.SecurityElement.Escape(text ?? "");

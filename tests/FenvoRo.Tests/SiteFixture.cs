@@ -50,6 +50,9 @@ namespace FenvoRo.Tests
             }
         }
 
+        /// <summary>The site's database file (made from the seed by the start command).</summary>
+        public string Database => Path.Combine(outDir, "site", "App_Data", "UMS.db");
+
         public HttpClient NewClient() => new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = true }) { Timeout = TimeSpan.FromSeconds(60) };
 
         public void Dispose()

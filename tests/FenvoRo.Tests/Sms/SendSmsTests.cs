@@ -50,8 +50,7 @@ namespace FenvoRo.Tests.Sms
             Assert.Equal("info_the_selected_user_does_not_have_a_mobile_number_listed_the_user_will_receive_an_email_instead",
                 GetControl<System.Web.UI.WebControls.Label>(page, "MissingNumbersLbl").Text);
 
-            GetControl<System.Web.UI.WebControls.TextBox>(page, "SMSText").Text = "Hello <Username>, from <School displayname>";
-            driver.Run(() => PageDriver.Call(page, "SendSMSButton_Click", null, EventArgs.Empty));
+            Send(page, driver, "Hello <Username>, from <School displayname>");
 
             // The modem got one SMS for each user with a number.
             Assert.Equal(new[] { "20000001|Hello student1, from The School", "20000002|Hello student2, from The School" },
@@ -68,6 +67,51 @@ namespace FenvoRo.Tests.Sms
             Assert.Contains("To: nick@school.test", mail);
             Assert.Contains("there_is 2 sms_messages_queued_check_the_log_for_status_", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
             Assert.Contains("there_is_sent 1 emails_hashave_been_sent", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
+        }
+
+        private void Send(SendSMS page, PageDriver driver, string text)
+        {
+            GetControl<System.Web.UI.WebControls.TextBox>(page, "SMSText").Text = text;
+            driver.Run(() => PageDriver.Call(page, "SendSMSButton_Click", null, EventArgs.Empty));
+        }
+
+        [Fact]
+        public void When_the_modem_cannot_be_reached_each_sms_is_logged_as_not_sent()
+        {
+            site.AddUser("student1", "Sam Student", "20000001");
+            site.AddUser("student2", "Sue Student", "20000002");
+            Global_asax.SMSSettings.ModemURL = "http://127.0.0.1:9/send";
+
+            var (page, driver) = OpenWithSelected("student1", "student2");
+            Send(page, driver, "Hello");
+
+            Assert.Equal(new[] { (int)SMSStatus.ERROR, (int)SMSStatus.ERROR }, Query("Select Status From SMSLog").Rows.Cast<DataRow>().Select(r => (int)r["Status"]));
+        }
+
+        [Fact]
+        public void A_user_who_has_opted_out_is_told_of_and_sent_nothing()
+        {
+            site.AddUser("student1", "Sam Student", "20000001");
+            site.AddUser("student2", "Sue Student", "20000002");
+            site.Db.Execute("UPDATE Students SET NeverReceiveSMS = 1 WHERE Studienr = 'student2'");
+
+            var (page, driver) = OpenWithSelected("student1", "student2");
+            Assert.Equal("<br />one_or_more_users_have_opted_out_of_receiving_sms_messages", GetControl<System.Web.UI.WebControls.Label>(page, "lblNeverReceiveSMS").Text);
+            Send(page, driver, "Hello");
+
+            Assert.Equal("20000001", Assert.Single(site.Gateway.Sent).To);
+        }
+
+        [Fact]
+        public void A_blank_message_is_not_sent()
+        {
+            site.AddUser("student1", "Sam Student", "20000001");
+
+            var (page, driver) = OpenWithSelected("student1");
+            Send(page, driver, "  ");
+
+            Assert.Empty(site.Gateway.Sent);
+            Assert.Equal("nothing_sent_since_the_message_is_blank", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
         }
 
         private static T GetControl<T>(object page, string name) =>
