@@ -28,9 +28,9 @@ CREATE TABLE IF NOT EXISTS SMSReceiveLog (ID INT IDENTITY(1,1) PRIMARY KEY, Rece
     Message NVARCHAR(MAX), ReceivedFromGateway DATETIME, WhenWritten2DB DATETIME, OrgMessage NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS SMSTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), TemplateText NVARCHAR(MAX), ADGroup NVARCHAR(200),
     EntryType INT, LanguageID INT, EntryID INT, DaysBeforeStart INT, confidential BIT);
-CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), PhoneNumber NVARCHAR(50), Email NVARCHAR(200), NeverReceiveSMS BIT,
-    Language INT, SubNews BIT, SubTimeTable BIT, SubTimeTableChanges BIT, SubGrades BIT, SubTimeTableHoursbefore INT,
-    SMSSendCopyChecked BIT, SMSAllowReplyChecked BIT);
+CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), PhoneNumber NVARCHAR(50), Email NVARCHAR(200), NeverReceiveSMS BIT DEFAULT 0,
+    Language INT DEFAULT 0, SubNews BIT DEFAULT 0, SubTimeTable BIT DEFAULT 0, SubTimeTableChanges BIT DEFAULT 0, SubGrades BIT DEFAULT 0,
+    SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
 ALTER TABLE Students ADD MobilePhone NVARCHAR(50);
 ALTER TABLE Students ADD NeverReceiveSMS BIT;

@@ -181,14 +181,13 @@ Order By Students.StudieNr";
             return result;
         }
 
-        /// <summary>The mobile number a user has registered for SMS, else the one the user's record holds; empty when none.</summary>
+        /// <summary>The mobile number a user has registered for SMS (ActivitiesSMSPhoneNumbers); empty when none.</summary>
         public async Task<string> GetPhoneNumber(string userName)
         {
             using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
                 var command = new SqlCommand(@"
-Select IsNull((Select Top 1 PhoneNumber From ActivitiesSMSPhoneNumbers Where (UserName = @UserName) And (IsNull(PhoneNumber, '') <> '')),
-    IsNull((Select Top 1 MobilePhone From Students Where (StudieNr = @UserName) And (IsNull(MobilePhone, '') <> '')), ''))", connection);
+Select IsNull((Select Top 1 PhoneNumber From ActivitiesSMSPhoneNumbers Where (UserName = @UserName) And (IsNull(PhoneNumber, '') <> '')), '')", connection);
                 command.Parameters.AddWithValue("@UserName", userName ?? "");
                 return Convert.ToString(await command.ExecuteScalarAsync());
             }

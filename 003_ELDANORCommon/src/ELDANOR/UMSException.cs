@@ -38,6 +38,7 @@ namespace ELDANOR
         NoSMSPhoneNumberFound,
         OptedOutOfSms,
         SMSModemTimeOutException,
-        SendSMSNoResponse
+        SendSMSNoResponse,
+        NETSMS_ConnectionFailed
     }
 }

@@ -28,6 +28,7 @@ namespace FenvoRo.Tests.Sms
             var session = new HttpSessionStateContainer("test", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
                 HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
             SessionStateUtility.AddHttpSessionStateToContext(Context, session);
+            Context.ApplicationInstance = new HttpApplication();
             HttpContext.Current = Context;
         }
 
@@ -38,6 +39,11 @@ namespace FenvoRo.Tests.Sms
             HttpContext.Current = null;
             var page = new T();
             HttpContext.Current = Context;
+            // What the page takes from its request when it is processed: the context and the response.
+            foreach (var (name, value) in new (string, object)[] { ("_context", Context), ("_response", Context.Response), ("_request", Context.Request) })
+            {
+                typeof(Page).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(page, value);
+            }
             for (Type type = typeof(T); type != typeof(Page); type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))

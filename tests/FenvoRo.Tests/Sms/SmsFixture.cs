@@ -57,6 +57,12 @@ namespace FenvoRo.Tests.Sms
                 + userName + "', 'SCHOOL', '" + fullName + "', 'student', " + (mobile == null ? "NULL" : "'" + mobile + "'") + ", 0, '" + mail + "', '" + activity + "', '" + activity + " class', 1, 1);");
         }
 
+        /// <summary>The number a user has registered for SMS.</summary>
+        public void Register(string userName, string mobile)
+        {
+            Db.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber, NeverReceiveSMS, Language) VALUES ('" + userName + "', '" + mobile + "', 0, 1);");
+        }
+
         public void Dispose()
         {
             Gateway.Dispose();

@@ -44,6 +44,7 @@ namespace FenvoRo.Tests.Sms
         public void Subscribing_saves_the_choices_and_confirms_them_by_sms()
         {
             site.AddUser("student1", "Sam Student", "20000001");
+            site.Register("student1", "20000001");
             var (page, driver) = Open();
             Assert.Equal("20000001", Get<Label>(page, "CurrentSMSNumber").Text);
 
@@ -62,6 +63,7 @@ namespace FenvoRo.Tests.Sms
         public void Unsubscribing_from_everything_is_confirmed_by_the_removal_text()
         {
             site.AddUser("student1", "Sam Student", "20000001");
+            site.Register("student1", "20000001");
             var (page, driver) = Open();
 
             driver.Run(() => PageDriver.Call(page, "SMSSubcriptionUpdateButton_Click", null, EventArgs.Empty));

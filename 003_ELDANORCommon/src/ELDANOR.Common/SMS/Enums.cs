@@ -37,7 +37,8 @@ namespace ELDANOR.Common.SMS
         SMS = 20,
         UserAdHoc = 21,
         Manual = 22,
-        AbsenceRegistration = 23
+        AbsenceRegistration = 23,
+        OutGoing = 24
     }
 
     public enum ModemTypes

@@ -42,5 +42,6 @@ namespace ELDANOR.Data.Models
         public bool Subscription_ShowTimeTable { get; set; }
         public bool Subscription_ShowTimeTableChanges { get; set; }
         public bool Subscription_ShowGrades { get; set; }
+        public bool SMSAllowUsers2DenySMS { get; set; }
     }
 }
