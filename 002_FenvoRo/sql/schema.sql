@@ -38,3 +38,5 @@ ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
 ALTER TABLE Students ADD Kort_Betegnelse NVARCHAR(200);
 ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
 ALTER TABLE Students ADD PrimaryTemplateNumber INT;
+ALTER TABLE Students ADD Guardian1MobilePhoneNumber NVARCHAR(50);
+ALTER TABLE Students ADD Guardian2MobilePhoneNumber NVARCHAR(50);

@@ -7,6 +7,8 @@ using ELDANOR.Common;
 using ELDANOR.Data.Models;
 using SMSFunctions;
 using System.DirectoryServices;
+using System.Web;
+using ELDANOR.Common.SSO;
 
 namespace FenvoRo
 {
@@ -153,6 +155,32 @@ namespace FenvoRo
             {
                 objEventLog?.WriteEntry("(" + absolutePath + ")(GetEMailFromAD) " + domain + "\\" + userName + ": " + ex.Message, System.Diagnostics.EventLogEntryType.Warning);
                 return "";
+            }
+        }
+            /// <summary>
+        /// The start of a web service call from another system: the caller's user name and password are checked by the
+        /// site's log-in rule on the web site of the address called, whose licence must be valid; on success the connection
+        /// to the database is opened for the call, else the error code is 1 and the message says why.
+        /// </summary>
+        public static void WebServiceCallInit(string userName, string password, ref SqlConnection connection, ref string errorMessage, ref int errCode, ref int webSiteID)
+        {
+            webSiteID = GetWebSiteIDFromHostHeaderName(HttpContext.Current.Request.ServerVariables["HTTP_HOST"]);
+            if (webSiteID < 0 || !string.IsNullOrEmpty(WebSiteSettings[webSiteID].LicenseError))
+            {
+                errCode = 1;
+                errorMessage = webSiteID < 0 ? "Unknown web site" : WebSiteSettings[webSiteID].LicenseError;
+                return;
+            }
+            try
+            {
+                GetRealLoginInformation(UMSPrograms.Login, userName, password ?? "", true, LoginFrom.Login, LoginProvider.AD).GetAwaiter().GetResult();
+                connection = userManagement.Connect2SQLServerNoErrorHandling("UMS Web");
+                errCode = 0;
+            }
+            catch (Exception ex)
+            {
+                errCode = 1;
+                errorMessage = ex.Message;
             }
         }
     }

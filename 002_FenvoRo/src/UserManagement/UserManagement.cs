@@ -99,6 +99,8 @@ namespace UserManagement
         {
             public bool FutureUsers { get; set; }
             public string AddOnSQL { get; set; } = "";
+            /// <summary>Send to the users' guardians (guardian 1 and 2 mobile numbers) instead of the users.</summary>
+            public bool SendToGuardian { get; set; }
         }
 
         public int LowestLength(int length, string text)
@@ -107,10 +109,10 @@ namespace UserManagement
         }
 
         /// <summary>
-        /// One SMS for each of the users named (or, when no users are named, for each user on the activity), with the user's
+        /// One SMS for each of the users named (or, when no users are named, for each user on the activity adGroupFilters names), with the user's
         /// mobile number (empty when none is registered), mail address and never-receive choice, the text's user variables filled in.
         /// </summary>
-        public async Task<List<SMS>> GenerateSMS(string fromUserName, string message, string[] userNames, string activity, GenerateSMSOptions options)
+        public async Task<List<SMS>> GenerateSMS(string fromUserName, string message, string[] userNames, string adGroupFilters, GenerateSMSOptions options)
         {
             var result = new List<SMS>();
             options = options ?? new GenerateSMSOptions();
@@ -136,7 +138,7 @@ namespace UserManagement
                 {
                     where = "(Students.Aktivitet = @Activity) " + UsersOnActivityStr + " " + options.AddOnSQL;
                 }
-                command.Parameters.AddWithValue("@Activity", activity ?? "");
+                command.Parameters.AddWithValue("@Activity", adGroupFilters ?? "");
                 if (!options.FutureUsers)
                 {
                     where += " And ((Students.ELEV_I_SKOLEFORLOB_StartDato Is Null) Or (Students.ELEV_I_SKOLEFORLOB_StartDato <= GETDATE()))";
@@ -145,6 +147,7 @@ namespace UserManagement
 Select Students.StudieNr, Students.UserDomain, Students.FullName, IsNull(Students.MobilePhone, '') As MobilePhone
 , IsNull(Students.NeverReceiveSMS, 0) As NeverReceiveSMS, IsNull(Students.PrivateMail, '') As PrivateMail
 , IsNull(Students.Kort_Betegnelse, '') As Kort_Betegnelse
+, IsNull(Students.Guardian1MobilePhoneNumber, '') As Guardian1MobilePhoneNumber, IsNull(Students.Guardian2MobilePhoneNumber, '') As Guardian2MobilePhoneNumber
 From Students
 Where " + where + @"
 Order By Students.StudieNr";
@@ -162,19 +165,25 @@ Order By Students.StudieNr";
                             .Replace("<Username>", userName)
                             .Replace("<Domain>", Convert.ToString(reader["UserDomain"]))
                             .Replace("<Name>", Convert.ToString(reader["FullName"]));
-                        if (!string.IsNullOrEmpty(activity))
+                        if (!string.IsNullOrEmpty(adGroupFilters))
                         {
-                            text = text.Replace("<Activity>", activity).Replace("<Activity description>", Convert.ToString(reader["Kort_Betegnelse"]));
+                            text = text.Replace("<Activity>", adGroupFilters).Replace("<Activity description>", Convert.ToString(reader["Kort_Betegnelse"]));
                         }
-                        result.Add(new SMS
+                        var phoneNumbers = options.SendToGuardian
+                            ? new[] { Convert.ToString(reader["Guardian1MobilePhoneNumber"]), Convert.ToString(reader["Guardian2MobilePhoneNumber"]) }.Where(x => x.Length > 0)
+                            : new[] { Convert.ToString(reader["MobilePhone"]) };
+                        foreach (string phoneNumber in phoneNumbers)
                         {
-                            Username = userName,
-                            Domain = Convert.ToString(reader["UserDomain"]),
-                            PhoneNumber = Convert.ToString(reader["MobilePhone"]),
-                            EMail = Convert.ToString(reader["PrivateMail"]),
-                            NeverReceiveSMS = Convert.ToBoolean(reader["NeverReceiveSMS"]),
-                            Message = text
-                        });
+                            result.Add(new SMS
+                            {
+                                Username = userName,
+                                Domain = Convert.ToString(reader["UserDomain"]),
+                                PhoneNumber = phoneNumber,
+                                EMail = options.SendToGuardian ? "" : Convert.ToString(reader["PrivateMail"]),
+                                NeverReceiveSMS = !options.SendToGuardian && Convert.ToBoolean(reader["NeverReceiveSMS"]),
+                                Message = text
+                            });
+                        }
                     }
                 }
             }

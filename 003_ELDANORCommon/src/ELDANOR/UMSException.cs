@@ -39,6 +39,11 @@ namespace ELDANOR
         OptedOutOfSms,
         SMSModemTimeOutException,
         SendSMSNoResponse,
-        NETSMS_ConnectionFailed
+        NETSMS_ConnectionFailed,
+        SMS_NumberSurveilanceViolationError,
+        UMSMobilePhoneNotFound = 50,
+        SMSMaxNumberPas1Hour,
+        // Names other SMS pages use for the same codes
+        SMS_ModemTimeoutError = SMSModemTimeOutException
     }
 }

@@ -38,7 +38,9 @@ namespace ELDANOR.Common.SMS
         UserAdHoc = 21,
         Manual = 22,
         AbsenceRegistration = 23,
-        OutGoing = 24
+        OutGoing = 24,
+        WEB = 25,
+        EntryTypeSMS = SMS
     }
 
     public enum ModemTypes

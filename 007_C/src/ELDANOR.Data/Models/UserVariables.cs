@@ -43,5 +43,6 @@ namespace ELDANOR.Data.Models
         public bool Subscription_ShowTimeTableChanges { get; set; }
         public bool Subscription_ShowGrades { get; set; }
         public bool SMSAllowUsers2DenySMS { get; set; }
+        public bool Subscription_SendNews { get; set; }
     }
 }
