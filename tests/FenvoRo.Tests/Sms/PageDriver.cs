@@ -90,6 +90,8 @@ namespace FenvoRo.Tests.Sms
             public WorkerRequest(string page, string query) : base("/", Path.GetTempPath(), page, query, new StringWriter()) { }
 
             public override string MapPath(string path) => Path.Combine(Path.GetTempPath(), (path ?? "").TrimStart('/'));
+
+            public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "localhost" : base.GetKnownRequestHeader(index);
         }
 
         private sealed class PumpContext : SynchronizationContext

@@ -12,7 +12,8 @@
   <asp:ImageButton ID="CloseButton" runat="server" OnClick="CloseButton_Click" />
   <h3><asp:Label ID="SMSSubcriptionPopupHeaderLbl" runat="server" /></h3>
   <p><asp:Label ID="SMSSubcriptionPopupHelpLbl" runat="server" /></p>
-  <p><asp:Label ID="NewsSelectLbl" runat="server" /> <asp:DropDownList ID="NewsDropDown" runat="server" AutoPostBack="true" OnSelectedIndexChanged="NewsDropDown_SelectedIndexChanged" /></p>
+  <p><asp:Label ID="NewsSelectLbl" runat="server" /> <asp:DropDownList ID="NewsDropDown" runat="server" AutoPostBack="true" OnSelectedIndexChanged="NewsDropDown_SelectedIndexChanged">
+    <asp:ListItem Value="-1">new</asp:ListItem></asp:DropDownList></p>
   <p><asp:Label ID="NewsNameLbl" runat="server" /> <asp:TextBox ID="NewsName" runat="server" /></p>
   <p><asp:Label ID="NewsSendLbl" runat="server" /> <asp:TextBox ID="SendDate" runat="server" /> <asp:Image ID="Image2" runat="server" /> <asp:DropDownList ID="TimeDropdown" runat="server" /></p>
   <p><asp:Label ID="NewsMessageLbl" runat="server" /><br /><asp:TextBox ID="SMSText" runat="server" TextMode="MultiLine" Rows="6" Columns="50" /></p>
