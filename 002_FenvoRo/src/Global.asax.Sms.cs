@@ -37,6 +37,9 @@ namespace FenvoRo
             set => smsSettings = value;
         }
 
+        /// <summary>The password-reset requests made by SMS, waiting for the user to confirm them.</summary>
+        public static SMS_ResetPassword SMS_RequestPasswordList = new SMS_ResetPassword();
+
         /// <summary>The SMS and mail texts of the programs, one set for each language.</summary>
         public static List<SMS_Global_Strings> SMSGlobalStrings = Enum.GetValues(typeof(LanguageTypes)).Cast<LanguageTypes>().Distinct()
             .Select(x => new SMS_Global_Strings { LanguageID = x }).ToList();

@@ -6,6 +6,14 @@ using FenvoRo;
 /// <summary>What the site does with the SMS it receives from the modem.</summary>
 public static partial class SMSActions
 {
+    /// <summary>Which users' records an action (such as a password reset by SMS) covers.</summary>
+    public enum RecordType
+    {
+        Students,
+        Employees,
+        All
+    }
+
     /// <summary>
     /// An SMS received by the modem: written to the log of received SMS (SMSReceiveLog) with the user the sender's number
     /// is registered to (none when the number is unknown).

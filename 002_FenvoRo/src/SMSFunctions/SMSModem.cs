@@ -131,7 +131,7 @@ Values (@SMS_ID, @SendToPhone, @SendToUserName, @SendToDomain, @SendFromUserName
             }
         }
 
-        /// <summary>The modem's report that the SMS with this id has been sent.</summary>
+        /// <summary>The modem's report that the SMS with this id has been sent, and when.</summary>
         public async Task UpdateSMSLog_Success(string smsID, DateTime whenSent)
         {
             await UpdateLog(smsID, SMSStatus.Success, whenSent);
@@ -147,7 +147,7 @@ Values (@SMS_ID, @SendToPhone, @SendToUserName, @SendToDomain, @SendFromUserName
         {
             using (SqlConnection connection = await FenvoRo.Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
-                var command = new SqlCommand("Update SMSLog Set Status = @Status, WhenSent = IsNull(@WhenSent, WhenSent) Where (SMS_ID = @SMS_ID)", connection);
+                var command = new SqlCommand("Update SMSLog Set Status = @Status, WhenSent = IsNull(@WhenSent, WhenSent), WhenSentFromGateway = IsNull(@WhenSent, WhenSentFromGateway) Where (SMS_ID = @SMS_ID)", connection);
                 command.Parameters.AddWithValue("@Status", (int)status);
                 command.Parameters.AddWithValue("@WhenSent", (object)whenSent ?? DBNull.Value);
                 command.Parameters.AddWithValue("@SMS_ID", smsID ?? "");
