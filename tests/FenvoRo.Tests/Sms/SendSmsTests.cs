@@ -103,6 +103,32 @@ namespace FenvoRo.Tests.Sms
         }
 
         [Fact]
+        public void Sms_to_an_activity_goes_to_its_users_of_the_sites_templates()
+        {
+            site.AddUser("student1", "Sam Student", "20000001", activity: "1x");
+            site.AddUser("student2", "Sue Student", "20000002", activity: "1x");
+            site.AddUser("student3", "Tom Other", "20000003", activity: "2y");
+            site.Db.Execute("INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'Students');");
+            var driver = new PageDriver("Popups/SendSMS.aspx");
+            driver.Session["UserVariables"] = site.Teacher();
+            driver.Session["UserName"] = "teacher1";
+            var selected = new DataTable();
+            selected.Columns.Add("UserName");
+            selected.Columns.Add("Type");
+            selected.Rows.Add("1x", "A");
+            driver.Session["SelectedObjects"] = selected;
+            var page = driver.Make<SendSMS>();
+            page.Init_ResultView();
+            int users = 0;
+            driver.Run(() => users = ((Task<int>)PageDriver.Call(page, "MakeRecipientList")).GetAwaiter().GetResult());
+            Assert.Equal(2, users);
+
+            Send(page, driver, "Class <Activity>: no lessons today");
+
+            Assert.Equal(new[] { "20000001|Class 1x: no lessons today", "20000002|Class 1x: no lessons today" }, site.Gateway.Sent.Select(x => x.To + "|" + x.Message).OrderBy(x => x));
+        }
+
+        [Fact]
         public void A_blank_message_is_not_sent()
         {
             site.AddUser("student1", "Sam Student", "20000001");
