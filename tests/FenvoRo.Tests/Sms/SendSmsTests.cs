@@ -129,6 +129,21 @@ namespace FenvoRo.Tests.Sms
         }
 
         [Fact]
+        public void Without_the_sms_licence_the_pop_up_refuses_with_the_licence_message()
+        {
+            Global_asax.WebSiteSettings[0].SMSLicense = false;
+            var driver = new PageDriver("Popups/SendSMS.aspx");
+            driver.Session["UserVariables"] = site.Teacher();
+            driver.Session["UserName"] = "teacher1";
+            var page = driver.Make<SendSMS>();
+
+            driver.Run(() => PageDriver.Call(page, "Page_Load", null, EventArgs.Empty));
+
+            Assert.Equal(new[] { "6" }, (string[])driver.Session["ErrorMessage"]);
+            Assert.Null(driver.Session["dt/Popups/SendSMS.aspx"]);
+        }
+
+        [Fact]
         public void A_blank_message_is_not_sent()
         {
             site.AddUser("student1", "Sam Student", "20000001");
