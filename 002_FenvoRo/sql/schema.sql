@@ -29,3 +29,34 @@ CREATE TABLE IF NOT EXISTS MultipleUsers (UserName NVARCHAR(100), UserDomain NVA
 CREATE TABLE IF NOT EXISTS Sick_Employee_Departments (DepartmentID NVARCHAR(50), Description NVARCHAR(200), ShowOnWeb BIT, Manager NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Activity NVARCHAR(100),
     ActivityShortDescription NVARCHAR(200));
+-- SMS: the modem/gateway settings, the SMS log, incoming SMS, templates, users' numbers and subscriptions, app push hubs
+CREATE TABLE IF NOT EXISTS SMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, ModemType INT, ModemURL NVARCHAR(500), LocalCountryCode NVARCHAR(10),
+    BlackListet NVARCHAR(MAX), AllowUCS2 BIT, SendTimeOut INT);
+CREATE TABLE IF NOT EXISTS SMSLog (ID INT IDENTITY(1,1) PRIMARY KEY, SMS_ID NVARCHAR(100), SendToPhone NVARCHAR(50), SendToUserName NVARCHAR(100),
+    SendToDomain NVARCHAR(100), SendFromUserName NVARCHAR(100), SendFromDomain NVARCHAR(200), Message NVARCHAR(MAX), ModemType INT,
+    WhenSubmitted DATETIME, WhenSent DATETIME, SendStartTime DATETIME, SendEndTime DATETIME, AllowAnswerBack BIT, Confidential BIT,
+    EntryType INT, UMSWebGeneralSettings_ID INT, Status INT, WhenSentFromGateway DATETIME);
+CREATE TABLE IF NOT EXISTS SMSReceiveLog (ID INT IDENTITY(1,1) PRIMARY KEY, ReceivedFrom NVARCHAR(50), UserName NVARCHAR(100), Domain NVARCHAR(100),
+    Message NVARCHAR(MAX), ReceivedFromGateway DATETIME, WhenWritten2DB DATETIME, OrgMessage NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS SMSTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), TemplateText NVARCHAR(MAX), ADGroup NVARCHAR(200),
+    EntryType INT, LanguageID INT, EntryID INT, DaysBeforeStart INT, confidential BIT);
+CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), PhoneNumber NVARCHAR(50), Email NVARCHAR(200), NeverReceiveSMS BIT DEFAULT 0,
+    Language INT DEFAULT 0, SubNews BIT DEFAULT 0, SubTimeTable BIT DEFAULT 0, SubTimeTableChanges BIT DEFAULT 0, SubGrades BIT DEFAULT 0,
+    SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
+ALTER TABLE Students ADD MobilePhone NVARCHAR(50);
+ALTER TABLE Students ADD NeverReceiveSMS BIT;
+ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
+ALTER TABLE Students ADD Kort_Betegnelse NVARCHAR(200);
+ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
+ALTER TABLE Students ADD PrimaryTemplateNumber INT;
+ALTER TABLE Students ADD Guardian1MobilePhoneNumber NVARCHAR(50);
+ALTER TABLE Students ADD Guardian2MobilePhoneNumber NVARCHAR(50);
+ALTER TABLE News ADD SendDateTime DATETIME;
+ALTER TABLE News ADD Message NVARCHAR(4000);
+ALTER TABLE News ADD IsSent BIT DEFAULT 0;
+ALTER TABLE News ADD CreatedByUserName NVARCHAR(100);
+ALTER TABLE News ADD CreatedByDomain NVARCHAR(100);
+ALTER TABLE News ADD EditedByUserName NVARCHAR(100);
+ALTER TABLE News ADD EditedByDomain NVARCHAR(100);
+CREATE TABLE IF NOT EXISTS SubscriptionSettings (ID INT IDENTITY(1,1) PRIMARY KEY, SMSSendStartTime DATETIME, SMSSendEndTime DATETIME);

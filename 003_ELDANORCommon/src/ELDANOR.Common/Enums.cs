@@ -190,6 +190,11 @@ namespace ELDANOR.Common
         German = de,
         Norwegian = no,
         NorwegianNy = 2068
+        // The names the web site's pages use for the same languages
+        Danish = da_DK,
+        German = de_DE,
+        Norwegian = nb_NO,
+        Faroese = fo_FO
     }
 
     public enum LanguageTypes

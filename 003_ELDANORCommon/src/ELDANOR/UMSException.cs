@@ -49,5 +49,16 @@ namespace ELDANOR
         PictureSaved,
         UnknownErrorSaving,
         CantTakePhotoOnAbsenceEntry
+        // The SMS modem/gateway
+        NoSMSPhoneNumberFound,
+        OptedOutOfSms,
+        SMSModemTimeOutException,
+        SendSMSNoResponse,
+        NETSMS_ConnectionFailed,
+        SMS_NumberSurveilanceViolationError,
+        UMSMobilePhoneNotFound = 50,
+        SMSMaxNumberPas1Hour,
+        // Names other SMS pages use for the same codes
+        SMS_ModemTimeoutError = SMSModemTimeOutException
     }
 }

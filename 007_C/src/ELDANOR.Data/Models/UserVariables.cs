@@ -74,5 +74,18 @@ namespace ELDANOR.Data.Models
         public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
         public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
         public ObjectTypes selectedType { get; set; }
+        // SMS: whether the user may send SMS, the choices kept from the send pop-up, the log and subscription rights
+        public bool SMSSendAccess { get; set; }
+        public bool smsAllowReplyChecked { get; set; }
+        public bool smsSendCopyChecked { get; set; }
+        public bool DomainAdmin { get; set; }
+        public bool SMSLogFullAccess { get; set; }
+        public bool ShowMobilephoneStudent { get; set; }
+        public bool Subscription_ShowNews { get; set; }
+        public bool Subscription_ShowTimeTable { get; set; }
+        public bool Subscription_ShowTimeTableChanges { get; set; }
+        public bool Subscription_ShowGrades { get; set; }
+        public bool SMSAllowUsers2DenySMS { get; set; }
+        public bool Subscription_SendNews { get; set; }
     }
 }
