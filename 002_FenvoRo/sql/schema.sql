@@ -44,10 +44,7 @@ CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), Ph
     Language INT DEFAULT 0, SubNews BIT DEFAULT 0, SubTimeTable BIT DEFAULT 0, SubTimeTableChanges BIT DEFAULT 0, SubGrades BIT DEFAULT 0,
     SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
-ALTER TABLE Students ADD MobilePhone NVARCHAR(50);
 ALTER TABLE Students ADD NeverReceiveSMS BIT;
-ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
-ALTER TABLE Students ADD Kort_Betegnelse NVARCHAR(200);
 ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
 ALTER TABLE Students ADD PrimaryTemplateNumber INT;
 ALTER TABLE Students ADD Guardian1MobilePhoneNumber NVARCHAR(50);

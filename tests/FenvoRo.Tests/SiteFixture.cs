@@ -59,6 +59,7 @@ namespace FenvoRo.Tests
             listener.Stop();
             return port;
         }
+
         /// <summary>The site's database file (made from the seed by the start command).</summary>
         public string Database => Path.Combine(outDir, "site", "App_Data", "UMS.db");
 

@@ -129,13 +129,15 @@ namespace UserManagement
             using (var connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
                 var command = new SqlCommand("Select Top 1 MobilePhone From Students Where Studienr = @UserName", connection);
-            // ---- SMS: recipients, phone numbers and the modem's XML ----
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                return Convert.ToString(await command.ExecuteScalarAsync());
+            }
+        }
+
+        // ---- SMS: recipients, phone numbers and the modem's XML ----
 
         /// <summary>The longest SMS text a user may write (three joined messages).</summary>
         public const int MaxSMSLength = 459;
-
-        /// <summary>The users on an activity that count: those of their primary template.</summary>
-        public string UsersOnActivityStr { get; set; } = "And (Students.PrimaryTemplateNumber = Students.TemplateNumber)";
 
         /// <summary>What GenerateSMS takes besides the recipients: whether users who have not started yet are included, SQL added to the activity's user query.</summary>
         public class GenerateSMSOptions
@@ -144,11 +146,6 @@ namespace UserManagement
             public string AddOnSQL { get; set; } = "";
             /// <summary>Send to the users' guardians (guardian 1 and 2 mobile numbers) instead of the users.</summary>
             public bool SendToGuardian { get; set; }
-        }
-
-        public int LowestLength(int length, string text)
-        {
-            return Math.Min(length, text.Length);
         }
 
         /// <summary>
@@ -231,18 +228,6 @@ Order By Students.StudieNr";
                 }
             }
             return result;
-        }
-
-        /// <summary>The mobile number a user has registered for SMS (ActivitiesSMSPhoneNumbers); empty when none.</summary>
-        public async Task<string> GetPhoneNumber(string userName)
-        {
-            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
-            {
-                var command = new SqlCommand(@"
-Select IsNull((Select Top 1 PhoneNumber From ActivitiesSMSPhoneNumbers Where (UserName = @UserName) And (IsNull(PhoneNumber, '') <> '')), '')", connection);
-                command.Parameters.AddWithValue("@UserName", userName ?? "");
-                return Convert.ToString(await command.ExecuteScalarAsync());
-            }
         }
 
         /// <summary>The user (user name, domain) a mobile number is registered to; empty texts when nobody.</summary>

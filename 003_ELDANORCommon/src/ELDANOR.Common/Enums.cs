@@ -182,19 +182,14 @@ namespace ELDANOR.Common
         de = 7,
         [Description("German (Germany)")]
         de_DE = 1031,
-        // The names the search result uses
-        Danish = da,
-        English = en,
-        English_UK = 2057,
-        Faroese = fo,
-        German = de,
-        Norwegian = no,
-        NorwegianNy = 2068
-        // The names the web site's pages use for the same languages
+        // The names the web site's pages use for the cultures of its languages
         Danish = da_DK,
+        English = en_US,
+        English_UK = 2057,
+        Faroese = fo_FO,
         German = de_DE,
         Norwegian = nb_NO,
-        Faroese = fo_FO
+        NorwegianNy = 2068
     }
 
     public enum LanguageTypes

@@ -48,7 +48,7 @@ namespace ELDANOR
         InvalidImageData,
         PictureSaved,
         UnknownErrorSaving,
-        CantTakePhotoOnAbsenceEntry
+        CantTakePhotoOnAbsenceEntry,
         // The SMS modem/gateway
         NoSMSPhoneNumberFound,
         OptedOutOfSms,

@@ -54,8 +54,4 @@ namespace FenvoRo
     public class Bibliomatik : WebService
     {
     }
-
-    public class dalleFenModemNew : WebService
-    {
-    }
 }

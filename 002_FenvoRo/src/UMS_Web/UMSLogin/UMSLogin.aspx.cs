@@ -364,10 +364,10 @@ namespace FenvoRo
                 dalleFenModemNew dalleFenModemNew = new dalleFenModemNew();
                 gatewayapiNew gatewayapiNew = new gatewayapiNew();
 
-                SMS_Webservice sMS_Webservice = new SMS_Webservice();
-                SMS_Webservice.SMSRecipientsRequest sms_Recipients = new SMS_Webservice.SMSRecipientsRequest();
+                SMSservice sMS_Webservice = new SMSservice();
+                SMSservice.SMSRecipientsRequest sms_Recipients = new SMSservice.SMSRecipientsRequest();
 
-                SMS_Webservice.SMSRecipientRequest sMSRecipient = new SMS_Webservice.SMSRecipientRequest
+                SMSservice.SMSRecipientRequest sMSRecipient = new SMSservice.SMSRecipientRequest
                 {
                     CountryCode = "+45",
                     MobileNumber = "12345678"

@@ -62,6 +62,17 @@ namespace ELDANOR.Data.Models
         public bool ShowBirthdayEmployees { get; set; }
         public bool ShowBirthdayStudents { get; set; }
         public bool ShowUPN { get; set; }
+        // SMS: whether the user may send SMS, the choices kept from the send pop-up, the log and subscription rights
+        public bool smsAllowReplyChecked { get; set; }
+        public bool smsSendCopyChecked { get; set; }
+        public bool DomainAdmin { get; set; }
+        public bool SMSLogFullAccess { get; set; }
+        public bool Subscription_ShowNews { get; set; }
+        public bool Subscription_ShowTimeTable { get; set; }
+        public bool Subscription_ShowTimeTableChanges { get; set; }
+        public bool Subscription_ShowGrades { get; set; }
+        public bool SMSAllowUsers2DenySMS { get; set; }
+        public bool Subscription_SendNews { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
@@ -74,18 +85,5 @@ namespace ELDANOR.Data.Models
         public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
         public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
         public ObjectTypes selectedType { get; set; }
-        // SMS: whether the user may send SMS, the choices kept from the send pop-up, the log and subscription rights
-        public bool SMSSendAccess { get; set; }
-        public bool smsAllowReplyChecked { get; set; }
-        public bool smsSendCopyChecked { get; set; }
-        public bool DomainAdmin { get; set; }
-        public bool SMSLogFullAccess { get; set; }
-        public bool ShowMobilephoneStudent { get; set; }
-        public bool Subscription_ShowNews { get; set; }
-        public bool Subscription_ShowTimeTable { get; set; }
-        public bool Subscription_ShowTimeTableChanges { get; set; }
-        public bool Subscription_ShowGrades { get; set; }
-        public bool SMSAllowUsers2DenySMS { get; set; }
-        public bool Subscription_SendNews { get; set; }
     }
 }
