@@ -47,15 +47,6 @@ namespace FenvoRo.Tests.Search
             public DataView Result => (DataView)SearchDataList.DataSource;
         }
 
-        // A request of the search page, in the test's folder as the site's.
-        private class SearchPageRequest : SimpleWorkerRequest
-        {
-            public SearchPageRequest() : base("/", System.AppDomain.CurrentDomain.BaseDirectory, "Search_Page/SearchPage.aspx", "", new StringWriter()) { }
-
-            public override string MapPath(string virtualPath) =>
-                Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, (virtualPath ?? "").TrimStart('~', '/'));
-        }
-
         public SearchResultControlTests()
         {
             Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
@@ -66,14 +57,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
  (12, 'bohn02', 'SCHOOL', 'Bo', 'Hansen', 'Bo Hansen', 1),
  (13, 'cila03', 'SCHOOL', 'Cilla', 'Larsen', 'Cilla Larsen', 1);");
 
-            // the application the request belongs to (its configuration is read through it): the test's folder at /
-            System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            System.AppDomain.CurrentDomain.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
-            HttpContext.Current = new HttpContext(new SearchPageRequest());
-            var session = new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
-                HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
-            HttpContext.Current.Session["UserVariables"] = new UserVariables { UserName = "teacher1", UserType = "employee" };
+            LoggedInRequest.Begin("Search_Page/SearchPage.aspx");
         }
 
         public void Dispose()

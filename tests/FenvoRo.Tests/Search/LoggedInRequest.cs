@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using ELDANOR.Data.Models;
+
+namespace FenvoRo.Tests.Search
+{
+    /// <summary>
+    /// A request of a page of the site in the test's folder (its configuration read through it), in the session of a logged-in
+    /// employee of a licensed site: what the pages behind the log-in are handed once the log-in has let the user in.
+    /// </summary>
+    public class LoggedInRequest : SimpleWorkerRequest
+    {
+        private LoggedInRequest(string page, string query, StringWriter output) : base("/", AppDomain.CurrentDomain.BaseDirectory, page, query, output) { }
+
+        /// <summary>What the page sent back.</summary>
+        public static StringWriter Output { get; private set; }
+
+        public override string MapPath(string virtualPath) =>
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, (virtualPath ?? "").TrimStart('~', '/'));
+
+        public static void Begin(string page, string query = "")
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            HttpContext.Current = new HttpContext(new LoggedInRequest(page, query, Output = new StringWriter()));
+            var session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"), new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
+                HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
+            HttpContext.Current.Session["UserName"] = "teacher1";
+            HttpContext.Current.Session["UserVariables"] = new UserVariables { UserName = "teacher1", UserType = "employee" };
+        }
+    }
+}

@@ -1,0 +1,114 @@
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using System.Web.UI.HtmlControls;
+using ELDANOR.Data.Models;
+using Xunit;
+
+namespace FenvoRo.Tests.Search
+{
+    // The pages that host the search, opened on the started site without a log-in: each is built from its markup
+    // and sends the visitor to the log-in page (the site holds no valid licence, so the log-in refuses).
+    [Collection("Site")]
+    public class SearchPagesOverHttpTests
+    {
+        private readonly SiteFixture site;
+
+        public SearchPagesOverHttpTests(SiteFixture site) => this.site = site;
+
+        [Theory]
+        [InlineData("/ELDANOR_web/Search_Page/SearchPage.aspx")]
+        [InlineData("/FenvoRo/PrintPage.aspx")]
+        [InlineData("/PrintPage.aspx?PreView=1")]
+        [InlineData("/print/ReadPreviewImage.aspx?Template=Letter&EntryType=0")]
+        [InlineData("/Website/InfoPage.aspx?TYPE=S&LOGIN=anha01")]
+        [InlineData("/ELDANOR-Admin/Moduler/BigPict.aspx?LOGIN=anha01&PICTURESIZE=128")]
+        public async Task A_search_page_without_a_log_in_sends_to_the_log_in(string url)
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + url);
+
+                Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+                Assert.Equal("/Login/Default.aspx?ReturnUrl=" + HttpUtility.UrlEncode(url), response.Headers.Location.OriginalString);
+            }
+        }
+
+        [Fact]
+        public async Task The_autocomplete_service_gives_no_suggestions_without_a_logged_in_employee()
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.PostAsync(SiteFixture.Address + "/FenvoRo/Search.asmx/SearchAll",
+                    new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { ["prefixText"] = "Han", ["contextKey"] = "all" }));
+
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains("ArrayOfString", await response.Content.ReadAsStringAsync());
+                Assert.Contains("xsi:nil=\"true\"", await response.Content.ReadAsStringAsync());
+            }
+        }
+    }
+
+    // The picture pop-up and the print page driven in process, behind the log-in: an employee's session.
+    [Collection("Global_asax")]
+    public class SearchPagesInProcessTests : System.IDisposable
+    {
+        private class BigPict : BigPictPage
+        {
+            public BigPict() { userPict = new HtmlImage(); }
+            public HtmlImage Picture => userPict;
+            public void Open() => ProcessRequest(HttpContext.Current);
+        }
+
+        private class Print : PrintPagePrint
+        {
+            public Print() { Controls.Add(new HtmlForm { ID = "form1" }); }
+            public void Open() => ProcessRequest(HttpContext.Current);
+        }
+
+        public SearchPagesInProcessTests()
+        {
+            Global_asax.userManagement = new UserManagement.UserManagement();
+            LoggedInRequest.Begin("ELDANOR-Admin/Moduler/BigPict.aspx", "LOGIN=anha01&PICTURESIZE=128");
+        }
+
+        public void Dispose() => HttpContext.Current = null;
+
+        [Fact]
+        public void The_picture_pop_up_shows_the_users_picture_in_the_size_asked_for()
+        {
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new BigPict();
+            HttpContext.Current = context;
+
+            page.Open();
+
+            Assert.Equal(128, page.Picture.Width);
+            Assert.Equal("/GetImage.ashx?type=" + (int)ELDANOR.Common.PictureTypes.User + "&username=anha01&picturesize=128", page.Picture.Src);
+        }
+
+        [Theory]
+        [InlineData("", true)]
+        [InlineData("PreView=1", false)]
+        public void The_print_page_shows_the_prepared_letters_and_prints_them_unless_previewed(string query, bool prints)
+        {
+            LoggedInRequest.Begin("PrintPage.aspx", query);
+            HttpContext.Current.Session["HTML"] = "<p>Dear Anna Hansen</p>";
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new Print();
+            HttpContext.Current = context;
+
+            page.Open();
+            HttpContext.Current.Response.Flush();
+
+            string html = LoggedInRequest.Output.ToString();
+            Assert.Contains("<p>Dear Anna Hansen</p>", html);
+            Assert.Equal(prints, html.Contains("window.print();"));
+        }
+    }
+}
