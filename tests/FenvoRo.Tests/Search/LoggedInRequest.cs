@@ -34,3 +34,47 @@ namespace FenvoRo.Tests.Search
         }
     }
 }
+
+namespace FenvoRo.Tests.Search
+{
+    /// <summary>
+    /// Runs a page event whose handlers are async void (as ASP.NET does for an asynchronous page): their continuations run on
+    /// this thread, and Run returns when every one of them has finished.
+    /// </summary>
+    public sealed class AsyncPageEvent : System.Threading.SynchronizationContext
+    {
+        private readonly System.Collections.Concurrent.BlockingCollection<System.Action> queue = new System.Collections.Concurrent.BlockingCollection<System.Action>();
+        private int operations;
+
+        public override void OperationStarted() => System.Threading.Interlocked.Increment(ref operations);
+
+        public override void OperationCompleted()
+        {
+            if (System.Threading.Interlocked.Decrement(ref operations) == 0)
+                queue.Add(() => { });
+        }
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state) => queue.Add(() => d(state));
+
+        public static void Run(System.Action raise)
+        {
+            var previous = Current;
+            var context = new AsyncPageEvent();
+            SetSynchronizationContext(context);
+            try
+            {
+                raise();
+                while (System.Threading.Volatile.Read(ref context.operations) > 0 || context.queue.Count > 0)
+                {
+                    if (!context.queue.TryTake(out var next, System.TimeSpan.FromSeconds(30)))
+                        throw new System.TimeoutException("The page's asynchronous work did not finish");
+                    next();
+                }
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
+            }
+        }
+    }
+}

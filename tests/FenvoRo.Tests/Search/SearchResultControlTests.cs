@@ -26,6 +26,10 @@ namespace FenvoRo.Tests.Search
             {
                 ID = "searchcontrol";
                 Controls.Add(SearchText = new TextBox { ID = "SearchText" });
+                Controls.Add(SearchOption = new DropDownList { ID = "SearchOption" });
+                foreach (var scope in new[] { "all", "student", "employee", "course", "guest", "mass" })
+                    SearchOption.Items.Add(new ListItem(scope, scope));
+                Controls.Add(SearchAutoCompleteExtender = new AjaxControlToolkit.AutoCompleteExtender { ID = "SearchAutoCompleteExtender" });
                 Controls.Add(Type = new HtmlInputText { ID = "Type" });
                 Controls.Add(DisplayName = new HtmlInputText { ID = "DisplayName" });
                 Controls.Add(Login = new HtmlInputText { ID = "Login" });
@@ -45,6 +49,47 @@ namespace FenvoRo.Tests.Search
             }
 
             public DataView Result => (DataView)SearchDataList.DataSource;
+        }
+
+        // The rows of a result list as its markup's item template makes them.
+        private class ResultRow : ITemplate
+        {
+            public void InstantiateIn(Control container)
+            {
+                container.Controls.Add(new CheckBox { ID = "Selected" });
+                foreach (var (id, column) in new[] { ("lblObjectTypeShort", "TYPE"), ("lblLoginName", "LOGIN"), ("lblObjectName", "DISPLAYNAME") })
+                {
+                    var label = new Label { ID = id };
+                    label.DataBinding += (s, e) => label.Text = System.Convert.ToString(((DataRowView)((DataListItem)label.NamingContainer).DataItem)[column]);
+                    container.Controls.Add(label);
+                }
+            }
+        }
+
+        // The whole result list as its markup holds it: every control the class declares.
+        private class WholeResultList : SearchResultControl
+        {
+            public WholeResultList()
+            {
+                ID = "SearchResultCtl";
+                foreach (var field in typeof(SearchResultControl).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                {
+                    if (!typeof(Control).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract || field.GetValue(this) != null)
+                        continue;
+                    var control = field.FieldType == typeof(HtmlGenericControl) ? new HtmlGenericControl("div") : (Control)System.Activator.CreateInstance(field.FieldType);
+                    control.ID = field.Name;
+                    if (control is DataList list)
+                        list.ItemTemplate = new ResultRow();
+                    field.SetValue(this, control);
+                    Controls.Add(control);
+                }
+            }
+
+            public void Load() => AsyncPageEvent.Run(() => OnLoad(System.EventArgs.Empty));
+
+            public DataList List => SearchDataList;
+
+            public string HitCount => hitCountLbl.Text;
         }
 
         public SearchResultControlTests()
@@ -87,6 +132,35 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
 
             await list.DataBindGrid();
             return list;
+        }
+
+        [Fact]
+        public void The_list_shows_what_the_search_finds_and_marks_the_users_without_a_mobile_number()
+        {
+            db.Execute("UPDATE Students SET MobilePhone = '+4512345678' WHERE Studienr = 'anha01'");
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new Page();
+            HttpContext.Current = context;
+            var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+            page.Controls.Add(menu);
+            menu.Controls.Add(new Box());
+            var list = new WholeResultList();
+            page.Controls.Add(list);
+            list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = "Hansen", SearchScope = "student" };
+            Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
+
+            list.Load();
+
+            Assert.Equal("2", list.HitCount);
+            Assert.Equal(new[] { "anha01", "bohn02" }, list.List.Items.Cast<DataListItem>().Select(i => ((Label)i.FindControl("lblLoginName")).Text));
+
+            // the function "show missing numbers" on the list shown
+            list.dataBindGrid.ShowNoNumbers = true;
+            list.Load();
+
+            Assert.Equal(new[] { System.Drawing.Color.Empty, System.Drawing.Color.Crimson }, list.List.Items.Cast<DataListItem>().Select(i => i.ForeColor));
+            Assert.False(list.dataBindGrid.ShowNoNumbers);
         }
 
         [Fact]
