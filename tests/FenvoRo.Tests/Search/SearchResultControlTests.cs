@@ -89,6 +89,10 @@ namespace FenvoRo.Tests.Search
 
             public DataList List => SearchDataList;
 
+            /// <summary>A click on the function panel's "add to the recipient list" button.</summary>
+            public void ClickAddToList() =>
+                AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AddToShoppingCartFunction).ToString() }, System.EventArgs.Empty));
+
             public string HitCount => hitCountLbl.Text;
         }
 
@@ -135,7 +139,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
         }
 
         [Fact]
-        public void The_list_shows_what_the_search_finds_and_marks_the_users_without_a_mobile_number()
+        public void The_list_shows_what_the_search_finds_marks_the_users_without_a_mobile_number_and_adds_the_checked_to_the_recipients()
         {
             db.Execute("UPDATE Students SET MobilePhone = '+4512345678' WHERE Studienr = 'anha01'");
             var context = HttpContext.Current;
@@ -161,6 +165,18 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
 
             Assert.Equal(new[] { System.Drawing.Color.Empty, System.Drawing.Color.Crimson }, list.List.Items.Cast<DataListItem>().Select(i => i.ForeColor));
             Assert.False(list.dataBindGrid.ShowNoNumbers);
+
+            // the function "add to the recipient list" with Bo checked, twice: he is on the list once
+            var bo = list.List.Items.Cast<DataListItem>().Single(i => ((Label)i.FindControl("lblLoginName")).Text == "bohn02");
+            for (int i = 0; i < 2; i++)
+            {
+                ((CheckBox)bo.FindControl("Selected")).Checked = true;
+                list.ClickAddToList();
+            }
+
+            var recipients = ((UserVariables)HttpContext.Current.Session["UserVariables"]).ShoppingCart;
+            Assert.Equal(new[] { "bohn02|Bo Hansen|S" }, recipients.Rows.Cast<DataRow>().Select(r => r["UserName"] + "|" + r["Name"] + "|" + r["Type"]));
+            Assert.False(((CheckBox)bo.FindControl("Selected")).Checked);
         }
 
         [Fact]
