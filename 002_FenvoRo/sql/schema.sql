@@ -28,5 +28,7 @@ CREATE TABLE IF NOT EXISTS GuestUsers (UserName NVARCHAR(100), FirstName NVARCHA
 CREATE TABLE IF NOT EXISTS MultipleUsers (UserName NVARCHAR(100), UserDomain NVARCHAR(100), GroupName NVARCHAR(100), StartDato DATETIME, EndDato DATETIME,
     ConfigurationTable_ID INT);
 CREATE TABLE IF NOT EXISTS Sick_Employee_Departments (DepartmentID NVARCHAR(50), Description NVARCHAR(200), ShowOnWeb BIT, Manager NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS ActivitiesWebMergeLists (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), EntryType INT,
+    PrintPreview VARBINARY);
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Activity NVARCHAR(100),
     ActivityShortDescription NVARCHAR(200));

@@ -69,6 +69,20 @@ namespace FenvoRo.Tests.Search
             public void Open() => ProcessRequest(HttpContext.Current);
         }
 
+        private class PreviewImage : ReadPreviewImage
+        {
+            public void Open() => ProcessRequest(HttpContext.Current);
+        }
+
+        private static T NewPage<T>() where T : new()
+        {
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new T();
+            HttpContext.Current = context;
+            return page;
+        }
+
         public SearchPagesInProcessTests()
         {
             Global_asax.userManagement = new UserManagement.UserManagement();
@@ -89,6 +103,33 @@ namespace FenvoRo.Tests.Search
 
             Assert.Equal(128, page.Picture.Width);
             Assert.Equal("/GetImage.ashx?type=" + (int)ELDANOR.Common.PictureTypes.User + "&username=anha01&picturesize=128", page.Picture.Src);
+        }
+
+        [Theory]
+        [InlineData(true, "PREVIEW-OF-LETTER")]
+        [InlineData(false, "top.location.replace('/ErrorMessage.aspx')")]
+        public void The_merge_letter_preview_image_is_sent_only_on_a_site_with_the_merge_list_licence(bool licensed, string answer)
+        {
+            using (var db = new TestDatabase())
+            {
+                Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
+                using (var connection = new Microsoft.Data.SqlClient.SqlConnection("Data Source=" + db.File))
+                {
+                    connection.Open();
+                    var insert = new Microsoft.Data.SqlClient.SqlCommand("INSERT INTO ActivitiesWebMergeLists (Description, EntryType, PrintPreview) VALUES ('Letter', 0, @Image)", connection);
+                    insert.Parameters.AddWithValue("@Image", System.Text.Encoding.ASCII.GetBytes("PREVIEW-OF-LETTER"));
+                    insert.ExecuteNonQuery();
+                }
+                Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { MergeListLicense = licensed } };
+                LoggedInRequest.Begin("print/ReadPreviewImage.aspx", "Template=Letter&EntryType=0");
+                HttpContext.Current.Session["WebSiteID"] = 0;
+
+                NewPage<PreviewImage>().Open();
+                HttpContext.Current.Response.Flush();
+
+                Assert.Contains(answer, LoggedInRequest.Output.ToString());
+                Assert.Equal(licensed ? null : "6", ((string[])HttpContext.Current.Session["ErrorMessage"])?[0]);
+            }
         }
 
         [Theory]
