@@ -89,7 +89,7 @@ namespace UserManagement
         public string TimeZoneOffsetString => ELDANOR.Data.Models.Helpers.DateTimeHelper.GetTimeZoneOffsetAsString();
 
         /// <summary>The condition (And ...) a search adds to find the users on an activity.</summary>
-        public string UsersOnActivityStr { get; set; } = "";
+        public string UsersOnActivityStr { get; set; } = "And (Students.PrimaryTemplateNumber = Students.TemplateNumber)";
 
         /// <summary>A service account of the DomainAccounts table.</summary>
         public ELDANOR.Common.DomainAccount GetDomainAccount(int domainAccountsID)
@@ -113,15 +113,17 @@ namespace UserManagement
             "/GetImage.ashx?type=" + (int)pictureType + "&username=" + System.Web.HttpUtility.UrlEncode(userName ?? "") +
             (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + (int)pictureSize);
 
-        /// <summary>The length a text is cut to: the maximum, or the text's own length when shorter.</summary>
-        public int LowestLength(int maximum, string text) => Math.Min(maximum, (text ?? "").Length);
+        public int LowestLength(int length, string text)
+        {
+            return Math.Min(length, text.Length);
+        }
 
-        /// <summary>A user's mobile phone number.</summary>
         public async Task<string> GetPhoneNumber(string userName)
         {
-            using (var connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
-                var command = new SqlCommand("Select Top 1 MobilePhone From Students Where Studienr = @UserName", connection);
+                var command = new SqlCommand(@"
+Select IsNull((Select Top 1 PhoneNumber From ActivitiesSMSPhoneNumbers Where (UserName = @UserName) And (IsNull(PhoneNumber, '') <> '')), '')", connection);
                 command.Parameters.AddWithValue("@UserName", userName ?? "");
                 return Convert.ToString(await command.ExecuteScalarAsync());
             }

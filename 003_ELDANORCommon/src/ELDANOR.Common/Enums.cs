@@ -182,13 +182,14 @@ namespace ELDANOR.Common
         de = 7,
         [Description("German (Germany)")]
         de_DE = 1031,
-        // The names the search result uses
-        Danish = da,
+        // The names the web site's pages use for the same languages
+        Danish = da_DK,
+        German = de_DE,
+        Norwegian = nb_NO,
+        Faroese = fo_FO,
+        // more names the search result uses
         English = en,
         English_UK = 2057,
-        Faroese = fo,
-        German = de,
-        Norwegian = no,
         NorwegianNy = 2068
     }
 
