@@ -29,6 +29,7 @@ namespace FenvoRo.Tests.Search
             var session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"), new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
                 HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
             SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
+            HttpContext.Current.ApplicationInstance = new HttpApplication();
             HttpContext.Current.Session["UserName"] = "teacher1";
             HttpContext.Current.Session["UserVariables"] = new UserVariables { UserName = "teacher1", UserType = "employee" };
         }

@@ -74,6 +74,16 @@ namespace FenvoRo.Tests.Search
             public void Open() => ProcessRequest(HttpContext.Current);
         }
 
+        private class GeneralSearch : SearchPage
+        {
+            public void Open() => ProcessRequest(HttpContext.Current);
+        }
+
+        private class MergeListSearch : FenvoRo.PrintPage
+        {
+            public void Open() => ProcessRequest(HttpContext.Current);
+        }
+
         private static T NewPage<T>() where T : new()
         {
             var context = HttpContext.Current;
@@ -103,6 +113,22 @@ namespace FenvoRo.Tests.Search
 
             Assert.Equal(128, page.Picture.Width);
             Assert.Equal("/GetImage.ashx?type=" + (int)ELDANOR.Common.PictureTypes.User + "&username=anha01&picturesize=128", page.Picture.Src);
+        }
+
+        [Fact]
+        public void The_search_pages_refuse_a_user_outside_the_search_groups_and_a_site_without_the_merge_list_licence()
+        {
+            LoggedInRequest.Begin("ELDANOR_web/Search_Page/SearchPage.aspx");
+            NewPage<GeneralSearch>().Open();
+            Assert.Equal("34", ((string[])HttpContext.Current.Session["ErrorMessage"])[0]);
+            Assert.Equal("/ErrorMessage.aspx", HttpContext.Current.Response.RedirectLocation);
+
+            Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { MergeListLicense = false } };
+            LoggedInRequest.Begin("FenvoRo/PrintPage.aspx");
+            HttpContext.Current.Session["WebSiteID"] = 0;
+            NewPage<MergeListSearch>().Open();
+            Assert.Equal("6", ((string[])HttpContext.Current.Session["ErrorMessage"])[0]);
+            Assert.Equal("/ErrorMessage.aspx", HttpContext.Current.Response.RedirectLocation);
         }
 
         [Theory]
