@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using ELDANOR.Common.Absence;
 
 namespace FenvoRo
 {
@@ -10,6 +12,14 @@ namespace FenvoRo
         {
             NOPAGEACCESS = 23,
             ABSENCE_NO_ACCESS_AS_REGISTERER = 40
+        }
+
+        /// <summary>The name of an absence status, as the status is described.</summary>
+        public static string GetAbsenceStatusName(AbsenceCodes code)
+        {
+            var field = typeof(AbsenceCodes).GetField(code.ToString());
+            var description = (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description?.Description ?? code.ToString();
         }
 
         /// <summary>True when the text is a whole number larger than the value.</summary>

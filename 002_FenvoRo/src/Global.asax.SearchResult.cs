@@ -55,18 +55,6 @@ namespace FenvoRo
             public string register_PersonCard_NoPict_cssclass { get; set; }
         }
 
-        /// <summary>The name of an absence code in the user's language.</summary>
-        public static string GetAbsenceStatusName(AbsenceCodes absenceCode)
-        {
-            switch (absenceCode)
-            {
-                case AbsenceCodes.Present: return GetTranslationText("present");
-                case AbsenceCodes.Late: return GetTranslationText("late");
-                case AbsenceCodes.LegalAbsence: return GetTranslationText("legal_absence");
-                default: return GetTranslationText("illegal_absence");
-            }
-        }
-
         /// <summary>
         /// The status a click on a lesson gives: the paint mode chosen (0-3), or with no paint mode the next code after the current one.
         /// </summary>
