@@ -89,6 +89,13 @@ namespace FenvoRo.Tests.Search
 
             public DataList List => SearchDataList;
 
+            /// <summary>A click on the CSV button, then on the OK of the CSV dialog it opens.</summary>
+            public void ClickCsvAndOk()
+            {
+                AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.CSVButtonFunction).ToString() }, System.EventArgs.Empty));
+                AsyncPageEvent.Run(() => OKWarning_Click(new Button { CommandArgument = ((int)Function.CSVButtonFunction).ToString() }, System.EventArgs.Empty));
+            }
+
             /// <summary>A click on the function panel's "add to the recipient list" button.</summary>
             public void ClickAddToList() =>
                 AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AddToShoppingCartFunction).ToString() }, System.EventArgs.Empty));
@@ -139,13 +146,16 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
         }
 
         [Fact]
-        public void The_list_shows_what_the_search_finds_marks_the_users_without_a_mobile_number_and_adds_the_checked_to_the_recipients()
+        public void The_list_shows_what_the_search_finds_and_its_functions_mark_missing_numbers_add_recipients_and_export_CSV()
         {
             db.Execute("UPDATE Students SET MobilePhone = '+4512345678' WHERE Studienr = 'anha01'");
             var context = HttpContext.Current;
             HttpContext.Current = null;
             var page = new Page();
             HttpContext.Current = context;
+            // the page is the request's, as the handler of it
+            foreach (var (field, value) in new (string, object)[] { ("_context", context), ("_request", context.Request), ("_response", context.Response) })
+                typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
             var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
             page.Controls.Add(menu);
             menu.Controls.Add(new Box());
@@ -177,6 +187,14 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             var recipients = ((UserVariables)HttpContext.Current.Session["UserVariables"]).ShoppingCart;
             Assert.Equal(new[] { "bohn02|Bo Hansen|S" }, recipients.Rows.Cast<DataRow>().Select(r => r["UserName"] + "|" + r["Name"] + "|" + r["Type"]));
             Assert.False(((CheckBox)bo.FindControl("Selected")).Checked);
+
+            // the function "CSV" with Anna checked: the file holds her
+            var anna = list.List.Items.Cast<DataListItem>().Single(i => ((Label)i.FindControl("lblLoginName")).Text == "anha01");
+            ((CheckBox)anna.FindControl("Selected")).Checked = true;
+            try { list.ClickCsvAndOk(); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+            Assert.Equal("text/csv", HttpContext.Current.Response.ContentType);
+            HttpContext.Current.Response.Flush();
+            Assert.Contains("LOGIN;DISPLAYNAME;TYPE\r\nanha01;Anna Hansen;S\r\n", LoggedInRequest.Output.ToString());
         }
 
         [Fact]
