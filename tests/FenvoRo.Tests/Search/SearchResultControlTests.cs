@@ -26,6 +26,10 @@ namespace FenvoRo.Tests.Search
             {
                 ID = "searchcontrol";
                 Controls.Add(SearchText = new TextBox { ID = "SearchText" });
+                Controls.Add(SearchOption = new DropDownList { ID = "SearchOption" });
+                foreach (var scope in new[] { "all", "student", "employee", "course", "guest", "mass" })
+                    SearchOption.Items.Add(new ListItem(scope, scope));
+                Controls.Add(SearchAutoCompleteExtender = new AjaxControlToolkit.AutoCompleteExtender { ID = "SearchAutoCompleteExtender" });
                 Controls.Add(Type = new HtmlInputText { ID = "Type" });
                 Controls.Add(DisplayName = new HtmlInputText { ID = "DisplayName" });
                 Controls.Add(Login = new HtmlInputText { ID = "Login" });
@@ -47,13 +51,56 @@ namespace FenvoRo.Tests.Search
             public DataView Result => (DataView)SearchDataList.DataSource;
         }
 
-        // A request of the search page, in the test's folder as the site's.
-        private class SearchPageRequest : SimpleWorkerRequest
+        // The rows of a result list as its markup's item template makes them.
+        private class ResultRow : ITemplate
         {
-            public SearchPageRequest() : base("/", System.AppDomain.CurrentDomain.BaseDirectory, "Search_Page/SearchPage.aspx", "", new StringWriter()) { }
+            public void InstantiateIn(Control container)
+            {
+                container.Controls.Add(new CheckBox { ID = "Selected" });
+                foreach (var (id, column) in new[] { ("lblObjectTypeShort", "TYPE"), ("lblLoginName", "LOGIN"), ("lblObjectName", "DISPLAYNAME") })
+                {
+                    var label = new Label { ID = id };
+                    label.DataBinding += (s, e) => label.Text = System.Convert.ToString(((DataRowView)((DataListItem)label.NamingContainer).DataItem)[column]);
+                    container.Controls.Add(label);
+                }
+            }
+        }
 
-            public override string MapPath(string virtualPath) =>
-                Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, (virtualPath ?? "").TrimStart('~', '/'));
+        // The whole result list as its markup holds it: every control the class declares.
+        private class WholeResultList : SearchResultControl
+        {
+            public WholeResultList()
+            {
+                ID = "SearchResultCtl";
+                foreach (var field in typeof(SearchResultControl).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                {
+                    if (!typeof(Control).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract || field.GetValue(this) != null)
+                        continue;
+                    var control = field.FieldType == typeof(HtmlGenericControl) ? new HtmlGenericControl("div") : (Control)System.Activator.CreateInstance(field.FieldType);
+                    control.ID = field.Name;
+                    if (control is DataList list)
+                        list.ItemTemplate = new ResultRow();
+                    field.SetValue(this, control);
+                    Controls.Add(control);
+                }
+            }
+
+            public void Load() => AsyncPageEvent.Run(() => OnLoad(System.EventArgs.Empty));
+
+            public DataList List => SearchDataList;
+
+            /// <summary>A click on the CSV button, then on the OK of the CSV dialog it opens.</summary>
+            public void ClickCsvAndOk()
+            {
+                AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.CSVButtonFunction).ToString() }, System.EventArgs.Empty));
+                AsyncPageEvent.Run(() => OKWarning_Click(new Button { CommandArgument = ((int)Function.CSVButtonFunction).ToString() }, System.EventArgs.Empty));
+            }
+
+            /// <summary>A click on the function panel's "add to the recipient list" button.</summary>
+            public void ClickAddToList() =>
+                AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AddToShoppingCartFunction).ToString() }, System.EventArgs.Empty));
+
+            public string HitCount => hitCountLbl.Text;
         }
 
         public SearchResultControlTests()
@@ -66,14 +113,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
  (12, 'bohn02', 'SCHOOL', 'Bo', 'Hansen', 'Bo Hansen', 1),
  (13, 'cila03', 'SCHOOL', 'Cilla', 'Larsen', 'Cilla Larsen', 1);");
 
-            // the application the request belongs to (its configuration is read through it): the test's folder at /
-            System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            System.AppDomain.CurrentDomain.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
-            HttpContext.Current = new HttpContext(new SearchPageRequest());
-            var session = new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
-                HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
-            HttpContext.Current.Session["UserVariables"] = new UserVariables { UserName = "teacher1", UserType = "employee" };
+            LoggedInRequest.Begin("Search_Page/SearchPage.aspx");
         }
 
         public void Dispose()
@@ -103,6 +143,58 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
 
             await list.DataBindGrid();
             return list;
+        }
+
+        [Fact]
+        public void The_list_shows_what_the_search_finds_and_its_functions_mark_missing_numbers_add_recipients_and_export_CSV()
+        {
+            db.Execute("UPDATE Students SET MobilePhone = '+4512345678' WHERE Studienr = 'anha01'");
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new Page();
+            HttpContext.Current = context;
+            // the page is the request's, as the handler of it
+            foreach (var (field, value) in new (string, object)[] { ("_context", context), ("_request", context.Request), ("_response", context.Response) })
+                typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
+            var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+            page.Controls.Add(menu);
+            menu.Controls.Add(new Box());
+            var list = new WholeResultList();
+            page.Controls.Add(list);
+            list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = "Hansen", SearchScope = "student" };
+            Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
+
+            list.Load();
+
+            Assert.Equal("2", list.HitCount);
+            Assert.Equal(new[] { "anha01", "bohn02" }, list.List.Items.Cast<DataListItem>().Select(i => ((Label)i.FindControl("lblLoginName")).Text));
+
+            // the function "show missing numbers" on the list shown
+            list.dataBindGrid.ShowNoNumbers = true;
+            list.Load();
+
+            Assert.Equal(new[] { System.Drawing.Color.Empty, System.Drawing.Color.Crimson }, list.List.Items.Cast<DataListItem>().Select(i => i.ForeColor));
+            Assert.False(list.dataBindGrid.ShowNoNumbers);
+
+            // the function "add to the recipient list" with Bo checked, twice: he is on the list once
+            var bo = list.List.Items.Cast<DataListItem>().Single(i => ((Label)i.FindControl("lblLoginName")).Text == "bohn02");
+            for (int i = 0; i < 2; i++)
+            {
+                ((CheckBox)bo.FindControl("Selected")).Checked = true;
+                list.ClickAddToList();
+            }
+
+            var recipients = ((UserVariables)HttpContext.Current.Session["UserVariables"]).ShoppingCart;
+            Assert.Equal(new[] { "bohn02|Bo Hansen|S" }, recipients.Rows.Cast<DataRow>().Select(r => r["UserName"] + "|" + r["Name"] + "|" + r["Type"]));
+            Assert.False(((CheckBox)bo.FindControl("Selected")).Checked);
+
+            // the function "CSV" with Anna checked: the file holds her
+            var anna = list.List.Items.Cast<DataListItem>().Single(i => ((Label)i.FindControl("lblLoginName")).Text == "anha01");
+            ((CheckBox)anna.FindControl("Selected")).Checked = true;
+            try { list.ClickCsvAndOk(); } catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+            Assert.Equal("text/csv", HttpContext.Current.Response.ContentType);
+            HttpContext.Current.Response.Flush();
+            Assert.Contains("LOGIN;DISPLAYNAME;TYPE\r\nanha01;Anna Hansen;S\r\n", LoggedInRequest.Output.ToString());
         }
 
         [Fact]
