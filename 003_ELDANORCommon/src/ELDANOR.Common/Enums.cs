@@ -189,14 +189,6 @@ namespace ELDANOR.Common
         Faroese = fo_FO,
         German = de_DE,
         Norwegian = nb_NO,
-        // The names the web site's pages use for the same languages
-        Danish = da_DK,
-        German = de_DE,
-        Norwegian = nb_NO,
-        Faroese = fo_FO,
-        // more names the search result uses
-        English = en,
-        English_UK = 2057,
         NorwegianNy = 2068
     }
 
