@@ -16,3 +16,66 @@ ALTER TABLE Students ADD LanguageID INT;
 
 CREATE TABLE Languages (LCID INT PRIMARY KEY, Description NVARCHAR(100), Culture NVARCHAR(20), AllowedOnWeb BIT);
 CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebGeneralSettings_ID INT, Languages_LCID INT);
+
+-- Absence registration, administration and statistics: the lessons' activity and course, the exclusion rules
+-- and the lessons they take out (SP_Absence_ActivateExcludeRules).
+ALTER TABLE Absence_TimeTableNewEntries ADD Activity NVARCHAR(100);
+ALTER TABLE Absence_TimeTableNewEntries ADD Course NVARCHAR(100);
+ALTER TABLE Absence_TimeTableNewEntries ADD DescriptionShort NVARCHAR(100);
+ALTER TABLE Absence_TimeTableNewEntries ADD Description NVARCHAR(200);
+ALTER TABLE Absence_TimeTableNewEntries ADD RealStartDateTime DATETIME;
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Activity NVARCHAR(100);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Course NVARCHAR(100);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD RealStartDateTime DATETIME;
+ALTER TABLE Absence_TimeTable_Students ADD Activity NVARCHAR(100);
+ALTER TABLE Absence_Stat_TimeTable_Students ADD Activity NVARCHAR(100);
+
+CREATE TABLE Absence_ExcludeRules (ID INT IDENTITY(1,1) PRIMARY KEY, StartDate DATETIME, EndDate DATETIME,
+    ObjectName NVARCHAR(200), ObjectType INT, ObjectDisplayName NVARCHAR(200), ExcludeFromAbsence BIT, DeleteOldRegistrations BIT,
+    DefaultStatus INT, Owner NVARCHAR(100), OwnerDomain NVARCHAR(100), LastEditor NVARCHAR(100), LastEditorDomain NVARCHAR(100),
+    whencreated DATETIME DEFAULT CURRENT_TIMESTAMP, LastEdit DATETIME DEFAULT CURRENT_TIMESTAMP, LastChecked DATETIME);
+CREATE TABLE Absence_ExcludedTimeTableBlocks (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT,
+    Absence_ExcludeRules_ID INT);
+CREATE TABLE Absence_ExcludedTimeTableStudents (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT,
+    SLI_ID INT, Absence_ExcludeRules_ID INT);
+
+-- Stored procedures: the T-SQL body of each, run by the SQL Server stand-in for a StoredProcedure command.
+CREATE TABLE StoredProcedures (Name NVARCHAR(128) PRIMARY KEY, Body NVARCHAR(MAX));
+
+-- SP_Absence_ActivateExcludeRules @Rule_ID, @Excluded, @DeleteRule: takes the lessons of the rule's object in the rule's
+-- period out of registration and statistics (@Excluded = 1) or puts them back (@Excluded = 0); @DeleteRule = 1 also
+-- deletes the rule. Object types: 0 a class (activity), 1 a person (user name), 2 a course.
+INSERT INTO StoredProcedures (Name, Body) VALUES ('SP_Absence_ActivateExcludeRules', '
+Declare @ObjectType Int = (Select ObjectType From Absence_ExcludeRules Where ID = @Rule_ID)
+Declare @ObjectName NVarChar(200) = (Select ObjectName From Absence_ExcludeRules Where ID = @Rule_ID)
+Declare @StartDate DateTime = (Select StartDate From Absence_ExcludeRules Where ID = @Rule_ID)
+Declare @EndDate DateTime = (Select EndDate From Absence_ExcludeRules Where ID = @Rule_ID)
+
+Delete From Absence_ExcludedTimeTableBlocks Where Absence_ExcludeRules_ID = @Rule_ID
+Delete From Absence_ExcludedTimeTableStudents Where Absence_ExcludeRules_ID = @Rule_ID
+
+IF @Excluded = 1 And @ObjectType = 0
+    Insert Into Absence_ExcludedTimeTableBlocks (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Absence_ExcludeRules_ID)
+    Select Distinct SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, @Rule_ID From Absence_Stat_TimeTableNewEntries
+    Where Activity = @ObjectName And RealStartDate >= @StartDate And RealStartDate < DateAdd(day, 1, @EndDate)
+
+IF @Excluded = 1 And @ObjectType = 2
+    Insert Into Absence_ExcludedTimeTableBlocks (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Absence_ExcludeRules_ID)
+    Select Distinct SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, @Rule_ID From Absence_Stat_TimeTableNewEntries
+    Where Course = @ObjectName And RealStartDate >= @StartDate And RealStartDate < DateAdd(day, 1, @EndDate)
+
+IF @Excluded = 1 And @ObjectType = 1
+    Insert Into Absence_ExcludedTimeTableStudents (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID, Absence_ExcludeRules_ID)
+    Select Distinct Absence_Stat_TimeTable_Students.SkemaBegivenhed_ID, Absence_Stat_TimeTable_Students.SkemaBrikkerAdminServers_ID, Absence_Stat_TimeTable_Students.SLI_ID, @Rule_ID
+    From Absence_Stat_TimeTable_Students
+    Join Absence_Stat_TimeTableNewEntries On Absence_Stat_TimeTableNewEntries.SkemaBegivenhed_ID = Absence_Stat_TimeTable_Students.SkemaBegivenhed_ID
+        And Absence_Stat_TimeTableNewEntries.SkemaBrikkerAdminServers_ID = Absence_Stat_TimeTable_Students.SkemaBrikkerAdminServers_ID
+    Join Students On Students.SLI_ID = Absence_Stat_TimeTable_Students.SLI_ID
+    Where Students.Studienr = @ObjectName And Absence_Stat_TimeTableNewEntries.RealStartDate >= @StartDate
+        And Absence_Stat_TimeTableNewEntries.RealStartDate < DateAdd(day, 1, @EndDate)
+
+Update Absence_ExcludeRules Set LastChecked = GetDate() Where ID = @Rule_ID
+
+IF @DeleteRule = 1
+    Delete From Absence_ExcludeRules Where ID = @Rule_ID
+');

@@ -13,3 +13,13 @@ INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserType, InitialPassword) VALUES
     (1, 'teacher1', 'SCHOOL', 'Tina', 'Teacher', 'Tina Teacher', 'employee', 'Teacher-2024'),
     (2, 'student1', 'SCHOOL', 'Sam', 'Student', 'Sam Student', 'student', 'Student-2024');
+
+-- Absence registration, administration and statistics: the error messages its pages show.
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 6)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (6, 'Modulet er ikke omfattet af skolens licens', 'The module is not covered by the school''s licence');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 9)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (9, 'Kontakt din administrator', 'Contact your administrator');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 23)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (23, 'Du har ikke adgang til siden', 'You have no access to the page');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 40)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (40, 'Du har ikke adgang til at registrere fravær', 'You have no access to register absence');

@@ -12,7 +12,7 @@ using System.Data;
 
 namespace FenvoRo
 {
-    public partial class Absence_Exclude : ELDANOR.Common.UMSPage
+    public partial class Absence_Exclude : UMSPage
     {
         public Absence_Exclude() : base(true)
         {

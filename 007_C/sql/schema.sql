@@ -28,7 +28,7 @@ CREATE TABLE Absence_Stat_Register (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVAR
     SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, status INT, send_sms BIT, export2adminsys BIT, autoregister BIT,
     timestamp DATETIME, TooLate INT, StudentReason NVARCHAR(500));
 CREATE TABLE Absence_Log (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVARCHAR(100), ownerdomain NVARCHAR(100), SLI_ID INT, action INT,
-    SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT);
+    SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, timestamp DATETIME DEFAULT CURRENT_TIMESTAMP);
 CREATE TABLE Absence_Viewlog (viewed_by NVARCHAR(100), viewed_domain NVARCHAR(100), SkemaBegivenhed_ID NVARCHAR(100),
     SkemaBrikkerAdminServers_ID INT, verified BIT, first_viewed DATETIME, last_viewed DATETIME);
 CREATE TABLE Absence_Notes (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, note NVARCHAR(MAX), note_date DATETIME, note_time DATETIME,

@@ -77,12 +77,25 @@ namespace Microsoft.Data.SqlClient
         {
             if (connection == null) throw new InvalidOperationException("ExecuteReader: Connection property has not been initialized.");
             if (connection.State != ConnectionState.Open) throw new InvalidOperationException("ExecuteReader requires an open and available Connection. The connection's current state is closed.");
+            var sql = commandText;
             if (CommandType == CommandType.StoredProcedure)
             {
-                throw new SqlException($"Could not find stored procedure '{commandText}'.", 2812);
+                // A stored procedure is kept by its part's schema as its T-SQL body in the table StoredProcedures (Name, Body);
+                // the body runs as a batch with the command's parameters.
+                var lookup = new TSqlBatch(connection.Inner, connection.CurrentTransaction?.Inner, new[] { new SqlParameter("@Name", commandText) });
+                try
+                {
+                    lookup.Run("SELECT Body FROM StoredProcedures WHERE Name = @Name");
+                }
+                catch (SqlException) { }
+                if (lookup.Results.Count == 0 || lookup.Results[0].Rows.Count == 0)
+                {
+                    throw new SqlException($"Could not find stored procedure '{commandText}'.", 2812);
+                }
+                sql = (string)lookup.Results[0].Rows[0][0];
             }
             var batch = new TSqlBatch(connection.Inner, connection.CurrentTransaction?.Inner, Parameters.Items);
-            batch.Run(commandText);
+            batch.Run(sql);
             return batch;
         }
 

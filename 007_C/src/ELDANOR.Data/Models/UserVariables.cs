@@ -9,15 +9,13 @@ namespace ELDANOR.Data.Models
     /// The logged-in user of a web site, kept in the session (Session["UserVariables"]) from the log-in on.
     /// </summary>
     [Serializable]
-    public class UserVariables
+    public class UserVariables : UserVariablesCore
     {
         public string UserName { get; set; } = "";
         public string Domain { get; set; } = "";
         public string FullName { get; set; } = "";
-        public string UserType { get; set; } = "";
         public int? SLI_ID { get; set; }
         public int WebSiteID { get; set; }
-        public LanguageTypes LanguageID { get; set; }
         public bool GlobalAdmin { get; set; }
         public bool SchemaActive { get; set; }
         public bool WelcomeAdmin { get; set; }
@@ -31,5 +29,6 @@ namespace ELDANOR.Data.Models
         public string[] ADGroups { get; set; } = new string[0];
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }
+        public bool AbsenceAllowExcludeCourseForeverGroup { get; set; }
     }
 }

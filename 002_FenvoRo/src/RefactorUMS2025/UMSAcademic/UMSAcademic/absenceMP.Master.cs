@@ -6,7 +6,6 @@ using System.Web.UI;
 
 
 using ELDANOR.Common;
-using ELDANOR.Common.Enums;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Controllers;
 

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Web;
+using System.Web.SessionState;
+using ELDANOR.Data.Models;
+
+namespace FenvoRo.Tests.Absence
+{
+    /// <summary>
+    /// A licensed site's state for driving the absence pages' own code in process: the database, the site's settings with
+    /// the absence module licensed, and a request with a session holding the logged-in user.
+    /// </summary>
+    public sealed class AbsencePages : IDisposable
+    {
+        public TestDatabase Db { get; } = new TestDatabase();
+
+        public AbsencePages()
+        {
+            // The application's virtual and physical paths as the host gives them, which System.Web's configuration reads.
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = Db.File };
+            Global_asax.WebSiteSettings = new List<WebSettings> { new WebSettings { HostHeaderName = "ums.school.test", AbsenceLicense = true } };
+            Db.Execute(@"
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Template, UserType) VALUES
+    (1, 'laerer1', 'SCHOOL', 'Tina', 'Teacher', 'HF', 'employee'),
+    (11, 'elev1', 'SCHOOL', 'Anna', 'Berg', 'HF', 'student'),
+    (12, 'elev2', 'SCHOOL', 'Bo', 'Dahl', 'HF', 'student');
+INSERT INTO AbsenceSettings (ID, AllowStudentsReason, TooLate, ShowPercentOnStudentStat, UseCutoffDay, CutoffDayOfMonth, DaysBack,
+    StudentReasonDaysBack, UseCards, ShowCourse, ShowActivity, ShowGrades, TimeIntervalForCalculation, ViewAccessDaysBack, ViewAccessDaysForward)
+VALUES (1, 1, 10, 1, 0, 0, 7, 7, 0, 1, 1, 0, 4, 0, 0);
+INSERT INTO ConfigurationTable (Number, Template, Absence_ID) VALUES (1, 'HF', 1);");
+        }
+
+        /// <summary>A lesson of the class 1a in the course, today from 8 o'clock (45 minutes), for both students.</summary>
+        public void Lesson(string id, string course, int hour)
+        {
+            var start = DateTime.Today.AddHours(hour);
+            foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
+            {
+                Db.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, verified, Activity, Course) VALUES ('"
+                    + id + "', 3, '" + course + "', 'laerer1', '" + start.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + start.AddMinutes(45).ToString("yyyy-MM-dd HH:mm:ss") + "', '"
+                    + start.ToString("yyyy-MM-dd HH:mm:ss") + "', 1, '1a', '" + course + "')");
+            }
+            foreach (var table in new[] { "Absence_TimeTable_Students", "Absence_Stat_TimeTable_Students" })
+            {
+                Db.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID, Activity) VALUES ('" + id + "', 3, 11, '1a'), ('" + id + "', 3, 12, '1a')");
+            }
+        }
+
+        /// <summary>A request of the page's URL by the user, with a session holding the user.</summary>
+        public HttpContext Request(string path, UserVariables user, string query = "")
+        {
+            var context = new HttpContext(new HttpRequest(Path.GetFileName(path), "http://ums.school.test" + path, query), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            context.ApplicationInstance = new HttpApplication();
+            context.Session["UserVariables"] = user;
+            context.Session["UserName"] = user.UserName;
+            context.Session["WebSiteID"] = 0;
+            HttpContext.Current = context;
+            return context;
+        }
+
+        public static UserVariables User(string userName, int sliId, string userType) =>
+            new UserVariables { UserName = userName, Domain = "SCHOOL", SLI_ID = sliId, UserType = userType, WebSiteID = 0 };
+
+        /// <summary>Gives the page's control field a new control of its declared type, as the page's markup does.</summary>
+        public static T Control<T>(object page, string name) where T : new()
+        {
+            var field = page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                ?? page.GetType().BaseType.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            var control = new T();
+            field.SetValue(page, control);
+            return control;
+        }
+
+        /// <summary>Runs the page's or control's own Page_Load.</summary>
+        public static void Load(object page) => Handle(page, "Page_Load");
+
+        /// <summary>
+        /// Runs the page's event handler and, as ASP.NET does for an async page, waits for the async work it started.
+        /// </summary>
+        public static void Handle(object page, string handler)
+        {
+            var previous = SynchronizationContext.Current;
+            var context = new PageSynchronizationContext(HttpContext.Current);
+            SynchronizationContext.SetSynchronizationContext(context);
+            if (page is System.Web.UI.Page)
+            {
+                // The request the page serves, as ProcessRequest hands it to the page.
+                foreach (var field in typeof(System.Web.UI.Page).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                {
+                    if (field.FieldType == typeof(HttpContext)) field.SetValue(page, HttpContext.Current);
+                    if (field.FieldType == typeof(HttpRequest)) field.SetValue(page, HttpContext.Current.Request);
+                    if (field.FieldType == typeof(HttpResponse)) field.SetValue(page, HttpContext.Current.Response);
+                }
+            }
+            try
+            {
+                context.OperationStarted();
+                page.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                    .Invoke(page, new object[] { page, EventArgs.Empty });
+                context.OperationCompleted();
+                context.Wait();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        private sealed class PageSynchronizationContext : SynchronizationContext
+        {
+            private readonly HttpContext http;
+            private readonly ManualResetEventSlim done = new ManualResetEventSlim();
+            private int pending;
+            private Exception error;
+
+            public PageSynchronizationContext(HttpContext http) => this.http = http;
+
+            public override void OperationStarted() => Interlocked.Increment(ref pending);
+
+            public override void OperationCompleted()
+            {
+                if (Interlocked.Decrement(ref pending) == 0) done.Set();
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                OperationStarted();
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    SetSynchronizationContext(this);
+                    HttpContext.Current = http;
+                    try { d(state); }
+                    catch (Exception ex) { error = ex; }
+                    finally { OperationCompleted(); }
+                });
+            }
+
+            public void Wait()
+            {
+                if (!done.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("The page's async work did not end");
+                if (error != null) throw error;
+            }
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+            Db.Dispose();
+        }
+    }
+}
