@@ -12,6 +12,18 @@ namespace FenvoRo
             ABSENCE_NO_ACCESS_AS_REGISTERER = 40
         }
 
+        /// <summary>
+        /// The pages' async void event handlers (the absence pages' Page_Load and clicks) are awaited before the page
+        /// renders, as under ASP.NET (see AsyncPageSynchronizationContext).
+        /// </summary>
+        protected void Application_PreRequestHandlerExecute(object sender, EventArgs e)
+        {
+            if (Context.Handler is System.Web.UI.Page page)
+            {
+                AsyncPageSynchronizationContext.Attach(page);
+            }
+        }
+
         /// <summary>True when the text is a whole number larger than the value.</summary>
         public static bool CheckIfStringIsNumberAndLargerThanValue(string text, int value)
         {
