@@ -29,6 +29,10 @@ ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Course NVARCHAR(100);
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD RealStartDateTime DATETIME;
 ALTER TABLE Absence_TimeTable_Students ADD Activity NVARCHAR(100);
 ALTER TABLE Absence_Stat_TimeTable_Students ADD Activity NVARCHAR(100);
+ALTER TABLE Absence_AdminAbsentNotices ADD AbsenceStatus INT;
+ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteManual BIT;
+ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteAutomatic BIT;
+ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIME;
 
 CREATE TABLE Absence_ExcludeRules (ID INT IDENTITY(1,1) PRIMARY KEY, StartDate DATETIME, EndDate DATETIME,
     ObjectName NVARCHAR(200), ObjectType INT, ObjectDisplayName NVARCHAR(200), ExcludeFromAbsence BIT, DeleteOldRegistrations BIT,

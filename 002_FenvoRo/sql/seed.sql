@@ -23,3 +23,5 @@ IF NOT EXISTS (Select ID From ErrorMessages Where ID = 23)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (23, 'Du har ikke adgang til siden', 'You have no access to the page');
 IF NOT EXISTS (Select ID From ErrorMessages Where ID = 40)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (40, 'Du har ikke adgang til at registrere fravær', 'You have no access to register absence');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 41)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (41, 'Du har ikke adgang til fraværsadministrationen', 'You have no access to the absence administration');

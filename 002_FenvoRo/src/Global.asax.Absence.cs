@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using ELDANOR.Common.Absence;
 
 namespace FenvoRo
 {
@@ -24,10 +26,28 @@ namespace FenvoRo
             }
         }
 
+        /// <summary>The name of an absence status, as the status is described.</summary>
+        public static string GetAbsenceStatusName(AbsenceCodes code)
+        {
+            var field = typeof(AbsenceCodes).GetField(code.ToString());
+            var description = (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            return description?.Description ?? code.ToString();
+        }
+
         /// <summary>True when the text is a whole number larger than the value.</summary>
         public static bool CheckIfStringIsNumberAndLargerThanValue(string text, int value)
         {
             return int.TryParse(text, out int number) && number > value;
         }
+    }
+}
+
+namespace FenvoRo
+{
+    /// <summary>Numbers of the error messages (table ErrorMessages) the absence administration pages show.</summary>
+    public static class ErrorMessageBox
+    {
+        public const int AbsenceLicence = 6;
+        public const int AbsenceAdminGroupErrorMessage = 41;
     }
 }

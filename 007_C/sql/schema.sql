@@ -23,10 +23,10 @@ CREATE TABLE Absence_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), Skema
 CREATE TABLE Absence_Stat_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT);
 CREATE TABLE Absence_Register (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVARCHAR(100), ownerdomain NVARCHAR(100), SLI_ID INT,
     SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, status INT, send_sms BIT, export2adminsys BIT, autoregister BIT,
-    timestamp DATETIME, TooLate INT, StudentReason NVARCHAR(500));
+    timestamp DATETIME DEFAULT CURRENT_TIMESTAMP, TooLate INT, StudentReason NVARCHAR(500));
 CREATE TABLE Absence_Stat_Register (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVARCHAR(100), ownerdomain NVARCHAR(100), SLI_ID INT,
     SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, status INT, send_sms BIT, export2adminsys BIT, autoregister BIT,
-    timestamp DATETIME, TooLate INT, StudentReason NVARCHAR(500));
+    timestamp DATETIME DEFAULT CURRENT_TIMESTAMP, TooLate INT, StudentReason NVARCHAR(500));
 CREATE TABLE Absence_Log (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVARCHAR(100), ownerdomain NVARCHAR(100), SLI_ID INT, action INT,
     SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, timestamp DATETIME DEFAULT CURRENT_TIMESTAMP);
 CREATE TABLE Absence_Viewlog (viewed_by NVARCHAR(100), viewed_domain NVARCHAR(100), SkemaBegivenhed_ID NVARCHAR(100),

@@ -85,6 +85,25 @@ namespace FenvoRo.Tests.Absence
         }
 
         [Fact]
+        public async Task The_student_sees_the_status_and_who_registered_it_on_the_lessons_info_page()
+        {
+            site.Lesson("B-1", "Dansk", 8);
+            await Register("B-1", AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence);
+
+            foreach (var (userName, sliId, status) in new[] { ("elev1", 11, "Attended"), ("elev2", 12, "Illegal absence") })
+            {
+                site.Request("/FenvoRo_Restored_/FenvoRo/AbsenceInfoPage.aspx", AbsencePages.User(userName, sliId, "student"), "sSkemaID=B-1&sAdminID=3");
+                var page = new AbsenceInfoPage();
+                var reason = AbsencePages.Control<Label>(page, "absencereason");
+                var owner = AbsencePages.Control<Label>(page, "absenceowner");
+                AbsencePages.Load(page);
+
+                Assert.Equal(status, reason.Text);
+                Assert.EndsWith(" LAERER1", owner.Text);
+            }
+        }
+
+        [Fact]
         public async Task The_students_own_absence_percentage_follows_the_registration()
         {
             site.Lesson("B-1", "Dansk", 8);

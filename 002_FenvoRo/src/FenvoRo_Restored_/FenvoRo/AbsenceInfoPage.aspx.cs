@@ -141,14 +141,14 @@ and Absence_Register.SkemaBrikkerAdminServers_ID = @AdminId";
                         {
                             switch ((AbsenceCodes)ReaderCheckStatus["status"])
                             {
-                                case AbsenceCodes.Absent:
-                                    absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.Absent);
+                                case AbsenceCodes.IllegalAbsence:
+                                    absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.IllegalAbsence);
                                     break;
-                                case AbsenceCodes.Late:
-                                    absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.Late);
+                                case AbsenceCodes.TooLate:
+                                    absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.TooLate);
                                     break;
-                                case AbsenceCodes.Present:
-                                    absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.Present);
+                                case AbsenceCodes.Attended:
+                                    absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.Attended);
                                     break;
                             }
                             absenceowner.Text = Global_asax.GetTranslationText("registered")
