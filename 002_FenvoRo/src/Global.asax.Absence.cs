@@ -14,6 +14,19 @@ namespace FenvoRo
             ABSENCE_NO_ACCESS_AS_REGISTERER = 40
         }
 
+        /// <summary>The campus check-in codes, with a key of the site's own made at start: a new code every 30 seconds, valid 10 seconds more.</summary>
+        public static QrCrypto QrCrypto = new QrCrypto(NewQrKey(), 30, 10);
+
+        private static byte[] NewQrKey()
+        {
+            var key = new byte[32];
+            using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(key);
+            }
+            return key;
+        }
+
         /// <summary>
         /// The pages' async void event handlers (the absence pages' Page_Load and clicks) are awaited before the page
         /// renders, as under ASP.NET (see AsyncPageSynchronizationContext).
