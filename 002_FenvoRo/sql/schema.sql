@@ -33,6 +33,8 @@ ALTER TABLE Absence_AdminAbsentNotices ADD AbsenceStatus INT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteManual BIT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteAutomatic BIT;
 ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIME;
+ALTER TABLE SLI ADD GivenName NVARCHAR(100);
+ALTER TABLE SLI ADD SurName NVARCHAR(100);
 
 CREATE TABLE Absence_ExcludeRules (ID INT IDENTITY(1,1) PRIMARY KEY, StartDate DATETIME, EndDate DATETIME,
     ObjectName NVARCHAR(200), ObjectType INT, ObjectDisplayName NVARCHAR(200), ExcludeFromAbsence BIT, DeleteOldRegistrations BIT,
@@ -42,6 +44,8 @@ CREATE TABLE Absence_ExcludedTimeTableBlocks (SkemaBegivenhed_ID NVARCHAR(100), 
     Absence_ExcludeRules_ID INT);
 CREATE TABLE Absence_ExcludedTimeTableStudents (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT,
     SLI_ID INT, Absence_ExcludeRules_ID INT);
+
+CREATE TABLE Absence_Reports_WarningsLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SentDate DATETIMEOFFSET, EntryID INT);
 
 -- Stored procedures: the T-SQL body of each, run by the SQL Server stand-in for a StoredProcedure command.
 CREATE TABLE StoredProcedures (Name NVARCHAR(128) PRIMARY KEY, Body NVARCHAR(MAX));

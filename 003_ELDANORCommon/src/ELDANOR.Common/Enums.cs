@@ -208,7 +208,9 @@ namespace ELDANOR.Common
         Norwegian = no,
         Faroese = fo_FO,
         Greenlandic = kl_GL,
-        German = de_DE
+        German = de_DE,
+        en_GB = UK_English,
+        en_US = en
     }
 
     public enum LenderType

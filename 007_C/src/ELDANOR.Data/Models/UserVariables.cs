@@ -30,5 +30,6 @@ namespace ELDANOR.Data.Models
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }
         public bool AbsenceAllowExcludeCourseForeverGroup { get; set; }
+        public bool AbsenceAdminGroup { get; set; }
     }
 }

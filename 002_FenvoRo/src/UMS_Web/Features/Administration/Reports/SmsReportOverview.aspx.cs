@@ -77,14 +77,6 @@ namespace FenvoRo
 					module_header.Text = "SMS Warning Overview";
                     module_text.Text = "<p>Here you can see a list of SMSs that have been sent out within the last 30 days.</p>";
 					break;
-				case ELDANOR.Common.LanguageTypes.es_ES:
-					module_header.Text = "SMS Warning Overview";
-                    module_text.Text = "<p>Here you can see a list of SMSs that have been sent out within the last 30 days.</p>";
-					break;
-				case ELDANOR.Common.LanguageTypes.fi_FI:
-					module_header.Text = "SMS Warning Overview";
-                    module_text.Text = "<p>Here you can see a list of SMSs that have been sent out within the last 30 days.</p>";
-					break;
 				case ELDANOR.Common.LanguageTypes.de_DE:
 					module_header.Text = "Übersicht über SMS-Warnungen";
                     module_text.Text = "<p>Hier sehen Sie eine Liste der SMS, die in den letzten 30 Tagen versendet wurden.</p>";
