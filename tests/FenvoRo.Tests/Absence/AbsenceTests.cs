@@ -168,6 +168,28 @@ namespace FenvoRo.Tests.Absence
         }
 
         [Fact]
+        public async Task An_exclusion_rule_for_a_student_takes_only_that_students_lessons_out_of_the_count()
+        {
+            site.Lesson("B-1", "Dansk", 8);
+            site.Lesson("B-2", "Matematik", 9);
+            await Register("B-1", AbsenceCodes.IllegalAbsence, AbsenceCodes.IllegalAbsence);
+            Assert.Equal("50%", OwnPercentage("elev2", 12));
+
+            var page = ExcludePage(fullPeriod: true);
+            var selected = new System.Data.DataTable();
+            selected.Columns.Add("type");
+            selected.Columns.Add("username");
+            selected.Columns.Add("ID");
+            selected.Rows.Add("E", "elev2", "");
+            System.Web.HttpContext.Current.Session["SelectedObjects"] = selected;
+            typeof(Absence_Exclude).GetField("SearchField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(page, new DropDownList { Visible = false });
+            Click(page);
+
+            Assert.Equal("0%", OwnPercentage("elev2", 12));
+            Assert.Equal("50%", OwnPercentage("elev1", 11));
+        }
+
+        [Fact]
         public async Task An_exclusion_rule_whose_period_has_passed_changes_nothing()
         {
             site.Lesson("B-1", "Dansk", 8);
