@@ -22,7 +22,7 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
             c.CreateFunction("CONVERT", (object type, object v) => Convert_((string)type, v), true);
-            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, v), true);
+            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, DayFirst(type, v, style)), true);
             c.CreateFunction("SWITCHOFFSET", (object v, object offset) => IsNull(v) ? DBNull.Value : TSqlValues.ToStorage(SwitchOffset(v, (string)offset)), true);
         }
 
@@ -86,6 +86,20 @@ namespace Microsoft.Data.SqlClient
             var sign = offset.StartsWith("-") ? -1 : 1;
             var span = TimeSpan.Parse(offset.TrimStart('+', '-'), CultureInfo.InvariantCulture);
             return source.ToOffset(sign < 0 ? span.Negate() : span);
+        }
+
+        /// <summary>
+        /// A text converted to a date in one of the day-first styles (103 dd/mm/yyyy, 104 dd.mm.yyyy, 105 dd-mm-yyyy)
+        /// is read day first; other values are read as they are.
+        /// </summary>
+        private static object DayFirst(object type, object v, object style)
+        {
+            var t = ((string)type).ToUpperInvariant();
+            if (!(v is string text) || IsNull(style) || !(t.StartsWith("DATE") || t == "SMALLDATETIME")) return v;
+            var n = Convert.ToInt32(style, CultureInfo.InvariantCulture);
+            if (n != 103 && n != 104 && n != 105) return v;
+            var formats = new[] { "d/M/yyyy", "d.M.yyyy", "d-M-yyyy", "d/M/yyyy H:mm:ss", "d.M.yyyy H:mm:ss", "d-M-yyyy H:mm:ss", "d/M/yyyy H:mm", "d.M.yyyy H:mm", "d-M-yyyy H:mm" };
+            return DateTime.TryParseExact(text.Trim(), formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? TSqlValues.ToStorage(date) : v;
         }
 
         private static object Convert_(string type, object v)

@@ -35,10 +35,10 @@ VALUES (1, 1, 10, 1, 0, 0, 7, 7, 0, 1, 1, 0, 4, 0, 0);
 INSERT INTO ConfigurationTable (Number, Template, Absence_ID) VALUES (1, 'HF', 1);");
         }
 
-        /// <summary>A lesson of the class 1a in the course, today from 8 o'clock (45 minutes), for both students.</summary>
-        public void Lesson(string id, string course, int hour)
+        /// <summary>A lesson of the class 1a in the course, today (or days ago) at the hour (45 minutes), for both students.</summary>
+        public void Lesson(string id, string course, int hour, int daysAgo = 0)
         {
-            var start = DateTime.Today.AddHours(hour);
+            var start = DateTime.Today.AddDays(-daysAgo).AddHours(hour);
             foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
             {
                 Db.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, verified, Activity, Course) VALUES ('"

@@ -24,19 +24,19 @@ namespace FenvoRo.Tests.Absence
 
         public void Dispose() => site.Dispose();
 
-        private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2)
+        private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2, int daysAgo = 0)
         {
             using (var conn = new SqlConnection("Data Source=" + site.Db.File))
             {
                 conn.Open();
-                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddHours(8) };
+                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-daysAgo).AddHours(8) };
                 block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
                 block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
                 await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
             }
         }
 
-        private AbsenceInfoHover Hover(int sliId, string lessonId)
+        private AbsenceInfoHover Hover(int sliId, string lessonId, bool single = true, int daysAgo = 0)
         {
             site.Request("/FenvoRo/WebContent/Absence/Protocol.aspx", AbsencePages.User("laerer1", 1, "employee"));
             var hover = new AbsenceInfoHover();
@@ -45,7 +45,7 @@ namespace FenvoRo.Tests.Absence
             foreach (var name in new[] { "absencePercent", "Registrations" }) AbsencePages.Control<HtmlTableRow>(hover, name);
             AbsencePages.Control<HtmlGenericControl>(hover, "AbsenceTrendDiv");
             AbsencePages.Control<HtmlGenericControl>(hover, "registrationHolder");
-            hover.arguments = sliId + "|" + lessonId + "|3|1|" + DateTime.Today.ToString("dd-MM-yyyy");
+            hover.arguments = sliId + "|" + lessonId + "|3|" + (single ? "1" : "0") + "|" + DateTime.Today.AddDays(-daysAgo).ToString("dd-MM-yyyy");
             AbsencePages.Load(hover);
             return hover;
         }
@@ -82,6 +82,26 @@ namespace FenvoRo.Tests.Absence
                 Assert.Contains("<td>08:00</td>", history);
                 Assert.Contains("<td>laerer1</td>", history);
             }
+        }
+
+        private static string History(AbsenceInfoHover hover) =>
+            ((HtmlGenericControl)typeof(AbsenceInfoHover).GetField("registrationHolder", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(hover)).InnerHtml;
+
+        [Fact]
+        public async Task The_hover_of_a_past_day_shows_the_days_latest_registration_of_each_lesson_from_the_statistics_tables()
+        {
+            site.Lesson("B-1", "Dansk", 8, daysAgo: 2);
+            site.Lesson("B-2", "Matematik", 10, daysAgo: 2);
+            site.Lesson("B-3", "Engelsk", 8, daysAgo: 3);
+            await Register("B-1", AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence, daysAgo: 2);
+            await Register("B-2", AbsenceCodes.Attended, AbsenceCodes.Attended, daysAgo: 2);
+            await Register("B-3", AbsenceCodes.Attended, AbsenceCodes.Attended, daysAgo: 3);
+
+            var history = History(Hover(12, "", single: false, daysAgo: 2));
+
+            Assert.Contains("<td>08:00</td>", history);
+            Assert.Contains("<td>10:00</td>", history);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(history, "<td>laerer1</td>").Count);
         }
 
         [Fact]
