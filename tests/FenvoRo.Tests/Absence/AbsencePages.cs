@@ -78,6 +78,21 @@ INSERT INTO ConfigurationTable (Number, Template, Absence_ID) VALUES (1, 'HF', 1
             return control;
         }
 
+        /// <summary>Gives each control field the page declares and has no control yet a new control of its type, as its markup does.</summary>
+        public static void AllControls(object page)
+        {
+            for (var type = page.GetType(); type != typeof(System.Web.UI.Page); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (typeof(System.Web.UI.Control).IsAssignableFrom(field.FieldType) && field.GetValue(page) == null && field.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        field.SetValue(page, Activator.CreateInstance(field.FieldType));
+                    }
+                }
+            }
+        }
+
         /// <summary>Runs the page's or control's own Page_Load.</summary>
         public static void Load(object page) => Handle(page, "Page_Load");
 

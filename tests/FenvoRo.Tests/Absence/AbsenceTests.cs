@@ -210,6 +210,41 @@ namespace FenvoRo.Tests.Absence
         }
 
         [Fact]
+        public async Task A_students_exclusion_rule_opened_again_shows_its_period_and_history_and_a_new_period_replaces_the_old()
+        {
+            site.Lesson("B-1", "Dansk", 8);
+            await Register("B-1", AbsenceCodes.IllegalAbsence, AbsenceCodes.IllegalAbsence);
+            site.Db.Execute("INSERT INTO Absence_ExcludeRules (StartDate, EndDate, ObjectName, ObjectType, ObjectDisplayName, ExcludeFromAbsence, Owner, OwnerDomain, LastEditor, LastEditorDomain, whencreated, LastEdit) VALUES ('"
+                + DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd") + "', '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "', 'elev2', 1, '', 1, 'laerer1', 'SCHOOL', 'laerer1', 'SCHOOL', '2026-01-05 10:00:00', '2026-01-05 10:00:00')");
+            var selected = new System.Data.DataTable();
+            selected.Columns.Add("type");
+            selected.Columns.Add("username");
+            selected.Columns.Add("ID");
+            selected.Rows.Add("E", "elev2", "1");
+
+            site.Request("/popups/Absence_Exclude.aspx", AbsencePages.User("laerer1", 1, "employee"));
+            System.Web.HttpContext.Current.Session["SelectedObjects"] = selected;
+            var page = new Absence_Exclude();
+            AbsencePages.AllControls(page);
+            ((System.Web.UI.HtmlControls.HtmlTableRow)typeof(Absence_Exclude).GetField("courseSearch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page)).Visible = false;
+            AbsencePages.Load(page);
+
+            Assert.Equal(DateTime.Today.AddDays(-10), page.GetType().GetField("StartDate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page) is Telerik.Web.UI.RadDatePicker start ? start.SelectedDate : null);
+            Assert.True(((CheckBox)page.GetType().GetField("chkExcludeFromAbsence", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page)).Checked);
+            Assert.StartsWith("Oprettet:", ((TextBox)page.GetType().GetField("HistoryText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page)).Text);
+            Assert.Equal("Undtag elev2 fra fraværsregistering", Text(page, "ExcludeHeaderLbl"));
+            Assert.Equal("100%", OwnPercentage("elev2", 12));
+
+            var edit = ExcludePage(false, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1));
+            System.Web.HttpContext.Current.Session["SelectedObjects"] = selected;
+            typeof(Absence_Exclude).GetField("SearchField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(edit, new DropDownList { Visible = false });
+            Click(edit);
+
+            Assert.Equal(1L, Convert.ToInt64(new SqlCommand("Select Count(*) From Absence_ExcludeRules", Open()).ExecuteScalar()));
+            Assert.Equal("0%", OwnPercentage("elev2", 12));
+        }
+
+        [Fact]
         public async Task An_exclusion_rule_whose_period_has_passed_changes_nothing()
         {
             site.Lesson("B-1", "Dansk", 8);
