@@ -9,7 +9,7 @@
 <body>
   <form id="form1" runat="server">
     <asp:ScriptManager ID="scm" runat="server" />
-    <asp:ImageButton ID="CloseButton" runat="server" OnClick="MakeExceptionCancelButton_Click" />
+    <asp:ImageButton ID="CloseButton" runat="server" />
     <div id="ExcludeHeader" runat="server" visible="false"><asp:Label ID="ExcludeHeaderLbl" runat="server" /> <asp:Label ID="ExcludeHelpLbl" runat="server" /></div>
     <table>
       <tr id="CourseArea" runat="server"><td></td></tr>
