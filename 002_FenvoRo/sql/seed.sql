@@ -17,3 +17,14 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
 -- SMS: the modem is the gateway stand-in that start.sh runs on 127.0.0.1:8097 (stubs/SmsGateway).
 INSERT INTO SMSSettings (ModemType, ModemURL, LocalCountryCode, BlackListet, AllowUCS2, SendTimeOut)
 VALUES (2, 'http://127.0.0.1:8097/send', '+45', '112;1813', 0, 30);
+-- Absence registration, administration and statistics: the error messages its pages show.
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 6)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (6, 'Modulet er ikke omfattet af skolens licens', 'The module is not covered by the school''s licence');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 9)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (9, 'Kontakt din administrator', 'Contact your administrator');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 23)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (23, 'Du har ikke adgang til siden', 'You have no access to the page');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 40)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (40, 'Du har ikke adgang til at registrere fravær', 'You have no access to register absence');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 41)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (41, 'Du har ikke adgang til fraværsadministrationen', 'You have no access to the absence administration');

@@ -14,6 +14,31 @@ namespace FenvoRo
             ABSENCE_NO_ACCESS_AS_REGISTERER = 40
         }
 
+        /// <summary>The campus check-in codes, with a key of the site's own made at start: a new code every 30 seconds, valid 10 seconds more.</summary>
+        public static QrCrypto QrCrypto = new QrCrypto(NewQrKey(), 30, 10);
+
+        private static byte[] NewQrKey()
+        {
+            var key = new byte[32];
+            using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(key);
+            }
+            return key;
+        }
+
+        /// <summary>
+        /// The pages' async void event handlers (the absence pages' Page_Load and clicks) are awaited before the page
+        /// renders, as under ASP.NET (see AsyncPageSynchronizationContext).
+        /// </summary>
+        protected void Application_PreRequestHandlerExecute(object sender, EventArgs e)
+        {
+            if (Context.Handler is System.Web.UI.Page page)
+            {
+                AsyncPageSynchronizationContext.Attach(page);
+            }
+        }
+
         /// <summary>The name of an absence status, as the status is described.</summary>
         public static string GetAbsenceStatusName(AbsenceCodes code)
         {
@@ -27,5 +52,15 @@ namespace FenvoRo
         {
             return int.TryParse(text, out int number) && number > value;
         }
+    }
+}
+
+namespace FenvoRo
+{
+    /// <summary>Numbers of the error messages (table ErrorMessages) the absence administration pages show.</summary>
+    public static class ErrorMessageBox
+    {
+        public const int AbsenceLicence = 6;
+        public const int AbsenceAdminGroupErrorMessage = 41;
     }
 }

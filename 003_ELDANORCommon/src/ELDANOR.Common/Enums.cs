@@ -226,6 +226,8 @@ namespace ELDANOR.Common
         BritishCaribbean = 9225,
         Swedish = 1053,
         Finnish = 1035
+        en_GB = UK_English,
+        en_US = en
     }
 
     public enum LenderType

@@ -85,5 +85,7 @@ namespace ELDANOR.Data.Models
         public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
         public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
         public ObjectTypes selectedType { get; set; }
+        public bool AbsenceAllowExcludeCourseForeverGroup { get; set; }
+        public bool AbsenceAdminGroup { get; set; }
     }
 }
