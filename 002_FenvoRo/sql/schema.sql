@@ -66,7 +66,6 @@ ALTER TABLE Absence_TimeTableNewEntries ADD Course NVARCHAR(100);
 ALTER TABLE Absence_TimeTableNewEntries ADD DescriptionShort NVARCHAR(100);
 ALTER TABLE Absence_TimeTableNewEntries ADD Description NVARCHAR(200);
 ALTER TABLE Absence_TimeTableNewEntries ADD RealStartDateTime DATETIME;
-ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Activity NVARCHAR(100);
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Course NVARCHAR(100);
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD RealStartDateTime DATETIME;
 ALTER TABLE Absence_TimeTable_Students ADD Activity NVARCHAR(100);
@@ -75,8 +74,6 @@ ALTER TABLE Absence_AdminAbsentNotices ADD AbsenceStatus INT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteManual BIT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteAutomatic BIT;
 ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIME;
-ALTER TABLE SLI ADD GivenName NVARCHAR(100);
-ALTER TABLE SLI ADD SurName NVARCHAR(100);
 
 CREATE TABLE Absence_ExcludeRules (ID INT IDENTITY(1,1) PRIMARY KEY, StartDate DATETIME, EndDate DATETIME,
     ObjectName NVARCHAR(200), ObjectType INT, ObjectDisplayName NVARCHAR(200), ExcludeFromAbsence BIT, DeleteOldRegistrations BIT,

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using ELDANOR.Common.Absence;
 
 namespace FenvoRo
@@ -27,23 +28,14 @@ namespace FenvoRo
             return key;
         }
 
-        /// <summary>
-        /// The pages' async void event handlers (the absence pages' Page_Load and clicks) are awaited before the page
-        /// renders, as under ASP.NET (see AsyncPageSynchronizationContext).
-        /// </summary>
-        protected void Application_PreRequestHandlerExecute(object sender, EventArgs e)
-        {
-            if (Context.Handler is System.Web.UI.Page page)
-            {
-                AsyncPageSynchronizationContext.Attach(page);
-            }
-        }
-
         /// <summary>The name of an absence status, as the status is described.</summary>
         public static string GetAbsenceStatusName(AbsenceCodes code)
         {
-            var field = typeof(AbsenceCodes).GetField(code.ToString());
-            var description = (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            // the status's described name: the enum also holds other names for the same statuses
+            var description = typeof(AbsenceCodes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Where(f => Equals(f.GetValue(null), code))
+                .Select(f => (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute)))
+                .FirstOrDefault(d => d != null);
             return description?.Description ?? code.ToString();
         }
 

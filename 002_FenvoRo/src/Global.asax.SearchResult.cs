@@ -212,7 +212,7 @@ Order By FullName", connection);
     }
 }
 
-namespace Dallefen.Common
+namespace FenvoRo.Dallefen.Common
 {
     /// <summary>A user with his phone number.</summary>
     public class UserInfo

@@ -23,7 +23,6 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
             c.CreateFunction("CONVERT", (object type, object v) => Convert_((string)type, v), true);
             c.CreateFunction("CONVERT", (object type, object v, object style) => ConvertWithStyle((string)type, v, style), true);
-            c.CreateFunction("CONVERT", (object type, object v, object style) => Convert_((string)type, DayFirst(type, v, style)), true);
             c.CreateFunction("SWITCHOFFSET", (object v, object offset) => IsNull(v) ? DBNull.Value : TSqlValues.ToStorage(SwitchOffset(v, (string)offset)), true);
         }
 
@@ -103,7 +102,9 @@ namespace Microsoft.Data.SqlClient
             var target = TSqlValues.TypeOfDeclared(type.ToUpperInvariant());
             if (target == typeof(DateTime) && v is string s)
             {
-                return DateTime.TryParseExact(s.Trim(), format, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? Convert_(type, d) : Convert_(type, v);
+                var day = format.Replace("dd", "d").Replace("MM", "M").Replace(" HH:mm:ss", "");
+                var formats = new[] { format, day, day + " H:mm:ss", day + " H:mm" };
+                return DateTime.TryParseExact(s.Trim(), formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? Convert_(type, d) : Convert_(type, v);
             }
             if (target == typeof(string))
             {
@@ -117,17 +118,6 @@ namespace Microsoft.Data.SqlClient
                 }
             }
             return Convert_(type, v);
-        /// A text converted to a date in one of the day-first styles (103 dd/mm/yyyy, 104 dd.mm.yyyy, 105 dd-mm-yyyy)
-        /// is read day first; other values are read as they are.
-        /// </summary>
-        private static object DayFirst(object type, object v, object style)
-        {
-            var t = ((string)type).ToUpperInvariant();
-            if (!(v is string text) || IsNull(style) || !(t.StartsWith("DATE") || t == "SMALLDATETIME")) return v;
-            var n = Convert.ToInt32(style, CultureInfo.InvariantCulture);
-            if (n != 103 && n != 104 && n != 105) return v;
-            var formats = new[] { "d/M/yyyy", "d.M.yyyy", "d-M-yyyy", "d/M/yyyy H:mm:ss", "d.M.yyyy H:mm:ss", "d-M-yyyy H:mm:ss", "d/M/yyyy H:mm", "d.M.yyyy H:mm", "d-M-yyyy H:mm" };
-            return DateTime.TryParseExact(text.Trim(), formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? TSqlValues.ToStorage(date) : v;
         }
 
         private static object Convert_(string type, object v)

@@ -15,6 +15,7 @@ namespace FenvoRo.Tests
     public sealed class SiteFixture : IDisposable
     {
         public static readonly string Address = "http://127.0.0.1:" + FreePort();
+        public static readonly string GatewayAddress = "http://127.0.0.1:" + FreePort();
         private readonly Process process;
         private readonly string outDir = Path.Combine(Path.GetTempPath(), "fenvoro-site-" + Guid.NewGuid().ToString("N"));
 
@@ -24,6 +25,7 @@ namespace FenvoRo.Tests
             var start = new ProcessStartInfo("bash", "\"" + script + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.EnvironmentVariables["PORT"] = new Uri(Address).Port.ToString();
             start.EnvironmentVariables["FCGI_PORT"] = FreePort().ToString();
+            start.EnvironmentVariables["SMS_GATEWAY_PORT"] = new Uri(GatewayAddress).Port.ToString();
             start.EnvironmentVariables["OUT_DIR"] = outDir;
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { };

@@ -225,7 +225,7 @@ namespace ELDANOR.Common
         English_US = 1033,
         BritishCaribbean = 9225,
         Swedish = 1053,
-        Finnish = 1035
+        Finnish = 1035,
         en_GB = UK_English,
         en_US = en
     }

@@ -26,7 +26,7 @@ namespace FenvoRo.Tests.Sms
                 // The stand-in starts beside the site; give it a moment.
                 for (int i = 0; i < 30 && response == null; i++)
                 {
-                    try { response = await client.PostAsync("http://127.0.0.1:8197/incoming", new FormUrlEncodedContent(sms)); }
+                    try { response = await client.PostAsync(SiteFixture.GatewayAddress + "/incoming", new FormUrlEncodedContent(sms)); }
                     catch (HttpRequestException) { await Task.Delay(1000); }
                 }
                 Assert.Equal(HttpStatusCode.OK, response?.StatusCode);

@@ -73,6 +73,8 @@ namespace ELDANOR.Data.Models
         public bool Subscription_ShowGrades { get; set; }
         public bool SMSAllowUsers2DenySMS { get; set; }
         public bool Subscription_SendNews { get; set; }
+        public bool AbsenceAllowExcludeCourseForeverGroup { get; set; }
+        public bool AbsenceAdminGroup { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
@@ -85,7 +87,5 @@ namespace ELDANOR.Data.Models
         public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
         public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
         public ObjectTypes selectedType { get; set; }
-        public bool AbsenceAllowExcludeCourseForeverGroup { get; set; }
-        public bool AbsenceAdminGroup { get; set; }
     }
 }
