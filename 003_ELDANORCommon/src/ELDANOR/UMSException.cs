@@ -33,6 +33,8 @@ namespace ELDANOR
         ParkingLicensePlateAlreadyExists,
         ParkingAllLicensePlatesReached,
         UserNotFound,
-        UserLoginFailed
+        UserLoginFailed,
+        PhoneNotFound,
+        MailNotFound
     }
 }

@@ -33,9 +33,9 @@ namespace GuardianMVC.Controllers
         {
             var user = SqlUtil.GetUser(this);
             var pUser = otherUserName == null ? user : SqlUtil.GetUser(this, otherUserName);
-            var useThisReportInterval = reportInterval ?? Models.Settings.WebSettings[pUser.WebsiteID].ReportIntervalEnum;
+            var useThisReportInterval = reportInterval ?? Settings.WebSettings[pUser.WebsiteID].ReportIntervalEnum;
 
-            if (Models.Settings.WebSettings[0].LanguageCenterFeatures)
+            if (Settings.WebSettings[0].LanguageCenterFeatures)
             {
                 if (otherUserName != null && user.ID != pUser.ID)
                 {
@@ -89,7 +89,7 @@ namespace GuardianMVC.Controllers
             ViewBag.User = pUser;
             ViewBag.OriginalUser = user;
             ViewBag.OtherUsername = otherUserName;
-            ViewBag.Logo = Models.Settings.WebSettings[pUser.WebsiteID].LogoFileName;
+            ViewBag.Logo = Settings.WebSettings[pUser.WebsiteID].LogoFileName;
 
             ViewBag.OtherUsersList = (from p in GuardianWeb.Providers.UserProvider.GetOtherUsers(user).ToList()
                                       orderby p.ShownName
@@ -99,7 +99,7 @@ namespace GuardianMVC.Controllers
                                         orderby p.ActivityType
                                         select p);
 
-            if (Models.Settings.WebSettings[0].LanguageCenterFeatures)
+            if (Settings.WebSettings[0].LanguageCenterFeatures)
             {
                 ViewBag.SelectedActivityType = activityType ?? "DU";
                 activityType = activityType ?? "DU";
@@ -260,7 +260,7 @@ namespace GuardianMVC.Controllers
         {
             List<Student> myStudents = null;
 
-            if (!Models.Settings.WebSettings[0].LanguageCenterFeatures)
+            if (!Settings.WebSettings[0].LanguageCenterFeatures)
             {
                 //Dont show all for non language user
                 ShowAll = false;
@@ -279,7 +279,7 @@ namespace GuardianMVC.Controllers
         [Authorize]
         public JsonResult GetOtherUsers()
         {
-            if (Models.Settings.WebSettings[0].LanguageCenterFeatures)
+            if (Settings.WebSettings[0].LanguageCenterFeatures)
             {
                 var user = SqlUtil.GetUser(this);
                 var otherUsers = GuardianWeb.Providers.UserProvider.GetOtherUsers(user);

@@ -12,6 +12,10 @@ namespace ELDANOR.Data.Models
         public DateTime TimeTableRealStartDateTime { get; set; }
         public DateTime TimeTableRealEndDateTime { get; set; }
         public bool Verified { get; set; }
+        public string Body { get; set; }
+        public bool AllDayEvent { get; set; }
+        public string StartTime { get; set; }
+        public string EndTime { get; set; }
     }
 
     /// <summary>A timetable block with the absence registered for its participants.</summary>

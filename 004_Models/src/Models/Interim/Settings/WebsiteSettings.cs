@@ -169,7 +169,7 @@ Order By HostHeaderName
                     await license.Decrypt(sqlc, 0);
                 }
 
-                if (license.ExceptionCode == ELDANOR.UMSExceptionCode.NoValidLicense)
+                if (license.ExceptionCode == ELDANOR.ELDANORExceptionCode.LicenseKeyExceptionKeyIsExpired)
                 {
                     throw new System.Exception(license.LicenseInfoStr);
                 }
@@ -214,7 +214,7 @@ Order By HostHeaderName
                     return ReportIntervalGenerator.EducationPeriod(SQLFunctions.Connect(), user);
                 case ReportIntervalEnum.SchoolPeriod:
                     return ReportIntervalGenerator.SchoolPeriod(SQLFunctions.Connect(), user);
-                case ReportIntervalEnum.CurrentSemeser:
+                case ReportIntervalEnum.CurrentSemester:
                     return ReportIntervalGenerator.CurrentSemester(SQLFunctions.Connect());
                 default:
                     return ReportIntervalGenerator.Last30Days;

@@ -1,0 +1,1 @@
+<%@ Application Inherits="GuardianMVC.MvcApplication" Language="C#" %>
