@@ -126,6 +126,11 @@ namespace Microsoft.Data.SqlClient
                 Declare(s);
                 return i;
             }
+            if (first.Is("MERGE") || (first.Is("WITH") && s.Any(t => t.Is("MERGE"))))
+            {
+                Merge(s);
+                return i;
+            }
             if (first.Is("SET") && s.Count > 1 && s[1].Kind == TokenKind.Variable)
             {
                 var name = s[1].Text;
@@ -139,6 +144,110 @@ namespace Microsoft.Data.SqlClient
             }
             Execute(s, true);
             return i;
+        }
+
+        /// <summary>
+        /// MERGE [INTO] target (a table, or a CTE "WITH cte AS (SELECT * FROM table WHERE ...)") USING (SELECT ...) AS source ON (...)
+        /// WHEN MATCHED THEN UPDATE SET ... | DELETE, WHEN NOT MATCHED [BY TARGET] THEN INSERT (...) VALUES (...):
+        /// the source rows are kept in a temporary table, those matching no target row are noted first, then the matched
+        /// target rows are updated or deleted and the noted source rows inserted.
+        /// </summary>
+        private void Merge(List<Token> s)
+        {
+            string cte = null, table = null;
+            List<Token> filter = null;
+            var i = 0;
+            if (s[0].Is("WITH"))
+            {
+                cte = s[1].Text;
+                var close = Close(s, 3);
+                var body = s.GetRange(4, close - 4);
+                var from = body.FindIndex(t => t.Is("FROM"));
+                var where = body.FindIndex(t => t.Is("WHERE"));
+                table = body[from + 1].Text;
+                filter = where < 0 ? null : body.GetRange(where + 1, body.Count - where - 1);
+                i = close + 1;
+            }
+            i++; // MERGE
+            if (s[i].Is("INTO")) i++;
+            var target = s[i++].Text;
+            if (cte == null || !target.Equals(cte, StringComparison.OrdinalIgnoreCase))
+            {
+                table = target;
+                filter = null;
+            }
+            var alias = target;
+            if (s[i].Is("AS")) i++;
+            if (!s[i].Is("USING")) alias = s[i++].Text;
+            i++; // USING
+            List<Token> source;
+            if (s[i].IsSymbol("("))
+            {
+                var close = Close(s, i);
+                source = s.GetRange(i + 1, close - i - 1);
+                i = close + 1;
+            }
+            else
+            {
+                source = Tokenize("SELECT * FROM " + s[i++].Text);
+            }
+            if (s[i].Is("AS")) i++;
+            var sourceAlias = s[i++].Text;
+            i++; // ON
+            var clauses = new List<List<Token>>();
+            var on = new List<Token>();
+            for (var depth = 0; i < s.Count; i++)
+            {
+                if (s[i].IsSymbol("(")) depth++;
+                if (s[i].IsSymbol(")")) depth--;
+                if (depth == 0 && s[i].Is("WHEN")) clauses.Add(new List<Token>());
+                (clauses.Count == 0 ? on : clauses[clauses.Count - 1]).Add(s[i]);
+            }
+
+            var targetRows = filter == null ? new List<Token>() : Tokenize(alias + ".rowid IN (SELECT rowid FROM " + table + " WHERE").Concat(filter).Concat(Tokenize(") AND")).ToList();
+            Execute(Tokenize("DROP TABLE IF EXISTS temp.merge_source"), false);
+            Execute(Tokenize("DROP TABLE IF EXISTS temp.merge_unmatched"), false);
+            Execute(Tokenize("CREATE TEMP TABLE merge_source AS").Concat(source).ToList(), false);
+            Execute(Tokenize("CREATE TEMP TABLE merge_unmatched AS SELECT " + sourceAlias + ".rowid AS id FROM merge_source AS " + sourceAlias
+                + " WHERE NOT EXISTS (SELECT 1 FROM " + table + " AS " + alias + " WHERE").Concat(targetRows).Concat(Tokenize("(")).Concat(on).Concat(Tokenize("))")).ToList(), false);
+            long affected = 0;
+            foreach (var clause in clauses)
+            {
+                var then = clause.FindIndex(t => t.Is("THEN"));
+                var action = clause.Skip(then + 1).ToList();
+                if (!clause[1].Is("MATCHED") && !(clause[1].Is("NOT") && (clause.Count < 5 || !clause[4].Is("SOURCE"))))
+                {
+                    throw new SqlException("WHEN NOT MATCHED BY SOURCE is not supported by the SQLite stand-in.", 102);
+                }
+                if (clause[1].Is("MATCHED") && action[0].Is("UPDATE"))
+                {
+                    // SET target.column = ... : SQLite names the column alone
+                    var set = new List<Token>();
+                    foreach (var part in SplitTopLevel(action.Skip(2).ToList(), ","))
+                    {
+                        if (set.Count > 0) set.Add(new Token(TokenKind.Symbol, ","));
+                        set.AddRange(part.Count > 2 && part[1].IsSymbol(".") && part[0].Text.Equals(alias, StringComparison.OrdinalIgnoreCase) ? part.Skip(2) : part);
+                    }
+                    Execute(Tokenize("UPDATE " + table + " AS " + alias + " SET").Concat(set).Concat(Tokenize("FROM merge_source AS " + sourceAlias + " WHERE"))
+                        .Concat(targetRows).Concat(Tokenize("(")).Concat(on).Concat(Tokenize(")")).ToList(), false);
+                }
+                else if (clause[1].Is("MATCHED") && action[0].Is("DELETE"))
+                {
+                    Execute(Tokenize("DELETE FROM " + table + " AS " + alias + " WHERE").Concat(targetRows).Concat(Tokenize("EXISTS (SELECT 1 FROM merge_source AS " + sourceAlias + " WHERE"))
+                        .Concat(on).Concat(Tokenize(")")).ToList(), false);
+                }
+                else
+                {
+                    // INSERT (columns) VALUES (values) -> INSERT INTO table (columns) SELECT values FROM the unmatched source rows
+                    var values = action.FindIndex(t => t.Is("VALUES"));
+                    var valuesClose = Close(action, values + 1);
+                    Execute(Tokenize("INSERT INTO " + table).Concat(action.GetRange(1, values - 1)).Concat(Tokenize("SELECT")).Concat(action.GetRange(values + 2, valuesClose - values - 2))
+                        .Concat(Tokenize("FROM merge_source AS " + sourceAlias + " WHERE " + sourceAlias + ".rowid IN (SELECT id FROM merge_unmatched)")).ToList(), false);
+                }
+                affected += rowCount;
+            }
+            rowCount = affected;
+            RecordsAffected = (RecordsAffected < 0 ? 0 : RecordsAffected) + (int)affected;
         }
 
         /// <summary>Skips statement i (and its body when it is an IF or a BEGIN block).</summary>
@@ -220,7 +329,9 @@ namespace Microsoft.Data.SqlClient
                 }
                 catch (SqliteException ex)
                 {
-                    throw new SqlException(ex.Message + " [" + text.Trim() + "]", ex.SqliteErrorCode, ex);
+                    // a duplicate key has SQL Server's numbers: 2601 in a unique index, 2627 in a primary key
+                    var number = ex.SqliteExtendedErrorCode == 2067 ? 2601 : ex.SqliteExtendedErrorCode == 1555 ? 2627 : ex.SqliteErrorCode;
+                    throw new SqlException(ex.Message + " [" + text.Trim() + "]", number, ex);
                 }
             }
         }
@@ -559,7 +670,8 @@ namespace Microsoft.Data.SqlClient
                     current = new List<Token>();
                     continue;
                 }
-                if (depth == 0 && caseDepth == 0 && t.Kind == TokenKind.Word && Starters.Contains(t.Text) && current.Count > 0 && StartsStatement(current, tokens, i))
+                // a MERGE runs to its ';' (its UPDATE, DELETE and INSERT clauses are part of it)
+                if (depth == 0 && caseDepth == 0 && t.Kind == TokenKind.Word && Starters.Contains(t.Text) && current.Count > 0 && !current.Any(x => x.Is("MERGE")) && StartsStatement(current, tokens, i))
                 {
                     statements.Add(current);
                     current = new List<Token>();

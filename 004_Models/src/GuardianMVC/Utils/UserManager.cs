@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using System.Net.Configuration;
 using System.Net.Http;
 using System.Net.Mail;
 using System.Security.Cryptography;
@@ -81,8 +82,15 @@ namespace GuardianMVC.Utils
             {
                 using (var smtp = new SmtpClient())
                 {
+                    // Mono's SmtpClient reads the host from Web.config's mail settings but not the delivery method
+                    var mailSettings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                    if (mailSettings?.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                    {
+                        smtp.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                        smtp.PickupDirectoryLocation = mailSettings.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    }
                     var from = Settings.WebSettings[user.WebsiteID].SupportMail;
-                    await smtp.SendMailAsync(new MailMessage(string.IsNullOrWhiteSpace(from) ? "guardian@localhost" : from, user.Email, "Pinkode", text));
+                    smtp.Send(new MailMessage(string.IsNullOrWhiteSpace(from) ? "guardian@localhost" : from, user.Email, "Pinkode", text));
                 }
             }
             else
