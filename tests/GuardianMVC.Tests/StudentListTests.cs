@@ -58,6 +58,19 @@ namespace GuardianMVC.Tests
         }
 
         [Fact]
+        public void The_search_finds_the_guardians_students_by_name_user_name_or_cpr()
+        {
+            var byName = Controller<HomeController>("kommune", "filter%5Bfilters%5D%5B0%5D%5Bvalue%5D=BACH&otherUserName=");
+            Assert.Equal(new[] { "s2" }, ((List<Student>)byName.Search("All").Data).Select(s => s.STUDIENR));
+
+            var byCpr = Controller<HomeController>("kommune", "filter%5Bfilters%5D%5B0%5D%5Bvalue%5D=0303003333&otherUserName=");
+            Assert.Equal(new[] { "s3" }, ((List<Student>)byCpr.Search("All").Data).Select(s => s.STUDIENR));
+
+            var other = Controller<HomeController>("kommune", "filter%5Bfilters%5D%5B0%5D%5Bvalue%5D=dahl&otherUserName=");
+            Assert.Empty((List<Student>)other.Search("All").Data);
+        }
+
+        [Fact]
         public void The_inactive_view_shows_only_students_whose_connection_is_not_active()
         {
             Execute("UPDATE PAP_Connections SET Active = 0 WHERE SLI_ID = (SELECT ID FROM SLI WHERE SLI_ID_Student = 's2')");

@@ -29,6 +29,7 @@ namespace GuardianMVC
             }
             catch (Exception ex)
             {
+                Settings.WebSettings = null;
                 Settings.LoadError = ex.GetBaseException().Message;
                 LogUtil.Write2Log(string.Join(",", ex), EventLogEntryType.Error);
             }
