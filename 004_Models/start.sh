@@ -20,6 +20,7 @@ if [ -n "$missing" ]; then apt-get update && apt-get install -y $missing; fi
 
 dotnet build GuardianMVC.csproj -nologo -v q
 mkdir -p "$SITE/bin" "$SITE/App_Data/mail" "$OUT/eventlog" "$OUT/nginx"
+rm -rf "$SITE/Views"
 cp -r site/. "$SITE/"
 sed -i "s|pickupDirectoryLocation=\"App_Data/mail\"|pickupDirectoryLocation=\"$SITE/App_Data/mail\"|" "$SITE/Web.config"
 cp bin/Debug/net48/*.dll "$SITE/bin/"
