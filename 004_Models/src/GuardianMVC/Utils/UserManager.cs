@@ -76,8 +76,8 @@ namespace GuardianMVC.Utils
         private static async Task SendNewPin(User user, string phoneOrMail)
         {
             var pin = NewPin();
-            SqlUtil.ExecuteSql(Resources.GenerateNewPassword, new { user.ID, Password = pin });
             var text = "Din pinkode til " + Settings.WebSettings[user.WebsiteID].DisplayName + " er: " + pin;
+            SqlUtil.ExecuteSql(Resources.GenerateNewPassword, new { user.ID, Password = pin });
             if (IsMail(phoneOrMail) || string.IsNullOrWhiteSpace(user.MobilePhone))
             {
                 using (var smtp = new SmtpClient())
