@@ -113,5 +113,26 @@ namespace GuardianMVC.Tests
             }
             File.Delete(zip.FileName);
         }
+
+        [Fact]
+        public void Without_cpr_allowed_the_month_reports_are_named_by_user_name_and_only_active_students_unless_asked()
+        {
+            Settings.WebSettings[0].UseCPR = false;
+            Execute("UPDATE PAP_Connections SET Active = 0 WHERE SLI_ID = (SELECT ID FROM SLI WHERE SLI_ID_Student = 's3')");
+
+            var active = (FilePathResult)Controller<ReportsController>("kommune").DownloadMonthPdf("kommune", "All", ReportIntervalEnum.Last30Days, null, null);
+            var inactive = (FilePathResult)Controller<ReportsController>("kommune").DownloadMonthPdf("kommune", "All", ReportIntervalEnum.Last30Days, null, null, false);
+
+            using (var archive = ZipFile.OpenRead(active.FileName))
+            {
+                Assert.Equal(new[] { "s1.pdf", "s2.pdf" }, archive.Entries.Select(e => e.Name).OrderBy(n => n));
+            }
+            using (var archive = ZipFile.OpenRead(inactive.FileName))
+            {
+                Assert.Equal(new[] { "s3.pdf" }, archive.Entries.Select(e => e.Name));
+            }
+            File.Delete(active.FileName);
+            File.Delete(inactive.FileName);
+        }
     }
 }
