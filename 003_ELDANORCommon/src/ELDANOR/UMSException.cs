@@ -60,5 +60,7 @@ namespace ELDANOR
         SMSMaxNumberPas1Hour,
         // Names other SMS pages use for the same codes
         SMS_ModemTimeoutError = SMSModemTimeOutException
+        PhoneNotFound,
+        MailNotFound
     }
 }
