@@ -58,9 +58,9 @@ namespace ELDANOR
         SMS_NumberSurveilanceViolationError,
         UMSMobilePhoneNotFound = 50,
         SMSMaxNumberPas1Hour,
+        PhoneNotFound,
+        MailNotFound,
         // Names other SMS pages use for the same codes
         SMS_ModemTimeoutError = SMSModemTimeOutException
-        PhoneNotFound,
-        MailNotFound
     }
 }

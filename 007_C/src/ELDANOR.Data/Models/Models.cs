@@ -21,10 +21,7 @@ namespace ELDANOR.Data.Models
         public string EndTime { get; set; }
         public string Body { get; set; }
         public bool TimeTableBlocked { get; set; }
-        public string Body { get; set; }
         public bool AllDayEvent { get; set; }
-        public string StartTime { get; set; }
-        public string EndTime { get; set; }
     }
 
     /// <summary>A timetable block with the absence registered for its participants.</summary>
