@@ -29,3 +29,9 @@ CREATE TABLE IF NOT EXISTS MultipleUsers (UserName NVARCHAR(100), UserDomain NVA
 CREATE TABLE IF NOT EXISTS Sick_Employee_Departments (DepartmentID NVARCHAR(50), Description NVARCHAR(200), ShowOnWeb BIT, Manager NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Activity NVARCHAR(100),
     ActivityShortDescription NVARCHAR(200));
+
+-- Passwords and user accounts (issue 9)
+CREATE TABLE IF NOT EXISTS DomainAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, Domain NVARCHAR(100), Username NVARCHAR(100), Password NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Office365Settings (ID INT IDENTITY(1,1) PRIMARY KEY, TenantId NVARCHAR(100), ClientId NVARCHAR(100), ClientSecret NVARCHAR(200));
+ALTER TABLE Students ADD ObjectID NVARCHAR(100);
+ALTER TABLE Students ADD Office365Settings_ID INT;

@@ -181,7 +181,7 @@ Order By FullName", connection);
         }
 
         /// <summary>Look-ups of users in the directory (Active Directory).</summary>
-        public static class AD_WEB
+        public static partial class AD_WEB
         {
             public static SearchResult GetUserInfoNew(string loginName, DirectoryEntry domain) =>
                 new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + loginName + "))").FindOne();

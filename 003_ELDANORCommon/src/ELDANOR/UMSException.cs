@@ -48,6 +48,9 @@ namespace ELDANOR
         InvalidImageData,
         PictureSaved,
         UnknownErrorSaving,
-        CantTakePhotoOnAbsenceEntry
+        CantTakePhotoOnAbsenceEntry,
+        // The password errors of changing a password
+        WrongOldPassword,
+        WeakPassword
     }
 }

@@ -8,6 +8,8 @@ namespace ELDANOR.Common.SSO
         InternalAD,
         ExternalAD,
         AzureAd,
-        Scrive
+        Scrive,
+        ActiveDirectory,
+        AzureAD = AzureAd
     }
 }

@@ -20,6 +20,8 @@ namespace ELDANOR.Common.SSO
         [Description("MitID Erhverv")]
         MitIDErhverv,
 
-        Unknown
+        Unknown,
+        Email,
+        SMS
     }
 }

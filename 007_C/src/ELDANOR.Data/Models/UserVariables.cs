@@ -62,6 +62,7 @@ namespace ELDANOR.Data.Models
         public bool ShowBirthdayEmployees { get; set; }
         public bool ShowBirthdayStudents { get; set; }
         public bool ShowUPN { get; set; }
+        public string ExternalLoginID { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>

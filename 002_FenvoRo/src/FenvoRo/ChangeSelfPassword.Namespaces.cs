@@ -1,0 +1,8 @@
+// Names the password pages import with using (static) without using a member of them.
+namespace UMS.UI { }
+
+namespace ELDANOR
+{
+    internal static class GlobalDBMessages { }
+    internal static class Utilities { }
+}
