@@ -37,3 +37,6 @@ ALTER TABLE Students ADD ObjectID NVARCHAR(100);
 ALTER TABLE Students ADD Office365Settings_ID INT;
 CREATE TABLE IF NOT EXISTS ITRulesHistory (ID INT IDENTITY(1,1) PRIMARY KEY, ITRule_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100),
     LogonTimesBeforeShowingRule INT, WebPageLastShown DATETIME, AcceptedRules BIT);
+CREATE TABLE IF NOT EXISTS Powersave_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, description NVARCHAR(200), average_watt DECIMAL(18,2), kwh_cost DECIMAL(18,2),
+    co2_kwh DECIMAL(18,2));
+CREATE TABLE IF NOT EXISTS Powersave_Savings (ID INT IDENTITY(1,1) PRIMARY KEY, Powersave_Settings_ID INT, datetime DATETIME, saved_seconds BIGINT);

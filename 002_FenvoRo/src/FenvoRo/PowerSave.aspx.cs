@@ -279,13 +279,13 @@ namespace FenvoRo
 
         public string GetMonthName(int MonthNumber)
         {
-            CultureInfo cultureInfo = CultureInfo.CreateSpecificCulture(GlobalUMSVariables.Convert_LanguageTypes_To_LanguageCodes(((UserVariables)Session["UserVariables"]).LanguageID).ToString());
+            CultureInfo cultureInfo = CultureInfo.CreateSpecificCulture(GlobalUMSVariables.Convert_LanguageTypes_To_LanguageCodes(((UserVariables)Session["UserVariables"]).LanguageID).ToString().Replace('_', '-'));
             return cultureInfo.DateTimeFormat.GetMonthName(MonthNumber);
         }
         public int GetMonthNumber(string MonthName)
         {
             LanguageCodes languageCodes = GlobalUMSVariables.Convert_LanguageTypes_To_LanguageCodes(((UserVariables)Session["UserVariables"]).LanguageID);
-            CultureInfo cultureInfo = CultureInfo.CreateSpecificCulture(languageCodes.ToString());
+            CultureInfo cultureInfo = CultureInfo.CreateSpecificCulture(languageCodes.ToString().Replace('_', '-'));
             return DateTime.ParseExact(MonthName, "MMMM", cultureInfo).Month;
         }
 

@@ -64,6 +64,7 @@ namespace ELDANOR.Data.Models
         public bool ShowUPN { get; set; }
         public string ExternalLoginID { get; set; }
         public List<string> Internet_Block_Groups { get; set; }
+        public bool Powersave { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
