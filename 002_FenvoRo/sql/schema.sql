@@ -126,3 +126,18 @@ Update Absence_ExcludeRules Set LastChecked = GetDate() Where ID = @Rule_ID
 IF @DeleteRule = 1
     Delete From Absence_ExcludeRules Where ID = @Rule_ID
 ');
+
+-- Passwords and user accounts (issue 9)
+CREATE TABLE IF NOT EXISTS DomainAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, Domain NVARCHAR(100), Username NVARCHAR(100), Password NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Office365Settings (ID INT IDENTITY(1,1) PRIMARY KEY, TenantId NVARCHAR(100), ClientId NVARCHAR(100), ClientSecret NVARCHAR(200));
+ALTER TABLE Students ADD ObjectID NVARCHAR(100);
+ALTER TABLE Students ADD Office365Settings_ID INT;
+CREATE TABLE IF NOT EXISTS ITRulesHistory (ID INT IDENTITY(1,1) PRIMARY KEY, ITRule_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100),
+    LogonTimesBeforeShowingRule INT, WebPageLastShown DATETIME, AcceptedRules BIT);
+CREATE TABLE IF NOT EXISTS Powersave_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, description NVARCHAR(200), average_watt DECIMAL(18,2), kwh_cost DECIMAL(18,2),
+    co2_kwh DECIMAL(18,2));
+CREATE TABLE IF NOT EXISTS Powersave_Savings (ID INT IDENTITY(1,1) PRIMARY KEY, Powersave_Settings_ID INT, datetime DATETIME, saved_seconds BIGINT);
+ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
+ALTER TABLE Students ADD PrimaryTemplateNumber INT;
+ALTER TABLE SLI ADD Primary_Template_Employees NVARCHAR(50);
+ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);

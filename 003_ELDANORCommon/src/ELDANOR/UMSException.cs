@@ -62,5 +62,8 @@ namespace ELDANOR
         MailNotFound,
         // Names other SMS pages use for the same codes
         SMS_ModemTimeoutError = SMSModemTimeOutException
+        // The password errors of changing a password
+        WrongOldPassword,
+        WeakPassword
     }
 }

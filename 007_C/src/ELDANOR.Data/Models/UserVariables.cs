@@ -75,6 +75,9 @@ namespace ELDANOR.Data.Models
         public bool Subscription_SendNews { get; set; }
         public bool AbsenceAllowExcludeCourseForeverGroup { get; set; }
         public bool AbsenceAdminGroup { get; set; }
+        public string ExternalLoginID { get; set; }
+        public List<string> Internet_Block_Groups { get; set; }
+        public bool Powersave { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
