@@ -137,7 +137,5 @@ CREATE TABLE IF NOT EXISTS ITRulesHistory (ID INT IDENTITY(1,1) PRIMARY KEY, ITR
 CREATE TABLE IF NOT EXISTS Powersave_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, description NVARCHAR(200), average_watt DECIMAL(18,2), kwh_cost DECIMAL(18,2),
     co2_kwh DECIMAL(18,2));
 CREATE TABLE IF NOT EXISTS Powersave_Savings (ID INT IDENTITY(1,1) PRIMARY KEY, Powersave_Settings_ID INT, datetime DATETIME, saved_seconds BIGINT);
-ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
-ALTER TABLE Students ADD PrimaryTemplateNumber INT;
 ALTER TABLE SLI ADD Primary_Template_Employees NVARCHAR(50);
 ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);

@@ -60,10 +60,10 @@ namespace ELDANOR
         SMSMaxNumberPas1Hour,
         PhoneNotFound,
         MailNotFound,
-        // Names other SMS pages use for the same codes
-        SMS_ModemTimeoutError = SMSModemTimeOutException
         // The password errors of changing a password
         WrongOldPassword,
-        WeakPassword
+        WeakPassword,
+        // Names other SMS pages use for the same codes
+        SMS_ModemTimeoutError = SMSModemTimeOutException
     }
 }

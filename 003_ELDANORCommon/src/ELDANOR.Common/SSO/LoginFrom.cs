@@ -11,8 +11,7 @@ namespace ELDANOR.Common.SSO
         Scrive,
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
-        Office365 = AzureAd
-        ActiveDirectory,
+        Office365 = AzureAd,
         AzureAD = AzureAd
     }
 }
