@@ -44,3 +44,6 @@ ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
 ALTER TABLE Students ADD PrimaryTemplateNumber INT;
 ALTER TABLE SLI ADD Primary_Template_Employees NVARCHAR(50);
 ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);
+CREATE TABLE IF NOT EXISTS DashboardApiKeys (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), ApiKey NVARCHAR(100), ExpirationDate DATETIME,
+    CreatedBy NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebGlobalSettings (UseAuthForWebTimeTable BIT);

@@ -1,5 +1,6 @@
 // Names the password pages import with using (static) without using a member of them.
 namespace UMS.UI { }
+namespace UMS_Web.App_Stuff { }
 
 namespace ELDANOR
 {
