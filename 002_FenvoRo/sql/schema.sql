@@ -29,3 +29,15 @@ CREATE TABLE IF NOT EXISTS MultipleUsers (UserName NVARCHAR(100), UserDomain NVA
 CREATE TABLE IF NOT EXISTS Sick_Employee_Departments (DepartmentID NVARCHAR(50), Description NVARCHAR(200), ShowOnWeb BIT, Manager NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Activity NVARCHAR(100),
     ActivityShortDescription NVARCHAR(200));
+
+-- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
+-- the site's homework and comments per lesson, the web timetable's settings
+CREATE TABLE IF NOT EXISTS SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Subject NVARCHAR(200),
+    Teacher NVARCHAR(100), Activity NVARCHAR(100), ActivityDescription NVARCHAR(200), LessonNumber NVARCHAR(20), Dato NVARCHAR(10),
+    RealStartDate DATETIME, RealEndDate DATETIME, RealStartDateTime DATETIME, RealEndDateTime DATETIME, Location NVARCHAR(200), AllDayEvent BIT);
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Students (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Rooms (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), RoomNumber NVARCHAR(50), RoomName NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), HomeWork NVARCHAR(MAX), Comments NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS WebSchemaSettings (StartWorkHour NVARCHAR(5), EndWorkHour NVARCHAR(5), SaturdayOffHour BIT, SundayOffHour BIT,
+    StartupView NVARCHAR(20), ScrollToOnHour BIT, ShowTimeOnBlocks BIT);

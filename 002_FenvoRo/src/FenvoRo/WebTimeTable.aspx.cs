@@ -55,7 +55,7 @@ namespace FenvoRo
         protected HtmlControl SMSIFrame;
         protected ModalPopupExtender PrintPopup = new ModalPopupExtender();
         protected HtmlControl PrintIFrame;
-        public WebTimeTable() : base(isSchool: true)
+        public WebTimeTable() : base(needsAuthentication: true)
         {
             this.Init += Page_Init;
             this.Load += Page_Load;
@@ -1868,7 +1868,7 @@ And (SkemaBrikkerNewEntries.SkemaBegivenhed_ID = @SchemaID)
 
                     if (bUseAbsenceColors)
                     {
-                        sAppointmentHoverText += Global_asax.GetAbsenceStatusName((Absence.AbsenceCodes)Appointments[iCounter].AbsenceStatus) + "<br/><br/>";
+                        sAppointmentHoverText += Global_asax.GetAbsenceStatusName((ELDANOR.Common.Absence.AbsenceCodes)Appointments[iCounter].AbsenceStatus) + "<br/><br/>";
                     }
 
                     sAppointmentHoverText = sAppointmentHoverText + Global_asax.GetTranslationText("subject") + Appointments[iCounter].Subject.Replace("'", "\\'") + "<br>";
@@ -2322,7 +2322,7 @@ height:{5}px; position:relative; z-index:1; overflow: hidden;'>
 
                                     if (bUseAbsenceColors)
                                     {
-                                        sAppointmentHoverText = sAppointmentHoverText + Global_asax.GetAbsenceStatusName((Absence.AbsenceCodes)loopApp.AbsenceStatus) + "<br/><br/>";
+                                        sAppointmentHoverText = sAppointmentHoverText + Global_asax.GetAbsenceStatusName((ELDANOR.Common.Absence.AbsenceCodes)loopApp.AbsenceStatus) + "<br/><br/>";
                                     }
 
 
@@ -2700,7 +2700,7 @@ AND RealStartDate Between CONVERT(Date, '{0:dd-MM-yyyy}', 105) And CONVERT(Date,
             , Global_asax.userManagement.StudentsServerPassword
             , Global_asax.userManagement.SQLConnectionEncryption, Global_asax.userManagement.SQLConnectionTrustServerCertificate);
 
-            TimetableItem[] appointments = sqlTt.TimeTable(oOptions);
+            TimetableItem[] appointments = sqlTt.TimeTable(oOptions)?.ToArray();
    
 
             if (appointments == null)

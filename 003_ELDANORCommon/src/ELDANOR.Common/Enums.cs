@@ -225,7 +225,11 @@ namespace ELDANOR.Common
         English_US = 1033,
         BritishCaribbean = 9225,
         Swedish = 1053,
-        Finnish = 1035
+        Finnish = 1035,
+        // The names the timetable pages use
+        Dansk = da_DK,
+        Deutsch = de_DE,
+        NorskBokmål = no
     }
 
     public enum LenderType
@@ -293,7 +297,10 @@ namespace ELDANOR.Common
         Laerer = Teacher,
         Aktivitet = Activity,
         Administrator = 11,
-        Leader = 12
+        Leader = 12,
+        // The timetable's search kinds: a student's own lessons and a team element
+        StudentGroup = 13,
+        Holdelement = 14
     }
 
     public enum ParkZone_ErrorCodes

@@ -17,5 +17,14 @@ namespace ELDANOR.Common
                 default: return LanguageCodes.en_US;
             }
         }
+
+        /// <summary>The text with each web address that is not already a link made a link that opens in a new window.</summary>
+        public static string ConvertLinksToHref(string text)
+        {
+            if (string.IsNullOrEmpty(text)) return text ?? "";
+            return System.Text.RegularExpressions.Regex.Replace(text, @"(?<![""'=>])\b(https?://[^\s<>""']+)",
+                "<a href=\"$1\" target=\"_blank\">$1</a>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+        }
     }
 }
+

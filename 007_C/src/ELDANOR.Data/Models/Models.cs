@@ -21,6 +21,29 @@ namespace ELDANOR.Data.Models
         public string EndTime { get; set; }
         public string Body { get; set; }
         public bool TimeTableBlocked { get; set; }
+        // What the web timetable draws: the lesson's days (as dates and as text), whole-day and multi-day lessons,
+        // place, notes, when it was last changed and how many take part
+        public DateTime TimeTableRealDate { get; set; }
+        public DateTime TimeTableRealEndDate { get; set; }
+        public string TimeTableDate { get; set; }
+        public string TimeTableEndDate { get; set; }
+        public bool AllDayEvent { get; set; }
+        public bool MultipleDayEvent { get; set; }
+        public bool IsPrivate { get; set; }
+        public bool AllowAbsence { get; set; }
+        public string Color { get; set; } = "";
+        public string Location { get; set; } = "";
+        public string Room { get; set; } = "";
+        public string Homework { get; set; } = "";
+        public string UmsHomework { get; set; } = "";
+        public string Comment { get; set; } = "";
+        public string UmsComment { get; set; } = "";
+        public DateTime WhenUpdated { get; set; }
+        public int WhenUpdatedNotifyInterval { get; set; }
+        public int NumberOfParticipants { get; set; }
+
+        /// <summary>A copy of the lesson that can be changed on its own (one per day of a multi-day lesson).</summary>
+        public TimetableItem DeepCopy() => (TimetableItem)MemberwiseClone();
     }
 
     /// <summary>A timetable block with the absence registered for its participants.</summary>

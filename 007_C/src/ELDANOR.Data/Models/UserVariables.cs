@@ -62,6 +62,8 @@ namespace ELDANOR.Data.Models
         public bool ShowBirthdayEmployees { get; set; }
         public bool ShowBirthdayStudents { get; set; }
         public bool ShowUPN { get; set; }
+        // The internet-block groups the user may block lessons for (null: none)
+        public List<string> Internet_Block_Groups { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
