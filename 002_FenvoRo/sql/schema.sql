@@ -41,3 +41,4 @@ CREATE TABLE IF NOT EXISTS SkemaBrikker_Rooms (SkemaBrikkerAdminServers_ID INT, 
 CREATE TABLE IF NOT EXISTS TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), HomeWork NVARCHAR(MAX), Comments NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS WebSchemaSettings (StartWorkHour NVARCHAR(5), EndWorkHour NVARCHAR(5), SaturdayOffHour BIT, SundayOffHour BIT,
     StartupView NVARCHAR(20), ScrollToOnHour BIT, ShowTimeOnBlocks BIT);
+ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);

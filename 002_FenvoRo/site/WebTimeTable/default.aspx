@@ -6,6 +6,7 @@
 <html>
 <head runat="server"><title></title>
 <telerik:RadCodeBlock ID="rcbCssHandler" runat="server"></telerik:RadCodeBlock>
+<script type="text/javascript">function openPrintWindow() { window.open('/FenvoRo/PrintCal.aspx'); }</script>
 </head>
 <body>
 <form id="form1" runat="server">

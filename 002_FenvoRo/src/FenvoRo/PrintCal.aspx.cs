@@ -711,7 +711,7 @@ namespace FenvoRo
                 Language = objFLVariables.LanguageID,
                 Prefix = true
             };
-            return objFLTimeTableDLL.TimeTable(objFLParameters);
+            return objFLTimeTableDLL.TimeTable(objFLParameters)?.ToArray();
         }
         #endregion
 

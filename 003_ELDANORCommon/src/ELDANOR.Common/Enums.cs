@@ -300,7 +300,12 @@ namespace ELDANOR.Common
         Leader = 12,
         // The timetable's search kinds: a student's own lessons and a team element
         StudentGroup = 13,
-        Holdelement = 14
+        Holdelement = 14,
+        // The names the timetable print uses
+        Students = Student,
+        Teachers = Teacher,
+        Rooms = Room,
+        Activities = Activity
     }
 
     public enum ParkZone_ErrorCodes

@@ -64,6 +64,8 @@ namespace ELDANOR.Data.Models
         public bool ShowUPN { get; set; }
         // The internet-block groups the user may block lessons for (null: none)
         public List<string> Internet_Block_Groups { get; set; }
+        // Whether the user may register absence for days to come
+        public bool AbsenceAllowFutureRegistrationsGroup { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
