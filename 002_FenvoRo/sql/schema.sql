@@ -34,7 +34,7 @@ CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID 
 -- the site's homework and comments per lesson, the web timetable's settings
 CREATE TABLE IF NOT EXISTS SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Subject NVARCHAR(200),
     Teacher NVARCHAR(100), Activity NVARCHAR(100), ActivityDescription NVARCHAR(200), LessonNumber NVARCHAR(20), Dato NVARCHAR(10),
-    RealStartDate DATETIME, RealEndDate DATETIME, RealStartDateTime DATETIME, RealEndDateTime DATETIME, Location NVARCHAR(200), AllDayEvent BIT);
+    RealStartDate DATETIME, RealEndDate DATETIME, RealStartDateTime DATETIME, RealEndDateTime DATETIME, Location NVARCHAR(200), AllDayEvent BIT, RoomID NVARCHAR(50));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Students (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Rooms (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), RoomNumber NVARCHAR(50), RoomName NVARCHAR(200));

@@ -711,7 +711,7 @@ AND (CONVERT(datetime, Dato, 105) <= CONVERT(datetime, '" + endDate.ToString("dd
 		            Global_asax.userManagement.SQLConnectionEncryption,
 		            Global_asax.userManagement.SQLConnectionTrustServerCertificate);
 
-	        timetableData = tm.TimeTable(tmo);
+	        timetableData = tm.TimeTable(tmo)?.ToArray();
 
             if (timetableData != null)
             {

@@ -189,7 +189,13 @@ namespace ELDANOR.Common
         Faroese = fo,
         German = de,
         Norwegian = no,
-        NorwegianNy = 2068
+        NorwegianNy = 2068,
+        // The names the study pictures page uses
+        Danish_Denmark_1030 = da_DK,
+        German_Germany_1031 = de_DE,
+        Norwegian_20 = no,
+        NorwegianBokmål_Norway_1044 = nb_NO,
+        Faroese_FaroeIslands_1080 = fo_FO
     }
 
     public enum LanguageTypes
@@ -519,6 +525,9 @@ namespace ELDANOR.Common
         Observer = 4,
         Parent = 5,
         Teacher = 6,
-        Guest = GuestUser
+        Guest = GuestUser,
+        // The Danish names the scheduler timetable uses
+        Studerende = Student,
+        Ansat = Employee
     }
 }

@@ -4,6 +4,7 @@ namespace ELDANOR.Common
     public enum UMSPrograms
     {
         Login,
-        UMSWebCore
+        UMSWebCore,
+        Itslearning
     }
 }

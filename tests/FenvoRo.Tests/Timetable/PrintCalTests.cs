@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
@@ -12,8 +13,9 @@ using Xunit;
 
 namespace FenvoRo.Tests.Timetable
 {
-    // The timetable print (/FenvoRo/PrintCal.aspx) that the web timetable's print button opens, and the date picker
-    // pop-up (/FenvoRo/DatePicker.aspx) of the exam date, driven in process for a logged-in user.
+    // The timetable print (/FenvoRo/PrintCal.aspx) that the web timetable's print button opens, the scheduler timetable
+    // (/FenvoRo/WebTimeTableBeta.aspx), the study pictures page (/ControlPanel/TakePhoto.aspx) and the date picker pop-up
+    // (/FenvoRo/DatePicker.aspx) of the exam date, driven in process for a logged-in student.
     [Collection("Global_asax")]
     public class PrintCalTests : IDisposable
     {
@@ -49,6 +51,25 @@ namespace FenvoRo.Tests.Timetable
                 Calendar1_SelectionChanged(Calendar1, EventArgs.Empty);
                 return ClientScript.IsStartupScriptRegistered(GetType(), "ReturnSelectedValue") ? "script" : "";
             }
+        }
+
+        private class Scheduler : WebTimeTableBeta
+        {
+            public Scheduler()
+            {
+                Controls.Add(base.Scheduler = new Telerik.Web.UI.RadScheduler { ID = "Scheduler" });
+            }
+
+            public string[] Week(string userName, ObjectTypes kind)
+            {
+                GetTimeTable(new Factory.Person { Username = userName, objectType = kind }, new DateTime(2026, 12, 7), new DateTime(2026, 12, 11));
+                return base.Scheduler.Appointments.Select(a => a.Subject + " " + a.Start.ToString("ddd HH:mm", System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            }
+        }
+
+        private class StudyPictures : TakePhoto
+        {
+            public void LoadPage() => Page_Load(this, EventArgs.Empty);
         }
 
         public PrintCalTests()
@@ -105,6 +126,21 @@ INSERT INTO SkemaBrikker_Students (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_
             Assert.Contains("Mathematics", html);
             Assert.Contains("English", html);
             Assert.DoesNotContain("Biology", html);
+        }
+
+        [Fact]
+        public void The_scheduler_timetable_holds_the_students_two_lessons_of_the_week()
+        {
+            Assert.Equal(new[] { "Mathematics Mon 08:00", "English Wed 10:00" }, Open<Scheduler>("").Week("anha01", ObjectTypes.Students));
+        }
+
+        [Fact]
+        public void The_study_pictures_page_sends_a_student_to_the_error_page()
+        {
+            Open<StudyPictures>("").LoadPage();
+
+            Assert.Equal("/ErrorMessage.aspx", HttpContext.Current.Response.RedirectLocation);
+            Assert.NotNull(HttpContext.Current.Session["ErrorMessage"]);
         }
 
         [Fact]
