@@ -242,7 +242,7 @@ namespace FenvoRo
             UserVariables localUserVariables = (UserVariables)Session["UserVariables"];
             SearchResult.Items.Clear();
 
-            IEnumerable<ActivityType> localActivities = await Global_asax.Search.GetActivities(localUserVariables, SearchField.Text, false, false, null);
+            IEnumerable<ActivityType> localActivities = await Global_asax.Search.GetActivities(localUserVariables, SearchField.Text, false, false);
 
             if (localActivities.Count() == 0)
             {
