@@ -48,3 +48,6 @@ CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualParticipants (ID INT IDENTITY(1
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualActivities (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, Activity NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_ManualActivities_ExcludedParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ManualActivities_ID INT, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_Participants (Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, SSN NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailServer NVARCHAR(200), MailServerUserName NVARCHAR(200),
+    MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);

@@ -44,6 +44,11 @@ namespace UserManagement
             context = new WindowsIdentity(token).Impersonate();
         }
 
+        public ImpersonateUser(string userName, string password, string domain, ELDANOR.Common.Impersonation.LogonType logonType)
+            : this(userName, password, domain, (Impersonation.LogonType)(int)logonType)
+        {
+        }
+
         public void Dispose() => context?.Undo();
     }
 }

@@ -128,5 +128,39 @@ namespace UserManagement
                 return Convert.ToString(await command.ExecuteScalarAsync());
             }
         }
+
+        /// <summary>The mail account (MailAccounts) with the ID, or null when there is none.</summary>
+        public ELDANOR.Common.MailAccount GetMailAccount(int mailID)
+        {
+            using (var connection = Connect2SQLServerNoErrorHandling("UMS Web"))
+            {
+                var command = new SqlCommand("Select ID, MailServer, MailServerUserName, MailServerPassword, MailAccountFrom From MailAccounts Where ID = @ID", connection);
+                command.Parameters.AddWithValue("@ID", mailID);
+                using (var reader = command.ExecuteReader())
+                    return reader.Read()
+                        ? new ELDANOR.Common.MailAccount
+                        {
+                            ID = Convert.ToInt32(reader["ID"]),
+                            MailServer = Convert.ToString(reader["MailServer"]),
+                            MailServerUserName = Convert.ToString(reader["MailServerUserName"]),
+                            MailServerPassword = Convert.ToString(reader["MailServerPassword"]),
+                            MailAccountFrom = Convert.ToString(reader["MailAccountFrom"])
+                        }
+                        : null;
+            }
+        }
+
+        /// <summary>Sends a mail through the mail account's server (its login when it has one), as HTML when isHtml.</summary>
+        public async Task SendMailAsync(int mailID, string from, string to, string subject, string body, bool isHtml)
+        {
+            var account = GetMailAccount(mailID) ?? throw new InvalidOperationException("Mail account " + mailID + " not found");
+            using (var message = new System.Net.Mail.MailMessage(string.IsNullOrEmpty(from) ? account.MailAccountFrom : from, to, subject, body) { IsBodyHtml = isHtml })
+            using (var client = new System.Net.Mail.SmtpClient(account.MailServer))
+            {
+                if (!string.IsNullOrEmpty(account.MailServerUserName))
+                    client.Credentials = new System.Net.NetworkCredential(account.MailServerUserName, account.MailServerPassword);
+                await client.SendMailAsync(message);
+            }
+        }
     }
 }

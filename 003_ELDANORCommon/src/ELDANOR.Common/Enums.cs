@@ -195,7 +195,10 @@ namespace ELDANOR.Common
         German_Germany_1031 = de_DE,
         Norwegian_20 = no,
         NorwegianBokmål_Norway_1044 = nb_NO,
-        Faroese_FaroeIslands_1080 = fo_FO
+        Faroese_FaroeIslands_1080 = fo_FO,
+        // The names the exam overview uses
+        Norwegian_Bokmal = nb_NO,
+        Norwegian_Nynorsk = NorwegianNy
     }
 
     public enum LanguageTypes

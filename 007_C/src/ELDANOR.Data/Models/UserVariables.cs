@@ -66,6 +66,11 @@ namespace ELDANOR.Data.Models
         public List<string> Internet_Block_Groups { get; set; }
         // Whether the user may register absence for days to come
         public bool AbsenceAllowFutureRegistrationsGroup { get; set; }
+        // The exam editor groups the user is in, and the exam choices read once per session
+        public List<ELDANOR.Data.Models.Exam.ExamEditorGroup> ExamEditorGroups { get; set; } = new List<ELDANOR.Data.Models.Exam.ExamEditorGroup>();
+        public List<LstItem> ExamHomeDrives { get; set; }
+        public List<LstItem> ExamSharedFolders { get; set; }
+        public List<LstItem> ExamPrinters { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>

@@ -1,0 +1,12 @@
+namespace ELDANOR.Common
+{
+    /// <summary>A mail account of the UMS database that the site sends mail through: its server, login and sender address.</summary>
+    public class MailAccount
+    {
+        public int ID { get; set; }
+        public string MailServer { get; set; } = "";
+        public string MailServerUserName { get; set; } = "";
+        public string MailServerPassword { get; set; } = "";
+        public string MailAccountFrom { get; set; } = "";
+    }
+}
