@@ -42,7 +42,7 @@ CREATE TABLE IF NOT EXISTS TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_I
 CREATE TABLE IF NOT EXISTS WebSchemaSettings (StartWorkHour NVARCHAR(5), EndWorkHour NVARCHAR(5), SaturdayOffHour BIT, SundayOffHour BIT,
     StartupView NVARCHAR(20), ScrollToOnHour BIT, ShowTimeOnBlocks BIT);
 ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
-CREATE TABLE IF NOT EXISTS Exams_Monitored (ID INT IDENTITY(1,1) PRIMARY KEY, Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, ExamName NVARCHAR(200),
+CREATE TABLE IF NOT EXISTS Exams_Monitored (ID INT IDENTITY(1,1) PRIMARY KEY, Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, EventName NVARCHAR(200),
     ExamDate DATETIME, StartTime NVARCHAR(5), EndTime NVARCHAR(5), ExtendEndTime INT);
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualActivities (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, Activity NVARCHAR(100));

@@ -65,7 +65,7 @@ namespace FenvoRo.Tests.Exams
             Global_asax.WebSiteSettings = new List<WebSettings> { new WebSettings { ExamLicense = true } };
             db.Execute(@"
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID) VALUES (1, 'anha01', 'SCHOOL', 'Anna Hansen', 1), (2, 'bola02', 'SCHOOL', 'Bo Larsen', 1);
-INSERT INTO Exams_Monitored (ExamName, ExamDate, StartTime, EndTime, ExtendEndTime) VALUES
+INSERT INTO Exams_Monitored (EventName, ExamDate, StartTime, EndTime, ExtendEndTime) VALUES
  ('Mathematics A', '2026-12-14 00:00:00.0000000', '09:00', '12:00', 0),
  ('English B', '2026-12-14 00:00:00.0000000', '10:00', '11:00', 0),
  ('History C', '2026-12-14 00:00:00.0000000', '12:00', '13:00', 0);
