@@ -142,3 +142,25 @@ ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);
 CREATE TABLE IF NOT EXISTS DashboardApiKeys (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), ApiKey NVARCHAR(100), ExpirationDate DATETIME,
     CreatedBy NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS UMSWebGlobalSettings (UseAuthForWebTimeTable BIT);
+
+-- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
+-- the site's homework and comments per lesson, the web timetable's settings
+CREATE TABLE IF NOT EXISTS SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Subject NVARCHAR(200),
+    Teacher NVARCHAR(100), Activity NVARCHAR(100), ActivityDescription NVARCHAR(200), LessonNumber NVARCHAR(20), Dato NVARCHAR(10),
+    RealStartDate DATETIME, RealEndDate DATETIME, RealStartDateTime DATETIME, RealEndDateTime DATETIME, Location NVARCHAR(200), AllDayEvent BIT, RoomID NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Students (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS SkemaBrikker_Rooms (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), RoomNumber NVARCHAR(50), RoomName NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), HomeWork NVARCHAR(MAX), Comments NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS WebSchemaSettings (StartWorkHour NVARCHAR(5), EndWorkHour NVARCHAR(5), SaturdayOffHour BIT, SundayOffHour BIT,
+    StartupView NVARCHAR(20), ScrollToOnHour BIT, ShowTimeOnBlocks BIT);
+ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
+CREATE TABLE IF NOT EXISTS Exams_Monitored (ID INT IDENTITY(1,1) PRIMARY KEY, Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, EventName NVARCHAR(200),
+    ExamDate DATETIME, StartTime NVARCHAR(5), EndTime NVARCHAR(5), ExtendEndTime INT);
+CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, UserName NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualActivities (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, Activity NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS Exams_ManualActivities_ExcludedParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ManualActivities_ID INT, UserName NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS Exams_Participants (Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, SSN NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailServer NVARCHAR(200), MailServerUserName NVARCHAR(200),
+    MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);

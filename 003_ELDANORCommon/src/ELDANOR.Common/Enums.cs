@@ -190,6 +190,19 @@ namespace ELDANOR.Common
         German = de_DE,
         Norwegian = nb_NO,
         NorwegianNy = 2068
+        Faroese = fo,
+        German = de,
+        Norwegian = no,
+        NorwegianNy = 2068,
+        // The names the study pictures page uses
+        Danish_Denmark_1030 = da_DK,
+        German_Germany_1031 = de_DE,
+        Norwegian_20 = no,
+        NorwegianBokmål_Norway_1044 = nb_NO,
+        Faroese_FaroeIslands_1080 = fo_FO,
+        // The names the exam overview uses
+        Norwegian_Bokmal = nb_NO,
+        Norwegian_Nynorsk = NorwegianNy
     }
 
     public enum LanguageTypes
@@ -228,6 +241,10 @@ namespace ELDANOR.Common
         Finnish = 1035,
         en_GB = UK_English,
         en_US = en
+        // The names the timetable pages use
+        Dansk = da_DK,
+        Deutsch = de_DE,
+        NorskBokmål = no
     }
 
     public enum LenderType
@@ -295,7 +312,15 @@ namespace ELDANOR.Common
         Laerer = Teacher,
         Aktivitet = Activity,
         Administrator = 11,
-        Leader = 12
+        Leader = 12,
+        // The timetable's search kinds: a student's own lessons and a team element
+        StudentGroup = 13,
+        Holdelement = 14,
+        // The names the timetable print uses
+        Students = Student,
+        Teachers = Teacher,
+        Rooms = Room,
+        Activities = Activity
     }
 
     public enum ParkZone_ErrorCodes
@@ -509,6 +534,9 @@ namespace ELDANOR.Common
         Observer = 4,
         Parent = 5,
         Teacher = 6,
-        Guest = GuestUser
+        Guest = GuestUser,
+        // The Danish names the scheduler timetable uses
+        Studerende = Student,
+        Ansat = Employee
     }
 }
