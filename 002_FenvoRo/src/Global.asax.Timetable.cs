@@ -26,24 +26,5 @@ namespace FenvoRo
             }
             TimeTableHolder_Background = sbText.ToString();
         }
-
-        /// <summary>The kinds of user (student, employee, ...) the user name is registered as.</summary>
-        public static async Task<List<UserTypes>> LoadUserTypes(string userName)
-        {
-            var userTypes = new List<UserTypes>();
-            using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
-            {
-                var command = new SqlCommand("SELECT DISTINCT UserTypes_ID FROM Students WHERE (Studienr = @UserName) AND (UserTypes_ID IS NOT NULL)", connection);
-                command.Parameters.AddWithValue("UserName", userName ?? "");
-                using (var reader = await command.ExecuteReaderAsync())
-                {
-                    while (await reader.ReadAsync())
-                    {
-                        userTypes.Add((UserTypes)System.Convert.ToInt32(reader["UserTypes_ID"]));
-                    }
-                }
-            }
-            return userTypes;
-        }
     }
 }

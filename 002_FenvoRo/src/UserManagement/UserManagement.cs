@@ -304,18 +304,7 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                 await client.SendMailAsync(message);
             }
         }
-    }
 
-    /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>
-    public class SMS
-    {
-        public string Username { get; set; } = "";
-        public string Domain { get; set; } = "";
-        public string PhoneNumber { get; set; } = "";
-        public string EMail { get; set; } = "";
-        public string Message { get; set; } = "";
-        public bool NeverReceiveSMS { get; set; }
-        public bool ToSelf { get; set; }
         /// <summary>The mail account (MailAccounts) with the ID, or null when there is none.</summary>
         public ELDANOR.Common.MailAccount GetMailAccount(int mailID)
         {
@@ -336,18 +325,17 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                         : null;
             }
         }
+    }
 
-        /// <summary>Sends a mail through the mail account's server (its login when it has one), as HTML when isHtml.</summary>
-        public async Task SendMailAsync(int mailID, string from, string to, string subject, string body, bool isHtml)
-        {
-            var account = GetMailAccount(mailID) ?? throw new InvalidOperationException("Mail account " + mailID + " not found");
-            using (var message = new System.Net.Mail.MailMessage(string.IsNullOrEmpty(from) ? account.MailAccountFrom : from, to, subject, body) { IsBodyHtml = isHtml })
-            using (var client = new System.Net.Mail.SmtpClient(account.MailServer))
-            {
-                if (!string.IsNullOrEmpty(account.MailServerUserName))
-                    client.Credentials = new System.Net.NetworkCredential(account.MailServerUserName, account.MailServerPassword);
-                await client.SendMailAsync(message);
-            }
-        }
+    /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>
+    public class SMS
+    {
+        public string Username { get; set; } = "";
+        public string Domain { get; set; } = "";
+        public string PhoneNumber { get; set; } = "";
+        public string EMail { get; set; } = "";
+        public string Message { get; set; } = "";
+        public bool NeverReceiveSMS { get; set; }
+        public bool ToSelf { get; set; }
     }
 }

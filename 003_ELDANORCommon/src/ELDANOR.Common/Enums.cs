@@ -184,15 +184,11 @@ namespace ELDANOR.Common
         de_DE = 1031,
         // The names the web site's pages use for the cultures of its languages
         Danish = da_DK,
-        English = en_US,
+        English = en,
         English_UK = 2057,
         Faroese = fo_FO,
         German = de_DE,
         Norwegian = nb_NO,
-        NorwegianNy = 2068
-        Faroese = fo,
-        German = de,
-        Norwegian = no,
         NorwegianNy = 2068,
         // The names the study pictures page uses
         Danish_Denmark_1030 = da_DK,
@@ -240,7 +236,7 @@ namespace ELDANOR.Common
         Swedish = 1053,
         Finnish = 1035,
         en_GB = UK_English,
-        en_US = en
+        en_US = en,
         // The names the timetable pages use
         Dansk = da_DK,
         Deutsch = de_DE,

@@ -1,7 +1,6 @@
 namespace ELDANOR.Common
 {
     /// <summary>A mail account the programs send mail through: its SMTP server, the account's user and password, and the provider.</summary>
-    /// <summary>A mail account of the UMS database that the site sends mail through: its server, login and sender address.</summary>
     public class MailAccount
     {
         public int ID { get; set; }
@@ -10,8 +9,6 @@ namespace ELDANOR.Common
         public string MailServerUserName { get; set; } = "";
         public string MailServerPassword { get; set; } = "";
         public MailProvider MailProvider { get; set; }
-        public string MailServerUserName { get; set; } = "";
-        public string MailServerPassword { get; set; } = "";
         public string MailAccountFrom { get; set; } = "";
     }
 }

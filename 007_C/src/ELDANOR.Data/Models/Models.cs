@@ -28,7 +28,6 @@ namespace ELDANOR.Data.Models
         public DateTime TimeTableRealEndDate { get; set; }
         public string TimeTableDate { get; set; }
         public string TimeTableEndDate { get; set; }
-        public bool AllDayEvent { get; set; }
         public bool MultipleDayEvent { get; set; }
         public bool IsPrivate { get; set; }
         public bool AllowAbsence { get; set; }

@@ -78,8 +78,6 @@ namespace ELDANOR.Data.Models
         public string ExternalLoginID { get; set; }
         public List<string> Internet_Block_Groups { get; set; }
         public bool Powersave { get; set; }
-        // The internet-block groups the user may block lessons for (null: none)
-        public List<string> Internet_Block_Groups { get; set; }
         // Whether the user may register absence for days to come
         public bool AbsenceAllowFutureRegistrationsGroup { get; set; }
         // The exam editor groups the user is in, and the exam choices read once per session
