@@ -408,7 +408,9 @@ namespace ELDANOR.Common
         NoPicture = 4,
         // The picture of a student, of any user
         Student = 5,
-        User = 6
+        User = 6,
+        // The name the consent module's student list uses
+        UserPicture = User
     }
 
     public enum Product

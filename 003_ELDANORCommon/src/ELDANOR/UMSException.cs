@@ -64,6 +64,8 @@ namespace ELDANOR
         WrongOldPassword,
         WeakPassword,
         // Names other SMS pages use for the same codes
-        SMS_ModemTimeoutError = SMSModemTimeOutException
+        SMS_ModemTimeoutError = SMSModemTimeOutException,
+        // The absence apps' API: the user may not see the student or activity asked for
+        AbsClientAccessForbidden
     }
 }

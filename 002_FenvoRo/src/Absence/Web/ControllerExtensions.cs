@@ -25,7 +25,7 @@ namespace FenvoRo
             };
         }
 
-        public static (UserVariables, AbsenceTokenManager.AbsenceLoginInfo) GetLoginVariables(this ApiController controller)
+        public static (UserVariables Variables, AbsenceTokenManager.AbsenceLoginInfo) GetLoginVariables(this ApiController controller)
         {
             return AbsenceTokenManager.GetLoginVariables(controller.Request);
         }
@@ -66,12 +66,12 @@ namespace FenvoRo
             return levels.Any(requiredLevel => AbsenceAccess.HasAccess(requiredLevel, userAcccesLevel));
         }
 
-        public static bool ConsentEnsureAccess(this ApiController controller, params Dallefen.ConsentGenerator.AccessLevel[] levels)
+        public static bool ConsentEnsureAccess(this ApiController controller, params global::Dallefen.ConsentGenerator.AccessLevel[] levels)
         {
             var userAcccesLevel = controller.ConsentGetAccessLevel();
 
             // Check if user have atleast one of the needed accesslevels
-            return levels.Any(requiredLevel => Dallefen.ConsentGenerator.ConsentGenerator.HasAccess(requiredLevel, userAcccesLevel));
+            return levels.Any(requiredLevel => global::Dallefen.ConsentGenerator.ConsentGenerator.HasAccess(requiredLevel, userAcccesLevel));
         }
 
         public static ELDANOR.Common.Absence.AccessLevel GetAccessLevel(this ApiController controller)
@@ -79,9 +79,9 @@ namespace FenvoRo
             return (ELDANOR.Common.Absence.AccessLevel)AbsenceTokenManager.GetAbsenceLoginInfo(controller.Request).AccessLevel;
         }
 
-        public static Dallefen.ConsentGenerator.AccessLevel ConsentGetAccessLevel(this ApiController controller)
+        public static global::Dallefen.ConsentGenerator.AccessLevel ConsentGetAccessLevel(this ApiController controller)
         {
-            return (Dallefen.ConsentGenerator.AccessLevel)AbsenceTokenManager.GetAbsenceLoginInfo(controller.Request).AccessLevel;
+            return (global::Dallefen.ConsentGenerator.AccessLevel)AbsenceTokenManager.GetAbsenceLoginInfo(controller.Request).AccessLevel;
         }
 
         public static string GetUsername(this ApiController controller)
@@ -172,7 +172,7 @@ namespace FenvoRo
         {
             var userVariables = (UserVariables)controller.Session["UserVariables"];
 
-            return userVariables.GlobalAdmin ? 0 : userVariables.SLI_ID;
+            return userVariables.GlobalAdmin ? 0 : userVariables.SLI_ID ?? 0;
         }
 
         public static global::System.Globalization.CultureInfo GetCulture()

@@ -59,5 +59,9 @@ namespace FenvoRo.Caching
             InsertEntry(key, value);
             return value;
         }
+
+        public void RemoveEntry(string key) => entries.TryRemove(key, out _);
+
+        public void Clear() => entries.Clear();
     }
 }

@@ -5,6 +5,7 @@ using System.Net.Http.Headers;
 using System.Web.Http;
 using System.Threading.Tasks;
 using Dallefen.ConsentGenerator;
+using static Dallefen.ConsentGenerator.ConsentModel;
 using ConsentModel;
 using System.Text.Json.Nodes;
 using System.Text.Json;

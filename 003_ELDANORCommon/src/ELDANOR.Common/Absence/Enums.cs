@@ -17,7 +17,12 @@ namespace ELDANOR.Common.Absence
         Late = TooLate,
         LegalAbsence = ApprovedAbsence,
         Absence = IllegalAbsence,
-        Absent = IllegalAbsence
+        Absent = IllegalAbsence,
+        // The names the absence apps' settings use
+        AbsencePresenceCode = Attended,
+        AbsenceLegalCode = ApprovedAbsence,
+        AbsenceIllegalCode = IllegalAbsence,
+        AbsenceLate = TooLate
     }
 
     public enum CardServers

@@ -85,6 +85,10 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        // The consent module: whether the user is in the consent administrators' or view-all group, and the user's types
+        public bool ConsentAdmin { get; set; }
+        public bool ConsentViewAll { get; set; }
+        public List<UserTypes> UserTypes { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
@@ -97,5 +101,8 @@ namespace ELDANOR.Data.Models
         public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
         public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
         public ObjectTypes selectedType { get; set; }
+        // The lesson length and default calculation view of the user's absence settings
+        public int AbsenceLessonLength { get; set; } = 45;
+        public ELDANOR.Data.Models.Absence.CalculationView AbsenceDefaultCalculationView { get; set; }
     }
 }

@@ -8,6 +8,7 @@ using System.Web;
 using Microsoft.Data.SqlClient;
 using FenvoRo;
 using static Dallefen.ConsentGenerator.ConsentModel;
+using ConsentModel;
 using ELDANOR.Data.Models;
 using ELDANOR.Common;
 using System.Text;

@@ -1,0 +1,2 @@
+// A namespace that Absence/Web/ControllerExtensions.cs imports without using a type of it.
+namespace FenvoRo.Utilities { }
