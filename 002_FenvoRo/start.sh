@@ -44,6 +44,7 @@ http {
   server {
     listen 127.0.0.1:$PORT;
     root $SITE;
+    ${NGINX_EXTRA:-}
     location / {
       fastcgi_pass 127.0.0.1:$FCGI_PORT;
       include /etc/nginx/fastcgi_params;

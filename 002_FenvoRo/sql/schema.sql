@@ -163,3 +163,19 @@ CREATE TABLE IF NOT EXISTS Exams_Participants (Exam_ID NVARCHAR(100), ExamsAdmin
 CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailServer NVARCHAR(200), MailServerUserName NVARCHAR(200),
     MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);
+
+-- Consent module (issue 19): the questions of each template (ConfigurationTable.Number), their texts per language
+-- (heading, text, option), the options, the students' answers and the module's settings per language.
+CREATE TABLE IF NOT EXISTS ConsentTemplateQuestions (ID INT IDENTITY(1,1) PRIMARY KEY, ConfigurationTable_Number INT, MasterQuestionId INT,
+    IsSingleAnswer BIT DEFAULT 0, IsTrueFalse BIT DEFAULT 0, IsMandatory BIT DEFAULT 0, IsDeleted BIT DEFAULT 0,
+    CreatedBy NVARCHAR(100), Created DATETIME, ModifiedBy NVARCHAR(100), Modified DATETIME);
+CREATE TABLE IF NOT EXISTS ConsentFieldsEnum (ID INT PRIMARY KEY, Description NVARCHAR(100));
+INSERT INTO ConsentFieldsEnum (ID, Description) VALUES (1, 'ConsentTemplateQuestionsHeading'), (2, 'ConsentTemplateQuestionsText'), (3, 'ConsentTemplateQuestionsOptions');
+CREATE TABLE IF NOT EXISTS ConsentLanguageText (ID INT IDENTITY(1,1) PRIMARY KEY, ConsentFieldsEnum_ID INT, ConsentTemplateQuestions_ID INT,
+    ConsentQuestionOptions_ID INT, FieldValue NVARCHAR(MAX), LCID INT, CreatedBy NVARCHAR(100), Created DATETIME, ModifiedBy NVARCHAR(100), Modified DATETIME);
+CREATE TABLE IF NOT EXISTS ConsentQuestionOptions (ID INT IDENTITY(1,1) PRIMARY KEY, ConsentTemplateQuestions_ID INT, IsDeleted BIT DEFAULT 0,
+    CreatedBy NVARCHAR(100), Created DATETIME);
+CREATE TABLE IF NOT EXISTS ConsentStudentAnswers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), ConsentTemplateQuestions_ID INT,
+    ConsentQuestionOptions_ID INT, TrueFalseAnswer BIT, IsDeleted BIT DEFAULT 0, Created DATETIME);
+CREATE TABLE IF NOT EXISTS ConsentSettings (LCID INT PRIMARY KEY, InfoText NVARCHAR(MAX), AlertForNoConsent NVARCHAR(MAX), EmailSubject NVARCHAR(500),
+    EmailBodyPre NVARCHAR(MAX), EmailBodyPost NVARCHAR(MAX));

@@ -1,5 +1,5 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
-// by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
+// by general rules (TOP n, table hints, CAST(x AS BIT), DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters as temporary tables, MERGE).
 using System;
@@ -450,6 +450,20 @@ namespace Microsoft.Data.SqlClient
                     {
                         t[i] = new Token(TokenKind.Word, "IFNULL");
                     }
+                }
+                else if (tok.Is("CAST") && Next(t, i, "(") && t[Close(t, i + 1) - 1].Is("BIT") && t[Close(t, i + 1) - 2].Is("AS"))
+                {
+                    // CAST(x AS BIT) is a bit: hand it back as 'True'/'False' (NULL stays NULL), which the reader types as bool
+                    var close = Close(t, i + 1);
+                    var inner = t.GetRange(i + 2, close - 2 - (i + 2));
+                    var rewritten = Tokenize("(CASE WHEN (");
+                    rewritten.AddRange(inner);
+                    rewritten.AddRange(Tokenize(") IS NULL THEN NULL WHEN upper("));
+                    rewritten.AddRange(inner);
+                    rewritten.AddRange(Tokenize(") IN ('1', 'TRUE') THEN 'True' ELSE 'False' END)"));
+                    t.RemoveRange(i, close - i + 1);
+                    t.InsertRange(i, rewritten);
+                    i += 3;
                 }
                 else if ((tok.Is("FROM") || tok.Is("JOIN") || tok.Is("INTO") || tok.Is("UPDATE")) && i + 3 < t.Count && t[i + 1].Kind == TokenKind.Word
                     && t[i + 2].IsSymbol(".") && t[i + 3].Kind == TokenKind.Word && !SqliteSchemas.Contains(t[i + 1].Text.Trim('"')))

@@ -1,0 +1,2 @@
+-- The templates questions are attached to
+SELECT Number, Template FROM ConfigurationTable ORDER BY Template
