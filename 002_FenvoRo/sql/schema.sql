@@ -163,3 +163,17 @@ CREATE TABLE IF NOT EXISTS Exams_Participants (Exam_ID NVARCHAR(100), ExamsAdmin
 CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailServer NVARCHAR(200), MailServerUserName NVARCHAR(200),
     MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);
+-- Single sign-on (issue 10): the SSO set-ups (SSOSettings), their identity providers (SSOSetting, enabled and forced per
+-- set-up in SSOSettings_SSOSetting), the kinds of provider (SSOType), the set-up each web site uses; the OAuth users.
+CREATE TABLE IF NOT EXISTS SSOSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS SSOSetting (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Name NVARCHAR(500),
+    SignAuthnRequest BIT, WantSAMLResponseSigned BIT, WantAssertionSigned BIT, WantAssertionEncrypted BIT,
+    SingleSignOnServiceUrl NVARCHAR(500), SingleLogoutServiceUrl NVARCHAR(500), PartnerCertificateFile NVARCHAR(500), SSOType_ID INT,
+    LocalCertificateFile NVARCHAR(500), LocalCertificatePassword NVARCHAR(500), SignLogoutRequest BIT, SingleLogoutServiceBinding NVARCHAR(200),
+    SignLogoutResponse BIT, WantLogoutRequestSigned BIT, WantLogoutResponseSigned BIT);
+CREATE TABLE IF NOT EXISTS SSOSettings_SSOSetting (SSOSettings_ID INT, SSOSetting_ID INT, Enable BIT, Force BIT);
+CREATE TABLE IF NOT EXISTS SSOType (ID INT PRIMARY KEY, Description NVARCHAR(100));
+ALTER TABLE UMSWebGeneralSettings ADD SSOSettings_ID INT;
+CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), UPN NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS GoogleApps_Learners (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (UserName NVARCHAR(100), MailAlias NVARCHAR(200));

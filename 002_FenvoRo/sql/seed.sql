@@ -28,3 +28,5 @@ IF NOT EXISTS (Select ID From ErrorMessages Where ID = 40)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (40, 'Du har ikke adgang til at registrere fravær', 'You have no access to register absence');
 IF NOT EXISTS (Select ID From ErrorMessages Where ID = 41)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (41, 'Du har ikke adgang til fraværsadministrationen', 'You have no access to the absence administration');
+-- Single sign-on: the kinds of identity provider the SSO set-up page offers (ELDANOR.Common.SSO.SSOTypes).
+INSERT INTO SSOType (ID, Description) VALUES (1, 'UNI-C'), (2, 'ADFS'), (3, 'UNI-Login'), (4, 'WAYF'), (5, 'Azure AD');

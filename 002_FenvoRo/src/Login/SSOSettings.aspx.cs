@@ -122,7 +122,7 @@ namespace FenvoRo
         {
             using (SqlConnection conn = Global_asax.userManagement.Connect2SQLServerNoErrorHandling(""))
             {
-                SqlCommand command = new SqlCommand("UPDATE ELDANORWebGeneralSettings SET SSOSettings_ID = @SSOSettingsID where ID = @WebsiteID", conn);
+                SqlCommand command = new SqlCommand("UPDATE UMSWebGeneralSettings SET SSOSettings_ID = @SSOSettingsID where ID = @WebsiteID", conn);
 
                 command.Parameters.AddWithValue("SSOSettingsID", ddlSSOSettings.SelectedItem.Value);
                 command.Parameters.AddWithValue("WebsiteID", ddlWebsites.SelectedItem.Value);
@@ -360,9 +360,9 @@ values
 
                 List<ELDANORWebsites> resultinator = new List<ELDANORWebsites>();
                 SqlCommand command = new SqlCommand(@"
-select SSOSettings.Description, ELDANORWebGeneralSettings.DisplayName, ELDANORWebGeneralSettings.ID
-from ELDANORWebGeneralSettings
-join SSOSettings on ELDANORWebGeneralSettings.SSOSettings_ID = SSOSettings.ID
+select SSOSettings.Description, UMSWebGeneralSettings.DisplayName, UMSWebGeneralSettings.ID
+from UMSWebGeneralSettings
+join SSOSettings on UMSWebGeneralSettings.SSOSettings_ID = SSOSettings.ID
 where
 SSOSettings.ID = @SSOSettingsID
 ", conn);
@@ -531,7 +531,7 @@ Where
             ddlWebsites.Items.Clear();
             using (SqlConnection conn = Global_asax.userManagement.Connect2SQLServerNoErrorHandling(""))
             {
-                SqlDataReader reader = new SqlCommand("SELECT DisplayName, ID FROM ELDANORWebGeneralSettings", conn).ExecuteReader();
+                SqlDataReader reader = new SqlCommand("SELECT DisplayName, ID FROM UMSWebGeneralSettings", conn).ExecuteReader();
                 while (reader.Read())
                 {
                     ddlWebsites.Items.Add(new ListItem()
@@ -550,7 +550,7 @@ Where
                 int deleteID = Convert.ToInt32(e.CommandArgument);
                 using (SqlConnection conn = Global_asax.userManagement.Connect2SQLServerNoErrorHandling(""))
                 {
-                    SqlCommand command = new SqlCommand("UPDATE ELDANORWebGeneralSettings SET SSOSettings_ID = null Where ID = @id", conn);
+                    SqlCommand command = new SqlCommand("UPDATE UMSWebGeneralSettings SET SSOSettings_ID = null Where ID = @id", conn);
 
                     command.Parameters.AddWithValue("id", deleteID);
 

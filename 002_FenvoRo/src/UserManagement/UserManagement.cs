@@ -325,6 +325,12 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                         : null;
             }
         }
+
+        /// <summary>A secret (an SSO certificate password) as the site stores it, encrypted with its salt when it encrypts its settings.</summary>
+        public string SetEncryptedValue(string value) => ELDANOR.Data.Utilities.EncryptDecrypt.GetEncryptedValue(Encryption, LoginSaltBytes, value);
+
+        /// <summary>A stored secret in clear text.</summary>
+        public string GetDecryptedValue(string value) => ELDANOR.Data.Utilities.EncryptDecrypt.GetDecryptedValue(Encryption, LoginSaltBytes, value);
     }
 
     /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>

@@ -111,7 +111,7 @@ namespace FenvoRo
         {
             HttpContext.Current.Response.Write(string.Format("Loading X.509 certificate file {0}. <br />", certificateFileName));
 
-            string certificateFilePath = localFilePath + "\\..\\" + certificateFileName;
+            string certificateFilePath = Path.Combine(HttpRuntime.AppDomainAppPath, certificateFileName); // the site folder (bin\..), as the SAML configuration reads its certificates
 
             if (!File.Exists(certificateFilePath))
                 throw new ArgumentException(string.Format("The X.509 certificate file {0} doesn't exist. <br />", certificateFilePath));

@@ -133,6 +133,7 @@ namespace ELDANOR.Common
         iMacros = 1,
         Exchange = 2,
         Office365 = 3,
+        MSOffice365 = Office365,
         GoogleApps = 4,
         Fronter = 5,
         Lectio = 6,

@@ -9,6 +9,8 @@ namespace ELDANOR.Common.SSO
         ExternalAD,
         AzureAd,
         Scrive,
+        // a single sign-on through an identity provider (SAML, Scrive eID hub)
+        WebSSO,
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,

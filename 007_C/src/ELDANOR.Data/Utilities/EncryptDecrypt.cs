@@ -29,5 +29,26 @@ namespace ELDANOR.Data.Utilities
                 }
             }
         }
+
+        /// <summary>A secret as it is stored: encrypted as GetDecryptedValue reads it when the site encrypts its secrets, else as it is.</summary>
+        public static string GetEncryptedValue(bool Encryption, byte[] SaltBytes, string value)
+        {
+            if (!Encryption || string.IsNullOrEmpty(value)) return value;
+            using (var aes = Aes.Create())
+            using (var sha = SHA256.Create())
+            {
+                aes.Key = sha.ComputeHash(SaltBytes);
+                aes.GenerateIV();
+                using (var encryptor = aes.CreateEncryptor())
+                {
+                    var plain = Encoding.UTF8.GetBytes(value);
+                    var cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+                    var data = new byte[16 + cipher.Length];
+                    Array.Copy(aes.IV, data, 16);
+                    Array.Copy(cipher, 0, data, 16, cipher.Length);
+                    return Convert.ToBase64String(data);
+                }
+            }
+        }
     }
 }

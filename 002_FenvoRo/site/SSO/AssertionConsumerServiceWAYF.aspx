@@ -1,0 +1,8 @@
+<%@ Page Language="C#" AutoEventWireup="false" Async="true" Inherits="FenvoRo.AssertionConsumerServiceWAYF" %>
+<!DOCTYPE html>
+<html>
+<body>
+  <form id="form1" runat="server">
+  </form>
+</body>
+</html>
