@@ -53,6 +53,8 @@ namespace FenvoRo.Tests.Sso
             Db.Execute("INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType) VALUES (7, 'teacher1', 'SCHOOL', 'Tina Teacher', 'employee');");
         }
 
+        private SecureRequest lastRequest;
+
         public WebSettings Settings => Global_asax.WebSiteSettings[0];
 
         /// <summary>An enabled identity provider of the kind given, as the site's start loads it from its SSO settings.</summary>
@@ -73,7 +75,8 @@ namespace FenvoRo.Tests.Sso
         {
             HttpContext.Current = null;
             System.Web.Security.FormsAuthentication.Initialize();
-            var context = new HttpContext(new SecureRequest(page, query, form)) { ApplicationInstance = new HttpApplication() };
+            lastRequest = new SecureRequest(page, query, form);
+            var context = new HttpContext(lastRequest) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             context.Session["websiteID"] = 0;
@@ -123,12 +126,11 @@ namespace FenvoRo.Tests.Sso
             }
         }
 
-        /// <summary>What the page wrote, once the response is flushed.</summary>
-        public static string Output(HttpContext context)
+        /// <summary>What the page of the last request wrote, once the response is flushed.</summary>
+        public string Output(HttpContext context)
         {
             context.Response.Flush();
-            return ((SecureRequest)typeof(HttpContext).GetField("worker_request", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(context)
-                ?? (SecureRequest)typeof(HttpContext).GetField("_wr", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(context)).Written;
+            return lastRequest.Written;
         }
 
         /// <summary>A SAML response of the identity provider for the user, its assertion signed with the provider's key.</summary>
