@@ -155,7 +155,7 @@ CREATE TABLE IF NOT EXISTS TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_I
 CREATE TABLE IF NOT EXISTS WebSchemaSettings (StartWorkHour NVARCHAR(5), EndWorkHour NVARCHAR(5), SaturdayOffHour BIT, SundayOffHour BIT,
     StartupView NVARCHAR(20), ScrollToOnHour BIT, ShowTimeOnBlocks BIT);
 CREATE TABLE IF NOT EXISTS Exams_Monitored (ID INT IDENTITY(1,1) PRIMARY KEY, Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, EventName NVARCHAR(200),
-    ExamDate DATETIME, StartTime NVARCHAR(5), EndTime NVARCHAR(5), ExtendEndTime INT);
+    ExamDate DATETIME, StartTime TIME, EndTime TIME, ExtendEndTime INT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualActivities (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, Activity NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_ManualActivities_ExcludedParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ManualActivities_ID INT, UserName NVARCHAR(100));
@@ -177,3 +177,14 @@ ALTER TABLE UMSWebGeneralSettings ADD SSOSettings_ID INT;
 CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), UPN NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS GoogleApps_Learners (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+-- Exams (issue 11): what the exam overview and the exam pop-up keep of a monitored exam (its room, type, settings), the
+-- site's exam settings, editor groups and the files copied to participants.
+ALTER TABLE Exams_Monitored ADD RoomDescription NVARCHAR(200);
+ALTER TABLE Exams_Monitored ADD EvaluationFormShortDescription NVARCHAR(200);
+ALTER TABLE Exams_Monitored ADD MarkedForDeletion BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS Exams_Monitored_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, ActivitiesWebMergeListsID INT,
+    Exams_InternetAccessGroups_ID INT, Exams_HomeDrives_ID INT, Exams_SharedFolders_ID INT, Exams_Printers_Settings_ID INT, ExamEditor_Groups_ID INT);
+CREATE TABLE IF NOT EXISTS Exams_Settings (MinutesBeforeStart INT, MailGroup NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ExamEditor_Groups (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), GroupName NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ExamsAdminServers (ExamsAdminServers_ID INT);
+CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT);

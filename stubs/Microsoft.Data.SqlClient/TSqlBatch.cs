@@ -1,6 +1,6 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
-// date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
+// date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters as temporary tables, MERGE).
 using System;
 using System.Collections.Generic;
@@ -48,6 +48,9 @@ namespace Microsoft.Data.SqlClient
 
         private static readonly System.Text.RegularExpressions.Regex DateText =
             new System.Text.RegularExpressions.Regex(@"^\d{4}-\d{2}-\d{2}( \d{2}:\d{2}(:\d{2}(\.\d{1,7})?)?)?$");
+
+        private static readonly System.Text.RegularExpressions.Regex ClockText =
+            new System.Text.RegularExpressions.Regex(@"^\d{2}:\d{2}:\d{2}(\.\d{1,7})?$");
 
         private readonly SqliteConnection connection;
         private readonly SqliteTransaction transaction;
@@ -368,6 +371,11 @@ namespace Microsoft.Data.SqlClient
                 {
                     type = typeof(DateTime);
                 }
+                // an expression of clock times (CAST to time) is a time, as SQL Server types it
+                if (type == null && raw.Any(r => r[i] is string) && raw.All(r => r[i] is DBNull || r[i] is string s && ClockText.IsMatch(s)))
+                {
+                    type = typeof(TimeSpan);
+                }
                 result.Types[i] = type;
             }
             foreach (var row in raw)
@@ -457,6 +465,10 @@ namespace Microsoft.Data.SqlClient
                     // a SQL Server schema ([dbo].Table) has no place in one SQLite file: the table is named alone
                     t.RemoveRange(i + 1, 2);
                 }
+                else if (tok.Is("CAST") && Next(t, i, "(") && CastToDateType(t, i))
+                {
+                    // CAST(expr AS time|date|datetime) -> CONVERT('type', expr), which converts dates and clock times as SQL Server does
+                }
                 else if (tok.Is("SCOPE_IDENTITY") && Next(t, i, "("))
                 {
                     t[i] = new Token(TokenKind.Word, "last_insert_rowid");
@@ -511,6 +523,28 @@ namespace Microsoft.Data.SqlClient
             var sb = new StringBuilder();
             foreach (var tok in t) sb.Append(tok.Text).Append(' ');
             return sb.ToString();
+        }
+
+        private static readonly HashSet<string> DateTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "TIME", "DATE", "DATETIME", "DATETIME2", "SMALLDATETIME" };
+
+        /// <summary>Rewrites CAST(expr AS type) at i into CONVERT('type', expr) when type is a date or time type.</summary>
+        private static bool CastToDateType(List<Token> t, int i)
+        {
+            var close = Close(t, i + 1);
+            int depth = 0, asAt = -1;
+            for (var j = i + 2; j < close; j++)
+            {
+                if (t[j].IsSymbol("(")) depth++;
+                else if (t[j].IsSymbol(")")) depth--;
+                else if (depth == 0 && t[j].Is("AS")) asAt = j;
+            }
+            if (asAt < 0 || asAt + 1 >= close || !DateTypes.Contains(t[asAt + 1].Text)) return false;
+            var type = t[asAt + 1].Text;
+            t.RemoveRange(asAt, close - asAt);
+            t[i] = new Token(TokenKind.Word, "CONVERT");
+            t.InsertRange(i + 2, new[] { new Token(TokenKind.String, "'" + type + "'"), new Token(TokenKind.Symbol, ",") });
+            return true;
         }
 
         private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);

@@ -129,6 +129,10 @@ namespace Microsoft.Data.SqlClient
                 return TSqlValues.ToStorage(v is string s ? DateTimeOffset.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal) : new DateTimeOffset(TSqlValues.ToDateTime(v), TimeSpan.Zero));
             }
             if (t == "DATE") return TSqlValues.ToStorage(TSqlValues.ToDateTime(v).Date);
+            // a clock time is the time of day of a date; a clock time made a date is on 1900-01-01, as SQL Server converts them
+            bool isClock = v is string c && c.Contains(":") && !c.Contains("-") && TimeSpan.TryParse(c, CultureInfo.InvariantCulture, out _);
+            if (t == "TIME") return TSqlValues.ToStorage(isClock ? TimeSpan.Parse((string)v, CultureInfo.InvariantCulture) : TSqlValues.ToDateTime(v).TimeOfDay);
+            if (isClock && TSqlValues.TypeOfDeclared(t) == typeof(DateTime)) return TSqlValues.ToStorage(new DateTime(1900, 1, 1) + TimeSpan.Parse((string)v, CultureInfo.InvariantCulture));
             var clr = TSqlValues.TypeOfDeclared(t);
             if (clr == null || clr == typeof(string))
             {
