@@ -188,3 +188,6 @@ CREATE TABLE IF NOT EXISTS Exams_Settings (MinutesBeforeStart INT, MailGroup NVA
 CREATE TABLE IF NOT EXISTS ExamEditor_Groups (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), GroupName NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS ExamsAdminServers (ExamsAdminServers_ID INT);
 CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT);
+-- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
+CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
+    LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);

@@ -85,6 +85,8 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        /// <summary>The monitored exam the user takes part in now (Global_asax.IsEndUserAtExam), whose participant folder the exam drive shows.</summary>
+        public int ExamsID { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
