@@ -19,8 +19,8 @@
       <table id="ManuelExamInputDate" runat="server"><tr><td>
         <asp:Label ID="DateLbl" runat="server" /> <asp:TextBox ID="ExamDate" runat="server" /> <asp:Image ID="CalenderPickerImage" runat="server" />
         <asp:Label ID="TimeLbl" runat="server" /> <asp:TextBox ID="ExamStarttime" runat="server" /> <asp:Label ID="toTimeLbl" runat="server" /> <asp:TextBox ID="ExamEndtime" runat="server" />
-        <ajaxToolkit:MaskedEditExtender ID="MaskedEditExtenderStartTime" runat="server" TargetControlID="ExamStarttime" Mask="99:99" MaskType="Time" />
-        <ajaxToolkit:MaskedEditExtender ID="MaskedEditExtenderEndTime" runat="server" TargetControlID="ExamEndtime" Mask="99:99" MaskType="Time" />
+        <ajaxToolkit:MaskedEditExtender ID="MaskedEditExtenderStartTime" runat="server" TargetControlID="ExamStarttime" Mask="99:99" />
+        <ajaxToolkit:MaskedEditExtender ID="MaskedEditExtenderEndTime" runat="server" TargetControlID="ExamEndtime" Mask="99:99" />
       </td></tr></table>
       <table id="extendTable" runat="server"><tr><td><asp:Button ID="btnExtendExam" runat="server" Visible="false" OnClick="btnExtendExam_Click" /></td></tr></table>
       <table id="AutoExamDate" runat="server"><tr><td><asp:Label ID="AutoDateLbl" runat="server" /> <asp:Label ID="AutoExamDatetimes" runat="server" />
