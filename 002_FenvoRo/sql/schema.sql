@@ -191,3 +191,7 @@ CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monito
 -- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
 CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
     LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);
+-- Grades (issue 11): the students' grades as the administrative system gives them.
+CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, EducationDescription NVARCHAR(200), CourseDescription NVARCHAR(200),
+    CourseLevel NVARCHAR(20), GradeValue NVARCHAR(20), EvaluationFormDescription NVARCHAR(200), EvaluationFormShortDescription NVARCHAR(50),
+    Comment NVARCHAR(MAX), ECTS NVARCHAR(20));
