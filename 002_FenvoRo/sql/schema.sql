@@ -155,7 +155,7 @@ CREATE TABLE IF NOT EXISTS TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_I
 CREATE TABLE IF NOT EXISTS WebSchemaSettings (StartWorkHour NVARCHAR(5), EndWorkHour NVARCHAR(5), SaturdayOffHour BIT, SundayOffHour BIT,
     StartupView NVARCHAR(20), ScrollToOnHour BIT, ShowTimeOnBlocks BIT);
 CREATE TABLE IF NOT EXISTS Exams_Monitored (ID INT IDENTITY(1,1) PRIMARY KEY, Exam_ID NVARCHAR(100), ExamsAdminServers_ID INT, EventName NVARCHAR(200),
-    ExamDate DATETIME, StartTime NVARCHAR(5), EndTime NVARCHAR(5), ExtendEndTime INT);
+    ExamDate DATETIME, StartTime TIME, EndTime TIME, ExtendEndTime INT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_Monitored_ManualActivities (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, Activity NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Exams_ManualActivities_ExcludedParticipants (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ManualActivities_ID INT, UserName NVARCHAR(100));
@@ -179,3 +179,35 @@ CREATE TABLE IF NOT EXISTS ConsentStudentAnswers (ID INT IDENTITY(1,1) PRIMARY K
     ConsentQuestionOptions_ID INT, TrueFalseAnswer BIT, IsDeleted BIT DEFAULT 0, Created DATETIME);
 CREATE TABLE IF NOT EXISTS ConsentSettings (LCID INT PRIMARY KEY, InfoText NVARCHAR(MAX), AlertForNoConsent NVARCHAR(MAX), EmailSubject NVARCHAR(500),
     EmailBodyPre NVARCHAR(MAX), EmailBodyPost NVARCHAR(MAX));
+-- Single sign-on (issue 10): the SSO set-ups (SSOSettings), their identity providers (SSOSetting, enabled and forced per
+-- set-up in SSOSettings_SSOSetting), the kinds of provider (SSOType), the set-up each web site uses; the OAuth users.
+CREATE TABLE IF NOT EXISTS SSOSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS SSOSetting (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Name NVARCHAR(500),
+    SignAuthnRequest BIT, WantSAMLResponseSigned BIT, WantAssertionSigned BIT, WantAssertionEncrypted BIT,
+    SingleSignOnServiceUrl NVARCHAR(500), SingleLogoutServiceUrl NVARCHAR(500), PartnerCertificateFile NVARCHAR(500), SSOType_ID INT,
+    LocalCertificateFile NVARCHAR(500), LocalCertificatePassword NVARCHAR(500), SignLogoutRequest BIT, SingleLogoutServiceBinding NVARCHAR(200),
+    SignLogoutResponse BIT, WantLogoutRequestSigned BIT, WantLogoutResponseSigned BIT);
+CREATE TABLE IF NOT EXISTS SSOSettings_SSOSetting (SSOSettings_ID INT, SSOSetting_ID INT, Enable BIT, Force BIT);
+CREATE TABLE IF NOT EXISTS SSOType (ID INT PRIMARY KEY, Description NVARCHAR(100));
+ALTER TABLE UMSWebGeneralSettings ADD SSOSettings_ID INT;
+CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), UPN NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS GoogleApps_Learners (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+-- Exams (issue 11): what the exam overview and the exam pop-up keep of a monitored exam (its room, type, settings), the
+-- site's exam settings, editor groups and the files copied to participants.
+ALTER TABLE Exams_Monitored ADD RoomDescription NVARCHAR(200);
+ALTER TABLE Exams_Monitored ADD EvaluationFormShortDescription NVARCHAR(200);
+ALTER TABLE Exams_Monitored ADD MarkedForDeletion BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS Exams_Monitored_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, ActivitiesWebMergeListsID INT,
+    Exams_InternetAccessGroups_ID INT, Exams_HomeDrives_ID INT, Exams_SharedFolders_ID INT, Exams_Printers_Settings_ID INT, ExamEditor_Groups_ID INT);
+CREATE TABLE IF NOT EXISTS Exams_Settings (MinutesBeforeStart INT, MailGroup NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ExamEditor_Groups (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), GroupName NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ExamsAdminServers (ExamsAdminServers_ID INT);
+CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT);
+-- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
+CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
+    LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);
+-- Grades (issue 11): the students' grades as the administrative system gives them.
+CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, EducationDescription NVARCHAR(200), CourseDescription NVARCHAR(200),
+    CourseLevel NVARCHAR(20), GradeValue NVARCHAR(20), EvaluationFormDescription NVARCHAR(200), EvaluationFormShortDescription NVARCHAR(50),
+    Comment NVARCHAR(MAX), ECTS NVARCHAR(20));
