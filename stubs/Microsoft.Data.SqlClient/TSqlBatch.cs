@@ -1,7 +1,5 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, CAST(x AS BIT), DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
-// date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
-// by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters as temporary tables, MERGE).
 using System;
