@@ -163,3 +163,15 @@ CREATE TABLE IF NOT EXISTS Exams_Participants (Exam_ID NVARCHAR(100), ExamsAdmin
 CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailServer NVARCHAR(200), MailServerUserName NVARCHAR(200),
     MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);
+-- Absence e-mail reports (issue 7): the reports, their content elements and the order of the elements in each report;
+-- the welcome-portal settings, styles and pages the report editor also reads
+CREATE TABLE IF NOT EXISTS Absence_EmailReports (ID INT IDENTITY(1,1) PRIMARY KEY, ReportName NVARCHAR(200) UNIQUE, ReportDescription NVARCHAR(MAX), published BIT);
+CREATE TABLE IF NOT EXISTS Absence_EmailReports_ContentElements (ID INT IDENTITY(1,1) PRIMARY KEY, Element_type INT, Element_Name_DK NVARCHAR(200),
+    Element_Description_DK NVARCHAR(MAX), Element_Name_UK NVARCHAR(200), Element_Description_UK NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS Absence_EmailReports_Design (report_id INT, content_id INT, content_order INT);
+CREATE TABLE IF NOT EXISTS Absence_EmailReports_Subscriptions (report_id INT, SLI_ID INT);
+CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, HeadlineDK NVARCHAR(200), HeadlineUS NVARCHAR(200), SloganDK NVARCHAR(200),
+    SloganUS NVARCHAR(200), WelcomeStyles_ID INT);
+CREATE TABLE IF NOT EXISTS WelcomeStyles (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), IsSystem BIT, CSS NVARCHAR(MAX), BackGroundImage NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS WelcomePages (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), HTML_DK NVARCHAR(MAX), HTML_US NVARCHAR(MAX),
+    PageType INT, IsSystem BIT, AllowCopy BIT, UMSWebGeneralSettings_ID INT);

@@ -8,7 +8,7 @@ namespace FenvoRo.Absence_Admin
 {
     public partial class CardAdmin : UMSPage
     {
-        public CardAdmin() : base(requirePageAccess: true)
+        public CardAdmin() : base(needsAuthentication: true)
         {
             Load += new EventHandler(Page_Load);
         }

@@ -198,7 +198,12 @@ namespace ELDANOR.Common
         Faroese_FaroeIslands_1080 = fo_FO,
         // The names the exam overview uses
         Norwegian_Bokmal = nb_NO,
-        Norwegian_Nynorsk = NorwegianNy
+        Norwegian_Nynorsk = NorwegianNy,
+        // The names the absence e-mail report editor uses
+        Danish_Denmark = da_DK,
+        Norwegian_NorwegianBokmal = no,
+        Faroes_FaroeseIslands = fo_FO,
+        German_Germany = de_DE
     }
 
     public enum LanguageTypes

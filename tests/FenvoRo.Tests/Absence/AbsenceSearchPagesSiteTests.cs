@@ -1,0 +1,34 @@
+using System.Net;
+using System.Threading.Tasks;
+using System.Web;
+using Xunit;
+
+namespace FenvoRo.Tests.Absence
+{
+    // The absence pages that host the search, opened on the started site without a log-in: each is built from its
+    // markup and sends the visitor to the log-in page (the site holds no valid licence, so the log-in refuses).
+    [Collection("Site")]
+    public class AbsenceSearchPagesSiteTests
+    {
+        private readonly SiteFixture site;
+
+        public AbsenceSearchPagesSiteTests(SiteFixture site) => this.site = site;
+
+        [Theory]
+        [InlineData("/Absence_protocol/Protocol.aspx")]
+        [InlineData("/Absence_Admin/Default.aspx")]
+        [InlineData("/Absence_Admin/ExcludeAdmin.aspx")]
+        [InlineData("/Absence_Admin/CardAdmin.aspx")]
+        [InlineData("/FenvoRo/AbsenceReport/AbsenceReports.aspx")]
+        public async Task An_absence_page_without_a_log_in_sends_to_the_log_in(string url)
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + url);
+
+                Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+                Assert.Equal("/Login/Default.aspx?ReturnUrl=" + HttpUtility.UrlEncode(url), response.Headers.Location.OriginalString);
+            }
+        }
+    }
+}
