@@ -175,3 +175,22 @@ CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, He
 CREATE TABLE IF NOT EXISTS WelcomeStyles (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), IsSystem BIT, CSS NVARCHAR(MAX), BackGroundImage NVARCHAR(500));
 CREATE TABLE IF NOT EXISTS WelcomePages (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), HTML_DK NVARCHAR(MAX), HTML_US NVARCHAR(MAX),
     PageType INT, IsSystem BIT, AllowCopy BIT, UMSWebGeneralSettings_ID INT);
+-- Absence notes (issue 7): the notes' kind, day, visibility and lesson as the site writes them; the extended municipality
+-- access dates saved with them
+ALTER TABLE Absence_Notes ADD notetype INT;
+ALTER TABLE Absence_Notes ADD notedate DATETIME;
+ALTER TABLE Absence_Notes ADD createtime DATETIME DEFAULT CURRENT_TIMESTAMP;
+ALTER TABLE Absence_Notes ADD isDeleted BIT DEFAULT 0;
+ALTER TABLE Absence_Notes ADD userGroup NVARCHAR(100);
+ALTER TABLE Absence_Notes ADD VisibleForStudent BIT DEFAULT 0;
+ALTER TABLE Absence_Notes ADD SkemaBegivenhed_ID NVARCHAR(100);
+ALTER TABLE Absence_Notes ADD SkemaBrikkerAdminServers_ID INT;
+CREATE TABLE IF NOT EXISTS ExtendedMunicipalityAccess (SLI_ID INT PRIMARY KEY, SearchableCV DATE, SearchableCV_ModifiedBy INT,
+    SearchableCV_LastModified DATETIME, IndependentUseOfJobLog DATE, IndependentUseOfJobLog_ModifiedBy INT, IndependentUseOfJobLog_LastModified DATETIME);
+-- Merge letters (issue 6): the letter's text, whether it is offered on the web and to which group; the Digital Post log
+ALTER TABLE ActivitiesWebMergeLists ADD HTML NVARCHAR(4000);
+ALTER TABLE ActivitiesWebMergeLists ADD ShowOnWeb BIT;
+ALTER TABLE ActivitiesWebMergeLists ADD ADGroup NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT, StatusMessage NVARCHAR(MAX),
+    SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET, UUID UNIQUEIDENTIFIER, Label NVARCHAR(500),
+    Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT, DigitalPostSettings_ID INT);

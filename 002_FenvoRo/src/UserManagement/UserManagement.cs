@@ -282,7 +282,7 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
         public async Task SendMailAsync(int mailAccountID, string from, string to, string subject, string body, bool isHtml)
         {
             MailAccount account = FenvoRo.Global_asax.domainAccounts.Select(x => x.MailAccount).Concat(FenvoRo.Global_asax.mailAccounts)
-                .FirstOrDefault(x => x != null && x.ID == mailAccountID) ?? throw new Exception("Mail account " + mailAccountID + " not found");
+                .FirstOrDefault(x => x != null && x.ID == mailAccountID) ?? GetMailAccount(mailAccountID) ?? throw new Exception("Mail account " + mailAccountID + " not found");
             using (var client = new SmtpClient())
             using (var message = new MailMessage(from, to, subject, body) { IsBodyHtml = isHtml })
             {
@@ -324,6 +324,69 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                         }
                         : null;
             }
+        }
+
+        // ---- Merge letters ----
+
+        /// <summary>How a merge letter is made: with page breaks between the users' letters (for printing), for a mail.</summary>
+        public class MergeLetterOptions
+        {
+            public bool IncludePageBreaks { get; set; } = true;
+            public bool includeImagesInMails { get; set; }
+            public string PrivateBinPath { get; set; }
+        }
+
+        /// <summary>What starts a new page between two letters when they are printed.</summary>
+        public string PageBreakStr => "<p style=\"page-break-after: always\"></p>";
+
+        /// <summary>
+        /// The merge letter (ActivitiesWebMergeLists.HTML) made for each user: the users named, or else the participants of the
+        /// activity (those who have not started yet only with includeFuture), in the sort order asked for. Each [Column] of the
+        /// letter becomes the user's value of that column of Students; a CSV export gives one line per user, a letter is
+        /// followed by a page break when the options ask for it. The flags and texts after csvExport are passed as false and
+        /// empty here and change nothing. Empty when the letter or the users are not found.
+        /// </summary>
+        public async Task<string> GenerateWelcomeLetterV2(string[] userNames, int mergeListID, string activity, bool includeFuture, bool csvExport,
+            bool option6, bool option7, bool option8, int languageID, string text10, string text11, SortOrder sortOrder, MergeLetterOptions options)
+        {
+            options = options ?? new MergeLetterOptions();
+            var users = new System.Data.DataTable();
+            string letter;
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select HTML From ActivitiesWebMergeLists Where ID = @ID", connection);
+                command.Parameters.AddWithValue("@ID", mergeListID);
+                letter = Convert.ToString(await command.ExecuteScalarAsync());
+                if (string.IsNullOrEmpty(letter))
+                    return "";
+
+                command = new SqlCommand("", connection);
+                if (userNames != null && userNames.Length > 0)
+                {
+                    var names = userNames.Select((name, i) => { command.Parameters.AddWithValue("@User" + i, name ?? ""); return "@User" + i; });
+                    command.CommandText = "Select * From Students Where Studienr In (" + string.Join(", ", names) + ")";
+                }
+                else
+                {
+                    command.CommandText = "Select * From Students Where (Aktivitet = @Activity)" +
+                        (includeFuture ? "" : " And (ELEV_I_SKOLEFORLOB_StartDato Is Null Or ELEV_I_SKOLEFORLOB_StartDato <= GetDate())");
+                    command.Parameters.AddWithValue("@Activity", activity ?? "");
+                }
+                command.CommandText += " Order By " + (sortOrder == SortOrder.SurName ? "SurName, GivenName" : sortOrder == SortOrder.UserName ? "Studienr"
+                    : sortOrder == SortOrder.IdFromAdminSystem ? "SLI_ID" : "Fullname") + ", Studienr";
+                new SqlDataAdapter(command).Fill(users);
+            }
+
+            var letters = new List<string>();
+            var done = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (System.Data.DataRow user in users.Rows)
+            {
+                if (!done.Add(Convert.ToString(user["Studienr"])))
+                    continue;
+                letters.Add(System.Text.RegularExpressions.Regex.Replace(letter, @"\[(\w+)\]", tag => users.Columns.Contains(tag.Groups[1].Value)
+                    ? System.Web.HttpUtility.HtmlEncode(Convert.ToString(user[tag.Groups[1].Value])) : tag.Value));
+            }
+            return string.Join(csvExport ? "\r\n" : options.IncludePageBreaks ? PageBreakStr : "", letters);
         }
     }
 

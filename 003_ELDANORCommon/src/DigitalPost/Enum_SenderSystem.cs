@@ -15,6 +15,11 @@ namespace ELDANOR.Common.DigitalPost
         /// <summary>
         /// App name: Manuel afsendelse
         /// </summary>
-        Manual
+        Manual,
+
+        /// <summary>
+        /// The UMS site's merge letters
+        /// </summary>
+        UMS2Academic
     }
 }

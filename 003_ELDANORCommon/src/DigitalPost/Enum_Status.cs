@@ -12,6 +12,7 @@ namespace ELDANOR.Common.DigitalPost
         SentMail,
         FailedMail,
         NotSent,
-        SuccessDigitalPost
+        SuccessDigitalPost,
+        SentToServer
     }
 }

@@ -203,7 +203,9 @@ namespace ELDANOR.Common
         Danish_Denmark = da_DK,
         Norwegian_NorwegianBokmal = no,
         Faroes_FaroeseIslands = fo_FO,
-        German_Germany = de_DE
+        German_Germany = de_DE,
+        // The name the merge-letter page uses
+        Norwegian_Bokmål = nb_NO
     }
 
     public enum LanguageTypes
@@ -447,7 +449,12 @@ namespace ELDANOR.Common
         Fullname = 1,
         SurName = 2,
         UserName = 3,
-        IdFromAdminSystem = 4
+        IdFromAdminSystem = 4,
+        // The names the merge-letter page sorts by
+        UMSNumber = Fullname,
+        StudieNr = SurName,
+        Username = UserName,
+        AdminSystemID = IdFromAdminSystem
     }
 
     public enum ELDANORPrograms

@@ -85,6 +85,8 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        // Whether the user may send merge letters to Digital Post
+        public bool DigitalPostAllowed { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>

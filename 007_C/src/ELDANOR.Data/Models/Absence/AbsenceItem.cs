@@ -38,6 +38,21 @@ namespace ELDANOR.Data.Models.Absence
         public DateTime SmsValidTimestamp { get; set; }
     }
 
+
+    public class AdminAbsentNotice
+    {
+        public int ID { get; set; }
+        public string Message { get; set; }
+    }
+}
+
+namespace ELDANOR.Data
+{
+    /// <summary>
+    /// A note on a participant of a timetable block, as the registration reads it. It stands in ELDANOR.Data, where the
+    /// registration (ELDANOR.Data.Controllers.Absence) and the absence models find it, because the site's absence notes
+    /// (ELDANOR.Data.Models.Absence.Ambiguous.AbsenceNote) carry the same name beside ELDANOR.Data.Models.Absence.
+    /// </summary>
     public class AbsenceNote
     {
         public string NoteMessage { get; set; }
@@ -46,11 +61,5 @@ namespace ELDANOR.Data.Models.Absence
         public int NoteType { get; set; }
         public string NoteOwner { get; set; }
         public string NoteOwnerDomain { get; set; }
-    }
-
-    public class AdminAbsentNotice
-    {
-        public int ID { get; set; }
-        public string Message { get; set; }
     }
 }
