@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Microsoft.Data.SqlClient;
 
 namespace FenvoRo
@@ -14,33 +15,37 @@ namespace FenvoRo
             return Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web");
         }
 
-        /// <summary>Runs the SQL with the parameters; the number of rows it changed.</summary>
-        public static int ExecuteSql(string sql, List<SqlParameter> parameters)
+        /// <summary>The rows of the query's first result, each made into a model.</summary>
+        public static List<T> ReadToModel<T>(string sql, List<SqlParameter> parameters, Func<DataRow, T> toModel)
+        {
+            return ReadSqlDataset(sql, parameters).Tables[0].Rows.Cast<DataRow>().Select(toModel).ToList();
+        }
+
+        /// <summary>All results of the query, one table each.</summary>
+        public static DataSet ReadSqlDataset(string sql, List<SqlParameter> parameters)
         {
             using (var connection = GetConnection())
+            using (var command = new SqlCommand(sql, connection))
             {
-                var command = new SqlCommand(sql, connection);
-                command.Parameters.AddRange(parameters.ToArray());
-                return command.ExecuteNonQuery();
+                if (parameters != null) command.Parameters.AddRange(parameters.ToArray());
+                var ds = new DataSet();
+                new SqlDataAdapter(command).Fill(ds);
+                command.Parameters.Clear();
+                return ds;
             }
         }
 
-        /// <summary>The rows the SQL reads, each made a model by the reader given.</summary>
-        public static List<T> ReadToModel<T>(string sql, List<SqlParameter> parameters, Func<DataRow, T> read)
+        /// <summary>Runs the statements; the number of rows they changed.</summary>
+        public static int ExecuteSql(string sql, List<SqlParameter> parameters)
         {
-            var table = new DataTable();
             using (var connection = GetConnection())
+            using (var command = new SqlCommand(sql, connection))
             {
-                var command = new SqlCommand(sql, connection);
-                command.Parameters.AddRange(parameters.ToArray());
-                new SqlDataAdapter(command).Fill(table);
+                if (parameters != null) command.Parameters.AddRange(parameters.ToArray());
+                var rows = command.ExecuteNonQuery();
+                command.Parameters.Clear();
+                return rows;
             }
-            var models = new List<T>();
-            foreach (DataRow row in table.Rows)
-            {
-                models.Add(read(row));
-            }
-            return models;
         }
     }
 }

@@ -87,6 +87,10 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamPrinters { get; set; }
         // Whether the user may send merge letters to Digital Post
         public bool DigitalPostAllowed { get; set; }
+        // The consent module: whether the user is in the consent administrators' or view-all group, and the user's types
+        public bool ConsentAdmin { get; set; }
+        public bool ConsentViewAll { get; set; }
+        public List<UserTypes> UserTypes { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
@@ -99,5 +103,8 @@ namespace ELDANOR.Data.Models
         public DateTime Protocol_MinDate { get; set; } = DateTime.MinValue;
         public DateTime Protocol_MaxDate { get; set; } = DateTime.MaxValue;
         public ObjectTypes selectedType { get; set; }
+        // The lesson length and default calculation view of the user's absence settings
+        public int AbsenceLessonLength { get; set; } = 45;
+        public ELDANOR.Data.Models.Absence.CalculationView AbsenceDefaultCalculationView { get; set; }
     }
 }
