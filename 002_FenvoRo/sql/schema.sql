@@ -194,3 +194,6 @@ ALTER TABLE ActivitiesWebMergeLists ADD ADGroup NVARCHAR(200);
 CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT, StatusMessage NVARCHAR(MAX),
     SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET, UUID UNIQUEIDENTIFIER, Label NVARCHAR(500),
     Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT, DigitalPostSettings_ID INT);
+-- Absence statistics (issue 7): whether a student is still active
+ALTER TABLE SLI ADD SLI_Student_Active BIT DEFAULT 1;
+ALTER TABLE Students ADD ELEV_I_SKOLEFORLOB_SlutDato DATETIME;

@@ -30,5 +30,16 @@ namespace FenvoRo.Tests.Absence
                 Assert.Equal("/Login/Default.aspx?ReturnUrl=" + HttpUtility.UrlEncode(url), response.Headers.Location.OriginalString);
             }
         }
+
+        [Fact]
+        public async Task The_statistics_api_refuses_a_call_without_the_absence_apps_token()
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + "/api/ActivityCourse/GetActivityCourse?Activity=1a&Course=Dansk&startDate=2026-01-01&endDate=2026-01-31&activeOnly=true");
+
+                Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            }
+        }
     }
 }

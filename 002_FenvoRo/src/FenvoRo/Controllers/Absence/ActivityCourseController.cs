@@ -16,7 +16,7 @@ namespace FenvoRo.Controllers.Absence
         {
             if (!this.EnsureAccess(AccessLevel.Student))
                 return Unauthorized();
-            await this.CheckIfAllowed(Activity, allowSelf: false, allowTeaching: true);
+            await this.CheckIfAllowed(Activity, CheckStudent: false, CheckActivity: true);
             var result = ActivityCourseGenerator.GenerateActivityCourse(Activity, Course, startDate, endDate, activeOnly);
             return Ok(result);
         }
