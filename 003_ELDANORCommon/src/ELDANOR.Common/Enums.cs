@@ -205,7 +205,12 @@ namespace ELDANOR.Common
         Faroes_FaroeseIslands = fo_FO,
         German_Germany = de_DE,
         // The name the merge-letter page uses
-        Norwegian_Bokmål = nb_NO
+        Norwegian_Bokmål = nb_NO,
+        // The user's language setting (LanguageTypes) as the absence app hosts compare it
+        UMS_DANISH = 0,
+        UMS_NORWEGIAN = 2,
+        UMS_FORESE = 3,
+        UMS_GERMAN = 5
     }
 
     public enum LanguageTypes
@@ -247,7 +252,11 @@ namespace ELDANOR.Common
         // The names the timetable pages use
         Dansk = da_DK,
         Deutsch = de_DE,
-        NorskBokmål = no
+        NorskBokmål = no,
+        // The names the student's absence app host uses
+        DANISH = da_DK,
+        NORWEGIAN = no,
+        FAROESE = fo_FO
     }
 
     public enum LenderType

@@ -20,6 +20,8 @@ namespace FenvoRo.Tests.Absence
         [InlineData("/Absence_Admin/ExcludeAdmin.aspx")]
         [InlineData("/Absence_Admin/CardAdmin.aspx")]
         [InlineData("/FenvoRo/AbsenceReport/AbsenceReports.aspx")]
+        [InlineData("/FenvoRo/WebContent/Absence/NewNewAbs.aspx")]
+        [InlineData("/StudentNew_New/StudentNewNewAbs.aspx")]
         public async Task An_absence_page_without_a_log_in_sends_to_the_log_in(string url)
         {
             using (var client = site.NewClient())
@@ -39,6 +41,18 @@ namespace FenvoRo.Tests.Absence
                 var response = await client.GetAsync(SiteFixture.Address + "/api/ActivityCourse/GetActivityCourse?Activity=1a&Course=Dansk&startDate=2026-01-01&endDate=2026-01-31&activeOnly=true");
 
                 Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            }
+        }
+
+        [Fact]
+        public async Task The_attendance_app_host_sends_a_visitor_who_has_not_logged_in_to_the_log_in_page()
+        {
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + "/Attendance/Attendance.aspx");
+
+                Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+                Assert.Equal("/Login/Default.aspx", response.Headers.Location.OriginalString);
             }
         }
     }

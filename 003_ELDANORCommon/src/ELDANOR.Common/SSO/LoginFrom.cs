@@ -15,6 +15,11 @@ namespace ELDANOR.Common.SSO
         AzureAD = AzureAd,
         // The names the merge-letter page uses
         AD = InternalAD,
-        Microsoft = AzureAd
+        Microsoft = AzureAd,
+        // A log-in through an external identity provider (SAML single sign-on), with the user's external login id;
+        // the absence app hosts name it SSO, SFTP and DIRECTORY
+        SSO = 6,
+        SFTP = SSO,
+        DIRECTORY = SSO
     }
 }

@@ -91,6 +91,11 @@ namespace ELDANOR.Data.Models
         public bool ConsentAdmin { get; set; }
         public bool ConsentViewAll { get; set; }
         public List<UserTypes> UserTypes { get; set; }
+        // The user's name, whether he may see all students' absence, and (external log-in) whether he was found in the database
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
+        public bool FoundInUMSDB { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
@@ -106,5 +111,12 @@ namespace ELDANOR.Data.Models
         // The lesson length and default calculation view of the user's absence settings
         public int AbsenceLessonLength { get; set; } = 45;
         public ELDANOR.Data.Models.Absence.CalculationView AbsenceDefaultCalculationView { get; set; }
+        // The absence settings the absence apps are handed: the watermark level, a student's giving of reasons and how far back
+        public int WatermarkLevel { get; set; }
+        public bool AllowStudentsReason { get; set; }
+        public bool UseCutoffDay { get; set; }
+        public int CutoffDayOfMonth { get; set; }
+        public int StudentReasonDaysBack { get; set; }
+        public int DaysBack { get; set; }
     }
 }
