@@ -197,3 +197,30 @@ CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI
 -- Absence statistics (issue 7): whether a student is still active
 ALTER TABLE SLI ADD SLI_Student_Active BIT DEFAULT 1;
 ALTER TABLE Students ADD ELEV_I_SKOLEFORLOB_SlutDato DATETIME;
+-- Absence protocol's class list (issue 7): the lessons' teachers, the students' CPR and card use, the lesson number, the
+-- admin servers' default status, the SMS sick reports, students' reasons and announced future absence as the list reads them
+CREATE TABLE IF NOT EXISTS Absence_TimeTable_Teachers (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, CPR NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, CPR NVARCHAR(20));
+ALTER TABLE Absence_TimeTable_Students ADD CPR NVARCHAR(20);
+ALTER TABLE Absence_TimeTable_Students ADD UseCard BIT DEFAULT 0;
+ALTER TABLE Absence_Stat_TimeTable_Students ADD CPR NVARCHAR(20);
+ALTER TABLE Absence_Stat_TimeTable_Students ADD UseCard BIT DEFAULT 0;
+ALTER TABLE Absence_TimeTableNewEntries ADD LEKTIONSNR NVARCHAR(20);
+ALTER TABLE Absence_TimeTableNewEntries ADD NumberOfParticipants INT;
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD LEKTIONSNR NVARCHAR(20);
+CREATE TABLE IF NOT EXISTS SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID INT PRIMARY KEY, DefaultAbsenceCode INT DEFAULT 0, AppendTeacherNoteToStudentReason BIT DEFAULT 0);
+ALTER TABLE ActivitiesSMSPhoneNumbers ADD PicturePrivacySetting INT;
+ALTER TABLE Absence_SMS ADD message NVARCHAR(4000);
+ALTER TABLE Absence_SMS ADD receivetimestamp DATETIME;
+ALTER TABLE Absence_SMS ADD validtimestamp DATETIME;
+ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteStudentReason BIT;
+CREATE TABLE IF NOT EXISTS Absence_Students_Reason (ID INT IDENTITY(1,1) PRIMARY KEY, SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT,
+    reason NVARCHAR(MAX), WhenCreated DATETIME);
+CREATE TABLE IF NOT EXISTS Absence_FutureStudentAbsence (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, StartDateTime DATETIME, EndDateTime DATETIME, Reason NVARCHAR(MAX), WhenCalculated DATETIME);
+ALTER TABLE Absence_TimeTableNewEntries ADD ActivityDescription NVARCHAR(200);
+ALTER TABLE Absence_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
+ALTER TABLE Absence_TimeTableNewEntries ADD RealEndDateTime DATETIME;
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityDescription NVARCHAR(200);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD RealEndDateTime DATETIME;
+CREATE TABLE IF NOT EXISTS TimeTable_PausesPrStudentPrBlock (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), SLI_ID INT, StartTime DATETIME, EndTime DATETIME);

@@ -1,7 +1,7 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
-// to bit columns, table-valued parameters as temporary tables, MERGE).
+// to bit columns, table-valued parameters as temporary tables, MERGE, #temporary tables made by SELECT ... INTO #name).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -144,8 +144,71 @@ namespace Microsoft.Data.SqlClient
             {
                 throw new SqlException($"Could not find stored procedure '{(s.Count > 1 ? s[1].Text : "")}'.", 2812);
             }
+            var into = first.Is("SELECT") ? TopLevelIndex(s, "INTO") : -1;
+            if (into > 0 && into + 1 < s.Count && s[into + 1].Text.StartsWith("#"))
+            {
+                SelectIntoTempTable(s, into);
+                return i;
+            }
             Execute(s, true);
             return i;
+        }
+
+        /// <summary>Index of the word at the top level of the statement (outside parentheses), or -1.</summary>
+        private static int TopLevelIndex(List<Token> s, string word)
+        {
+            var depth = 0;
+            for (var j = 0; j < s.Count; j++)
+            {
+                if (s[j].IsSymbol("(")) depth++;
+                else if (s[j].IsSymbol(")")) depth--;
+                else if (depth == 0 && s[j].Is(word)) return j;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// SELECT ... INTO #name FROM ...: the rows the SELECT gives are kept in a temporary table of that name, its columns
+        /// declared with the SQL Server type of what the SELECT read, so that reading it again gives the same types.
+        /// </summary>
+        private void SelectIntoTempTable(List<Token> s, int into)
+        {
+            var name = "\"" + s[into + 1].Text + "\"";
+            var select = s.Take(into).Concat(s.Skip(into + 2)).ToList();
+            var result = Execute(select, false) ?? new ResultSet { Names = new string[0], Types = new Type[0] };
+            Execute(Tokenize("DROP TABLE IF EXISTS temp." + name), false);
+            var columns = result.Names.Select((n, c) => "\"" + n + "\" " + DeclaredName(result.Types[c])).ToList();
+            using (var cmd = connection.CreateCommand())
+            {
+                cmd.Transaction = transaction;
+                cmd.CommandText = "CREATE TEMP TABLE " + name + " (" + string.Join(", ", columns) + ")";
+                cmd.ExecuteNonQuery();
+                cmd.CommandText = "INSERT INTO " + name + " VALUES (" + string.Join(", ", columns.Select((c, n) => "$p" + n)) + ")";
+                foreach (var row in result.Rows)
+                {
+                    cmd.Parameters.Clear();
+                    for (var n = 0; n < row.Length; n++) cmd.Parameters.AddWithValue("$p" + n, TSqlValues.ToStorage(row[n]));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            rowCount = result.Rows.Count;
+            RecordsAffected = (RecordsAffected < 0 ? 0 : RecordsAffected) + result.Rows.Count;
+        }
+
+        /// <summary>The SQL Server type name of a CLR type the reader hands back.</summary>
+        private static string DeclaredName(Type type)
+        {
+            if (type == typeof(bool)) return "BIT";
+            if (type == typeof(int)) return "INT";
+            if (type == typeof(long)) return "BIGINT";
+            if (type == typeof(decimal)) return "DECIMAL";
+            if (type == typeof(double)) return "FLOAT";
+            if (type == typeof(DateTime)) return "DATETIME";
+            if (type == typeof(DateTimeOffset)) return "DATETIMEOFFSET";
+            if (type == typeof(Guid)) return "UNIQUEIDENTIFIER";
+            if (type == typeof(byte[])) return "VARBINARY";
+            if (type == typeof(string)) return "NVARCHAR COLLATE NOCASE";
+            return "";
         }
 
         /// <summary>
@@ -426,6 +489,18 @@ namespace Microsoft.Data.SqlClient
                 {
                     t[i] = new Token(TokenKind.Word, "last_insert_rowid()");
                 }
+                else if (tok.Kind == TokenKind.Word && tok.Text.StartsWith("#"))
+                {
+                    // a #temporary table
+                    t[i] = new Token(TokenKind.Word, "\"" + tok.Text + "\"");
+                }
+                else if (tok.Is("tempdb") && i + 4 < t.Count && t[i + 1].IsSymbol(".") && t[i + 2].Is("sys") && t[i + 3].IsSymbol(".") && t[i + 4].Is("tables"))
+                {
+                    // the temporary tables, by name (OBJECT_ID('tempdb..#name') gives the name)
+                    t.RemoveRange(i, 5);
+                    t.InsertRange(i, Tokenize("(SELECT name, name AS object_id FROM sqlite_temp_master WHERE type = 'table')"));
+                    i += 15;
+                }
                 else if (tok.Is("WITH") && i + 2 < t.Count && t[i + 1].IsSymbol("(") && TableHints.Contains(t[i + 2].Text))
                 {
                     var close = Close(t, i + 1);
@@ -452,7 +527,7 @@ namespace Microsoft.Data.SqlClient
                     }
                 }
                 else if ((tok.Is("FROM") || tok.Is("JOIN") || tok.Is("INTO") || tok.Is("UPDATE")) && i + 3 < t.Count && t[i + 1].Kind == TokenKind.Word
-                    && t[i + 2].IsSymbol(".") && t[i + 3].Kind == TokenKind.Word && !SqliteSchemas.Contains(t[i + 1].Text.Trim('"')))
+                    && t[i + 2].IsSymbol(".") && t[i + 3].Kind == TokenKind.Word && !SqliteSchemas.Contains(t[i + 1].Text.Trim('"')) && !t[i + 1].Is("tempdb"))
                 {
                     // a SQL Server schema ([dbo].Table) has no place in one SQLite file: the table is named alone
                     t.RemoveRange(i + 1, 2);
@@ -508,9 +583,42 @@ namespace Microsoft.Data.SqlClient
                     i = end + 2;
                 }
             }
+            QualifyOrderByColumns(t);
             var sb = new StringBuilder();
             foreach (var tok in t) sb.Append(tok.Text).Append(' ');
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// ORDER BY name, where the select list gives the column as table.name: SQL Server orders by that output column, SQLite
+        /// would look the name up in every joined table, so the name is written as the select list has it.
+        /// </summary>
+        private static void QualifyOrderByColumns(List<Token> t)
+        {
+            if (t.Count == 0 || !t[0].Is("SELECT")) return;
+            int orderBy = -1, from = -1, depth = 0;
+            for (var j = 0; j < t.Count; j++)
+            {
+                if (t[j].IsSymbol("(")) depth++;
+                else if (t[j].IsSymbol(")")) depth--;
+                else if (depth == 0 && from < 0 && t[j].Is("FROM")) from = j;
+                else if (depth == 0 && t[j].Is("ORDER") && j + 1 < t.Count && t[j + 1].Is("BY")) orderBy = j;
+            }
+            if (orderBy < 0 || from < 0) return;
+            for (var j = orderBy + 2; j < t.Count; j++)
+            {
+                if (t[j].Kind != TokenKind.Word || (j > 0 && t[j - 1].IsSymbol(".")) || (j + 1 < t.Count && t[j + 1].IsSymbol("."))) continue;
+                for (var k = 2; k < from; k++)
+                {
+                    if (t[k].Kind == TokenKind.Word && t[k].Text.Equals(t[j].Text, StringComparison.OrdinalIgnoreCase) && t[k - 1].IsSymbol(".")
+                        && (k + 1 >= from || t[k + 1].IsSymbol(",")))
+                    {
+                        t.InsertRange(j, new[] { t[k - 2], t[k - 1] });
+                        j += 2;
+                        break;
+                    }
+                }
+            }
         }
 
         private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);

@@ -11,6 +11,8 @@ namespace Microsoft.Data.SqlClient
         {
             c.CreateFunction("GETDATE", () => TSqlValues.ToStorage(DateTime.Now), false);
             c.CreateFunction("SYSDATETIME", () => TSqlValues.ToStorage(DateTime.Now), false);
+            // OBJECT_ID('tempdb..#name'), OBJECT_ID('dbo.Table'): the object's name, as the stand-in lists tables by name
+            c.CreateFunction("OBJECT_ID", (object name) => IsNull(name) ? DBNull.Value : (object)System.Text.RegularExpressions.Regex.Replace((string)name, @"^.*\.", ""), true);
             c.CreateFunction("GETUTCDATE", () => TSqlValues.ToStorage(DateTime.UtcNow), false);
             c.CreateFunction("SYSDATETIMEOFFSET", () => TSqlValues.ToStorage(DateTimeOffset.Now), false);
             c.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);

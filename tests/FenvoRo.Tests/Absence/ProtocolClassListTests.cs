@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using ELDANOR.Common.Absence;
+using ELDANOR.Data.Controllers.Absence;
+using ELDANOR.Data.Models;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+namespace FenvoRo.Tests.Absence
+{
+    // The absence protocol's class list (SearchResultControl on the protocol page) opened for a lesson as the timetables link
+    // it (?selectedID=..&username=<activity>&searchscope=activity&currentday=..): after a teacher's registration of two
+    // students, one present and one absent, each student is listed with the status registered.
+    [Collection("Global_asax")]
+    public class ProtocolClassListTests : IDisposable
+    {
+        private readonly AbsencePages site = new AbsencePages();
+
+        public void Dispose() => site.Dispose();
+
+        private class Box : SearchControls
+        {
+            public Box()
+            {
+                ID = "searchcontrol";
+                foreach (var field in typeof(SearchControls).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                {
+                    if (typeof(Control).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(this) == null && field.FieldType.GetConstructor(System.Type.EmptyTypes) != null)
+                    {
+                        var control = (Control)Activator.CreateInstance(field.FieldType);
+                        control.ID = field.Name;
+                        field.SetValue(this, control);
+                        Controls.Add(control);
+                    }
+                }
+                foreach (var scope in new[] { "all", "student", "employee", "course", "guest", "mass" })
+                    SearchOption.Items.Add(new ListItem(scope, scope));
+            }
+        }
+
+        // The class list as the protocol's markup holds it: every control the result list declares.
+        private class ClassList : SearchResultControl
+        {
+            public ClassList()
+            {
+                ID = "SearchResultCtl";
+                foreach (var field in typeof(SearchResultControl).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                {
+                    if (!typeof(Control).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract || field.GetValue(this) != null || field.FieldType.GetConstructor(Type.EmptyTypes) == null)
+                        continue;
+                    var control = field.FieldType == typeof(HtmlGenericControl) ? new HtmlGenericControl("div") : (Control)Activator.CreateInstance(field.FieldType);
+                    control.ID = field.Name;
+                    control.ClientIDMode = ClientIDMode.Static;
+                    field.SetValue(this, control);
+                    Controls.Add(control);
+                }
+            }
+
+            public void Hide() => SearchDataList.Visible = false;
+
+            public void Open() => FenvoRo.Tests.Search.AsyncPageEvent.Run(() => OnLoad(EventArgs.Empty));
+
+            public List<StudentElement> Students => (List<StudentElement>)Session["AbsenceListItem"];
+        }
+
+        private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2)
+        {
+            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
+            {
+                conn.Open();
+                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddHours(8) };
+                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
+                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
+                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
+            }
+        }
+
+        private ClassList Open(string lessonId)
+        {
+            var user = AbsencePages.User("laerer1", 1, "employee");
+            user.AbsenceRegisterGroup = true;
+            site.Request("/Absence_protocol/Protocol.aspx", user,
+                "selectedID=" + lessonId + "&selectedAdminServer=3&username=1a&searchscope=activity&currentday=" + DateTime.Today.ToString("dd-MM-yyyy"));
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new Page();
+            HttpContext.Current = context;
+            foreach (var (field, value) in new (string, object)[] { ("_context", context), ("_request", context.Request), ("_response", context.Response) })
+                typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
+            var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+            page.Controls.Add(menu);
+            menu.Controls.Add(new Box());
+            var list = new ClassList();
+            page.Controls.Add(list);
+            list.Hide(); // the result list is hidden until a search fills it, as the markup has it
+            list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Absence)
+            {
+                TypeOfUser = "Absence", SearchType = "Start", SubPageID = Global_asax.PageIDs.AbsenceProtocol
+            };
+            list.Open();
+            return list;
+        }
+
+        [Fact]
+        public async Task The_protocols_class_list_shows_the_present_and_the_absent_student_of_the_lesson()
+        {
+            site.Lesson("B-1", "Dansk", 8);
+            // the students' CPR, the lesson's day (RealStartDate/RealEndDate) apart from its times, the admin server's default status
+            site.Db.Execute(@"
+INSERT INTO SLI (ID, SLI_ID_Student, CPR, GivenName, SurName) VALUES (11, 'elev1', '0101001111', 'Anna', 'Berg'), (12, 'elev2', '0202002222', 'Bo', 'Dahl');
+UPDATE Absence_TimeTable_Students SET CPR = (Select CPR From SLI Where SLI.ID = Absence_TimeTable_Students.SLI_ID);
+UPDATE Absence_TimeTableNewEntries SET RealEndDateTime = RealEndDate, RealStartDate = '" + DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', RealEndDate = '" + DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"';
+INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode, AppendTeacherNoteToStudentReason) VALUES (3, 0, 0);");
+            await Register("B-1", AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence);
+
+            var list = Open("B-1");
+
+            Assert.Equal(new[] { ("elev1", AbsenceCodes.Attended), ("elev2", AbsenceCodes.IllegalAbsence) },
+                list.Students.Select(s => (s.Studienr, s.Appointments.Single().Status)));
+        }
+    }
+}
