@@ -211,3 +211,64 @@ CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserN
 CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, EducationDescription NVARCHAR(200), CourseDescription NVARCHAR(200),
     CourseLevel NVARCHAR(20), GradeValue NVARCHAR(20), EvaluationFormDescription NVARCHAR(200), EvaluationFormShortDescription NVARCHAR(50),
     Comment NVARCHAR(MAX), ECTS NVARCHAR(20));
+-- Absence e-mail reports (issue 7): the reports, their content elements and the order of the elements in each report;
+-- the welcome-portal settings, styles and pages the report editor also reads
+CREATE TABLE IF NOT EXISTS Absence_EmailReports (ID INT IDENTITY(1,1) PRIMARY KEY, ReportName NVARCHAR(200) UNIQUE, ReportDescription NVARCHAR(MAX), published BIT);
+CREATE TABLE IF NOT EXISTS Absence_EmailReports_ContentElements (ID INT IDENTITY(1,1) PRIMARY KEY, Element_type INT, Element_Name_DK NVARCHAR(200),
+    Element_Description_DK NVARCHAR(MAX), Element_Name_UK NVARCHAR(200), Element_Description_UK NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS Absence_EmailReports_Design (report_id INT, content_id INT, content_order INT);
+CREATE TABLE IF NOT EXISTS Absence_EmailReports_Subscriptions (report_id INT, SLI_ID INT);
+CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, HeadlineDK NVARCHAR(200), HeadlineUS NVARCHAR(200), SloganDK NVARCHAR(200),
+    SloganUS NVARCHAR(200), WelcomeStyles_ID INT);
+CREATE TABLE IF NOT EXISTS WelcomeStyles (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), IsSystem BIT, CSS NVARCHAR(MAX), BackGroundImage NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS WelcomePages (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), HTML_DK NVARCHAR(MAX), HTML_US NVARCHAR(MAX),
+    PageType INT, IsSystem BIT, AllowCopy BIT, UMSWebGeneralSettings_ID INT);
+-- Absence notes (issue 7): the notes' kind, day, visibility and lesson as the site writes them; the extended municipality
+-- access dates saved with them
+ALTER TABLE Absence_Notes ADD notetype INT;
+ALTER TABLE Absence_Notes ADD notedate DATETIME;
+ALTER TABLE Absence_Notes ADD createtime DATETIME DEFAULT CURRENT_TIMESTAMP;
+ALTER TABLE Absence_Notes ADD isDeleted BIT DEFAULT 0;
+ALTER TABLE Absence_Notes ADD userGroup NVARCHAR(100);
+ALTER TABLE Absence_Notes ADD VisibleForStudent BIT DEFAULT 0;
+ALTER TABLE Absence_Notes ADD SkemaBegivenhed_ID NVARCHAR(100);
+ALTER TABLE Absence_Notes ADD SkemaBrikkerAdminServers_ID INT;
+CREATE TABLE IF NOT EXISTS ExtendedMunicipalityAccess (SLI_ID INT PRIMARY KEY, SearchableCV DATE, SearchableCV_ModifiedBy INT,
+    SearchableCV_LastModified DATETIME, IndependentUseOfJobLog DATE, IndependentUseOfJobLog_ModifiedBy INT, IndependentUseOfJobLog_LastModified DATETIME);
+-- Merge letters (issue 6): the letter's text, whether it is offered on the web and to which group; the Digital Post log
+ALTER TABLE ActivitiesWebMergeLists ADD HTML NVARCHAR(4000);
+ALTER TABLE ActivitiesWebMergeLists ADD ShowOnWeb BIT;
+ALTER TABLE ActivitiesWebMergeLists ADD ADGroup NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT, StatusMessage NVARCHAR(MAX),
+    SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET, UUID UNIQUEIDENTIFIER, Label NVARCHAR(500),
+    Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT, DigitalPostSettings_ID INT);
+-- Absence statistics (issue 7): whether a student is still active
+ALTER TABLE SLI ADD SLI_Student_Active BIT DEFAULT 1;
+ALTER TABLE Students ADD ELEV_I_SKOLEFORLOB_SlutDato DATETIME;
+-- Absence protocol's class list (issue 7): the lessons' teachers, the students' CPR and card use, the lesson number, the
+-- admin servers' default status, the SMS sick reports, students' reasons and announced future absence as the list reads them
+CREATE TABLE IF NOT EXISTS Absence_TimeTable_Teachers (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, CPR NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, CPR NVARCHAR(20));
+ALTER TABLE Absence_TimeTable_Students ADD CPR NVARCHAR(20);
+ALTER TABLE Absence_TimeTable_Students ADD UseCard BIT DEFAULT 0;
+ALTER TABLE Absence_Stat_TimeTable_Students ADD CPR NVARCHAR(20);
+ALTER TABLE Absence_Stat_TimeTable_Students ADD UseCard BIT DEFAULT 0;
+ALTER TABLE Absence_TimeTableNewEntries ADD LEKTIONSNR NVARCHAR(20);
+ALTER TABLE Absence_TimeTableNewEntries ADD NumberOfParticipants INT;
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD LEKTIONSNR NVARCHAR(20);
+CREATE TABLE IF NOT EXISTS SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID INT PRIMARY KEY, DefaultAbsenceCode INT DEFAULT 0, AppendTeacherNoteToStudentReason BIT DEFAULT 0);
+ALTER TABLE ActivitiesSMSPhoneNumbers ADD PicturePrivacySetting INT;
+ALTER TABLE Absence_SMS ADD message NVARCHAR(4000);
+ALTER TABLE Absence_SMS ADD receivetimestamp DATETIME;
+ALTER TABLE Absence_SMS ADD validtimestamp DATETIME;
+ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteStudentReason BIT;
+CREATE TABLE IF NOT EXISTS Absence_Students_Reason (ID INT IDENTITY(1,1) PRIMARY KEY, SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT,
+    reason NVARCHAR(MAX), WhenCreated DATETIME);
+CREATE TABLE IF NOT EXISTS Absence_FutureStudentAbsence (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, StartDateTime DATETIME, EndDateTime DATETIME, Reason NVARCHAR(MAX), WhenCalculated DATETIME);
+ALTER TABLE Absence_TimeTableNewEntries ADD ActivityDescription NVARCHAR(200);
+ALTER TABLE Absence_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
+ALTER TABLE Absence_TimeTableNewEntries ADD RealEndDateTime DATETIME;
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityDescription NVARCHAR(200);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD RealEndDateTime DATETIME;
+CREATE TABLE IF NOT EXISTS TimeTable_PausesPrStudentPrBlock (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), SLI_ID INT, StartTime DATETIME, EndTime DATETIME);

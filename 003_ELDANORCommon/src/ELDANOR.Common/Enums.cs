@@ -199,7 +199,19 @@ namespace ELDANOR.Common
         Faroese_FaroeIslands_1080 = fo_FO,
         // The names the exam overview uses
         Norwegian_Bokmal = nb_NO,
-        Norwegian_Nynorsk = NorwegianNy
+        Norwegian_Nynorsk = NorwegianNy,
+        // The names the absence e-mail report editor uses
+        Danish_Denmark = da_DK,
+        Norwegian_NorwegianBokmal = no,
+        Faroes_FaroeseIslands = fo_FO,
+        German_Germany = de_DE,
+        // The name the merge-letter page uses
+        Norwegian_Bokmål = nb_NO,
+        // The user's language setting (LanguageTypes) as the absence app hosts compare it
+        UMS_DANISH = 0,
+        UMS_NORWEGIAN = 2,
+        UMS_FORESE = 3,
+        UMS_GERMAN = 5
     }
 
     public enum LanguageTypes
@@ -241,7 +253,11 @@ namespace ELDANOR.Common
         // The names the timetable pages use
         Dansk = da_DK,
         Deutsch = de_DE,
-        NorskBokmål = no
+        NorskBokmål = no,
+        // The names the student's absence app host uses
+        DANISH = da_DK,
+        NORWEGIAN = no,
+        FAROESE = fo_FO
     }
 
     public enum LenderType
@@ -445,7 +461,12 @@ namespace ELDANOR.Common
         Fullname = 1,
         SurName = 2,
         UserName = 3,
-        IdFromAdminSystem = 4
+        IdFromAdminSystem = 4,
+        // The names the merge-letter page sorts by
+        UMSNumber = Fullname,
+        StudieNr = SurName,
+        Username = UserName,
+        AdminSystemID = IdFromAdminSystem
     }
 
     public enum ELDANORPrograms

@@ -14,6 +14,14 @@ namespace ELDANOR.Common.SSO
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,
-        AzureAD = AzureAd
+        AzureAD = AzureAd,
+        // The names the merge-letter page uses
+        AD = InternalAD,
+        Microsoft = AzureAd,
+        // A log-in through an external identity provider (SAML single sign-on), with the user's external login id;
+        // the absence app hosts name it SSO, SFTP and DIRECTORY
+        SSO = 6,
+        SFTP = SSO,
+        DIRECTORY = SSO
     }
 }

@@ -85,12 +85,19 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        // Whether the user may send merge letters to Digital Post
+        public bool DigitalPostAllowed { get; set; }
         // The consent module: whether the user is in the consent administrators' or view-all group, and the user's types
         public bool ConsentAdmin { get; set; }
         public bool ConsentViewAll { get; set; }
         public List<UserTypes> UserTypes { get; set; }
         /// <summary>The monitored exam the user takes part in now (Global_asax.IsEndUserAtExam), whose participant folder the exam drive shows.</summary>
         public int ExamsID { get; set; }
+        // The user's name, whether he may see all students' absence, and (external log-in) whether he was found in the database
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
+        public bool FoundInUMSDB { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
@@ -106,5 +113,12 @@ namespace ELDANOR.Data.Models
         // The lesson length and default calculation view of the user's absence settings
         public int AbsenceLessonLength { get; set; } = 45;
         public ELDANOR.Data.Models.Absence.CalculationView AbsenceDefaultCalculationView { get; set; }
+        // The absence settings the absence apps are handed: the watermark level, a student's giving of reasons and how far back
+        public int WatermarkLevel { get; set; }
+        public bool AllowStudentsReason { get; set; }
+        public bool UseCutoffDay { get; set; }
+        public int CutoffDayOfMonth { get; set; }
+        public int StudentReasonDaysBack { get; set; }
+        public int DaysBack { get; set; }
     }
 }
