@@ -142,6 +142,9 @@ ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);
 CREATE TABLE IF NOT EXISTS DashboardApiKeys (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), ApiKey NVARCHAR(100), ExpirationDate DATETIME,
     CreatedBy NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS UMSWebGlobalSettings (UseAuthForWebTimeTable BIT);
+-- the user program's log of directory objects made and deleted (support center's user activity)
+CREATE TABLE IF NOT EXISTS AddUserLog (ID INT IDENTITY(1,1) PRIMARY KEY, ObjectName NVARCHAR(200), Domain NVARCHAR(100), TimeStamp DATETIME,
+    Created BIT, Deleted BIT, ObjectType INT);
 
 -- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
 -- the site's homework and comments per lesson, the web timetable's settings

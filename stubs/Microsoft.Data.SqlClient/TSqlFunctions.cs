@@ -103,7 +103,8 @@ namespace Microsoft.Data.SqlClient
             if (target == typeof(DateTime) && v is string s)
             {
                 var day = format.Replace("dd", "d").Replace("MM", "M").Replace(" HH:mm:ss", "");
-                var formats = new[] { format, day, day + " H:mm:ss", day + " H:mm" };
+                // SQL Server also reads seconds written with three digits (hh:mi:sss) and milliseconds after a colon (hh:mi:ss:mmm)
+                var formats = new[] { format, day, day + " H:mm:ss", day + " H:mm", day + " H:mm:0ss", day + " H:mm:ss:fff" };
                 return DateTime.TryParseExact(s.Trim(), formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? Convert_(type, d) : Convert_(type, v);
             }
             if (target == typeof(string))

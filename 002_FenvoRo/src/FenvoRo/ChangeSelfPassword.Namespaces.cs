@@ -7,3 +7,10 @@ namespace ELDANOR
     internal static class GlobalDBMessages { }
     internal static class Utilities { }
 }
+
+namespace ELDANOR.Common.Claims { }
+
+namespace ELDANOR.Common
+{
+    internal static class ContactPersonHelper { }
+}

@@ -5,6 +5,7 @@ namespace ELDANOR.Common
     {
         Login,
         UMSWebCore,
-        Itslearning
+        Itslearning,
+        LoginPage
     }
 }

@@ -27,6 +27,10 @@ namespace ELDANOR
             ExceptionCode = exceptionCode;
         }
 
+        public UMSException(string message, Exception innerException, UMSExceptionCode exceptionCode) : this(message, exceptionCode, innerException)
+        {
+        }
+
         public UMSExceptionCode ExceptionCode { get; set; }
     }
 
@@ -64,6 +68,13 @@ namespace ELDANOR
         WrongOldPassword,
         WeakPassword,
         // Names other SMS pages use for the same codes
-        SMS_ModemTimeoutError = SMSModemTimeOutException
+        SMS_ModemTimeoutError = SMSModemTimeOutException,
+        // The expired-password page (ForgotPassword): policy, same password, empty field; its unknown user is the user
+        // not found, and its failed write to the directory the wrong old password the directory refuses
+        PasswordNotStrongEnough,
+        PasswordsEqual,
+        EmptyValue,
+        WriteToADException = WrongOldPassword,
+        UserDoesNotExist = UserNotFound
     }
 }

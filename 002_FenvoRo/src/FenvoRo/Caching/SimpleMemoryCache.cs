@@ -51,6 +51,10 @@ namespace FenvoRo.Caching
             entries[key] = new Entry { Value = value, Created = now, LastRead = now };
         }
 
+        public void RemoveEntry(string key) => entries.TryRemove(key, out _);
+
+        public void Clear() => entries.Clear();
+
         public async Task<T> GetOrCreate(string key, Func<Task<T>> create)
         {
             if (TryGet(key, out var value))

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using ELDANOR.Common;
 using ELDANOR.Data.Models;
 
-namespace FenvoRo
+namespace FenvoRo.SMSCenter
 {
     public class SMS : UMSPage
     {

@@ -24,7 +24,7 @@ using ELDANOR.Data.Models;
 
 namespace FenvoRo
 {
-    public partial class changeOtherPassword : FenvoRo.UMSPage
+    public partial class changeOtherPassword : UMSPage
     {
         public changeOtherPassword() : base(true) 
         {

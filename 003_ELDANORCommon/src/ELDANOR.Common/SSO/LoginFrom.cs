@@ -12,6 +12,7 @@ namespace ELDANOR.Common.SSO
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,
-        AzureAD = AzureAd
+        AzureAD = AzureAd,
+        AD = InternalAD
     }
 }

@@ -85,6 +85,9 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        // Whether the IT rules are still to be shown to the user, and whether he has accepted them
+        public bool ShowITRule { get; set; }
+        public bool AcceptedITRule { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.DirectoryServices;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using ELDANOR;
+
+namespace FenvoRo
+{
+    // User accounts: the directory's groups of a user, the SLI person of a user name.
+    public partial class Global_asax
+    {
+        /// <summary>The SLI person (SLI.ID) whose student or employee user name this is; 0 when there is none.</summary>
+        public static async Task<int> GetSLIFromUsername(string userName)
+        {
+            using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 ID From SLI Where SLI_ID_Student = @UserName Or SLI_ID_Employee = @UserName", connection);
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                object id = await command.ExecuteScalarAsync();
+                return id == null || id == DBNull.Value ? 0 : Convert.ToInt32(id);
+            }
+        }
+
+        /// <summary>The groups of users in the directory (Active Directory).</summary>
+        public static partial class AD_WEB
+        {
+            // "LDAP://server" of a path "LDAP://server/<dn>"
+            private static string ServerOf(DirectoryEntry domain)
+            {
+                int slash = domain.Path.IndexOf('/', "LDAP://".Length);
+                return slash < 0 ? domain.Path : domain.Path.Substring(0, slash);
+            }
+
+            private static DirectoryEntry FindGroup(string groupName, DirectoryEntry domain) =>
+                new DirectorySearcher(domain, "(&(objectClass=group)(cn=" + groupName + "))").FindOne()?.GetDirectoryEntry();
+
+            /// <summary>The paths (LDAP://server/CN=...) of the groups the user is a member of; none when the user is not found.</summary>
+            public static List<string> GetMemberOfGroups(string loginName, DirectoryEntry domain)
+            {
+                var groups = new List<string>();
+                SearchResult user = GetUserInfoNew(loginName, domain);
+                // (Mono's directory client gives no collection for an attribute the entry lacks)
+                if (user?.Properties["memberOf"] != null)
+                    foreach (object group in user.Properties["memberOf"])
+                        groups.Add(ServerOf(domain) + "/" + group);
+                return groups;
+            }
+
+            /// <summary>Makes a security group in the organizational unit (the domain's root when none is given); a group that exists stays as it is.</summary>
+            public static void CreateSecurityGroupNoErrorHandling(string groupName, string samAccountName, string organizationalUnit, string description, DirectoryEntry domain)
+            {
+                if (FindGroup(groupName, domain) != null)
+                    return;
+                // the unit is bound with the service account the domain's entry was opened with
+                string password = domainAccounts?.FirstOrDefault(account => account.Username == domain.Username)?.Password;
+                DirectoryEntry parent = string.IsNullOrWhiteSpace(organizationalUnit) ? domain : new DirectoryEntry(ServerOf(domain) + "/" + organizationalUnit, domain.Username, password);
+                DirectoryEntry group = parent.Children.Add("CN=" + groupName, "group");
+                group.Properties["objectClass"].Value = "group";
+                group.Properties["sAMAccountName"].Value = samAccountName;
+                if (!string.IsNullOrWhiteSpace(description))
+                    group.Properties["description"].Value = description;
+                group.CommitChanges();
+            }
+
+            /// <summary>Makes the user a member of the group; nothing happens when he already is one.</summary>
+            public static void AddUser2GroupNoErrorHandling(string groupName, string loginName, DirectoryEntry domain)
+            {
+                DirectoryEntry group = FindGroup(groupName, domain) ?? throw new UMSException("Group '" + groupName + "' not found", ELDANOR.UMSExceptionCode.ObjectNotFound);
+                DirectoryEntry user = GetUserInfoNew(loginName, domain)?.GetDirectoryEntry() ?? throw new UMSException("User '" + loginName + "' not found", ELDANOR.UMSExceptionCode.UserNotFound);
+                string dn = Convert.ToString(user.Properties["distinguishedName"].Value);
+                if (group.Properties["member"].Contains(dn))
+                    return;
+                group.Properties["member"].Add(dn);
+                group.CommitChanges();
+            }
+        }
+    }
+}
