@@ -36,7 +36,10 @@ namespace FenvoRo
             private static DirectoryEntry FindGroup(string groupName, DirectoryEntry domain) =>
                 new DirectorySearcher(domain, "(&(objectClass=group)(cn=" + groupName + "))").FindOne()?.GetDirectoryEntry();
 
-            /// <summary>The paths (LDAP://server/CN=...) of the groups the user is a member of; none when the user is not found.</summary>
+            /// <summary>
+            /// The groups the user is a member of, each as its name and its path (LDAP://server/CN=...) on two lines, as the pages
+            /// read them (the name by the first line, the path by its text); none when the user is not found.
+            /// </summary>
             public static List<string> GetMemberOfGroups(string loginName, DirectoryEntry domain)
             {
                 var groups = new List<string>();
@@ -44,7 +47,7 @@ namespace FenvoRo
                 // (Mono's directory client gives no collection for an attribute the entry lacks)
                 if (user?.Properties["memberOf"] != null)
                     foreach (object group in user.Properties["memberOf"])
-                        groups.Add(ServerOf(domain) + "/" + group);
+                        groups.Add(Convert.ToString(group).Split(',')[0].Split('=').Last() + "\r\n" + ServerOf(domain) + "/" + group);
                 return groups;
             }
 

@@ -6,6 +6,7 @@ namespace ELDANOR.Common
         Login,
         UMSWebCore,
         Itslearning,
-        LoginPage
+        LoginPage,
+        Absence_Stat
     }
 }

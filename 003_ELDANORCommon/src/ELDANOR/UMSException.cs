@@ -75,6 +75,8 @@ namespace ELDANOR
         PasswordsEqual,
         EmptyValue,
         WriteToADException = WrongOldPassword,
-        UserDoesNotExist = UserNotFound
+        UserDoesNotExist = UserNotFound,
+        // The modem refused a number outside the country (absence SMS)
+        SMSPhoneNumberNotDanish
     }
 }
