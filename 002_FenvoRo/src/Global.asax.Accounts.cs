@@ -43,7 +43,7 @@ namespace FenvoRo
             public static List<string> GetMemberOfGroups(string loginName, DirectoryEntry domain)
             {
                 var groups = new List<string>();
-                SearchResult user = GetUserInfoNew(loginName, domain);
+                SearchResult user = new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + loginName + "))", new[] { "memberOf" }).FindOne();
                 // (Mono's directory client gives no collection for an attribute the entry lacks)
                 if (user?.Properties["memberOf"] != null)
                     foreach (object group in user.Properties["memberOf"])

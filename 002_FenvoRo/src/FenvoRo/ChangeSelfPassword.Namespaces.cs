@@ -14,3 +14,5 @@ namespace ELDANOR.Common
 {
     internal static class ContactPersonHelper { }
 }
+
+namespace ELDANOR.Common.AppSettings { }

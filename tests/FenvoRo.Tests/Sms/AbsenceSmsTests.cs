@@ -86,5 +86,25 @@ namespace FenvoRo.Tests.Sms
             var templates = SMSHandler.LoadSMSTemplates(teacher).GetAwaiter().GetResult();
             Assert.Equal(new[] { "For all|Absent|False", "For staff|Late|True" }, templates.Select(x => x.Description + "|" + x.TemplateText + "|" + x.Confidential));
         }
+
+        [Fact]
+        public void On_a_site_logging_in_from_the_directory_the_templates_are_chosen_by_the_senders_groups_there()
+        {
+            using (var directory = new StandInDirectory(
+                "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n\n" +
+                "dn: cn=Others\nobjectClass: group\ncn: Others\nsAMAccountName: Others\nmember: cn=teacher1\n\n" +
+                "dn: cn=Absence-Staff\nobjectClass: group\ncn: Absence-Staff\nsAMAccountName: Absence-Staff\n"))
+            {
+                site.Db.Execute("INSERT INTO SMSTemplates (Description, TemplateText, ADGroup, EntryType, confidential) VALUES ('For staff', 'Late', 'Absence-Staff', 0, 1);" +
+                                "INSERT INTO SMSTemplates (Description, TemplateText, ADGroup, EntryType, confidential) VALUES ('For others', 'Other', 'Others', 0, 0);");
+                Global_asax.domainAccounts.Add(new ELDANOR.Common.DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword });
+                var teacher = site.Teacher();
+                teacher.Domain = directory.Domain;
+                teacher.ADGroups = new[] { "Absence-Staff" }; // what the log-in gave him; the directory is asked instead
+
+                var templates = SMSHandler.LoadSMSTemplates(teacher).GetAwaiter().GetResult();
+                Assert.Equal("For others", Assert.Single(templates).Description);
+            }
+        }
     }
 }
