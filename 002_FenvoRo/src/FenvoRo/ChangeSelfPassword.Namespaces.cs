@@ -16,3 +16,5 @@ namespace ELDANOR.Common
 }
 
 namespace ELDANOR.Common.AppSettings { }
+
+namespace FenvoRo.Asset.Controls { }

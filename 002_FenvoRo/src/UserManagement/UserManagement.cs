@@ -325,6 +325,34 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                         : null;
             }
         }
+
+        /// <summary>
+        /// A new password for each user (user name, password): ten letters and digits with at least one capital letter,
+        /// one small letter and one digit, drawn by a cryptographic random generator, without the signs that are easily mistaken (0 O 1 l I).
+        /// </summary>
+        public Task<List<KeyValuePair<string, string>>> GeneratePassword(List<string> userNames, bool generateOnLocalServer, SqlConnection LocalSQLDBConnection)
+        {
+            const string capitals = "ABCDEFGHJKLMNPQRSTUVWXYZ", smalls = "abcdefghijkmnopqrstuvwxyz", digits = "23456789";
+            var passwords = new List<KeyValuePair<string, string>>();
+            using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
+            {
+                char Pick(string from)
+                {
+                    var b = new byte[4];
+                    random.GetBytes(b);
+                    return from[(int)(BitConverter.ToUInt32(b, 0) % (uint)from.Length)];
+                }
+                foreach (string userName in userNames)
+                {
+                    var password = new List<char> { Pick(capitals), Pick(smalls), Pick(digits) };
+                    while (password.Count < 10)
+                        password.Add(Pick(capitals + smalls + digits));
+                    // the three required signs end up at random places
+                    passwords.Add(new KeyValuePair<string, string>(userName, new string(password.OrderBy(_ => Pick(digits + smalls)).ToArray())));
+                }
+            }
+            return Task.FromResult(passwords);
+        }
     }
 
     /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>

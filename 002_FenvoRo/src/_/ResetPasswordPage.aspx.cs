@@ -6,6 +6,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ELDANOR.Common;
 using FenvoRo.Asset.Controls;
+using LanguageID = ELDANOR.Common.LanguageTypes;
 
 namespace FenvoRo
 {
@@ -29,7 +30,7 @@ namespace FenvoRo
     }
 
     public ResetPasswordPage()
-        : base(shouldAuthenticate: false)
+        : base(false)
     {
       this.Load += new EventHandler(Page_Load);
     }
