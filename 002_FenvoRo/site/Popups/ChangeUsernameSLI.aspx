@@ -26,7 +26,7 @@
     <asp:Button ID="ChangeConfirm_Close" runat="server" Text="OK" />
     <asp:CheckBox ID="CloseConfirm" runat="server" /> <asp:Button ID="CloseWindow" runat="server" Text="Close" OnClick="CloseWindow_Click" />
   </asp:Panel>
-  <ajaxToolkit:ModalPopupExtender ID="ChangeConfirmDialog" runat="server" TargetControlID="ChangeConfirmOK" PopupControlID="ChangeConfirmPopup" OkControlID="ChangeConfirm_Close" />
+  <ajaxToolkit:ModalPopupExtender ID="ChangeConfirmDialog" runat="server" TargetControlID="ChangeConfirmOK" PopupControlID="ChangeConfirmPopup" />
 </form>
 </body>
 </html>
