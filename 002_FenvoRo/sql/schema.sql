@@ -145,6 +145,12 @@ CREATE TABLE IF NOT EXISTS UMSWebGlobalSettings (UseAuthForWebTimeTable BIT);
 -- the user program's log of directory objects made and deleted (support center's user activity)
 CREATE TABLE IF NOT EXISTS AddUserLog (ID INT IDENTITY(1,1) PRIMARY KEY, ObjectName NVARCHAR(200), Domain NVARCHAR(100), TimeStamp DATETIME,
     Created BIT, Deleted BIT, ObjectType INT);
+-- internet blocks: the users blocked from when to when, put in their template's block group (WWWBlock)
+ALTER TABLE ConfigurationTable ADD FQDNAddUser NVARCHAR(100);
+ALTER TABLE ConfigurationTable ADD InternetBlockSettings_ID INT;
+CREATE TABLE IF NOT EXISTS InternetBlockSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PutInADGroup NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), BlockFrom DATETIME, BlockTo DATETIME,
+    ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100));
 
 -- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
 -- the site's homework and comments per lesson, the web timetable's settings

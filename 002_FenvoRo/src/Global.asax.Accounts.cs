@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.DirectoryServices;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Web.UI.WebControls;
+using ELDANOR.Data.Models;
 using Microsoft.Data.SqlClient;
 using ELDANOR;
 
@@ -21,6 +24,28 @@ namespace FenvoRo
                 object id = await command.ExecuteScalarAsync();
                 return id == null || id == DBNull.Value ? 0 : Convert.ToInt32(id);
             }
+        }
+
+        /// <summary>
+        /// The recipients of a job on the selected objects: each selected user or activity (UserName, Name, Type) once in the
+        /// job's list, an activity as one row of type A that the job's own query opens into its members.
+        /// </summary>
+        public static Task MakeRecipientList(UserVariables userVariables, DataTable selectedObjects, DataTable recipients, CheckBox includeFuture)
+        {
+            if (selectedObjects == null || recipients == null)
+                return Task.CompletedTask;
+            foreach (DataRow row in selectedObjects.Rows)
+            {
+                string userName = Convert.ToString(row["UserName"]), type = Convert.ToString(row["Type"]);
+                if (recipients.Rows.Cast<DataRow>().Any(x => Convert.ToString(x["UserName"]) == userName && Convert.ToString(x["Type"]) == type))
+                    continue;
+                DataRow recipient = recipients.NewRow();
+                recipient["UserName"] = userName;
+                recipient["Name"] = selectedObjects.Columns.Contains("Name") ? row["Name"] : userName;
+                recipient["Type"] = type;
+                recipients.Rows.Add(recipient);
+            }
+            return Task.CompletedTask;
         }
 
         /// <summary>The groups of users in the directory (Active Directory).</summary>

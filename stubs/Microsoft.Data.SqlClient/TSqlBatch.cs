@@ -1,7 +1,8 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
-// to bit columns, table-valued parameters as temporary tables, MERGE).
+// to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
+// variable, MERGE).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -123,9 +124,18 @@ namespace Microsoft.Data.SqlClient
                 return j;
             }
             if (first.Is("END")) return i;
+            if (first.Is("DECLARE") && s.Count > 3 && (s[2].Is("TABLE") || s[2].Is("AS") && s[3].Is("TABLE")))
+            {
+                DeclareTable(s);
+                return i;
+            }
             if (first.Is("DECLARE"))
             {
                 Declare(s);
+                return i;
+            }
+            if (first.Is("INSERT") && InsertOutputInto(s))
+            {
                 return i;
             }
             if (first.Is("MERGE") || (first.Is("WITH") && s.Any(t => t.Is("MERGE"))))
@@ -267,6 +277,53 @@ namespace Microsoft.Data.SqlClient
                 }
             }
             return i;
+        }
+
+        /// <summary>DECLARE @t [AS] TABLE (columns): a temporary table named as the variable, read and written where the T-SQL names it.</summary>
+        private void DeclareTable(List<Token> s)
+        {
+            var name = s[1].Text;
+            var open = s.FindIndex(t => t.IsSymbol("("));
+            var columns = string.Join(" ", s.GetRange(open + 1, Close(s, open) - open - 1).Select(t => t.Text));
+            tableVariables.Add(name);
+            using (var cmd = connection.CreateCommand())
+            {
+                cmd.Transaction = transaction;
+                cmd.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\" (" + columns + ")";
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// INSERT ... OUTPUT inserted.a, expr [AS] b, ... INTO @t ... : the insert runs with SQLite's RETURNING of the same values
+        /// (inserted.a is the inserted row's column a) and the rows it returns are added to the table variable. False when the
+        /// statement has no OUTPUT INTO a table variable.
+        /// </summary>
+        private bool InsertOutputInto(List<Token> s)
+        {
+            var output = s.FindIndex(t => t.Is("OUTPUT"));
+            var into = output < 0 ? -1 : s.FindIndex(output, t => t.Is("INTO"));
+            if (into < 0 || into + 1 >= s.Count || s[into + 1].Kind != TokenKind.Variable || !tableVariables.Contains(s[into + 1].Text)) return false;
+            var returning = new List<Token> { new Token(TokenKind.Word, "RETURNING") };
+            for (var k = output + 1; k < into; k++)
+            {
+                if (s[k].Is("inserted") && Next(s, k, ".")) k++;
+                else returning.Add(s[k]);
+            }
+            var result = Execute(s.Take(output).Concat(s.Skip(into + 2)).Concat(returning).ToList(), false);
+            RecordsAffected = (RecordsAffected < 0 ? 0 : RecordsAffected) + (result?.Rows.Count ?? 0);
+            using (var cmd = connection.CreateCommand())
+            {
+                cmd.Transaction = transaction;
+                foreach (var row in result?.Rows ?? new List<object[]>())
+                {
+                    cmd.CommandText = "INSERT INTO temp.\"" + s[into + 1].Text + "\" VALUES (" + string.Join(", ", row.Select((v, n) => "$p" + n)) + ")";
+                    cmd.Parameters.Clear();
+                    for (var n = 0; n < row.Length; n++) cmd.Parameters.AddWithValue("$p" + n, TSqlValues.ToStorage(row[n]));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            return true;
         }
 
         private void Declare(List<Token> s)
