@@ -151,6 +151,9 @@ ALTER TABLE ConfigurationTable ADD InternetBlockSettings_ID INT;
 CREATE TABLE IF NOT EXISTS InternetBlockSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PutInADGroup NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), BlockFrom DATETIME, BlockTo DATETIME,
     ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100));
+-- users enabled and disabled, by whom and why (LibrarySite/DisableEnable)
+CREATE TABLE IF NOT EXISTS DisableEnableLog (ID INT IDENTITY(1,1) PRIMARY KEY, ByUserName NVARCHAR(100), UserName NVARCHAR(100), Action NVARCHAR(20),
+    Reason NVARCHAR(MAX), TimeStamp DATETIME);
 
 -- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
 -- the site's homework and comments per lesson, the web timetable's settings

@@ -48,6 +48,35 @@ namespace FenvoRo
             return Task.CompletedTask;
         }
 
+        /// <summary>Logs that a user was enabled or disabled, by whom and why (DisableEnableLog).</summary>
+        public static async Task Write2DisableEnableLog(string byUserName, string userName, string action, string reason)
+        {
+            using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Insert Into DisableEnableLog (ByUserName, UserName, Action, Reason, TimeStamp) Values (@ByUserName, @UserName, @Action, @Reason, GETDATE())", connection);
+                command.Parameters.AddWithValue("@ByUserName", byUserName ?? "");
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                command.Parameters.AddWithValue("@Action", action ?? "");
+                command.Parameters.AddWithValue("@Reason", reason ?? "");
+                await command.ExecuteNonQueryAsync();
+            }
+        }
+
+        /// <summary>The reasons given each time the user was disabled, the latest first, one a line.</summary>
+        public static async Task<string> GetAllDisabledReasons(string userName, UserVariables userVariables)
+        {
+            var reasons = new List<string>();
+            using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Reason From DisableEnableLog Where UserName = @UserName And Action = 'disable' Order By TimeStamp Desc, ID Desc", connection);
+                command.Parameters.AddWithValue("@UserName", userName ?? "");
+                using (var reader = await command.ExecuteReaderAsync())
+                    while (await reader.ReadAsync())
+                        reasons.Add(Convert.ToString(reader["Reason"]));
+            }
+            return string.Join("\r\n", reasons);
+        }
+
         /// <summary>The groups of users in the directory (Active Directory).</summary>
         public static partial class AD_WEB
         {
@@ -92,6 +121,20 @@ namespace FenvoRo
                 group.CommitChanges();
             }
 
+            /// <summary>Disables or enables the user's account (ACCOUNTDISABLE, bit 2 of userAccountControl).</summary>
+            public static void DisableEnableNoErrorHandling(string loginName, bool disable, bool enable, DirectoryEntry domain)
+            {
+                DirectoryEntry user = GetUserInfoNew(loginName, domain)?.GetDirectoryEntry() ?? throw new UMSException("User '" + loginName + "' not found", ELDANOR.UMSExceptionCode.UserNotFound);
+                int flags = user.Properties["userAccountControl"]?.Value == null ? 512 : Convert.ToInt32(user.Properties["userAccountControl"].Value);
+                if (disable)
+                    flags |= 2;
+                else if (enable)
+                    flags &= ~2;
+                // written as its text, as LDAP carries it (Mono's directory client sends text values only)
+                user.Properties["userAccountControl"].Value = flags.ToString();
+                user.CommitChanges();
+            }
+
             /// <summary>Makes the user a member of the group; nothing happens when he already is one.</summary>
             public static void AddUser2GroupNoErrorHandling(string groupName, string loginName, DirectoryEntry domain)
             {
@@ -104,5 +147,14 @@ namespace FenvoRo
                 group.CommitChanges();
             }
         }
+    }
+}
+
+namespace Utilities
+{
+    /// <summary>The directory helpers as an object, as some pages hold them (the same work as Global_asax.AD_WEB).</summary>
+    public class AD
+    {
+        public bool IsUserDisabledInAD(string loginName, DirectoryEntry domain) => FenvoRo.Global_asax.AD_WEB.IsUserDisabledInAD(loginName, domain);
     }
 }

@@ -2,7 +2,8 @@
 # Stands in for Active Directory: starts Debian's slapd (package slapd) on 127.0.0.1:PORT with the users-and-groups
 # schema of ad.schema and the memberof overlay, one database under FOLDER whose suffix is empty, so that
 # "LDAP://127.0.0.1:PORT" is the domain's root and "LDAP://127.0.0.1:PORT/CN=<group>" a group in it, as the site
-# forms its paths. The service account is cn=admin with the password PASSWORD. Entries in SEED (LDIF) are added
+# forms its paths. The service account is cn=admin with the password PASSWORD; a bind with no account stands for the
+# site's own identity in its domain and may write too. Entries in SEED (LDIF) are added
 # after the start. Usage: start.sh FOLDER PORT PASSWORD [SEED]; it prints slapd's process id.
 set -eu
 HERE=$(cd "$(dirname "$0")" && pwd)
@@ -15,6 +16,7 @@ include /etc/ldap/schema/cosine.schema
 include /etc/ldap/schema/inetorgperson.schema
 include $HERE/ad.schema
 pidfile $FOLDER/slapd.pid
+allow update_anon
 modulepath /usr/lib/ldap
 moduleload back_mdb
 moduleload memberof
@@ -23,6 +25,8 @@ suffix ""
 rootdn "cn=admin"
 rootpw $PASSWORD
 directory $FOLDER/db
+# anyone bound may write, as the site's own process identity may in its domain (Connect2Domain binds with no account)
+access to * by * write
 overlay memberof
 memberof-group-oc group
 memberof-member-ad member

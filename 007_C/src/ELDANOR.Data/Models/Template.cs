@@ -8,5 +8,8 @@ namespace ELDANOR.Data.Models
     {
         public int Number { get; set; }
         public string Name { get; set; }
+        // The number as the permission lists name it, and whether the template is the users' primary one
+        public int TemplateNumber { get => Number; set => Number = value; }
+        public bool PrimaryTemplate { get; set; }
     }
 }

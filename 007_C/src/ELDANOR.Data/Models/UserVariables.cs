@@ -88,6 +88,10 @@ namespace ELDANOR.Data.Models
         // Whether the IT rules are still to be shown to the user, and whether he has accepted them
         public bool ShowITRule { get; set; }
         public bool AcceptedITRule { get; set; }
+        // The users the user may enable/disable: the groups (name|...) and templates given by his log-in, and the SQL that limits a search to them
+        public List<string> DisableEnable_GroupsFor { get; set; }
+        public List<Template> DisableEnable_GroupsForList { get; set; } = new List<Template>();
+        public string DisableEnable_GroupsForSQLStr { get; set; } = "";
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
