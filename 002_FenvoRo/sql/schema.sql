@@ -151,6 +151,10 @@ ALTER TABLE ConfigurationTable ADD InternetBlockSettings_ID INT;
 CREATE TABLE IF NOT EXISTS InternetBlockSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PutInADGroup NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), BlockFrom DATETIME, BlockTo DATETIME,
     ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100));
+-- the service accounts by the number the kiosk and GetDomainAccount read them by
+ALTER TABLE DomainAccounts ADD DomainAccounts_ID INT;
+-- the given names the password kiosk reads with a user found by his civil registration number
+ALTER TABLE Students ADD FORNAVNE NVARCHAR(100);
 -- users enabled and disabled, by whom and why (LibrarySite/DisableEnable)
 CREATE TABLE IF NOT EXISTS DisableEnableLog (ID INT IDENTITY(1,1) PRIMARY KEY, ByUserName NVARCHAR(100), UserName NVARCHAR(100), Action NVARCHAR(20),
     Reason NVARCHAR(MAX), TimeStamp DATETIME);

@@ -237,6 +237,7 @@ namespace ELDANOR.Common
         Finnish = 1035,
         en_GB = UK_English,
         en_US = en,
+        International_English = en,
         // The names the timetable pages use
         Dansk = da_DK,
         Deutsch = de_DE,

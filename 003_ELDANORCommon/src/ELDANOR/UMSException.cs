@@ -77,6 +77,9 @@ namespace ELDANOR
         WriteToADException = WrongOldPassword,
         UserDoesNotExist = UserNotFound,
         // The modem refused a number outside the country (absence SMS)
-        SMSPhoneNumberNotDanish
+        SMSPhoneNumberNotDanish,
+        // The gateway's refusals the kiosk tells apart: no credit left, a number it cannot read
+        SMS_NoMoneyLeft,
+        SMS_WrongMobileFormat
     }
 }

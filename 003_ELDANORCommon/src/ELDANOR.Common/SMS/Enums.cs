@@ -40,7 +40,9 @@ namespace ELDANOR.Common.SMS
         AbsenceRegistration = 23,
         OutGoing = 24,
         WEB = 25,
-        EntryTypeSMS = SMS
+        EntryTypeSMS = SMS,
+        // the kiosk's name for an ordinary SMS
+        Normal = Custom
     }
 
     public enum ModemTypes

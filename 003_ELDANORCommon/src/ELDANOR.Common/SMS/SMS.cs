@@ -54,6 +54,9 @@ namespace ELDANOR.Common.SMS
         TIMEOUT = 5,
         SentAsEmail = 100,
         OPTEDOUT = 101,
-        MaxNumberPer = 101
+        MaxNumberPer = 101,
+        // Names the kiosk gives the same statuses
+        HasBeenSend = Sent,
+        Error = ERROR
     }
 }

@@ -92,6 +92,9 @@ namespace ELDANOR.Data.Models
         public List<string> DisableEnable_GroupsFor { get; set; }
         public List<Template> DisableEnable_GroupsForList { get; set; } = new List<Template>();
         public string DisableEnable_GroupsForSQLStr { get; set; } = "";
+        // The password kiosk: whether the civil registration number shows as typed, and the group whose members it may reset
+        public bool KioskSSNClearText { get; set; }
+        public string Kiosk_AllowPasswordChangeGroup { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
