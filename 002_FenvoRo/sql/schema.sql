@@ -142,6 +142,22 @@ ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);
 CREATE TABLE IF NOT EXISTS DashboardApiKeys (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), ApiKey NVARCHAR(100), ExpirationDate DATETIME,
     CreatedBy NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS UMSWebGlobalSettings (UseAuthForWebTimeTable BIT);
+-- the user program's log of directory objects made and deleted (support center's user activity)
+CREATE TABLE IF NOT EXISTS AddUserLog (ID INT IDENTITY(1,1) PRIMARY KEY, ObjectName NVARCHAR(200), Domain NVARCHAR(100), TimeStamp DATETIME,
+    Created BIT, Deleted BIT, ObjectType INT);
+-- internet blocks: the users blocked from when to when, put in their template's block group (WWWBlock)
+ALTER TABLE ConfigurationTable ADD FQDNAddUser NVARCHAR(100);
+ALTER TABLE ConfigurationTable ADD InternetBlockSettings_ID INT;
+CREATE TABLE IF NOT EXISTS InternetBlockSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PutInADGroup NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), BlockFrom DATETIME, BlockTo DATETIME,
+    ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100));
+-- the service accounts by the number the kiosk and GetDomainAccount read them by
+ALTER TABLE DomainAccounts ADD DomainAccounts_ID INT;
+-- the given names the password kiosk reads with a user found by his civil registration number
+ALTER TABLE Students ADD FORNAVNE NVARCHAR(100);
+-- users enabled and disabled, by whom and why (LibrarySite/DisableEnable)
+CREATE TABLE IF NOT EXISTS DisableEnableLog (ID INT IDENTITY(1,1) PRIMARY KEY, ByUserName NVARCHAR(100), UserName NVARCHAR(100), Action NVARCHAR(20),
+    Reason NVARCHAR(MAX), TimeStamp DATETIME);
 
 -- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
 -- the site's homework and comments per lesson, the web timetable's settings

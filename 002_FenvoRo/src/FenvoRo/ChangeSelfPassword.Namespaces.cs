@@ -7,3 +7,14 @@ namespace ELDANOR
     internal static class GlobalDBMessages { }
     internal static class Utilities { }
 }
+
+namespace ELDANOR.Common.Claims { }
+
+namespace ELDANOR.Common
+{
+    internal static class ContactPersonHelper { }
+}
+
+namespace ELDANOR.Common.AppSettings { }
+
+namespace FenvoRo.Asset.Controls { }

@@ -7,5 +7,7 @@ namespace ELDANOR.Common
         UMSWebCore,
         Itslearning,
         oauth
+        LoginPage,
+        Absence_Stat
     }
 }

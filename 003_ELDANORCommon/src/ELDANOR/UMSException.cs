@@ -27,6 +27,10 @@ namespace ELDANOR
             ExceptionCode = exceptionCode;
         }
 
+        public UMSException(string message, Exception innerException, UMSExceptionCode exceptionCode) : this(message, exceptionCode, innerException)
+        {
+        }
+
         public UMSExceptionCode ExceptionCode { get; set; }
     }
 
@@ -67,5 +71,17 @@ namespace ELDANOR
         SMS_ModemTimeoutError = SMSModemTimeOutException,
         // The absence apps' API: the user may not see the student or activity asked for
         AbsClientAccessForbidden
+        // The expired-password page (ForgotPassword): policy, same password, empty field; its unknown user is the user
+        // not found, and its failed write to the directory the wrong old password the directory refuses
+        PasswordNotStrongEnough,
+        PasswordsEqual,
+        EmptyValue,
+        WriteToADException = WrongOldPassword,
+        UserDoesNotExist = UserNotFound,
+        // The modem refused a number outside the country (absence SMS)
+        SMSPhoneNumberNotDanish,
+        // The gateway's refusals the kiosk tells apart: no credit left, a number it cannot read
+        SMS_NoMoneyLeft,
+        SMS_WrongMobileFormat
     }
 }

@@ -23,5 +23,6 @@ namespace ELDANOR.Common.SSO
         SSO = 6,
         SFTP = SSO,
         DIRECTORY = SSO
+        AD = InternalAD
     }
 }

@@ -98,6 +98,16 @@ namespace ELDANOR.Data.Models
         public string LastName { get; set; }
         public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
         public bool FoundInUMSDB { get; set; }
+        // Whether the IT rules are still to be shown to the user, and whether he has accepted them
+        public bool ShowITRule { get; set; }
+        public bool AcceptedITRule { get; set; }
+        // The users the user may enable/disable: the groups (name|...) and templates given by his log-in, and the SQL that limits a search to them
+        public List<string> DisableEnable_GroupsFor { get; set; }
+        public List<Template> DisableEnable_GroupsForList { get; set; } = new List<Template>();
+        public string DisableEnable_GroupsForSQLStr { get; set; } = "";
+        // The password kiosk: whether the civil registration number shows as typed, and the group whose members it may reset
+        public bool KioskSSNClearText { get; set; }
+        public string Kiosk_AllowPasswordChangeGroup { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
