@@ -474,9 +474,28 @@ namespace Microsoft.Data.SqlClient
                 {
                     i = MoveTopToLimit(t, i);
                 }
-                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String)))
+                else if ((tok.Is("LEFT") || tok.Is("RIGHT")) && Next(t, i, "("))
+                {
+                    // LEFT(text, n) / RIGHT(text, n): in SQLite LEFT and RIGHT are join words
+                    t[i] = new Token(TokenKind.Word, "TSQL_" + tok.Text.ToUpperInvariant());
+                }
+                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String) || EndsTextCase(t, i - 1)))
                 {
                     t[i] = new Token(TokenKind.Symbol, "||");
+                }
+                else if (tok.IsSymbol("+") && ColumnPlusColumn(t, i, out int left, out int right))
+                {
+                    // column + column: T-SQL adds numbers and joins texts, by the values' types
+                    var a = t.GetRange(left, i - left);
+                    var b = t.GetRange(i + 1, right - i);
+                    t.RemoveRange(left, right - left + 1);
+                    var call = Tokenize("TSQL_ADD(");
+                    call.AddRange(a);
+                    call.Add(new Token(TokenKind.Symbol, ","));
+                    call.AddRange(b);
+                    call.Add(new Token(TokenKind.Symbol, ")"));
+                    t.InsertRange(left, call);
+                    i = left + call.Count - 1;
                 }
                 else if (tok.Kind == TokenKind.String && TSqlValues.IsBoolText(tok.Text.Trim('\'')) && WritesValue(t, i))
                 {
@@ -511,6 +530,44 @@ namespace Microsoft.Data.SqlClient
             var sb = new StringBuilder();
             foreach (var tok in t) sb.Append(tok.Text).Append(' ');
             return sb.ToString();
+        }
+
+        private static readonly HashSet<string> NotOperands = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "END", "THEN", "ELSE", "WHEN", "AND", "OR", "NOT", "SELECT", "CASE", "IS", "NULL", "IN", "ON", "WHERE", "AS", "BY", "DISTINCT", "SET", "LIKE" };
+
+        /// <summary>Whether the + at i joins two column names (name or table.name) that no stronger operator binds.</summary>
+        private static bool ColumnPlusColumn(List<Token> t, int i, out int left, out int right)
+        {
+            left = Operand(t, i - 1, -1);
+            right = Operand(t, i + 1, 1);
+            if (left < 0 || right < 0) return false;
+            bool Binds(int k) => k >= 0 && k < t.Count && (t[k].IsSymbol("*") || t[k].IsSymbol("/") || t[k].IsSymbol("%") || t[k].IsSymbol("-") || t[k].IsSymbol("."));
+            return !Binds(left - 1) && !Binds(right + 1) && !(right + 1 < t.Count && t[right + 1].IsSymbol("("));
+        }
+
+        /// <summary>The far end of a column name beginning at k (read in the direction given), or -1.</summary>
+        private static int Operand(List<Token> t, int k, int direction)
+        {
+            bool Name(int j) => j >= 0 && j < t.Count && t[j].Kind == TokenKind.Word && !NotOperands.Contains(t[j].Text);
+            if (!Name(k)) return -1;
+            return Name(k + 2 * direction) && t[k + direction].IsSymbol(".") ? k + 2 * direction : k;
+        }
+
+        /// <summary>Whether the token is the END of a CASE whose first THEN gives a text.</summary>
+        private static bool EndsTextCase(List<Token> t, int end)
+        {
+            if (end < 0 || !t[end].Is("END")) return false;
+            for (int depth = 0, j = end - 1; j >= 0; j--)
+            {
+                if (t[j].Is("END")) depth++;
+                else if (t[j].Is("CASE") && depth-- == 0)
+                {
+                    for (int k = j + 1; k < end; k++)
+                        if (t[k].Is("THEN")) return t[k + 1].Kind == TokenKind.String;
+                    return false;
+                }
+            }
+            return false;
         }
 
         private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);

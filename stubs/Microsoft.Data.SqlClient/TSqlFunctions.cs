@@ -18,6 +18,9 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("DATEADD", (object part, object n, object d) => IsNull(n) || IsNull(d) ? DBNull.Value : TSqlValues.ToStorage(DateAdd((string)part, Convert.ToInt32(n, CultureInfo.InvariantCulture), TSqlValues.ToDateTime(d))), true);
             c.CreateFunction("DATEDIFF", (object part, object a, object b) => IsNull(a) || IsNull(b) ? (object)DBNull.Value : DateDiff((string)part, TSqlValues.ToDateTime(a), TSqlValues.ToDateTime(b)), true);
             c.CreateFunction("DATEPART", (object part, object d) => IsNull(d) ? (object)DBNull.Value : DatePart((string)part, TSqlValues.ToDateTime(d)), true);
+            c.CreateFunction("TSQL_LEFT", (object s, object n) => IsNull(s) || IsNull(n) ? (object)DBNull.Value : Left(Convert.ToString(s, CultureInfo.InvariantCulture), Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
+            c.CreateFunction("TSQL_RIGHT", (object s, object n) => IsNull(s) || IsNull(n) ? (object)DBNull.Value : Right(Convert.ToString(s, CultureInfo.InvariantCulture), Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
+            c.CreateFunction("TSQL_ADD", (object a, object b) => Add(a, b), true);
             c.CreateFunction("YEAR", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Year, true);
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);
@@ -27,6 +30,18 @@ namespace Microsoft.Data.SqlClient
         }
 
         private static bool IsNull(object v) => v == null || v is DBNull;
+
+        private static object Add(object a, object b)
+        {
+            if (IsNull(a) || IsNull(b)) return DBNull.Value;
+            if (a is string x && b is string y) return x + y;
+            if ((a is long || a is string) && (b is long || b is string)) return Convert.ToInt64(a, CultureInfo.InvariantCulture) + Convert.ToInt64(b, CultureInfo.InvariantCulture);
+            return Convert.ToDouble(a, CultureInfo.InvariantCulture) + Convert.ToDouble(b, CultureInfo.InvariantCulture);
+        }
+
+        private static string Left(string s, int n) => s.Substring(0, Math.Max(0, Math.Min(n, s.Length)));
+
+        private static string Right(string s, int n) => s.Substring(s.Length - Math.Max(0, Math.Min(n, s.Length)));
 
         private static DateTime DateAdd(string part, int n, DateTime d)
         {

@@ -65,7 +65,7 @@ namespace FenvoRo
             Global_asax.CheckUserAndPassword(
               WebServiceUser, WebServicePassword, null, null
             , ModuleType
-            , ref UserResult.ErrorMessage, out UserResult.ErrCode, out LocalSQLDBConnection, out CustomerIDFromDB);
+            , out UserResult.ErrorMessage, out UserResult.ErrCode, out LocalSQLDBConnection, out CustomerIDFromDB);
 
             if (UserResult.ErrCode != 0)
             {

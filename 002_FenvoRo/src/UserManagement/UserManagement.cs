@@ -325,6 +325,70 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                         : null;
             }
         }
+
+        /// <summary>The user's first non-empty value of a column of the Students table; "" when he has none.</summary>
+        public async Task<string> GetValueFromStudentsTable(string userName, string columnName)
+        {
+            string column = "[" + columnName.Replace("]", "]]") + "]";
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 " + column + " From Students Where StudieNr = @UserName And " + column + " Is Not Null And " + column + " <> '' Order By " + column, connection);
+                command.Parameters.AddWithValue("@UserName", userName);
+                return Convert.ToString(await command.ExecuteScalarAsync() ?? "");
+            }
+        }
+
+        /// <summary>
+        /// A password for each user: made here when generateOnLocalServer is set, else the user's stored initial password,
+        /// one being made when he has none. A password made is stored as the user's initial password.
+        /// </summary>
+        public async Task<List<KeyValuePair<string, string>>> GeneratePassword(List<string> userNames, bool generateOnLocalServer, SqlConnection connection)
+        {
+            const string characters = "abcdefghjkmnpqrstuvwxyzABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+            var passwords = new List<KeyValuePair<string, string>>();
+            using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
+            {
+                foreach (string userName in userNames)
+                {
+                    string password = "";
+                    if (!generateOnLocalServer)
+                    {
+                        var read = new SqlCommand("Select Top 1 InitialPassword From Students Where StudieNr = @UserName And InitialPassword Is Not Null And InitialPassword <> ''", connection);
+                        read.Parameters.AddWithValue("@UserName", userName);
+                        password = Convert.ToString(await read.ExecuteScalarAsync() ?? "");
+                    }
+                    if (password == "")
+                    {
+                        var bytes = new byte[10];
+                        random.GetBytes(bytes);
+                        password = new string(bytes.Select(b => characters[b % characters.Length]).ToArray());
+                        var store = new SqlCommand("Update Students Set InitialPassword = @Password Where StudieNr = @UserName", connection);
+                        store.Parameters.AddWithValue("@Password", password);
+                        store.Parameters.AddWithValue("@UserName", userName);
+                        await store.ExecuteNonQueryAsync();
+                    }
+                    passwords.Add(new KeyValuePair<string, string>(userName, password));
+                }
+            }
+            return passwords;
+        }
+
+        /// <summary>The key the picture addresses for users who are not logged in are encrypted with, made at each start.</summary>
+        public string sPicHash { get; set; } = Guid.NewGuid().ToString("N");
+
+        /// <summary>
+        /// The address (GetImage.ashx) of a user's picture that opens without a log-in: the picture type, the user it is
+        /// shown to (id) and the pictured user encrypted with sPicHash; the small one with useThumbnail.
+        /// </summary>
+        public string GetImageAnonymous(string id, ELDANOR.Common.PictureTypes pictureType, string userName, bool useThumbnail) =>
+            GetImageAnonymous(id, pictureType, userName, useThumbnail ? ELDANOR.Common.PictureSize.Small : ELDANOR.Common.PictureSize.Original, useThumbnail);
+
+        public string GetImageAnonymous(string id, ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool useThumbnail)
+        {
+            string Encrypted(string value) => System.Web.HttpUtility.UrlEncode(ELDANOR.Data.Utilities.PasswordCrypto.Encrypt(value, sPicHash));
+            return "/GetImage.ashx?type=" + Encrypted(pictureType.ToString()) + "&id=" + Encrypted(id ?? "") + "&username=" + Encrypted(userName ?? "") +
+                (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + Encrypted(((int)pictureSize).ToString()));
+        }
     }
 
     /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>

@@ -382,7 +382,10 @@ namespace ELDANOR.Common
         AllowInternally = 1,
         DenyAll = 2,
         Deny = DenyAll,
-        Hide = DenyAll
+        Hide = DenyAll,
+        // The names the image web service tester shows
+        none = AllowAll,
+        view_only = AllowInternally
     }
 
     public enum PictureSize
@@ -533,6 +536,9 @@ namespace ELDANOR.Common
         Guest = GuestUser,
         // The Danish names the scheduler timetable uses
         Studerende = Student,
-        Ansat = Employee
+        Ansat = Employee,
+        // The plural names the integration web services use
+        Students = Student,
+        Employees = Employee
     }
 }

@@ -27,6 +27,8 @@ namespace ELDANOR
             ExceptionCode = exceptionCode;
         }
 
+        public UMSException(string message) : base(message) { }
+
         public UMSExceptionCode ExceptionCode { get; set; }
     }
 

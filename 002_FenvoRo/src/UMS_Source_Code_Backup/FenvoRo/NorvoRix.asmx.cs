@@ -243,7 +243,7 @@ namespace FenvoRo
             WebServicePassword = ELDANOR.Data.Utilities.PasswordCrypto.Decrypt(WebServicePassword, Hash);
 
             // Validate credentials and open database connection
-            Global_asax.CheckUserAndPassword(WebServiceUser, WebServicePassword, null, null, ModuleType, ref Result.ErrorMessage, ref Result.ErrCode, ref LocalSQLDBConnection, ref UMSUserType_ID);
+            Global_asax.CheckUserAndPassword(WebServiceUser, WebServicePassword, null, null, ModuleType, out Result.ErrorMessage, out Result.ErrCode, out LocalSQLDBConnection, out UMSUserType_ID);
             if (Result.ErrCode != 0)
             {
                 // Log authentication failure

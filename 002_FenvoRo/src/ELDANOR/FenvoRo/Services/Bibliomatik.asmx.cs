@@ -187,10 +187,10 @@ namespace FenvoRo
                 null,
                 null,
                 ModuleType,
-                ref Users.ErrorMessage,
-                ref Users.ErrCode,
-                ref LocalSQLDBConnection,
-                ref ItemsCount);
+                out Users.ErrorMessage,
+                out Users.ErrCode,
+                out LocalSQLDBConnection,
+                out ItemsCount);
 
             if (Users.ErrCode != 0)
             {

@@ -9,7 +9,7 @@ using System.Web.Services;
 using ELDANOR.Common;
 using ELDANOR.Data.Utilities;
 using ELDANOR.Data.XmlConversionModels;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 
 namespace FenvoRo
 {

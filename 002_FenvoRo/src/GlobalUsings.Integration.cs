@@ -1,0 +1,12 @@
+// Namespaces of the UMS libraries that the integration web services import without using a type of them.
+namespace MailSenderModule { }
+namespace Utilities.CommonTasks.Shared.Functions { }
+namespace UserManagement.ELDANOR_SmartElements { }
+namespace ELDANOR.Data.Block { }
+namespace System.Web.Mvc { }
+
+// Classes the PaperCut page imports with using static without using a member of them.
+namespace FenvoRo { internal static class HttpHandlers { } }
+namespace UserManagement { internal static class UserManagementRoutines { } }
+namespace ELDANOR.Common { internal static class Utilities { } internal static class Enums { } }
+namespace ELDANOR.Data.Controllers { internal static class Account { } }
