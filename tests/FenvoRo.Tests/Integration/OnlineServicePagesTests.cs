@@ -175,3 +175,86 @@ INSERT INTO GoogleAppsXRef_Learners_Drives VALUES (1, 1);");
         }
     }
 }
+
+namespace FenvoRo.Tests.Integration
+{
+    // The image web service tester: the addresses of a user's pictures, normal and without log-in, for each picture type.
+    [Collection("Global_asax")]
+    public class ImageWebserviceTesterTests : IDisposable
+    {
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
+
+        public void Dispose() => pages.Dispose();
+
+        private ImageWebserviceTester Generate(string userName)
+        {
+            var page = pages.Open(() => new ImageWebserviceTester(), new UserVariables { UserName = "admin1", GlobalAdmin = true }, "ControlPanel/ImageWebserviceTester.aspx");
+            AccountPages.Field<TextBox>(page, "txtUserName").Text = userName;
+            AccountPages.Run(page, "btnGeneratePictureURL_Click");
+            return page;
+        }
+
+        [Fact]
+        public void Each_picture_type_of_a_user_gets_its_normal_and_its_anonymous_address_that_names_him_encrypted()
+        {
+            pages.Db.Execute("INSERT INTO Students (Studienr, PicturePrivacySetting) VALUES ('s1', 1), ('s2', 0);");
+            string body = AccountPages.Field<Label>(Generate("s1"), "lblPanelBody").Text;
+
+            Assert.StartsWith("<p class='text-warning'>", body);
+            Assert.Equal(Enum.GetValues(typeof(ELDANOR.Common.PictureTypes)).Length, body.Split(new[] { "<tr>" }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("/GetImage.ashx?type=" + (int)ELDANOR.Common.PictureTypes.Student + "&username=s1&picturesize=64", body);
+            string anonymous = body.Substring(body.IndexOf("<img src='") + 10).Split('\'')[0];
+            var query = System.Web.HttpUtility.ParseQueryString(new Uri(anonymous).Query);
+            Assert.Equal("s1", ELDANOR.Data.Utilities.PasswordCrypto.Decrypt(query["username"], Global_asax.userManagement.sPicHash));
+            Assert.Equal("WebProfilePicture", ELDANOR.Data.Utilities.PasswordCrypto.Decrypt(query["type"], Global_asax.userManagement.sPicHash));
+
+            Assert.StartsWith("<p class='text-success'>", AccountPages.Field<Label>(Generate("s2"), "lblPanelBody").Text);
+        }
+
+        [Fact]
+        public void An_unknown_user_is_reported_and_no_address_is_made()
+        {
+            var page = Generate("nobody");
+            Assert.Equal("image_webservice_tester_user_not_found", AccountPages.Field<Label>(page, "lblPanelHeading").Text);
+            Assert.Equal("", AccountPages.Field<Label>(page, "lblPanelBody").Text);
+        }
+    }
+
+    // The PaperCut page: an employee gets the shared search set for PaperCut; a student is sent to the log-in.
+    [Collection("Global_asax")]
+    public class PaperCutPageTests : IDisposable
+    {
+        private readonly AccountPages pages = new AccountPages(new WebSettings { PaperCutLicense = true });
+
+        public void Dispose() => pages.Dispose();
+
+        private PaperCut Open(UserVariables user)
+        {
+            var master = new MasterPage();
+            master.Controls.Add(new Panel { ID = "home_button" });
+            master.Controls.Add(new Panel { ID = "back_button" });
+            var page = pages.Open(() => new PaperCut(), user, "PaperCut/Default.aspx", p =>
+            {
+                p.MasterPageFile = "~/UserManagement/Site.Master";
+                master.Page = p;
+                typeof(Page).GetField("masterPage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, master);
+                typeof(PaperCut).GetField("SearchResultCtl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, new SearchResultControl());
+            });
+            AccountPages.Run(page, "Page_Load");
+            return page;
+        }
+
+        [Fact]
+        public void An_employee_gets_the_search_for_papercut_users_and_a_student_is_sent_to_the_log_in()
+        {
+            var page = Open(new UserVariables { UserName = "t1", UserType = "employee" });
+            var grid = AccountPages.Field<SearchResultControl>(page, "SearchResultCtl").dataBindGrid;
+            Assert.Equal((Global_asax.PageIDs.PaperCut, "papercut", "Start"), (grid.PageID, grid.TypeOfUser, grid.SearchType));
+            Assert.Equal("PaperCut", AccountPages.Field<Label>(page, "module_header").Text);
+
+            var refused = Open(new UserVariables { UserName = "s1", UserType = "student" });
+            Assert.Equal("/Login/Default.aspx", refused.Response.RedirectLocation);
+            Assert.Null(AccountPages.Field<SearchResultControl>(refused, "SearchResultCtl").dataBindGrid);
+        }
+    }
+}
