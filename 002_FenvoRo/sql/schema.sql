@@ -239,3 +239,9 @@ CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY
 CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Learners_Drives (GoogleApps_Drives_ID INT, GoogleApps_Learners_ID INT);
 CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Teachers_Drives (GoogleApps_Drives_ID INT, GoogleApps_Teachers_ID INT);
 CREATE TABLE IF NOT EXISTS PaperCutSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), URL NVARCHAR(200), PortNumber INT, Token NVARCHAR(200));
+
+-- Welcome portal, operations dashboard, employee sick leave and the admin pages (issue 12)
+CREATE TABLE IF NOT EXISTS User_Login_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), TimeStamp DATETIME, Success BIT);
+CREATE TABLE IF NOT EXISTS SLI_UsersWihtNoUniLogin (ID INT IDENTITY(1,1) PRIMARY KEY, SSN NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS JobLogs (ID INT IDENTITY(1,1) PRIMARY KEY, ProgramName NVARCHAR(100), RunDate DATETIME, RunStart DATETIME, RunEnd DATETIME, ElapsedSeconds INT, HasErrors BIT, Log NVARCHAR(MAX));
+ALTER TABLE Students ADD ID INT;

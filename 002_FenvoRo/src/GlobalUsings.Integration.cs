@@ -10,3 +10,4 @@ namespace FenvoRo { internal static class HttpHandlers { } }
 namespace UserManagement { internal static class UserManagementRoutines { } }
 namespace ELDANOR.Common { internal static class Utilities { } internal static class Enums { } }
 namespace ELDANOR.Data.Controllers { internal static class Account { } }
+namespace ELDANOR.Data.XmlConversionModels.TimeTableModels { }

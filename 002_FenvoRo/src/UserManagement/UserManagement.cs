@@ -389,6 +389,23 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
             return "/GetImage.ashx?type=" + Encrypted(pictureType.ToString()) + "&id=" + Encrypted(id ?? "") + "&username=" + Encrypted(userName ?? "") +
                 (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + Encrypted(((int)pictureSize).ToString()));
         }
+
+        /// <summary>Whether the table is in the UMS database.</summary>
+        public async Task<bool> DoesTableExist(string tableName)
+        {
+            using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                try
+                {
+                    await new SqlCommand("Select Count(*) From [" + tableName.Replace("]", "]]") + "] Where 1 = 0", connection).ExecuteScalarAsync();
+                    return true;
+                }
+                catch (SqlException)
+                {
+                    return false;
+                }
+            }
+        }
     }
 
     /// <summary>An SMS made for one recipient, before it goes to the modem (or by mail when the user has no number).</summary>
