@@ -11,3 +11,4 @@ namespace UserManagement { internal static class UserManagementRoutines { } }
 namespace ELDANOR.Common { internal static class Utilities { } internal static class Enums { } }
 namespace ELDANOR.Data.Controllers { internal static class Account { } }
 namespace ELDANOR.Data.XmlConversionModels.TimeTableModels { }
+namespace ELDANOR.Common { internal static class LanguageTranslation { } }

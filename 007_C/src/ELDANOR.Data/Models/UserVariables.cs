@@ -85,6 +85,10 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        /// <summary>Whether the employee is registered as sick (his own sick registration).</summary>
+        public bool EmployeeSick { get; set; }
+        /// <summary>The welcome portals (WelcomeSettings) the user has accepted.</summary>
+        public List<int> WelcomeAccepted_IDs { get; set; } = new List<int>();
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
