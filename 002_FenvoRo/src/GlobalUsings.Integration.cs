@@ -12,3 +12,4 @@ namespace ELDANOR.Common { internal static class Utilities { } internal static c
 namespace ELDANOR.Data.Controllers { internal static class Account { } }
 namespace ELDANOR.Data.XmlConversionModels.TimeTableModels { }
 namespace ELDANOR.Common { internal static class LanguageTranslation { } }
+namespace FenvoRo.App_Start { }

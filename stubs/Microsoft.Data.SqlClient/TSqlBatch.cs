@@ -1,5 +1,5 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
-// by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
+// by general rules (TOP n, table hints, DECLARE/SET variables, IF, WHILE, #temporary tables, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters as temporary tables, MERGE).
 using System;
@@ -33,7 +33,7 @@ namespace Microsoft.Data.SqlClient
     internal sealed class TSqlBatch
     {
         private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-            { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "IF", "ELSE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "BEGIN", "END", "RETURN" };
+            { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "IF", "ELSE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "BEGIN", "END", "RETURN", "WHILE" };
 
         private static readonly HashSet<string> DateParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "year", "yy", "yyyy", "quarter", "qq", "q", "month", "mm", "m", "dayofyear", "dy", "y", "day", "dd", "d", "week", "wk", "ww", "weekday", "dw", "hour", "hh", "minute", "mi", "n", "second", "ss", "s", "millisecond", "ms" };
@@ -115,6 +115,15 @@ namespace Microsoft.Data.SqlClient
                     return holds ? Skip(statements, last + 2) : RunStatement(statements, last + 2);
                 }
                 return last;
+            }
+            if (first.Is("WHILE"))
+            {
+                // WHILE takes its condition only, like IF; its body runs again while the condition holds
+                while (Convert.ToInt64(Scalar(Tokenize("SELECT CASE WHEN").Concat(s.Skip(1)).Concat(Tokenize("THEN 1 ELSE 0 END")).ToList()), CultureInfo.InvariantCulture) == 1)
+                {
+                    RunStatement(statements, i + 1);
+                }
+                return Skip(statements, i + 1);
             }
             if (first.Is("BEGIN"))
             {
@@ -405,7 +414,7 @@ namespace Microsoft.Data.SqlClient
 
         private string Translate(List<Token> input)
         {
-            var t = new List<Token>(input);
+            var t = TemporaryTables(input);
             var isCreateTable = t.Count > 1 && t[0].Is("CREATE") && t[1].Is("TABLE");
             if (t[0].Is("DELETE") && t.Count > 1 && !t[1].Is("FROM"))
             {
@@ -568,6 +577,58 @@ namespace Microsoft.Data.SqlClient
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// #temporary tables as SQLite's temporary tables of the connection (tempdb.sys.tables their list, OBJECT_ID('tempdb..#name')
+        /// the name), and GETDATE() - n as n days before now.
+        /// </summary>
+        private static List<Token> TemporaryTables(List<Token> input)
+        {
+            var t = new List<Token>();
+            for (var i = 0; i < input.Count; i++)
+            {
+                var tok = input[i];
+                if (tok.Kind == TokenKind.Word && tok.Text.StartsWith("#"))
+                {
+                    if (t.Count == 2 && t[0].Is("CREATE") && t[1].Is("TABLE")) t.Insert(1, new Token(TokenKind.Word, "TEMP"));
+                    t.Add(new Token(TokenKind.Word, "\"" + tok.Text + "\""));
+                }
+                else if (tok.Is("tempdb") && i + 4 < input.Count && input[i + 1].IsSymbol(".") && input[i + 2].Is("sys") && input[i + 3].IsSymbol(".") && input[i + 4].Is("tables"))
+                {
+                    t.AddRange(Tokenize("(SELECT name, name AS object_id FROM temp.sqlite_master WHERE type = 'table')"));
+                    i += 4;
+                }
+                else if (tok.Is("GETDATE") && i + 4 < input.Count && input[i + 1].IsSymbol("(") && input[i + 2].IsSymbol(")") && input[i + 3].IsSymbol("-")
+                    && (input[i + 4].IsSymbol("(") || (input[i + 4].Kind != TokenKind.Symbol && input[i + 4].Kind != TokenKind.String)))
+                {
+                    var end = input[i + 4].IsSymbol("(") ? Close(input, i + 4) : i + 4;
+                    t.AddRange(Tokenize("DATEADD('day', -("));
+                    t.AddRange(input.GetRange(i + 4, end - i - 3));
+                    t.AddRange(Tokenize("), GETDATE())"));
+                    i = end;
+                }
+                else
+                {
+                    t.Add(tok);
+                }
+            }
+            if (t.Count > 4 && t[0].Is("CREATE") && t[1].Is("TEMP") && t[2].Is("TABLE") && t[3].Text.StartsWith("\"#"))
+            {
+                // a DATE column keeps the day only: the time of a value written to it is cut off
+                var table = t[3].Text;
+                var count = t.Count;
+                for (var i = 5; i < count; i++)
+                {
+                    if (t[i].Is("DATE") && t[i - 1].Kind == TokenKind.Word && (t[i - 2].IsSymbol("(") || t[i - 2].IsSymbol(",")))
+                    {
+                        var column = t[i - 1].Text;
+                        t.AddRange(Tokenize("; CREATE TEMP TRIGGER \"" + table.Trim('"') + "_" + column.Trim('"') + "\" AFTER INSERT ON " + table + " BEGIN UPDATE " + table + " SET " + column
+                            + " = substr(" + column + ", 1, 10) || ' 00:00:00.0000000' WHERE rowid = NEW.rowid; END"));
+                    }
+                }
+            }
+            return t;
         }
 
         private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);

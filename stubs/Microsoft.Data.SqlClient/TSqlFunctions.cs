@@ -20,6 +20,7 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("DATEPART", (object part, object d) => IsNull(d) ? (object)DBNull.Value : DatePart((string)part, TSqlValues.ToDateTime(d)), true);
             c.CreateFunction("TSQL_LEFT", (object s, object n) => IsNull(s) || IsNull(n) ? (object)DBNull.Value : Left(Convert.ToString(s, CultureInfo.InvariantCulture), Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
             c.CreateFunction("TSQL_RIGHT", (object s, object n) => IsNull(s) || IsNull(n) ? (object)DBNull.Value : Right(Convert.ToString(s, CultureInfo.InvariantCulture), Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
+            c.CreateFunction("OBJECT_ID", (object name) => IsNull(name) ? (object)DBNull.Value : Convert.ToString(name, CultureInfo.InvariantCulture).Substring(Convert.ToString(name, CultureInfo.InvariantCulture).LastIndexOf('.') + 1), true);
             c.CreateFunction("TSQL_ADD", (object a, object b) => Add(a, b), true);
             c.CreateFunction("YEAR", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Year, true);
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);

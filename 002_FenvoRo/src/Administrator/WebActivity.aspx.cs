@@ -15,7 +15,7 @@ namespace FenvoRo
 {
     public partial class WebActivity : UMSPage
     {
-        public WebActivity() : base(adUpdate: true)
+        public WebActivity() : base(true)
         {
             Load += this.Page_Load;
         }
