@@ -3,6 +3,7 @@
 // date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters as temporary tables, MERGE).
 // by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
+// by general rules (TOP n, table hints, DECLARE/SET variables, IF, WHILE, #temporary tables, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters as temporary tables, MERGE, #temporary tables made by SELECT ... INTO #name).
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
@@ -38,7 +39,7 @@ namespace Microsoft.Data.SqlClient
     internal sealed class TSqlBatch
     {
         private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-            { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "IF", "ELSE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "BEGIN", "END", "RETURN" };
+            { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "IF", "ELSE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "BEGIN", "END", "RETURN", "WHILE" };
 
         private static readonly HashSet<string> DateParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "year", "yy", "yyyy", "quarter", "qq", "q", "month", "mm", "m", "dayofyear", "dy", "y", "day", "dd", "d", "week", "wk", "ww", "weekday", "dw", "hour", "hh", "minute", "mi", "n", "second", "ss", "s", "millisecond", "ms" };
@@ -123,6 +124,15 @@ namespace Microsoft.Data.SqlClient
                     return holds ? Skip(statements, last + 2) : RunStatement(statements, last + 2);
                 }
                 return last;
+            }
+            if (first.Is("WHILE"))
+            {
+                // WHILE takes its condition only, like IF; its body runs again while the condition holds
+                while (Convert.ToInt64(Scalar(Tokenize("SELECT CASE WHEN").Concat(s.Skip(1)).Concat(Tokenize("THEN 1 ELSE 0 END")).ToList()), CultureInfo.InvariantCulture) == 1)
+                {
+                    RunStatement(statements, i + 1);
+                }
+                return Skip(statements, i + 1);
             }
             if (first.Is("BEGIN"))
             {
@@ -537,7 +547,7 @@ namespace Microsoft.Data.SqlClient
 
         private string Translate(List<Token> input)
         {
-            var t = new List<Token>(input);
+            var t = TemporaryTables(input);
             var isCreateTable = t.Count > 1 && t[0].Is("CREATE") && t[1].Is("TABLE");
             if (t[0].Is("DELETE") && t.Count > 1 && !t[1].Is("FROM"))
             {
@@ -636,9 +646,28 @@ namespace Microsoft.Data.SqlClient
                 {
                     i = MoveTopToLimit(t, i);
                 }
-                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String)))
+                else if ((tok.Is("LEFT") || tok.Is("RIGHT")) && Next(t, i, "("))
+                {
+                    // LEFT(text, n) / RIGHT(text, n): in SQLite LEFT and RIGHT are join words
+                    t[i] = new Token(TokenKind.Word, "TSQL_" + tok.Text.ToUpperInvariant());
+                }
+                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String) || EndsTextCase(t, i - 1)))
                 {
                     t[i] = new Token(TokenKind.Symbol, "||");
+                }
+                else if (tok.IsSymbol("+") && ColumnPlusColumn(t, i, out int left, out int right))
+                {
+                    // column + column: T-SQL adds numbers and joins texts, by the values' types
+                    var a = t.GetRange(left, i - left);
+                    var b = t.GetRange(i + 1, right - i);
+                    t.RemoveRange(left, right - left + 1);
+                    var call = Tokenize("TSQL_ADD(");
+                    call.AddRange(a);
+                    call.Add(new Token(TokenKind.Symbol, ","));
+                    call.AddRange(b);
+                    call.Add(new Token(TokenKind.Symbol, ")"));
+                    t.InsertRange(left, call);
+                    i = left + call.Count - 1;
                 }
                 else if (tok.Kind == TokenKind.String && TSqlValues.IsBoolText(tok.Text.Trim('\'')) && WritesValue(t, i))
                 {
@@ -726,6 +755,94 @@ namespace Microsoft.Data.SqlClient
                     }
                 }
             }
+        private static readonly HashSet<string> NotOperands = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "END", "THEN", "ELSE", "WHEN", "AND", "OR", "NOT", "SELECT", "CASE", "IS", "NULL", "IN", "ON", "WHERE", "AS", "BY", "DISTINCT", "SET", "LIKE" };
+
+        /// <summary>Whether the + at i joins two column names (name or table.name) that no stronger operator binds.</summary>
+        private static bool ColumnPlusColumn(List<Token> t, int i, out int left, out int right)
+        {
+            left = Operand(t, i - 1, -1);
+            right = Operand(t, i + 1, 1);
+            if (left < 0 || right < 0) return false;
+            bool Binds(int k) => k >= 0 && k < t.Count && (t[k].IsSymbol("*") || t[k].IsSymbol("/") || t[k].IsSymbol("%") || t[k].IsSymbol("-") || t[k].IsSymbol("."));
+            return !Binds(left - 1) && !Binds(right + 1) && !(right + 1 < t.Count && t[right + 1].IsSymbol("("));
+        }
+
+        /// <summary>The far end of a column name beginning at k (read in the direction given), or -1.</summary>
+        private static int Operand(List<Token> t, int k, int direction)
+        {
+            bool Name(int j) => j >= 0 && j < t.Count && t[j].Kind == TokenKind.Word && !NotOperands.Contains(t[j].Text);
+            if (!Name(k)) return -1;
+            return Name(k + 2 * direction) && t[k + direction].IsSymbol(".") ? k + 2 * direction : k;
+        }
+
+        /// <summary>Whether the token is the END of a CASE whose first THEN gives a text.</summary>
+        private static bool EndsTextCase(List<Token> t, int end)
+        {
+            if (end < 0 || !t[end].Is("END")) return false;
+            for (int depth = 0, j = end - 1; j >= 0; j--)
+            {
+                if (t[j].Is("END")) depth++;
+                else if (t[j].Is("CASE") && depth-- == 0)
+                {
+                    for (int k = j + 1; k < end; k++)
+                        if (t[k].Is("THEN")) return t[k + 1].Kind == TokenKind.String;
+                    return false;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// #temporary tables as SQLite's temporary tables of the connection (tempdb.sys.tables their list, OBJECT_ID('tempdb..#name')
+        /// the name), and GETDATE() - n as n days before now.
+        /// </summary>
+        private static List<Token> TemporaryTables(List<Token> input)
+        {
+            var t = new List<Token>();
+            for (var i = 0; i < input.Count; i++)
+            {
+                var tok = input[i];
+                if (tok.Kind == TokenKind.Word && tok.Text.StartsWith("#"))
+                {
+                    if (t.Count == 2 && t[0].Is("CREATE") && t[1].Is("TABLE")) t.Insert(1, new Token(TokenKind.Word, "TEMP"));
+                    t.Add(new Token(TokenKind.Word, "\"" + tok.Text + "\""));
+                }
+                else if (tok.Is("tempdb") && i + 4 < input.Count && input[i + 1].IsSymbol(".") && input[i + 2].Is("sys") && input[i + 3].IsSymbol(".") && input[i + 4].Is("tables"))
+                {
+                    t.AddRange(Tokenize("(SELECT name, name AS object_id FROM temp.sqlite_master WHERE type = 'table')"));
+                    i += 4;
+                }
+                else if (tok.Is("GETDATE") && i + 4 < input.Count && input[i + 1].IsSymbol("(") && input[i + 2].IsSymbol(")") && input[i + 3].IsSymbol("-")
+                    && (input[i + 4].IsSymbol("(") || (input[i + 4].Kind != TokenKind.Symbol && input[i + 4].Kind != TokenKind.String)))
+                {
+                    var end = input[i + 4].IsSymbol("(") ? Close(input, i + 4) : i + 4;
+                    t.AddRange(Tokenize("DATEADD('day', -("));
+                    t.AddRange(input.GetRange(i + 4, end - i - 3));
+                    t.AddRange(Tokenize("), GETDATE())"));
+                    i = end;
+                }
+                else
+                {
+                    t.Add(tok);
+                }
+            }
+            if (t.Count > 4 && t[0].Is("CREATE") && t[1].Is("TEMP") && t[2].Is("TABLE") && t[3].Text.StartsWith("\"#"))
+            {
+                // a DATE column keeps the day only: the time of a value written to it is cut off
+                var table = t[3].Text;
+                var count = t.Count;
+                for (var i = 5; i < count; i++)
+                {
+                    if (t[i].Is("DATE") && t[i - 1].Kind == TokenKind.Word && (t[i - 2].IsSymbol("(") || t[i - 2].IsSymbol(",")))
+                    {
+                        var column = t[i - 1].Text;
+                        t.AddRange(Tokenize("; CREATE TEMP TRIGGER \"" + table.Trim('"') + "_" + column.Trim('"') + "\" AFTER INSERT ON " + table + " BEGIN UPDATE " + table + " SET " + column
+                            + " = substr(" + column + ", 1, 10) || ' 00:00:00.0000000' WHERE rowid = NEW.rowid; END"));
+                    }
+                }
+            }
+            return t;
         }
 
         private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);

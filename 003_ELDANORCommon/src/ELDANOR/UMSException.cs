@@ -30,6 +30,7 @@ namespace ELDANOR
         public UMSException(string message, Exception innerException, UMSExceptionCode exceptionCode) : this(message, exceptionCode, innerException)
         {
         }
+        public UMSException(string message) : base(message) { }
 
         public UMSExceptionCode ExceptionCode { get; set; }
     }

@@ -108,6 +108,10 @@ namespace ELDANOR.Data.Models
         // The password kiosk: whether the civil registration number shows as typed, and the group whose members it may reset
         public bool KioskSSNClearText { get; set; }
         public string Kiosk_AllowPasswordChangeGroup { get; set; }
+        /// <summary>Whether the employee is registered as sick (his own sick registration).</summary>
+        public bool EmployeeSick { get; set; }
+        /// <summary>The welcome portals (WelcomeSettings) the user has accepted.</summary>
+        public List<int> WelcomeAccepted_IDs { get; set; } = new List<int>();
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>
