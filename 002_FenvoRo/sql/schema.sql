@@ -163,3 +163,24 @@ CREATE TABLE IF NOT EXISTS Exams_Participants (Exam_ID NVARCHAR(100), ExamsAdmin
 CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailServer NVARCHAR(200), MailServerUserName NVARCHAR(200),
     MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);
+
+-- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights (issue 13)
+ALTER TABLE Students ADD Skolekode NVARCHAR(100);
+ALTER TABLE Students ADD DepartmentCode NVARCHAR(100);
+ALTER TABLE Students ADD Department NVARCHAR(200);
+ALTER TABLE Students ADD AktivitetsID NVARCHAR(100);
+ALTER TABLE Students ADD ActivityDisplayName NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT,
+    StatusMessage NVARCHAR(MAX), SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET,
+    UUID UNIQUEIDENTIFIER, Label NVARCHAR(500), Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT);
+CREATE TABLE IF NOT EXISTS UNICAccountSettings (ID INT IDENTITY(1,1) PRIMARY KEY, InstitutionNumber NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS STILInstitutionRoles (UNICAccountSettings_ID INT, SLI_ID INT, Role INT, UserType INT, ExcludeFromInstitution BIT);
+CREATE TABLE IF NOT EXISTS UMSWebRightsAccessGroups (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(200), Description NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS UMSWebRightsUsers (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, SLI_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsActivities (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, Activity_ID NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsAccessGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, ConfigurationTable_ID INT);
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(200), Description NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_AccessGroups (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, UMSWebRightsCustomGroups_ID INT);
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Users (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, SLI_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Activities (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, Activity_ID NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, ConfigurationTable_ID INT);

@@ -234,6 +234,26 @@ Order By Students.FullName", text, r => new SickEmployeeBoss
                     Fullname = Str(r, "FullName"),
                     UserDomain = Str(r, "UserDomain")
                 });
+
+            // A person by SLI id (the STIL roles pages).
+            private static Task<List<T>> GetPersonsBySli<T>(int sliId, UserTypes userType) where T : Person, new() =>
+                Read($@"
+Select Distinct SLI_ID, Studienr, GivenName, SurName, FullName, UserDomain
+From Students
+Where (UserTypes_ID = {(int)userType}) And SLI_ID = @Text", sliId.ToString(), r => new T
+                {
+                    SLI_ID = Convert.ToInt32(r["SLI_ID"]),
+                    Username = Str(r, "Studienr"),
+                    GivenName = Str(r, "GivenName"),
+                    Surname = Str(r, "SurName"),
+                    Fullname = Str(r, "FullName"),
+                    UserDomain = Str(r, "UserDomain"),
+                    UserType = userType
+                });
+
+            public static async Task<Student> GetStudent(int SLI_ID) => (await GetPersonsBySli<Student>(SLI_ID, UserTypes.Student)).FirstOrDefault();
+
+            public static async Task<Employee> GetEmployee(int SLI_ID) => (await GetPersonsBySli<Employee>(SLI_ID, UserTypes.Employee)).FirstOrDefault();
         }
     }
 }

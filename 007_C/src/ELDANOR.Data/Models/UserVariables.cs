@@ -25,7 +25,7 @@ namespace ELDANOR.Data.Models
         public bool SmsCsvAdmin { get; set; }
         public bool KioskMode { get; set; }
         public bool PhotoBoothMode { get; set; }
-        public List<string> STIL_Groups { get; set; } = new List<string>();
+        public List<STILGroup> STIL_Groups { get; set; } = new List<STILGroup>();
         public string[] ADGroups { get; set; } = new string[0];
         public LoginFrom LoginFrom { get; set; }
         public LoginProvider? LoginProvider { get; set; }
@@ -85,6 +85,8 @@ namespace ELDANOR.Data.Models
         public List<LstItem> ExamHomeDrives { get; set; }
         public List<LstItem> ExamSharedFolders { get; set; }
         public List<LstItem> ExamPrinters { get; set; }
+        // Whether the user may send and see Digital Post
+        public bool DigitalPostAllowed { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>

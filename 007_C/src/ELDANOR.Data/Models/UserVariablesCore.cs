@@ -8,5 +8,6 @@ namespace ELDANOR.Data.Models
     {
         public string UserType { get; set; } = "";
         public LanguageTypes LanguageID { get; set; }
+        public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
     }
 }

@@ -13,5 +13,8 @@ namespace FenvoRo.Searches
         public Employee()
         {
         }
+
+        /// <summary>The address of the employee's picture (the web rights pickers show it).</summary>
+        public string Image { get; set; }
     }
 }

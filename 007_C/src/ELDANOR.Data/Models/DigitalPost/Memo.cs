@@ -1,0 +1,25 @@
+using System;
+using ELDANOR.Common.DigitalPost;
+
+namespace ELDANOR.Data.Models.DigitalPost
+{
+    /// <summary>A letter sent by Digital Post to a person (a row of DigitalPostLog).</summary>
+    public class Memo
+    {
+        public int ID { get; set; }
+        public int SLI_ID { get; set; }
+        public int? SenderSLI_ID { get; set; }
+        public bool Confidential { get; set; }
+        public Status Status { get; set; }
+        public SenderSystem SenderSystem { get; set; }
+        public string StatusMessage { get; set; }
+        public string SendToMail { get; set; }
+        public DateTimeOffset WhenSubmitted { get; set; }
+        public DateTimeOffset? WhenSent { get; set; }
+        public DateTimeOffset? SendStartTime { get; set; }
+        public Guid? UUID { get; set; }
+        public string Label { get; set; }
+        public string Message { get; set; }
+        public string DigitalPostStatusMessage { get; set; }
+    }
+}
