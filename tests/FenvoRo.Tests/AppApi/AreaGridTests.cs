@@ -89,6 +89,41 @@ INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF'), (2, 'STX'), 
         }
 
         [Fact]
+        public void The_digital_post_log_lists_the_letters_the_user_sent_and_a_global_admin_sees_every_letter()
+        {
+            site.Db.Execute(@"
+INSERT INTO SLI (ID, SLI_ID_Student, SLI_ID_Employee, GivenName, SurName) VALUES (2, NULL, 'laerer2', 'Ulla', 'Other');
+INSERT INTO DigitalPostLog (SLI_ID, SenderSLI_ID, Confidential, Status, StatusMessage, SendToMail, WhenSubmitted, WhenSent, Label, Message, DigitalPostStatusMessage, SenderSystem) VALUES
+    (11, 1, 0, 1, '', 'anna@home.test', '2026-12-01 09:00:00 +00:00', '2026-12-01 09:05:00 +00:00', 'Absence letter', '<p>Dear Anna</p>', '', 0),
+    (12, 1, 0, 0, '', '', '2026-12-02 09:00:00 +00:00', NULL, 'Meeting', '<p>Dear Bo</p>', '', 0),
+    (13, 2, 0, 1, '', '', '2026-12-03 09:00:00 +00:00', NULL, 'Other teacher', '<p>Dear Carl</p>', '', 0);");
+            var user = Admin();
+            user.DigitalPostAllowed = true;
+            var controller = site.Controller(new Areas.DigitalPostLog.Controllers.HomeController(), "/DigitalPostLog/Home/Grid_Read", user);
+
+            var rows = Rows<Areas.DigitalPostLog.Providers.DigitalPostLogEntry>(controller.Grid_Read(new DataSourceRequest(), "").GetAwaiter().GetResult());
+
+            Assert.Equal(new[] { "Meeting", "Absence letter" }, rows.Select(r => r.Label));  // the user's own letters, newest first
+            Assert.Equal("Anna Berg (elev1)", rows[1].RecipientName);
+            Assert.Equal(ELDANOR.Common.DigitalPost.Status.SentDigitalPost, rows[1].Status);
+            Assert.Null(rows[0].WhenSent);
+
+            user.GlobalAdmin = true;
+            Assert.Equal(3, Rows<Areas.DigitalPostLog.Providers.DigitalPostLogEntry>(site.Controller(new Areas.DigitalPostLog.Controllers.HomeController(), "/DigitalPostLog/Home/Grid_Read", user)
+                .Grid_Read(new DataSourceRequest(), "").GetAwaiter().GetResult()).Count);
+            Assert.Equal("<p>Dear Bo</p>", ((ContentResult)controller.GetMessage(2).GetAwaiter().GetResult()).Content);
+        }
+
+        [Fact]
+        public void The_digital_post_log_sends_a_user_without_digital_post_to_the_front_page()
+        {
+            var controller = site.Controller(new Areas.DigitalPostLog.Controllers.HomeController(), "/DigitalPostLog", Admin());
+
+            Assert.Equal("/", ((RedirectResult)controller.Index()).Url);
+            Assert.Equal("/", ((RedirectResult)controller.Grid_Read(new DataSourceRequest(), "").GetAwaiter().GetResult()).Url);
+        }
+
+        [Fact]
         public void The_stil_roles_overview_lists_the_persons_with_roles_at_the_institution()
         {
             site.Db.Execute(@"
