@@ -184,3 +184,16 @@ CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_AccessGroups (ID INT IDENTIT
 CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Users (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, SLI_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Activities (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, Activity_ID NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, ConfigurationTable_ID INT);
+
+-- The mobile app's API (issue 13): its menus and each user's order, the database version, the app's pictures and colours,
+-- the school information pages, the students' grades, the reasons of calling in sick
+CREATE TABLE IF NOT EXISTS AppMenus (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(100), SortOrder INT, LicenseType INT);
+CREATE TABLE IF NOT EXISTS AppMenuOrder (UserName NVARCHAR(100), AppMenus_ID INT, SortOrder INT);
+CREATE TABLE IF NOT EXISTS DatabaseVersion (ID INT IDENTITY(1,1) PRIMARY KEY, Version NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS AppImages (Resource INT, Image VARBINARY(8000), LastChanged DATETIME);
+ALTER TABLE UMSWebGeneralSettings ADD AppColorPrimary NVARCHAR(20);
+ALTER TABLE UMSWebGeneralSettings ADD AppColorSecondary NVARCHAR(20);
+CREATE TABLE IF NOT EXISTS AppSchoolInformation (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), Text NVARCHAR(MAX), PictureFileName NVARCHAR(200), SortOrder INT);
+CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, ExamType NVARCHAR(100), Description NVARCHAR(200), EvaluationForm NVARCHAR(100),
+    Grade NVARCHAR(20), Comment NVARCHAR(500), ECTS NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS Absence_CallInSickReasons (Reason NVARCHAR(200), LanguageID INT, SortOrder INT);

@@ -74,5 +74,7 @@ namespace ELDANOR
 		INVALID_PARAMETERS,
 		NOT_FOUND,
 		Ok = Success,
+		// A Scrive (MitID) log-in that was not begun or has expired
+		Transaction_RequestNotFound,
 	}
 }

@@ -260,7 +260,10 @@ namespace ELDANOR.Common
     {
         AD = 0,
         AzureAD = 1,
-        Scrive = 2
+        Scrive = 2,
+        // the names the app's log-in reads them under: a password checked by the directory, an Azure AD (OAuth) token
+        Password = AD,
+        OAuth = AzureAD
     }
 
     public enum MailProvider

@@ -66,6 +66,10 @@ namespace ELDANOR
         // Names other SMS pages use for the same codes
         SMS_ModemTimeoutError = SMSModemTimeOutException,
         // The absence apps' API: the user may not see the student or activity asked for
-        AbsClientAccessForbidden
+        AbsClientAccessForbidden,
+        // The app's API: no user type for the user, a token without the SLI id, the database not reached
+        NoAccess,
+        JWTSLIIDNotExist,
+        DatabaseConnectionFailure
     }
 }

@@ -77,7 +77,7 @@ namespace FenvoRo.Controllers
 
                 await Homework.UpdateHomework(localSqldbConnection, todoItem);
 
-                return Created(location: username, value: "Homework created");
+                return Created(location: username, content: "Homework created");
             }
             catch (HttpResponseException httpResponseException)
             {

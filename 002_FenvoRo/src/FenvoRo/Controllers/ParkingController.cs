@@ -6,6 +6,7 @@ using ELDANOR.Common;
 using FenvoRo.Models;
 using FenvoRo.Services;
 using ELDANOR.Data.Controllers.Parking;
+using ELDANOR.Data.Controllers.Parking.ModernParking;
 using ELDANOR.Data.Models.Parking;
 using System.Collections.Generic;
 using ELDANOR.Data.Utilities;

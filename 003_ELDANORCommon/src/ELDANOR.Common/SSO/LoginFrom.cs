@@ -9,6 +9,7 @@ namespace ELDANOR.Common.SSO
         ExternalAD,
         AzureAd,
         Scrive,
+        ExternalLoginProvider,
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,

@@ -22,6 +22,7 @@ namespace ELDANOR.Common.SSO
 
         Unknown,
         Email,
-        SMS
+        SMS,
+        SAML
     }
 }

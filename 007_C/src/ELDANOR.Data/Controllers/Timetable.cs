@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using System.Threading.Tasks;
 using ELDANOR.Common;
 using ELDANOR.Data.Models;
@@ -47,6 +48,53 @@ namespace ELDANOR.Data.Controllers
                 });
             }
             return list;
+        }
+
+        /// <summary>The web timetable's settings (WebSchemaSettings) the app shows its timetable by.</summary>
+        public static async Task<TimetableSettings> GetTimetableSettings(DbConnection conn)
+        {
+            var cmd = conn.CreateCommand();
+            cmd.CommandText = "Select Top 1 StartWorkHour, EndWorkHour, SaturdayOffHour, SundayOffHour, StartupView, ScrollToOnHour, ShowTimeOnBlocks From WebSchemaSettings";
+            using (var reader = await cmd.ExecuteReaderAsync())
+            {
+                if (!reader.Read()) return new TimetableSettings();
+                return new TimetableSettings
+                {
+                    StartWorkHour = reader["StartWorkHour"] as string,
+                    EndWorkHour = reader["EndWorkHour"] as string,
+                    SaturdayOffHour = reader["SaturdayOffHour"] as bool? ?? false,
+                    SundayOffHour = reader["SundayOffHour"] as bool? ?? false,
+                    StartupView = reader["StartupView"] as string,
+                    ScrollToOnHour = reader["ScrollToOnHour"] as bool? ?? false,
+                    ShowTimeOnBlocks = reader["ShowTimeOnBlocks"] as bool? ?? false
+                };
+            }
+        }
+
+        /// <summary>Saves the lesson's comment (TimeTableBlocks_AddonInfo) from the item's UmsComment.</summary>
+        public static Task UpdateComment(DbConnection conn, TimetableItem item) => SaveAddonInfo(conn, item.AdminServerId, item.TimetableId, "Comments", item.UmsComment);
+
+        /// <summary>Saves a lesson's homework or comment, making the lesson's row when it has none.</summary>
+        internal static async Task SaveAddonInfo(DbConnection conn, int adminServerId, string timetableId, string column, string text)
+        {
+            var cmd = conn.CreateCommand();
+            cmd.CommandText = $@"
+If Not Exists (Select * From TimeTableBlocks_AddonInfo Where SkemaBrikkerAdminServers_ID = @AdminServerId And SkemaBegivenhed_ID = @TimetableId)
+    Insert Into TimeTableBlocks_AddonInfo (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID) Values (@AdminServerId, @TimetableId);
+Update TimeTableBlocks_AddonInfo Set {column} = @Text Where SkemaBrikkerAdminServers_ID = @AdminServerId And SkemaBegivenhed_ID = @TimetableId";
+            cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@AdminServerId", adminServerId));
+            cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@TimetableId", timetableId));
+            cmd.Parameters.Add(new Microsoft.Data.SqlClient.SqlParameter("@Text", (object)text ?? DBNull.Value));
+            await cmd.ExecuteNonQueryAsync();
+        }
+
+        /// <summary>The body the app shows for a lesson: its subject, place, homework and comment, one a line.</summary>
+        public static string GetBodyTimetable(ControlOptionsWrapper options, int adminServerId, string timetableId)
+        {
+            options.ControlsOptions.SQLCriteria = "SkemaBrikkerNewEntries.SkemaBrikkerAdminServers_ID = " + adminServerId + " And SkemaBrikkerNewEntries.SkemaBegivenhed_ID = '" + (timetableId ?? "").Replace("'", "''") + "'";
+            var item = options.TimeTableDll.TimeTable(options.ControlsOptions).FirstOrDefault();
+            if (item == null) return "";
+            return string.Join("\n", new[] { item.Subject, item.Location, item.UmsHomework, item.UmsComment }.Where(x => !string.IsNullOrEmpty(x)));
         }
     }
 }

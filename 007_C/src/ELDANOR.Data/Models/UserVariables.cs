@@ -91,6 +91,24 @@ namespace ELDANOR.Data.Models
         public List<UserTypes> UserTypes { get; set; }
         // Whether the user may send and see Digital Post
         public bool DigitalPostAllowed { get; set; }
+        // What the app reads of the user (UserVariablesApp): the IT rules, SMS alert locations, links, what the user's info page shows, parking
+        public bool ShowITRule { get; set; }
+        public bool AcceptedITRule { get; set; }
+        public List<int> SMSAlertLocations { get; set; } = new List<int>();
+        public List<Link> Links { get; set; } = new List<Link>();
+        public bool ShowPrivateMail { get; set; }
+        public bool ShowPrivateMobilePhone { get; set; }
+        public bool ShowWorkMobilePhone { get; set; }
+        public bool ShowPrivatePhone { get; set; }
+        public bool ShowWorkPhone { get; set; }
+        public bool ShowAllowNeverReceiveSMS { get; set; }
+        public bool ShowPicturePrivacySetting { get; set; }
+        public bool HasParking { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string DomainFromLogin { get; set; }
+        public bool FoundInUMSDB { get; set; }
+        public string ExternalID { get; set; }
     }
 
     /// <summary>The user's state in the absence registration: the lessons shown, the object type searched, the dates allowed.</summary>

@@ -68,5 +68,28 @@ namespace ELDANOR.Data.Controllers.Notifications
             }
             return result;
         }
+
+        /// <summary>
+        /// The customer's notification hub (AppPushSettings) and the tags the user's app registers with: the user's own and the
+        /// customer's broadcast tag; no hub settings when the customer has none. Encryption and salt are the site's own settings,
+        /// which hub settings do not use.
+        /// </summary>
+        public ELDANOR.Data.Models.App.AppPushSettings GetPushSettings(bool encryption, byte[] saltBytes, int customerID, string username)
+        {
+            var command = new SqlCommand("Select Top 1 HubName, HubConnectionString From AppPushSettings Where CustomerID = @CustomerID", connection);
+            command.Parameters.AddWithValue("@CustomerID", customerID);
+            var settings = new ELDANOR.Data.Models.App.AppPushSettings();
+            using (SqlDataReader reader = command.ExecuteReader())
+            {
+                if (reader.Read())
+                {
+                    settings.HubName = reader.GetString(0);
+                    settings.HubConnectionString = reader.GetString(1);
+                }
+            }
+            settings.Tags.Add(NotificationManager.UsernameTag(customerID, username));
+            settings.Tags.Add(NotificationManager.BroadcastTag(customerID));
+            return settings;
+        }
     }
 }

@@ -19,5 +19,9 @@ namespace ELDANOR.Data.Models.Parking
         public DateTime? WhenUpdated { get; set; }
         public int PlaceID { get; set; }
         public ELDANOR.Common.Parking System { get; set; }
+        // the names the app sends the place and plate under, and the mail the permit goes to
+        public int PlaceId { get; set; }
+        public int LicensePlateId { get; set; }
+        public string Mail { get; set; }
     }
 }

@@ -197,6 +197,17 @@ ParkingPlaces.ID = @placeId
 
         public override ELDANOR.Common.Parking[] SupportedSystems => new[] { ELDANOR.Common.Parking.None, ELDANOR.Common.Parking.QPark };
 
+        // The app's parking API reads lists and hands the plate as the app sends it.
+        public new async Task<List<ParkingPlace>> GetParkingPlaces(int sliId) => new List<ParkingPlace>(await base.GetParkingPlaces(sliId));
+
+        public new async Task<List<ParkingPlate>> GetParkingPlates(int sliId, int placeId) => new List<ParkingPlate>(await base.GetParkingPlates(sliId, placeId));
+
+        public Task CreateLicensePlate(bool Encryption, byte[] SaltBytes, int sliId, ParkingPlate plate) =>
+            CreateLicensePlate(Encryption, SaltBytes, sliId, new CreateLicensePlateCommand { System = plate.System, PlaceId = plate.PlaceID, LicensePlate = plate.LicensePlate, Mail = plate.Mail });
+
+        public Task DeleteLicensePlate(bool Encryption, byte[] SaltBytes, int sliId, ParkingPlate plate) =>
+            DeleteLicensePlate(Encryption, SaltBytes, sliId, new DeleteLicensePlateCommand { System = plate.System, PlaceId = plate.PlaceID, LicensePlateId = plate.ID });
+
         protected override string GetParkingPlacesSql()
         {
             return Helper.LoadResourceAsString("Resources.Sql.Parking.ModernParking.GetActiveModernParkingPlaces.sql");

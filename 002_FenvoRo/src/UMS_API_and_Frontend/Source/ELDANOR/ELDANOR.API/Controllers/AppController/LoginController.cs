@@ -136,7 +136,7 @@ namespace FenvoRo.Controllers
           var UserTypes_ID = await GetUserTypesForUser(UserVariablesObject.UserName);
           if (UserTypes_ID.Count == 0) throw new UMSException(UMSExceptionCode.NoAccess);
 
-          Login _login = new Login();
+          FenvoRo.Login _login = new FenvoRo.Login();
           await _login.Generate_UserVariables(HttpContext.Current, UMSPrograms.UMSWebCore, UserVariablesObject);
 
           string token = TokenManager.CreateAppToken(

@@ -1,0 +1,89 @@
+using System.Diagnostics;
+using Microsoft.Data.SqlClient;
+using ELDANOR;
+using ELDANOR.Common;
+
+namespace FenvoRo
+{
+    // The members of Global_asax the mobile app's API controllers call.
+    public partial class Global_asax
+    {
+        /// <summary>The MitID (Scrive) log-ins begun and not yet finished.</summary>
+        public static ScriveTransactionsService ScriveTransactionsService_RequestList = new ScriveTransactionsService();
+
+        /// <summary>The app's texts: per language (LCID) each text by its key; loaded on the first ask.</summary>
+        public static Dictionary<string, Dictionary<string, string>> Translations;
+
+        public static void LoadAppTranslations()
+        {
+            var translations = new Dictionary<string, Dictionary<string, string>>();
+            using (SqlConnection connection = userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))
+            using (SqlDataReader reader = new SqlCommand("Select TextKey, LanguageID, Text From Translations", connection).ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    string language = Convert.ToString(reader["LanguageID"]);
+                    if (!translations.TryGetValue(language, out var texts)) translations[language] = texts = new Dictionary<string, string>();
+                    texts[(string)reader["TextKey"]] = Convert.ToString(reader["Text"]);
+                }
+            }
+            Translations = translations;
+        }
+
+        /// <summary>The text of a UMS error for the user: the error's message, or its code when it has none of its own.</summary>
+        public static string GetUMSErrorStr(UMSExceptionCode code, Exception exception)
+        {
+            string message = exception?.Message;
+            return string.IsNullOrEmpty(message) || message == code.ToString() ? code.ToString() : message;
+        }
+
+        private static bool TableExists(string table)
+        {
+            using (SqlConnection connection = userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))
+            {
+                try
+                {
+                    new SqlCommand("SELECT COUNT(*) FROM " + table + " WHERE 1 = 0", connection).ExecuteScalar();
+                    return true;
+                }
+                catch (SqlException)
+                {
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>Whether the database holds the RSS feeds (the app's news settings read them).</summary>
+        public static bool RSSFeedTableExists => TableExists("RSSFeeds");
+
+        /// <summary>Whether the database holds the students' grades.</summary>
+        public static bool GradesTableExists => TableExists("Grades");
+
+        /// <summary>Whether the database holds the absence registration's lessons.</summary>
+        public static bool AbsenceTableExists => TableExists("Absence_TimeTableNewEntries");
+
+        /// <summary>The SLI id of a user name.</summary>
+        public static async Task<int> GetSLIFromUsername(string username)
+        {
+            using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 SLI_ID From Students Where Studienr = @UserName And SLI_ID Is Not Null", connection);
+                command.Parameters.AddWithValue("@UserName", username);
+                object sliId = await command.ExecuteScalarAsync();
+                if (sliId == null || sliId == DBNull.Value) throw new UMSException("No SLI id for " + username, UMSExceptionCode.UserNotFound);
+                return Convert.ToInt32(sliId);
+            }
+        }
+
+        /// <summary>The mail address a parking permit of the place is sent to: the user's own (private) mail.</summary>
+        public static async Task<string> GetMailForParking(int sliId, int parkingPlaceId)
+        {
+            using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 IsNull(PrivateMail, '') From Students Where SLI_ID = @SLI_ID", connection);
+                command.Parameters.AddWithValue("@SLI_ID", sliId);
+                return Convert.ToString(await command.ExecuteScalarAsync()) ?? "";
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using Microsoft.Data.SqlClient;
+using ELDANOR.Common;
+using ELDANOR.Data.Models;
+
+namespace ELDANOR.Data.Controllers
+{
+    /// <summary>A student's grades (Grades), newest first.</summary>
+    public static class Grades
+    {
+        public static List<GradeItem> GetGrades(DbConnection connection, string username, LanguageTypes language)
+        {
+            var command = connection.CreateCommand();
+            command.CommandText = @"
+Select DueDate, ExamType, Description, EvaluationForm, Grade, Comment, ECTS
+From Grades
+Where UserName = @UserName
+Order By DueDate Desc";
+            command.Parameters.Add(new SqlParameter("@UserName", username));
+            var grades = new List<GradeItem>();
+            using (var reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    grades.Add(new GradeItem
+                    {
+                        DueDate = reader["DueDate"] == System.DBNull.Value ? (System.DateTime?)null : (System.DateTime)reader["DueDate"],
+                        ExamType = reader["ExamType"].ToString(),
+                        Description = reader["Description"].ToString(),
+                        EvaluationForm = reader["EvaluationForm"].ToString(),
+                        Grade = reader["Grade"].ToString(),
+                        Comment = reader["Comment"].ToString(),
+                        ECTS = reader["ECTS"].ToString()
+                    });
+                }
+            }
+            return grades;
+        }
+
+        /// <summary>The site's grade columns (comma separated) and default view for the user's grade list.</summary>
+        public static GradeSettings GetSettings(DbConnection connection, string username, string gradeColumns, string gradeView) => new GradeSettings
+        {
+            Columns = (gradeColumns ?? "").Split(',').Select(x => x.Trim()).Where(x => x != "").ToList(),
+            DefaultView = gradeView
+        };
+    }
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using ELDANOR.Licenses;
+using FenvoRo.Controllers;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace FenvoRo.Tests.AppApi
+{
+    // The mobile app's API driven in process through its controllers: the log-in gives a token, and each controller answers
+    // the token's user with the user's items; the licence a controller checks is refused on a site without it.
+    [Collection("Global_asax")]
+    public class AppApiTests : IDisposable
+    {
+        private static readonly LicenseTypes[] Licensed = { LicenseTypes.App, LicenseTypes.WebAccessGrades, LicenseTypes.ModuleHomework, LicenseTypes.UMSAcademic };
+        private AppRequests app = new AppRequests(Licensed);
+
+        public void Dispose() => app.Dispose();
+
+        private static string Text(HttpResponseMessage response) => response.Content?.ReadAsStringAsync().Result ?? "";
+
+        private string LogIn(string username, string password, string deviceId = "device-1")
+        {
+            var response = app.Call(new LoginController(), HttpMethod.Post, "/api/Login/Authenticate", c => c.Authenticate(), body:
+                "{\"Username\":\"" + username + "\",\"Password\":\"" + password + "\",\"DeviceId\":\"" + deviceId + "\",\"DeviceName\":\"Phone\",\"PhoneType\":1}");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return (string)JObject.Parse(Text(response))["Token"];
+        }
+
+        [Fact]
+        public void The_app_logs_in_with_the_password_and_gets_a_token_stored_for_its_device_with_its_settings()
+        {
+            app.Db.Execute("INSERT INTO AppMenus (Name, SortOrder, LicenseType) VALUES ('News', 1, NULL), ('Grades', 2, " + (int)LicenseTypes.WebAccessGrades + "), ('Parking', 3, " + (int)LicenseTypes.CityParking + ");");
+            var response = app.Call(new LoginController(), HttpMethod.Post, "/api/Login/Authenticate", c => c.Authenticate(), body:
+                "{\"Username\":\"elev1\",\"Password\":\"secret1\",\"DeviceId\":\"device-1\",\"DeviceName\":\"Phone\",\"PhoneType\":1}");
+            var answer = JObject.Parse(Text(response));
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal(3, ((string)answer["Token"]).Split('.').Length);
+            Assert.Equal("elev1", (string)answer["AppSettings"]["UserVariables"]["UserName"]);
+            Assert.Equal("Anna", (string)answer["AppSettings"]["UserVariables"]["FirstName"]);
+            Assert.Equal(new[] { "News", "Grades" }, answer["AppSettings"]["AppMenuListOrder"].Select(m => (string)m["Name"]));  // the parking menu's licence is not held
+            Assert.Equal(1, app.Db.Count("SELECT COUNT(*) FROM AppTokens WHERE UserName = 'elev1' AND DeviceId = 'device-1' AND DeviceType = 1"));
+        }
+
+        [Fact]
+        public void A_wrong_password_and_a_site_without_the_app_licence_are_refused()
+        {
+            var wrong = app.Call(new LoginController(), HttpMethod.Post, "/api/Login/Authenticate", c => c.Authenticate(), body:
+                "{\"Username\":\"elev1\",\"Password\":\"nope\",\"DeviceId\":\"d\",\"DeviceName\":\"Phone\",\"PhoneType\":1}");
+            Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
+
+            app.Dispose();
+            app = new AppRequests();
+            var unlicensed = app.Call(new LoginController(), HttpMethod.Post, "/api/Login/Authenticate", c => c.Authenticate(), body:
+                "{\"Username\":\"elev1\",\"Password\":\"secret1\",\"DeviceId\":\"d\",\"DeviceName\":\"Phone\",\"PhoneType\":1}");
+            Assert.Equal(HttpStatusCode.Unauthorized, unlicensed.StatusCode);
+            Assert.Equal(0, app.Db.Count("SELECT COUNT(*) FROM AppTokens"));
+        }
+
+        [Fact]
+        public void A_call_without_a_token_with_a_forged_one_or_after_log_out_is_refused()
+        {
+            string token = LogIn("elev1", "secret1");
+            Func<string, HttpStatusCode> news = t => app.Call(new NewsController(), HttpMethod.Get, "/api/News/GetNewsFeed", c => c.GetNewsFeed(), t).StatusCode;
+
+            Assert.Equal(HttpStatusCode.OK, news(token));
+            Assert.Equal(HttpStatusCode.Unauthorized, news(null));
+            Assert.Equal(HttpStatusCode.Unauthorized, news(token.Substring(0, token.LastIndexOf('.') + 1) + "AAAA"));
+
+            // the log-out deletes the device's token (its forms sign-out reads the hosted site's configuration, which a call in process lacks)
+            app.Call(new LoginController(), HttpMethod.Post, "/api/Login/DeleteToken", c => c.DeleteToken(), token);
+            Assert.Equal(0, app.Db.Count("SELECT COUNT(*) FROM AppTokens WHERE UserName = 'elev1'"));
+            Assert.Equal(HttpStatusCode.Unauthorized, news(token));
+        }
+
+        [Fact]
+        public void The_news_feed_gives_the_users_two_published_news_and_is_refused_without_the_app_licence()
+        {
+            app.Db.Execute(@"INSERT INTO News (Template, Title, Description, ELDANORAppNews, PublishStartDate, PublishEndDate) VALUES
+    ('HF', 'Exams', 'The exam plan', 0, '2026-01-01', NULL), ('HF', 'Party', 'Friday bar', 0, '2026-02-01', NULL), ('STX', 'Other', 'Not for HF', 0, '2026-02-01', NULL),
+    ('HF', 'Later', 'Not yet', 0, '2999-01-01', NULL);");
+            string token = LogIn("elev1", "secret1");
+
+            var feed = JArray.Parse(Text(app.Call(new NewsController(), HttpMethod.Get, "/api/News/GetNewsFeed", c => c.GetNewsFeed(), token)));
+            Assert.Equal(new[] { "Party", "Exams" }, feed.Select(n => (string)n["Title"]));
+
+            Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.Remove(LicenseTypes.App);
+            var refused = app.Call(new NewsController(), HttpMethod.Get, "/api/News/GetNewsFeed", c => c.GetNewsFeed(), token);
+            Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+            Assert.Contains("License not found", Text(refused));
+        }
+
+        [Fact]
+        public void The_grades_are_the_users_own_two_newest_first_and_are_refused_without_the_grades_licence()
+        {
+            app.Db.Execute(@"INSERT INTO Grades (UserName, DueDate, ExamType, Description, EvaluationForm, Grade, Comment, ECTS) VALUES
+    ('elev1', '2026-06-01', 'Oral', 'Mathematics', '7-step', '10', '', '5'), ('elev1', '2026-06-10', 'Written', 'English', '7-step', '12', 'Fine', '5'),
+    ('laerer1', '2026-06-10', 'Written', 'Not a student', '7-step', '02', '', '5');");
+            string token = LogIn("elev1", "secret1");
+
+            var grades = JArray.Parse(Text(app.Call(new GradesController(), HttpMethod.Get, "/api/Grades/GetGrades", c => c.GetGrades(), token)));
+            Assert.Equal(new[] { "English", "Mathematics" }, grades.Select(g => (string)g["Description"]));
+            Assert.Equal("12", (string)grades[0]["Grade"]);
+
+            Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.Remove(LicenseTypes.WebAccessGrades);
+            Assert.Equal(HttpStatusCode.Forbidden, app.Call(new GradesController(), HttpMethod.Get, "/api/Grades/GetGrades", c => c.GetGrades(), token).StatusCode);
+        }
+
+        [Fact]
+        public void The_school_information_gives_its_two_pages_with_their_picture_addresses()
+        {
+            app.Db.Execute("INSERT INTO AppSchoolInformation (Title, Text, PictureFileName, SortOrder) VALUES ('Library', 'Open 8-16', 'library.jpg', 2), ('Office', 'Room 1', NULL, 1);");
+            string token = LogIn("elev1", "secret1");
+
+            var items = JObject.Parse(Text(app.Call(new SchoolInformationController(), HttpMethod.Get, "/api/SchoolInformation/GetSchoolInformation", c => c.GetSchoolInformation(), token)))["Items"];
+            Assert.Equal(new[] { "Office", "Library" }, items.Select(i => (string)i["Title"]));
+            Assert.Equal("http://" + AppRequests.Host + "/App/InfoPictures/library.jpg", (string)items[1]["PictureUrl"]);
+        }
+
+        [Fact]
+        public void The_subscriptions_are_saved_and_read_back_for_the_tokens_user()
+        {
+            string token = LogIn("elev1", "secret1");
+            var command = new ELDANOR.Data.Models.Settings.UpdateSubscriptionCommand { AppSubNews = true, AppSubGrades = true, AppSubTimeTableHoursBefore = 2 };
+
+            Assert.Equal(HttpStatusCode.OK, app.Call(new SettingsController(), HttpMethod.Post, "/api/Settings/UpdateSubscriptions", c => c.UpdateSubscriptions(command), token).StatusCode);
+            var read = JObject.Parse(Text(app.Call(new SettingsController(), HttpMethod.Get, "/api/Settings/GetSubscriptions", c => c.GetSubscriptions(), token)));
+
+            Assert.True((bool)read["AppSubNews"]);
+            Assert.True((bool)read["AppSubGrades"]);
+            Assert.False((bool)read["AppSubTimeTable"]);
+            Assert.Equal(2, (int)read["AppSubTimeTableHoursBefore"]);
+            Assert.Equal(1, app.Db.Count("SELECT COUNT(*) FROM SubScriptions WHERE UserName = 'elev1'"));
+        }
+
+        [Fact]
+        public void The_timetable_gives_the_users_two_registered_lessons_and_its_settings()
+        {
+            var today = DateTime.Today.ToString("yyyy-MM-dd");
+            app.Db.Execute(@"INSERT INTO Absence_TimeTableNewEntries (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, verified) VALUES
+    ('L1', 1, 'Mathematics', 'laerer1', '" + today + " 08:00:00', '" + today + @" 09:00:00', 1), ('L2', 1, 'English', 'laerer1', '" + today + " 10:00:00', '" + today + @" 11:00:00', 0),
+    ('L3', 1, 'Biology', 'other', '" + today + " 12:00:00', '" + today + @" 13:00:00', 0);
+INSERT INTO Absence_TimeTable_Students (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID) VALUES ('L1', 1, 11), ('L2', 1, 11);
+INSERT INTO WebSchemaSettings (StartWorkHour, EndWorkHour, SaturdayOffHour, SundayOffHour, StartupView, ScrollToOnHour, ShowTimeOnBlocks) VALUES ('08:00', '16:00', 1, 1, 'Week', 0, 1);");
+            string token = LogIn("elev1", "secret1");
+
+            var lessons = JArray.Parse(Text(app.Call(new TimetableController(), HttpMethod.Get, "/api/Timetable/GetTimetable", c => c.GetTimetable("ZW4"), token)));
+            var settings = JObject.Parse(Text(app.Call(new TimetableController(), HttpMethod.Get, "/api/Timetable/GetTimetableSettings", c => c.GetTimetableSettings(), token)));
+
+            Assert.Equal(new[] { "Mathematics", "English" }, lessons.Select(l => (string)l["Subject"]));
+            Assert.True((bool)lessons[0]["Verified"]);
+            Assert.Equal("08:00", (string)settings["StartWorkHour"]);
+        }
+
+        [Fact]
+        public void A_teacher_gives_homework_to_two_lessons_and_a_student_reads_it_while_a_student_may_not_give_any()
+        {
+            var day = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+            app.Db.Execute(@"INSERT INTO SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID, Subject, Teacher, RealStartDate, RealStartDateTime, RealEndDateTime) VALUES
+    (1, 'L1', 'Mathematics', 'TT', '" + day + "', '" + day + " 08:00:00', '" + day + @" 09:00:00'), (1, 'L2', 'English', 'TT', '" + day + "', '" + day + " 10:00:00', '" + day + @" 11:00:00'),
+    (1, 'L3', 'History', 'TT', '" + day + "', '" + day + " 12:00:00', '" + day + @" 13:00:00');
+INSERT INTO SkemaBrikker_Students (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID, CPR) VALUES (1, 'L1', '0101'), (1, 'L2', '0101'), (1, 'L3', '0101');
+INSERT INTO SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID, CPR) VALUES (1, 'L1', '0303'), (1, 'L2', '0303'), (1, 'L3', '0303');");
+            string teacher = LogIn("laerer1", "secret2", "device-2"), student = LogIn("elev1", "secret1");
+            Func<string, string, string> body = (id, text) => Base64Url("{\"TimetableId\":\"" + id + "\",\"AdminServerId\":1,\"UmsHomework\":\"" + text + "\"}");
+
+            foreach (var lesson in new[] { ("L1", "Page 10"), ("L2", "Essay") })
+            {
+                var given = app.Call(new HomeworkController(), HttpMethod.Post, "/api/Homework/UpdateHomework", c => c.UpdateHomework(), teacher, body(lesson.Item1, lesson.Item2));
+                Assert.Equal(HttpStatusCode.Created, given.StatusCode);
+            }
+            Assert.Equal(HttpStatusCode.Forbidden, app.Call(new HomeworkController(), HttpMethod.Post, "/api/Homework/UpdateHomework", c => c.UpdateHomework(), student, body("L3", "x")).StatusCode);
+
+            var homework = JArray.Parse(Text(app.Call(new HomeworkController(), HttpMethod.Get, "/api/Homework/GetHomework", c => c.GetHomework("ZW4"), student)));
+            Assert.Equal(new[] { "Page 10", "Essay" }, homework.Select(h => (string)h["UmsHomework"]));
+        }
+
+        [Fact]
+        public void Parking_lists_the_users_two_places_and_their_plates()
+        {
+            app.Db.Execute(@"INSERT INTO ParkingAdminServers (ID, SystemType, Url, UserName, Password) VALUES (1, 0, 'http://127.0.0.1:9/', '', '');
+INSERT INTO ParkingPlaces (ID, ParkingAdminServers_ID, Description, MaxLicensePlates) VALUES (1, 1, 'North lot', 2), (2, 1, 'South lot', 1), (3, 1, 'Staff lot', 1);
+INSERT INTO ParkingSettings (ID, Template) VALUES (1, 'HF'), (2, 'Staff');
+INSERT INTO ParkingSettings_Xref_ParkingPlaces (ParkingSettings_ID, ParkingPlaces_ID) VALUES (1, 1), (1, 2), (2, 3);
+INSERT INTO Parking_Users (SLI_ID, RegNo, ParkingPlaces_ID, WhenCreated) VALUES (11, 'AB12345', 1, '2026-01-01'), (11, 'CD67890', 1, '2026-01-02'), (1, 'EF11111', 3, '2026-01-01');");
+            string token = LogIn("elev1", "secret1");
+
+            var places = JArray.Parse(Text(app.Call(new ParkingController(), HttpMethod.Get, "/api/Parking/GetParkingPlaces", c => c.GetParkingPlaces(), token)));
+            var plates = JArray.Parse(Text(app.Call(new ParkingController(), HttpMethod.Get, "/api/Parking/GetParkingPlates", c => c.GetParkingPlates(1, 0), token)));
+
+            Assert.Equal(new[] { "North lot", "South lot" }, places.Select(p => (string)p["Description"]));
+            Assert.Equal(new[] { "AB12345", "CD67890" }, plates.Select(p => (string)p["LicensePlate"]));
+        }
+
+        private static string Base64Url(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    }
+}
