@@ -8,6 +8,7 @@ HERE=$PWD
 PORT=${PORT:-8085}
 FCGI_PORT=${FCGI_PORT:-$((PORT + 1000))}
 SMS_GATEWAY_PORT=${SMS_GATEWAY_PORT:-$((PORT + 12))}
+PARKING_PORT=${PARKING_PORT:-$((PORT + 13))}
 OUT=${OUT_DIR:-$HERE/out}
 SITE=$OUT/site
 
@@ -25,6 +26,8 @@ cp bin/Debug/net48/*.dll "$SITE/bin/"
 # The SMS gateway stand-in (stubs/SmsGateway) the site's SMS settings point at.
 dotnet build ../stubs/SmsGateway/SmsGateway.csproj -nologo -v q -o "$OUT/smsgateway"
 echo "UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:$SMS_GATEWAY_PORT/send';" > "$OUT/sms-gateway.sql"
+# The parking service stand-in (stubs/ParkingService) that the parking systems' addresses (ParkingAdminServers.Url) point at.
+dotnet build ../stubs/ParkingService/ParkingService.csproj -nologo -v q -o "$OUT/parkingservice"
 
 if [ ! -f "$SITE/App_Data/UMS.db" ]; then
   (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" \
@@ -61,6 +64,8 @@ FCGI_PID=$!
 NGINX_PID=$!
 mono "$OUT/smsgateway/SmsGateway.exe" $SMS_GATEWAY_PORT "$OUT/sms-sent.txt" "http://127.0.0.1:$PORT/FenvoRo/dalleFenModem/dalleFenModem.asmx" > "$OUT/smsgateway.log" 2>&1 &
 GATEWAY_PID=$!
-trap 'kill $NGINX_PID $FCGI_PID $GATEWAY_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
-echo "UMS site: http://127.0.0.1:$PORT/ (SMS gateway stand-in: http://127.0.0.1:$SMS_GATEWAY_PORT/send, messages in $OUT/sms-sent.txt)"
+mono "$OUT/parkingservice/ParkingService.exe" $PARKING_PORT "$OUT/parking-calls.txt" > "$OUT/parkingservice.log" 2>&1 &
+PARKING_PID=$!
+trap 'kill $NGINX_PID $FCGI_PID $GATEWAY_PID $PARKING_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
+echo "UMS site: http://127.0.0.1:$PORT/ (SMS gateway stand-in: http://127.0.0.1:$SMS_GATEWAY_PORT/send, messages in $OUT/sms-sent.txt; parking service stand-in: http://127.0.0.1:$PARKING_PORT/, the address to give ParkingAdminServers.Url)"
 wait -n $FCGI_PID $NGINX_PID

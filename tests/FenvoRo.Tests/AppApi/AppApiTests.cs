@@ -33,7 +33,8 @@ namespace FenvoRo.Tests.AppApi
         [Fact]
         public void The_app_logs_in_with_the_password_and_gets_a_token_stored_for_its_device_with_its_settings()
         {
-            app.Db.Execute("INSERT INTO AppMenus (Name, SortOrder, LicenseType) VALUES ('News', 1, NULL), ('Grades', 2, " + (int)LicenseTypes.WebAccessGrades + "), ('Parking', 3, " + (int)LicenseTypes.CityParking + ");");
+            app.Db.Execute("INSERT INTO AppMenus (Name, SortOrder, LicenseType) VALUES ('News', 1, NULL), ('Grades', 2, " + (int)LicenseTypes.WebAccessGrades + "), ('Parking', 3, " + (int)LicenseTypes.CityParking + ");"
+                + "INSERT INTO AppPushSettings (CustomerID, HubName, HubConnectionString) VALUES (0, 'ums-hub', 'Endpoint=sb://127.0.0.1/;SharedAccessKeyName=Listen;SharedAccessKey=x');");
             var response = app.Call(new LoginController(), HttpMethod.Post, "/api/Login/Authenticate", c => c.Authenticate(), body:
                 "{\"Username\":\"elev1\",\"Password\":\"secret1\",\"DeviceId\":\"device-1\",\"DeviceName\":\"Phone\",\"PhoneType\":1}");
             var answer = JObject.Parse(Text(response));
@@ -43,6 +44,9 @@ namespace FenvoRo.Tests.AppApi
             Assert.Equal("elev1", (string)answer["AppSettings"]["UserVariables"]["UserName"]);
             Assert.Equal("Anna", (string)answer["AppSettings"]["UserVariables"]["FirstName"]);
             Assert.Equal(new[] { "News", "Grades" }, answer["AppSettings"]["AppMenuListOrder"].Select(m => (string)m["Name"]));  // the parking menu's licence is not held
+            // the notification hub the app registers with, and its tags: the user's own and the customer's broadcast
+            Assert.Equal("ums-hub", (string)answer["AppSettings"]["PushSettings"]["HubName"]);
+            Assert.Equal(new[] { "0#user#elev1", "0#broadcast" }, answer["AppSettings"]["PushSettings"]["Tags"].Select(t => (string)t));
             Assert.Equal(1, app.Db.Count("SELECT COUNT(*) FROM AppTokens WHERE UserName = 'elev1' AND DeviceId = 'device-1' AND DeviceType = 1"));
         }
 
@@ -194,6 +198,51 @@ INSERT INTO Parking_Users (SLI_ID, RegNo, ParkingPlaces_ID, WhenCreated) VALUES 
 
             Assert.Equal(new[] { "North lot", "South lot" }, places.Select(p => (string)p["Description"]));
             Assert.Equal(new[] { "AB12345", "CD67890" }, plates.Select(p => (string)p["LicensePlate"]));
+        }
+
+        [Fact]
+        public void A_plate_registered_from_the_app_is_sent_to_the_parking_service_for_each_of_the_users_places_and_deleted_there_again()
+        {
+            int port = FreePort();
+            using (var service = new ParkingService.Service(port, null, new[] { "Zone North", "Zone South" }))
+            {
+                app.Db.Execute(@"INSERT INTO ParkingAdminServers (ID, SystemType, Url, UserName, Password) VALUES (1, 3, 'http://127.0.0.1:" + port + @"/', '', '');
+INSERT INTO ParkingPlaces (ID, ParkingAdminServers_ID, Description, MaxLicensePlates) VALUES (1, 1, 'North lot', 2), (2, 1, 'South lot', 1);
+INSERT INTO ParkingSettings (ID, Template) VALUES (1, 'HF');
+INSERT INTO ParkingSettings_Xref_ParkingPlaces (ParkingSettings_ID, ParkingPlaces_ID) VALUES (1, 1), (1, 2);");
+                string token = LogIn("elev1", "secret1");
+
+                var created = app.Call(new ParkingController(), HttpMethod.Post, "/api/Parking/CreateRegistration", c => c.CreateRegistration(), token,
+                    "{\"LicensePlate\":\"AB 12 345\",\"PlaceId\":1,\"System\":3}");
+
+                Assert.Equal(HttpStatusCode.OK, created.StatusCode);
+                Assert.Equal(2, service.Users.Count);  // registered at both of the student's places
+                Assert.All(service.Users.Values, u => Assert.Equal("AB12345", ((System.Collections.ArrayList)u["Plates"])[0]));
+                Assert.Equal("anna@home.test", service.Users["1"]["Email"]);
+                Assert.Equal(2, app.Db.Count("SELECT COUNT(*) FROM Parking_Users WHERE SLI_ID = 11 AND RegNo = 'AB12345' AND UserIDFromParkingSystem IS NOT NULL"));
+
+                // the same plate again is refused: it exists at every place
+                var again = app.Call(new ParkingController(), HttpMethod.Post, "/api/Parking/CreateRegistration", c => c.CreateRegistration(), token,
+                    "{\"LicensePlate\":\"AB12345\",\"PlaceId\":1,\"System\":3}");
+                Assert.Equal(HttpStatusCode.BadRequest, again.StatusCode);
+
+                int plateId = app.Db.Count("SELECT MIN(ID) FROM Parking_Users WHERE ParkingPlaces_ID = 1");
+                var deleted = app.Call(new ParkingController(), HttpMethod.Delete, "/api/Parking/DeleteRegistration", c => c.DeleteRegistration(), token,
+                    "{\"ID\":" + plateId + ",\"PlaceID\":1,\"System\":3}");
+                Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+                // the plate is taken off every place it is registered at, at the service too
+                Assert.Equal(0, app.Db.Count("SELECT COUNT(*) FROM Parking_Users"));
+                Assert.Empty(service.Users);
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static string Base64Url(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
