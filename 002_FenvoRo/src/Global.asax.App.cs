@@ -37,6 +37,25 @@ namespace FenvoRo
             return string.IsNullOrEmpty(message) || message == code.ToString() ? code.ToString() : message;
         }
 
+        /// <summary>The text of an ELDANOR error for the user: the error's message, or its code when it has none of its own.</summary>
+        public static string GetELDANORErrorStr(ELDANORExceptionCode code, ELDANORException exception)
+        {
+            string message = exception?.Message;
+            return string.IsNullOrEmpty(message) || message == code.ToString() ? code.ToString() : message;
+        }
+
+        /// <summary>The user's log-in from a program of the ELDANOR family (the app's password change), as the UMS programs look it up.</summary>
+        public static Task<ELDANOR.Data.Models.UserVariables> GetRealLoginInformation(ELDANORPrograms program, string input) =>
+            GetRealLoginInformation(UMSPrograms.UMSWebCore, input);
+
+        /// <summary>Sets a Microsoft 365 user's password through the Graph client of the user's tenant.</summary>
+        public static async Task Office365ResetPasswordForUser(string userName, string password, bool forceChangePasswordNextSignIn)
+        {
+            var users = await GetGraphClientsForUsers(new List<string> { userName });
+            var user = users.FirstOrDefault(x => x.UserName == userName) ?? throw new UMSException("No Microsoft 365 user " + userName, UMSExceptionCode.UserNotFound);
+            await new Graph.API.Users(user.GraphClient.graphClient).SetPasswordAsync(user.ObjectID, password, forceChangePasswordNextSignIn);
+        }
+
         private static bool TableExists(string table)
         {
             using (SqlConnection connection = userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))

@@ -76,5 +76,12 @@ namespace ELDANOR
 		Ok = Success,
 		// A Scrive (MitID) log-in that was not begun or has expired
 		Transaction_RequestNotFound,
+		// The app's password change: no error, the domain's directory settings missing, the user name or old password wrong, the new password against the policy or unchanged
+		None = Success,
+		AD_LDAP_Domain,
+		Username,
+		PasswordIncorrect,
+		PasswordPolicy,
+		PasswordPolicyUnchanged,
 	}
 }

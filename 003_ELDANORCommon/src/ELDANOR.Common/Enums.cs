@@ -523,7 +523,9 @@ namespace ELDANOR.Common
         QPark = 50,
         Udeni = 51,
         API_ParkingController = 52,
-        SelfService = 53
+        SelfService = 53,
+        // the academic web site (the app's password change logs the user in from it)
+        ELDANORAcademic = 54
     }
 
     public enum UserTypes

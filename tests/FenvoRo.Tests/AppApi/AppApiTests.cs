@@ -236,6 +236,70 @@ INSERT INTO ParkingSettings_Xref_ParkingPlaces (ParkingSettings_ID, ParkingPlace
             }
         }
 
+        [Fact]
+        public void The_apps_log_messages_reach_the_event_log_for_a_token_and_the_about_page_gives_the_versions()
+        {
+            // the site's event log in a folder of its own, as the start command gives the site (MONO_EVENTLOG_TYPE)
+            string previous = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ums-events-" + Guid.NewGuid().ToString("N")));
+            try
+            {
+                var log = new System.Diagnostics.EventLog("Application", ".", "UMS Web");
+                Global_asax.objEventLog = log;
+                app.Db.Execute("INSERT INTO DatabaseVersion (Version) VALUES ('2.0.1'), ('2.0.2');");
+                string token = LogIn("elev1", "secret1");
+                int before = log.Entries.Count;
+
+                foreach (var message in new[] { "Crash on start", "Sync failed" })
+                {
+                    app.Call(new DebugController(), HttpMethod.Post, "/api/Debug/CreateLog", async c => { await c.CreateLog(Base64Url(message)); return new System.Web.Http.Results.OkResult(c); }, token);
+                }
+                app.Call(new DebugController(), HttpMethod.Post, "/api/Debug/CreateLog", async c => { await c.CreateLog(Base64Url("Without a token")); return new System.Web.Http.Results.OkResult(c); });
+                var about = JObject.Parse(Text(app.Call(new AboutController(), HttpMethod.Get, "/api/About/GetVersion", c => c.GetVersion())));
+
+                var messages = log.Entries.Cast<System.Diagnostics.EventLogEntry>().Skip(before).Select(e => e.Message).ToList();
+                Assert.Contains(messages, m => m.Contains("(AppService Log) ") && m.Contains("Crash on start"));
+                Assert.Contains(messages, m => m.Contains("(AppService Log) ") && m.Contains("Sync failed"));
+                Assert.DoesNotContain(messages, m => m.Contains("(AppService Log) ") && m.Contains("Without a token"));
+                Assert.Equal("2.0.2", (string)about["DatabaseVersion"]);
+                Assert.Equal(Global_asax.UMSVersionNumber, (string)about["UmsVersion"]);
+            }
+            finally
+            {
+                Global_asax.objEventLog = null;
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", previous);
+            }
+        }
+
+        [Fact]
+        public void The_password_change_gives_the_policy_in_the_users_language_and_checks_the_new_password_before_the_directory()
+        {
+            Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.AddRange(new[] { LicenseTypes.STUDENT, LicenseTypes.NEW_API_AND_API_KEYS });
+            Global_asax.WebSiteSettings[0].PasswordPolicyDescriptionDK = "Mindst 8 tegn";
+            Global_asax.WebSiteSettings[0].PasswordPolicyDescriptionUS = "At least 8 characters";
+            Global_asax.WebSiteSettings[0].RequireMinimumLength = true;
+            Global_asax.WebSiteSettings[0].MinimumPasswordLength = 8;
+            Func<string, string> policy = language => (string)JObject.Parse(Text(app.Call(new PasswordController(), HttpMethod.Get, "/api/Password/GetChangePasswordSettings",
+                c => c.GetChangePasswordSettings(Base64Url(language)))))["ResetPasswordPolicyDescription"];
+
+            Assert.Equal("Mindst 8 tegn", policy("da-DK"));
+            Assert.Equal("At least 8 characters", policy("en-US"));
+
+            // a too short password is refused by the policy; a good one on a site whose passwords are kept in the database is not for the app to change
+            var tooShort = app.Call(new PasswordController(), HttpMethod.Post, "/api/Password/ChangePassword",
+                c => c.ChangePassword(Base64Url("elev1"), Base64Url("en"), Base64Url("secret1"), Base64Url("short"), Base64Url("short")));
+            var database = app.Call(new PasswordController(), HttpMethod.Post, "/api/Password/ChangePassword",
+                c => c.ChangePassword(Base64Url("elev1"), Base64Url("en"), Base64Url("secret1"), Base64Url("Longer-secret-9"), Base64Url("Longer-secret-9")));
+            Assert.Equal(HttpStatusCode.BadRequest, tooShort.StatusCode);
+            Assert.DoesNotContain("You can not use this feature", Text(tooShort));
+            Assert.Equal(HttpStatusCode.BadRequest, database.StatusCode);
+            Assert.Contains("You can not use this feature", Text(database));
+
+            Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.Remove(LicenseTypes.NEW_API_AND_API_KEYS);
+            Assert.Equal(HttpStatusCode.Forbidden, app.Call(new PasswordController(), HttpMethod.Get, "/api/Password/GetChangePasswordSettings",
+                c => c.GetChangePasswordSettings(Base64Url("en"))).StatusCode);
+        }
+
         private static int FreePort()
         {
             var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

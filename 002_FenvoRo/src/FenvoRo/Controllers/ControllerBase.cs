@@ -55,11 +55,11 @@ namespace FenvoRo.Controllers
         {
             if (string.IsNullOrWhiteSpace(language)) return Global_asax.LanguageID;
             var culture = GetCulture(language);
-            foreach (LanguageTypes type in Enum.GetValues(typeof(LanguageTypes)))
+            foreach (LanguageTypes type in new[] { LanguageTypes.da_DK, LanguageTypes.en, LanguageTypes.no, LanguageTypes.fo_FO, LanguageTypes.kl_GL, LanguageTypes.de_DE })
             {
-                if ((int)type == culture.LCID) return type;
+                if ((int)type.Convert_LanguageTypes_To_LanguageCodes() == culture.LCID || type.ToString().Split('_')[0] == culture.TwoLetterISOLanguageName) return type;
             }
-            return culture.TwoLetterISOLanguageName == "da" ? LanguageTypes.da_DK : Global_asax.LanguageID;
+            return culture.TwoLetterISOLanguageName == "nb" || culture.TwoLetterISOLanguageName == "nn" ? LanguageTypes.no : Global_asax.LanguageID;
         }
 
         public static CultureInfo GetCulture(string language)
@@ -84,6 +84,8 @@ namespace FenvoRo.Controllers
 
         public static void WriteEntry(string method, Exception exception) => WriteEntry(method, exception.ToString(), EventLogEntryType.Error);
 
+        public static void WriteEntry(string method, Exception exception, EventLogEntryType type) => WriteEntry(method, exception.ToString(), type);
+
         public static void WriteEntry(string method, string message, EventLogEntryType type)
         {
             Global_asax.objEventLog?.WriteEntry("(" + method + ") " + message, type);
@@ -91,6 +93,8 @@ namespace FenvoRo.Controllers
 
         /// <summary>The answer of an error code: the code and its text.</summary>
         public static object GetErrorCode(UMSExceptionCode code, string message) => new { ErrorCode = (int)code, ErrorMessage = message };
+
+        public static object GetErrorCode(ELDANORExceptionCode code, string message) => new { ErrorCode = (int)code, ErrorMessage = message };
 
         public static HttpResponseException ThrowMe(UMSExceptionCode code, string message) =>
             new HttpResponseException(new HttpResponseMessage(HttpStatusCode.Unauthorized)

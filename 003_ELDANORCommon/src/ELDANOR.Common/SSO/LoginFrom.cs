@@ -13,6 +13,9 @@ namespace ELDANOR.Common.SSO
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,
-        AzureAD = AzureAd
+        AzureAD = AzureAd,
+        // the names the app's password change reads them under: the directory of the user's domain, Microsoft 365
+        DomainFile = InternalAD,
+        Azure365 = AzureAd
     }
 }

@@ -146,7 +146,7 @@ public class PasswordController : ApiController
                     break;
             }
 
-            ELDANOR.ELDANORException pe = new ELDANOR.ELDANORException(translatedMessage, e, e.ExceptionCode);
+            ELDANOR.ELDANORException pe = new ELDANOR.ELDANORException(translatedMessage, e.ExceptionCode, e);
 
             return BadRequest(Global_asax.GetELDANORErrorStr(pe.ExceptionCode, pe));
         }
