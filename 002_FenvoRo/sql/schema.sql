@@ -376,3 +376,36 @@ CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID IN
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
 CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
+-- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights (issue 13)
+ALTER TABLE Students ADD Skolekode NVARCHAR(100);
+ALTER TABLE Students ADD DepartmentCode NVARCHAR(100);
+ALTER TABLE Students ADD Department NVARCHAR(200);
+ALTER TABLE Students ADD AktivitetsID NVARCHAR(100);
+ALTER TABLE Students ADD ActivityDisplayName NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT,
+    StatusMessage NVARCHAR(MAX), SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET,
+    UUID UNIQUEIDENTIFIER, Label NVARCHAR(500), Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT);
+CREATE TABLE IF NOT EXISTS UNICAccountSettings (ID INT IDENTITY(1,1) PRIMARY KEY, InstitutionNumber NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS STILInstitutionRoles (UNICAccountSettings_ID INT, SLI_ID INT, Role INT, UserType INT, ExcludeFromInstitution BIT);
+CREATE TABLE IF NOT EXISTS UMSWebRightsAccessGroups (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(200), Description NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS UMSWebRightsUsers (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, SLI_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsActivities (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, Activity_ID NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsAccessGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, ConfigurationTable_ID INT);
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(200), Description NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_AccessGroups (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsAccessGroups_ID INT, UMSWebRightsCustomGroups_ID INT);
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Users (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, SLI_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Activities (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, Activity_ID NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, ConfigurationTable_ID INT);
+
+-- The mobile app's API (issue 13): its menus and each user's order, the database version, the app's pictures and colours,
+-- the school information pages, the students' grades, the reasons of calling in sick
+CREATE TABLE IF NOT EXISTS AppMenus (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(100), SortOrder INT, LicenseType INT);
+CREATE TABLE IF NOT EXISTS AppMenuOrder (UserName NVARCHAR(100), AppMenus_ID INT, SortOrder INT);
+CREATE TABLE IF NOT EXISTS DatabaseVersion (ID INT IDENTITY(1,1) PRIMARY KEY, Version NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS AppImages (Resource INT, Image VARBINARY(8000), LastChanged DATETIME);
+ALTER TABLE UMSWebGeneralSettings ADD AppColorPrimary NVARCHAR(20);
+ALTER TABLE UMSWebGeneralSettings ADD AppColorSecondary NVARCHAR(20);
+CREATE TABLE IF NOT EXISTS AppSchoolInformation (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), Text NVARCHAR(MAX), PictureFileName NVARCHAR(200), SortOrder INT);
+CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, ExamType NVARCHAR(100), Description NVARCHAR(200), EvaluationForm NVARCHAR(100),
+    Grade NVARCHAR(20), Comment NVARCHAR(500), ECTS NVARCHAR(20));
+CREATE TABLE IF NOT EXISTS Absence_CallInSickReasons (Reason NVARCHAR(200), LanguageID INT, SortOrder INT);

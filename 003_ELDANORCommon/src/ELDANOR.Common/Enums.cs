@@ -278,7 +278,10 @@ namespace ELDANOR.Common
     {
         AD = 0,
         AzureAD = 1,
-        Scrive = 2
+        Scrive = 2,
+        // the names the app's log-in reads them under: a password checked by the directory, an Azure AD (OAuth) token
+        Password = AD,
+        OAuth = AzureAD
     }
 
     public enum MailProvider
@@ -546,7 +549,9 @@ namespace ELDANOR.Common
         QPark = 50,
         Udeni = 51,
         API_ParkingController = 52,
-        SelfService = 53
+        SelfService = 53,
+        // the academic web site (the app's password change logs the user in from it)
+        ELDANORAcademic = 54
     }
 
     public enum UserTypes

@@ -84,5 +84,10 @@ namespace ELDANOR
         // The gateway's refusals the kiosk tells apart: no credit left, a number it cannot read
         SMS_NoMoneyLeft,
         SMS_WrongMobileFormat
+        AbsClientAccessForbidden,
+        // The app's API: no user type for the user, a token without the SLI id, the database not reached
+        NoAccess,
+        JWTSLIIDNotExist,
+        DatabaseConnectionFailure
     }
 }

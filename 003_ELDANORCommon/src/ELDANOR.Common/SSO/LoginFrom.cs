@@ -11,6 +11,7 @@ namespace ELDANOR.Common.SSO
         Scrive,
         // a single sign-on through an identity provider (SAML, Scrive eID hub)
         WebSSO,
+        ExternalLoginProvider,
         // The names the web site's pages use for the same log-in sources
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,
@@ -24,5 +25,8 @@ namespace ELDANOR.Common.SSO
         SFTP = SSO,
         DIRECTORY = SSO
         AD = InternalAD
+        // the names the app's password change reads them under: the directory of the user's domain, Microsoft 365
+        DomainFile = InternalAD,
+        Azure365 = AzureAd
     }
 }
