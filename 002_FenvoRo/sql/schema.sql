@@ -207,8 +207,8 @@ CREATE TABLE IF NOT EXISTS SSOSettings_SSOSetting (SSOSettings_ID INT, SSOSettin
 CREATE TABLE IF NOT EXISTS SSOType (ID INT PRIMARY KEY, Description NVARCHAR(100));
 ALTER TABLE UMSWebGeneralSettings ADD SSOSettings_ID INT;
 CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), UPN NVARCHAR(200));
-CREATE TABLE IF NOT EXISTS GoogleApps_Learners (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
-CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS GoogleApps_Learners (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), MailAlias NVARCHAR(200));
 -- Exams (issue 11): what the exam overview and the exam pop-up keep of a monitored exam (its room, type, settings), the
 -- site's exam settings, editor groups and the files copied to participants.
 ALTER TABLE Exams_Monitored ADD RoomDescription NVARCHAR(200);
@@ -234,7 +234,7 @@ CREATE TABLE IF NOT EXISTS Absence_EmailReports_ContentElements (ID INT IDENTITY
     Element_Description_DK NVARCHAR(MAX), Element_Name_UK NVARCHAR(200), Element_Description_UK NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Absence_EmailReports_Design (report_id INT, content_id INT, content_order INT);
 CREATE TABLE IF NOT EXISTS Absence_EmailReports_Subscriptions (report_id INT, SLI_ID INT);
-CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, HeadlineDK NVARCHAR(200), HeadlineUS NVARCHAR(200), SloganDK NVARCHAR(200),
+CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), HeadlineDK NVARCHAR(200), HeadlineUS NVARCHAR(200), SloganDK NVARCHAR(200),
     SloganUS NVARCHAR(200), WelcomeStyles_ID INT);
 CREATE TABLE IF NOT EXISTS WelcomeStyles (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), IsSystem BIT, CSS NVARCHAR(MAX), BackGroundImage NVARCHAR(500));
 CREATE TABLE IF NOT EXISTS WelcomePages (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), HTML_DK NVARCHAR(MAX), HTML_US NVARCHAR(MAX),
@@ -299,7 +299,6 @@ ALTER TABLE ConfigurationTable ADD ActivitySettings_ID INT;
 ALTER TABLE ConfigurationTable ADD Safeticket_ID INT;
 ALTER TABLE ConfigurationTable ADD SLSSettings_ID INT;
 ALTER TABLE ConfigurationTable ADD BibliomatikSettings_ID INT;
-ALTER TABLE Students ADD Fornavne NVARCHAR(100);
 ALTER TABLE Students ADD Efternavn NVARCHAR(100);
 ALTER TABLE Students ADD PreferedName NVARCHAR(200);
 ALTER TABLE Students ADD Adresse NVARCHAR(200);
@@ -342,7 +341,6 @@ ALTER TABLE Students ADD EmployeeDepartmentCity NVARCHAR(100);
 ALTER TABLE Students ADD PrimaryEmployment NVARCHAR(10);
 ALTER TABLE Students ADD PicturePrivacySetting INT;
 -- The Office 365, Google and PaperCut pages (issue 14)
-CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), upn NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebooks (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), oneNoteWebUrl NVARCHAR(500), IsCreated BIT, NotActive DATETIME);
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebook_Learners (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebook_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
@@ -358,8 +356,6 @@ CREATE TABLE IF NOT EXISTS Office365SharePointXRef_Teachers_Sites (Office365Shar
 CREATE TABLE IF NOT EXISTS GoogleAppsOrganizationSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Domain NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS GoogleAppsSettings (ID INT IDENTITY(1,1) PRIMARY KEY, OrganizationSettings_ID INT);
 CREATE TABLE IF NOT EXISTS GoogleApps_Drives (ID INT IDENTITY(1,1) PRIMARY KEY, InternalUMSID NVARCHAR(100), Description NVARCHAR(500), GoogleID NVARCHAR(200), IsCreated BIT, NotActive DATETIME, GoogleAppsSettings_ID INT);
-CREATE TABLE IF NOT EXISTS GoogleApps_Learners (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
-CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Learners_Drives (GoogleApps_Drives_ID INT, GoogleApps_Learners_ID INT);
 CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Teachers_Drives (GoogleApps_Drives_ID INT, GoogleApps_Teachers_ID INT);
 CREATE TABLE IF NOT EXISTS PaperCutSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), URL NVARCHAR(200), PortNumber INT, Token NVARCHAR(200));
@@ -374,17 +370,11 @@ CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRI
     message NVARCHAR(MAX), status INT, sickchild BIT, flex BIT, last_modified DATETIME, checktimestamp DATETIME);
 CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
-CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
 -- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights (issue 13)
-ALTER TABLE Students ADD Skolekode NVARCHAR(100);
 ALTER TABLE Students ADD DepartmentCode NVARCHAR(100);
 ALTER TABLE Students ADD Department NVARCHAR(200);
 ALTER TABLE Students ADD AktivitetsID NVARCHAR(100);
-ALTER TABLE Students ADD ActivityDisplayName NVARCHAR(200);
-CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT,
-    StatusMessage NVARCHAR(MAX), SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET,
-    UUID UNIQUEIDENTIFIER, Label NVARCHAR(500), Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT);
 CREATE TABLE IF NOT EXISTS UNICAccountSettings (ID INT IDENTITY(1,1) PRIMARY KEY, InstitutionNumber NVARCHAR(50));
 CREATE TABLE IF NOT EXISTS STILInstitutionRoles (UNICAccountSettings_ID INT, SLI_ID INT, Role INT, UserType INT, ExcludeFromInstitution BIT);
 CREATE TABLE IF NOT EXISTS UMSWebRightsAccessGroups (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(200), Description NVARCHAR(500));
@@ -398,7 +388,7 @@ CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Activities (ID INT IDENTITY(
 CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, ConfigurationTable_ID INT);
 
 -- The mobile app's API (issue 13): its menus and each user's order, the database version, the app's pictures and colours,
--- the school information pages, the students' grades, the reasons of calling in sick
+-- the school information pages, the reasons of calling in sick
 CREATE TABLE IF NOT EXISTS AppMenus (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(100), SortOrder INT, LicenseType INT);
 CREATE TABLE IF NOT EXISTS AppMenuOrder (UserName NVARCHAR(100), AppMenus_ID INT, SortOrder INT);
 CREATE TABLE IF NOT EXISTS DatabaseVersion (ID INT IDENTITY(1,1) PRIMARY KEY, Version NVARCHAR(50));
@@ -406,6 +396,4 @@ CREATE TABLE IF NOT EXISTS AppImages (Resource INT, Image VARBINARY(8000), LastC
 ALTER TABLE UMSWebGeneralSettings ADD AppColorPrimary NVARCHAR(20);
 ALTER TABLE UMSWebGeneralSettings ADD AppColorSecondary NVARCHAR(20);
 CREATE TABLE IF NOT EXISTS AppSchoolInformation (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), Text NVARCHAR(MAX), PictureFileName NVARCHAR(200), SortOrder INT);
-CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, ExamType NVARCHAR(100), Description NVARCHAR(200), EvaluationForm NVARCHAR(100),
-    Grade NVARCHAR(20), Comment NVARCHAR(500), ECTS NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS Absence_CallInSickReasons (Reason NVARCHAR(200), LanguageID INT, SortOrder INT);

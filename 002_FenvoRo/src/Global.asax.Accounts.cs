@@ -26,28 +26,6 @@ namespace FenvoRo
             }
         }
 
-        /// <summary>
-        /// The recipients of a job on the selected objects: each selected user or activity (UserName, Name, Type) once in the
-        /// job's list, an activity as one row of type A that the job's own query opens into its members.
-        /// </summary>
-        public static Task MakeRecipientList(UserVariables userVariables, DataTable selectedObjects, DataTable recipients, CheckBox includeFuture)
-        {
-            if (selectedObjects == null || recipients == null)
-                return Task.CompletedTask;
-            foreach (DataRow row in selectedObjects.Rows)
-            {
-                string userName = Convert.ToString(row["UserName"]), type = Convert.ToString(row["Type"]);
-                if (recipients.Rows.Cast<DataRow>().Any(x => Convert.ToString(x["UserName"]) == userName && Convert.ToString(x["Type"]) == type))
-                    continue;
-                DataRow recipient = recipients.NewRow();
-                recipient["UserName"] = userName;
-                recipient["Name"] = selectedObjects.Columns.Contains("Name") ? row["Name"] : userName;
-                recipient["Type"] = type;
-                recipients.Rows.Add(recipient);
-            }
-            return Task.CompletedTask;
-        }
-
         /// <summary>Logs that a user was enabled or disabled, by whom and why (DisableEnableLog).</summary>
         public static async Task Write2DisableEnableLog(string byUserName, string userName, string action, string reason)
         {
@@ -156,5 +134,13 @@ namespace Utilities
     public class AD
     {
         public bool IsUserDisabledInAD(string loginName, DirectoryEntry domain) => FenvoRo.Global_asax.AD_WEB.IsUserDisabledInAD(loginName, domain);
+    }
+}
+
+namespace FenvoRo.Utilities
+{
+    /// <summary>The same directory helpers under the site's own Utilities namespace, which pages in namespace FenvoRo reach as Utilities.AD.</summary>
+    public class AD : global::Utilities.AD
+    {
     }
 }

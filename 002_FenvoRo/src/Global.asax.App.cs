@@ -75,24 +75,8 @@ namespace FenvoRo
         /// <summary>Whether the database holds the RSS feeds (the app's news settings read them).</summary>
         public static bool RSSFeedTableExists => TableExists("RSSFeeds");
 
-        /// <summary>Whether the database holds the students' grades.</summary>
-        public static bool GradesTableExists => TableExists("Grades");
-
         /// <summary>Whether the database holds the absence registration's lessons.</summary>
         public static bool AbsenceTableExists => TableExists("Absence_TimeTableNewEntries");
-
-        /// <summary>The SLI id of a user name.</summary>
-        public static async Task<int> GetSLIFromUsername(string username)
-        {
-            using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
-            {
-                var command = new SqlCommand("Select Top 1 SLI_ID From Students Where Studienr = @UserName And SLI_ID Is Not Null", connection);
-                command.Parameters.AddWithValue("@UserName", username);
-                object sliId = await command.ExecuteScalarAsync();
-                if (sliId == null || sliId == DBNull.Value) throw new UMSException("No SLI id for " + username, UMSExceptionCode.UserNotFound);
-                return Convert.ToInt32(sliId);
-            }
-        }
 
         /// <summary>The mail address a parking permit of the place is sent to: the user's own (private) mail.</summary>
         public static async Task<string> GetMailForParking(int sliId, int parkingPlaceId)

@@ -20,11 +20,13 @@ namespace FenvoRo
     {
         /// <summary>
         /// Fills the recipient list with the users and activities chosen (their user name, name and type, the domain and
-        /// private mail of a user); the choice of future participants is offered only when an activity is chosen.
+        /// private mail of a user, where the list has those columns); the choice of future participants, where the page has one,
+        /// is offered only when an activity is chosen.
         /// </summary>
         public static async Task MakeRecipientList(UserVariables userVariables, DataTable selected, DataTable recipients, CheckBox includeFuture)
         {
-            includeFuture.Visible = false;
+            if (includeFuture != null)
+                includeFuture.Visible = false;
             if (selected == null || recipients == null)
                 return;
 
@@ -38,13 +40,14 @@ namespace FenvoRo
 
                     DataRow recipient = recipients.NewRow();
                     recipient["UserName"] = userName;
-                    recipient["Name"] = row["Name"];
+                    recipient["Name"] = selected.Columns.Contains("Name") ? row["Name"] : userName;
                     recipient["Type"] = row["Type"];
                     if (Convert.ToString(row["Type"]) == "A")
                     {
-                        includeFuture.Visible = true;
+                        if (includeFuture != null)
+                            includeFuture.Visible = true;
                     }
-                    else
+                    else if (recipients.Columns.Contains("Domain") && recipients.Columns.Contains("PrivateMail"))
                     {
                         var command = new SqlCommand("Select Top 1 UserDomain, IsNull(PrivateMail, '') As PrivateMail From Students Where Studienr = @UserName", connection);
                         command.Parameters.AddWithValue("@UserName", userName);

@@ -1,13 +1,8 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, CAST(x AS BIT), DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
-// to bit columns, table-valued parameters as temporary tables, MERGE).
-// by general rules (TOP n, table hints, DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
-// by general rules (TOP n, table hints, DECLARE/SET variables, IF, WHILE, #temporary tables, @@ROWCOUNT, string '+', DELETE without FROM,
-// date-part keywords, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
-// to bit columns, table-valued parameters as temporary tables, MERGE, #temporary tables made by SELECT ... INTO #name).
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
-// variable, MERGE).
+// variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -725,6 +720,8 @@ namespace Microsoft.Data.SqlClient
             t[i] = new Token(TokenKind.Word, "CONVERT");
             t.InsertRange(i + 2, new[] { new Token(TokenKind.String, "'" + type + "'"), new Token(TokenKind.Symbol, ",") });
             return true;
+        }
+
         /// <summary>
         /// ORDER BY name, where the select list gives the column as table.name: SQL Server orders by that output column, SQLite
         /// would look the name up in every joined table, so the name is written as the select list has it.
@@ -755,6 +752,8 @@ namespace Microsoft.Data.SqlClient
                     }
                 }
             }
+        }
+
         private static readonly HashSet<string> NotOperands = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "END", "THEN", "ELSE", "WHEN", "AND", "OR", "NOT", "SELECT", "CASE", "IS", "NULL", "IN", "ON", "WHERE", "AS", "BY", "DISTINCT", "SET", "LIKE" };
 

@@ -392,32 +392,8 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                     ? System.Web.HttpUtility.HtmlEncode(Convert.ToString(user[tag.Groups[1].Value])) : tag.Value));
             }
             return string.Join(csvExport ? "\r\n" : options.IncludePageBreaks ? PageBreakStr : "", letters);
-        /// <summary>
-        /// A new password for each user (user name, password): ten letters and digits with at least one capital letter,
-        /// one small letter and one digit, drawn by a cryptographic random generator, without the signs that are easily mistaken (0 O 1 l I).
-        /// </summary>
-        public Task<List<KeyValuePair<string, string>>> GeneratePassword(List<string> userNames, bool generateOnLocalServer, SqlConnection LocalSQLDBConnection)
-        {
-            const string capitals = "ABCDEFGHJKLMNPQRSTUVWXYZ", smalls = "abcdefghijkmnopqrstuvwxyz", digits = "23456789";
-            var passwords = new List<KeyValuePair<string, string>>();
-            using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
-            {
-                char Pick(string from)
-                {
-                    var b = new byte[4];
-                    random.GetBytes(b);
-                    return from[(int)(BitConverter.ToUInt32(b, 0) % (uint)from.Length)];
-                }
-                foreach (string userName in userNames)
-                {
-                    var password = new List<char> { Pick(capitals), Pick(smalls), Pick(digits) };
-                    while (password.Count < 10)
-                        password.Add(Pick(capitals + smalls + digits));
-                    // the three required signs end up at random places
-                    passwords.Add(new KeyValuePair<string, string>(userName, new string(password.OrderBy(_ => Pick(digits + smalls)).ToArray())));
-                }
-            }
-            return Task.FromResult(passwords);
+        }
+
         /// <summary>The user's first non-empty value of a column of the Students table; "" when he has none.</summary>
         public async Task<string> GetValueFromStudentsTable(string userName, string columnName)
         {
@@ -431,33 +407,46 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
         }
 
         /// <summary>
-        /// A password for each user: made here when generateOnLocalServer is set, else the user's stored initial password,
-        /// one being made when he has none. A password made is stored as the user's initial password.
+        /// A password for each user (user name, password): made here when generateOnLocalServer is set, else the user's stored
+        /// initial password, one being made and stored as his initial password when he has none. A password made has ten letters
+        /// and digits with at least one capital letter, one small letter and one digit, drawn by a cryptographic random generator,
+        /// without the signs that are easily mistaken (0 O 1 l I).
         /// </summary>
-        public async Task<List<KeyValuePair<string, string>>> GeneratePassword(List<string> userNames, bool generateOnLocalServer, SqlConnection connection)
+        public async Task<List<KeyValuePair<string, string>>> GeneratePassword(List<string> userNames, bool generateOnLocalServer, SqlConnection LocalSQLDBConnection)
         {
-            const string characters = "abcdefghjkmnpqrstuvwxyzABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+            const string capitals = "ABCDEFGHJKLMNPQRSTUVWXYZ", smalls = "abcdefghijkmnopqrstuvwxyz", digits = "23456789";
             var passwords = new List<KeyValuePair<string, string>>();
             using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
             {
+                char Pick(string from)
+                {
+                    var b = new byte[4];
+                    random.GetBytes(b);
+                    return from[(int)(BitConverter.ToUInt32(b, 0) % (uint)from.Length)];
+                }
                 foreach (string userName in userNames)
                 {
                     string password = "";
                     if (!generateOnLocalServer)
                     {
-                        var read = new SqlCommand("Select Top 1 InitialPassword From Students Where StudieNr = @UserName And InitialPassword Is Not Null And InitialPassword <> ''", connection);
+                        var read = new SqlCommand("Select Top 1 InitialPassword From Students Where StudieNr = @UserName And InitialPassword Is Not Null And InitialPassword <> ''", LocalSQLDBConnection);
                         read.Parameters.AddWithValue("@UserName", userName);
                         password = Convert.ToString(await read.ExecuteScalarAsync() ?? "");
                     }
                     if (password == "")
                     {
-                        var bytes = new byte[10];
-                        random.GetBytes(bytes);
-                        password = new string(bytes.Select(b => characters[b % characters.Length]).ToArray());
-                        var store = new SqlCommand("Update Students Set InitialPassword = @Password Where StudieNr = @UserName", connection);
-                        store.Parameters.AddWithValue("@Password", password);
-                        store.Parameters.AddWithValue("@UserName", userName);
-                        await store.ExecuteNonQueryAsync();
+                        var made = new List<char> { Pick(capitals), Pick(smalls), Pick(digits) };
+                        while (made.Count < 10)
+                            made.Add(Pick(capitals + smalls + digits));
+                        // the three required signs end up at random places
+                        password = new string(made.OrderBy(_ => Pick(digits + smalls)).ToArray());
+                        if (!generateOnLocalServer)
+                        {
+                            var store = new SqlCommand("Update Students Set InitialPassword = @Password Where StudieNr = @UserName", LocalSQLDBConnection);
+                            store.Parameters.AddWithValue("@Password", password);
+                            store.Parameters.AddWithValue("@UserName", userName);
+                            await store.ExecuteNonQueryAsync();
+                        }
                     }
                     passwords.Add(new KeyValuePair<string, string>(userName, password));
                 }

@@ -6,7 +6,7 @@ namespace ELDANOR.Common
         Login,
         UMSWebCore,
         Itslearning,
-        oauth
+        oauth,
         LoginPage,
         Absence_Stat
     }

@@ -71,7 +71,7 @@ namespace ELDANOR
         // Names other SMS pages use for the same codes
         SMS_ModemTimeoutError = SMSModemTimeOutException,
         // The absence apps' API: the user may not see the student or activity asked for
-        AbsClientAccessForbidden
+        AbsClientAccessForbidden,
         // The expired-password page (ForgotPassword): policy, same password, empty field; its unknown user is the user
         // not found, and its failed write to the directory the wrong old password the directory refuses
         PasswordNotStrongEnough,
@@ -83,8 +83,7 @@ namespace ELDANOR
         SMSPhoneNumberNotDanish,
         // The gateway's refusals the kiosk tells apart: no credit left, a number it cannot read
         SMS_NoMoneyLeft,
-        SMS_WrongMobileFormat
-        AbsClientAccessForbidden,
+        SMS_WrongMobileFormat,
         // The app's API: no user type for the user, a token without the SLI id, the database not reached
         NoAccess,
         JWTSLIIDNotExist,

@@ -101,14 +101,14 @@ namespace FenvoRo.Tests.AppApi
         [Fact]
         public void The_grades_are_the_users_own_two_newest_first_and_are_refused_without_the_grades_licence()
         {
-            app.Db.Execute(@"INSERT INTO Grades (UserName, DueDate, ExamType, Description, EvaluationForm, Grade, Comment, ECTS) VALUES
+            app.Db.Execute(@"INSERT INTO Grades (UserName, DueDate, EvaluationFormDescription, CourseDescription, EvaluationFormShortDescription, GradeValue, Comment, ECTS) VALUES
     ('elev1', '2026-06-01', 'Oral', 'Mathematics', '7-step', '10', '', '5'), ('elev1', '2026-06-10', 'Written', 'English', '7-step', '12', 'Fine', '5'),
     ('laerer1', '2026-06-10', 'Written', 'Not a student', '7-step', '02', '', '5');");
             string token = LogIn("elev1", "secret1");
 
             var grades = JArray.Parse(Text(app.Call(new GradesController(), HttpMethod.Get, "/api/Grades/GetGrades", c => c.GetGrades(), token)));
-            Assert.Equal(new[] { "English", "Mathematics" }, grades.Select(g => (string)g["Description"]));
-            Assert.Equal("12", (string)grades[0]["Grade"]);
+            Assert.Equal(new[] { "English", "Mathematics" }, grades.Select(g => (string)g["CourseDescription"]));
+            Assert.Equal("12", (string)grades[0]["GradeValue"]);
 
             Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.Remove(LicenseTypes.WebAccessGrades);
             Assert.Equal(HttpStatusCode.Forbidden, app.Call(new GradesController(), HttpMethod.Get, "/api/Grades/GetGrades", c => c.GetGrades(), token).StatusCode);

@@ -63,9 +63,5 @@ namespace FenvoRo.Caching
             InsertEntry(key, value);
             return value;
         }
-
-        public void RemoveEntry(string key) => entries.TryRemove(key, out _);
-
-        public void Clear() => entries.Clear();
     }
 }

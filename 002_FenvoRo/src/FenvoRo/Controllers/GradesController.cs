@@ -31,7 +31,7 @@ namespace FenvoRo.Controllers
 
                     string userName = JwtTokenHelper.GetUsername(TokenManager.DecodeToken(sqlConnection, this.Request));
 
-                    var result = Grades.GetGrades(sqlConnection, userName, language);
+                    var result = ELDANOR.Data.Controllers.Grades.GetGrades(sqlConnection, userName, language);
 
                     return Ok(result);
                 }
@@ -69,7 +69,7 @@ namespace FenvoRo.Controllers
                     string gradeSettings = Global_asax.WebSiteSettings[webSiteId].AppGradeColumns;
                     int gradeView = Global_asax.WebSiteSettings[webSiteId].AppDefaultGradeView;
 
-                    var result = Grades.GetSettings(sqlConnection, userName, gradeSettings, gradeView.ToString());
+                    var result = ELDANOR.Data.Controllers.Grades.GetSettings(sqlConnection, userName, gradeSettings, gradeView.ToString());
 
                     if (result == null)
                     {

@@ -21,10 +21,9 @@ namespace ELDANOR.Common.SSO
         Microsoft = AzureAd,
         // A log-in through an external identity provider (SAML single sign-on), with the user's external login id;
         // the absence app hosts name it SSO, SFTP and DIRECTORY
-        SSO = 6,
+        SSO = WebSSO,
         SFTP = SSO,
-        DIRECTORY = SSO
-        AD = InternalAD
+        DIRECTORY = SSO,
         // the names the app's password change reads them under: the directory of the user's domain, Microsoft 365
         DomainFile = InternalAD,
         Azure365 = AzureAd

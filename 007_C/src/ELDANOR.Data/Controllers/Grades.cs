@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Collections.Generic;
-using System.Data.Common;
 using System.Linq;
-using Microsoft.Data.SqlClient;
 using ELDANOR.Common;
 using ELDANOR.Data.Models;
 
@@ -30,19 +27,6 @@ Order By DueDate Desc";
             parameter.ParameterName = "@UserName";
             parameter.Value = userName;
             command.Parameters.Add(parameter);
-    /// <summary>A student's grades (Grades), newest first.</summary>
-    public static class Grades
-    {
-        public static List<GradeItem> GetGrades(DbConnection connection, string username, LanguageTypes language)
-        {
-            var command = connection.CreateCommand();
-            command.CommandText = @"
-Select DueDate, ExamType, Description, EvaluationForm, Grade, Comment, ECTS
-From Grades
-Where UserName = @UserName
-Order By DueDate Desc";
-            command.Parameters.Add(new SqlParameter("@UserName", username));
-            var grades = new List<GradeItem>();
             using (var reader = command.ExecuteReader())
             {
                 while (reader.Read())
@@ -58,13 +42,6 @@ Order By DueDate Desc";
                         EvaluationFormShortDescription = Convert.ToString(reader["EvaluationFormShortDescription"]),
                         Comment = Convert.ToString(reader["Comment"]),
                         ECTS = Convert.ToString(reader["ECTS"])
-                        DueDate = reader["DueDate"] == System.DBNull.Value ? (System.DateTime?)null : (System.DateTime)reader["DueDate"],
-                        ExamType = reader["ExamType"].ToString(),
-                        Description = reader["Description"].ToString(),
-                        EvaluationForm = reader["EvaluationForm"].ToString(),
-                        Grade = reader["Grade"].ToString(),
-                        Comment = reader["Comment"].ToString(),
-                        ECTS = reader["ECTS"].ToString()
                     });
                 }
             }

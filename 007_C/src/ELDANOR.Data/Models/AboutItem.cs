@@ -9,18 +9,6 @@ namespace ELDANOR.Data.Models
         public string Licenses { get; set; }
     }
 
-    /// <summary>A grade of a student (a row of Grades).</summary>
-    public class GradeItem
-    {
-        public System.DateTime? DueDate { get; set; }
-        public string ExamType { get; set; }
-        public string Description { get; set; }
-        public string EvaluationForm { get; set; }
-        public string Grade { get; set; }
-        public string Comment { get; set; }
-        public string ECTS { get; set; }
-    }
-
     /// <summary>The grade list's columns and the view it opens in.</summary>
     public class GradeSettings
     {

@@ -112,11 +112,7 @@ namespace ELDANOR.Data.Models
         public bool EmployeeSick { get; set; }
         /// <summary>The welcome portals (WelcomeSettings) the user has accepted.</summary>
         public List<int> WelcomeAccepted_IDs { get; set; } = new List<int>();
-        // Whether the user may send and see Digital Post
-        public bool DigitalPostAllowed { get; set; }
         // What the app reads of the user (UserVariablesApp): the IT rules, SMS alert locations, links, what the user's info page shows, parking
-        public bool ShowITRule { get; set; }
-        public bool AcceptedITRule { get; set; }
         public List<int> SMSAlertLocations { get; set; } = new List<int>();
         public List<Link> Links { get; set; } = new List<Link>();
         public bool ShowPrivateMail { get; set; }
@@ -127,10 +123,7 @@ namespace ELDANOR.Data.Models
         public bool ShowAllowNeverReceiveSMS { get; set; }
         public bool ShowPicturePrivacySetting { get; set; }
         public bool HasParking { get; set; }
-        public string FirstName { get; set; }
-        public string LastName { get; set; }
         public string DomainFromLogin { get; set; }
-        public bool FoundInUMSDB { get; set; }
         public string ExternalID { get; set; }
     }
 
