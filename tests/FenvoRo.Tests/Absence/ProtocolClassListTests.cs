@@ -66,7 +66,29 @@ namespace FenvoRo.Tests.Absence
 
             public void Open() => FenvoRo.Tests.Search.AsyncPageEvent.Run(() => OnLoad(EventArgs.Empty));
 
+            /// <summary>A click on a student's lesson in the class list: the protocol's change-status button with the lesson and student.</summary>
+            public void ChangeStatus(int sliId, string lessonId, AbsenceCodes current)
+            {
+                changeStatusSLI_ID.Value = sliId.ToString();
+                changeStatusID.Value = lessonId;
+                changeStatusAdminServer.Value = "3";
+                changeStatusStatus.Value = ((int)current).ToString();
+                FenvoRo.Tests.Search.AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AbsenceProtocolChangeStatusFunction).ToString() }, EventArgs.Empty));
+            }
+
             public List<StudentElement> Students => (List<StudentElement>)Session["AbsenceListItem"];
+        }
+
+        private string OwnPercentage(string userName, int sliId)
+        {
+            site.Request("/Absence/AbsenceAverage.aspx", AbsencePages.User(userName, sliId, "student"));
+            var page = new AbsenceAverage();
+            var status = AbsencePages.Control<Label>(page, "lblStatus");
+            AbsencePages.Control<Label>(page, "lblShownPeriod");
+            AbsencePages.Control<Label>(page, "lblLastUpdated");
+            AbsencePages.Control<HyperLink>(page, "lblSeeMore");
+            AbsencePages.Load(page);
+            return status.Text;
         }
 
         private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2)
@@ -81,10 +103,11 @@ namespace FenvoRo.Tests.Absence
             }
         }
 
-        private ClassList Open(string lessonId)
+        private ClassList Open(string lessonId, int paintMode = -1)
         {
             var user = AbsencePages.User("laerer1", 1, "employee");
             user.AbsenceRegisterGroup = true;
+            user.Absence.AllowEmployeesToChangeAbsenceStatus = true;
             site.Request("/Absence_protocol/Protocol.aspx", user,
                 "selectedID=" + lessonId + "&selectedAdminServer=3&username=1a&searchscope=activity&currentday=" + DateTime.Today.ToString("dd-MM-yyyy"));
             var context = HttpContext.Current;
@@ -104,11 +127,39 @@ namespace FenvoRo.Tests.Absence
                 TypeOfUser = "Absence", SearchType = "Start", SubPageID = Global_asax.PageIDs.AbsenceProtocol
             };
             list.Open();
+            HttpContext.Current.Session["CurrentPaintMode"] = paintMode;
             return list;
         }
 
         [Fact]
         public async Task The_protocols_class_list_shows_the_present_and_the_absent_student_of_the_lesson()
+        {
+            Lesson();
+            await Register("B-1", AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence);
+
+            var list = Open("B-1");
+
+            Assert.Equal(new[] { ("elev1", AbsenceCodes.Attended), ("elev2", AbsenceCodes.IllegalAbsence) },
+                list.Students.Select(s => (s.Studienr, s.Appointments.Single().Status)));
+        }
+
+        [Fact]
+        public async Task A_student_marked_absent_in_the_class_list_is_absent_in_the_protocol_and_in_his_own_absence_percentage()
+        {
+            Lesson();
+            site.Lesson("B-2", "Matematik", 9);
+            await Register("B-1", AbsenceCodes.Attended, AbsenceCodes.Attended);
+
+            // the teacher paints illegal absence (3) and clicks Bo's lesson in the class list
+            Open("B-1", paintMode: (int)AbsenceCodes.IllegalAbsence).ChangeStatus(12, "B-1", AbsenceCodes.Attended);
+
+            Assert.Equal(new[] { ("elev1", AbsenceCodes.Attended), ("elev2", AbsenceCodes.IllegalAbsence) },
+                Open("B-1").Students.Select(s => (s.Studienr, s.Appointments.Single().Status)));
+            Assert.Equal("50%", OwnPercentage("elev2", 12));
+            Assert.Equal("0%", OwnPercentage("elev1", 11));
+        }
+
+        private void Lesson()
         {
             site.Lesson("B-1", "Dansk", 8);
             // the students' CPR, the lesson's day (RealStartDate/RealEndDate) apart from its times, the admin server's default status
@@ -117,12 +168,6 @@ INSERT INTO SLI (ID, SLI_ID_Student, CPR, GivenName, SurName) VALUES (11, 'elev1
 UPDATE Absence_TimeTable_Students SET CPR = (Select CPR From SLI Where SLI.ID = Absence_TimeTable_Students.SLI_ID);
 UPDATE Absence_TimeTableNewEntries SET RealEndDateTime = RealEndDate, RealStartDate = '" + DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', RealEndDate = '" + DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"';
 INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode, AppendTeacherNoteToStudentReason) VALUES (3, 0, 0);");
-            await Register("B-1", AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence);
-
-            var list = Open("B-1");
-
-            Assert.Equal(new[] { ("elev1", AbsenceCodes.Attended), ("elev2", AbsenceCodes.IllegalAbsence) },
-                list.Students.Select(s => (s.Studienr, s.Appointments.Single().Status)));
         }
     }
 }
