@@ -51,6 +51,7 @@ namespace FenvoRo.Tests.Absence
         public async Task The_apps_token_from_the_host_page_opens_the_statistics_api_with_the_registration_of_the_class()
         {
             site.Lesson("B-1", "Dansk", 8);
+            site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate"); // the lesson's end time
             using (var conn = new SqlConnection("Data Source=" + site.Db.File))
             {
                 conn.Open();

@@ -53,8 +53,10 @@ namespace FenvoRo.Tests.Absence
             return controller;
         }
 
-        private static async Task<List<AbsenceData>> Statistics(string activity, string course)
+        private async Task<List<AbsenceData>> Statistics(string activity, string course)
         {
+            // the lessons' end times, which the lesson helper gives in RealEndDate only
+            site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate WHERE RealEndDateTime IS NULL");
             var result = await Controller().GetActivityCourse(activity, course, DateTime.Today.AddDays(-7), DateTime.Today, true);
             return ((OkNegotiatedContentResult<List<AbsenceData>>)result).Content;
         }

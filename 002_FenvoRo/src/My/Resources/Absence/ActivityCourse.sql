@@ -14,7 +14,7 @@ From (
         Students.Studienr As login,
         Students.Fullname As name,
         IsNull(SLI.SLI_Student_Active, 1) As SLI_Student_Active,
-        DateDiff(minute, Absence_Stat_TimeTableNewEntries.RealStartDate, Absence_Stat_TimeTableNewEntries.RealEndDate) As Minutes,
+        DateDiff(minute, Absence_Stat_TimeTableNewEntries.RealStartDateTime, Absence_Stat_TimeTableNewEntries.RealEndDateTime) As Minutes,
         IsNull((Case When Absence_Stat_TimeTableNewEntries.RealStartDate >= Convert(Date, GetDate()) Then Absence_Register.status Else Absence_Stat_Register.status End), 0) As status,
         IsNull((Case When Absence_Stat_TimeTableNewEntries.RealStartDate >= Convert(Date, GetDate()) Then Absence_Register.TooLate Else Absence_Stat_Register.TooLate End), 0) As TooLate
     From Absence_Stat_TimeTable_Students
