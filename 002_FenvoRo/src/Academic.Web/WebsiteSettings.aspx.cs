@@ -47,7 +47,7 @@ namespace FenvoRo
                 case string name when name == AbsenceSettings.ToString():
                     lblWebsiteSettings.Text = $"<pre>" + HttpUtility.HtmlEncode(JsonSerializer.Serialize(AbsenceSettings, new JsonSerializerOptions() { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) + "</pre>";
                     break;
-                case string name when name == ((object)inifile).ToString():
+                case string name when name == ((object)inifile)?.ToString():
                     lblWebsiteSettings.Text = $"<pre>" + HttpUtility.HtmlEncode(JsonSerializer.Serialize(inifile, new JsonSerializerOptions() { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) + "</pre>";
                     break;
                 case "Search Students":

@@ -17,7 +17,7 @@ namespace FenvoRo
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
     [System.ComponentModel.ToolboxItem(false)]
     [System.Web.Script.Services.ScriptService]
-    public class Search : System.Web.Services.WebService
+    public partial class Search : System.Web.Services.WebService
     {
         [WebMethod(EnableSession = true)]
         public string[] SearchAll(string prefixText, string contextKey)

@@ -73,7 +73,7 @@ namespace FenvoRo
 			}
 			else
 			{
-				await Data.UMSDashboardKeyValidator.ValidateKey(apikey);
+				await UMSDashboardKeyValidator.ValidateKey(apikey);
 
 				var origHost = HttpContext.Current.Request.ServerVariables["HTTP_HOST"];
 				var webSiteID = Global_asax.GetWebSiteIDFromHostHeaderName(origHost);

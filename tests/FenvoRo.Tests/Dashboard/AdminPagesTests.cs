@@ -101,3 +101,47 @@ INSERT INTO [Students_Before_Criteria-3] (CPR, STUDIENR) VALUES ('0101011111', '
         }
     }
 }
+
+namespace FenvoRo.Tests.Dashboard
+{
+    // The in-memory settings view: the site's settings held in memory, and the search's students, shown as JSON.
+    [Collection("Global_asax")]
+    public class WebsiteSettingsTests : IDisposable
+    {
+        private readonly AccountPages pages = new AccountPages(new WebSettings { DisplayName = "The School" });
+
+        public void Dispose() => pages.Dispose();
+
+        private WebsiteSettings Show(string value, bool addItem = false)
+        {
+            var page = pages.Open(() => new WebsiteSettings(), new UserVariables { UserName = "admin1", GlobalAdmin = true }, "ControlPanel/WebsiteSettings.aspx");
+            AccountPages.Run(page, "Page_Load");
+            var choice = AccountPages.Field<DropDownList>(page, "ddlSelectVariable");
+            if (addItem) choice.Items.Add(value);
+            choice.SelectedValue = value;
+            AccountPages.Run(page, "btnShowSettings_Click");
+            return page;
+        }
+
+        [Fact]
+        public void The_sites_settings_and_the_searchs_students_are_shown()
+        {
+            pages.Db.Execute("INSERT INTO Students (Studienr, FullName, UserTypes_ID) VALUES ('s1', 'Anna Berg', 1), ('s2', 'Bo Dahl', 1), ('t1', 'Carl Eg', 0);");
+            string settings = AccountPages.Field<Label>(Show(Global_asax.WebSiteSettings.ToString()), "lblWebsiteSettings").Text;
+            Assert.Contains("The School", settings);
+            Assert.Contains("ums.school.test", settings);
+
+            string students = AccountPages.Field<Label>(Show("Search Students", addItem: true), "lblWebsiteSettings").Text;
+            Assert.Contains("Anna Berg", students);
+            Assert.Contains("Bo Dahl", students);
+            Assert.DoesNotContain("Carl Eg", students);
+        }
+
+        [Fact]
+        public void A_choice_the_page_does_not_know_is_refused()
+        {
+            var ex = Assert.ThrowsAny<Exception>(() => Show("Grades", addItem: true));
+            Assert.Contains("Kunne ikke finde variable: Grades", ex.ToString());
+        }
+    }
+}
