@@ -7,6 +7,10 @@ namespace FenvoRo
     // The employee sick leave members the sick registration pages use.
     public partial class Global_asax
     {
+        /// <summary>Whether a value read from the database is a date: not empty and readable as one.</summary>
+        public static bool CheckDate(object value) =>
+            value != null && value != DBNull.Value && (value is DateTime || DateTime.TryParse(Convert.ToString(value), out _));
+
         /// <summary>
         /// Writes a change of an employee's sick registration to Sick_Employee_Log: the employee (SLI id), the system it came
         /// from (Sick_Employee_Systems' description), the period, the message, the status and who made it; a failure is

@@ -20,6 +20,8 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("DATEPART", (object part, object d) => IsNull(d) ? (object)DBNull.Value : DatePart((string)part, TSqlValues.ToDateTime(d)), true);
             c.CreateFunction("TSQL_LEFT", (object s, object n) => IsNull(s) || IsNull(n) ? (object)DBNull.Value : Left(Convert.ToString(s, CultureInfo.InvariantCulture), Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
             c.CreateFunction("TSQL_RIGHT", (object s, object n) => IsNull(s) || IsNull(n) ? (object)DBNull.Value : Right(Convert.ToString(s, CultureInfo.InvariantCulture), Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
+            c.CreateFunction("FORMAT", (object v, object format) => IsNull(v) || IsNull(format) ? (object)DBNull.Value : Format(v, (string)format, CultureInfo.CurrentCulture), true);
+            c.CreateFunction("FORMAT", (object v, object format, object culture) => IsNull(v) || IsNull(format) ? (object)DBNull.Value : Format(v, (string)format, new CultureInfo((string)culture)), true);
             c.CreateFunction("OBJECT_ID", (object name) => IsNull(name) ? (object)DBNull.Value : Convert.ToString(name, CultureInfo.InvariantCulture).Substring(Convert.ToString(name, CultureInfo.InvariantCulture).LastIndexOf('.') + 1), true);
             c.CreateFunction("TSQL_ADD", (object a, object b) => Add(a, b), true);
             c.CreateFunction("YEAR", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Year, true);
@@ -31,6 +33,13 @@ namespace Microsoft.Data.SqlClient
         }
 
         private static bool IsNull(object v) => v == null || v is DBNull;
+
+        /// <summary>FORMAT(value, format[, culture]): a date or number written by the .NET format string, as SQL Server does.</summary>
+        private static string Format(object v, string format, CultureInfo culture)
+        {
+            if (v is string s && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)) return date.ToString(format, culture);
+            return v is IFormattable f ? f.ToString(format, culture) : Convert.ToString(v, culture);
+        }
 
         private static object Add(object a, object b)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ELDANOR.Data.Models;
 using Telerik.Web.UI;
 using System.Web.UI.WebControls;
@@ -73,6 +74,43 @@ namespace FenvoRo.Tests.Dashboard
             var longChild = Register(Employee(7), DateTime.Today.AddDays(5), DateTime.Today.AddDays(4), sickChild: true);
             Assert.Equal("error", AccountPages.Field<Label>(longChild, "ConfirmHeaderText").Text);
             Assert.Equal(0L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM Sick_Employee_Registrations")));
+        }
+    }
+}
+
+namespace FenvoRo.Tests.Dashboard
+{
+    // The sick leave editor's overview: the employees registered as sick on the day chosen in its calendar.
+    [Collection("Global_asax")]
+    public class SickEditorTests : IDisposable
+    {
+        private readonly AccountPages pages = new AccountPages(new WebSettings { EmployeeSickLicense = true });
+
+        public void Dispose() => pages.Dispose();
+
+        private System.Data.DataTable SickOn(DateTime day, out Sick_editor page)
+        {
+            page = pages.Open(() => new Sick_editor(), new UserVariables { UserName = "boss1", EmployeeSick_Admin = true }, "UMS_NORDIC_INTRA/UMS_NORDIC_INTRA/Sick_editor.aspx");
+            page.Session["SearchObject"] = "";
+            AccountPages.Field<Telerik.Web.UI.RadCalendar>(page, "SickOverview_Calender").SelectedDate = day;
+            AccountPages.Run(page, "Sick_editor_PreRender");
+            var listed = AccountPages.Field<Telerik.Web.UI.RadListView>(page, "RADSickEmployeeList4Day").DataSource;
+            return ((System.Data.DataSet)listed).Tables[0];
+        }
+
+        [Fact]
+        public void The_employees_sick_on_the_chosen_day_are_listed_and_a_day_without_is_said_so()
+        {
+            string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd") + " 00:00:00.0000000";
+            pages.Db.Execute("INSERT INTO SLI (SLI_ID_Employee, GivenName, SurName, SLI_Employee_Active) VALUES ('t1', 'Carl', 'Eg', 1), ('t2', 'Dina', 'Fog', 1), ('t3', 'Erik', 'Gran', 1);"
+                + "INSERT INTO Sick_Employee_Registrations (sli_id, startdate, enddate, message, status) VALUES (1, '" + Day(-2) + "', NULL, 'Flu', 1), (2, '" + Day(-1) + "', '" + Day(1) + "', '', 1), (3, '" + Day(-10) + "', '" + Day(-5) + "', '', 0);");
+
+            var today = SickOn(DateTime.Today, out _);
+            Assert.Equal(new[] { "Carl Eg", "Dina Fog" }, today.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["FullName"]));
+            Assert.Equal(new[] { "Sygemeldt", DateTime.Today.AddDays(1).ToString("dd-MM-yyyy") }, today.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Enddate"]));
+
+            Assert.Empty(SickOn(DateTime.Today.AddDays(-30), out var page).Rows);
+            Assert.Equal("Ingen syge meldinger på valgt dag.", AccountPages.Field<Label>(page, "lblNoEmployeesFound").Text);
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Web.UI.HtmlControls;
 using Telerik.Web.UI;
 
 using ELDANOR.Common;
-using ELDANOR.Common.Enums;
+using static ELDANOR.Common.Enums;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Controllers;
 
