@@ -197,3 +197,9 @@ CREATE TABLE IF NOT EXISTS AppSchoolInformation (ID INT IDENTITY(1,1) PRIMARY KE
 CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, ExamType NVARCHAR(100), Description NVARCHAR(200), EvaluationForm NVARCHAR(100),
     Grade NVARCHAR(20), Comment NVARCHAR(500), ECTS NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS Absence_CallInSickReasons (Reason NVARCHAR(200), LanguageID INT, SortOrder INT);
+-- Apple School Manager (issue 13): the activities each teacher exports; the directory groups of the templates
+CREATE TABLE IF NOT EXISTS AppleSchoolActivities (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Activity NVARCHAR(100));
+ALTER TABLE ConfigurationTable ADD ActivitiesADGroupName NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD TypeOfStudent NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD GUADGroup NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD MUADGroup NVARCHAR(200);

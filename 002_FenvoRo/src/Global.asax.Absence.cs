@@ -12,7 +12,8 @@ namespace FenvoRo
         public enum ErrorMessages
         {
             NOPAGEACCESS = 23,
-            ABSENCE_NO_ACCESS_AS_REGISTERER = 40
+            ABSENCE_NO_ACCESS_AS_REGISTERER = 40,
+            APPLE_SCHOOL_MANAGER_NO_ACCESS = 44
         }
 
         /// <summary>The campus check-in codes, with a key of the site's own made at start: a new code every 30 seconds, valid 10 seconds more.</summary>

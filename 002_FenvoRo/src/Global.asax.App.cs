@@ -56,6 +56,49 @@ namespace FenvoRo
             await new Graph.API.Users(user.GraphClient.graphClient).SetPasswordAsync(user.ObjectID, password, forceChangePasswordNextSignIn);
         }
 
+        /// <summary>The domain a user name belongs to (Students.UserDomain).</summary>
+        public static async Task<string> GetUserDomain(string userName)
+        {
+            using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            {
+                var command = new SqlCommand("Select Top 1 UserDomain From Students Where Studienr = @UserName", connection);
+                command.Parameters.AddWithValue("@UserName", userName);
+                return Convert.ToString(await command.ExecuteScalarAsync()) ?? "";
+            }
+        }
+
+        /// <summary>
+        /// The names (sAMAccountName, lower case) of the directory groups the user is a member of, read from the user's domain with
+        /// its service account (DomainAccounts); null when the domain has no account or its directory can't be reached.
+        /// </summary>
+        public static List<string> LoadADGroupsJustSamAccountName(string userName, string domain)
+        {
+            var account = domainAccounts?.FirstOrDefault(x => string.Equals(x.Domain, domain, StringComparison.OrdinalIgnoreCase));
+            if (account == null) return null;
+            try
+            {
+                using (var root = new System.DirectoryServices.DirectoryEntry("LDAP://" + domain, account.Username, account.Password))
+                {
+                    var user = AD_WEB.GetUserInfoNew(userName, root);
+                    if (user == null) return null;
+                    var groups = new List<string>();
+                    foreach (string group in user.Properties["memberOf"])
+                    {
+                        using (var entry = new System.DirectoryServices.DirectoryEntry("LDAP://" + domain + "/" + group, account.Username, account.Password))
+                        {
+                            groups.Add(Convert.ToString(entry.Properties["sAMAccountName"].Value).ToLower());
+                        }
+                    }
+                    return groups;
+                }
+            }
+            catch (Exception e) when (e is System.Runtime.InteropServices.COMException || e is System.DirectoryServices.DirectoryServicesCOMException || e is PlatformNotSupportedException)
+            {
+                objEventLog?.WriteEntry("(LoadADGroupsJustSamAccountName) " + e.Message, EventLogEntryType.Warning);
+                return null;
+            }
+        }
+
         private static bool TableExists(string table)
         {
             using (SqlConnection connection = userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))

@@ -63,7 +63,12 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, FullName
             var context = new HttpContext(new HostRequest(request.RequestUri)) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            return OneThread.Run(context, async () => await (await action(controller)).ExecuteAsync(CancellationToken.None));
+            // a refusal an action throws is answered with its response, as the Web API pipeline does
+            return OneThread.Run(context, async () =>
+            {
+                try { return await (await action(controller)).ExecuteAsync(CancellationToken.None); }
+                catch (HttpResponseException e) { return e.Response; }
+            });
         }
 
         // A request sent to the site's host name.
