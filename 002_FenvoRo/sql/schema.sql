@@ -403,3 +403,9 @@ CREATE TABLE IF NOT EXISTS Failsafe_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UMSPr
 CREATE TABLE IF NOT EXISTS AddUserLog (ID INT IDENTITY(1,1) PRIMARY KEY, ObjectName NVARCHAR(200), ObjectType INT, Created BIT, Deleted BIT, TimeStamp DATETIME);
 CREATE TABLE IF NOT EXISTS UniSyncSettings (ID INT IDENTITY(1,1) PRIMARY KEY, UseUniSync BIT);
 ALTER TABLE SLI ADD SLI_Employee_Active BIT;
+-- Apple School Manager (issue 13): the activities each teacher exports; the directory groups of the templates
+CREATE TABLE IF NOT EXISTS AppleSchoolActivities (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Activity NVARCHAR(100));
+ALTER TABLE ConfigurationTable ADD ActivitiesADGroupName NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD TypeOfStudent NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD GUADGroup NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD MUADGroup NVARCHAR(200);
