@@ -400,7 +400,6 @@ CREATE TABLE IF NOT EXISTS Absence_CallInSickReasons (Reason NVARCHAR(200), Lang
 CREATE TABLE IF NOT EXISTS Services (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(100), RunOnServer NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Failsafe (GetStudentsAllow2Run INT);
 CREATE TABLE IF NOT EXISTS Failsafe_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UMSProgram NVARCHAR(100), ErrorText NVARCHAR(MAX), WhenCreated DATETIME);
-CREATE TABLE IF NOT EXISTS AddUserLog (ID INT IDENTITY(1,1) PRIMARY KEY, ObjectName NVARCHAR(200), ObjectType INT, Created BIT, Deleted BIT, TimeStamp DATETIME);
 CREATE TABLE IF NOT EXISTS UniSyncSettings (ID INT IDENTITY(1,1) PRIMARY KEY, UseUniSync BIT);
 ALTER TABLE SLI ADD SLI_Employee_Active BIT;
 -- Apple School Manager (issue 13): the activities each teacher exports; the directory groups of the templates

@@ -13,16 +13,5 @@ namespace FenvoRo
         {
             return string.Equals(HttpContext.Current?.Request.Url.Host, "localhost", StringComparison.OrdinalIgnoreCase);
         }
-
-        /// <summary>The SLI id of the user with the user name (Students); 0 when there is none.</summary>
-        public static async Task<int> GetSLIFromUsername(string userName)
-        {
-            using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
-            {
-                var command = new SqlCommand("Select Top 1 SLI_ID From Students Where (Studienr = @UserName) And (SLI_ID Is Not Null)", connection);
-                command.Parameters.AddWithValue("@UserName", userName ?? "");
-                return Convert.ToInt32(await command.ExecuteScalarAsync() ?? 0);
-            }
-        }
     }
 }

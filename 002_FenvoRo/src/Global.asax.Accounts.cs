@@ -14,14 +14,22 @@ namespace FenvoRo
     // User accounts: the directory's groups of a user, the SLI person of a user name.
     public partial class Global_asax
     {
-        /// <summary>The SLI person (SLI.ID) whose student or employee user name this is; 0 when there is none.</summary>
+        /// <summary>
+        /// The SLI person (SLI.ID) of a user name: the student's SLI id of the Students table, else the SLI person whose student
+        /// or employee user name it is; 0 when there is none.
+        /// </summary>
         public static async Task<int> GetSLIFromUsername(string userName)
         {
             using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
-                var command = new SqlCommand("Select Top 1 ID From SLI Where SLI_ID_Student = @UserName Or SLI_ID_Employee = @UserName", connection);
+                var command = new SqlCommand("Select Top 1 SLI_ID From Students Where (Studienr = @UserName) And (SLI_ID Is Not Null)", connection);
                 command.Parameters.AddWithValue("@UserName", userName ?? "");
                 object id = await command.ExecuteScalarAsync();
+                if (id == null || id == DBNull.Value)
+                {
+                    command.CommandText = "Select Top 1 ID From SLI Where SLI_ID_Student = @UserName Or SLI_ID_Employee = @UserName";
+                    id = await command.ExecuteScalarAsync();
+                }
                 return id == null || id == DBNull.Value ? 0 : Convert.ToInt32(id);
             }
         }

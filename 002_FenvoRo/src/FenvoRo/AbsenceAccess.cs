@@ -18,7 +18,8 @@ namespace FenvoRo
                 case AccessLevel.Teacher:
                     return userAccessLevel == AccessLevel.Headmaster || userAccessLevel == AccessLevel.Counsoler || userAccessLevel == AccessLevel.Teacher;
                 case AccessLevel.Student:
-                    return userAccessLevel == AccessLevel.Student;
+                    // a student's own absence: the lowest level, which every level covers
+                    return userAccessLevel == AccessLevel.Headmaster || userAccessLevel == AccessLevel.Counsoler || userAccessLevel == AccessLevel.Teacher || userAccessLevel == AccessLevel.Student;
                 default:
                     return false;
             }
