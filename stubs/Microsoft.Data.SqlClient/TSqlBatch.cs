@@ -624,6 +624,10 @@ namespace Microsoft.Data.SqlClient
                 {
                     // CAST(expr AS time|date|datetime) -> CONVERT('type', expr), which converts dates and clock times as SQL Server does
                 }
+                else if (tok.Is("CAST") && Next(t, i, "(") && IntCastComparedWithText(t, i))
+                {
+                    // CAST(x AS INT) compared with a text: SQL Server turns the text into an int and compares numbers, as here now
+                }
                 else if (tok.Is("SCOPE_IDENTITY") && Next(t, i, "("))
                 {
                     t[i] = new Token(TokenKind.Word, "last_insert_rowid");
@@ -842,6 +846,29 @@ namespace Microsoft.Data.SqlClient
                 }
             }
             return t;
+        }
+
+        private static readonly HashSet<string> IntTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "INT", "INTEGER", "BIGINT", "SMALLINT", "TINYINT" };
+        private static readonly HashSet<string> Comparisons = new HashSet<string> { "=", "<>", "!=", "<", ">", "<=", ">=" };
+
+        /// <summary>
+        /// CAST(x AS INT) at i followed by a comparison with a text, a column or a function's result: that operand is cast to an
+        /// int too (SQLite would hold every number less than every text).
+        /// </summary>
+        private static bool IntCastComparedWithText(List<Token> t, int i)
+        {
+            var close = Close(t, i + 1);
+            if (close < 2 || !IntTypes.Contains(t[close - 1].Text) || !t[close - 2].Is("AS")) return false;
+            var r = close + 2;
+            if (r >= t.Count || t[close + 1].Kind != TokenKind.Symbol || !Comparisons.Contains(t[close + 1].Text) || t[r].Is("CAST")) return false;
+            int end;
+            if (t[r].Kind == TokenKind.String) end = r;
+            else if (t[r].Kind == TokenKind.Word && Next(t, r, "(")) end = Close(t, r + 1);
+            else end = Operand(t, r, 1);
+            if (end < 0) return false;
+            t.InsertRange(end + 1, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Word, "INTEGER"), new Token(TokenKind.Symbol, ")") });
+            t.InsertRange(r, new[] { new Token(TokenKind.Word, "CAST"), new Token(TokenKind.Symbol, "(") });
+            return true;
         }
 
         private static bool Next(List<Token> t, int i, string symbol) => i + 1 < t.Count && t[i + 1].IsSymbol(symbol);

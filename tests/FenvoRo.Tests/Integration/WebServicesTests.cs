@@ -128,7 +128,7 @@ namespace FenvoRo.Tests.Integration
             site.Db.Execute("INSERT INTO BibliomatikSettings (TAG, EmailType, MailDomain) VALUES ('lib', '0', '@school.test'), ('other', '0', '@other.test');"
                 + "INSERT INTO ConfigurationTable (Number, Template, BibliomatikSettings_ID) VALUES (1, 'pupils', 1), (2, 'staff', 1), (3, 'guests', 2);");
             site.AddUser("s1", 1, "0101011111", "Anna", "Berg", "pupils", "1a", ", Birthday", ", '010105'");
-            site.AddUser("t1", 0, "0303033333", "Carl", "Eg", "staff", null, ", Birthday", ", '030305'");
+            site.AddUser("t1", 0, "0303033333", "Carl", "Eg", "staff", null, ", Birthday", ", '030385'");
             site.AddUser("g1", 1, "0505055555", "Gert", "Hald", "guests", "1a");
 
             var result = new Bibliomatik().RetrieveUsers(Enc("system5", hash), Enc("secret5", hash), new[] { "lib" });
@@ -137,7 +137,7 @@ namespace FenvoRo.Tests.Integration
             Assert.Equal("s1", result.Students.Single().UserName);
             Assert.Equal("t1", result.Employees.Single().UserName);
             Assert.Equal("s1@school.test", result.Students[0].Email);
-            Assert.Equal("03-03-2005", result.Employees[0].BirthDay);
+            Assert.Equal(("01-01-2005", "03-03-1985"), (result.Students[0].BirthDay, result.Employees[0].BirthDay));  // the century from the two digits of the year
 
             site.Call();
             var refused = new Bibliomatik().RetrieveUsers(Enc("system5", hash), Enc("secret4", hash), new[] { "lib" });
