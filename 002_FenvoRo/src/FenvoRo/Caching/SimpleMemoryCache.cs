@@ -21,10 +21,10 @@ namespace FenvoRo.Caching
         private readonly TimeSpan absoluteExpiration;
         private readonly TimeSpan slidingExpiration;
 
-        public SimpleMemoryCache(TimeSpan absoluteExpiration, TimeSpan slidingExpiration)
+        public SimpleMemoryCache(TimeSpan absoluteTtl, TimeSpan slidingTtl)
         {
-            this.absoluteExpiration = absoluteExpiration;
-            this.slidingExpiration = slidingExpiration;
+            this.absoluteExpiration = absoluteTtl;
+            this.slidingExpiration = slidingTtl;
         }
 
         private bool TryGet(string key, out T value)

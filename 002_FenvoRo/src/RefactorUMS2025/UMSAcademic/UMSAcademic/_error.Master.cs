@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
 using ELDANOR.Common;
-using ELDANOR.Common.Enums;
+using static ELDANOR.Common.Enums;
 using ELDANOR.Data.Models;
 
 namespace FenvoRo
