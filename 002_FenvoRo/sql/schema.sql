@@ -134,6 +134,27 @@ ALTER TABLE Students ADD ObjectID NVARCHAR(100);
 ALTER TABLE Students ADD Office365Settings_ID INT;
 CREATE TABLE IF NOT EXISTS ITRulesHistory (ID INT IDENTITY(1,1) PRIMARY KEY, ITRule_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100),
     LogonTimesBeforeShowingRule INT, WebPageLastShown DATETIME, AcceptedRules BIT);
+-- IT rules: each template's rule (its letter, the directory group of those who accept it, the sanction after too many log-ons)
+CREATE TABLE IF NOT EXISTS ITRulesSettings (ID INT IDENTITY(1,1) PRIMARY KEY, ActivitiesWebMergeListsID INT, ADGroupName NVARCHAR(200),
+    Sanction INT, LogonBeforeShowingRule INT, LogonAfterShowingRule INT, AcceptButtonText NVARCHAR(1000), DeclineButtonText NVARCHAR(1000));
+ALTER TABLE ConfigurationTable ADD ITRules_ID INT;
+ALTER TABLE ConfigurationTable ADD ADStringAddUser NVARCHAR(500);
+ALTER TABLE ConfigurationTable ADD SecurityGroupOUAddUser NVARCHAR(200);
+ALTER TABLE ActivitiesWebMergeLists ADD HTMLCode NVARCHAR(4000);
+ALTER TABLE ActivitiesWebMergeLists ADD HTMLCodeDK NVARCHAR(4000);
+-- who reset whose password (the search's change other password)
+CREATE TABLE IF NOT EXISTS ResetPasswordLog (ID INT IDENTITY(1,1) PRIMARY KEY, ByUserName NVARCHAR(100), UserName NVARCHAR(100), TimeStamp DATETIME);
+-- guest users: their templates' rules (user names, longest period, CSV import, printed letter, welcome SMS), their passwords, the log
+ALTER TABLE ConfigurationTable ADD GUUsernamePrefix NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD GUStartingNumber INT;
+ALTER TABLE ConfigurationTable ADD GUMaxDays INT;
+ALTER TABLE ConfigurationTable ADD GUUseCSV BIT;
+ALTER TABLE ConfigurationTable ADD GUActivitiesWebMergeListsID INT;
+ALTER TABLE ConfigurationTable ADD SMSWelcome_ID INT;
+ALTER TABLE GuestUsers ADD InitialPassword NVARCHAR(100);
+CREATE TABLE IF NOT EXISTS GuestUsersLog (ID INT IDENTITY(1,1) PRIMARY KEY, PerformedBy NVARCHAR(100), Action NVARCHAR(20), WhenPerformed DATETIME,
+    UserName NVARCHAR(100), FirstName NVARCHAR(100), LastName NVARCHAR(100), PhoneNumber NVARCHAR(50), CompanyName NVARCHAR(200), Remarks NVARCHAR(500),
+    MailAddress NVARCHAR(200), StartDato DATETIME, EndDato DATETIME, Template NVARCHAR(50));
 CREATE TABLE IF NOT EXISTS Powersave_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, description NVARCHAR(200), average_watt DECIMAL(18,2), kwh_cost DECIMAL(18,2),
     co2_kwh DECIMAL(18,2));
 CREATE TABLE IF NOT EXISTS Powersave_Savings (ID INT IDENTITY(1,1) PRIMARY KEY, Powersave_Settings_ID INT, datetime DATETIME, saved_seconds BIGINT);

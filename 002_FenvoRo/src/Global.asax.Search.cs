@@ -81,7 +81,7 @@ namespace FenvoRo
             return new DataView(table) { Sort = Sort ?? "" };
         }
 
-        public static class Search
+        public static partial class Search
         {
             // "*" finds everything; a precise search matches the login only, else a part of the name or the start of the login.
             private static string Match(string column, string loginColumn, bool precise) =>
@@ -168,12 +168,12 @@ Order By ActivityShortDescription, Activity", text, r => new ActivityType
                     Fullname = Str(r, "ActivityShortDescription") == "" ? Str(r, "Activity") : Str(r, "ActivityShortDescription")
                 });
 
-            public static Task<List<GuestUser>> GetGuestUsers(UserVariables UserVariablesObject, string text, bool AddPopupWindow = false, bool precise = false) =>
+            public static Task<List<Searches.GuestUser>> GetGuestUsers(UserVariables UserVariablesObject, string text, bool AddPopupWindow = false, bool precise = false) =>
                 Read($@"
 Select UserName, FirstName, LastName, UserDomain, MailAddress
 From GuestUsers
 Where {Match("(FirstName + ' ' + LastName)", "UserName", precise)}
-Order By FirstName, LastName, UserName", text, r => new GuestUser
+Order By FirstName, LastName, UserName", text, r => new Searches.GuestUser
                 {
                     Username = Str(r, "UserName"),
                     Givename = Str(r, "FirstName"),

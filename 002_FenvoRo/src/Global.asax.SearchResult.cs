@@ -71,6 +71,8 @@ namespace FenvoRo
             var dt = new DataTable("SelectedIDs");
             foreach (var name in new[] { "UserName", "Name", "Type", "blockID", "blockFrom", "blockTo" })
                 dt.Columns.Add(name, typeof(string));
+            // whether a selected user is disabled (the change-password pop-up refuses those); the search's rows are not
+            dt.Columns.Add(new DataColumn("Disabled", typeof(bool)) { DefaultValue = false });
             return dt;
         }
 

@@ -77,7 +77,7 @@ namespace FenvoRo
             IEnumerable<Student> Students = null;
             IEnumerable<Employee> Employees = null;
             IEnumerable<ActivityType> Activities = null;
-            IEnumerable<GuestUser> GuestUsers = null;
+            IEnumerable<Searches.GuestUser> GuestUsers = null;
             IEnumerable<MultipleUser> MultipleUsers = null;
             IEnumerable<ActivityType> MultipleUsersGroups = null;
             IEnumerable<SickEmployeeDepartment> SickEmployeeDepartments = null;
@@ -168,7 +168,7 @@ namespace FenvoRo
 
             if (GuestUsers is not null)
             {
-                foreach (GuestUser LocalGuestUser in GuestUsers)
+                foreach (Searches.GuestUser LocalGuestUser in GuestUsers)
                 {
                     ListOfItems.Add(AutoCompleteExtender.CreateAutoCompleteItem(LocalGuestUser.Fullname, $"guest|{Global_asax.GetTranslationText("guest")}|{LocalGuestUser.Username}|{IncludeAccountName}|{(int)Global_asax.LanguageID}"));
                 }

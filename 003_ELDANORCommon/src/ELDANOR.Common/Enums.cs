@@ -468,6 +468,10 @@ namespace ELDANOR.Common
         Fullname = 1,
         SurName = 2,
         UserName = 3,
+        // the IT rules' letter: by the user's student id (his user name)
+        StudentIDAsc = UserName,
+        // a guest user's letter: the plain order (by full name)
+        Ascending = Fullname,
         IdFromAdminSystem = 4,
         // The names the merge-letter page sorts by
         UMSNumber = Fullname,

@@ -56,11 +56,16 @@ namespace ELDANOR
         CantTakePhotoOnAbsenceEntry,
         // The SMS modem/gateway
         NoSMSPhoneNumberFound,
+        // the name the password pages give the SMS error of no number for the user
+        NoPhoneNumberForUser = NoSMSPhoneNumberFound,
         OptedOutOfSms,
         SMSModemTimeOutException,
         SendSMSNoResponse,
         NETSMS_ConnectionFailed,
         SMS_NumberSurveilanceViolationError,
+        // the guest-user page's names: no answer back from the modem, the modem busy (try again)
+        Communication_CannotGetAnswerBackFromModem = SendSMSNoResponse,
+        Communication_ModemNotRespondingTryAgain = SMSModemTimeOutException,
         UMSMobilePhoneNotFound = 50,
         SMSMaxNumberPas1Hour,
         PhoneNotFound,
@@ -75,10 +80,14 @@ namespace ELDANOR
         // The expired-password page (ForgotPassword): policy, same password, empty field; its unknown user is the user
         // not found, and its failed write to the directory the wrong old password the directory refuses
         PasswordNotStrongEnough,
+        // resetting other users' passwords: the policy refused the new one
+        NewPasswordNotStrongEnough = PasswordNotStrongEnough,
         PasswordsEqual,
         EmptyValue,
         WriteToADException = WrongOldPassword,
         UserDoesNotExist = UserNotFound,
+        // a guest user the site's database does not hold (yet)
+        UMS_general_cannot_locate_user_in_database = UserNotFound,
         // The modem refused a number outside the country (absence SMS)
         SMSPhoneNumberNotDanish,
         // The gateway's refusals the kiosk tells apart: no credit left, a number it cannot read
@@ -87,6 +96,9 @@ namespace ELDANOR
         // The app's API: no user type for the user, a token without the SLI id, the database not reached
         NoAccess,
         JWTSLIIDNotExist,
-        DatabaseConnectionFailure
+        DatabaseConnectionFailure,
+        // resetting other users' passwords: a Microsoft 365 user without his object id, the SMS modem's phone book full
+        ObjectIDMissing,
+        ModemPhoneBookFull
     }
 }

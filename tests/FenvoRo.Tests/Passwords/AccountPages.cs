@@ -41,7 +41,10 @@ namespace FenvoRo.Tests
             // A page reads the configuration as it is made: made outside a request, as the site makes it.
             HttpContext.Current = null;
             T page = create();
-            var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", Path.GetTempPath(), path, "", new StringWriter())) { ApplicationInstance = new HttpApplication() };
+            // a path may carry its query (page.aspx?action=edit)
+            string query = path.Contains("?") ? path.Substring(path.IndexOf('?') + 1) : "";
+            path = path.Split('?')[0];
+            var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", Path.GetTempPath(), path, query, new StringWriter())) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             context.Session["UserVariables"] = user;

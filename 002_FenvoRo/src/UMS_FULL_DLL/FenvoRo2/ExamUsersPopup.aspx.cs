@@ -224,7 +224,7 @@ namespace FenvoRo
 
             var GuestUsers = await Global_asax.Search.GetGuestUsers(UserVariablesObject, SearchField.Text, false, false);
 
-            foreach (GuestUser GuestItem in GuestUsers)
+            foreach (Searches.GuestUser GuestItem in GuestUsers)
             {
                 ListItem NewItem = new ListItem
                 {

@@ -41,6 +41,10 @@ namespace ELDANOR.Common.SMS
         OutGoing = 24,
         WEB = 25,
         EntryTypeSMS = SMS,
+        // a new password sent to the user's own (primary) mobile number
+        Send2UserPrimaryPhone = UserAdHoc,
+        // an SMS the portal sends a user (a guest user's welcome and password)
+        PortalSMS = WEB,
         // the kiosk's name for an ordinary SMS
         Normal = Custom
     }

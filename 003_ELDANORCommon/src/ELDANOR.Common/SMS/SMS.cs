@@ -21,7 +21,7 @@ namespace ELDANOR.Common.SMS
         public bool AllowAnswerBack { get; set; }
         public bool Confidential { get; set; }
         public EntryTypes EntryType { get; set; }
-        public int UMSWebGeneralSettings_ID { get; set; }
+        public int? UMSWebGeneralSettings_ID { get; set; }
         public SMSStatus Status { get; set; } = SMSStatus.NotSend;
     }
 
@@ -39,6 +39,12 @@ namespace ELDANOR.Common.SMS
         Sent = 1,
         SENT = 1,
         Sent2SMSFunctions = 1,
+        // the password pages' names: sent, refused by a full modem, failed inside the site
+        SMSSent = Sent,
+        FailedModemFull = MODEMERROR,
+        FailedInternalError = ERROR,
+        // the guest-user page's name for no answer from the modem in time
+        Timeout = TIMEOUT,
         SMSActionStatusDelete = 1,
         Pending = 2,
         BeingSent = 3,

@@ -18,6 +18,8 @@ namespace ELDANOR.Common.SSO
         AzureAD = AzureAd,
         // The names the merge-letter page uses
         AD = InternalAD,
+        // the password reset of other users: the site's own (local) directory, as against Microsoft 365
+        Local = InternalAD,
         Microsoft = AzureAd,
         // A log-in through an external identity provider (SAML single sign-on), with the user's external login id;
         // the absence app hosts name it SSO, SFTP and DIRECTORY

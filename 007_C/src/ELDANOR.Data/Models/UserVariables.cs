@@ -9,7 +9,7 @@ namespace ELDANOR.Data.Models
     /// The logged-in user of a web site, kept in the session (Session["UserVariables"]) from the log-in on.
     /// </summary>
     [Serializable]
-    public class UserVariables : UserVariablesCore
+    public partial class UserVariables : UserVariablesCore
     {
         public string UserName { get; set; } = "";
         public string Domain { get; set; } = "";
@@ -43,8 +43,8 @@ namespace ELDANOR.Data.Models
         public List<string> AL_Groups { get; set; }
         public List<string> CSP_Groups { get; set; }
         public List<string> DisableEnable_Groups { get; set; }
-        public List<string> GU_Groups { get; set; } = new List<string>();
-        public List<string> MU_Groups { get; set; } = new List<string>();
+        public List<LstItem> GU_Groups { get; set; } = new List<LstItem>();
+        public List<LstItem> MU_Groups { get; set; } = new List<LstItem>();
         public string FullNameDisplay { get; set; } = "";
         public bool SMSSendAccess { get; set; }
         public string SearchAccessGroupsSQL { get; set; } = "";
