@@ -155,6 +155,14 @@ ALTER TABLE GuestUsers ADD InitialPassword NVARCHAR(100);
 CREATE TABLE IF NOT EXISTS GuestUsersLog (ID INT IDENTITY(1,1) PRIMARY KEY, PerformedBy NVARCHAR(100), Action NVARCHAR(20), WhenPerformed DATETIME,
     UserName NVARCHAR(100), FirstName NVARCHAR(100), LastName NVARCHAR(100), PhoneNumber NVARCHAR(50), CompanyName NVARCHAR(200), Remarks NVARCHAR(500),
     MailAddress NVARCHAR(200), StartDato DATETIME, EndDato DATETIME, Template NVARCHAR(50));
+-- multiple (mass) users: their templates' rules (user and group names, longest period), their passwords, the log
+ALTER TABLE ConfigurationTable ADD MUUsernamePrefix NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD MUGroupNamePrefix NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD MUStartingNumber INT;
+ALTER TABLE ConfigurationTable ADD MUMaxDays INT;
+ALTER TABLE MultipleUsers ADD InitialPassword NVARCHAR(100);
+CREATE TABLE IF NOT EXISTS MultipleUsersLog (ID INT IDENTITY(1,1) PRIMARY KEY, PerformedBy NVARCHAR(100), Action NVARCHAR(20), WhenPerformed DATETIME,
+    UserName NVARCHAR(100), StartDato DATETIME, EndDato DATETIME, GroupName NVARCHAR(100), Template NVARCHAR(50));
 CREATE TABLE IF NOT EXISTS Powersave_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, description NVARCHAR(200), average_watt DECIMAL(18,2), kwh_cost DECIMAL(18,2),
     co2_kwh DECIMAL(18,2));
 CREATE TABLE IF NOT EXISTS Powersave_Savings (ID INT IDENTITY(1,1) PRIMARY KEY, Powersave_Settings_ID INT, datetime DATETIME, saved_seconds BIGINT);

@@ -19,7 +19,7 @@ namespace FenvoRo
 {
     public partial class MultipleUsers : UMSPage
     {
-        public MultipleUsers() : base(EnsureAuthenticated: true) { Load += new EventHandler(Page_Load); }
+        public MultipleUsers() : base(needsAuthentication: true) { Load += new EventHandler(Page_Load); }
 
         protected void Page_Load(object sender, EventArgs e)
         {
