@@ -163,6 +163,24 @@ ALTER TABLE ConfigurationTable ADD MUMaxDays INT;
 ALTER TABLE MultipleUsers ADD InitialPassword NVARCHAR(100);
 CREATE TABLE IF NOT EXISTS MultipleUsersLog (ID INT IDENTITY(1,1) PRIMARY KEY, PerformedBy NVARCHAR(100), Action NVARCHAR(20), WhenPerformed DATETIME,
     UserName NVARCHAR(100), StartDato DATETIME, EndDato DATETIME, GroupName NVARCHAR(100), Template NVARCHAR(50));
+-- group folders: each template's group-folder settings (service account, units, shares, prefixes), the group folders asked for
+ALTER TABLE ConfigurationTable ADD GroupfolderADUsername NVARCHAR(100);
+ALTER TABLE ConfigurationTable ADD GroupfolderADPassword NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupfolderADPermanentGroup NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupFolderADOUTemporary NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupFolderADOUPermanent NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupfolderUseAdministratorFunction BIT;
+ALTER TABLE ConfigurationTable ADD GroupfolderADAdministratorGroup NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupFolderDisplayNameTemporary NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupFolderDisplayNamePermanent NVARCHAR(200);
+ALTER TABLE ConfigurationTable ADD GroupFolderPrefixTemporary NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD GroupFolderPrefixPermanent NVARCHAR(50);
+ALTER TABLE ConfigurationTable ADD GroupFolderShareTemporary NVARCHAR(500);
+ALTER TABLE ConfigurationTable ADD GroupFolderSharePermanent NVARCHAR(500);
+ALTER TABLE ConfigurationTable ADD AutoCreateFoldersTemporary BIT;
+ALTER TABLE ConfigurationTable ADD AutoCreateFoldersPermanent BIT;
+CREATE TABLE IF NOT EXISTS GroupFolder (ID INT IDENTITY(1,1) PRIMARY KEY, GroupFolderName NVARCHAR(200), UserNames NVARCHAR(4000), Action NVARCHAR(20),
+    Allow2BeAutoCreated BIT, Template NVARCHAR(50), GroupFolderType NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS Powersave_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, description NVARCHAR(200), average_watt DECIMAL(18,2), kwh_cost DECIMAL(18,2),
     co2_kwh DECIMAL(18,2));
 CREATE TABLE IF NOT EXISTS Powersave_Savings (ID INT IDENTITY(1,1) PRIMARY KEY, Powersave_Settings_ID INT, datetime DATETIME, saved_seconds BIGINT);

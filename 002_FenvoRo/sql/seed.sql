@@ -30,3 +30,10 @@ IF NOT EXISTS (Select ID From ErrorMessages Where ID = 41)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (41, 'Du har ikke adgang til fraværsadministrationen', 'You have no access to the absence administration');
 -- Single sign-on: the kinds of identity provider the SSO set-up page offers (ELDANOR.Common.SSO.SSOTypes).
 INSERT INTO SSOType (ID, Description) VALUES (1, 'UNI-C'), (2, 'ADFS'), (3, 'UNI-Login'), (4, 'WAYF'), (5, 'Azure AD');
+-- Group folders: the error messages their pages show.
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 10)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (10, 'En gruppe skal have mindst to medlemmer', 'A group must have at least two members');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 22)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (22, 'Skabelonen har ingen konto til gruppemapper', 'The template has no account for group folders');
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 25)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (25, 'Gruppen findes allerede', 'The group already exists');

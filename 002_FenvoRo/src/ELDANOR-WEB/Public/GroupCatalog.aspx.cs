@@ -168,7 +168,7 @@ namespace FenvoRo
                 var usrVars = (ELDANOR.Data.Models.UserVariables)Session["UserVariables"];
                 GroupNames.Items.Clear();
 
-                if (Session["NewGroup"].ToString() != "")
+                if (Convert.ToString(Session["NewGroup"]) != "")
                 {
                     GroupNames.Items.Add(Session["NewGroup"].ToString());
                     Session["NewGroup"] = "";
