@@ -46,6 +46,9 @@ CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), Ph
     Language INT DEFAULT 0, SubNews BIT DEFAULT 0, SubTimeTable BIT DEFAULT 0, SubTimeTableChanges BIT DEFAULT 0, SubGrades BIT DEFAULT 0,
     SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
+-- SMS alerts: the location of a template's users and their app's push settings
+ALTER TABLE ConfigurationTable ADD Location_ID INT;
+ALTER TABLE ConfigurationTable ADD AppPushNotificationSettings_ID INT;
 ALTER TABLE Students ADD NeverReceiveSMS BIT;
 ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
 ALTER TABLE Students ADD PrimaryTemplateNumber INT;

@@ -10,7 +10,7 @@ namespace FenvoRo
         /// The base of the site's pages. A page built with needsAuthentication = true is shown only in a session
         /// where a user has logged in (Session["UserVariables"]); anyone else is sent to the log-in page and back afterwards.
         /// </summary>
-        public class UMSPage : System.Web.UI.Page
+        public partial class UMSPage : System.Web.UI.Page
         {
             private readonly bool needsAuthentication;
 

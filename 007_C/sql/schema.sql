@@ -11,6 +11,10 @@ CREATE TABLE SLI (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID_Student NVARCHAR(100)
     GivenName NVARCHAR(100), SurName NVARCHAR(100), BirthDay NVARCHAR(20), Adresse NVARCHAR(200), City NVARCHAR(100), PostNummer NVARCHAR(20),
     PhoneNumber NVARCHAR(50), MobilePhone NVARCHAR(50), IDFromAdministrativeSystem NVARCHAR(100));
 CREATE TABLE ConfigurationTable (Number INT, Template NVARCHAR(50), Absence_ID INT, MIRETIASettings_ID INT, ParkZoneSettings_ID INT);
+-- SMS alerts: the locations (their extra numbers and mail addresses, one a line; whether all employees are alerted) and the alert templates each offers
+CREATE TABLE Location (ID INT IDENTITY(1,1) PRIMARY KEY, SMS_Alert_ExtraNumbers NVARCHAR(MAX), SMS_Alert_ExtraMails NVARCHAR(MAX),
+    SMS_Alert_SendToAllEmployees BIT DEFAULT 0);
+CREATE TABLE LocationSMSAlerts (LocationSettings_ID INT, SMSTemplates_ID INT);
 
 CREATE TABLE AbsenceSettings (ID INT IDENTITY(1,1) PRIMARY KEY, AllowStudentsReason BIT, TooLate INT, ShowPercentOnStudentStat BIT,
     UseCutoffDay BIT, CutoffDayOfMonth INT, DaysBack INT, StudentReasonDaysBack INT, UseCards BIT, ShowCourse BIT, ShowActivity BIT,

@@ -8,7 +8,7 @@ namespace FenvoRo
     /// Fills the logged-in user's UserVariables the way the site's programs need them (names, whether the user is known in the
     /// UMS database, parking) and keeps them in the session when the request has one.
     /// </summary>
-    public class Login
+    public partial class Login
     {
         /// <summary>The user's variables; without variables given, the user of the request (LOGON_USER) is looked up.</summary>
         public async Task<UserVariables> Generate_UserVariables(HttpContext context, UMSPrograms program, UserVariables userVariables)

@@ -207,6 +207,8 @@ namespace ELDANOR.Common
         German_Germany = de_DE,
         // The name the merge-letter page uses
         Norwegian_Bokmål = nb_NO,
+        // The name the SMS alert page uses
+        Feroese = fo_FO,
         // The user's language setting (LanguageTypes) as the absence app hosts compare it
         UMS_DANISH = 0,
         UMS_NORWEGIAN = 2,
@@ -281,7 +283,9 @@ namespace ELDANOR.Common
         Scrive = 2,
         // the names the app's log-in reads them under: a password checked by the directory, an Azure AD (OAuth) token
         Password = AD,
-        OAuth = AzureAD
+        OAuth = AzureAD,
+        // the app's log-in through the site's own single sign-on (SAML): its token carries the log-in name
+        Internal = 3
     }
 
     public enum MailProvider

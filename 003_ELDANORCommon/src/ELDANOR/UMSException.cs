@@ -87,6 +87,9 @@ namespace ELDANOR
         // The app's API: no user type for the user, a token without the SLI id, the database not reached
         NoAccess,
         JWTSLIIDNotExist,
-        DatabaseConnectionFailure
+        DatabaseConnectionFailure,
+        // The SMS alert page: the modem manager has the modem disabled, the phone number integration failed
+        SMSModemManagerModemDisabled,
+        SMSNumberIntegrationFailed
     }
 }

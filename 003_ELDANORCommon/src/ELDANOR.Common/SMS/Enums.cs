@@ -41,12 +41,17 @@ namespace ELDANOR.Common.SMS
         OutGoing = 24,
         WEB = 25,
         EntryTypeSMS = SMS,
+        // the SMS alert page's name for an alarm
+        SMSAlert = Alarm,
         // the kiosk's name for an ordinary SMS
         Normal = Custom
     }
 
     public enum ModemTypes
     {
+        // the modems that take 20 messages at a time (the SMS alert page sends to them in chunks of 20)
+        MMITelit = 0,
+        Custom = 1,
         [Description("dalleFen Modem")]
         dalleFenModem = 2,
         [Description("gatewayapi")]

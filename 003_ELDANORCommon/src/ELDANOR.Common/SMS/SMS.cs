@@ -57,6 +57,9 @@ namespace ELDANOR.Common.SMS
         MaxNumberPer = 101,
         // Names the kiosk gives the same statuses
         HasBeenSend = Sent,
+        // Names the SMS alert page gives them: handed to the gateway, the number integration not reached
+        OK = Sent,
+        NoConnection = ERROR,
         Error = ERROR
     }
 }

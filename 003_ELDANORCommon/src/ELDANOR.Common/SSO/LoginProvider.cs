@@ -23,6 +23,9 @@ namespace ELDANOR.Common.SSO
         Unknown,
         Email,
         SMS,
-        SAML
+        SAML,
+        // no single sign-on provider (a log-in by password); the SMS alert API's name of SAML
+        None,
+        Saml = SAML
     }
 }

@@ -113,7 +113,8 @@ namespace ELDANOR.Data.Models
         /// <summary>The welcome portals (WelcomeSettings) the user has accepted.</summary>
         public List<int> WelcomeAccepted_IDs { get; set; } = new List<int>();
         // What the app reads of the user (UserVariablesApp): the IT rules, SMS alert locations, links, what the user's info page shows, parking
-        public List<int> SMSAlertLocations { get; set; } = new List<int>();
+        // the locations the user may send SMS alerts to (value: the location's ID, text: its name); none given: no SMS alerts
+        public List<LstItem> SMSAlertLocations { get; set; }
         public List<Link> Links { get; set; } = new List<Link>();
         public bool ShowPrivateMail { get; set; }
         public bool ShowPrivateMobilePhone { get; set; }

@@ -10,7 +10,7 @@ namespace ELDANOR.Data.Controllers.Notifications
     /// Push notifications to the app's users: finds the users that have the app (a push token in AppTokens) and sends
     /// each its notification through the customer's notification hub (NotificationManager, hub from AppPushSettings).
     /// </summary>
-    public class PushNotifications
+    public partial class PushNotifications
     {
         private readonly SqlConnection connection;
 

@@ -86,7 +86,7 @@ namespace ELDANOR.Data.Models.App
         public bool AcceptedITRule { get; set; }
         public bool smsSendCopyChecked { get; set; }
         public bool smsAllowReplyChecked { get; set; }
-        public List<int> SMSAlertLocations { get; set; }
+        public List<LstItem> SMSAlertLocations { get; set; }
         public bool Subscription_SendNews { get; set; }
         public bool Subscription_ShowGrades { get; set; }
         public bool Subscription_ShowNews { get; set; }
