@@ -284,6 +284,10 @@ ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteStudentReason BIT;
 CREATE TABLE IF NOT EXISTS Absence_Students_Reason (ID INT IDENTITY(1,1) PRIMARY KEY, SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT,
     reason NVARCHAR(MAX), WhenCreated DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_FutureStudentAbsence (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, StartDateTime DATETIME, EndDateTime DATETIME, Reason NVARCHAR(MAX), WhenCalculated DATETIME);
+-- the administration's handling of a future absence (the FutureAbsence area): its note, status (0 waiting, 1 being handled, 2 approved, 3 rejected), soft deletion
+ALTER TABLE Absence_FutureStudentAbsence ADD AdminNote NVARCHAR(4000);
+ALTER TABLE Absence_FutureStudentAbsence ADD AdminStatus INT DEFAULT 0;
+ALTER TABLE Absence_FutureStudentAbsence ADD Deleted BIT DEFAULT 0;
 ALTER TABLE Absence_TimeTableNewEntries ADD ActivityDescription NVARCHAR(200);
 ALTER TABLE Absence_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
 ALTER TABLE Absence_TimeTableNewEntries ADD RealEndDateTime DATETIME;
