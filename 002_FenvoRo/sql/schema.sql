@@ -76,7 +76,7 @@ ALTER TABLE Absence_Stat_TimeTable_Students ADD Activity NVARCHAR(100);
 ALTER TABLE Absence_AdminAbsentNotices ADD AbsenceStatus INT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteManual BIT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteAutomatic BIT;
-ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIME;
+ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIMEOFFSET;
 
 CREATE TABLE Absence_ExcludeRules (ID INT IDENTITY(1,1) PRIMARY KEY, StartDate DATETIME, EndDate DATETIME,
     ObjectName NVARCHAR(200), ObjectType INT, ObjectDisplayName NVARCHAR(200), ExcludeFromAbsence BIT, DeleteOldRegistrations BIT,
@@ -281,6 +281,16 @@ ALTER TABLE Absence_SMS ADD message NVARCHAR(4000);
 ALTER TABLE Absence_SMS ADD receivetimestamp DATETIME;
 ALTER TABLE Absence_SMS ADD validtimestamp DATETIME;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteStudentReason BIT;
+-- the absence administration (AbsenceAdmin area's provider): who made and changed an absent notice and when it went to the
+-- administrative system; an absence SMS's keyword and soft deletion; the registrations' export mark; the statistics' blocks
+ALTER TABLE Absence_AdminAbsentNotices ADD createdBy NVARCHAR(100);
+ALTER TABLE Absence_AdminAbsentNotices ADD WhenCreated DATETIMEOFFSET;
+ALTER TABLE Absence_AdminAbsentNotices ADD UpdatedBy NVARCHAR(100);
+ALTER TABLE Absence_AdminAbsentNotices ADD WhenWritten2AdminSystem DATETIME;
+ALTER TABLE Absence_SMS ADD keyword NVARCHAR(100);
+ALTER TABLE Absence_SMS ADD IsDeleted BIT DEFAULT 0;
+ALTER TABLE Absence_Stat_Register ADD WhenWritten2AdminSystem DATETIME;
+CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, StartDate DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_Students_Reason (ID INT IDENTITY(1,1) PRIMARY KEY, SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT,
     reason NVARCHAR(MAX), WhenCreated DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_FutureStudentAbsence (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, StartDateTime DATETIME, EndDateTime DATETIME, Reason NVARCHAR(MAX), WhenCalculated DATETIME);

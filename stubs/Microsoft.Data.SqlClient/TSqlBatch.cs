@@ -2,7 +2,7 @@
 // by general rules (TOP n, table hints, CAST(x AS BIT), DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
-// variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE).
+// variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE, UPDATE/DELETE naming their target again in FROM).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -174,6 +174,46 @@ namespace Microsoft.Data.SqlClient
             }
             Execute(s, true);
             return i;
+        }
+
+        private static readonly HashSet<string> FromClauseWords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+            { "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "OUTER", "ON", "WHERE", "GROUP", "ORDER" };
+
+        /// <summary>
+        /// T-SQL's UPDATE t SET ... FROM t JOIN ... WHERE ... and DELETE t FROM t JOIN ... (the target named again in FROM, by its
+        /// name or its alias there), which SQLite refuses: the target's rows become those its FROM and WHERE pick,
+        /// ... WHERE rowid IN (SELECT alias.rowid FROM ... WHERE ...).
+        /// </summary>
+        private static List<Token> TargetAgainInFrom(List<Token> t)
+        {
+            int from;
+            string target;
+            if (t.Count > 4 && t[0].Is("DELETE") && t[1].Is("FROM") && t[2].Kind == TokenKind.Word && t[3].Is("FROM"))
+            {
+                target = t[2].Text;
+                from = 3;
+            }
+            else if (t.Count > 4 && t[0].Is("UPDATE") && t[1].Kind == TokenKind.Word && t[2].Is("SET") && (from = TopLevelIndex(t, "FROM")) > 2)
+            {
+                target = t[1].Text;
+            }
+            else
+            {
+                return t;
+            }
+            var k = from + 1;
+            if (k + 1 >= t.Count || t[k].Kind != TokenKind.Word || t[k + 1].IsSymbol(".")) return t;
+            string table = t[k].Text, alias = table;
+            var next = t[k + 1].Is("AS") ? k + 2 : k + 1;
+            if (next < t.Count && t[next].Kind == TokenKind.Word && !FromClauseWords.Contains(t[next].Text)) alias = t[next].Text;
+            if (!target.Equals(table, StringComparison.OrdinalIgnoreCase) && !target.Equals(alias, StringComparison.OrdinalIgnoreCase)) return t;
+
+            var result = t[0].Is("DELETE") ? Tokenize("DELETE FROM " + table) : new List<Token> { t[0], new Token(TokenKind.Word, table) }.Concat(t.GetRange(2, from - 2)).ToList();
+            result.AddRange(Tokenize("WHERE rowid IN (SELECT " + alias + ".rowid"));
+            var end = t[t.Count - 1].IsSymbol(";") ? t.Count - 1 : t.Count;
+            result.AddRange(t.GetRange(from, end - from));
+            result.AddRange(Tokenize(")"));
+            return result;
         }
 
         /// <summary>Index of the word at the top level of the statement (outside parentheses), or -1.</summary>
@@ -548,6 +588,7 @@ namespace Microsoft.Data.SqlClient
             {
                 t.Insert(1, new Token(TokenKind.Word, "FROM"));
             }
+            t = TargetAgainInFrom(t);
             for (var i = 0; i < t.Count; i++)
             {
                 var tok = t[i];

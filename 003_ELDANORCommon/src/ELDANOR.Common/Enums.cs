@@ -260,7 +260,10 @@ namespace ELDANOR.Common
         // The names the student's absence app host uses
         DANISH = da_DK,
         NORWEGIAN = no,
-        FAROESE = fo_FO
+        FAROESE = fo_FO,
+        // The names the absence administration's texts use
+        fi_FI = Finnish,
+        no_NO = no
     }
 
     public enum LenderType

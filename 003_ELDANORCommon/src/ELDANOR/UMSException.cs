@@ -90,6 +90,10 @@ namespace ELDANOR
         DatabaseConnectionFailure,
         // The SMS alert page: the modem manager has the modem disabled, the phone number integration failed
         SMSModemManagerModemDisabled,
-        SMSNumberIntegrationFailed
+        SMSNumberIntegrationFailed,
+        // The absence administration: the user may not change the student's absence, an end before the start, an overlapping absent notice
+        NotAllowedToPerfom,
+        CantBeZeroOrLower,
+        TaskAlreadyExists
     }
 }

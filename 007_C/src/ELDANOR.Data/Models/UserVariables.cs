@@ -14,7 +14,6 @@ namespace ELDANOR.Data.Models
         public string UserName { get; set; } = "";
         public string Domain { get; set; } = "";
         public string FullName { get; set; } = "";
-        public int? SLI_ID { get; set; }
         public int WebSiteID { get; set; }
         public bool GlobalAdmin { get; set; }
         public System.Data.DataTable SchemaActive { get; set; }
@@ -93,10 +92,9 @@ namespace ELDANOR.Data.Models
         public List<UserTypes> UserTypes { get; set; }
         /// <summary>The monitored exam the user takes part in now (Global_asax.IsEndUserAtExam), whose participant folder the exam drive shows.</summary>
         public int ExamsID { get; set; }
-        // The user's name, whether he may see all students' absence, and (external log-in) whether he was found in the database
+        // The user's name and (external log-in) whether he was found in the database; whether he may see all students' absence is in UserVariablesCore
         public string FirstName { get; set; }
         public string LastName { get; set; }
-        public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
         public bool FoundInUMSDB { get; set; }
         // Whether the IT rules are still to be shown to the user, and whether he has accepted them
         public bool ShowITRule { get; set; }

@@ -9,5 +9,7 @@ namespace ELDANOR.Data.Models
         public string UserType { get; set; } = "";
         public LanguageTypes LanguageID { get; set; }
         public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
+        /// <summary>The user's person (SLI.ID), the author of what he registers.</summary>
+        public int? SLI_ID { get; set; }
     }
 }

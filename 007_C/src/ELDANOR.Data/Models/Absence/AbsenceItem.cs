@@ -25,13 +25,26 @@ namespace ELDANOR.Data.Models.Absence
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string AbsenceReason { get; set; }
-        public List<AbsenceSms> TextMessages { get; set; }
-        public List<AbsenceNote> Notes { get; set; }
-        public List<AdminAbsentNotice> AdminAbsentNotices { get; set; }
+        public List<AbsenceSms> TextMessages { get; set; } = new List<AbsenceSms>();
+        public List<AbsenceNote> Notes { get; set; } = new List<AbsenceNote>();
+        public List<AdminAbsentNotice> AdminAbsentNotices { get; set; } = new List<AdminAbsentNotice>();
+        /// <summary>The student's reasons for his absence (Absence_Students_Reason), as the absence administration lists them.</summary>
+        public List<StudentReason> Reasons { get; set; } = new List<StudentReason>();
+    }
+
+    /// <summary>A reason a student gave for his absence from a timetable block.</summary>
+    public class StudentReason
+    {
+        public long ID { get; set; }
+        public string Reason { get; set; }
+        public string SkemaBegivenhed_ID { get; set; }
+        public string SkemaBrikkerAdminServers_ID { get; set; }
+        public DateTime WhenCreated { get; set; }
     }
 
     public class AbsenceSms
     {
+        public long ID { get; set; }
         public string SmsKeyword { get; set; }
         public string SmsMessage { get; set; }
         public DateTime SmsReceiveTimestamp { get; set; }
@@ -39,10 +52,27 @@ namespace ELDANOR.Data.Models.Absence
     }
 
 
+    /// <summary>
+    /// An absence the administration registers for a student over a period (Absence_AdminAbsentNotices): its message and
+    /// absence status, who made and changed it, and whether it overrides manual and automatic registrations and the student's reason.
+    /// </summary>
     public class AdminAbsentNotice
     {
-        public int ID { get; set; }
+        public long ID { get; set; }
+        public int SLI_ID { get; set; }
+        public string UserName { get; set; }
         public string Message { get; set; }
+        public AbsenceCodes AbsenceStatus { get; set; }
+        public string AbsenceStatusName { get; set; }
+        public DateTime StartDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public bool OverwriteManual { get; set; }
+        public bool OverwriteAutomatic { get; set; }
+        public bool OverwriteStudentReason { get; set; }
+        public string createdBy { get; set; }
+        public DateTimeOffset WhenCreated { get; set; }
+        public string UpdatedBy { get; set; }
+        public DateTimeOffset LastUpdated { get; set; }
     }
 }
 

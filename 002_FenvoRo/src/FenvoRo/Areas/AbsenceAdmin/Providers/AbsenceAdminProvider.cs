@@ -8,7 +8,7 @@ using Microsoft.Data.SqlClient;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Models.Absence;
 using FenvoRo.Searches;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 
 namespace FenvoRo.Areas.AbsenceAdmin.Providers
 {
@@ -113,7 +113,7 @@ Or @EndDate Between Absence_AdminAbsentNotices.StartDate And Absence_AdminAbsent
                 if (SLI_IDs.Count > 0)
                 {
                     sqlStr = $@"
-Select Distinct SLI.ID, GivenName, SurName, SLI_ID_Student,
+Select Distinct SLI.ID, SLI.GivenName, SLI.SurName, SLI_ID_Student,
     ISNULL(Students.Internship_CategoryCode, '') AS Internship_CategoryCode,
     ISNULL(Students.Skolekode, '') AS Skolekode
 From SLI
