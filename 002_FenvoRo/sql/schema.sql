@@ -46,6 +46,9 @@ CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), Ph
     Language INT DEFAULT 0, SubNews BIT DEFAULT 0, SubTimeTable BIT DEFAULT 0, SubTimeTableChanges BIT DEFAULT 0, SubGrades BIT DEFAULT 0,
     SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
+-- SMS alerts: the location of a template's users and their app's push settings
+ALTER TABLE ConfigurationTable ADD Location_ID INT;
+ALTER TABLE ConfigurationTable ADD AppPushNotificationSettings_ID INT;
 ALTER TABLE Students ADD NeverReceiveSMS BIT;
 ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
 ALTER TABLE Students ADD PrimaryTemplateNumber INT;
@@ -73,7 +76,7 @@ ALTER TABLE Absence_Stat_TimeTable_Students ADD Activity NVARCHAR(100);
 ALTER TABLE Absence_AdminAbsentNotices ADD AbsenceStatus INT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteManual BIT;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteAutomatic BIT;
-ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIME;
+ALTER TABLE Absence_AdminAbsentNotices ADD LastUpdated DATETIMEOFFSET;
 
 CREATE TABLE Absence_ExcludeRules (ID INT IDENTITY(1,1) PRIMARY KEY, StartDate DATETIME, EndDate DATETIME,
     ObjectName NVARCHAR(200), ObjectType INT, ObjectDisplayName NVARCHAR(200), ExcludeFromAbsence BIT, DeleteOldRegistrations BIT,
@@ -325,9 +328,23 @@ ALTER TABLE Absence_SMS ADD message NVARCHAR(4000);
 ALTER TABLE Absence_SMS ADD receivetimestamp DATETIME;
 ALTER TABLE Absence_SMS ADD validtimestamp DATETIME;
 ALTER TABLE Absence_AdminAbsentNotices ADD OverwriteStudentReason BIT;
+-- the absence administration (AbsenceAdmin area's provider): who made and changed an absent notice and when it went to the
+-- administrative system; an absence SMS's keyword and soft deletion; the registrations' export mark; the statistics' blocks
+ALTER TABLE Absence_AdminAbsentNotices ADD createdBy NVARCHAR(100);
+ALTER TABLE Absence_AdminAbsentNotices ADD WhenCreated DATETIMEOFFSET;
+ALTER TABLE Absence_AdminAbsentNotices ADD UpdatedBy NVARCHAR(100);
+ALTER TABLE Absence_AdminAbsentNotices ADD WhenWritten2AdminSystem DATETIME;
+ALTER TABLE Absence_SMS ADD keyword NVARCHAR(100);
+ALTER TABLE Absence_SMS ADD IsDeleted BIT DEFAULT 0;
+ALTER TABLE Absence_Stat_Register ADD WhenWritten2AdminSystem DATETIME;
+CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, StartDate DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_Students_Reason (ID INT IDENTITY(1,1) PRIMARY KEY, SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT,
     reason NVARCHAR(MAX), WhenCreated DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_FutureStudentAbsence (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, StartDateTime DATETIME, EndDateTime DATETIME, Reason NVARCHAR(MAX), WhenCalculated DATETIME);
+-- the administration's handling of a future absence (the FutureAbsence area): its note, status (0 waiting, 1 being handled, 2 approved, 3 rejected), soft deletion
+ALTER TABLE Absence_FutureStudentAbsence ADD AdminNote NVARCHAR(4000);
+ALTER TABLE Absence_FutureStudentAbsence ADD AdminStatus INT DEFAULT 0;
+ALTER TABLE Absence_FutureStudentAbsence ADD Deleted BIT DEFAULT 0;
 ALTER TABLE Absence_TimeTableNewEntries ADD ActivityDescription NVARCHAR(200);
 ALTER TABLE Absence_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
 ALTER TABLE Absence_TimeTableNewEntries ADD RealEndDateTime DATETIME;

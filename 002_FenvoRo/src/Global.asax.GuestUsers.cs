@@ -7,10 +7,6 @@ namespace FenvoRo
     // Guest users: the checks of what is typed for them, and their place in the search.
     public partial class Global_asax
     {
-        /// <summary>Whether the text is one mail address (name@domain.tld).</summary>
-        public static bool CheckValidEmail(string mailAddress) =>
-            !string.IsNullOrWhiteSpace(mailAddress) && System.Text.RegularExpressions.Regex.IsMatch(mailAddress.Trim(), @"^[^@\s;,]+@[^@\s;,]+\.[^@\s;,.]+$");
-
         /// <summary>The text without each occurrence of the string removed, trimmed.</summary>
         public static string RemoveStringAndTrim(string text, string remove) => (text ?? "").Replace(remove ?? "", "").Trim();
 

@@ -99,6 +99,13 @@ namespace ELDANOR
         DatabaseConnectionFailure,
         // resetting other users' passwords: a Microsoft 365 user without his object id, the SMS modem's phone book full
         ObjectIDMissing,
-        ModemPhoneBookFull
+        ModemPhoneBookFull,
+        // The SMS alert page: the modem manager has the modem disabled, the phone number integration failed
+        SMSModemManagerModemDisabled,
+        SMSNumberIntegrationFailed,
+        // The absence administration: the user may not change the student's absence, an end before the start, an overlapping absent notice
+        NotAllowedToPerfom,
+        CantBeZeroOrLower,
+        TaskAlreadyExists
     }
 }

@@ -14,7 +14,6 @@ namespace ELDANOR.Data.Models
         public string UserName { get; set; } = "";
         public string Domain { get; set; } = "";
         public string FullName { get; set; } = "";
-        public int? SLI_ID { get; set; }
         public int WebSiteID { get; set; }
         public bool GlobalAdmin { get; set; }
         public System.Data.DataTable SchemaActive { get; set; }
@@ -93,10 +92,9 @@ namespace ELDANOR.Data.Models
         public List<UserTypes> UserTypes { get; set; }
         /// <summary>The monitored exam the user takes part in now (Global_asax.IsEndUserAtExam), whose participant folder the exam drive shows.</summary>
         public int ExamsID { get; set; }
-        // The user's name, whether he may see all students' absence, and (external log-in) whether he was found in the database
+        // The user's name and (external log-in) whether he was found in the database; whether he may see all students' absence is in UserVariablesCore
         public string FirstName { get; set; }
         public string LastName { get; set; }
-        public bool AbsenceIgnoreSearchRestrictionsGroup { get; set; }
         public bool FoundInUMSDB { get; set; }
         // Whether the IT rules are still to be shown to the user, and whether he has accepted them
         public bool ShowITRule { get; set; }
@@ -113,7 +111,8 @@ namespace ELDANOR.Data.Models
         /// <summary>The welcome portals (WelcomeSettings) the user has accepted.</summary>
         public List<int> WelcomeAccepted_IDs { get; set; } = new List<int>();
         // What the app reads of the user (UserVariablesApp): the IT rules, SMS alert locations, links, what the user's info page shows, parking
-        public List<int> SMSAlertLocations { get; set; } = new List<int>();
+        // the locations the user may send SMS alerts to (value: the location's ID, text: its name); none given: no SMS alerts
+        public List<LstItem> SMSAlertLocations { get; set; }
         public List<Link> Links { get; set; } = new List<Link>();
         public bool ShowPrivateMail { get; set; }
         public bool ShowPrivateMobilePhone { get; set; }
