@@ -408,3 +408,7 @@ ALTER TABLE ConfigurationTable ADD ActivitiesADGroupName NVARCHAR(200);
 ALTER TABLE ConfigurationTable ADD TypeOfStudent NVARCHAR(50);
 ALTER TABLE ConfigurationTable ADD GUADGroup NVARCHAR(200);
 ALTER TABLE ConfigurationTable ADD MUADGroup NVARCHAR(200);
+-- The absence statistics (issue 7): the students a user watches, and each student's contact teacher (his CPR)
+CREATE TABLE IF NOT EXISTS Absence_MonitoredStudents (sli_id INT, sli_id_student INT, Reason NVARCHAR(MAX), TooLate BIT, Lagal BIT, illegal BIT,
+    enddate DATETIME, WantEmails BIT, WantSMS BIT, isAbsenceLimit BIT, absenceLimit INT, absenceLimitFrom DATETIME, absenceLimitTo DATETIME);
+ALTER TABLE Students ADD ContactTeacherSSN NVARCHAR(20);

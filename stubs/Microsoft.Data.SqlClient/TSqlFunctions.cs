@@ -99,6 +99,11 @@ namespace Microsoft.Data.SqlClient
                 case "month": case "mm": case "m": return d.Month;
                 case "dayofyear": case "dy": case "y": return d.DayOfYear;
                 case "weekday": case "dw": return (int)d.DayOfWeek + 1;
+                // week: weeks begin on Sunday, the one of 1 January is week 1; iso_week: weeks begin on Monday, week 1 holds the year's first Thursday
+                case "week": case "wk": case "ww": return (d.DayOfYear + (int)new DateTime(d.Year, 1, 1).DayOfWeek - 1) / 7 + 1;
+                case "iso_week": case "isowk": case "isoww":
+                    var thursday = d.Date.AddDays(3 - ((int)d.DayOfWeek + 6) % 7);
+                    return (thursday.DayOfYear - 1) / 7 + 1;
                 case "hour": case "hh": return d.Hour;
                 case "minute": case "mi": case "n": return d.Minute;
                 case "second": case "ss": case "s": return d.Second;

@@ -7,6 +7,29 @@ namespace FenvoRo.My.Resources
     {
         internal static string ActivityCourse => AbsenceSql(nameof(ActivityCourse));
         internal static string StudentDates => AbsenceSql(nameof(StudentDates));
+        internal static string ActivityClassStudents => AbsenceSql(nameof(ActivityClassStudents));
+        internal static string ActivityProtocol => AbsenceSql(nameof(ActivityProtocol));
+        internal static string ActivityStudents => AbsenceSql(nameof(ActivityStudents));
+        internal static string ActivityStudentsAll => AbsenceSql(nameof(ActivityStudentsAll));
+        internal static string ContactTeacherAbsence => AbsenceSql(nameof(ContactTeacherAbsence));
+        internal static string CourseStudents => AbsenceSql(nameof(CourseStudents));
+        internal static string MonitoredStudents => AbsenceSql(nameof(MonitoredStudents));
+        internal static string StudentCourseFuture => AbsenceSql(nameof(StudentCourseFuture));
+        internal static string TeacherStudents => AbsenceSql(nameof(TeacherStudents));
+        internal static string CreateMonitored => AbsenceSql(nameof(CreateMonitored));
+        internal static string DeleteMonitored => AbsenceSql(nameof(DeleteMonitored));
+        internal static string ActivityTendency => AbsenceSql(nameof(ActivityTendency));
+        internal static string CourseTendency => AbsenceSql(nameof(CourseTendency));
+        internal static string SchoolTendency => AbsenceSql(nameof(SchoolTendency));
+        internal static string StudentTendency => AbsenceSql(nameof(StudentTendency));
+        internal static string TeacherTendency => AbsenceSql(nameof(TeacherTendency));
+        internal static string SchoolTodaysAbsence => AbsenceSql(nameof(SchoolTodaysAbsence));
+        internal static string CourseActivities => AbsenceSql(nameof(CourseActivities));
+        internal static string MyActivities => AbsenceSql(nameof(MyActivities));
+        internal static string CourseActivitiesAbsence => AbsenceSql(nameof(CourseActivitiesAbsence));
+        internal static string ActivityCourses => AbsenceSql(nameof(ActivityCourses));
+        internal static string AllCources => AbsenceSql(nameof(AllCources));
+        internal static string MyCources => AbsenceSql(nameof(MyCources));
 
         private static string AbsenceSql(string name)
         {

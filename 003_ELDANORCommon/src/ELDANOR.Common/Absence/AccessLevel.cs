@@ -23,6 +23,21 @@ namespace ELDANOR.Common.Absence
         /// <summary>
         /// Access to the own absense preferences.
         /// </summary>
-        Student
+        Student,
+
+        /// <summary>
+        /// The school's administration (the statistics of the whole school): the headmaster's access.
+        /// </summary>
+        SchoolAdministration = Headmaster,
+
+        /// <summary>
+        /// The absence statistics' teacher group: the teacher's access.
+        /// </summary>
+        TeacherGroup = Teacher,
+
+        /// <summary>
+        /// The counselors: the counselor's access.
+        /// </summary>
+        Counselor = Counsoler
     }
 }

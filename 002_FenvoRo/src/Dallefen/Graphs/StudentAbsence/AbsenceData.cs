@@ -24,9 +24,10 @@ namespace FenvoRo.Dallefen.Graphs.StudentAbsence
     {
         public string cpr { get; set; }
         public string id { get; set; }
+        public string login { get; set; }
         public int lessonNumber { get; set; }
         public DateTime startDate { get; set; }
-        public int status { get; set; }
+        public ELDANOR.Common.Absence.AbsenceCodes status { get; set; }
         public string studentname { get; set; }
         public int weekNumber { get; set; }
         public int year { get; set; }
