@@ -412,3 +412,14 @@ ALTER TABLE ConfigurationTable ADD MUADGroup NVARCHAR(200);
 CREATE TABLE IF NOT EXISTS Absence_MonitoredStudents (sli_id INT, sli_id_student INT, Reason NVARCHAR(MAX), TooLate BIT, Lagal BIT, illegal BIT,
     enddate DATETIME, WantEmails BIT, WantSMS BIT, isAbsenceLimit BIT, absenceLimit INT, absenceLimitFrom DATETIME, absenceLimitTo DATETIME);
 ALTER TABLE Students ADD ContactTeacherSSN NVARCHAR(20);
+-- the statistics' missing registrations read the lesson's times, names and exclusion, and the school's map the students' places
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD StartTime NVARCHAR(10);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD EndTime NVARCHAR(10);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Dato DATETIME;
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD CPR NVARCHAR(20);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD DescriptionShort NVARCHAR(100);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityDisplayName NVARCHAR(200);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityShortDescription NVARCHAR(200);
+ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Excluded BIT DEFAULT 0;
+ALTER TABLE Absence_Stat_TimeTable_Students ADD Excluded BIT DEFAULT 0;
+CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DECIMAL(9,6));

@@ -87,6 +87,8 @@ namespace ELDANOR
         // The app's API: no user type for the user, a token without the SLI id, the database not reached
         NoAccess,
         JWTSLIIDNotExist,
-        DatabaseConnectionFailure
+        DatabaseConnectionFailure,
+        // The absence statistics: another user's data asked for
+        AccessDenied
     }
 }

@@ -30,6 +30,7 @@ namespace FenvoRo.My.Resources
         internal static string ActivityCourses => AbsenceSql(nameof(ActivityCourses));
         internal static string AllCources => AbsenceSql(nameof(AllCources));
         internal static string MyCources => AbsenceSql(nameof(MyCources));
+        internal static string SchoolGeoMap => AbsenceSql(nameof(SchoolGeoMap));
 
         private static string AbsenceSql(string name)
         {

@@ -72,7 +72,7 @@ public class TeacherController : ApiController
             return Unauthorized();
 
         if (string.IsNullOrWhiteSpace(searchObject))
-            return Ok(new List<AbsenceData>());
+            return Ok(new List<FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData>());
 
         if (CheckAllowed)
             await this.CheckIfAllowed(searchObject, true, false);

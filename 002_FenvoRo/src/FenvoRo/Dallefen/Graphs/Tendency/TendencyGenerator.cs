@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Microsoft.Data.SqlClient;
+using ELDANOR.Data.Models.Absence.Tendency;
 using FenvoRo.My.Resources;
 
 namespace FenvoRo.Dallefen.Graphs.Tendency
