@@ -409,7 +409,7 @@ ALTER TABLE ConfigurationTable ADD TypeOfStudent NVARCHAR(50);
 ALTER TABLE ConfigurationTable ADD GUADGroup NVARCHAR(200);
 ALTER TABLE ConfigurationTable ADD MUADGroup NVARCHAR(200);
 -- The absence statistics (issue 7): the students a user watches, and each student's contact teacher (his CPR)
-CREATE TABLE IF NOT EXISTS Absence_MonitoredStudents (sli_id INT, sli_id_student INT, Reason NVARCHAR(MAX), TooLate BIT, Lagal BIT, illegal BIT,
+CREATE TABLE IF NOT EXISTS Absence_MonitorStudents (owner_sli INT, monitored_sli INT, Reason NVARCHAR(MAX), TooLate BIT, Lagal BIT, illegal BIT,
     enddate DATETIME, WantEmails BIT, WantSMS BIT, isAbsenceLimit BIT, absenceLimit INT, absenceLimitFrom DATETIME, absenceLimitTo DATETIME);
 ALTER TABLE Students ADD ContactTeacherSSN NVARCHAR(20);
 -- the statistics' missing registrations read the lesson's times, names and exclusion, and the school's map the students' places
@@ -423,3 +423,5 @@ ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityShortDescription NVARCH
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Excluded BIT DEFAULT 0;
 ALTER TABLE Absence_Stat_TimeTable_Students ADD Excluded BIT DEFAULT 0;
 CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DECIMAL(9,6));
+-- the statistics' lessons by their start day, which the student's reason for an absence is checked against
+CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, StartDate DATETIME);

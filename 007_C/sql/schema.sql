@@ -83,3 +83,7 @@ CREATE TABLE Parking_Users (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, RegNo 
     UserIDFromParkingSystem NVARCHAR(100), WhenCreated DATETIME, WhenUpdated DATETIME);
 CREATE TABLE Parking_Log (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, RegNo NVARCHAR(20), ParkingPlaces_ID INT,
     UserIDFromParkingSystem NVARCHAR(100), WhenCreated DATETIME, WhenUpdated DATETIME, WhenDeleted DATETIME, ELDANORProgram INT);
+
+-- The follow-up of the students' absence: each message sent (SMS, e-mail or CSV file), when, from and to whom, and by whom
+CREATE TABLE Absence_FollowUpLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, Message NVARCHAR(MAX), Subject NVARCHAR(500), IsEmail BIT,
+    IsCSV BIT, SentDate DATETIME, MessageFrom NVARCHAR(200), MessageTo NVARCHAR(200), Sender_SLI_ID INT);

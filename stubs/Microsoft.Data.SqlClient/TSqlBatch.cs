@@ -930,7 +930,17 @@ namespace Microsoft.Data.SqlClient
             }
             t.Insert(j, new Token(TokenKind.Word, "LIMIT"));
             t.InsertRange(j + 1, countTokens);
-            return i - 1;
+
+            // a member of a UNION / EXCEPT / INTERSECT keeps its own LIMIT only as a subquery: SELECT * FROM (SELECT ... LIMIT n)
+            var select = t[i - 1].Is("DISTINCT") ? i - 2 : i - 1;
+            var after = j + 1 + countTokens.Count;
+            var compound = (after < t.Count && (t[after].Is("UNION") || t[after].Is("EXCEPT") || t[after].Is("INTERSECT")))
+                || (select > 0 && (t[select - 1].Is("UNION") || t[select - 1].Is("EXCEPT") || t[select - 1].Is("INTERSECT")
+                    || (t[select - 1].Is("ALL") && select > 1 && t[select - 2].Is("UNION"))));
+            if (!compound) return i - 1;
+            t.Insert(after, new Token(TokenKind.Symbol, ")"));
+            t.InsertRange(select, new[] { new Token(TokenKind.Word, "SELECT"), new Token(TokenKind.Symbol, "*"), new Token(TokenKind.Word, "FROM"), new Token(TokenKind.Symbol, "(") });
+            return i + 3;
         }
 
         // ---- tokens and statements ----

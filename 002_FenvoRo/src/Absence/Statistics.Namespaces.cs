@@ -4,3 +4,5 @@ namespace ELDANOR.Data.Models.Absence.StudentAbsenceIndex { }
 namespace ELDANOR.Common.UmsConstants { }
 namespace FenvoRo.Data.Dallefen.Services { }
 namespace FenvoRo.Filters { }
+namespace FenvoRo.Helper { }
+namespace FenvoRo.Dallefen.Graphs.Api { }

@@ -84,7 +84,7 @@ namespace FenvoRo.Dallefen.Graphs
 		}
 	}
 
-	public class ReportIntervalGenerator
+	public partial class ReportIntervalGenerator
 	{
 		public static ReportInterval Everything
 		{

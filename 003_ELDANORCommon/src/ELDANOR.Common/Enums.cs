@@ -434,7 +434,9 @@ namespace ELDANOR.Common
         Student = 5,
         User = 6,
         // The name the consent module's student list uses
-        UserPicture = User
+        UserPicture = User,
+        // The name the absence statistics' student card uses
+        Portrait = Student
     }
 
     public enum Product

@@ -31,6 +31,14 @@ namespace FenvoRo.My.Resources
         internal static string AllCources => AbsenceSql(nameof(AllCources));
         internal static string MyCources => AbsenceSql(nameof(MyCources));
         internal static string SchoolGeoMap => AbsenceSql(nameof(SchoolGeoMap));
+        internal static string StudentSameRegisteredAbsence => AbsenceSql(nameof(StudentSameRegisteredAbsence));
+        internal static string GetAllActivitiesAndActivityTypes => AbsenceSql(nameof(GetAllActivitiesAndActivityTypes));
+        internal static string StudentNotes => AbsenceSql(nameof(StudentNotes));
+        internal static string StudentNotesForStudent => AbsenceSql(nameof(StudentNotesForStudent));
+        internal static string ActivityHeatmap => AbsenceSql(nameof(ActivityHeatmap));
+        internal static string StudentHeatMap => AbsenceSql(nameof(StudentHeatMap));
+        internal static string ReportCourseDetails => AbsenceSql(nameof(ReportCourseDetails));
+        internal static string StudentSms => AbsenceSql(nameof(StudentSms));
 
         private static string AbsenceSql(string name)
         {

@@ -50,6 +50,10 @@ namespace ELDANOR.Common.Absence
         Counselor = 2,
         Admin = 3,
         Guardian = 4,
-        BeAwareNote = 5
+        BeAwareNote = 5,
+        // Who sees a note of the student's statistics: the student too, a user group, only its writer
+        VISIBLE_FOR_STUDENT = 6,
+        USER_GROUP = 7,
+        CURRENT_OWNER = 8
     }
 }

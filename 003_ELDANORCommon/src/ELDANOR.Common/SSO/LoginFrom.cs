@@ -16,6 +16,7 @@ namespace ELDANOR.Common.SSO
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,
         AzureAD = AzureAd,
+        Saml = WebSSO,
         // The names the merge-letter page uses
         AD = InternalAD,
         Microsoft = AzureAd,

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace ELDANOR.Data.Models
 {
     /// <summary>A lesson of a user's timetable.</summary>
-    public class TimetableItem
+    public partial class TimetableItem
     {
         public string TimetableId { get; set; }
         public int AdminServerId { get; set; }

@@ -24,7 +24,7 @@ using ELDANOR.Data.Models;
 using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models.Absence;
 using ELDANOR.Data.Controllers.Absence.Generators;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 using FenvoRo.Dallefen.Absence;
 using FenvoRo.Dallefen.Graphs.SMS;
 using FenvoRo.Dallefen.Graphs.Tendency;
@@ -39,6 +39,10 @@ using System.Text.Json.Serialization;
 using ELDANOR.Data.Models.Absence.Students;
 using System.Data.Common;
 using ELDANOR.Data.Models.Absence;
+using AbsenceData = FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData;
+using ReportIntervalGenerator = FenvoRo.Dallefen.Graphs.ReportIntervalGenerator;
+using ReportsGenerator = FenvoRo.Dallefen.Graphs.Reports.ReportsGenerator;
+using Student = FenvoRo.Searches.Student;
 
 namespace FenvoRo.Controllers.Absence;
 

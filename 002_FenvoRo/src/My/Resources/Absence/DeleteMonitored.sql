@@ -1,2 +1,2 @@
 -- The user (@sli_id) no longer watches the student (@sli_id_student).
-Delete From Absence_MonitoredStudents Where (sli_id = @sli_id) And (sli_id_student = @sli_id_student)
+Delete From Absence_MonitorStudents Where (owner_sli = @sli_id) And (monitored_sli = @sli_id_student)

@@ -1,4 +1,4 @@
--- The students the user @searchObject (his login) watches (Absence_MonitoredStudents, until its end date), each with
+-- The students the user @searchObject (his login) watches (Absence_MonitorStudents, until its end date), each with
 -- the minutes of all his lessons over the period by the status registered; with @activeOnly only students still active.
 -- Lessons: each counted lesson of a student (today's registrations in Absence_Register, earlier ones in
 -- Absence_Stat_Register; a lesson without a registration counts as present; lessons an exclusion rule takes out are left out).
@@ -49,9 +49,9 @@ From (
         And (Absence_ExcludedTimeTableStudents.SLI_ID = Absence_Stat_TimeTable_Students.SLI_ID)))
     And (Absence_Stat_TimeTableNewEntries.RealStartDate >= @startDate)
     And (Absence_Stat_TimeTableNewEntries.RealStartDate <= @endDate)
-    And (Absence_Stat_TimeTable_Students.SLI_ID In (Select Absence_MonitoredStudents.sli_id_student From Absence_MonitoredStudents
-        Join SLI As Watcher On (Watcher.ID = Absence_MonitoredStudents.sli_id)
-        Where (IsNull(Watcher.SLI_ID_Employee, Watcher.SLI_ID_Student) = @searchObject) And (Absence_MonitoredStudents.enddate >= GetDate())))
+    And (Absence_Stat_TimeTable_Students.SLI_ID In (Select Absence_MonitorStudents.monitored_sli From Absence_MonitorStudents
+        Join SLI As Watcher On (Watcher.ID = Absence_MonitorStudents.owner_sli)
+        Where (IsNull(Watcher.SLI_ID_Employee, Watcher.SLI_ID_Student) = @searchObject) And (Absence_MonitorStudents.enddate >= GetDate())))
 ) As Lessons
 Where (@activeOnly = 0 Or Lessons.SLI_Student_Active = 1)
 Group By Lessons.SLI_ID, Lessons.login, Lessons.name, Lessons.SLI_Student_Active

@@ -35,3 +35,79 @@ namespace ELDANOR.Data.Models.Absence
         public string fullName { get; set; }
     }
 }
+
+namespace ELDANOR.Data.Models.Absence
+{
+    /// <summary>One cell of a heat map: a weekday and a lesson start time, with its lessons and minutes and the absent ones.</summary>
+    public class HeatMapRow
+    {
+        public int AbsenceLessons { get; set; }
+        public int Lessons { get; set; }
+        public string StartTime { get; set; }
+        public int Day { get; set; }
+        public int Minutes { get; set; }
+        public int AbsenceMinutes { get; set; }
+    }
+
+    /// <summary>A student's minutes in a course with his age and the days of the follow-up steps taken.</summary>
+    public class AbsenceDataExtended : AbsenceData
+    {
+        public DateTime? Accept { get; set; }
+        public int? Age { get; set; }
+        public DateTime? Bekymringsbrev { get; set; }
+        public DateTime? F1 { get; set; }
+        public DateTime? F2 { get; set; }
+        public DateTime? Handlingsplan { get; set; }
+        public DateTime? SchoolCommunityHome { get; set; }
+        public DateTime Birthday { get; set; }
+    }
+}
+
+namespace ELDANOR.Data.Models.Absence
+{
+    /// <summary>A student's follow-up row: his offered and absent minutes and when he was last followed up on.</summary>
+    public class FollowupData
+    {
+        public int SLI_ID { get; set; }
+        public string login { get; set; }
+        public string name { get; set; }
+        public double AvailableMinutes { get; set; }
+        public double AbsenceMinutes { get; set; }
+        public DateTime? LastFollowUp { get; set; }
+    }
+
+    /// <summary>A student's offered and absent minutes in one month.</summary>
+    public class AbsenceMonth
+    {
+        public int Year { get; set; }
+        public int Month { get; set; }
+        public double AvailableMinutes { get; set; }
+        public double AbsenceMinutes { get; set; }
+    }
+
+    /// <summary>A grade given to the student.</summary>
+    public class Grades
+    {
+        public DateTime? DueDate { get; set; }
+        public string CourseDescription { get; set; }
+        public string CourseLevel { get; set; }
+        public string GradeValue { get; set; }
+        public string EvaluationForm { get; set; }
+    }
+
+    /// <summary>A lesson of the student with his registration in it.</summary>
+    public class RegisteredAbsence
+    {
+        public string TimetableId { get; set; }
+        public int AdminServerId { get; set; }
+        public DateTime StartDateTime { get; set; }
+        public DateTime? EndDateTime { get; set; }
+        public string Subject { get; set; }
+        public string Activity { get; set; }
+        public string Teacher { get; set; }
+        public int Status { get; set; }
+        public int TooLate { get; set; }
+        public string Reason { get; set; }
+        public bool HasNotes { get; set; }
+    }
+}

@@ -10,7 +10,7 @@ using ELDANOR.Data.Models.Absence;
 
 namespace ELDANOR.Data.Controllers.Absence.Generators
 {
-    public static class StudentAbsenceGenerator
+    public static partial class StudentAbsenceGenerator
     {
         /// <summary>
         /// The lessons' minutes of one lesson row and the minutes of it the student was absent: all of it for an

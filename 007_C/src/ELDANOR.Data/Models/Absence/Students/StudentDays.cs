@@ -17,3 +17,16 @@ namespace ELDANOR.Data.Models.Absence.Students
         public double AbsenceMinutes { get; set; }
     }
 }
+
+namespace ELDANOR.Data.Models.Absence.Students
+{
+    /// <summary>A student's offered and absent minutes in one course.</summary>
+    public class StudentCourseAbsence
+    {
+        public int SLI_ID { get; set; }
+        public string course { get; set; }
+        public string description { get; set; }
+        public double AvailableMinutes { get; set; }
+        public double AbsenceMinutes { get; set; }
+    }
+}
