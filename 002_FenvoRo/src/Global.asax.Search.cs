@@ -81,7 +81,7 @@ namespace FenvoRo
             return new DataView(table) { Sort = Sort ?? "" };
         }
 
-        public static class Search
+        public static partial class Search
         {
             // "*" finds everything; a precise search matches the login only, else a part of the name or the start of the login.
             private static string Match(string column, string loginColumn, bool precise) =>

@@ -39,6 +39,7 @@ namespace FenvoRo.My.Resources
         internal static string StudentHeatMap => AbsenceSql(nameof(StudentHeatMap));
         internal static string ReportCourseDetails => AbsenceSql(nameof(ReportCourseDetails));
         internal static string StudentSms => AbsenceSql(nameof(StudentSms));
+        internal static string SchoolTodaysSick => AbsenceSql(nameof(SchoolTodaysSick));
 
         private static string AbsenceSql(string name)
         {

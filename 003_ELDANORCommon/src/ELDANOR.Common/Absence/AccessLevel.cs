@@ -38,6 +38,11 @@ namespace ELDANOR.Common.Absence
         /// <summary>
         /// The counselors: the counselor's access.
         /// </summary>
-        Counselor = Counsoler
+        Counselor = Counsoler,
+
+        /// <summary>
+        /// The school's staff with access to the statistics: the teacher's access.
+        /// </summary>
+        Staff = Teacher
     }
 }

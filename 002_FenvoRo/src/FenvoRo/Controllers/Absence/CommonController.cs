@@ -165,12 +165,12 @@ And owner_sli = @OwnerSLI_ID
             switch (ObjectType)
             {
                 case ObjectTypes.Student:
-                    await this.CheckIfAllowed(searchObject, allowSelf: true, allowTeaching: false);
+                    await this.CheckIfAllowed(searchObject, CheckStudent: true, CheckActivity: false);
                     return Ok(HeatMapGenerator.GenerateStudentHeatMap(searchObject, startDate, endDate));
                 case ObjectTypes.Activity:
                     if (!this.EnsureAccess(AccessLevel.Student))
                         return Unauthorized();
-                    await this.CheckIfAllowed(searchObject, allowSelf: false, allowTeaching: true);
+                    await this.CheckIfAllowed(searchObject, CheckStudent: false, CheckActivity: true);
                     return Ok(HeatMapGenerator.GenerateActivityHeatMap(searchObject, startDate, endDate, activeOnly));
             }
             return Ok();

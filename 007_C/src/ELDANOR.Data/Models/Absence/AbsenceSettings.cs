@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace ELDANOR.Data.Models.Absence
 {
     /// <summary>A user's absence settings, as read by Controllers.Absence.Settings.GetAbsenceSettings.</summary>
-    public class AbsenceSettings
+    public partial class AbsenceSettings
     {
         public bool ShowAbsenceReason { get; set; }
         public int TooLate { get; set; }
