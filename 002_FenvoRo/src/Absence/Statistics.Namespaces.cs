@@ -6,3 +6,4 @@ namespace FenvoRo.Data.Dallefen.Services { }
 namespace FenvoRo.Filters { }
 namespace FenvoRo.Helper { }
 namespace FenvoRo.Dallefen.Graphs.Api { }
+namespace FenvoRo.Dallefen.Graphs.Charts { }

@@ -303,7 +303,7 @@ namespace FenvoRo
             EnsureAccess(AccessLevel.Student);
             var context = HttpContext.Current;
             UserVariables user = (UserVariables)Session["UserVariables"];
-            int userLanguage = user.LanguageID;
+            int userLanguage = (int)user.LanguageID;
 
             WebSettings webSiteSettings = Global_asax.WebSiteSettings[user.WebSiteID];
 
@@ -640,7 +640,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void CreateBeAwareNote(string notetext, int SLI_ID, int OWNER_SLI_ID)
         {
-            ELDANOR.Data.Models.Absence.Ambiguous.AbsenceNote newNote = Dallefen.Absence.Notes.CreateBeAwareNote(notetext, SLI_ID, OWNER_SLI_ID);
+            Dallefen.Absence.Notes.CreateBeAwareNote(notetext, SLI_ID, OWNER_SLI_ID);
 
             Global_asax.LastAbsenceChange = DateTime.Now;
             this.WriteJsonResponse(() => new { Success = 0 });

@@ -436,7 +436,9 @@ namespace ELDANOR.Common
         // The name the consent module's student list uses
         UserPicture = User,
         // The name the absence statistics' student card uses
-        Portrait = Student
+        Portrait = Student,
+        // The name the absence web service uses for the user's own picture in its full size
+        Large = Original
     }
 
     public enum Product

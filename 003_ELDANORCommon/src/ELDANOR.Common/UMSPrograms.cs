@@ -8,6 +8,8 @@ namespace ELDANOR.Common
         Itslearning,
         oauth,
         LoginPage,
-        Absence_Stat
+        Absence_Stat,
+        // the absence web app (its JSON service)
+        Absence
     }
 }

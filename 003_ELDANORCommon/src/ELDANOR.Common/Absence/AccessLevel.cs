@@ -43,6 +43,11 @@ namespace ELDANOR.Common.Absence
         /// <summary>
         /// The school's staff with access to the statistics: the teacher's access.
         /// </summary>
-        Staff = Teacher
+        Staff = Teacher,
+
+        /// <summary>
+        /// A teacher of the published absence web app: the teacher's access.
+        /// </summary>
+        TeacherPublished = Teacher
     }
 }

@@ -22,7 +22,10 @@ namespace ELDANOR.Common.Absence
         AbsencePresenceCode = Attended,
         AbsenceLegalCode = ApprovedAbsence,
         AbsenceIllegalCode = IllegalAbsence,
-        AbsenceLate = TooLate
+        AbsenceLate = TooLate,
+        // The names the absence web service's settings use (its colours: legal, illegal)
+        SpecialCase = ApprovedAbsence,
+        Trial = IllegalAbsence
     }
 
     public enum CardServers

@@ -17,6 +17,7 @@ namespace ELDANOR.Common.SSO
         Office365 = AzureAd,
         AzureAD = AzureAd,
         Saml = WebSSO,
+        UnilogIn = WebSSO,
         // The names the merge-letter page uses
         AD = InternalAD,
         Microsoft = AzureAd,

@@ -6,5 +6,8 @@ namespace ELDANOR.Data.Models.Absence
         public bool AbsenceShowLegal { get; set; }
         public bool AbsenceShowIllegal { get; set; }
         public bool AbsenceShowLate { get; set; }
+
+        /// <summary>Whether students give reasons for their absence (the name the absence web service reads it under).</summary>
+        public bool AllowStudentsReason => ShowAbsenceReason;
     }
 }
