@@ -37,7 +37,7 @@ namespace Microsoft.Data.SqlClient
             { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "IF", "ELSE", "SET", "EXEC", "EXECUTE", "CREATE", "DROP", "ALTER", "BEGIN", "END", "RETURN", "WHILE" };
 
         private static readonly HashSet<string> DateParts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-            { "year", "yy", "yyyy", "quarter", "qq", "q", "month", "mm", "m", "dayofyear", "dy", "y", "day", "dd", "d", "week", "wk", "ww", "weekday", "dw", "hour", "hh", "minute", "mi", "n", "second", "ss", "s", "millisecond", "ms" };
+            { "year", "yy", "yyyy", "quarter", "qq", "q", "month", "mm", "m", "dayofyear", "dy", "y", "day", "dd", "d", "week", "wk", "ww", "iso_week", "isowk", "isoww", "weekday", "dw", "hour", "hh", "minute", "mi", "n", "second", "ss", "s", "millisecond", "ms" };
 
         private static readonly HashSet<string> TableHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             { "NOLOCK", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "READPAST", "READUNCOMMITTED", "READCOMMITTED", "TABLOCK", "TABLOCKX", "XLOCK", "PAGLOCK", "NOWAIT", "SERIALIZABLE", "REPEATABLEREAD" };
@@ -971,7 +971,17 @@ namespace Microsoft.Data.SqlClient
             }
             t.Insert(j, new Token(TokenKind.Word, "LIMIT"));
             t.InsertRange(j + 1, countTokens);
-            return i - 1;
+
+            // a member of a UNION / EXCEPT / INTERSECT keeps its own LIMIT only as a subquery: SELECT * FROM (SELECT ... LIMIT n)
+            var select = t[i - 1].Is("DISTINCT") ? i - 2 : i - 1;
+            var after = j + 1 + countTokens.Count;
+            var compound = (after < t.Count && (t[after].Is("UNION") || t[after].Is("EXCEPT") || t[after].Is("INTERSECT")))
+                || (select > 0 && (t[select - 1].Is("UNION") || t[select - 1].Is("EXCEPT") || t[select - 1].Is("INTERSECT")
+                    || (t[select - 1].Is("ALL") && select > 1 && t[select - 2].Is("UNION"))));
+            if (!compound) return i - 1;
+            t.Insert(after, new Token(TokenKind.Symbol, ")"));
+            t.InsertRange(select, new[] { new Token(TokenKind.Word, "SELECT"), new Token(TokenKind.Symbol, "*"), new Token(TokenKind.Word, "FROM"), new Token(TokenKind.Symbol, "(") });
+            return i + 3;
         }
 
         // ---- tokens and statements ----

@@ -441,7 +441,11 @@ namespace ELDANOR.Common
         Student = 5,
         User = 6,
         // The name the consent module's student list uses
-        UserPicture = User
+        UserPicture = User,
+        // The name the absence statistics' student card uses
+        Portrait = Student,
+        // The name the absence web service uses for the user's own picture in its full size
+        Large = Original
     }
 
     public enum Product

@@ -106,6 +106,8 @@ namespace ELDANOR
         // The absence administration: the user may not change the student's absence, an end before the start, an overlapping absent notice
         NotAllowedToPerfom,
         CantBeZeroOrLower,
-        TaskAlreadyExists
+        TaskAlreadyExists,
+        // The absence statistics: another user's data asked for
+        AccessDenied
     }
 }

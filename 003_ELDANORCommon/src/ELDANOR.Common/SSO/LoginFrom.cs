@@ -16,6 +16,8 @@ namespace ELDANOR.Common.SSO
         ActiveDirectory = InternalAD,
         Office365 = AzureAd,
         AzureAD = AzureAd,
+        Saml = WebSSO,
+        UnilogIn = WebSSO,
         // The names the merge-letter page uses
         AD = InternalAD,
         // the password reset of other users: the site's own (local) directory, as against Microsoft 365
