@@ -371,6 +371,11 @@ CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRI
 CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
+-- the link collection: the links with their pictures, the link settings (sets of links) and the template each is given to
+CREATE TABLE IF NOT EXISTS Links (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(500), LinkText NVARCHAR(200), URL NVARCHAR(1000), Picture VARBINARY, SSO BIT, Written2WebFolder BIT);
+CREATE TABLE IF NOT EXISTS LinksSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS LinksSettings_Links_Xref (ID INT IDENTITY(1,1) PRIMARY KEY, LinksSettings_ID INT, Links_ID INT, SortOrder INT);
+ALTER TABLE ConfigurationTable ADD LinksSettings_ID INT;
 -- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights (issue 13)
 ALTER TABLE Students ADD DepartmentCode NVARCHAR(100);
 ALTER TABLE Students ADD Department NVARCHAR(200);

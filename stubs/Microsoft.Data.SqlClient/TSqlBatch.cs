@@ -150,6 +150,10 @@ namespace Microsoft.Data.SqlClient
             {
                 return i;
             }
+            if (first.Is("INSERT"))
+            {
+                s = InsertColumnsBesideIdentity(s);
+            }
             if (first.Is("MERGE") || (first.Is("WITH") && s.Any(t => t.Is("MERGE"))))
             {
                 Merge(s);
@@ -174,6 +178,35 @@ namespace Microsoft.Data.SqlClient
             }
             Execute(s, true);
             return i;
+        }
+
+        /// <summary>
+        /// INSERT [INTO] table VALUES (...) without a column list: SQL Server fills the table's columns but its IDENTITY
+        /// column, so the columns besides the identity column are named.
+        /// </summary>
+        private List<Token> InsertColumnsBesideIdentity(List<Token> s)
+        {
+            var at = s.Count > 1 && s[1].Is("INTO") ? 2 : 1;
+            if (at + 1 >= s.Count || s[at].Kind != TokenKind.Word || !s[at + 1].Is("VALUES")) return s;
+            var columns = new List<string>();
+            var identity = false;
+            using (var cmd = connection.CreateCommand())
+            {
+                cmd.Transaction = transaction;
+                cmd.CommandText = "SELECT name, pk, type, (SELECT sql FROM sqlite_master WHERE type = 'table' AND name = $t) FROM pragma_table_info($t)";
+                cmd.Parameters.AddWithValue("$t", s[at].Text.Trim('[', ']'));
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        if (Convert.ToInt64(reader[1]) == 1 && string.Equals(Convert.ToString(reader[2]), "INTEGER", StringComparison.OrdinalIgnoreCase)
+                            && Convert.ToString(reader[3]).IndexOf("AUTOINCREMENT", StringComparison.OrdinalIgnoreCase) >= 0) identity = true;
+                        else columns.Add("[" + reader.GetString(0) + "]");
+                    }
+                }
+            }
+            if (!identity) return s;
+            return s.Take(at + 1).Concat(Tokenize("(" + string.Join(", ", columns) + ")")).Concat(s.Skip(at + 1)).ToList();
         }
 
         /// <summary>Index of the word at the top level of the statement (outside parentheses), or -1.</summary>

@@ -20,7 +20,7 @@ namespace FenvoRo
         }
         public void Links()
         {
-            string strcartoon = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\LinkPictures";
+            string strcartoon = (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\LinkPictures").Replace('\\', Path.DirectorySeparatorChar);
             if (!Directory.Exists(strcartoon))
             {
                 Directory.CreateDirectory(strcartoon);
@@ -64,7 +64,7 @@ Order By Links.ID
 
                         if (Convert.ToBoolean(link_dr["PictureFound"]))
                         {
-                            string FileString = $@"{strcartoon}\{link.Id}.png";
+                            string FileString = Path.Combine(strcartoon, $"{link.Id}.png");
 
                             if (!link.Written2WebFolder || !File.Exists(FileString))
                             {

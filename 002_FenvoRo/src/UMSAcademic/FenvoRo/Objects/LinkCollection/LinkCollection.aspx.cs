@@ -370,7 +370,7 @@ End
 
         private void InitFoldersForRadUpload()
         {
-            var tempFolder = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "\\..\\LinkPictures\\temp";
+            var tempFolder = (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "\\..\\LinkPictures\\temp").Replace('\\', Path.DirectorySeparatorChar);
 
             try
             {
