@@ -371,6 +371,10 @@ CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRI
 CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
+-- the app news the app news editor writes (its recipients above)
+CREATE TABLE IF NOT EXISTS AppNews (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), PublishStartDate DATETIME, PublishEndDate DATETIME, Description NVARCHAR(MAX),
+    CreatedByUserName NVARCHAR(100), CreatedByDomain NVARCHAR(100), EditedByUserName NVARCHAR(100), EditedByDomain NVARCHAR(100), HostHeaderName NVARCHAR(200),
+    Published BIT, SendNotification BIT);
 -- the link collection: the links with their pictures, the link settings (sets of links) and the template each is given to
 CREATE TABLE IF NOT EXISTS Links (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(500), LinkText NVARCHAR(200), URL NVARCHAR(1000), Picture VARBINARY, SSO BIT, Written2WebFolder BIT);
 CREATE TABLE IF NOT EXISTS LinksSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));

@@ -242,6 +242,7 @@ namespace ELDANOR.Common
         Faroese = fo_FO,
         Greenlandic = kl_GL,
         German = de_DE,
+        Germany = de_DE,
         British = UK_English,
         EnglishAustralia = en_AU,
         English_US = 1033,

@@ -1,9 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Web;
-using System.Web.Hosting;
-using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ELDANOR.Data.Models;
@@ -41,24 +37,10 @@ namespace FenvoRo.Tests.Dashboard
             }
         }
 
-        private sealed class PageRequest : SimpleWorkerRequest
-        {
-            private readonly string path;
-            public PageRequest(string path) : base("/", Path.GetTempPath(), path.TrimStart('/'), "", new StringWriter()) { this.path = path; }
-            public override string GetFilePath() => path;
-            public override string GetUriPath() => path;
-            public override string GetPathInfo() => "";
-            public override string MapPath(string virtualPath) => Path.Combine(Path.GetTempPath(), virtualPath.TrimStart('/'));
-        }
-
         private LinkCollection Open()
         {
             var page = pages.Open(() => new LinkCollection(), new UserVariables { UserName = "admin1", LinkCollectionAdmin = true }, "ControlPanel/LinkCollection.aspx");
-            // The page's own folder for its "../LinkPictures" paths (a plain worker request takes only the first folder as the file).
-            var context = new HttpContext(new PageRequest("/ControlPanel/LinkCollection.aspx")) { ApplicationInstance = new HttpApplication() };
-            SessionStateUtility.AddHttpSessionStateToContext(context, SessionStateUtility.GetHttpSessionStateFromContext(HttpContext.Current));
-            HttpContext.Current = context;
-            typeof(Page).GetMethod("SetContext", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, new object[] { context });
+            PageRequest.Give(page, "/ControlPanel/LinkCollection.aspx");
             page.Page = page;
             page.ClientIDMode = ClientIDMode.AutoID;
             foreach (var field in typeof(LinkCollection).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))

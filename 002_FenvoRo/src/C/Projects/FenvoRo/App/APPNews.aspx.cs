@@ -115,13 +115,13 @@ namespace FenvoRo
                 }
 
                 // Prepare a folder for NewsPictures
-                var directory = new DirectoryInfo(Request.PhysicalApplicationPath + @"App\NewsPictures\");
+                var directory = new DirectoryInfo((Request.PhysicalApplicationPath + @"App\NewsPictures\").Replace('\\', Path.DirectorySeparatorChar));
                 if (!directory.Exists)
                 {
                     directory.Create();
                     directory.Attributes = FileAttributes.Normal;
                 }
-                var dirTmp = new DirectoryInfo(Request.PhysicalApplicationPath + @"App\NewsPictures\tmp");
+                var dirTmp = new DirectoryInfo((Request.PhysicalApplicationPath + @"App\NewsPictures\tmp").Replace('\\', Path.DirectorySeparatorChar));
                 if (!dirTmp.Exists)
                 {
                     dirTmp.Create();
@@ -168,7 +168,7 @@ namespace FenvoRo
             }
 
             //Clean up pictures
-            var directory = new DirectoryInfo(Request.PhysicalApplicationPath + @"App\NewsPictures\");
+            var directory = new DirectoryInfo((Request.PhysicalApplicationPath + @"App\NewsPictures\").Replace('\\', Path.DirectorySeparatorChar));
             foreach (var fi in directory.EnumerateFiles("*.jpg"))
             {
                 string fileName = fi.Name.ToLower();
@@ -526,7 +526,7 @@ Select Convert(int, SCOPE_IDENTITY()) As ID
             if ((int)Session["CurrentNewsID"] > 0)
             {
                 string tempFile = "~\\App\\NewsPictures\\" + Session["CurrentNewsID"] + "-Small.jpg";
-                tempFile = Server.MapPath(tempFile);
+                tempFile = Server.MapPath(tempFile.Replace('\\', '/'));
                 if (File.Exists(tempFile))
                 {
                     imgNewUpload.ImageUrl = "~\\App\\NewsPictures\\" + Session["CurrentNewsID"] + "-Small.jpg?random=" + r.Next();
@@ -589,7 +589,7 @@ Select Convert(int, SCOPE_IDENTITY()) As ID
         {
             string fileName = Path.GetFileName(txtFilename.Text.Trim());
 
-            string mapPath = Request.PhysicalApplicationPath + @"App\NewsPictures\";
+            string mapPath = (Request.PhysicalApplicationPath + @"App\NewsPictures\").Replace('\\', Path.DirectorySeparatorChar);
 
             try
             {
