@@ -371,6 +371,25 @@ CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRI
 CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
+-- the sick leave module's set-up: its settings (the Students column of the departments, keywords, events, times, the watch
+-- of sick periods), events and their settings, mail templates, recipients, SMS keywords and the departments' own choices
+CREATE TABLE IF NOT EXISTS Sick_Employee_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), DepartmentColumn NVARCHAR(100), DescriptionColumn NVARCHAR(100),
+    URL NVARCHAR(200), AdminSystem NVARCHAR(100), ResetDepartments BIT, KeywordSettingsID INT, Sick_Employee_Settings_EventsSettingsID INT, Sick_Employee_MailTemplatesID INT,
+    StartTime TIME, EndTime TIME, WatchInterval INT, WatchRecipientID INT, WatchSickPeriods INT, WatchCountChildSick BIT, WatchMailTemplatesID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_Events (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Event INT, Days INT, MailTemplateID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_EventsSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Sick_Employee_MailTemplatesID INT, Sick_Employee_RecipientsID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_MailTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), MailSubject NVARCHAR(500), MailBody NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Recepients (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), MailAdress NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Sick_Employee_SMSkeywords (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Sick_DK NVARCHAR(50), Sick_UK NVARCHAR(50),
+    Child_DK NVARCHAR(50), Child_UK NVARCHAR(50), Healthy_DK NVARCHAR(50), Healthy_UK NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Xref_Event_EventsSettings_MailTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_EventsSettingsID INT, Sick_Employee_EventID INT,
+    Sick_Employee_MailTemplatesID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_Xref_Recipients_MailTemplates_XrefTable (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_Xref_Event_EventsSettings_MailTemplatesID INT,
+    Sick_Employee_RecipientsID INT);
+ALTER TABLE Sick_Employee_Departments ADD ID INT;
+ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_Settings_EventsSettingsID INT;
+ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_MailTemplatesID INT;
+ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_RecipientsID INT;
 -- the app news the app news editor writes (its recipients above)
 CREATE TABLE IF NOT EXISTS AppNews (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), PublishStartDate DATETIME, PublishEndDate DATETIME, Description NVARCHAR(MAX),
     CreatedByUserName NVARCHAR(100), CreatedByDomain NVARCHAR(100), EditedByUserName NVARCHAR(100), EditedByDomain NVARCHAR(100), HostHeaderName NVARCHAR(200),

@@ -1,6 +1,6 @@
 // Stands in for SQL Server: runs a T-SQL batch on SQLite, statement by statement, adapting T-SQL
 // by general rules (TOP n, table hints, CAST(x AS BIT), DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
-// date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
+// date-part keywords, CAST to date and time types, schema-qualified table names, information_schema.columns, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
 // variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE).
 using System;
@@ -608,6 +608,14 @@ namespace Microsoft.Data.SqlClient
                     t.InsertRange(i, Tokenize("(SELECT name, name AS object_id FROM sqlite_temp_master WHERE type = 'table')"));
                     i += 15;
                 }
+                else if (tok.Is("information_schema") && i + 2 < t.Count && t[i + 1].IsSymbol(".") && t[i + 2].Is("columns"))
+                {
+                    // the columns of the tables, by table name
+                    t.RemoveRange(i, 3);
+                    var columns = Tokenize("(SELECT m.name AS TABLE_NAME, c.name AS COLUMN_NAME, c.type AS DATA_TYPE, c.cid + 1 AS ORDINAL_POSITION FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type = 'table')");
+                    t.InsertRange(i, columns);
+                    i += columns.Count - 1;
+                }
                 else if (tok.Is("WITH") && i + 2 < t.Count && t[i + 1].IsSymbol("(") && TableHints.Contains(t[i + 2].Text))
                 {
                     var close = Close(t, i + 1);
@@ -648,7 +656,7 @@ namespace Microsoft.Data.SqlClient
                     i += 3;
                 }
                 else if ((tok.Is("FROM") || tok.Is("JOIN") || tok.Is("INTO") || tok.Is("UPDATE")) && i + 3 < t.Count && t[i + 1].Kind == TokenKind.Word
-                    && t[i + 2].IsSymbol(".") && t[i + 3].Kind == TokenKind.Word && !SqliteSchemas.Contains(t[i + 1].Text.Trim('"')) && !t[i + 1].Is("tempdb"))
+                    && t[i + 2].IsSymbol(".") && t[i + 3].Kind == TokenKind.Word && !SqliteSchemas.Contains(t[i + 1].Text.Trim('"')) && !t[i + 1].Is("tempdb") && !t[i + 1].Is("information_schema"))
                 {
                     // a SQL Server schema ([dbo].Table) has no place in one SQLite file: the table is named alone
                     t.RemoveRange(i + 1, 2);
