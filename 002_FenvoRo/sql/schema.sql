@@ -390,6 +390,9 @@ ALTER TABLE Sick_Employee_Departments ADD ID INT;
 ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_Settings_EventsSettingsID INT;
 ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_MailTemplatesID INT;
 ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_RecipientsID INT;
+-- the sick leave statistics: the managers of the departments and the figures per department and day
+CREATE TABLE IF NOT EXISTS Sick_Employee_Departments_Managers (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_Departments_ID INT, UserName NVARCHAR(100), UserDomain NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Stat_Calculated (ID INT IDENTITY(1,1) PRIMARY KEY, Date DATETIME, Department_ID INT, NumberOfEmployees INT, Sick_Employees INT, ChildSick_Employees INT);
 -- the app news the app news editor writes (its recipients above)
 CREATE TABLE IF NOT EXISTS AppNews (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), PublishStartDate DATETIME, PublishEndDate DATETIME, Description NVARCHAR(MAX),
     CreatedByUserName NVARCHAR(100), CreatedByDomain NVARCHAR(100), EditedByUserName NVARCHAR(100), EditedByDomain NVARCHAR(100), HostHeaderName NVARCHAR(200),

@@ -9,6 +9,7 @@
   <asp:ListItem Value="course">course</asp:ListItem>
   <asp:ListItem Value="guest">guest</asp:ListItem>
   <asp:ListItem Value="mass">mass</asp:ListItem>
+  <asp:ListItem Value="autocomplete">autocomplete</asp:ListItem>
 </asp:DropDownList>
 <asp:Button ID="StartSearch" runat="server" OnClick="StartSearch_Click" />
 <asp:Button ID="StartSearchOnSelect" runat="server" OnClick="StartSearchOnSelect_Click" Style="display:none" />
