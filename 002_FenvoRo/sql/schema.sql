@@ -393,6 +393,13 @@ ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_RecipientsID INT;
 -- the sick leave statistics: the managers of the departments and the figures per department and day
 CREATE TABLE IF NOT EXISTS Sick_Employee_Departments_Managers (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_Departments_ID INT, UserName NVARCHAR(100), UserDomain NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Stat_Calculated (ID INT IDENTITY(1,1) PRIMARY KEY, Date DATETIME, Department_ID INT, NumberOfEmployees INT, Sick_Employees INT, ChildSick_Employees INT);
+-- the welcome portal's admin: the German texts, the site a page belongs to, pages kept for copying only, and the pages of each portal in their order
+ALTER TABLE WelcomePages ADD HTML_DE NVARCHAR(4000);
+ALTER TABLE WelcomePages ADD ELDANORWebGeneralSettings_ID INT;
+ALTER TABLE WelcomePages ADD CopyOnly BIT DEFAULT 0;
+ALTER TABLE WelcomeSettings ADD HeadLineDE NVARCHAR(200);
+ALTER TABLE WelcomeSettings ADD SloganDE NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS WelcomeSettingsPages (ID INT IDENTITY(1,1) PRIMARY KEY, WelcomeSettings_ID INT, WelcomePages_ID INT, ShowOnWeb BIT, OrderNumber INT);
 -- the app news the app news editor writes (its recipients above)
 CREATE TABLE IF NOT EXISTS AppNews (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), PublishStartDate DATETIME, PublishEndDate DATETIME, Description NVARCHAR(MAX),
     CreatedByUserName NVARCHAR(100), CreatedByDomain NVARCHAR(100), EditedByUserName NVARCHAR(100), EditedByDomain NVARCHAR(100), HostHeaderName NVARCHAR(200),

@@ -9,7 +9,7 @@ using ELDANOR.Data.Models.Exam;
 
 namespace FenvoRo
 {
-    public class WebSettings
+    public partial class WebSettings
     {
 
         public string LicenseError { get; set; } = "";

@@ -1622,13 +1622,13 @@ VALUES (@Description, 'false', '', '')
 
                 if (deleteTempFolder != null)
                 {
-                    string path = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Images\temp";
+                    string path = (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Images\temp").Replace('\\', Path.DirectorySeparatorChar);
 
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
                     radUploadBackground.TemporaryFolder = path;
 
-                    path = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Styles\temp";
+                    path = (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Styles\temp").Replace('\\', Path.DirectorySeparatorChar);
 
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
@@ -1641,13 +1641,13 @@ VALUES (@Description, 'false', '', '')
             {
                 // Without domain accounts the temp folders must still exist, otherwise RadAsyncUpload won't work
 
-                string path1 = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Images\temp";
+                string path1 = (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Images\temp").Replace('\\', Path.DirectorySeparatorChar);
 
                 if (!Directory.Exists(path1))
                     Directory.CreateDirectory(path1);
                 radUploadBackground.TemporaryFolder = path1;
 
-                path1 = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Styles\temp";
+                path1 = (AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\WelcomeModule\Styles\temp").Replace('\\', Path.DirectorySeparatorChar);
 
                 if (!Directory.Exists(path1))
                     Directory.CreateDirectory(path1);
