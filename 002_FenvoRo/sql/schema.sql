@@ -400,6 +400,8 @@ ALTER TABLE WelcomePages ADD CopyOnly BIT DEFAULT 0;
 ALTER TABLE WelcomeSettings ADD HeadLineDE NVARCHAR(200);
 ALTER TABLE WelcomeSettings ADD SloganDE NVARCHAR(200);
 CREATE TABLE IF NOT EXISTS WelcomeSettingsPages (ID INT IDENTITY(1,1) PRIMARY KEY, WelcomeSettings_ID INT, WelcomePages_ID INT, ShowOnWeb BIT, OrderNumber INT);
+-- the attendance export's files: the institute and period exported, where the file was written and its state
+CREATE TABLE IF NOT EXISTS ExportedFiles (ID INT IDENTITY(1,1) PRIMARY KEY, EntityName NVARCHAR(200), FilePath NVARCHAR(1000), FromDate DATETIME, ToDate DATETIME, Status INT, CreatedDate DATETIME);
 -- the app news the app news editor writes (its recipients above)
 CREATE TABLE IF NOT EXISTS AppNews (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), PublishStartDate DATETIME, PublishEndDate DATETIME, Description NVARCHAR(MAX),
     CreatedByUserName NVARCHAR(100), CreatedByDomain NVARCHAR(100), EditedByUserName NVARCHAR(100), EditedByDomain NVARCHAR(100), HostHeaderName NVARCHAR(200),
