@@ -273,6 +273,10 @@ namespace Telerik.Web.UI
 
         public Control Header { get { EnsureChildControls(); return header; } }
 
+        /// <summary>The controls each item shows beside its text; they are the item's child controls (Controls[0], [1], ...).</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(RadListBoxItem)), Browsable(false)]
+        public ITemplate ItemTemplate { get; set; }
+
         public IList<RadListBoxItem> SelectedItems => Items.Where(i => i.Selected).ToList();
 
         public event RadListBoxTransferredEventHandler Transferred;
@@ -292,6 +296,32 @@ namespace Telerik.Web.UI
         {
             base.OnInit(e);
             EnsureChildControls();
+        }
+
+        public override void DataBind()
+        {
+            base.DataBind();
+            ShowItemTemplates();
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            base.LoadViewState(savedState);
+            ShowItemTemplates();
+        }
+
+        // With an item template, each item is a child control of the list box holding the template's controls; the items
+        // no longer in the list leave it.
+        private void ShowItemTemplates()
+        {
+            if (ItemTemplate == null) return;
+            EnsureChildControls();
+            foreach (var gone in Controls.OfType<RadListBoxItem>().Where(i => !Items.Contains(i)).ToList()) Controls.Remove(gone);
+            foreach (var item in Items.Where(i => i.Parent != this))
+            {
+                if (item.Controls.Count == 0) ItemTemplate.InstantiateIn(item);
+                Controls.Add(item);
+            }
         }
 
         /// <summary>"Transfer" moves the selected items to TransferToID's list box, "TransferBack" moves them back.</summary>
@@ -339,6 +369,8 @@ namespace Telerik.Web.UI
                     writer.RenderEndTag();
                     writer.WriteEncodedText(Items[i].Text);
                     writer.RenderEndTag();
+                    if (ItemTemplate != null)
+                        foreach (Control control in Items[i].Controls) control.RenderControl(writer);
                 }
                 return;
             }

@@ -107,6 +107,7 @@
   <asp:Label ID="lblSelectEventHelpline" runat="server" />
   <telerik:RadListBox ID="lbEvents" runat="server" CheckBoxes="true">
     <HeaderTemplate><asp:Label ID="lblEventDescription" runat="server" /> <asp:Label ID="lblEventIncident" runat="server" /> <asp:Label ID="lblEventMailTemplate" runat="server" /> <asp:Label ID="lblEventRecievers" runat="server" /></HeaderTemplate>
+    <ItemTemplate>&nbsp;<telerik:RadDropDownList runat="server" /></ItemTemplate>
   </telerik:RadListBox>
   <asp:Button ID="btnSaveSelectedEvents" runat="server" OnClick="btnSaveSelectedEvents_Click" />
   <asp:Button ID="btnCancelSelectEvents" runat="server" />

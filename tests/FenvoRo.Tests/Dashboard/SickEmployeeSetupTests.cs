@@ -94,6 +94,50 @@ namespace FenvoRo.Tests.Dashboard
             Assert.Equal("SYG|BARN|RASK", pages.Scalar("SELECT Sick_DK || '|' || Child_DK || '|' || Healthy_DK FROM Sick_Employee_SMSkeywords WHERE Description = 'Standard'"));
         }
 
+        // The events list's item template as the markup has it: a text, then the drop-down of the event's recipient.
+        private sealed class EventRow : ITemplate
+        {
+            public void InstantiateIn(Control container)
+            {
+                container.Controls.Add(new LiteralControl("&nbsp;"));
+                container.Controls.Add(new RadDropDownList());
+            }
+        }
+
+        private RadListBox AssignEvents(SickEmployee page)
+        {
+            var events = AccountPages.Field<RadListBox>(page, "lbEvents");
+            events.ItemTemplate = new EventRow();
+            AccountPages.Field<RadDropDownList>(page, "ddlEventSetting").SelectedValue = "1";
+            AccountPages.Run(page, "btnAssignEvents_Click");
+            return events;
+        }
+
+        [Fact]
+        public void Events_are_assigned_to_an_event_setting_each_with_its_recipient()
+        {
+            pages.Db.Execute("INSERT INTO Sick_Employee_Settings (Description, DepartmentColumn, DescriptionColumn, URL) VALUES ('Main school', 'Department', 'Department', 'localhost');"
+                + "INSERT INTO Sick_Employee_EventsSettings (Description) VALUES ('Standard');"
+                + "INSERT INTO Sick_Employee_Events (Description, Event, Days) VALUES ('On sick', 1, 0), ('A week', 0, 6);"
+                + "INSERT INTO Sick_Employee_Recepients (Description, MailAdress) VALUES ('HR', 'hr@school.test');");
+
+            var page = Open();
+            var events = AssignEvents(page);
+            Assert.Equal(new[] { "On sick", "A week" }, events.Items.Select(i => i.Text));
+            var recipient = (RadDropDownList)events.Items[0].Controls[1];
+            Assert.Equal(new[] { "Ingen", "HR" }, recipient.Items.Cast<DropDownListItem>().Select(i => i.Text));
+
+            events.Items[0].Checked = true;
+            recipient.SelectedIndex = 1;
+            AccountPages.Run(page, "btnSaveSelectedEvents_Click");
+            Assert.Equal(1L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM Sick_Employee_Xref_Event_EventsSettings_MailTemplates WHERE Sick_Employee_EventsSettingsID = 1 AND Sick_Employee_EventID = 1")));
+            Assert.Equal(1L, Convert.ToInt64(pages.Scalar("SELECT Sick_Employee_RecipientsID FROM Sick_Employee_Xref_Recipients_MailTemplates_XrefTable")));
+
+            var again = AssignEvents(Open());
+            Assert.Equal(new[] { true, false }, again.Items.Select(i => i.Checked));
+            Assert.Equal("HR", ((RadDropDownList)again.Items[0].Controls[1]).SelectedText);
+        }
+
         [Fact]
         public void A_set_up_without_a_description_is_refused()
         {
