@@ -435,6 +435,46 @@ CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRI
 CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
+-- the sick leave module's set-up: its settings (the Students column of the departments, keywords, events, times, the watch
+-- of sick periods), events and their settings, mail templates, recipients, SMS keywords and the departments' own choices
+CREATE TABLE IF NOT EXISTS Sick_Employee_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), DepartmentColumn NVARCHAR(100), DescriptionColumn NVARCHAR(100),
+    URL NVARCHAR(200), AdminSystem NVARCHAR(100), ResetDepartments BIT, KeywordSettingsID INT, Sick_Employee_Settings_EventsSettingsID INT, Sick_Employee_MailTemplatesID INT,
+    StartTime TIME, EndTime TIME, WatchInterval INT, WatchRecipientID INT, WatchSickPeriods INT, WatchCountChildSick BIT, WatchMailTemplatesID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_Events (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Event INT, Days INT, MailTemplateID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_EventsSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Sick_Employee_MailTemplatesID INT, Sick_Employee_RecipientsID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_MailTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), MailSubject NVARCHAR(500), MailBody NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Recepients (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), MailAdress NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Sick_Employee_SMSkeywords (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Sick_DK NVARCHAR(50), Sick_UK NVARCHAR(50),
+    Child_DK NVARCHAR(50), Child_UK NVARCHAR(50), Healthy_DK NVARCHAR(50), Healthy_UK NVARCHAR(50));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Xref_Event_EventsSettings_MailTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_EventsSettingsID INT, Sick_Employee_EventID INT,
+    Sick_Employee_MailTemplatesID INT);
+CREATE TABLE IF NOT EXISTS Sick_Employee_Xref_Recipients_MailTemplates_XrefTable (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_Xref_Event_EventsSettings_MailTemplatesID INT,
+    Sick_Employee_RecipientsID INT);
+ALTER TABLE Sick_Employee_Departments ADD ID INT;
+ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_Settings_EventsSettingsID INT;
+ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_MailTemplatesID INT;
+ALTER TABLE Sick_Employee_Departments ADD Sick_Employee_RecipientsID INT;
+-- the sick leave statistics: the managers of the departments and the figures per department and day
+CREATE TABLE IF NOT EXISTS Sick_Employee_Departments_Managers (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_Departments_ID INT, UserName NVARCHAR(100), UserDomain NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Stat_Calculated (ID INT IDENTITY(1,1) PRIMARY KEY, Date DATETIME, Department_ID INT, NumberOfEmployees INT, Sick_Employees INT, ChildSick_Employees INT);
+-- the welcome portal's admin: the German texts, the site a page belongs to, pages kept for copying only, and the pages of each portal in their order
+ALTER TABLE WelcomePages ADD HTML_DE NVARCHAR(4000);
+ALTER TABLE WelcomePages ADD ELDANORWebGeneralSettings_ID INT;
+ALTER TABLE WelcomePages ADD CopyOnly BIT DEFAULT 0;
+ALTER TABLE WelcomeSettings ADD HeadLineDE NVARCHAR(200);
+ALTER TABLE WelcomeSettings ADD SloganDE NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS WelcomeSettingsPages (ID INT IDENTITY(1,1) PRIMARY KEY, WelcomeSettings_ID INT, WelcomePages_ID INT, ShowOnWeb BIT, OrderNumber INT);
+-- the attendance export's files: the institute and period exported, where the file was written and its state
+CREATE TABLE IF NOT EXISTS ExportedFiles (ID INT IDENTITY(1,1) PRIMARY KEY, EntityName NVARCHAR(200), FilePath NVARCHAR(1000), FromDate DATETIME, ToDate DATETIME, Status INT, CreatedDate DATETIME);
+-- the app news the app news editor writes (its recipients above)
+CREATE TABLE IF NOT EXISTS AppNews (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), PublishStartDate DATETIME, PublishEndDate DATETIME, Description NVARCHAR(MAX),
+    CreatedByUserName NVARCHAR(100), CreatedByDomain NVARCHAR(100), EditedByUserName NVARCHAR(100), EditedByDomain NVARCHAR(100), HostHeaderName NVARCHAR(200),
+    Published BIT, SendNotification BIT);
+-- the link collection: the links with their pictures, the link settings (sets of links) and the template each is given to
+CREATE TABLE IF NOT EXISTS Links (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(500), LinkText NVARCHAR(200), URL NVARCHAR(1000), Picture VARBINARY, SSO BIT, Written2WebFolder BIT);
+CREATE TABLE IF NOT EXISTS LinksSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS LinksSettings_Links_Xref (ID INT IDENTITY(1,1) PRIMARY KEY, LinksSettings_ID INT, Links_ID INT, SortOrder INT);
+ALTER TABLE ConfigurationTable ADD LinksSettings_ID INT;
 -- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights (issue 13)
 ALTER TABLE Students ADD DepartmentCode NVARCHAR(100);
 ALTER TABLE Students ADD Department NVARCHAR(200);
