@@ -363,6 +363,12 @@ ALTER TABLE ConfigurationTable ADD ActivitySettings_ID INT;
 ALTER TABLE ConfigurationTable ADD Safeticket_ID INT;
 ALTER TABLE ConfigurationTable ADD SLSSettings_ID INT;
 ALTER TABLE ConfigurationTable ADD BibliomatikSettings_ID INT;
+-- the Boss, edCom and Intranote (DocuNote) services and their test bench: the departments of edCom and DocuNote, set up per template
+CREATE TABLE IF NOT EXISTS edComSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), DepartmentCode NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS DocuNoteSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), DepartmentCode NVARCHAR(100));
+ALTER TABLE ConfigurationTable ADD edComSettings_ID INT;
+ALTER TABLE ConfigurationTable ADD DocuNoteSettings_ID INT;
+ALTER TABLE ConfigurationTable ADD UNICAccountSettings_ID INT;
 ALTER TABLE Students ADD Efternavn NVARCHAR(100);
 ALTER TABLE Students ADD PreferedName NVARCHAR(200);
 ALTER TABLE Students ADD Adresse NVARCHAR(200);

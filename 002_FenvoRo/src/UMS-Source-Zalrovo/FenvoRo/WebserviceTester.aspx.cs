@@ -609,7 +609,7 @@ namespace FenvoRo
             if (!IsPostBack)
             {
                 ddlEVcustomers.Items.Add(new ListItem() { Text = NorvoRix.CustomerName.dalleFen.ToString(), Value = 0.ToString() });
-                ddlEVcustomers.Items.Add(new ListItem() { Text = NorvoRix.CustomerName.UCN.ToString(), Value = 1.ToString() });
+                ddlEVcustomers.Items.Add(new ListItem() { Text = NorvoRix.CustomerName.LANNEVIO.ToString(), Value = 1.ToString() });
             }
         }
         void FillIntraNoteDepartment()
