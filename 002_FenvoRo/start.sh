@@ -28,6 +28,13 @@ dotnet build ../stubs/SmsGateway/SmsGateway.csproj -nologo -v q -o "$OUT/smsgate
 echo "UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:$SMS_GATEWAY_PORT/send';" > "$OUT/sms-gateway.sql"
 # The parking service stand-in (stubs/ParkingService) that the parking systems' addresses (ParkingAdminServers.Url) point at.
 dotnet build ../stubs/ParkingService/ParkingService.csproj -nologo -v q -o "$OUT/parkingservice"
+# The UMS programs' stand-in (stubs/UmsPrograms) laid in the UMS install folder as AddUser.exe and GroupFolderExe.exe
+# (their calls recorded in $OUT/ums/record.txt); the site's setting UMSInstallLocation names that folder.
+dotnet build ../stubs/UmsPrograms/UmsPrograms.csproj -nologo -v q -o "$OUT/umsprograms"
+mkdir -p "$OUT/ums"
+cp "$OUT/umsprograms/UmsPrograms.exe" "$OUT/ums/AddUser.exe"
+cp "$OUT/umsprograms/UmsPrograms.exe" "$OUT/ums/GroupFolderExe.exe"
+sed -i "s|<add key=\"UMSInstallLocation\" value=\"[^\"]*\" />|<add key=\"UMSInstallLocation\" value=\"$OUT/ums/\" />|" "$SITE/Web.config"
 
 if [ ! -f "$SITE/App_Data/UMS.db" ]; then
   (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" \

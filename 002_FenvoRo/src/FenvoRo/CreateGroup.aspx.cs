@@ -126,7 +126,7 @@ namespace FenvoRo
                 var escapedGroupName = System.Text.RegularExpressions.Regex.Replace(GroupName, @"(\\*)""", @"$1$1\""");
                 escapedGroupName = System.Text.RegularExpressions.Regex.Replace(escapedGroupName, @"(\\+)$", "$1$1");
 
-                var processStartInfo = new System.Diagnostics.ProcessStartInfo("\"" + Global_asax.UMSInstallLocation + "GroupFolderExe.exe\"")
+                var processStartInfo = new System.Diagnostics.ProcessStartInfo(("\"" + Global_asax.UMSInstallLocation + "GroupFolderExe.exe\"").Trim('"'))
                 {
                     Arguments = " \"" + escapedGroupName + "\" " + (Global_asax.inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + Global_asax.inifile.Name : ""),
                     WorkingDirectory = Global_asax.UMSInstallLocation,

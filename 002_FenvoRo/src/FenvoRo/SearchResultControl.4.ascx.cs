@@ -448,7 +448,7 @@ Delete Students Where (StudieNr = @Username)
 
                     string filename = "AddUser.exe";
 
-                    procInfo.FileName = "\"" + UMSInstallLocation + filename + "\"";
+                    procInfo.FileName = ("\"" + UMSInstallLocation + filename + "\"").Trim('"');
                     procInfo.Arguments = " \"" + Template?.Replace("\"", "") + "\" cleanup \"" +
                                          UserName?.Replace("\"", "") + "\" " +
                                          (inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + inifile.Name : "");

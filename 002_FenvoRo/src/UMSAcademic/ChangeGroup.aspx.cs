@@ -101,7 +101,7 @@ namespace FenvoRo
             {
                 // Invoke the group folder application
                 Process process = new Process();
-                ProcessStartInfo processInfo = new ProcessStartInfo("\"" + Global_asax.UMSInstallLocation + "GroupFolderExe.exe\"")
+                ProcessStartInfo processInfo = new ProcessStartInfo(("\"" + Global_asax.UMSInstallLocation + "GroupFolderExe.exe\"").Trim('"'))
                 {
                     Arguments = " " + QuoteArgument(GroupName) + " " + (Global_asax.inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + Global_asax.inifile.Name : ""),
                     WorkingDirectory = Global_asax.UMSInstallLocation,

@@ -11,8 +11,8 @@ namespace FenvoRo.Tests
 {
     // Group folders (/ELDANOR-WEB/Public/: the catalog Default.aspx, CreateGroup, ChangeGroup, ApproveGroupFolders): a user sees the
     // group folders he is a member of and asks for new ones with at least two members; the group-folder administrator approves,
-    // declines and deletes them. Making the folder (GroupFolderExe.exe of the UMS install folder) needs the install folder, which
-    // this site is not given, so the pages end on that error after keeping the group folder.
+    // declines and deletes them. The folder is made by GroupFolderExe.exe of the UMS install folder (Global_asax.UMSInstallLocation),
+    // started with the group's name after the group folder is kept; without the install folder the pages end on that error.
     [Collection("Global_asax")]
     public class GroupFolderTests : IDisposable
     {
@@ -91,6 +91,11 @@ namespace FenvoRo.Tests
 
             // kept, then the folder's program needs the UMS install folder
             Assert.Equal(new[] { "24" }, Ask("music", "anna1 - Anna Berg", "bo2 - Bo Dahl"));
+            using (var install = new UmsInstallFolder())
+            {
+                Assert.Null(Ask("drama", "anna1 - Anna Berg", "bo2 - Bo Dahl"));
+                Assert.Equal(new[] { "GroupFolderExe.exe [tmp-drama]" }, install.Calls(1));
+            }
             Assert.Equal("anna1;bo2", pages.Scalar("SELECT UserNames FROM GroupFolder WHERE GroupFolderName = 'tmp-music' AND Action = 'Create' AND Template = 'Staff' AND GroupFolderType = 'Temporary'"));
         }
 
@@ -108,8 +113,12 @@ namespace FenvoRo.Tests
             AccountPages.Run(page, "Accept_Click");
             Assert.Equal(new[] { "10" }, (string[])page.Session["ErrorMessage"]);
 
-            page = Change("bo2 - Bo Dahl", "anna1 - Anna Berg");
-            AccountPages.Run(page, "Accept_Click");
+            using (var install = new UmsInstallFolder())
+            {
+                page = Change("bo2 - Bo Dahl", "anna1 - Anna Berg");
+                AccountPages.Run(page, "Accept_Click");
+                Assert.Equal(new[] { "GroupFolderExe.exe [tmp-art]" }, install.Calls(1));
+            }
             Assert.Equal("bo2;anna1", pages.Scalar("SELECT UserNames FROM GroupFolder WHERE GroupFolderName = 'tmp-art'"));
         }
 

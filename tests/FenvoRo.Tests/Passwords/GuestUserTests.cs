@@ -7,7 +7,8 @@ using Xunit;
 namespace FenvoRo.Tests
 {
     // Guest users (the search's pop-up /popups/GuestUser.aspx and the print of their log-in /GU/GUPrintPage.aspx): a guest user is
-    // made under a guest template with the template's next user name and a new password, within the template's longest period.
+    // made under a guest template with the template's next user name and a new password, within the template's longest period;
+    // its directory part is AddUser.exe of the UMS install folder (Global_asax.UMSInstallLocation).
     [Collection("Global_asax")]
     public class GuestUserTests : IDisposable
     {
@@ -79,13 +80,17 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void Deleting_a_selected_guest_user_removes_him_and_logs_it()
+        public void Deleting_a_selected_guest_user_removes_him_logs_it_and_AddUser_cleans_him_up()
         {
             Create("Eva", "Holm", 7, 3);
             Create("Ole", "Vang", 7, 3);
             var selection = Global_asax.Init_ResultView();
             selection.Rows.Add("gst100", "Eva Holm", "G");
-            Open("?action=delete", selection);
+            using (var install = new UmsInstallFolder())
+            {
+                Open("?action=delete", selection);
+                Assert.Equal(new[] { "AddUser.exe [Guests] [cleanup] [gst100]" }, install.Calls(1));
+            }
 
             Assert.Equal("gst101", pages.Scalar("SELECT group_concat(UserName) FROM GuestUsers"));
             Assert.Equal("gst101", pages.Scalar("SELECT group_concat(Studienr) FROM Students"));

@@ -7,8 +7,8 @@ using Xunit;
 namespace FenvoRo.Tests
 {
     // Multiple (mass) users (the search's pop-up /popups/MultipleUsers.aspx): a number of users is made in a group under a template,
-    // named by the template's prefix and counter, within its longest period; the directory's part (AddUser.exe of the UMS
-    // install folder) needs the install folder, which this site is not given, so the page reports that after making the users.
+    // named by the template's prefix and counter, within its longest period; the directory's part is AddUser.exe of the UMS
+    // install folder (Global_asax.UMSInstallLocation), started for the template's new users and for their group.
     [Collection("Global_asax")]
     public class MultipleUsersTests : IDisposable
     {
@@ -18,7 +18,8 @@ namespace FenvoRo.Tests
         public MultipleUsersTests()
         {
             pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, TypeOfStudent, MUUsernamePrefix, MUGroupNamePrefix, MUStartingNumber, MUMaxDays, FQDNAddUser) " +
-                             "VALUES (2, 'Mass', 'Multiple Users', 'mu', 'grp-', 1, 30, 'school.test');");
+                             "VALUES (2, 'Mass', 'Multiple Users', 'mu', 'grp-', 1, 30, 'school.test');" +
+                             "INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('school.test', 'svc', 'pw');");
         }
 
         public void Dispose() => pages.Dispose();
@@ -43,16 +44,20 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void Two_users_are_made_in_the_group_and_found_by_the_search()
+        public void Two_users_are_made_in_the_group_and_found_by_the_search_and_AddUser_makes_them_and_the_group()
         {
-            var page = Create("course", "2", 10);
+            MultipleUsers page;
+            using (var install = new UmsInstallFolder())
+            {
+                page = Create("course", "2", 10);
+                Assert.Equal(new[] { "AddUser.exe [Mass] [groups] [grp-course]", "AddUser.exe [Mass] [massadd]" }, install.Calls(2));
+            }
 
             Assert.Equal("mu1,mu2", pages.Scalar("SELECT group_concat(UserName) FROM (SELECT UserName FROM MultipleUsers WHERE GroupName = 'grp-course' ORDER BY UserName)"));
             Assert.Equal(2L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM MultipleUsers WHERE length(InitialPassword) = 10 AND UserDomain = 'school.test'")));
             Assert.Equal(2L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM MultipleUsersLog WHERE Action = 'Create' AND PerformedBy = 'office1' AND Template = 'Mass'")));
             Assert.NotNull(Global_asax.Search.GetMultipleUsersGroup("grp-course").GetAwaiter().GetResult());
-            // the directory's part: no UMS install folder is set
-            Assert.Equal("error_during_creation", AccountPages.Field<Label>(page, "ConfirmText").Text);
+            Assert.StartsWith("the_users_have_now_been_created", AccountPages.Field<Label>(page, "ConfirmText").Text);
         }
 
         [Fact]
@@ -61,6 +66,8 @@ namespace FenvoRo.Tests
             Assert.Equal("invalid_number_of_users", AccountPages.Field<Label>(Create("course", "two", 10), "ConfirmText").Text);
             Assert.Equal("duration_exceeded_max_allowed_number_of_days_are 30", AccountPages.Field<Label>(Create("course", "2", 31), "ConfirmText").Text);
             Assert.Equal(0L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM MultipleUsers")));
+            // without a UMS install folder the directory's part fails after the users are made
+            Assert.Equal("error_during_creation", AccountPages.Field<Label>(Create("course", "2", 10), "ConfirmText").Text);
 
             admin.MU_Groups.Clear();
             var page = pages.Open(() => new MultipleUsers(), admin, "popups/MultipleUsers.aspx");

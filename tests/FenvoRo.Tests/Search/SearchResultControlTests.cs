@@ -101,6 +101,28 @@ namespace FenvoRo.Tests.Search
                 AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AddToShoppingCartFunction).ToString() }, System.EventArgs.Empty));
 
             public string HitCount => hitCountLbl.Text;
+
+            /// <summary>A click on the OK of the warning the function "delete multiple users" opens.</summary>
+            public void ClickOkToDeleteMassUsers() =>
+                AsyncPageEvent.Run(() => OKWarning_Click(new Button { CommandArgument = ((int)Function.DeleteMassUserFunction).ToString() }, System.EventArgs.Empty));
+        }
+
+        /// <summary>The whole result list on a page that is the request's handler, the search box in its FunctionMenu.</summary>
+        private static WholeResultList OnPage()
+        {
+            var context = HttpContext.Current;
+            HttpContext.Current = null;
+            var page = new Page();
+            HttpContext.Current = context;
+            // the page is the request's, as the handler of it
+            foreach (var (field, value) in new (string, object)[] { ("_context", context), ("_request", context.Request), ("_response", context.Response) })
+                typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
+            var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+            page.Controls.Add(menu);
+            menu.Controls.Add(new Box());
+            var list = new WholeResultList();
+            page.Controls.Add(list);
+            return list;
         }
 
         public SearchResultControlTests()
@@ -149,18 +171,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
         public void The_list_shows_what_the_search_finds_and_its_functions_mark_missing_numbers_add_recipients_and_export_CSV()
         {
             db.Execute("UPDATE Students SET MobilePhone = '+4512345678' WHERE Studienr = 'anha01'");
-            var context = HttpContext.Current;
-            HttpContext.Current = null;
-            var page = new Page();
-            HttpContext.Current = context;
-            // the page is the request's, as the handler of it
-            foreach (var (field, value) in new (string, object)[] { ("_context", context), ("_request", context.Request), ("_response", context.Response) })
-                typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
-            var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
-            page.Controls.Add(menu);
-            menu.Controls.Add(new Box());
-            var list = new WholeResultList();
-            page.Controls.Add(list);
+            var list = OnPage();
             list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = "Hansen", SearchScope = "student" };
             Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
 
@@ -195,6 +206,29 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             Assert.Equal("text/csv", HttpContext.Current.Response.ContentType);
             HttpContext.Current.Response.Flush();
             Assert.Contains("LOGIN;DISPLAYNAME;TYPE\r\nanha01;Anna Hansen;S\r\n", LoggedInRequest.Output.ToString());
+        }
+
+        [Fact]
+        public void Deleting_a_selected_multiple_user_removes_him_and_AddUser_cleans_him_up()
+        {
+            db.Execute("INSERT INTO ConfigurationTable (Number, Template) VALUES (2, 'Mass');" +
+                       "INSERT INTO MultipleUsers (UserName, GroupName, ConfigurationTable_ID) VALUES ('mu1', 'grp-a', 2), ('mu2', 'grp-a', 2);");
+            var selection = Global_asax.Init_ResultView();
+            selection.Rows.Add("mu1", "mu1", "M");
+            HttpContext.Current.Session["SelectedObjects"] = selection;
+            var list = OnPage();
+            list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = "mu", SearchScope = "mass" };
+
+            using (var install = new UmsInstallFolder())
+            {
+                list.ClickOkToDeleteMassUsers();
+                Assert.Equal(new[] { "AddUser.exe [Mass] [cleanup] [mu1]" }, install.Calls(1));
+            }
+            using (var connection = new Microsoft.Data.SqlClient.SqlConnection("Data Source=" + db.File))
+            {
+                connection.Open();
+                Assert.Equal("mu2", new Microsoft.Data.SqlClient.SqlCommand("SELECT group_concat(UserName) FROM MultipleUsers", connection).ExecuteScalar());
+            }
         }
 
         [Fact]

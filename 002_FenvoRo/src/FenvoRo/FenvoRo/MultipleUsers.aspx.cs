@@ -656,7 +656,7 @@ Where
 
             try
             {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"")
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"").Trim('"'))
                 {
                     Arguments = " \"" + SafeTemplate + "\" massadd " + (Global_asax.inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + Global_asax.inifile.Name : ""),
                     WorkingDirectory = Global_asax.UMSInstallLocation,
@@ -666,7 +666,7 @@ Where
                     RedirectStandardOutput = true
                 }).WaitForExit();
 
-                System.Diagnostics.ProcessStartInfo StartInfo = new System.Diagnostics.ProcessStartInfo("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"");
+                System.Diagnostics.ProcessStartInfo StartInfo = new System.Diagnostics.ProcessStartInfo(("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"").Trim('"'));
 
                 StartInfo.Arguments = " \"" + SafeTemplate + "\" groups \"" + SafeGroupName + "\" " + (Global_asax.inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + Global_asax.inifile.Name : "");
                 StartInfo.WorkingDirectory = Global_asax.UMSInstallLocation;

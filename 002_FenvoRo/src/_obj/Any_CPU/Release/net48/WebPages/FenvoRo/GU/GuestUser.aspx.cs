@@ -712,7 +712,7 @@ Values (@PerformedBy, @Action, GetDate(), @Username, @FirstName, @LastName, IsNu
 
 			try
 			{
-				System.Diagnostics.ProcessStartInfo AddUserProcess = new System.Diagnostics.ProcessStartInfo("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"");
+				System.Diagnostics.ProcessStartInfo AddUserProcess = new System.Diagnostics.ProcessStartInfo(("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"").Trim('"'));
 				AddUserProcess.Arguments = " \"" + Template + "\" massadd \"" + UserName + "\" " + (Global_asax.inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + Global_asax.inifile.Name : "");
 				AddUserProcess.WorkingDirectory = Global_asax.UMSInstallLocation;
 				AddUserProcess.UseShellExecute = false;
@@ -905,7 +905,7 @@ Delete ActivitiesSMSPhoneNumbers Where (UserName = @Username)
 
 			try
 			{
-				System.Diagnostics.ProcessStartInfo AddUserProcess = new System.Diagnostics.ProcessStartInfo("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"");
+				System.Diagnostics.ProcessStartInfo AddUserProcess = new System.Diagnostics.ProcessStartInfo(("\"" + Global_asax.UMSInstallLocation + "AddUser.exe\"").Trim('"'));
 				AddUserProcess.Arguments = " \"" + Template + "\" cleanup \"" + UserName + "\" " + (Global_asax.inifile != null ? "/" + UserManagement.UserManagement.IniFileParameterName + ":" + Global_asax.inifile.Name : "");
 				AddUserProcess.WorkingDirectory = Global_asax.UMSInstallLocation;
 				AddUserProcess.UseShellExecute = false;
