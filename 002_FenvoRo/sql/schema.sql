@@ -220,6 +220,13 @@ CREATE TABLE IF NOT EXISTS Exams_Settings (MinutesBeforeStart INT, MailGroup NVA
 CREATE TABLE IF NOT EXISTS ExamEditor_Groups (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), GroupName NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS ExamsAdminServers (ExamsAdminServers_ID INT);
 CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT);
+-- the exam service (FenvoRo/Exams.asmx): an exam's printers, shared folder and the participants' drive of its editor group
+CREATE TABLE IF NOT EXISTS Exams_Printers_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, RemoveNetworkPrinters BIT);
+CREATE TABLE IF NOT EXISTS Exams_Printers (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Printers_Settings_ID INT, PrinterSharePath NVARCHAR(500), SetAsDefault BIT);
+CREATE TABLE IF NOT EXISTS Exams_SharedFolders (ID INT IDENTITY(1,1) PRIMARY KEY, DriveLetter NVARCHAR(5), UNC NVARCHAR(500));
+ALTER TABLE ExamEditor_Groups ADD UMSWebGeneralSettings_ID INT;
+ALTER TABLE UMSWebGeneralSettings ADD ExamDriveLetter NVARCHAR(5);
+ALTER TABLE UMSWebGeneralSettings ADD ExamUNC NVARCHAR(500);
 -- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
 CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
     LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);

@@ -2,7 +2,7 @@
 // by general rules (TOP n, table hints, CAST(x AS BIT), DECLARE/SET variables, IF, @@ROWCOUNT, string '+', DELETE without FROM,
 // date-part keywords, CAST to date and time types, schema-qualified table names, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
-// variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE).
+// variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE, RETURN, TOP n in a member of a UNION).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,6 +58,7 @@ namespace Microsoft.Data.SqlClient
         private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> tableVariables = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private long rowCount;
+        private bool returned;
 
         public List<ResultSet> Results { get; } = new List<ResultSet>();
         public int RecordsAffected { get; private set; } = -1;
@@ -97,7 +98,7 @@ namespace Microsoft.Data.SqlClient
         public void Run(string sql)
         {
             var statements = Split(Tokenize(sql));
-            for (var i = 0; i < statements.Count; i++)
+            for (var i = 0; i < statements.Count && !returned; i++)
             {
                 i = RunStatement(statements, i);
             }
@@ -113,6 +114,7 @@ namespace Microsoft.Data.SqlClient
                 var holds = Convert.ToInt64(Scalar(new[] { new Token(TokenKind.Word, "SELECT"), new Token(TokenKind.Word, "CASE"), new Token(TokenKind.Word, "WHEN") }
                     .Concat(s.Skip(1)).Concat(new[] { new Token(TokenKind.Word, "THEN"), new Token(TokenKind.Number, "1"), new Token(TokenKind.Word, "ELSE"), new Token(TokenKind.Number, "0"), new Token(TokenKind.Word, "END") }).ToList()), CultureInfo.InvariantCulture) == 1;
                 var last = holds ? RunStatement(statements, i + 1) : Skip(statements, i + 1);
+                if (returned) return last;
                 if (last + 1 < statements.Count && statements[last + 1][0].Is("ELSE"))
                 {
                     // ELSE stands alone; its body is the statement after it
@@ -123,7 +125,7 @@ namespace Microsoft.Data.SqlClient
             if (first.Is("WHILE"))
             {
                 // WHILE takes its condition only, like IF; its body runs again while the condition holds
-                while (Convert.ToInt64(Scalar(Tokenize("SELECT CASE WHEN").Concat(s.Skip(1)).Concat(Tokenize("THEN 1 ELSE 0 END")).ToList()), CultureInfo.InvariantCulture) == 1)
+                while (!returned && Convert.ToInt64(Scalar(Tokenize("SELECT CASE WHEN").Concat(s.Skip(1)).Concat(Tokenize("THEN 1 ELSE 0 END")).ToList()), CultureInfo.InvariantCulture) == 1)
                 {
                     RunStatement(statements, i + 1);
                 }
@@ -132,10 +134,16 @@ namespace Microsoft.Data.SqlClient
             if (first.Is("BEGIN"))
             {
                 var j = i + 1;
-                while (j < statements.Count && !statements[j][0].Is("END")) j = RunStatement(statements, j) + 1;
-                return j;
+                while (j < statements.Count && !statements[j][0].Is("END") && !returned) j = RunStatement(statements, j) + 1;
+                return returned ? Skip(statements, i) : j;
             }
             if (first.Is("END")) return i;
+            if (first.Is("RETURN"))
+            {
+                // RETURN ends the batch: the statements after it do not run
+                returned = true;
+                return i;
+            }
             if (first.Is("DECLARE") && s.Count > 3 && (s[2].Is("TABLE") || s[2].Is("AS") && s[3].Is("TABLE")))
             {
                 DeclareTable(s);
@@ -930,6 +938,18 @@ namespace Microsoft.Data.SqlClient
             }
             t.Insert(j, new Token(TokenKind.Word, "LIMIT"));
             t.InsertRange(j + 1, countTokens);
+            // a member of a UNION (EXCEPT, INTERSECT) keeps its own TOP: SQLite takes LIMIT only at the end of the whole,
+            // so the member is read as a subquery
+            var start = t[i - 1].Is("DISTINCT") ? i - 2 : i - 1;
+            bool Compound(Token x) => x.Is("UNION") || x.Is("EXCEPT") || x.Is("INTERSECT");
+            var after = j + 1 + countTokens.Count;
+            if ((after < t.Count && Compound(t[after])) || (start > 0 && (Compound(t[start - 1]) || (t[start - 1].Is("ALL") && start > 1 && Compound(t[start - 2])))))
+            {
+                t.Insert(after, new Token(TokenKind.Symbol, ")"));
+                var wrap = Tokenize("SELECT * FROM (");
+                t.InsertRange(start, wrap);
+                return i - 1 + wrap.Count;
+            }
             return i - 1;
         }
 

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Services;
 using ELDANOR.Common;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 
 namespace FenvoRo
 {

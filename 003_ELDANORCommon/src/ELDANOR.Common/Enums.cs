@@ -473,7 +473,9 @@ namespace ELDANOR.Common
         UMSNumber = Fullname,
         StudieNr = SurName,
         Username = UserName,
-        AdminSystemID = IdFromAdminSystem
+        AdminSystemID = IdFromAdminSystem,
+        // The exam service's rules letter is sorted by activity
+        Activity = 5
     }
 
     public enum ELDANORPrograms
