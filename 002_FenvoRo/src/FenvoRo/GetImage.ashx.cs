@@ -9,7 +9,7 @@ using ELDANOR.Common;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Utilities;
 using UserManagement;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 using static ELDANOR.API.API;
 
 namespace FenvoRo
@@ -39,7 +39,7 @@ namespace FenvoRo
         }
     }
 
-    internal class ImageHandler : IAsyncResult
+    internal partial class ImageHandler : IAsyncResult
     {
         AsyncCallback callback;
         HttpContext context;
@@ -64,7 +64,7 @@ namespace FenvoRo
 
         public void StartAsyncWork()
         {
-            ThreadPool.QueueUserWorkItem(StartAsyncTask, null);
+            ThreadPool.QueueUserWorkItem(StartGuardedTask, null);
         }
 
         private void StartAsyncTask(Object workItemState)
@@ -140,9 +140,9 @@ namespace FenvoRo
                 {
                     HttpContext.Current = context;
 
-                    using (Microsoft.Data.SqlClient.SqlConnection Con = userManagement.Connect2SQLServerNoErrorHandling("UMS Web - GetImage"))
+                    using (Microsoft.Data.SqlClient.SqlConnection TokenCon = userManagement.Connect2SQLServerNoErrorHandling("UMS Web - GetImage"))
                     {
-                        LogonUsername = JwtTokenHelper.GetUsername(Models.TokenManager.DecodeTokenPlainUsername(Con));
+                        LogonUsername = JwtTokenHelper.GetUsername(Models.TokenManager.DecodeTokenPlainUsername(TokenCon));
                         isLoggedOn = true;
                     }
                 }
@@ -226,7 +226,7 @@ Select IsNull((Select Top 1 PicturePrivacySetting From ActivitiesSMSPhoneNumbers
                 string path = AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\Images\no_pict.png";
                 if (String.IsNullOrWhiteSpace(_id) || pictureType == PictureTypes.Default)
                 {
-                    img = Image.FromFile(path);
+                    img = Image.FromFile(LocalPath(path));
                 }
                 else
                 {
@@ -251,7 +251,7 @@ Select IsNull((Select Top 1 PicturePrivacySetting From ActivitiesSMSPhoneNumbers
                         {
                             if (returndefaultB == true)
                             {
-                                img = Image.FromFile(path);
+                                img = Image.FromFile(LocalPath(path));
                             }
                             else
                             {
@@ -340,7 +340,7 @@ Select IsNull((Select Top 1 PicturePrivacySetting From ActivitiesSMSPhoneNumbers
                     // Beginning impersonations actions
                     if (newUser != null) // Check to make sure impersonation succeeded.
                     {
-                        img = Image.FromFile(path);
+                        img = Image.FromFile(LocalPath(path));
                     }
                 }
             }

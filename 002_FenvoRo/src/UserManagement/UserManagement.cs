@@ -112,13 +112,19 @@ namespace UserManagement
             }
         }
 
-        /// <summary>The address (GetImage.ashx) of a user's picture, the small one with useThumbnail.</summary>
+        /// <summary>
+        /// The address (GetImage.ashx) of a user's picture for the logged-in user: the picture type and the pictured user (id)
+        /// encrypted with sPicHash, as the handler reads them; the small one with useThumbnail.
+        /// </summary>
         public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, bool useThumbnail) =>
             GetImage(pictureType, userName, useThumbnail ? ELDANOR.Common.PictureSize.Small : ELDANOR.Common.PictureSize.Original, useThumbnail);
 
-        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool useThumbnail) =>
-            "/GetImage.ashx?type=" + (int)pictureType + "&username=" + System.Web.HttpUtility.UrlEncode(userName ?? "") +
-            (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + (int)pictureSize);
+        public string GetImage(ELDANOR.Common.PictureTypes pictureType, string userName, ELDANOR.Common.PictureSize pictureSize, bool useThumbnail)
+        {
+            string Encrypted(string value) => System.Web.HttpUtility.UrlEncode(ELDANOR.Data.Utilities.PasswordCrypto.Encrypt(value, sPicHash));
+            return "/GetImage.ashx?type=" + Encrypted(pictureType.ToString()) + "&id=" + Encrypted(userName ?? "") +
+                (pictureSize == ELDANOR.Common.PictureSize.Original ? "" : "&picturesize=" + Encrypted(((int)pictureSize).ToString()));
+        }
 
         public int LowestLength(int length, string text)
         {

@@ -406,7 +406,9 @@ namespace ELDANOR.Common
         Hide = DenyAll,
         // The names the image web service tester shows
         none = AllowAll,
-        view_only = AllowInternally
+        view_only = AllowInternally,
+        // The picture handler's name: the picture is shown inside the user's own school only
+        OnlyYourOwnSchool = AllowInternally
     }
 
     public enum PictureSize
@@ -420,7 +422,9 @@ namespace ELDANOR.Common
         Size_64 = Small,
         Size_90 = 90,
         Size_128 = Medium,
-        Size_256 = Large
+        Size_256 = Large,
+        // The size the picture handler serves when none is asked for
+        Default = Original
     }
 
     public enum PictureTypes
@@ -434,7 +438,15 @@ namespace ELDANOR.Common
         Student = 5,
         User = 6,
         // The name the consent module's student list uses
-        UserPicture = User
+        UserPicture = User,
+        // The pictures the picture handler (GetImage.ashx) serves: the user's picture (thumbnail), the app selfies approved,
+        // waiting for approval or rejected, and the default picture
+        Thumbnail = 7,
+        Image = Thumbnail,
+        Approved = Original,
+        Pending = OriginalPending,
+        Rejected = OriginalRejected,
+        Default = NoPicture
     }
 
     public enum Product
@@ -571,6 +583,8 @@ namespace ELDANOR.Common
         Ansat = Employee,
         // The plural names the integration web services use
         Students = Student,
-        Employees = Employee
+        Employees = Employee,
+        // The name the picture handler gives the staff (administration) whose pictures it guards
+        Antagelses_administration = Employee
     }
 }

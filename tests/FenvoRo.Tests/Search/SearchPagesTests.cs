@@ -112,7 +112,7 @@ namespace FenvoRo.Tests.Search
             page.Open();
 
             Assert.Equal(128, page.Picture.Width);
-            Assert.Equal("/GetImage.ashx?type=" + (int)ELDANOR.Common.PictureTypes.User + "&username=anha01&picturesize=128", page.Picture.Src);
+            Assert.Equal(Global_asax.userManagement.GetImage(ELDANOR.Common.PictureTypes.User, "anha01", ELDANOR.Common.PictureSize.Medium, false), page.Picture.Src);
         }
 
         [Fact]

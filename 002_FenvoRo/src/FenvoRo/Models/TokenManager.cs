@@ -16,7 +16,7 @@ namespace FenvoRo.Models
     /// key naming the user ("name"), the log-in ("login"), the SLI id ("sliId") and the user types (the audiences); a token is
     /// good while it is stored for the user's device in AppTokens (log-out deletes it).
     /// </summary>
-    public static class TokenManager
+    public static partial class TokenManager
     {
         /// <summary>How long an app stays logged in.</summary>
         public static readonly TimeSpan Lifetime = TimeSpan.FromDays(365);

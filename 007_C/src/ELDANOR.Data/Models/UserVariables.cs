@@ -9,7 +9,7 @@ namespace ELDANOR.Data.Models
     /// The logged-in user of a web site, kept in the session (Session["UserVariables"]) from the log-in on.
     /// </summary>
     [Serializable]
-    public class UserVariables : UserVariablesCore
+    public partial class UserVariables : UserVariablesCore
     {
         public string UserName { get; set; } = "";
         public string Domain { get; set; } = "";
