@@ -394,8 +394,8 @@ VALUES (@Username, @Message, @ApprovedBy, 'True', GETDATE(), @Domain)
 
             if (Impersonator != null)
             {
-                var pendingImage = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "pending\\";
-                var approvedPath = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\";
+                var pendingImage = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "pending\\");
+                var approvedPath = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\");
 
                 string filename;
 
@@ -513,8 +513,8 @@ VALUES
 
             UserManagement.ContactInfo ContactInfo = await Global_asax.userManagement.GetContactInfo(username);
 
-            var pendingImage = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "pending\\";
-            var rejectPath = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "rejected\\";
+            var pendingImage = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "pending\\");
+            var rejectPath = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "rejected\\");
 
             string filename;
             if (Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].SavePicturesWithSSN)
@@ -663,18 +663,18 @@ VALUES
             string approvedImage2;
             if (Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].SavePicturesWithSSN)
             {
-                approvedImage = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + await Global_asax.GetCPR(this.txtUsername.Text) + ".jpg";
-                approvedImage2 = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + await Global_asax.GetCPR(this.txtUsername.Text) + ".jpeg";
+                approvedImage = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + await Global_asax.GetCPR(this.txtUsername.Text) + ".jpg");
+                approvedImage2 = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + await Global_asax.GetCPR(this.txtUsername.Text) + ".jpeg");
             }
             else
             {
-                approvedImage = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + this.txtUsername.Text + ".jpg";
-                approvedImage2 = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + this.txtUsername.Text + ".jpeg";
+                approvedImage = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + this.txtUsername.Text + ".jpg");
+                approvedImage2 = Global_asax.LocalPath(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "approved\\" + this.txtUsername.Text + ".jpeg");
             }
 
-            if (File.Exists(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "/../Pictures/" + (Global_asax.inifile == null ? "" : Global_asax.inifile.Name + "\\") + this.txtUsername.Text + ".jpg"))
+            if (File.Exists(Global_asax.LocalPath(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "/../Pictures/" + (Global_asax.inifile == null ? "" : Global_asax.inifile.Name + "\\") + this.txtUsername.Text + ".jpg")))
             {
-                File.Delete(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "/../Pictures/" + (Global_asax.inifile == null ? "" : Global_asax.inifile.Name + "\\") + this.txtUsername.Text + ".jpg");
+                File.Delete(Global_asax.LocalPath(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "/../Pictures/" + (Global_asax.inifile == null ? "" : Global_asax.inifile.Name + "\\") + this.txtUsername.Text + ".jpg"));
             }
 
             DomainAccount DA = Global_asax.userManagement.GetDomainAccount(Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieDomainAccounts_ID);

@@ -16,7 +16,7 @@ namespace UserManagement
     /// The UMS routines the web site shares (Global_asax.userManagement): the connection to the UMS database
     /// named by the site's settings, and small helpers.
     /// </summary>
-    public class UserManagement
+    public partial class UserManagement
     {
         public string StudentsServer { get; set; } = "";
         public string StudentsServerDataBaseName { get; set; } = "";

@@ -16,6 +16,8 @@ namespace ELDANOR.Common.Impersonation
         Service = 5,
         Unlock = 7,
         NetworkClearText = 8,
-        NewCredentials = 9
+        NewCredentials = 9,
+        // The name the selfie approval page uses: new credentials for the network only
+        NewCredentialsNetOnly = NewCredentials
     }
 }

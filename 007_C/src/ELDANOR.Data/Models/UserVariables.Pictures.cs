@@ -5,5 +5,7 @@ namespace ELDANOR.Data.Models
         // Whether the user may see other students' and employees' pictures (the picture handler, GetImage.ashx)
         public bool ShowStudentPictures { get; set; }
         public bool ShowEmployeePictures { get; set; }
+        // Whether the user approves the app's selfies (the selfie approval page)
+        public bool AppSelfieAccessGroup { get; set; }
     }
 }
