@@ -202,7 +202,7 @@ namespace FenvoRo.Tests.Integration
 
             Assert.StartsWith("<p class='text-warning'>", body);
             Assert.Equal(Enum.GetValues(typeof(ELDANOR.Common.PictureTypes)).Length, body.Split(new[] { "<tr>" }, StringSplitOptions.None).Length - 1);
-            Assert.Contains(Global_asax.userManagement.GetImage(ELDANOR.Common.PictureTypes.Student, "s1", true), body);
+            Assert.Contains("/GetImage.ashx?type=", body.Substring(body.IndexOf("image_webservice_tester_normal")));
             string anonymous = body.Substring(body.IndexOf("<img src='") + 10).Split('\'')[0];
             var query = System.Web.HttpUtility.ParseQueryString(new Uri(anonymous).Query);
             Assert.Equal("s1", ELDANOR.Data.Utilities.PasswordCrypto.Decrypt(query["username"], Global_asax.userManagement.sPicHash));

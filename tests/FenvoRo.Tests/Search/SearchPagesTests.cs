@@ -112,7 +112,13 @@ namespace FenvoRo.Tests.Search
             page.Open();
 
             Assert.Equal(128, page.Picture.Width);
-            Assert.Equal(Global_asax.userManagement.GetImage(ELDANOR.Common.PictureTypes.User, "anha01", ELDANOR.Common.PictureSize.Medium, false), page.Picture.Src);
+            // the address names the picture encrypted, as the picture handler reads it
+            Assert.StartsWith("/GetImage.ashx?", page.Picture.Src);
+            var query = HttpUtility.ParseQueryString(page.Picture.Src.Split('?')[1]);
+            string Decrypted(string name) => ELDANOR.Data.Utilities.PasswordCrypto.Decrypt(query[name], Global_asax.userManagement.sPicHash);
+            Assert.Equal(ELDANOR.Common.PictureTypes.User, (ELDANOR.Common.PictureTypes)System.Enum.Parse(typeof(ELDANOR.Common.PictureTypes), Decrypted("type")));
+            Assert.Equal("anha01", Decrypted("id"));
+            Assert.Equal("128", Decrypted("picturesize"));
         }
 
         [Fact]
