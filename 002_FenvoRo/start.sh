@@ -9,6 +9,7 @@ PORT=${PORT:-8085}
 FCGI_PORT=${FCGI_PORT:-$((PORT + 1000))}
 SMS_GATEWAY_PORT=${SMS_GATEWAY_PORT:-$((PORT + 12))}
 PARKING_PORT=${PARKING_PORT:-$((PORT + 13))}
+SCRIVE_HUB_PORT=${SCRIVE_HUB_PORT:-$((PORT + 14))}
 OUT=${OUT_DIR:-$HERE/out}
 SITE=$OUT/site
 
@@ -28,6 +29,9 @@ dotnet build ../stubs/SmsGateway/SmsGateway.csproj -nologo -v q -o "$OUT/smsgate
 echo "UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:$SMS_GATEWAY_PORT/send';" > "$OUT/sms-gateway.sql"
 # The parking service stand-in (stubs/ParkingService) that the parking systems' addresses (ParkingAdminServers.Url) point at.
 dotnet build ../stubs/ParkingService/ParkingService.csproj -nologo -v q -o "$OUT/parkingservice"
+# The Scrive eID hub stand-in (stubs/ScriveHub) that the MitID log-in goes to: the site's setting ScriveHubAddress names it.
+dotnet build ../stubs/ScriveHub/ScriveHub.csproj -nologo -v q -o "$OUT/scrivehub"
+sed -i "s|<add key=\"ScriveHubAddress\" value=\"[^\"]*\" />|<add key=\"ScriveHubAddress\" value=\"http://127.0.0.1:$SCRIVE_HUB_PORT/\" />|" "$SITE/Web.config"
 
 if [ ! -f "$SITE/App_Data/UMS.db" ]; then
   (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" \
@@ -67,6 +71,8 @@ mono "$OUT/smsgateway/SmsGateway.exe" $SMS_GATEWAY_PORT "$OUT/sms-sent.txt" "htt
 GATEWAY_PID=$!
 mono "$OUT/parkingservice/ParkingService.exe" $PARKING_PORT "$OUT/parking-calls.txt" > "$OUT/parkingservice.log" 2>&1 &
 PARKING_PID=$!
-trap 'kill $NGINX_PID $FCGI_PID $GATEWAY_PID $PARKING_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
-echo "UMS site: http://127.0.0.1:$PORT/ (SMS gateway stand-in: http://127.0.0.1:$SMS_GATEWAY_PORT/send, messages in $OUT/sms-sent.txt; parking service stand-in: http://127.0.0.1:$PARKING_PORT/, the address to give ParkingAdminServers.Url)"
+mono "$OUT/scrivehub/ScriveHub.exe" $SCRIVE_HUB_PORT "${SCRIVE_ACCESS_TOKEN:-}" "${SCRIVE_PERSONS:-}" > "$OUT/scrivehub.log" 2>&1 &
+SCRIVE_PID=$!
+trap 'kill $NGINX_PID $FCGI_PID $GATEWAY_PID $PARKING_PID $SCRIVE_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
+echo "UMS site: http://127.0.0.1:$PORT/ (SMS gateway stand-in: http://127.0.0.1:$SMS_GATEWAY_PORT/send, messages in $OUT/sms-sent.txt; parking service stand-in: http://127.0.0.1:$PARKING_PORT/, the address to give ParkingAdminServers.Url; Scrive eID hub stand-in: http://127.0.0.1:$SCRIVE_HUB_PORT/, access token \$SCRIVE_ACCESS_TOKEN, MitID persons from \$SCRIVE_PERSONS)"
 wait -n $FCGI_PID $NGINX_PID

@@ -230,6 +230,9 @@ ALTER TABLE UMSWebGeneralSettings ADD ExamUNC NVARCHAR(500);
 -- the selfie approval page (FenvoRo/SelfieImageApproval.aspx): each app selfie approved or rejected, by whom and with what message
 CREATE TABLE IF NOT EXISTS AppSelfieImages (ID INT IDENTITY(1,1) PRIMARY KEY, Username NVARCHAR(100), Message NVARCHAR(1000), ApprovedBy NVARCHAR(100),
     Approved BIT DEFAULT 0, ApprovedTime DATETIME, domain NVARCHAR(100));
+-- the MitID log-in (ELDANOR_web/Scrive.aspx): the MitID user linked to a person (SLI), and the person's parent log-in
+CREATE TABLE IF NOT EXISTS SLI_MitID (SLI_ID INT, MitID UNIQUEIDENTIFIER);
+ALTER TABLE SLI ADD SLI_ID_Parent NVARCHAR(100);
 -- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
 CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
     LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);

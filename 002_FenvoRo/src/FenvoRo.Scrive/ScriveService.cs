@@ -13,16 +13,17 @@ using FenvoRo.Scrive.Models;
 namespace FenvoRo.Scrive
 {
     /// <summary>
-    /// The Scrive eID hub of a web site (WebSettings.Scrive_Enviroment: 1 = production, else the test bed) reached with
-    /// the site's access token: starts the MitID log-in transactions that the log-in page sends the user to.
+    /// The Scrive eID hub of a web site (WebSettings.Scrive_Enviroment: 1 = production, else the test bed; the setting
+    /// ScriveHubAddress, when given, names the hub instead) reached with the site's access token: starts the MitID log-in
+    /// transactions that the log-in page sends the user to, and reads them back.
     /// </summary>
-    public class ScriveService
+    public partial class ScriveService
     {
         private readonly HttpClient client;
 
         public ScriveService(int enviroment, string accessToken)
         {
-            client = new HttpClient { BaseAddress = new Uri(enviroment == 1 ? "https://eid.scrive.com/" : "https://testbed-eid.scrive.com/") };
+            client = new HttpClient { BaseAddress = new Uri(!string.IsNullOrEmpty(HubAddress) ? HubAddress : enviroment == 1 ? "https://eid.scrive.com/" : "https://testbed-eid.scrive.com/") };
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
         }
 
@@ -55,7 +56,11 @@ namespace FenvoRo.Scrive
                 {
                     throw new UMSException("Scrive: " + (int)response.StatusCode + " " + json, UMSExceptionCode.DoLoginFail);
                 }
-                return JsonConvert.DeserializeObject<NewTransaction>(json);
+                var transaction = JsonConvert.DeserializeObject<NewTransaction>(json);
+                // the Scrive page finds the request again when the hub sends the user back
+                await FenvoRo.Global_asax.ScriveTransactionsService_RequestList.AddRequest(transaction.Id,
+                    program == UMSPrograms.Login ? ELDANORPrograms.Login : ELDANORPrograms.MobileAppAPI, Provider.MitID, languageCode, employeeLogin);
+                return transaction;
             }
         }
     }

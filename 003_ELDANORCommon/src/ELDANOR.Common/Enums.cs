@@ -565,7 +565,10 @@ namespace ELDANOR.Common
         API_ParkingController = 52,
         SelfService = 53,
         // the academic web site (the app's password change logs the user in from it)
-        ELDANORAcademic = 54
+        ELDANORAcademic = 54,
+        // what a MitID log-in through the Scrive eID hub was begun from: the log-in page or the mobile app
+        Login = 55,
+        MobileAppAPI = 56
     }
 
     public enum UserTypes

@@ -9,6 +9,6 @@ namespace FenvoRo.Scrive.Models
     /// <summary>What a finished MitID transaction tells of the person: the MitID user's id.</summary>
     public class TransactionMitIdCompletionData
     {
-        public string UserId { get; set; }
+        public System.Guid UserId { get; set; }
     }
 }

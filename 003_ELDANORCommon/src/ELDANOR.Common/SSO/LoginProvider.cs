@@ -23,6 +23,9 @@ namespace ELDANOR.Common.SSO
         Unknown,
         Email,
         SMS,
-        SAML
+        SAML,
+
+        [Description("Scrive eID hub")]
+        Scrive
     }
 }
