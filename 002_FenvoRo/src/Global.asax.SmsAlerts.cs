@@ -12,10 +12,6 @@ namespace FenvoRo
     // The members of Global_asax that the SMS alert page (FenvoRo/SMSAlert) calls.
     public partial class Global_asax
     {
-        /// <summary>The user's log-in from a program of the ELDANOR family (the app's SMS alerts), as the UMS programs look it up.</summary>
-        public static Task<UserVariables> GetRealLoginInformation(ELDANORPrograms program, string input, string password, bool logLogin, LoginFrom loginFrom, LoginProvider loginProvider) =>
-            GetRealLoginInformation(UMSPrograms.UMSWebCore, input, password, logLogin, loginFrom, loginProvider);
-
         /// <summary>Whether the text is an e-mail address (the SMS alert's extra mail addresses).</summary>
         public static bool CheckValidEmail(string strIn)
         {

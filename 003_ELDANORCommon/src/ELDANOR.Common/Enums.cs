@@ -414,7 +414,9 @@ namespace ELDANOR.Common
         Hide = DenyAll,
         // The names the image web service tester shows
         none = AllowAll,
-        view_only = AllowInternally
+        view_only = AllowInternally,
+        // The picture handler's name: the picture is shown inside the user's own school only
+        OnlyYourOwnSchool = AllowInternally
     }
 
     public enum PictureSize
@@ -428,7 +430,9 @@ namespace ELDANOR.Common
         Size_64 = Small,
         Size_90 = 90,
         Size_128 = Medium,
-        Size_256 = Large
+        Size_256 = Large,
+        // The size the picture handler serves when none is asked for
+        Default = Original
     }
 
     public enum PictureTypes
@@ -446,7 +450,15 @@ namespace ELDANOR.Common
         // The name the absence statistics' student card uses
         Portrait = Student,
         // The name the absence web service uses for the user's own picture in its full size
-        Large = Original
+        Large = Original,
+        // The pictures the picture handler (GetImage.ashx) serves: the user's picture (thumbnail), the app selfies approved,
+        // waiting for approval or rejected, and the default picture
+        Thumbnail = 7,
+        Image = Thumbnail,
+        Approved = Original,
+        Pending = OriginalPending,
+        Rejected = OriginalRejected,
+        Default = NoPicture
     }
 
     public enum Product
@@ -489,7 +501,9 @@ namespace ELDANOR.Common
         UMSNumber = Fullname,
         StudieNr = SurName,
         Username = UserName,
-        AdminSystemID = IdFromAdminSystem
+        AdminSystemID = IdFromAdminSystem,
+        // The exam service's rules letter is sorted by activity
+        Activity = 5
     }
 
     public enum ELDANORPrograms
@@ -567,7 +581,10 @@ namespace ELDANOR.Common
         API_ParkingController = 52,
         SelfService = 53,
         // the academic web site (the app's password change logs the user in from it)
-        ELDANORAcademic = 54
+        ELDANORAcademic = 54,
+        // what a MitID log-in through the Scrive eID hub was begun from: the log-in page or the mobile app
+        Login = 55,
+        MobileAppAPI = 56
     }
 
     public enum UserTypes
@@ -585,6 +602,8 @@ namespace ELDANOR.Common
         Ansat = Employee,
         // The plural names the integration web services use
         Students = Student,
-        Employees = Employee
+        Employees = Employee,
+        // The name the picture handler gives the staff (administration) whose pictures it guards
+        Antagelses_administration = Employee
     }
 }
