@@ -487,3 +487,7 @@ ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityShortDescription NVARCH
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Excluded BIT DEFAULT 0;
 ALTER TABLE Absence_Stat_TimeTable_Students ADD Excluded BIT DEFAULT 0;
 CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DECIMAL(9,6));
+-- The app's absence (issue 13): the absence SMS keywords (kind 0 sick, 1 available; a student's or an employee's) and the
+-- municipality's Danish education module test status of a student
+CREATE TABLE IF NOT EXISTS AbsenceSMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Keyword NVARCHAR(50), AbsenceType INT, Employee BIT DEFAULT 0);
+ALTER TABLE ExtendedMunicipalityAccess ADD DanishEducationModuleTestStatus NVARCHAR(100);

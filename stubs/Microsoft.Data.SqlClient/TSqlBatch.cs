@@ -97,11 +97,14 @@ namespace Microsoft.Data.SqlClient
         public void Run(string sql)
         {
             var statements = Split(Tokenize(sql));
-            for (var i = 0; i < statements.Count; i++)
+            for (var i = 0; i < statements.Count && !returned; i++)
             {
                 i = RunStatement(statements, i);
             }
         }
+
+        // RETURN ends the batch: no statement after it runs
+        private bool returned;
 
         /// <summary>Runs statement i (with its body when it is an IF) and returns the index of the last statement used.</summary>
         private int RunStatement(List<List<Token>> statements, int i)
@@ -113,6 +116,7 @@ namespace Microsoft.Data.SqlClient
                 var holds = Convert.ToInt64(Scalar(new[] { new Token(TokenKind.Word, "SELECT"), new Token(TokenKind.Word, "CASE"), new Token(TokenKind.Word, "WHEN") }
                     .Concat(s.Skip(1)).Concat(new[] { new Token(TokenKind.Word, "THEN"), new Token(TokenKind.Number, "1"), new Token(TokenKind.Word, "ELSE"), new Token(TokenKind.Number, "0"), new Token(TokenKind.Word, "END") }).ToList()), CultureInfo.InvariantCulture) == 1;
                 var last = holds ? RunStatement(statements, i + 1) : Skip(statements, i + 1);
+                if (returned) return last;
                 if (last + 1 < statements.Count && statements[last + 1][0].Is("ELSE"))
                 {
                     // ELSE stands alone; its body is the statement after it
@@ -123,7 +127,7 @@ namespace Microsoft.Data.SqlClient
             if (first.Is("WHILE"))
             {
                 // WHILE takes its condition only, like IF; its body runs again while the condition holds
-                while (Convert.ToInt64(Scalar(Tokenize("SELECT CASE WHEN").Concat(s.Skip(1)).Concat(Tokenize("THEN 1 ELSE 0 END")).ToList()), CultureInfo.InvariantCulture) == 1)
+                while (!returned && Convert.ToInt64(Scalar(Tokenize("SELECT CASE WHEN").Concat(s.Skip(1)).Concat(Tokenize("THEN 1 ELSE 0 END")).ToList()), CultureInfo.InvariantCulture) == 1)
                 {
                     RunStatement(statements, i + 1);
                 }
@@ -132,10 +136,15 @@ namespace Microsoft.Data.SqlClient
             if (first.Is("BEGIN"))
             {
                 var j = i + 1;
-                while (j < statements.Count && !statements[j][0].Is("END")) j = RunStatement(statements, j) + 1;
-                return j;
+                while (j < statements.Count && !statements[j][0].Is("END") && !returned) j = RunStatement(statements, j) + 1;
+                return returned ? Skip(statements, i) : j;
             }
             if (first.Is("END")) return i;
+            if (first.Is("RETURN"))
+            {
+                returned = true;
+                return i;
+            }
             if (first.Is("DECLARE") && s.Count > 3 && (s[2].Is("TABLE") || s[2].Is("AS") && s[3].Is("TABLE")))
             {
                 DeclareTable(s);

@@ -108,6 +108,13 @@ namespace ELDANOR
         CantBeZeroOrLower,
         TaskAlreadyExists,
         // The absence statistics: another user's data asked for
-        AccessDenied
+        AccessDenied,
+        // The app's absence: a check-in or check-out refused, a future absence not changed, a check-out without a reason,
+        // the answer of an SMS action run for the app
+        AbsenceCheckInError,
+        AbsenceCheckOutError,
+        AbsenceUpdateError,
+        AbsenceInputError,
+        SmsFailure
     }
 }

@@ -11,7 +11,7 @@ using ELDANOR.Licenses;
 namespace FenvoRo.Controllers
 {
     /// <summary>The base of the app's API controllers: ControllerBase's members as its own, the app's log-ins and the error handling of a call.</summary>
-    public abstract class UmsApiController : ApiController
+    public abstract partial class UmsApiController : ApiController
     {
         public static Task<SqlConnection> GetSqlConnectionAsync() => ControllerBase.GetSqlConnectionAsync();
         public static int GetWebSiteId(HttpRequestMessage request) => ControllerBase.GetWebSiteId(request);

@@ -25,7 +25,11 @@ namespace ELDANOR.Common.Absence
         AbsenceLate = TooLate,
         // The names the absence web service's settings use (its colours: legal, illegal)
         SpecialCase = ApprovedAbsence,
-        Trial = IllegalAbsence
+        Trial = IllegalAbsence,
+        // The names the app's absence settings use
+        LateAbsent = TooLate,
+        LegalyAbsent = ApprovedAbsence,
+        IllegalAbsent = IllegalAbsence
     }
 
     public enum CardServers

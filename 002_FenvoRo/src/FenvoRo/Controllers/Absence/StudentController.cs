@@ -38,6 +38,7 @@ using System.Drawing.Text;
 using System.Text.Json.Serialization;
 using ELDANOR.Data.Models.Absence.Students;
 using System.Data.Common;
+using Notes = FenvoRo.Dallefen.Absence.Notes;
 using ELDANOR.Data.Models.Absence;
 using AbsenceData = FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData;
 using ReportIntervalGenerator = FenvoRo.Dallefen.Graphs.ReportIntervalGenerator;

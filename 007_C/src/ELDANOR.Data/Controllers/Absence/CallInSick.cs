@@ -6,7 +6,7 @@ using ELDANOR.Data.Models.Absence;
 namespace ELDANOR.Data.Controllers.Absence
 {
     /// <summary>What the app offers a student for calling in sick: the reasons (Absence_CallInSickReasons) in the user's language.</summary>
-    public static class CallInSick
+    public static partial class CallInSick
     {
         public static AbsenceCallInSickSettings GetAbsenceCallInSickSettings(DbConnection connection, string username, int languageId)
         {

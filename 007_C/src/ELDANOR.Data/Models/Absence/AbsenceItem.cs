@@ -5,7 +5,7 @@ using ELDANOR.Common.Absence;
 namespace ELDANOR.Data.Models.Absence
 {
     /// <summary>A participant of a timetable block with the absence registered for them.</summary>
-    public class AbsenceItem
+    public partial class AbsenceItem
     {
         public AbsenceItem() { }
 

@@ -4,7 +4,7 @@ namespace ELDANOR.Data.Models.Absence
 {
     /// <summary>An absence a student has announced in advance (from, to and why).</summary>
     [Serializable]
-    public class FutureStudentReason
+    public partial class FutureStudentReason
     {
         public DateTime StartDateTime { get; set; }
         public DateTime EndDateTime { get; set; }

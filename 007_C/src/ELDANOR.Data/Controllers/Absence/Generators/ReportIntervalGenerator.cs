@@ -4,7 +4,7 @@ using ELDANOR.Data.Models.Absence;
 
 namespace ELDANOR.Data.Controllers.Absence.Generators
 {
-    public static class ReportIntervalGenerator
+    public static partial class ReportIntervalGenerator
     {
         public static ReportInterval Everything => GetStudentInterval(null, null, ReportIntervalEnum.Everything);
         public static ReportInterval ThisMonth => GetStudentInterval(null, null, ReportIntervalEnum.ThisMonth);
