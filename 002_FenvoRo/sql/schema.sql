@@ -533,3 +533,5 @@ ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityShortDescription NVARCH
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Excluded BIT DEFAULT 0;
 ALTER TABLE Absence_Stat_TimeTable_Students ADD Excluded BIT DEFAULT 0;
 CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DECIMAL(9,6));
+-- The welcome portal's wizard (issue 12): the portals a user has accepted, one id a line
+ALTER TABLE ActivitiesSMSPhoneNumbers ADD WelcomeAccepted_IDs NVARCHAR(4000);

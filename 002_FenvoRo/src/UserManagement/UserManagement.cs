@@ -334,7 +334,7 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
         // ---- Merge letters ----
 
         /// <summary>How a merge letter is made: with page breaks between the users' letters (for printing), for a mail.</summary>
-        public class MergeLetterOptions
+        public partial class MergeLetterOptions
         {
             public bool IncludePageBreaks { get; set; } = true;
             public bool includeImagesInMails { get; set; }

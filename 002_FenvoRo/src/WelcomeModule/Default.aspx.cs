@@ -7,7 +7,7 @@ using ELDANOR;
 using ELDANOR.Data.Models;
 using ELDANOR.Common;
 using System.Data;
-using static Global_asax;
+using static FenvoRo.Global_asax;
 using AjaxControlToolkit;
 using System.Drawing;
 using System.DirectoryServices;

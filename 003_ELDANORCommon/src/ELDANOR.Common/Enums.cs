@@ -254,6 +254,8 @@ namespace ELDANOR.Common
         en_GB = UK_English,
         en_US = en,
         International_English = en,
+        // the welcome portal's name of the English of the first versions (its own case beside English)
+        OldEnglish = 6,
         // The names the timetable pages use
         Dansk = da_DK,
         Deutsch = de_DE,
@@ -446,7 +448,10 @@ namespace ELDANOR.Common
         // The name the absence statistics' student card uses
         Portrait = Student,
         // The name the absence web service uses for the user's own picture in its full size
-        Large = Original
+        Large = Original,
+        // The welcome portal: the user's own new photo (a selfie), the picture shown when his photo is not found
+        Selfie = OriginalPending,
+        FileNotFound = NoPicture
     }
 
     public enum Product
@@ -489,7 +494,9 @@ namespace ELDANOR.Common
         UMSNumber = Fullname,
         StudieNr = SurName,
         Username = UserName,
-        AdminSystemID = IdFromAdminSystem
+        AdminSystemID = IdFromAdminSystem,
+        // the welcome portal's letters: by department, title, primary office and name
+        DepartmentTitlePrimaryofficeName = 5
     }
 
     public enum ELDANORPrograms

@@ -108,6 +108,17 @@ namespace ELDANOR
         CantBeZeroOrLower,
         TaskAlreadyExists,
         // The absence statistics: another user's data asked for
-        AccessDenied
+        AccessDenied,
+        // The welcome portal: a private mobile or phone number the school does not allow; the SMS gateway's refusals of a
+        // number (no carrier known for it, a number it may not send to); the directory's refusals of a new password
+        PrivateMobileNotAllowed,
+        PrivateNumberNotAllowed,
+        UnknownCarrier,
+        NumberNotAllowed,
+        ADUserNotFound,
+        ADBadPasswordError,
+        ADVerifyPasswordMatch,
+        ADBadCredentials,
+        ADVerifyPasswordComplexity
     }
 }

@@ -38,6 +38,8 @@ namespace ELDANOR.Common.SMS
         UserAdHoc = 21,
         Manual = 22,
         AbsenceRegistration = 23,
+        // the welcome portal's SMS (the confirmation of a new number, the subscription's)
+        Global = 26,
         OutGoing = 24,
         WEB = 25,
         EntryTypeSMS = SMS,

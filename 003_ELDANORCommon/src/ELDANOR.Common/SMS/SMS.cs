@@ -66,6 +66,9 @@ namespace ELDANOR.Common.SMS
         // Names the SMS alert page gives them: handed to the gateway, the number integration not reached
         OK = Sent,
         NoConnection = ERROR,
-        Error = ERROR
+        Error = ERROR,
+        // Names the welcome portal gives them: not sent, a number the gateway refuses
+        Failed = ERROR,
+        BlackListed = OPTEDOUT
     }
 }

@@ -30,6 +30,8 @@ namespace ELDANOR.Common.SSO
         DIRECTORY = SSO,
         // the names the app's password change reads them under: the directory of the user's domain, Microsoft 365
         DomainFile = InternalAD,
-        Azure365 = AzureAd
+        Azure365 = AzureAd,
+        // the welcome portal's name of the site's own directory
+        LocalAD = InternalAD
     }
 }

@@ -26,6 +26,9 @@ namespace ELDANOR.Common.SSO
         SAML,
         // no single sign-on provider (a log-in by password); the SMS alert API's name of SAML
         None,
-        Saml = SAML
+        Saml = SAML,
+        // The welcome portal: a user who logged in through the site's own password reset (no old password to give)
+        Self,
+        SelfService = Self
     }
 }

@@ -4,7 +4,7 @@ namespace ELDANOR.Data.Models
 {
     /// <summary>The part of the logged-in user every site reads: the kind of user and the language.</summary>
     [System.Serializable]
-    public class UserVariablesCore
+    public partial class UserVariablesCore
     {
         public string UserType { get; set; } = "";
         public LanguageTypes LanguageID { get; set; }

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Web.UI.WebControls;
+using ELDANOR.Data.Models;
+using FenvoRo.WelcomeModule;
+using Xunit;
+
+namespace FenvoRo.Tests.Dashboard
+{
+    // The welcome portal's wizard (/WelcomeModule/Default.aspx?id=): a user walks the pages of a portal made in the admin,
+    // and the portal is recorded as accepted when he has passed the last one.
+    [Collection("Global_asax")]
+    public class WelcomeWizardTests : IDisposable
+    {
+        private readonly AccountPages pages = new AccountPages(new WebSettings { WelcomeLicense = true, WelcomeSettings_ID = 1, UMSWebGeneralSettings_ID = 1 });
+
+        public WelcomeWizardTests()
+        {
+            // as the admin leaves a portal with two custom pages in order (WelcomeModuleAdminTests)
+            pages.Db.Execute("INSERT INTO WelcomeStyles (Description, IsSystem, CSS, BackGroundImage) VALUES ('Standard', 1, 'std.css', 'bg.png');"
+                + "INSERT INTO WelcomeSettings (Description, HeadlineUS, SloganUS, WelcomeStyles_ID) VALUES ('New students', 'Welcome', 'Glad you came', 1), ('Guests', '', '', 1);"
+                + "INSERT INTO WelcomePages (Description, HTML_DK, HTML_US, HTML_DE, PageType) VALUES ('House rules', 'Regler', 'Hello [GivenName], mind the rules', '', 0), ('Wifi', 'Net', 'The wifi is open', '', 0);"
+                + "INSERT INTO WelcomeSettingsPages (WelcomeSettings_ID, WelcomePages_ID, ShowOnWeb, OrderNumber) VALUES (1, 2, 1, 1), (1, 1, 1, 0);"
+                + "INSERT INTO Students (Studienr, GivenName, UserTypes_ID) VALUES ('s1', 'Anna', 1);");
+        }
+
+        public void Dispose() => pages.Dispose();
+
+        private Default Open(UserVariables user, string id)
+        {
+            var page = pages.Open(() => new Default(), user, "WelcomeModule/Default.aspx?id=" + id);
+            // the page's scripts name its pop-ups by their client ids, as the markup's controls have them
+            page.Page = page;
+            page.ClientIDMode = System.Web.UI.ClientIDMode.AutoID;
+            foreach (var field in typeof(Default).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (field.GetValue(page) is System.Web.UI.Control control)
+                {
+                    control.ID = field.Name;
+                    page.Controls.Add(control);
+                }
+            }
+            return page;
+        }
+
+        private static UserVariables Student() => new UserVariables { UserName = "s1", LanguageID = ELDANOR.Common.LanguageTypes.en };
+
+        [Fact]
+        public void A_user_walks_the_portals_pages_in_order_and_the_portal_is_accepted_after_the_last()
+        {
+            var user = Student();
+            var page = Open(user, "1");
+            AccountPages.Run(page, "Page_Load");
+            Assert.Equal("Welcome", AccountPages.Field<Label>(page, "lblHeadline").Text);
+            Assert.Equal("Hello Anna, mind the rules", AccountPages.Field<Label>(page, "lblCustomContent").Text);
+            Assert.Equal("[1] 2", System.Text.RegularExpressions.Regex.Replace(AccountPages.Field<Label>(page, "lblPaging").Text.Trim(), @"\s+", " "));
+
+            AccountPages.Run(page, "radImageButtonNext_Click");
+            Assert.Equal("The wifi is open", AccountPages.Field<Label>(page, "lblCustomContent").Text);
+            Assert.Null(pages.Scalar("SELECT WelcomeAccepted_IDs FROM ActivitiesSMSPhoneNumbers WHERE UserName = 's1'"));
+
+            AccountPages.Run(page, "radImageButtonNext_Click");
+            Assert.Equal("1", pages.Scalar("SELECT WelcomeAccepted_IDs FROM ActivitiesSMSPhoneNumbers WHERE UserName = 's1'"));
+            Assert.Equal(new List<int> { 1 }, user.WelcomeAccepted_IDs);
+            Assert.EndsWith("LoggedIn/default.aspx", page.Response.RedirectLocation);
+        }
+
+        [Fact]
+        public void A_portal_neither_the_sites_nor_accepted_by_the_user_is_refused()
+        {
+            var page = Open(Student(), "2");
+            AccountPages.Run(page, "Page_Load");
+            Assert.EndsWith("LoggedIn/default.aspx", page.Response.RedirectLocation);
+            Assert.Equal("", AccountPages.Field<Label>(page, "lblCustomContent").Text);
+        }
+
+        [Fact]
+        public void The_user_info_page_refuses_a_private_mobile_that_is_no_phone_number_and_saves_a_good_one()
+        {
+            pages.Db.Execute("UPDATE WelcomePages SET PageType = 2 WHERE ID = 1; UPDATE Students SET SurName = 'Berg', PrivateMobilePhone = '' WHERE Studienr = 's1';");
+            var page = Open(Student(), "1");
+            AccountPages.Run(page, "Page_Load");
+            Assert.Equal("Anna Berg", AccountPages.Field<Label>(page, "lblName").Text);
+
+            AccountPages.Field<TextBox>(page, "txtPrivateMobileNumber").Text = "12ab";
+            AccountPages.Run(page, "EditUserInfoButton_Click");
+            Assert.Contains("not a phone number", AccountPages.Field<Label>(page, "WarningHeaderLbl").Text);
+            Assert.Equal("", pages.Scalar("SELECT PrivateMobilePhone FROM Students WHERE Studienr = 's1'"));
+
+            AccountPages.Field<TextBox>(page, "txtPrivateMobileNumber").Text = "+45 1234 5678";
+            AccountPages.Field<CheckBox>(page, "chkPrivateMobileNumber").Checked = true;
+            AccountPages.Field<CheckBox>(page, "chkDontAllowSms").Checked = true;
+            AccountPages.Run(page, "EditUserInfoButton_Click");
+            Assert.Equal("+4512345678:+4512345678:1", pages.Scalar("SELECT PrivateMobilePhone || ':' || MobilePhone || ':' || NeverReceiveSMS FROM Students WHERE Studienr = 's1'"));
+        }
+    }
+}
