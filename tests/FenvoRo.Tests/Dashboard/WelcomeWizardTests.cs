@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web.UI.WebControls;
 using ELDANOR.Data.Models;
 using FenvoRo.WelcomeModule;
@@ -7,8 +8,8 @@ using Xunit;
 
 namespace FenvoRo.Tests.Dashboard
 {
-    // The welcome portal's wizard (/WelcomeModule/Default.aspx?id=): a user walks the pages of a portal made in the admin,
-    // and the portal is recorded as accepted when he has passed the last one.
+    // The welcome portal's wizard (/WelcomeModule/Default.aspx?id=): a user walks the pages of a portal made in the admin
+    // (/ControlPanel/WelcomeModule.aspx), and the portal is recorded as accepted when he has passed the last one.
     [Collection("Global_asax")]
     public class WelcomeWizardTests : IDisposable
     {
@@ -16,23 +17,47 @@ namespace FenvoRo.Tests.Dashboard
 
         public WelcomeWizardTests()
         {
-            // as the admin leaves a portal with two custom pages in order (WelcomeModuleAdminTests)
             pages.Db.Execute("INSERT INTO WelcomeStyles (Description, IsSystem, CSS, BackGroundImage) VALUES ('Standard', 1, 'std.css', 'bg.png');"
-                + "INSERT INTO WelcomeSettings (Description, HeadlineUS, SloganUS, WelcomeStyles_ID) VALUES ('New students', 'Welcome', 'Glad you came', 1), ('Guests', '', '', 1);"
-                + "INSERT INTO WelcomePages (Description, HTML_DK, HTML_US, HTML_DE, PageType) VALUES ('House rules', 'Regler', 'Hello [GivenName], mind the rules', '', 0), ('Wifi', 'Net', 'The wifi is open', '', 0);"
-                + "INSERT INTO WelcomeSettingsPages (WelcomeSettings_ID, WelcomePages_ID, ShowOnWeb, OrderNumber) VALUES (1, 2, 1, 1), (1, 1, 1, 0);"
                 + "INSERT INTO Students (Studienr, GivenName, UserTypes_ID) VALUES ('s1', 'Anna', 1);");
+            // the portal made in the admin: two custom pages, written in its editor and put in the portal in order
+            var admin = Wire(pages.Open(() => new FenvoRo.WelcomeModule.WelcomeModule(), new UserVariables { UserName = "admin1", UserType = "employee", WelcomeAdmin = true }, "ControlPanel/WelcomeModule.aspx"));
+            AccountPages.Field<System.Web.UI.UpdatePanel>(admin, "ErrorUpdatePanel").UpdateMode = System.Web.UI.UpdatePanelUpdateMode.Conditional;
+            AccountPages.Field<TextBox>(admin, "txtPortalDescription").Text = "New students";
+            AccountPages.Run(admin, "btnAddSetting_Click");
+            foreach (var headline in new[] { "House rules", "Wifi" })
+            {
+                AccountPages.Run(admin, "btnAdd_Click");
+                AccountPages.Field<Telerik.Web.UI.RadDropDownList>(admin, "ddlNewPages").SelectedIndex = 0; // Custom HTML
+                AccountPages.Field<TextBox>(admin, "txtHeadline").Text = headline;
+                AccountPages.Run(admin, "btnAddOK_Click");
+            }
+            var inactive = AccountPages.Field<Telerik.Web.UI.RadListBox>(admin, "InactiveList");
+            var active = AccountPages.Field<Telerik.Web.UI.RadListBox>(admin, "ActiveList");
+            foreach (var item in inactive.Items.OrderBy(i => i.Text).ToList())
+            {
+                inactive.Items.Remove(item);
+                active.Items.Add(item);
+            }
+            AccountPages.Run(admin, "btnSaveOrder_Click");
+            foreach (var page in new[] { (1, "Hello [GivenName], mind the rules"), (2, "The wifi is open") })
+            {
+                admin.Session["editPageID"] = page.Item1;
+                AccountPages.Field<Telerik.Web.UI.RadEditor>(admin, "RadEditorENG").Content = page.Item2;
+                AccountPages.Run(admin, "btnEditorSave_Click");
+            }
+            pages.Db.Execute("UPDATE WelcomeSettings SET HeadlineUS = 'Welcome'; INSERT INTO WelcomeSettings (Description) VALUES ('Guests');");
         }
 
         public void Dispose() => pages.Dispose();
 
-        private Default Open(UserVariables user, string id)
+        private Default Open(UserVariables user, string id) => Wire(pages.Open(() => new Default(), user, "WelcomeModule/Default.aspx?id=" + id));
+
+        // the pages' scripts name their pop-ups by their client ids, as the markup's controls have them
+        private static T Wire<T>(T page) where T : System.Web.UI.Page
         {
-            var page = pages.Open(() => new Default(), user, "WelcomeModule/Default.aspx?id=" + id);
-            // the page's scripts name its pop-ups by their client ids, as the markup's controls have them
             page.Page = page;
             page.ClientIDMode = System.Web.UI.ClientIDMode.AutoID;
-            foreach (var field in typeof(Default).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            foreach (var field in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
             {
                 if (field.GetValue(page) is System.Web.UI.Control control)
                 {
