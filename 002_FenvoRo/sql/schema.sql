@@ -550,3 +550,5 @@ CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DEC
 -- municipality's Danish education module test status of a student
 CREATE TABLE IF NOT EXISTS AbsenceSMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Keyword NVARCHAR(50), AbsenceType INT, Employee BIT DEFAULT 0);
 ALTER TABLE ExtendedMunicipalityAccess ADD DanishEducationModuleTestStatus NVARCHAR(100);
+-- The welcome portal's wizard (issue 12): the portals a user has accepted, one id a line
+ALTER TABLE ActivitiesSMSPhoneNumbers ADD WelcomeAccepted_IDs NVARCHAR(4000);

@@ -254,6 +254,8 @@ namespace ELDANOR.Common
         en_GB = UK_English,
         en_US = en,
         International_English = en,
+        // the welcome portal's name of the English of the first versions (its own case beside English)
+        OldEnglish = 6,
         // The names the timetable pages use
         Dansk = da_DK,
         Deutsch = de_DE,
@@ -458,7 +460,10 @@ namespace ELDANOR.Common
         Approved = Original,
         Pending = OriginalPending,
         Rejected = OriginalRejected,
-        Default = NoPicture
+        Default = NoPicture,
+        // The welcome portal: the user's own new photo (a selfie), the picture shown when his photo is not found
+        Selfie = OriginalPending,
+        FileNotFound = NoPicture
     }
 
     public enum Product
@@ -503,7 +508,9 @@ namespace ELDANOR.Common
         Username = UserName,
         AdminSystemID = IdFromAdminSystem,
         // The exam service's rules letter is sorted by activity
-        Activity = 5
+        Activity = 5,
+        // the welcome portal's letters: by department, title, primary office and name
+        DepartmentTitlePrimaryofficeName = 6
     }
 
     public enum ELDANORPrograms

@@ -29,6 +29,9 @@ namespace ELDANOR.Common.SSO
         Saml = SAML,
 
         [Description("Scrive eID hub")]
-        Scrive
+        Scrive,
+        // The welcome portal: a user who logged in through the site's own password reset (no old password to give)
+        Self,
+        SelfService = Self
     }
 }
