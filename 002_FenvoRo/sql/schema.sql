@@ -550,3 +550,10 @@ CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DEC
 -- municipality's Danish education module test status of a student
 CREATE TABLE IF NOT EXISTS AbsenceSMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Keyword NVARCHAR(50), AbsenceType INT, Employee BIT DEFAULT 0);
 ALTER TABLE ExtendedMunicipalityAccess ADD DanishEducationModuleTestStatus NVARCHAR(100);
+-- my info (the user's own info page): the work mobile, the employee's note, the mail forwardings to the private mail and the changes queued for the admin system
+ALTER TABLE Students ADD WorkMobilePhone NVARCHAR(50);
+ALTER TABLE ActivitiesSMSPhoneNumbers ADD UserInfo_Note1 NVARCHAR(4000);
+CREATE TABLE IF NOT EXISTS MailForwardings (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Domain NVARCHAR(100), Email NVARCHAR(200),
+    CreateForwarding BIT, DeleteForwarding BIT);
+CREATE TABLE IF NOT EXISTS ExportUserInfoToAdminSystems (UserName NVARCHAR(100), Domain NVARCHAR(100), MobileNumber NVARCHAR(50),
+    PrivateMobileNumber NVARCHAR(50), PrivateMail NVARCHAR(200), DateTimeStamp DATETIME);

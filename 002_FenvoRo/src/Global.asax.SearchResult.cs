@@ -217,7 +217,7 @@ Order By FullName", connection);
 namespace FenvoRo.Dallefen.Common
 {
     /// <summary>A user with his phone number.</summary>
-    public class UserInfo
+    public partial class UserInfo
     {
         public string Username { get; set; }
         public string MobilePhone { get; set; }

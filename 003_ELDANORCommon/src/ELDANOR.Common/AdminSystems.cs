@@ -155,6 +155,12 @@ namespace ELDANOR.Common
 		[EnumAttributes.AllowedELDANORPrograms(ELDANORPrograms.GetStudents, ELDANORPrograms.GetTimeTable)]
 		[EnumAttributes.AllowedUserTypes(UserTypes.Student, UserTypes.Employee)]
 		[Description("FGU Fguplaner")]
-		Fguplaner
+		Fguplaner,
+		[Description("Userinfo")]
+		Userinfo,
+		[Description("SOLTENIA Admin")]
+		SOLTENIAAdmin,
+		[Description("Toptimizer")]
+		Toptimizer
 	}
 }

@@ -213,7 +213,11 @@ namespace ELDANOR.Common
         UMS_DANISH = 0,
         UMS_NORWEGIAN = 2,
         UMS_FORESE = 3,
-        UMS_GERMAN = 5
+        UMS_GERMAN = 5,
+        // The names the my-info page uses
+        Norwegian_Norway = no,
+        Norwegian_Bokmål_Norway = nb_NO,
+        Faroese_FaroeIslands = fo_FO
     }
 
     public enum LanguageTypes
@@ -264,7 +268,9 @@ namespace ELDANOR.Common
         FAROESE = fo_FO,
         // The names the absence administration's texts use
         fi_FI = Finnish,
-        no_NO = no
+        no_NO = no,
+        // The name the my-info page uses
+        English_United_States = English_US
     }
 
     public enum LenderType
@@ -458,7 +464,10 @@ namespace ELDANOR.Common
         Approved = Original,
         Pending = OriginalPending,
         Rejected = OriginalRejected,
-        Default = NoPicture
+        Default = NoPicture,
+        // The my-info page's names: the user's picture, his uploaded one waiting for approval
+        PersonPicture = User,
+        UserTempPersonPicture = OriginalPending
     }
 
     public enum Product
@@ -604,6 +613,9 @@ namespace ELDANOR.Common
         Students = Student,
         Employees = Employee,
         // The name the picture handler gives the staff (administration) whose pictures it guards
-        Antagelses_administration = Employee
+        Antagelses_administration = Employee,
+        // The names the my-info page hands the user info writer
+        student = Student,
+        employee = Employee
     }
 }

@@ -115,6 +115,21 @@ namespace ELDANOR
         AbsenceCheckOutError,
         AbsenceUpdateError,
         AbsenceInputError,
-        SmsFailure
+        SmsFailure,
+        // The my-info page: its phone number checks, the parking registrations, the SMS gateway's refusals
+        AutoBlueOnePhoneValidationException,
+        EasyTextPhoneValidationException,
+        ParkingAlreadyCreated = ParkingLicensePlateAlreadyExists,
+        YouHaveReachedMax_x_Parkinglicenses = ParkingAllLicensePlatesReached,
+        FailedToCreateLicensePlate,
+        ParkingRegNumberIssue,
+        parkingRegNumberNotUniqueException,
+        emptyParkingListException,
+        NoLicensePlateException,
+        YouHaveNoRole,
+        RecordNotFoundError,
+        UnknownError,
+        SMS_NumberDoesntExist,
+        SMS_NumberIsBlockedInModem
     }
 }

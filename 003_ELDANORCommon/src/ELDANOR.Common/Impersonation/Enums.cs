@@ -18,6 +18,8 @@ namespace ELDANOR.Common.Impersonation
         NetworkClearText = 8,
         NewCredentials = 9,
         // The name the selfie approval page uses: new credentials for the network only
-        NewCredentialsNetOnly = NewCredentials
+        NewCredentialsNetOnly = NewCredentials,
+        // The name the my-info page uses
+        LOGON32_LOGON_NEW_CREDENTIALS = NewCredentials
     }
 }

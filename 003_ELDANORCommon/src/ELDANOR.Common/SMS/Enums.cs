@@ -48,7 +48,9 @@ namespace ELDANOR.Common.SMS
         // the SMS alert page's name for an alarm
         SMSAlert = Alarm,
         // the kiosk's name for an ordinary SMS
-        Normal = Custom
+        Normal = Custom,
+        // the my-info page's name for an ordinary SMS
+        Normal_SMSEntry = Custom
     }
 
     public enum ModemTypes

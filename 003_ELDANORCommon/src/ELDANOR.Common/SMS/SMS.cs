@@ -66,6 +66,10 @@ namespace ELDANOR.Common.SMS
         // Names the SMS alert page gives them: handed to the gateway, the number integration not reached
         OK = Sent,
         NoConnection = ERROR,
-        Error = ERROR
+        Error = ERROR,
+        // the my-info page's names: handed to the gateway, refused by it, not handed on at all
+        SentToSMSGateway = Sent,
+        FailedToSendSMS = ERROR,
+        NotSubmittedToDatabase = NotSend
     }
 }

@@ -6,7 +6,7 @@ using Telerik.Web.UI;
 using System.Drawing;
 using System.Web.UI.WebControls;
 using ELDANOR.Data.Models;
-using Dallefen.Common;
+using FenvoRo.Dallefen.Common;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -1282,7 +1282,7 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
             var parkingPlaces = ableToCreate.Item2;
             var UserVariablesObject = (UserVariables)Session["UserVariables"];
             using var connection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("");
-            var parking = new ELDANOR.Data.Controllers.Parking.ModernParking(connection);
+            var parking = new ELDANOR.Data.Controllers.Parking.ModernParking.ModernParking(connection);
             var plates = await parking.GetParkingPlates((int)UserVariablesObject.SLI_ID);
 
             // load parking systems
@@ -1357,7 +1357,7 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
                     var UserVariablesObject = (UserVariables)Session["UserVariables"];
                     using (var connection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync(""))
                     {
-                        var sys = new ELDANOR.Data.Controllers.Parking.ModernParking(connection);
+                        var sys = new ELDANOR.Data.Controllers.Parking.ModernParking.ModernParking(connection);
                         var plate = (await sys.GetParkingPlates((int)UserVariablesObject.SLI_ID)).FirstOrDefault(p => p.ID == Convert.ToInt32(id));
                         if (plate == null)
                         {
@@ -1397,7 +1397,7 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
                     int ParkingPlace_ID = Convert.ToInt32(ddlSystem.SelectedItem.Value);
                     using (var connection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync(""))
                     {
-                        var sys = new ELDANOR.Data.Controllers.Parking.ModernParking(connection);
+                        var sys = new ELDANOR.Data.Controllers.Parking.ModernParking.ModernParking(connection);
                         var place = (await sys.GetParkingPlaces((int)UserVariablesObject.SLI_ID)).FirstOrDefault(x => x.ID == ParkingPlace_ID);
                         var plate = new ELDANOR.Data.Models.Parking.ParkingPlate()
                         {
@@ -1446,7 +1446,7 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
             var UserVariablesObject = (UserVariables)Session["UserVariables"];
             using var connection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("");
 
-            var places = await new ELDANOR.Data.Controllers.Parking.ModernParking(connection).GetParkingPlaces((int)UserVariablesObject.SLI_ID);
+            var places = await new ELDANOR.Data.Controllers.Parking.ModernParking.ModernParking(connection).GetParkingPlaces((int)UserVariablesObject.SLI_ID);
             var show = places.Any(p => p.MaxLicensePlates > UserVariablesObject.NumberOfParkingLicenses);
 
             createNewParkingLink.Visible = show;

@@ -23,5 +23,9 @@ namespace ELDANOR.Data.Models.Parking
         public int PlaceId { get; set; }
         public int LicensePlateId { get; set; }
         public string Mail { get; set; }
+        // the my-info page's list of the user's plates over all his places
+        public string ExternalParkingPlaceID { get; set; }
+        public string ParkingPlaceDescription { get; set; }
+        public bool NeedToBeUpdated { get; set; }
     }
 }

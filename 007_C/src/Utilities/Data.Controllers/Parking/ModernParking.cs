@@ -187,7 +187,7 @@ ParkingPlaces.ID = @placeId
         }
     }
 
-    public class ModernParking : BaseParkingSystem
+    public partial class ModernParking : BaseParkingSystem
     {
         private readonly ModernParkingComs coms;
         public ModernParking(SqlConnection connection) : base(connection) 
