@@ -552,3 +552,10 @@ CREATE TABLE IF NOT EXISTS AbsenceSMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY,
 ALTER TABLE ExtendedMunicipalityAccess ADD DanishEducationModuleTestStatus NVARCHAR(100);
 -- The welcome portal's wizard (issue 12): the portals a user has accepted, one id a line
 ALTER TABLE ActivitiesSMSPhoneNumbers ADD WelcomeAccepted_IDs NVARCHAR(4000);
+-- my info (the user's own info page): the work mobile, the employee's note, the mail forwardings to the private mail and the changes queued for the admin system
+ALTER TABLE Students ADD WorkMobilePhone NVARCHAR(50);
+ALTER TABLE ActivitiesSMSPhoneNumbers ADD UserInfo_Note1 NVARCHAR(4000);
+CREATE TABLE IF NOT EXISTS MailForwardings (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Domain NVARCHAR(100), Email NVARCHAR(200),
+    CreateForwarding BIT, DeleteForwarding BIT);
+CREATE TABLE IF NOT EXISTS ExportUserInfoToAdminSystems (UserName NVARCHAR(100), Domain NVARCHAR(100), MobileNumber NVARCHAR(50),
+    PrivateMobileNumber NVARCHAR(50), PrivateMail NVARCHAR(200), DateTimeStamp DATETIME);

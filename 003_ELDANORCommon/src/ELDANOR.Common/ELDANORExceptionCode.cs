@@ -73,15 +73,16 @@ namespace ELDANOR
 		ProcessWasAborted,
 		INVALID_PARAMETERS,
 		NOT_FOUND,
-		Ok = Success,
 		// A Scrive (MitID) log-in that was not begun or has expired
 		Transaction_RequestNotFound,
-		// The app's password change: no error, the domain's directory settings missing, the user name or old password wrong, the new password against the policy or unchanged
-		None = Success,
+		// The app's password change: the domain's directory settings missing, the user name or old password wrong, the new password against the policy or unchanged
 		AD_LDAP_Domain,
 		Username,
 		PasswordIncorrect,
 		PasswordPolicy,
 		PasswordPolicyUnchanged,
+		// Other names of Success, kept at the end so that each code above has a value of its own: the app's password change's no error
+		Ok = Success,
+		None = Success,
 	}
 }

@@ -56,16 +56,11 @@ namespace ELDANOR
         CantTakePhotoOnAbsenceEntry,
         // The SMS modem/gateway
         NoSMSPhoneNumberFound,
-        // the name the password pages give the SMS error of no number for the user
-        NoPhoneNumberForUser = NoSMSPhoneNumberFound,
         OptedOutOfSms,
         SMSModemTimeOutException,
         SendSMSNoResponse,
         NETSMS_ConnectionFailed,
         SMS_NumberSurveilanceViolationError,
-        // the guest-user page's names: no answer back from the modem, the modem busy (try again)
-        Communication_CannotGetAnswerBackFromModem = SendSMSNoResponse,
-        Communication_ModemNotRespondingTryAgain = SMSModemTimeOutException,
         UMSMobilePhoneNotFound = 50,
         SMSMaxNumberPas1Hour,
         PhoneNotFound,
@@ -73,21 +68,13 @@ namespace ELDANOR
         // The password errors of changing a password
         WrongOldPassword,
         WeakPassword,
-        // Names other SMS pages use for the same codes
-        SMS_ModemTimeoutError = SMSModemTimeOutException,
         // The absence apps' API: the user may not see the student or activity asked for
         AbsClientAccessForbidden,
         // The expired-password page (ForgotPassword): policy, same password, empty field; its unknown user is the user
         // not found, and its failed write to the directory the wrong old password the directory refuses
         PasswordNotStrongEnough,
-        // resetting other users' passwords: the policy refused the new one
-        NewPasswordNotStrongEnough = PasswordNotStrongEnough,
         PasswordsEqual,
         EmptyValue,
-        WriteToADException = WrongOldPassword,
-        UserDoesNotExist = UserNotFound,
-        // a guest user the site's database does not hold (yet)
-        UMS_general_cannot_locate_user_in_database = UserNotFound,
         // The modem refused a number outside the country (absence SMS)
         SMSPhoneNumberNotDanish,
         // The gateway's refusals the kiosk tells apart: no credit left, a number it cannot read
@@ -126,6 +113,36 @@ namespace ELDANOR
         ADBadPasswordError,
         ADVerifyPasswordMatch,
         ADBadCredentials,
-        ADVerifyPasswordComplexity
+        ADVerifyPasswordComplexity,
+        // The my-info page: its phone number checks, the parking registrations, the SMS gateway's refusals
+        AutoBlueOnePhoneValidationException,
+        EasyTextPhoneValidationException,
+        FailedToCreateLicensePlate,
+        ParkingRegNumberIssue,
+        parkingRegNumberNotUniqueException,
+        emptyParkingListException,
+        NoLicensePlateException,
+        YouHaveNoRole,
+        RecordNotFoundError,
+        UnknownError,
+        SMS_NumberDoesntExist,
+        SMS_NumberIsBlockedInModem,
+        // Names for the codes above, kept at the end so that each code above has a value of its own:
+        // the name the password pages give the SMS error of no number for the user
+        NoPhoneNumberForUser = NoSMSPhoneNumberFound,
+        // the guest-user page's names: no answer back from the modem, the modem busy (try again)
+        Communication_CannotGetAnswerBackFromModem = SendSMSNoResponse,
+        Communication_ModemNotRespondingTryAgain = SMSModemTimeOutException,
+        // Names other SMS pages use for the same codes
+        SMS_ModemTimeoutError = SMSModemTimeOutException,
+        // resetting other users' passwords: the policy refused the new one
+        NewPasswordNotStrongEnough = PasswordNotStrongEnough,
+        WriteToADException = WrongOldPassword,
+        UserDoesNotExist = UserNotFound,
+        // a guest user the site's database does not hold (yet)
+        UMS_general_cannot_locate_user_in_database = UserNotFound,
+        // the my-info page's names of the parking data layer's codes
+        ParkingAlreadyCreated = ParkingLicensePlateAlreadyExists,
+        YouHaveReachedMax_x_Parkinglicenses = ParkingAllLicensePlatesReached
     }
 }

@@ -69,6 +69,10 @@ namespace ELDANOR.Common.SMS
         Error = ERROR,
         // Names the welcome portal gives them: not sent, a number the gateway refuses
         Failed = ERROR,
-        BlackListed = OPTEDOUT
+        BlackListed = OPTEDOUT,
+        // the my-info page's names: handed to the gateway, refused by it, not handed on at all
+        SentToSMSGateway = Sent,
+        FailedToSendSMS = ERROR,
+        NotSubmittedToDatabase = NotSend
     }
 }

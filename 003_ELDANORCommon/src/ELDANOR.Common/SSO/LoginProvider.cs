@@ -24,14 +24,15 @@ namespace ELDANOR.Common.SSO
         Email,
         SMS,
         SAML,
-        // no single sign-on provider (a log-in by password); the SMS alert API's name of SAML
+        // no single sign-on provider (a log-in by password)
         None,
-        Saml = SAML,
 
         [Description("Scrive eID hub")]
         Scrive,
         // The welcome portal: a user who logged in through the site's own password reset (no old password to give)
         Self,
-        SelfService = Self
+        SelfService = Self,
+        // the SMS alert API's name of SAML
+        Saml = SAML
     }
 }
