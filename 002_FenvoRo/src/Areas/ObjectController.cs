@@ -1,6 +1,7 @@
 namespace FenvoRo.Areas
 {
-    /// <summary>The texts of the absence administration areas' pages, each read in the user's language by the area provider's SetLanguage.</summary>
+    /// <summary>The texts of the absence warning log's pages, each read in the user's language by its provider's SetLanguage
+    /// (the absence administration's own texts are AbsenceAdmin.Providers.ObjectController).</summary>
     public enum ObjectController
     {
         PageTitle,
@@ -13,45 +14,6 @@ namespace FenvoRo.Areas
         FilterInstitution,
         FilterReferralCategory,
         FilterButton,
-        FilterNoneSelected,
-        ReferralCategoryFilter,
-        AbsentNoticesConfirmDelete,
-        AbsentNoticesCreate,
-        AbsentNoticesDateEnd,
-        AbsentNoticesDateStart,
-        AbsentNoticesFrom,
-        AbsentNoticesGridAbsenceNoticesTitle,
-        AbsentNoticesGridAbsenceReasonsTitle,
-        AbsentNoticesGridAbsenceSMSTitle,
-        AbsentNoticesGridAdminAbsentNoticeAbsenceStatusName,
-        AbsentNoticesGridAdminAbsentNoticeCreate,
-        AbsentNoticesGridAdminAbsentNoticeDelete,
-        AbsentNoticesGridAdminAbsentNoticeEdit,
-        AbsentNoticesGridAdminAbsentNoticeEndDate,
-        AbsentNoticesGridAdminAbsentNoticeMessage,
-        AbsentNoticesGridAdminAbsentNoticeStartDate,
-        AbsentNoticesGridFullName,
-        AbsentNoticesGridReasonReason,
-        AbsentNoticesGridReasonWhenCreated,
-        AbsentNoticesGridSLI,
-        AbsentNoticesGridSMSMessage,
-        AbsentNoticesGridSMSReceivetimestamp,
-        AbsentNoticesGridSMSValidtimestamp,
-        AbsentNoticesGridUserName,
-        AbsentNoticesInvalidDates,
-        AbsentNoticesMessage,
-        AbsentNoticesMessagePlaceHolder,
-        AbsentNoticesNoAbsenceStatus,
-        AbsentNoticesNoStudentSelectedError,
-        AbsentNoticesOverLapping,
-        AbsentNoticesOverwriteAbsenceReason,
-        AbsentNoticesOverwriteAbsenceRegistration,
-        AbsentNoticesOverwriteManualAbsence,
-        AbsentNoticesSaveButton,
-        AbsentNoticesSearch,
-        AbsentNoticesSearchPlaceHolder,
-        AbsentNoticesStatus,
-        AbsentNoticesTitle,
-        AbsentNoticesTo
+        FilterNoneSelected
     }
 }
