@@ -3,13 +3,16 @@
 set -u
 cd "$(dirname "$0")"
 dotnet build EnterpriseApplications.sln -nologo -v q || exit 1
-passed=0; failed=0; status=0
+passed=0; failed=0; status=0; failures=""
+# keeps each failed test with the first lines of its message, printed again at the end
+collect() { local f; f=$(echo "$out" | grep -E -A4 '\[FAIL\]|^ +Failed [A-Za-z]') && failures="$failures$f"$'\n'; }
 for proj in tests/*/*.csproj; do
   if grep -q '<TargetFramework>net48<' "$proj"; then
     name=$(basename "$proj" .csproj)
     dll=$(dirname "$proj")/bin/Debug/net48/$name.dll
     out=$(mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" "$dll" 2>&1) || status=1
     echo "$out"
+    collect
     line=$(echo "$out" | grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' | tail -1)
     t=$(echo "$line" | sed -E 's/Total: ([0-9]+).*/\1/'); f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+)/\1/')
     [ -n "$t" ] || { status=1; continue; }
@@ -17,11 +20,13 @@ for proj in tests/*/*.csproj; do
   else
     out=$(dotnet test "$proj" --no-build -nologo 2>&1) || status=1
     echo "$out"
+    collect
     line=$(echo "$out" | grep -oE 'Failed: +[0-9]+, Passed: +[0-9]+' | tail -1)
     [ -n "$line" ] || { status=1; continue; }
     failed=$((failed + $(echo "$line" | sed -E 's/Failed: +([0-9]+).*/\1/')))
     passed=$((passed + $(echo "$line" | sed -E 's/.*Passed: +([0-9]+)/\1/')))
   fi
 done
+[ -z "$failures" ] || printf 'Failed tests:\n%s\n' "$failures"
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ] && exit $status || exit 1
