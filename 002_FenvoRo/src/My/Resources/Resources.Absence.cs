@@ -2,7 +2,8 @@ using System.IO;
 
 namespace FenvoRo.My.Resources
 {
-    // The absence statistics' SQL texts, embedded from My/Resources/Absence/<name>.sql.
+    // The absence statistics' SQL texts, embedded from My/Resources/Absence/<name>.sql; the line {Lessons} in a text
+    // stands for the counted lessons of the students (Absence/Lessons.sql), which most of them read.
     internal partial class Resources
     {
         internal static string ActivityCourse => AbsenceSql(nameof(ActivityCourse));
@@ -41,7 +42,11 @@ namespace FenvoRo.My.Resources
         internal static string StudentSms => AbsenceSql(nameof(StudentSms));
         internal static string SchoolTodaysSick => AbsenceSql(nameof(SchoolTodaysSick));
 
-        private static string AbsenceSql(string name)
+        private static readonly string CountedLessons = EmbeddedAbsenceSql("Lessons");
+
+        private static string AbsenceSql(string name) => EmbeddedAbsenceSql(name).Replace("    {Lessons}\n", CountedLessons);
+
+        private static string EmbeddedAbsenceSql(string name)
         {
             using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("FenvoRo.My.Resources.Absence." + name + ".sql"))
             using (var reader = new StreamReader(stream))
