@@ -14,7 +14,6 @@ using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Models.Absence;
 using FenvoRo.Controllers.Absence;
-using Microsoft.Data.SqlClient;
 using Xunit;
 
 namespace FenvoRo.Tests.Absence
@@ -52,14 +51,7 @@ namespace FenvoRo.Tests.Absence
         {
             site.Lesson("B-1", "Dansk", 8);
             site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate"); // the lesson's end time
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = "B-1", AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)AbsenceCodes.Attended });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)AbsenceCodes.IllegalAbsence });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
+            await site.Register("B-1", DateTime.Today.AddHours(8), AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence);
             var student = AbsencePages.User("elev1", 11, "student");
             student.Absence.AllowStudentsReason = true;
             student.Absence.StudentReasonDaysBack = 7;

@@ -1,11 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
+using System.Security.Claims;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Web;
+using System.Web.Http;
+using System.Web.Http.Results;
 using System.Web.SessionState;
+using ELDANOR.Common.Absence;
+using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models;
+using ELDANOR.Data.Models.Absence;
+using Microsoft.Data.SqlClient;
 
 namespace FenvoRo.Tests.Absence
 {
@@ -50,6 +59,45 @@ INSERT INTO ConfigurationTable (Number, Template, Absence_ID) VALUES (1, 'HF', 1
                 Db.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID, Activity) VALUES ('" + id + "', 3, 11, '1a'), ('" + id + "', 3, 12, '1a')");
             }
         }
+
+        /// <summary>The teacher's (laerer1) registration of the students in the lesson starting at the time, as the protocol saves it.</summary>
+        public async Task Register(string lessonId, DateTime start, params AbsenceRegistration[] registrations)
+        {
+            using (var conn = new SqlConnection("Data Source=" + Db.File))
+            {
+                conn.Open();
+                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = start };
+                block.AbsenceRegistrations.AddRange(registrations);
+                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
+            }
+        }
+
+        /// <summary>The registration of the class's two students, elev1 and elev2, in the lesson.</summary>
+        public Task Register(string lessonId, DateTime start, AbsenceCodes elev1, AbsenceCodes elev2, int elev2TooLate = 0) =>
+            Register(lessonId, start, new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 }, new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2, TooLate = elev2TooLate });
+
+        /// <summary>An API controller of the site, called as the absence app calls it: with the token its host page hands it
+        /// (none for a null user), and the body as JSON for a POST.</summary>
+        public static T Api<T>(string user, AccessLevel level, IEnumerable<Claim> claims = null, string body = null) where T : ApiController, new()
+        {
+            var controller = new T
+            {
+                Request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, "http://ums.school.test/api/")
+                {
+                    Content = body == null ? null : new StringContent(body, System.Text.Encoding.UTF8, "application/json")
+                },
+                Configuration = new HttpConfiguration()
+            };
+            if (user != null)
+            {
+                controller.Request.Headers.Add("Ums-Token", AbsenceTokenManager.GenerateToken(user, "SCHOOL", (int)level,
+                    DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), "http://ums.school.test", claims));
+            }
+            return controller;
+        }
+
+        /// <summary>The content of an API call's OK answer.</summary>
+        public static T Content<T>(IHttpActionResult result) => ((OkNegotiatedContentResult<T>)result).Content;
 
         /// <summary>A request of the page's URL by the user, with a session holding the user.</summary>
         public HttpContext Request(string path, UserVariables user, string query = "")

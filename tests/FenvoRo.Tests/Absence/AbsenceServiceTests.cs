@@ -29,14 +29,7 @@ namespace FenvoRo.Tests.Absence
         {
             site.Lesson(id, "Dansk", 8, daysAgo: 1);
             site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate WHERE SkemaBegivenhed_ID = '" + id + "'");
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = id, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-1).AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
+            await site.Register(id, DateTime.Today.AddDays(-1).AddHours(8), elev1, elev2);
         }
 
         // the service in a request of the user's session; the JSON it answered

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Results;
@@ -11,7 +10,6 @@ using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Models.Absence;
 using FenvoRo.Controllers.Absence;
-using Microsoft.Data.SqlClient;
 using Xunit;
 
 namespace FenvoRo.Tests.Absence
@@ -26,31 +24,12 @@ namespace FenvoRo.Tests.Absence
 
         public void Dispose() => site.Dispose();
 
-        private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2, int elev2TooLate = 0)
-        {
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2, TooLate = elev2TooLate });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
-        }
+        private Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2, int elev2TooLate = 0) =>
+            site.Register(lessonId, DateTime.Today.AddHours(8), elev1, elev2, elev2TooLate);
 
         private static ActivityCourseController Controller(bool withToken = true)
         {
-            var controller = new ActivityCourseController
-            {
-                Request = new HttpRequestMessage(HttpMethod.Get, "http://ums.school.test/api/ActivityCourse/GetActivityCourse"),
-                Configuration = new HttpConfiguration()
-            };
-            if (withToken)
-            {
-                controller.Request.Headers.Add("Ums-Token", AbsenceTokenManager.GenerateToken("elev1", "SCHOOL", (int)AccessLevel.Student,
-                    DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), "http://ums.school.test"));
-            }
-            return controller;
+            return AbsencePages.Api<ActivityCourseController>(withToken ? "elev1" : null, AccessLevel.Student);
         }
 
         private async Task<List<AbsenceData>> Statistics(string activity, string course)

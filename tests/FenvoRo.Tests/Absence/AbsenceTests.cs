@@ -24,17 +24,8 @@ namespace FenvoRo.Tests.Absence
 
         public void Dispose() => site.Dispose();
 
-        private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2, int daysAgo = 0)
-        {
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-daysAgo).AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
-        }
+        private Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2, int daysAgo = 0) =>
+            site.Register(lessonId, DateTime.Today.AddDays(-daysAgo).AddHours(8), elev1, elev2);
 
         private AbsenceInfoHover Hover(int sliId, string lessonId, bool single = true, int daysAgo = 0)
         {
@@ -143,13 +134,7 @@ namespace FenvoRo.Tests.Absence
             site.Lesson("B-1", "Dansk", 8);
             site.Lesson("B-2", "Matematik", 9);
 
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = "B-1", AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)AbsenceCodes.TooLate, TooLate = 9 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
+            await site.Register("B-1", DateTime.Today.AddHours(8), new AbsenceRegistration { SLI_ID = 12, Status = (int)AbsenceCodes.TooLate, TooLate = 9 });
 
             Assert.Equal("10%", OwnPercentage("elev2", 12));
         }

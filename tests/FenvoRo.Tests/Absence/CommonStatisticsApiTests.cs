@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web.Http;
 using System.Web.Http.Results;
 using ELDANOR.Common;
 using ELDANOR.Common.Absence;
@@ -13,8 +11,8 @@ using ELDANOR.Data.Models.Absence;
 using ELDANOR.Data.Models.Localization;
 using FenvoRo.Controllers.Absence;
 using FenvoRo.Dallefen.Graphs.StudentAbsence;
-using Microsoft.Data.SqlClient;
 using Xunit;
+using static FenvoRo.Tests.Absence.AbsencePages;
 using StatisticsRow = FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData;
 
 namespace FenvoRo.Tests.Absence
@@ -35,25 +33,10 @@ namespace FenvoRo.Tests.Absence
         {
             site.Lesson(id, "Dansk", hour, daysAgo: 1);
             site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate WHERE SkemaBegivenhed_ID = '" + id + "'");
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = id, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-1).AddHours(hour) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
+            await site.Register(id, DateTime.Today.AddDays(-1).AddHours(hour), elev1, elev2);
         }
 
-        private static CommonController Controller(string user, AccessLevel level)
-        {
-            var controller = new CommonController { Request = new HttpRequestMessage(HttpMethod.Get, "http://ums.school.test/api/Common/"), Configuration = new HttpConfiguration() };
-            controller.Request.Headers.Add("Ums-Token", AbsenceTokenManager.GenerateToken(user, "SCHOOL", (int)level,
-                DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), "http://ums.school.test"));
-            return controller;
-        }
-
-        private static T Content<T>(IHttpActionResult result) => ((OkNegotiatedContentResult<T>)result).Content;
+        private static CommonController Controller(string user, AccessLevel level) => Api<CommonController>(user, level);
 
         private static string[] Cells(List<HeatMapRow> rows) => rows.Select(r => $"{r.Day} {r.StartTime}: {r.AbsenceLessons}/{r.Lessons}, {r.AbsenceMinutes}/{r.Minutes}").ToArray();
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web.Http;
 using System.Web.Http.Results;
 using ELDANOR.Common.Absence;
 using ELDANOR.Data.Controllers.Absence;
@@ -11,8 +9,8 @@ using ELDANOR.Data.Models;
 using ELDANOR.Data.Models.Absence;
 using FenvoRo.Controllers.Absence;
 using FenvoRo.Dallefen.Graphs.Tendency;
-using Microsoft.Data.SqlClient;
 using Xunit;
+using static FenvoRo.Tests.Absence.AbsencePages;
 using StatisticsRow = FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData;
 
 namespace FenvoRo.Tests.Absence
@@ -27,33 +25,15 @@ namespace FenvoRo.Tests.Absence
 
         public void Dispose() => site.Dispose();
 
-        private async Task Register(string lessonId, int daysAgo, AbsenceCodes elev1, AbsenceCodes elev2)
-        {
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-daysAgo).AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
-        }
+        private Task Register(string lessonId, int daysAgo, AbsenceCodes elev1, AbsenceCodes elev2) =>
+            site.Register(lessonId, DateTime.Today.AddDays(-daysAgo).AddHours(8), elev1, elev2);
 
         private CourseController Controller(string user, AccessLevel level)
         {
             // the lessons' end times, which the lesson helper gives in RealEndDate only
             site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate WHERE RealEndDateTime IS NULL");
-            var controller = new CourseController
-            {
-                Request = new HttpRequestMessage(HttpMethod.Get, "http://ums.school.test/api/Course/GetCourseStudents"),
-                Configuration = new HttpConfiguration()
-            };
-            controller.Request.Headers.Add("Ums-Token", AbsenceTokenManager.GenerateToken(user, "SCHOOL", (int)level,
-                DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), "http://ums.school.test"));
-            return controller;
+            return AbsencePages.Api<CourseController>(user, level);
         }
-
-        private static T Content<T>(IHttpActionResult result) => ((OkNegotiatedContentResult<T>)result).Content;
 
         private static readonly DateTime From = DateTime.Today.AddDays(-7), To = DateTime.Today.AddDays(7);
 

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using ELDANOR.Common.Absence;
 using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models;
-using Microsoft.Data.SqlClient;
 using Xunit;
 
 namespace FenvoRo.Tests.Absence
@@ -91,17 +90,7 @@ namespace FenvoRo.Tests.Absence
             return status.Text;
         }
 
-        private async Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2)
-        {
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = lessonId, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddHours(8) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
-        }
+        private Task Register(string lessonId, AbsenceCodes elev1, AbsenceCodes elev2) => site.Register(lessonId, DateTime.Today.AddHours(8), elev1, elev2);
 
         private ClassList Open(string lessonId, int paintMode = -1)
         {

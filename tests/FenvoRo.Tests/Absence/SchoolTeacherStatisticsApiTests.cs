@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web.Http;
 using System.Web.Http.Results;
 using ELDANOR;
 using ELDANOR.Common.Absence;
@@ -15,6 +13,7 @@ using FenvoRo.Dallefen.Graphs.StudentAbsence;
 using FenvoRo.Dallefen.Graphs.Tendency;
 using Microsoft.Data.SqlClient;
 using Xunit;
+using static FenvoRo.Tests.Absence.AbsencePages;
 using StatisticsRow = FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData;
 
 namespace FenvoRo.Tests.Absence
@@ -47,35 +46,18 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             site.Db.Execute(@"UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate, verified = " + (verified ? 1 : 0) + @" WHERE SkemaBegivenhed_ID = '" + id + @"';
 INSERT INTO Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID) VALUES ('" + id + "', 3, (SELECT ID FROM SLI WHERE SLI_ID_Employee = 'laerer1'))");
             if (elev1 == null) return;
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = id, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-1).AddHours(hour) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
+            await site.Register(id, DateTime.Today.AddDays(-1).AddHours(hour), elev1.Value, elev2.Value);
         }
-
-        private static T Controller<T>(string user, AccessLevel level) where T : ApiController, new()
-        {
-            var controller = new T { Request = new HttpRequestMessage(HttpMethod.Get, "http://ums.school.test/api/"), Configuration = new HttpConfiguration() };
-            controller.Request.Headers.Add("Ums-Token", AbsenceTokenManager.GenerateToken(user, "SCHOOL", (int)level,
-                DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), "http://ums.school.test"));
-            return controller;
-        }
-
-        private static T Content<T>(IHttpActionResult result) => ((OkNegotiatedContentResult<T>)result).Content;
 
         [Fact]
         public async Task A_teachers_registration_of_a_present_and_an_absent_student_shows_in_his_students_and_the_schools_days()
         {
             await Lesson("B-1", 8, elev1: AbsenceCodes.Attended, elev2: AbsenceCodes.IllegalAbsence);
 
-            var students = Content<StatisticsRow[]>(await Controller<TeacherController>("laerer1", AccessLevel.Teacher).GetTeacherAbsence("laerer1", From, To, true, false));
+            var students = Content<StatisticsRow[]>(await Api<TeacherController>("laerer1", AccessLevel.Teacher).GetTeacherAbsence("laerer1", From, To, true, false));
             Assert.Equal(new[] { "elev1 present 45", "elev2 present 0" }, students.Select(s => s.login + " present " + s.Present).ToArray());
 
-            var day = Assert.Single(Content<AbsenceDaysResult>(await Controller<SchoolController>("rektor", AccessLevel.Headmaster).GetAbsenceDaysSchool(From, To, true)).Events);
+            var day = Assert.Single(Content<AbsenceDaysResult>(await Api<SchoolController>("rektor", AccessLevel.Headmaster).GetAbsenceDaysSchool(From, To, true)).Events);
             Assert.Equal((DateTime.Today.AddDays(-1), 90, 45), (day.Day, day.Minutes, day.AbsenceMinutes));
         }
 
@@ -86,17 +68,17 @@ INSERT INTO Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdm
             await Lesson("B-2", 10, verified: false);
             await Lesson("B-3", 12, elev1: AbsenceCodes.Attended, elev2: AbsenceCodes.IllegalAbsence);
 
-            var mine = Content<List<MissingRegistration>>(await Controller<TeacherController>("laerer1", AccessLevel.Teacher).GetTeacherMissingRegistrations(From, To));
+            var mine = Content<List<MissingRegistration>>(await Api<TeacherController>("laerer1", AccessLevel.Teacher).GetTeacherMissingRegistrations(From, To));
             Assert.Equal(new[] { "B-2 Dansk 1a Tina Teacher", "B-3 Dansk 1a Tina Teacher" }, mine.Select(m => $"{m.SkemaBegivenhed_ID} {m.Course} {m.Activity} {m.FullName}").ToArray());
 
-            var school = Content<List<MissingRegistration>>(await Controller<SchoolController>("rektor", AccessLevel.Headmaster).GetSchoolMissingRegistrations(From, To));
+            var school = Content<List<MissingRegistration>>(await Api<SchoolController>("rektor", AccessLevel.Headmaster).GetSchoolMissingRegistrations(From, To));
             Assert.Equal(new[] { "B-2 laerer1 False", "B-3 laerer1 True" }, school.Select(m => $"{m.SkemaBegivenhed_ID} {m.Username} {m.HasRegister}").ToArray());
         }
 
         [Fact]
         public async Task Another_teachers_missing_registrations_are_refused()
         {
-            var refused = await Assert.ThrowsAsync<UMSException>(() => Controller<TeacherController>("laerer1", AccessLevel.Teacher).GetTeacherMissingRegistrations("laerer2", From, To));
+            var refused = await Assert.ThrowsAsync<UMSException>(() => Api<TeacherController>("laerer1", AccessLevel.Teacher).GetTeacherMissingRegistrations("laerer2", From, To));
 
             Assert.Equal(UMSExceptionCode.AccessDenied.ToString(), refused.Message);
         }
@@ -108,7 +90,7 @@ INSERT INTO Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdm
             var teacherSli = Convert.ToInt32(Global_asax.userManagement.Connect2SQLServerNoErrorHandling().Let(c => new SqlCommand("SELECT ID FROM SLI WHERE SLI_ID_Employee = 'laerer1'", c).ExecuteScalar()));
             StudentAbsenceGenerator.CreateMonitored(teacherSli, 12, null, "watch", true, false, false, true, true, false, 0, From, To);
 
-            var watched = Content<StatisticsRow[]>(await Controller<SchoolController>("laerer1", AccessLevel.Teacher).GetMonitoredStudents(From, To, true));
+            var watched = Content<StatisticsRow[]>(await Api<SchoolController>("laerer1", AccessLevel.Teacher).GetMonitoredStudents(From, To, true));
             Assert.Equal("elev2 legal 45", Assert.Single(watched.Select(s => s.login + " legal " + s.Legal)));
         }
 
@@ -118,7 +100,7 @@ INSERT INTO Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdm
             await Lesson("B-1", 8, elev1: AbsenceCodes.Attended, elev2: AbsenceCodes.IllegalAbsence);
             site.Db.Execute("INSERT INTO Users_GeoCode (SLI_ID, lat, long) VALUES (11, 55.676, 12.568), (12, 56.162, 10.203)");
 
-            var map = Content<List<UserLocation>>(await Controller<SchoolController>("rektor", AccessLevel.Headmaster).GetGeoMap(From, To, true));
+            var map = Content<List<UserLocation>>(await Api<SchoolController>("rektor", AccessLevel.Headmaster).GetGeoMap(From, To, true));
 
             Assert.Equal(new[] { "elev1 55.676 0/45", "elev2 56.162 45/45" },
                 map.OrderBy(l => l.username).Select(l => $"{l.username} {l.latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)} {l.absence}/{l.minutes}").ToArray());
@@ -127,9 +109,9 @@ INSERT INTO Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdm
         [Fact]
         public async Task The_schools_lists_are_for_the_school_administration_only()
         {
-            Assert.IsType<UnauthorizedResult>(await Controller<SchoolController>("laerer1", AccessLevel.Teacher).GetTodaysAbsence(true));
-            Assert.IsType<UnauthorizedResult>(await Controller<SchoolController>("laerer1", AccessLevel.Teacher).GetSchoolMissingRegistrations(From, To));
-            Assert.IsType<UnauthorizedResult>(await Controller<TeacherController>("elev1", AccessLevel.Student).GetTeacherTendency("laerer1", From, To, true));
+            Assert.IsType<UnauthorizedResult>(await Api<SchoolController>("laerer1", AccessLevel.Teacher).GetTodaysAbsence(true));
+            Assert.IsType<UnauthorizedResult>(await Api<SchoolController>("laerer1", AccessLevel.Teacher).GetSchoolMissingRegistrations(From, To));
+            Assert.IsType<UnauthorizedResult>(await Api<TeacherController>("elev1", AccessLevel.Student).GetTeacherTendency("laerer1", From, To, true));
         }
     }
 

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Security.Claims;
-using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
-using System.Web.Http;
 using System.Web.Http.Results;
 using ELDANOR.Common.Absence;
 using ELDANOR.Data.Controllers.Absence;
@@ -15,8 +12,8 @@ using ELDANOR.Data.Models.Absence;
 using FenvoRo.Controllers.Absence;
 using FenvoRo.Dallefen.Graphs.StudenNotes;
 using FenvoRo.Models;
-using Microsoft.Data.SqlClient;
 using Xunit;
+using static FenvoRo.Tests.Absence.AbsencePages;
 
 namespace FenvoRo.Tests.Absence
 {
@@ -43,33 +40,11 @@ namespace FenvoRo.Tests.Absence
         {
             site.Lesson(id, "Dansk", hour, daysAgo);
             site.Db.Execute("UPDATE Absence_Stat_TimeTableNewEntries SET RealEndDateTime = RealEndDate, ActivityType = 'Hold' WHERE SkemaBegivenhed_ID = '" + id + "'");
-            using (var conn = new SqlConnection("Data Source=" + site.Db.File))
-            {
-                conn.Open();
-                var block = new TimetableBlock { TimeTableID = id, AdminServerID = 3, TimeTableBlockRealDate = DateTime.Today.AddDays(-daysAgo).AddHours(hour) };
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 11, Status = (int)elev1 });
-                block.AbsenceRegistrations.Add(new AbsenceRegistration { SLI_ID = 12, Status = (int)elev2 });
-                await Registration.UpdateUsersAbsence(conn, "laerer1", new List<TimetableBlock> { block });
-            }
+            await site.Register(id, DateTime.Today.AddDays(-daysAgo).AddHours(hour), elev1, elev2);
         }
 
-        private static StudentController Controller(string user, AccessLevel level, UserVariables variables = null, string body = null)
-        {
-            var controller = new StudentController
-            {
-                Request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, "http://ums.school.test/api/Student/")
-                {
-                    Content = body == null ? null : new StringContent(body, Encoding.UTF8, "application/json")
-                },
-                Configuration = new HttpConfiguration()
-            };
-            var claims = variables == null ? null : new List<Claim> { new Claim("UserVariables", JsonSerializer.Serialize(variables)) };
-            controller.Request.Headers.Add("Ums-Token", AbsenceTokenManager.GenerateToken(user, "SCHOOL", (int)level,
-                DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), "http://ums.school.test", claims));
-            return controller;
-        }
-
-        private static T Content<T>(IHttpActionResult result) => ((OkNegotiatedContentResult<T>)result).Content;
+        private static StudentController Controller(string user, AccessLevel level, UserVariables variables = null, string body = null) =>
+            Api<StudentController>(user, level, variables == null ? null : new List<Claim> { new Claim("UserVariables", JsonSerializer.Serialize(variables)) }, body);
 
         private static async Task<string> OwnAbsence(string student)
         {
