@@ -27,6 +27,7 @@ namespace GuardianMVC.Tests
             create.Create(Form("Username", "", "Email", "eva@kommune.test", "MobilePhone", "22334455", "GivenName", " Eva ", "SurName", "Lund", "Password", "Start-1"));
             Assert.Equal("Brugeren er nu blevet oprettet.", create.TempData["Success"]);
             var id = Scalar<int>("SELECT ID FROM PAP_Users WHERE UserName = 'eva@kommune.test'");
+            Assert.False(((List<User>)((ViewResult)Controller<AccountAdminController>("admin").Index()).Model).Single(u => u.ID == id).IsAdmin);
 
             var edit = Controller<AccountAdminController>("admin");
             edit.Edit(id, true, Form("Username", "eva@kommune.test", "Email", "eva@kommune.test", "MobilePhone", "22334455", "GivenName", "Eva", "SurName", "Lund-Hansen", "Comment", " Sagsbehandler ", "Password", ""));
