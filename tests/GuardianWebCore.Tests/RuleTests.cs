@@ -159,6 +159,21 @@ namespace GuardianWebCore.Tests
         }
 
         [Fact]
+        public async Task A_student_linked_without_a_grouping_code_gets_his_report_with_no_referrer()
+        {
+            var reports = TestSite.Controller(new ReportsController(NullLogger<ReportsController>.Instance), "dan");
+
+            await reports.DownloadMonthPdf("dan", "All", ReportIntervalEnum.Specific, "2026-11-01", "2026-11-30");
+
+            using var zip = ZipFile.OpenRead("wwwroot/downloads/dan.zip");
+            var pdf = new MemoryStream();
+            using (var entry = Assert.Single(zip.Entries).Open()) entry.CopyTo(pdf);
+            var text = string.Concat(JobTests.Texts(pdf.ToArray()));
+            Assert.Contains("Navn: Gert Gregersen", text);
+            Assert.Contains("Henviser: Kontaktperson:", text);
+        }
+
+        [Fact]
         public async Task Without_a_stored_licence_the_settings_do_not_load_and_the_pages_refuse_with_the_reason()
         {
             Settings.WebSettings = null;

@@ -88,6 +88,9 @@ INSERT INTO PAP_Users_Xref_SLI VALUES (3, 6, 2, 'K3', 'True')
 INSERT INTO Students (SLI_ID, Studienr, RowType, AdminSystems_ID, ExtraDateField1, Current_Education_StartDate) VALUES (6, 'stud6', 'WebHold.ludusHoldId DU', 2, '2027-01-31 00:00:00', '2026-08-01 00:00:00')
 INSERT INTO Students (SLI_ID, Studienr, skolefag, SkoleFag_betegnelse, slutdato) VALUES (6, 'stud6', 'DA', 'Dansk modul 3', '15-12-2099')
 INSERT INTO Students (SLI_ID, Studienr, skolefag, SkoleFag_betegnelse, slutdato) VALUES (6, 'stud6', 'DA', 'Dansk modul 2', '15-06-2026')
+INSERT INTO PAP_Users (UserName, Password, MobilePhone, Email, LanguageID, GivenName, SurName) VALUES ('dan', 'dan-pw', '44444444', 'dan@kommune.dk', 0, 'Dan', 'Dahl')
+INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES ('stud7', '0707977777', 'Gert', 'Gregersen', '07-07-1997')
+INSERT INTO PAP_Users_Xref_SLI VALUES (4, 7, NULL, 'K1', 'True')
 ", connection).ExecuteNonQuery();
             return connectionString;
         }

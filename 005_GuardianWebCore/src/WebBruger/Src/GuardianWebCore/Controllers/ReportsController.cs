@@ -587,12 +587,12 @@ SLI.ID In (Select ID From @IDs)
             return new GuardianStudentInfo
             {
                 SLI_ID = (int)reader["SLI_ID"],
-                MunicipalCode = SqlHandler.IsDBNull(reader, 0) ? null : (string)reader["MunicipalCode"],
-                StudentId = SqlHandler.IsDBNull(reader, 1) ? null : (string)reader["StudentId"],
-                StudentSsn = SqlHandler.IsDBNull(reader, 2) ? null : (string)reader["StudentSsn"],
-                StudentName = SqlHandler.IsDBNull(reader, 3) ? null : (string)reader["StudentName"],
-                CategoryCode = SqlHandler.IsDBNull(reader, 4) ? null : (string)reader["CategoryCode"],
-                ContactFullName = SqlHandler.IsDBNull(reader, 5) ? null : (string)reader["ContactFullName"],
+                MunicipalCode = SqlHandler.IsDBNull(reader, 1) ? null : (string)reader["MunicipalCode"],
+                StudentId = SqlHandler.IsDBNull(reader, 2) ? null : (string)reader["StudentId"],
+                StudentSsn = SqlHandler.IsDBNull(reader, 3) ? null : (string)reader["StudentSsn"],
+                StudentName = SqlHandler.IsDBNull(reader, 4) ? null : (string)reader["StudentName"],
+                CategoryCode = SqlHandler.IsDBNull(reader, 5) ? null : (string)reader["CategoryCode"],
+                ContactFullName = SqlHandler.IsDBNull(reader, 6) ? null : (string)reader["ContactFullName"],
             };
         }
     }
