@@ -2,12 +2,14 @@
 # Starts the guardian site GuardianMVC (004_Models, ASP.NET MVC 5): builds it, lays out the site folder (out/site,
 # assemblies in bin/), creates its database from the SQL files when absent and serves it with fastcgi-mono-server4
 # behind nginx on http://127.0.0.1:${PORT:-8017}/ until stopped (Ctrl-C or SIGTERM stops both servers).
-# Mail (the PINs) is written to out/site/App_Data/mail.
+# Mail (the PINs) is written to out/site/App_Data/mail; SMS (the PINs) go to the SMS gateway stand-in (stubs/SmsGateway)
+# on port PORT+12, which records them in out/sms-sent.txt.
 set -eu
 cd "$(dirname "$0")"
 HERE=$PWD
 PORT=${PORT:-8017}
 FCGI_PORT=${FCGI_PORT:-$((PORT + 1000))}
+SMS_GATEWAY_PORT=${SMS_GATEWAY_PORT:-$((PORT + 12))}
 OUT=${OUT_DIR:-$HERE/out}
 SITE=$OUT/site
 
@@ -27,6 +29,9 @@ cp bin/Debug/net48/*.dll "$SITE/bin/"
 NUGET=${NUGET_PACKAGES:-$HOME/.nuget/packages}
 cp "$NUGET"/microsoft.aspnet.mvc/5.2.6/lib/net45/System.Web.Mvc.dll "$NUGET"/microsoft.aspnet.webpages/3.2.6/lib/net45/*.dll \
    "$NUGET"/microsoft.aspnet.razor/3.2.6/lib/net45/System.Web.Razor.dll "$SITE/bin/"
+# The SMS gateway stand-in (stubs/SmsGateway) the setting SMSGateway points at.
+dotnet build ../stubs/SmsGateway/SmsGateway.csproj -nologo -v q -o "$OUT/smsgateway"
+sed -i "s|<add key=\"SMSGateway\" value=\"[^\"]*\" />|<add key=\"SMSGateway\" value=\"http://127.0.0.1:$SMS_GATEWAY_PORT/send\" />|" "$SITE/Web.config"
 
 if [ ! -f "$SITE/App_Data/guardian.db" ]; then
   dotnet run --file ../005_GuardianWebCore/sql/create-database.cs -- "$SITE/App_Data/guardian.db" \
@@ -60,6 +65,8 @@ fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT > 
 FCGI_PID=$!
 /usr/sbin/nginx -c "$OUT/nginx/nginx.conf" -p "$OUT/nginx" &
 NGINX_PID=$!
-trap 'kill $NGINX_PID $FCGI_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
-echo "GuardianMVC: http://127.0.0.1:$PORT/"
+mono "$OUT/smsgateway/SmsGateway.exe" $SMS_GATEWAY_PORT "$OUT/sms-sent.txt" > "$OUT/smsgateway.log" 2>&1 &
+GATEWAY_PID=$!
+trap 'kill $NGINX_PID $FCGI_PID $GATEWAY_PID 2>/dev/null; wait 2>/dev/null' EXIT INT TERM
+echo "GuardianMVC: http://127.0.0.1:$PORT/ (SMS gateway stand-in: http://127.0.0.1:$SMS_GATEWAY_PORT/send, messages in $OUT/sms-sent.txt)"
 wait -n $FCGI_PID $NGINX_PID

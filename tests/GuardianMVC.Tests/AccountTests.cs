@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
@@ -54,16 +52,16 @@ namespace GuardianMVC.Tests
         public async Task Sign_up_with_a_known_phone_sends_a_pin_by_sms_that_logs_in()
         {
             AddUser("bo", mobile: "87654321");
-            using (var gateway = new SmsGateway())
+            using (var gateway = Gateway())
             {
                 var account = Controller<AccountController>(null);
 
                 Assert.Equal("Login", Action(await account.Create(new User { Username = "87654321" })));
 
                 Assert.Equal("Din pinkode er blevet sendt!", account.TempData["CreateSuccess"]);
-                var sms = gateway.Received.Single();
-                Assert.Equal("87654321", sms["to"]);
-                var pin = sms["message"].Split(' ').Last();
+                var sms = gateway.Sent.Single();
+                Assert.Equal("87654321", sms.To);
+                var pin = sms.Message.Split(' ').Last();
                 Assert.Equal(pin, Scalar<string>("SELECT Password FROM PAP_Users WHERE UserName = 'bo'"));
                 Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "bo", Password = pin }, null)));
             }
@@ -104,6 +102,22 @@ namespace GuardianMVC.Tests
         }
 
         [Fact]
+        public async Task Password_reset_by_phone_sends_the_new_pin_to_the_sms_gateway()
+        {
+            AddUser("emil", password: "Gammel-1", mobile: "55667788");
+            using (Gateway())
+            {
+                var account = Controller<AccountController>(null);
+
+                await account.ResetPassword(new User { Username = "55667788" });
+
+                Assert.Equal("Dit password er blevet nulstillet, din nye pinkode er blevet sendt!", account.TempData["ResetSuccess"]);
+                var pin = Scalar<string>("SELECT Password FROM PAP_Users WHERE UserName = 'emil'");
+                Assert.EndsWith("\t55667788\tDin pinkode til Skolen er: " + pin, File.ReadAllLines(SmsRecord).Last());
+            }
+        }
+
+        [Fact]
         public void Profile_shows_the_user_and_its_edit_stores_the_name_and_a_new_password()
         {
             AddUser("dina", pin: "123456");
@@ -129,31 +143,9 @@ namespace GuardianMVC.Tests
             Assert.Equal("Siden findes ikke", error.TempData["ErrorMessage"]);
         }
 
-        /// <summary>Listens as the SMS gateway of the tests' settings and keeps the messages posted to it.</summary>
-        private sealed class SmsGateway : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-            public readonly List<Dictionary<string, string>> Received = new List<Dictionary<string, string>>();
+        private static readonly string SmsRecord = Path.Combine(Path.GetTempPath(), "GuardianMVC.Tests", "sms-sent.txt");
 
-            public SmsGateway()
-            {
-                listener.Prefixes.Add("http://127.0.0.1:18417/sms/");
-                listener.Start();
-                listener.BeginGetContext(Receive, null);
-            }
-
-            private void Receive(IAsyncResult ar)
-            {
-                HttpListenerContext context;
-                try { context = listener.EndGetContext(ar); } catch (Exception) { return; }
-                var form = HttpUtility.ParseQueryString(new StreamReader(context.Request.InputStream).ReadToEnd());
-                lock (Received) Received.Add(form.AllKeys.ToDictionary(k => k, k => form[k]));
-                context.Response.StatusCode = 200;
-                context.Response.Close();
-                listener.BeginGetContext(Receive, null);
-            }
-
-            public void Dispose() => listener.Close();
-        }
+        /// <summary>The SMS gateway stand-in (stubs/SmsGateway) at the address of the tests' setting SMSGateway.</summary>
+        private static SmsGateway.Gateway Gateway() => new SmsGateway.Gateway(18417, SmsRecord);
     }
 }
