@@ -626,6 +626,7 @@ namespace Microsoft.Data.SqlClient
         {
             var t = TemporaryTables(input);
             var isCreateTable = t.Count > 1 && t[0].Is("CREATE") && t[1].Is("TABLE");
+            var isAlterTable = t.Count > 1 && t[0].Is("ALTER") && t[1].Is("TABLE");
             if (t[0].Is("DELETE") && t.Count > 1 && !t[1].Is("FROM"))
             {
                 t.Insert(1, new Token(TokenKind.Word, "FROM"));
@@ -776,7 +777,7 @@ namespace Microsoft.Data.SqlClient
                     }
                     i += 2;
                 }
-                else if (isCreateTable && TextTypes.Contains(tok.Text) && tok.Kind == TokenKind.Word && i > 0 && t[i - 1].Kind != TokenKind.Symbol)
+                else if ((isCreateTable || isAlterTable) && TextTypes.Contains(tok.Text) && tok.Kind == TokenKind.Word && i > 0 && t[i - 1].Kind != TokenKind.Symbol)
                 {
                     // SQL Server compares text without regard to case
                     var end = i + 1 < t.Count && t[i + 1].IsSymbol("(") ? Close(t, i + 1) : i;
