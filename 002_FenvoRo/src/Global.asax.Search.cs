@@ -103,12 +103,15 @@ namespace FenvoRo
 
             private static string Str(SqlDataReader reader, string column) => reader[column] == DBNull.Value ? "" : Convert.ToString(reader[column]);
 
-            private static Task<List<T>> GetPersons<T>(string text, UserTypes userType, int max, bool precise) where T : Person, new() =>
+            // access: the user's search access (UserVariables.SearchAccessGroupsSQL), a condition on the user's template
+            private static Task<List<T>> GetPersons<T>(string text, UserTypes userType, int max, bool precise, string access = "") where T : Person, new() =>
                 Read($@"
-Select Distinct Top {max} SLI_ID, Studienr, GivenName, SurName, FullName, UserDomain
+Select Distinct Top {max} Students.SLI_ID, Students.Studienr, Students.GivenName, Students.SurName, Students.FullName, Students.UserDomain
 From Students
-Where (UserTypes_ID = {(int)userType}) And {Match("FullName", "Studienr", precise)}
-Order By FullName, Studienr", text, r => new T
+Left Join ConfigurationTable On (Students.TemplateNumber = ConfigurationTable.Number)
+Where (Students.UserTypes_ID = {(int)userType}) And {Match("Students.FullName", "Students.Studienr", precise)}
+{access}
+Order By Students.FullName, Students.Studienr", text, r => new T
                 {
                     SLI_ID = r["SLI_ID"] == DBNull.Value ? (int?)null : Convert.ToInt32(r["SLI_ID"]),
                     Username = Str(r, "Studienr"),
@@ -120,10 +123,10 @@ Order By FullName, Studienr", text, r => new T
                 });
 
             public static Task<List<Student>> GetStudents(UserVariables UserVariablesObject, string text, bool DisregardAccessGroups = false, bool COP = false, bool DisableEnable = false, int max = 300, bool precise = false) =>
-                GetPersons<Student>(text, UserTypes.Student, max, precise);
+                GetPersons<Student>(text, UserTypes.Student, max, precise, DisregardAccessGroups ? "" : UserVariablesObject?.SearchAccessGroupsSQL ?? "");
 
             public static Task<List<Employee>> GetEmployees(UserVariables UserVariablesObject, string text, bool DisregardAccessGroups = false, bool COP = false, bool DisableEnable = false, int max = 300, bool precise = false) =>
-                GetPersons<Employee>(text, UserTypes.Employee, max, precise);
+                GetPersons<Employee>(text, UserTypes.Employee, max, precise, DisregardAccessGroups ? "" : UserVariablesObject?.SearchAccessGroupsSQL ?? "");
 
             public static async Task<Student> GetStudent(string login) => (await GetPersons<Student>(login, UserTypes.Student, 1, true)).FirstOrDefault();
 

@@ -76,6 +76,26 @@ namespace FenvoRo.Tests.Absence
             Assert.NotEqual("", AccountPages.Field<Label>(page, "module_header").Text);
         }
 
+        [Fact]
+        public void A_member_of_the_sites_absence_administration_group_logs_in_and_reaches_the_absence_administration()
+        {
+            using (var directory = new StandInDirectory(
+                "dn: cn=laerer1\nobjectClass: user\ncn: laerer1\nsn: Teacher\nsAMAccountName: laerer1\ndistinguishedName: cn=laerer1\n\n" +
+                "dn: cn=Absence-Admins\nobjectClass: group\ncn: Absence-Admins\nsAMAccountName: Absence-Admins\nmember: cn=laerer1\n"))
+            {
+                // a licensed site whose users log in from the directory, its absence administration group named in its settings
+                pages = new AccountPages(new WebSettings { AbsenceLicense = true, UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.InternalAD, AbsenceAdminGroup = "Absence-Admins" });
+                Global_asax.domainAccounts = new List<ELDANOR.Common.DomainAccount> { new ELDANOR.Common.DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
+                pages.Db.Execute("INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, InitialPassword) VALUES (1, 'laerer1', '" + directory.Domain + "', 'Tina Teacher', 'employee', 'Teacher-2024');");
+
+                var user = Assert.IsType<UserVariables>(FenvoRo.Tests.LoginPageTests.ClickLogin("laerer1", "Teacher-2024").Session["UserVariables"]);
+                var page = Open(() => new Admin(), "Absence_Admin/Default.aspx", user, Licensed());
+
+                Assert.Null(page.Response.RedirectLocation);
+                Assert.Equal(Global_asax.PageIDs.AbsenceAdmin, AccountPages.Field<SearchResultControl>(page, "SearchResultCtl").dataBindGrid.SubPageID);
+            }
+        }
+
         [Theory]
         [MemberData(nameof(Pages))]
         public void A_user_outside_the_pages_group_is_sent_to_the_error_page(string path, Global_asax.PageIDs subPage, string typeOfUser, string refusal)

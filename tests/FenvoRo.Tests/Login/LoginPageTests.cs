@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Web;
@@ -34,7 +35,7 @@ namespace FenvoRo.Tests
 
         public void Dispose() => db.Dispose();
 
-        private HttpContext ClickLogin(string userName, string password)
+        internal static HttpContext ClickLogin(string userName, string password)
         {
             // What a hosted site reads from its configuration, read here before the request is made.
             HttpContext.Current = null;
@@ -98,6 +99,49 @@ namespace FenvoRo.Tests
             Assert.Equal(302, context.Response.StatusCode);
             Assert.EndsWith("login/default.aspx", context.Response.RedirectLocation.Replace('\\', '/').ToLower());
             Assert.Equal("SCHOOL\\teacher1", System.Web.Security.FormsAuthentication.Decrypt(context.Response.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value).Name);
+        }
+
+        [Fact]
+        public void A_searcher_in_an_access_group_finds_only_the_users_of_the_templates_of_his_group()
+        {
+            using (var directory = new StandInDirectory(
+                "dn: cn=teacher2\nobjectClass: user\ncn: teacher2\nsn: Teacher\nsAMAccountName: teacher2\ndistinguishedName: cn=teacher2\n\n" +
+                "dn: cn=Teachers-HF\nobjectClass: group\ncn: Teachers-HF\nsAMAccountName: Teachers-HF\nmember: cn=teacher2\n"))
+            {
+                // a site whose users log in from the directory; HF's users are searched by the members of Teachers-HF, STX's by those of Teachers-STX
+                Global_asax.WebSiteSettings[0].UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.InternalAD;
+                Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
+                Global_asax.SearchAutoComplete = true;
+                db.Execute(@"
+INSERT INTO ConfigurationTable (Number, Template, ActivitiesADGroupName, TypeOfStudent) VALUES (1, 'HF', 'Teachers-HF', 'Students'), (2, 'STX', 'Teachers-STX', 'Students');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, InitialPassword) VALUES (8, 'teacher2', '" + directory.Domain + @"', 'Tom Teacher', 'employee', 0, 'Teacher-2025');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, TemplateNumber) VALUES
+    (11, 'anha01', 'SCHOOL', 'Anna Hansen', 'student', 1, 1), (12, 'bohn02', 'SCHOOL', 'Bo Hansen', 'student', 1, 2);");
+
+                var user = Assert.IsType<UserVariables>(ClickLogin("teacher2", "Teacher-2025").Session["UserVariables"]);
+                HttpContext.Current = null;
+
+                var found = new FenvoRo.Search().SearchAllDataTable(user, "Hansen", "student|~/search_page/searchpage.aspx|0", "Search", false, "").Tables[0];
+                Assert.Equal(new object[] { "anha01" }, found.Rows.Cast<System.Data.DataRow>().Select(r => r["LOGIN"]));
+
+                // the general search page opens for him
+                using (var pages = new AccountPages(new WebSettings()))
+                {
+                    var master = new Site();
+                    master.Controls.Add(new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "home_button", Visible = false });
+                    master.Controls.Add(new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "back_button", Visible = false });
+                    var page = pages.Open(() => new SearchPage(), user, "ELDANOR_web/Search_Page/SearchPage.aspx", p =>
+                    {
+                        p.MasterPageFile = "~/UserManagement/Site.Master";
+                        master.Page = p;
+                        typeof(System.Web.UI.Page).GetField("masterPage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, master);
+                    });
+                    AccountPages.Run(page, "Page_Load");
+
+                    Assert.Null(page.Response.RedirectLocation);
+                    Assert.Equal(Global_asax.PageIDs.Search, AccountPages.Field<SearchResultControl>(page, "SearchResultCtl").dataBindGrid.PageID);
+                }
+            }
         }
 
         [Fact]
