@@ -109,5 +109,18 @@ namespace FenvoRo.Tests
             Assert.Null(context.Response.RedirectLocation);
             Assert.DoesNotContain(System.Web.Security.FormsAuthentication.FormsCookieName, context.Response.Cookies.AllKeys);
         }
+
+        [Fact]
+        public void Log_in_on_a_site_without_a_valid_licence_keeps_the_visitor_on_the_page_signed_out()
+        {
+            // A post-back of the form runs the click without the page's first-load licence check.
+            Global_asax.WebSiteSettings[0].LicenseError = "License not found in database";
+
+            var context = ClickLogin("teacher1", "Teacher-2024");
+
+            Assert.Null(context.Session["UserVariables"]);
+            Assert.Null(context.Response.RedirectLocation);
+            Assert.DoesNotContain(System.Web.Security.FormsAuthentication.FormsCookieName, context.Response.Cookies.AllKeys);
+        }
     }
 }
