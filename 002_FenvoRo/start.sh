@@ -45,6 +45,10 @@ if [ ! -f "$SITE/App_Data/UMS.db" ]; then
     UMS_SQL="$HERE/../007_C/sql/schema.sql $HERE/sql/schema.sql $HERE/sql/seed.sql $OUT/sms-gateway.sql" \
     csharp -r:Microsoft.Data.SqlClient.dll "$HERE/sql/createdb.cs")
 fi
+# Paths in any letter case reach their file, as on the host the code was written for (it links /login/default.aspx,
+# /LoggedIn/default.aspx, /popups/multipleusers.aspx...): each file of the site folder is matched by its path in any case.
+(cd "$SITE" && find . -type f ! -path './bin/*' ! -path './App_Data/*' | sed 's|^\.||' \
+  | awk '{ p = $0; gsub(/[][.+*?(){}^$|\\]/, "\\\\&", p); print "    \"~*^" p "$\" \"" $0 "\";" }') > "$OUT/nginx/paths.map"
 
 cat > "$OUT/nginx/nginx.conf" <<CONF
 pid $OUT/nginx/nginx.pid;
@@ -55,11 +59,16 @@ http {
   access_log $OUT/nginx/access.log;
   client_body_temp_path $OUT/nginx;
   fastcgi_temp_path $OUT/nginx;
+  map \$uri \$site_uri {
+    default \$uri;
+    include $OUT/nginx/paths.map;
+  }
   server {
     listen 127.0.0.1:$PORT;
     root $SITE;
     ${NGINX_EXTRA:-}
     location / {
+      rewrite ^ \$site_uri break;
       fastcgi_pass 127.0.0.1:$FCGI_PORT;
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

@@ -8,7 +8,8 @@ namespace FenvoRo
     {
         /// <summary>
         /// The base of the site's pages. A page built with needsAuthentication = true is shown only in a session
-        /// where a user has logged in (Session["UserVariables"]); anyone else is sent to the log-in page and back afterwards.
+        /// where a user has logged in (Session["UserVariables"]) to a request that carries his log-in (the forms
+        /// authentication ticket, which log-out signs out of); anyone else is sent to the log-in page and back afterwards.
         /// </summary>
         public partial class UMSPage : System.Web.UI.Page
         {
@@ -21,7 +22,7 @@ namespace FenvoRo
 
             protected override void OnPreInit(EventArgs e)
             {
-                if (needsAuthentication && Session["UserVariables"] == null)
+                if (needsAuthentication && (Session["UserVariables"] == null || !Request.IsAuthenticated))
                 {
                     Response.Redirect(FormsAuthentication.LoginUrl + "?ReturnUrl=" + HttpUtility.UrlEncode(Request.RawUrl), true);
                     return;

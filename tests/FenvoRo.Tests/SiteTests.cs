@@ -4,7 +4,7 @@ using Xunit;
 
 namespace FenvoRo.Tests
 {
-    // What a visitor of the started site gets from the error page and the log-out.
+    // What a visitor of the started site gets from the error page, paths in another letter case and the log-out.
     [Collection("Site")]
     public class SiteTests
     {
@@ -23,6 +23,23 @@ namespace FenvoRo.Tests
                 Assert.Equal(HttpStatusCode.OK, response.StatusCode);
                 Assert.Contains("<span id=\"ErrorMessageBox\">License not found in database</span>", html);
                 Assert.Contains("WHOOPS - You have discovered a BUG in our system", html);
+            }
+        }
+
+        [Fact]
+        public async Task Paths_in_small_letters_reach_their_pages()
+        {
+            using (var client = site.NewClient())
+            {
+                // where the log-in sends the user: the log-in page, which refuses with the licence error
+                var response = await client.GetAsync(SiteFixture.Address + "/login/default.aspx");
+                Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+                Assert.Contains("FenvoRo.UMSLogin.Page_Load", await response.Content.ReadAsStringAsync());
+
+                // where the front page sends a logged-in user: the logged-in start page, which sends a visitor to the log-in
+                response = await client.GetAsync(SiteFixture.Address + "/loggedin/default.aspx");
+                Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+                Assert.Equal("/Login/Default.aspx?ReturnUrl=%2floggedin%2fdefault.aspx", response.Headers.Location.OriginalString);
             }
         }
 

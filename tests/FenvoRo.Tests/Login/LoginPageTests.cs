@@ -34,7 +34,7 @@ namespace FenvoRo.Tests
 
         public void Dispose() => db.Dispose();
 
-        private HttpContext ClickLogin(string userName, string password)
+        internal static HttpContext ClickLogin(string userName, string password)
         {
             // What a hosted site reads from its configuration, read here before the request is made.
             HttpContext.Current = null;

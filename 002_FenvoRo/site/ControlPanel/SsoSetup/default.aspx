@@ -1,7 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="false" MasterPageFile="~/ControlPanel/ControlPanel.Master" Inherits="FenvoRo.SSOSettingsPage" %>
 <%@ Register TagPrefix="telerik" Namespace="Telerik.Web.UI" Assembly="Telerik.Web.UI" %>
 <asp:Content ContentPlaceHolderID="mainContent" runat="server">
-  <asp:ScriptManager ID="ScriptManager1" runat="server" />
   <div id="mainSSOConfig" runat="server">
     <asp:DropDownList ID="ddlSSOSettings" runat="server" />
     <asp:Button ID="btnAddSSO" runat="server" Text="+" OnClick="btnAddSSO_Click" />
