@@ -42,7 +42,7 @@ sed -i "s|<add key=\"ScriveHubAddress\" value=\"[^\"]*\" />|<add key=\"ScriveHub
 
 if [ ! -f "$SITE/App_Data/UMS.db" ]; then
   (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" \
-    UMS_SQL="$HERE/../007_C/sql/schema.sql $HERE/sql/schema.sql $HERE/sql/seed.sql $OUT/sms-gateway.sql" \
+    UMS_SQL="$HERE/../007_C/sql/schema.sql $HERE/sql/schema.sql $HERE/sql/seed.sql $HERE/sql/translations.sql $OUT/sms-gateway.sql" \
     csharp -r:Microsoft.Data.SqlClient.dll "$HERE/sql/createdb.cs")
 fi
 # Paths in any letter case reach their file, as on the host the code was written for (it links /login/default.aspx,

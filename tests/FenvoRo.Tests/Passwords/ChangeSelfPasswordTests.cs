@@ -106,7 +106,8 @@ namespace FenvoRo.Tests
             var page = ClickChange("bo2", "Old-Pass-2", "short", "short");
 
             Assert.Equal("error__password_not_strong_enough", Field<Label>(page, "ConfirmHeaderText").Text);
-            Assert.Contains("the_password_must_be_at_least_{0}_characters_long", Field<Label>(page, "ConfirmText").Text);
+            // the key of the rule, which has no text here, with the policy's length put in
+            Assert.Contains("the_password_must_be_at_least_8_characters_long", Field<Label>(page, "ConfirmText").Text);
             Assert.False(Field<CheckBox>(page, "CloseConfirm").Checked);
             Assert.Equal("Old-Pass-2", StoredPassword("bo2"));
         }
