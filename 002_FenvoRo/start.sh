@@ -39,12 +39,27 @@ sed -i "s|<add key=\"UMSInstallLocation\" value=\"[^\"]*\" />|<add key=\"UMSInst
 # The Scrive eID hub stand-in (stubs/ScriveHub) that the MitID log-in goes to: the site's setting ScriveHubAddress names it.
 dotnet build ../stubs/ScriveHub/ScriveHub.csproj -nologo -v q -o "$OUT/scrivehub"
 sed -i "s|<add key=\"ScriveHubAddress\" value=\"[^\"]*\" />|<add key=\"ScriveHubAddress\" value=\"http://127.0.0.1:$SCRIVE_HUB_PORT/\" />|" "$SITE/Web.config"
+# The salt the site encrypts its stored secrets and signs the app's tokens with (setting LoginSalt): made once for the site
+# folder and kept beside it, so that the app's tokens stay good when the site starts again.
+[ -s "$OUT/login-salt" ] || head -c 32 /dev/urandom | base64 > "$OUT/login-salt"
+sed -i "s|<add key=\"LoginSalt\" value=\"[^\"]*\" />|<add key=\"LoginSalt\" value=\"$(cat "$OUT/login-salt")\" />|" "$SITE/Web.config"
 
 if [ ! -f "$SITE/App_Data/UMS.db" ]; then
   (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" \
     UMS_SQL="$HERE/../007_C/sql/schema.sql $HERE/sql/schema.sql $HERE/sql/seed.sql $HERE/sql/translations.sql $OUT/sms-gateway.sql" \
     csharp -r:Microsoft.Data.SqlClient.dll "$HERE/sql/createdb.cs")
 fi
+# The Scrive eID hub's access token, given as SCRIVE_ACCESS_TOKEN, goes to the hub stand-in and to the site: the Scrive
+# settings of its web sites (ScriveSettings), which the site loads at its start.
+if [ -n "${SCRIVE_ACCESS_TOKEN:-}" ]; then
+  cat > "$OUT/scrive-token.sql" <<SQL
+IF NOT EXISTS (Select ID From ScriveSettings) INSERT INTO ScriveSettings (AccessToken) VALUES ('');
+UPDATE ScriveSettings SET AccessToken = '$(printf %s "$SCRIVE_ACCESS_TOKEN" | sed "s/'/''/g")';
+UPDATE UMSWebGeneralSettings SET ScriveSettings_ID = (Select Min(ID) From ScriveSettings) Where ScriveSettings_ID Is Null;
+SQL
+  (cd "$SITE/bin" && UMS_DB="$SITE/App_Data/UMS.db" UMS_SQL="$OUT/scrive-token.sql" csharp -r:Microsoft.Data.SqlClient.dll "$HERE/sql/createdb.cs")
+fi
+
 # Paths in any letter case reach their file, as on the host the code was written for (it links /login/default.aspx,
 # /LoggedIn/default.aspx, /popups/multipleusers.aspx...): each file of the site folder is matched by its path in any case.
 (cd "$SITE" && find . -type f ! -path './bin/*' ! -path './App_Data/*' | sed 's|^\.||' \

@@ -283,6 +283,9 @@ CREATE TABLE IF NOT EXISTS AppSelfieImages (ID INT IDENTITY(1,1) PRIMARY KEY, Us
 -- the MitID log-in (ELDANOR_web/Scrive.aspx): the MitID user linked to a person (SLI), and the person's parent log-in
 CREATE TABLE IF NOT EXISTS SLI_MitID (SLI_ID INT, MitID UNIQUEIDENTIFIER);
 ALTER TABLE SLI ADD SLI_ID_Parent NVARCHAR(100);
+-- the Scrive settings a web site uses (UMSWebGeneralSettings.ScriveSettings_ID): the access token of the Scrive eID hub
+CREATE TABLE IF NOT EXISTS ScriveSettings (ID INT IDENTITY(1,1) PRIMARY KEY, AccessToken NVARCHAR(1000));
+ALTER TABLE UMSWebGeneralSettings ADD ScriveSettings_ID INT;
 -- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
 CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
     LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);

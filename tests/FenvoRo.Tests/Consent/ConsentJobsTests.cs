@@ -114,6 +114,35 @@ namespace FenvoRo.Tests.Consent
         }
 
         [Fact]
+        public async Task A_students_answers_go_by_mail_through_the_mail_account_the_site_loads_at_its_start()
+        {
+            await AddPictures(1);
+            var question = (await Questions(1)).Questions.Single();
+            // a mail account that is no domain's, its server a pickup folder
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "consent-mail-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            site.Db.Execute("INSERT INTO MailAccounts (MailServer, MailServerUserName, MailServerPassword, MailAccountFrom) VALUES ('" + folder + "', '', '', 'ums@school.test');");
+            Global_asax.domainAccounts = new List<ELDANOR.Common.DomainAccount>();
+            Global_asax.mailAccounts = Global_asax.LoadMailAccounts();
+            try
+            {
+                var answers = new QuestionListModel();
+                answers.Questions.Add(new QuestionsModel { TemplateQuestionId = question.TemplateQuestionId, TemplateId = 1, IsTrueFalse = true, TrueFalseAnswer = true });
+                var response = await site.Client(AccessLevel.Student, "student1@school.test").PostAsync("api/SaveStudentQuestions",
+                    new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(answers), System.Text.Encoding.UTF8, "application/json"));
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+
+                string mail = System.IO.File.ReadAllText(Assert.Single(System.IO.Directory.GetFiles(folder)));
+                Assert.Contains("From: ums@school.test", mail);
+                Assert.Contains("To: student1@school.test", mail);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public async Task Answers_the_users_access_level_as_a_number_and_the_languages_with_the_users_own_first()
         {
             Assert.Equal("1", await (await site.Client(AccessLevel.Teacher).GetAsync("api/GetUserInfo")).Content.ReadAsStringAsync());

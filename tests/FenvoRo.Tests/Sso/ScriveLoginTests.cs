@@ -22,7 +22,10 @@ namespace FenvoRo.Tests.Sso
 
         public ScriveLoginTests()
         {
-            site.Settings.Scrive_AccessToken = Token;
+            // the site's Scrive settings with the hub's access token, loaded as the site's start loads them
+            site.Settings.UMSWebGeneralSettings_ID = 1;
+            site.Db.Execute("INSERT INTO ScriveSettings (ID, AccessToken) VALUES (3, '" + Token + "'); INSERT INTO UMSWebGeneralSettings (ID, ScriveSettings_ID) VALUES (1, 3);");
+            Global_asax.LoadScriveSettings(Global_asax.WebSiteSettings);
             ScriveService.HubAddress = hub.Address;
             hub.AddPerson("tina", TinaMitId, "0101801234");
             site.Db.Execute("INSERT INTO SLI (ID, SLI_ID_Employee, SLI_Employee_Active, CPR) VALUES (7, 'teacher1', 1, '0101801234');");
