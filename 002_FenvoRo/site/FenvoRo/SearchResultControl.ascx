@@ -103,6 +103,7 @@
 <asp:Label ID="CardAdminterminalHeaderLbl" runat="server" />
 <asp:CheckBox ID="Select_All" runat="server" />
 <asp:DataList ID="SearchDataList" runat="server" Visible="false">
+      <HeaderTemplate></HeaderTemplate>
       <ItemTemplate>
         <asp:CheckBox ID="Selected" runat="server" style='<%# Eval("SelectBoxStyle") %>' />
         <asp:Label ID="lblObjectTypeShort" runat="server" Text='<%# Eval("TYPE") %>' Visible="false" />

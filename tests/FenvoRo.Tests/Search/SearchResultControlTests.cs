@@ -231,6 +231,44 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             }
         }
 
+        /// <summary>A search in the result list as its markup (site/FenvoRo/SearchResultControl.ascx) makes it, on the general search page.</summary>
+        public class SearchFromMarkup : System.MarshalByRefObject
+        {
+            public string Search(string database, string text)
+            {
+                Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = database };
+                Global_asax.SearchAutoComplete = true;
+                Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
+                LoggedInRequest.Begin("Search_Page/SearchPage.aspx");
+                var page = new Page();
+                foreach (var (field, value) in new (string, object)[] { ("_context", HttpContext.Current), ("_request", HttpContext.Current.Request), ("_response", HttpContext.Current.Response) })
+                    typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
+                var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+                page.Controls.Add(menu);
+                menu.Controls.Add(new Box());
+                var list = (SearchResultControl)page.LoadControl("~/FenvoRo/SearchResultControl.ascx");
+                page.Controls.Add(list);
+                list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = text, SearchScope = "student" };
+
+                AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
+
+                var found = (DataList)list.FindControl("SearchDataList");
+                return ((Label)list.FindControl("hitCountLbl")).Text + ": " + string.Join(", ", found.Items.Cast<DataListItem>()
+                    .Select(i => ((Label)i.FindControl("lblLoginName")).Text + (((CheckBox)i.FindControl("Selected")).Checked ? " checked" : "")));
+            }
+        }
+
+        [Fact]
+        public void A_search_with_one_hit_lists_it_checked()
+        {
+            using (var site = new MarkupSite("FenvoRo/SearchResultControl.ascx"))
+            {
+                var list = site.Host<SearchFromMarkup>();
+                Assert.Equal("1: cila03 checked", list.Search(db.File, "Larsen"));
+                Assert.Equal("2: anha01, bohn02", list.Search(db.File, "Hansen"));
+            }
+        }
+
         [Fact]
         public async Task A_search_lists_the_two_matching_users_and_one_that_matches_nobody_lists_none()
         {
