@@ -559,3 +559,5 @@ CREATE TABLE IF NOT EXISTS MailForwardings (ID INT IDENTITY(1,1) PRIMARY KEY, Us
     CreateForwarding BIT, DeleteForwarding BIT);
 CREATE TABLE IF NOT EXISTS ExportUserInfoToAdminSystems (UserName NVARCHAR(100), Domain NVARCHAR(100), MobileNumber NVARCHAR(50),
     PrivateMobileNumber NVARCHAR(50), PrivateMail NVARCHAR(200), DateTimeStamp DATETIME);
+-- the info card: whether a student lives in the school's community home
+ALTER TABLE Students ADD SchoolCommunityHome BIT DEFAULT 0;

@@ -79,6 +79,13 @@ namespace FenvoRo.Tests.Search
             public void Open() => ProcessRequest(HttpContext.Current);
         }
 
+        private class InfoCard : InfoPage
+        {
+            public InfoCard() { FenvoRo.Tests.Absence.AbsencePages.AllControls(this); }
+            public string Shown => lblLogin.Text + " | " + lblDisplayname.Text + " | " + lblType.Text + (SchoolComunity.Visible ? " | " + LblSchoolComunity.Text : "");
+            public void Open() => FenvoRo.Tests.Absence.AbsencePages.Load(this);
+        }
+
         private class MergeListSearch : FenvoRo.PrintPage
         {
             public void Open() => ProcessRequest(HttpContext.Current);
@@ -135,6 +142,26 @@ namespace FenvoRo.Tests.Search
             NewPage<MergeListSearch>().Open();
             Assert.Equal("6", ((string[])HttpContext.Current.Session["ErrorMessage"])[0]);
             Assert.Equal("/ErrorMessage.aspx", HttpContext.Current.Response.RedirectLocation);
+        }
+
+        [Fact]
+        public void The_info_card_of_a_student_the_search_finds_shows_him_and_that_he_lives_in_the_community_home()
+        {
+            using (var db = new TestDatabase())
+            {
+                Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
+                Global_asax.SearchAutoComplete = true;
+                Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { AbsenceLicense = true } };
+                db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting, SchoolCommunityHome) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0, 1);");
+                LoggedInRequest.Begin("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
+                HttpContext.Current.Session["WebSiteID"] = 0;
+                var card = NewPage<InfoCard>();
+
+                card.Open();
+
+                Assert.Equal("anha01 | Anna Hansen | student | schoolcommnunity", card.Shown);
+            }
         }
 
         [Theory]
