@@ -28,8 +28,8 @@ CREATE TABLE Absence_TimeTableNewEntries (SkemaBegivenhed_ID NVARCHAR(100), Skem
     Teacher NVARCHAR(100), RealStartDate DATETIME, RealEndDate DATETIME, verified BIT);
 CREATE TABLE Absence_Stat_TimeTableNewEntries (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, Subject NVARCHAR(200),
     Teacher NVARCHAR(100), RealStartDate DATETIME, RealEndDate DATETIME, verified BIT, Activity NVARCHAR(200), ActivityType NVARCHAR(50));
-CREATE TABLE Absence_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT);
-CREATE TABLE Absence_Stat_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT);
+CREATE TABLE Absence_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT DEFAULT 0);
+CREATE TABLE Absence_Stat_TimeTable_Students (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, TooLate INT DEFAULT 0);
 CREATE TABLE Absence_Register (ID INT IDENTITY(1,1) PRIMARY KEY, owner NVARCHAR(100), ownerdomain NVARCHAR(100), SLI_ID INT,
     SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, status INT, send_sms BIT, export2adminsys BIT, autoregister BIT,
     timestamp DATETIME DEFAULT CURRENT_TIMESTAMP, TooLate INT, StudentReason NVARCHAR(500));

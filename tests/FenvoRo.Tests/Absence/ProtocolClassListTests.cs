@@ -133,6 +133,17 @@ namespace FenvoRo.Tests.Absence
         }
 
         [Fact]
+        public void A_lesson_not_yet_registered_lists_its_students_with_the_default_status()
+        {
+            Lesson();
+
+            var list = Open("B-1");
+
+            Assert.Equal(new[] { ("elev1", AbsenceCodes.Attended, 0), ("elev2", AbsenceCodes.Attended, 0) },
+                list.Students.Select(s => (s.Studienr, s.Appointments.Single().Status, s.Appointments.Single().TooLate)));
+        }
+
+        [Fact]
         public async Task A_student_marked_absent_in_the_class_list_is_absent_in_the_protocol_and_in_his_own_absence_percentage()
         {
             Lesson();
