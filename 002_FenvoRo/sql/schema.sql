@@ -561,3 +561,50 @@ CREATE TABLE IF NOT EXISTS ExportUserInfoToAdminSystems (UserName NVARCHAR(100),
     PrivateMobileNumber NVARCHAR(50), PrivateMail NVARCHAR(200), DateTimeStamp DATETIME);
 -- the info card: whether a student lives in the school's community home
 ALTER TABLE Students ADD SchoolCommunityHome BIT DEFAULT 0;
+-- SP_Absence_UpdateCurrentPresenceCard @SLI_ID: after a card reading (a check-in or check-out of Absence_CardLog, action 1 or 2)
+-- the student's presence in the lessons that count card readings (Absence_TimeTable_Students.UseCard) is calculated again, for
+-- each day of readings not yet calculated (Absence_CardLog.isCalculated): a lesson is attended when the last check-in before its
+-- end is not followed by a check-out before its start, too late (the minutes after its start) when that check-in came after
+-- its start, else it has the admin server's default status. Registrations made by hand (autoregister False) are kept.
+INSERT INTO StoredProcedures (Name, Body) VALUES ('SP_Absence_UpdateCurrentPresenceCard', '
+Declare @Day DateTime = (Select Min(Convert(Date, timestamp)) From Absence_CardLog Where SLI_ID = @SLI_ID And IsNull(isCalculated, 0) = 0)
+
+While @Day Is Not Null
+Begin
+    If (EXISTS(select name from tempdb.sys.tables where object_id = object_id(''tempdb..#Lessons'')))
+        Drop Table #Lessons
+
+    Select Absence_TimeTableNewEntries.SkemaBegivenhed_ID, Absence_TimeTableNewEntries.SkemaBrikkerAdminServers_ID
+    , Absence_TimeTableNewEntries.RealStartDateTime, Absence_TimeTableNewEntries.RealEndDateTime
+    , (Select Max(timestamp) From Absence_CardLog Where SLI_ID = @SLI_ID And action = 1 And Convert(Date, timestamp) = @Day
+        And timestamp < Absence_TimeTableNewEntries.RealEndDateTime) As CheckIn
+    , SkemaBrikkerAdminServers.DefaultAbsenceCode As Status, 0 As TooLate
+    Into #Lessons
+    From Absence_TimeTableNewEntries
+    Join Absence_TimeTable_Students On Absence_TimeTable_Students.SkemaBegivenhed_ID = Absence_TimeTableNewEntries.SkemaBegivenhed_ID
+        And Absence_TimeTable_Students.SkemaBrikkerAdminServers_ID = Absence_TimeTableNewEntries.SkemaBrikkerAdminServers_ID
+    Join SkemaBrikkerAdminServers On SkemaBrikkerAdminServers.SkemaBrikkerAdminServers_ID = Absence_TimeTableNewEntries.SkemaBrikkerAdminServers_ID
+    Where Absence_TimeTable_Students.SLI_ID = @SLI_ID And Absence_TimeTable_Students.UseCard = 1
+    And Convert(Date, Absence_TimeTableNewEntries.RealStartDateTime) = @Day
+
+    Update #Lessons Set Status = (Case When CheckIn > RealStartDateTime Then 1 Else 0 End)
+    , TooLate = (Case When CheckIn > RealStartDateTime Then DateDiff(minute, RealStartDateTime, CheckIn) Else 0 End)
+    Where CheckIn Is Not Null
+    And Not Exists (Select ID From Absence_CardLog Where SLI_ID = @SLI_ID And action = 2 And timestamp > #Lessons.CheckIn And timestamp <= #Lessons.RealStartDateTime)
+
+    Update Absence_Register Set status = #Lessons.Status, TooLate = #Lessons.TooLate, owner = ''autocheck'', ownerdomain = '''', autoregister = ''True'', export2adminsys = ''True'', timestamp = GetDate()
+    From Absence_Register
+    Join #Lessons On #Lessons.SkemaBegivenhed_ID = Absence_Register.SkemaBegivenhed_ID And #Lessons.SkemaBrikkerAdminServers_ID = Absence_Register.SkemaBrikkerAdminServers_ID
+    Where Absence_Register.SLI_ID = @SLI_ID And (Absence_Register.autoregister Is Null Or Absence_Register.autoregister = 1)
+
+    Insert Into Absence_Register (owner, ownerdomain, SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, status, send_sms, export2adminsys, autoregister, timestamp, TooLate)
+    Select ''autocheck'', '''', @SLI_ID, SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Status, 0, 1, 1, GetDate(), TooLate
+    From #Lessons
+    Where Not Exists (Select ID From Absence_Register Where Absence_Register.SLI_ID = @SLI_ID
+        And Absence_Register.SkemaBegivenhed_ID = #Lessons.SkemaBegivenhed_ID And Absence_Register.SkemaBrikkerAdminServers_ID = #Lessons.SkemaBrikkerAdminServers_ID)
+
+    Update Absence_CardLog Set isCalculated = 1 Where SLI_ID = @SLI_ID And Convert(Date, timestamp) = @Day
+
+    Set @Day = (Select Min(Convert(Date, timestamp)) From Absence_CardLog Where SLI_ID = @SLI_ID And IsNull(isCalculated, 0) = 0)
+End
+');

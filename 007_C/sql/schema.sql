@@ -46,6 +46,10 @@ CREATE TABLE Absence_SMS (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, sms NVAR
     sms_receivetimestamp DATETIME, sms_validtimestamp DATETIME);
 CREATE TABLE Absence_AdminAbsentNotices (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, Message NVARCHAR(MAX), StartDate DATETIME, EndDate DATETIME);
 CREATE TABLE Absence_CardLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, action INT, Reason NVARCHAR(500), timestamp DATETIME, create_timestamp DATETIME);
+-- a card reading's card server and terminal, and whether the student's presence has been calculated from it (SP_Absence_UpdateCurrentPresenceCard)
+ALTER TABLE Absence_CardLog ADD Absence_CardServersSettings_ID INT;
+ALTER TABLE Absence_CardLog ADD terminal_id NVARCHAR(100);
+ALTER TABLE Absence_CardLog ADD isCalculated BIT DEFAULT 0;
 
 CREATE TABLE AppTokens (Id INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Token NVARCHAR(MAX), PushToken NVARCHAR(MAX),
     DeviceId NVARCHAR(200), DeviceName NVARCHAR(200), ExpirationDate DATETIME2, LastUpdated DATETIME, DeviceType INT, AppVersion NVARCHAR(50));

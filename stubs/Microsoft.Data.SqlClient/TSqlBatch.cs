@@ -4,6 +4,7 @@
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
 // variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE, UPDATE/DELETE naming their target again in FROM, RETURN,
 // TOP n in a member of a UNION).
+// An UPDATE's SET may take its values from the tables joined in its FROM.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -221,12 +222,70 @@ namespace Microsoft.Data.SqlClient
             if (next < t.Count && t[next].Kind == TokenKind.Word && !FromClauseWords.Contains(t[next].Text)) alias = t[next].Text;
             if (!target.Equals(table, StringComparison.OrdinalIgnoreCase) && !target.Equals(alias, StringComparison.OrdinalIgnoreCase)) return t;
 
-            var result = t[0].Is("DELETE") ? Tokenize("DELETE FROM " + table) : new List<Token> { t[0], new Token(TokenKind.Word, table) }.Concat(t.GetRange(2, from - 2)).ToList();
-            result.AddRange(Tokenize("WHERE rowid IN (SELECT " + alias + ".rowid"));
             var end = t[t.Count - 1].IsSymbol(";") ? t.Count - 1 : t.Count;
+            var result = t[0].Is("DELETE") ? Tokenize("DELETE FROM " + table)
+                : new List<Token> { t[0], new Token(TokenKind.Word, table) }.Concat(alias != table ? Tokenize("AS " + alias) : new List<Token>())
+                    .Concat(SetFromJoinedTables(t, from, end, alias != table ? next + 1 : next, table, alias)).ToList();
+            result.AddRange(Tokenize("WHERE rowid IN (SELECT " + alias + ".rowid"));
             result.AddRange(t.GetRange(from, end - from));
             result.AddRange(Tokenize(")"));
             return result;
+        }
+
+        /// <summary>
+        /// The SET clause of an UPDATE t SET ... FROM t [alias] JOIN x ON c ...: a value that names a joined table (x.column) is
+        /// read from the joins for the row updated, as the scalar subquery (SELECT value FROM x ... WHERE c AND where), in which
+        /// t's columns are those of the row updated.
+        /// </summary>
+        private static List<Token> SetFromJoinedTables(List<Token> t, int from, int end, int afterTarget, string table, string alias)
+        {
+            var set = t.GetRange(2, from - 2);
+            var join = afterTarget;
+            while (join < end && (t[join].Is("INNER") || t[join].Is("LEFT") || t[join].Is("OUTER"))) join++;
+            if (join >= end || !t[join].Is("JOIN")) return set;
+            int on = -1, rest = end, where = -1;
+            for (int j = join + 1, depth = 0; j < end; j++)
+            {
+                if (t[j].IsSymbol("(")) depth++;
+                else if (t[j].IsSymbol(")")) depth--;
+                else if (depth > 0) continue;
+                else if (on < 0 && t[j].Is("ON")) on = j;
+                else if (on >= 0 && rest == end && FromClauseWords.Contains(t[j].Text) && !t[j].Is("ON")) rest = j;
+                if (depth == 0 && t[j].Is("WHERE")) { where = j; break; }
+            }
+            if (on < 0) return set;
+            var joinCondition = t.GetRange(on + 1, Math.Min(rest, where < 0 ? end : where) - on - 1);
+            var result = new List<Token>();
+            foreach (var assignment in SplitTopLevel(t.GetRange(3, from - 3), ","))
+            {
+                var equals = assignment.FindIndex(x => x.IsSymbol("="));
+                var value = assignment.GetRange(equals + 1, assignment.Count - equals - 1);
+                bool Other(int j) => j + 1 < value.Count && value[j].Kind == TokenKind.Word && value[j + 1].IsSymbol(".")
+                    && !value[j].Text.Equals(table, StringComparison.OrdinalIgnoreCase) && !value[j].Text.Equals(alias, StringComparison.OrdinalIgnoreCase);
+                if (result.Count > 0) result.Add(new Token(TokenKind.Symbol, ","));
+                if (equals < 0 || !Enumerable.Range(0, value.Count).Any(Other))
+                {
+                    result.AddRange(assignment);
+                    continue;
+                }
+                result.AddRange(assignment.GetRange(0, equals + 1));
+                result.AddRange(Tokenize("(SELECT"));
+                result.AddRange(value);
+                result.Add(new Token(TokenKind.Word, "FROM"));
+                result.AddRange(t.GetRange(join + 1, on - join - 1));
+                result.AddRange(t.GetRange(rest, (where < 0 ? end : where) - rest));
+                result.AddRange(Tokenize("WHERE ("));
+                result.AddRange(joinCondition);
+                result.Add(new Token(TokenKind.Symbol, ")"));
+                if (where >= 0)
+                {
+                    result.AddRange(Tokenize("AND ("));
+                    result.AddRange(t.GetRange(where + 1, end - where - 1));
+                    result.Add(new Token(TokenKind.Symbol, ")"));
+                }
+                result.Add(new Token(TokenKind.Symbol, ")"));
+            }
+            return new List<Token> { t[2] }.Concat(result).ToList();
         }
 
         /// <summary>

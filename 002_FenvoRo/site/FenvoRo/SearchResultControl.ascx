@@ -346,8 +346,8 @@
 <asp:Button ID="btnAbsenceExcludeAdminShowExclusionsOK" runat="server" />
 <asp:Button ID="btnCardAdminCardDetails" runat="server" />
 <asp:Button ID="CardAdminConfirmOK" runat="server" />
-<asp:Button ID="btnCardAdminCheckIn" runat="server" OnClick="PageFunction_Click" />
-<asp:Button ID="btnCardAdminCheckOut" runat="server" OnClick="PageFunction_Click" />
+<asp:Button ID="btnCardAdminCheckIn" runat="server" OnClick="OKWarning_Click" />
+<asp:Button ID="btnCardAdminCheckOut" runat="server" OnClick="OKWarning_Click" />
 <asp:Button ID="btnSaveNote" runat="server" OnClick="btnSaveNote_Click" />
 <asp:Button ID="btnCancelNote" runat="server" />
 <asp:Button ID="btnCloseCardEntries" runat="server" />

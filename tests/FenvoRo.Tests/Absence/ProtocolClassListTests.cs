@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using ELDANOR.Common.Absence;
 using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models;
+using FenvoRo.Tests.AppApi;
 using Xunit;
 
 namespace FenvoRo.Tests.Absence
@@ -76,6 +77,29 @@ namespace FenvoRo.Tests.Absence
             }
 
             public List<StudentElement> Students => (List<StudentElement>)Session["AbsenceListItem"];
+
+            /// <summary>The teacher's check-in of a student at a time of the day shown: the check-in window's OK.</summary>
+            public void CheckIn(int sliId, TimeSpan time)
+            {
+                hfvCheckinStudentSLI_ID.Value = sliId.ToString();
+                radCheckinTime.SelectedTime = time;
+                FenvoRo.Tests.Search.AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AbsenceProtocolCheckinOnStudentFunction).ToString() }, EventArgs.Empty));
+            }
+
+            /// <summary>The card administration's check-in of the student searched for: the check-in button of its confirmation.</summary>
+            public void CardAdminCheckIn(string userName)
+            {
+                Precise.Checked = true;
+                dataBindGrid.SearchObject = userName;
+                FenvoRo.Tests.Search.AsyncPageEvent.Run(() => OKWarning_Click(new Button { CommandArgument = ((int)Function.CardAdminCheckInFunction).ToString() }, EventArgs.Empty));
+            }
+
+            /// <summary>A click on the delete of a card reading in the student's card readings.</summary>
+            public void DeleteCardReading(int cardLogId)
+            {
+                hfvDeleteCardLogId.Value = cardLogId.ToString();
+                FenvoRo.Tests.Search.AsyncPageEvent.Run(() => PageFunction_Click(new Button { CommandArgument = ((int)Function.AbsenceProtocolDeleteCardEntryFunction).ToString() }, EventArgs.Empty));
+            }
         }
 
         private string OwnPercentage(string userName, int sliId)
@@ -157,6 +181,47 @@ namespace FenvoRo.Tests.Absence
                 Open("B-1").Students.Select(s => (s.Studienr, s.Appointments.Single().Status)));
             Assert.Equal("50%", OwnPercentage("elev2", 12));
             Assert.Equal("0%", OwnPercentage("elev1", 11));
+        }
+
+        [Fact]
+        public void A_student_checked_in_late_is_too_late_in_his_card_lesson_and_present_in_the_next_until_the_check_in_is_deleted()
+        {
+            site.Lesson("B-2", "Matematik", 9);
+            Lesson();
+            site.Db.Execute(@"UPDATE Absence_TimeTable_Students SET UseCard = 1;
+UPDATE SkemaBrikkerAdminServers SET DefaultAbsenceCode = 3;");
+            Global_asax.AbsenceSettings.AbsenceCardPresent = true;
+            try
+            {
+                // the teacher checks Anna in at 08:10 from the class list of the first lesson
+                Open("B-1").CheckIn(11, new TimeSpan(8, 10, 0));
+
+                var anna = Open("B-1").Students.Single(s => s.Studienr == "elev1");
+                Assert.Equal((AbsenceCodes.TooLate, 10), (anna.Appointments.Single().Status, anna.Appointments.Single().TooLate));
+                Assert.Equal(new[] { ("elev1", AbsenceCodes.Attended), ("elev2", AbsenceCodes.IllegalAbsence) },
+                    Open("B-2").Students.Select(s => (s.Studienr, s.Appointments.Single().Status)));
+
+                // the check-in deleted: Anna is absent again in both lessons
+                var list = Open("B-1");
+                list.DeleteCardReading(Assert.Single(list.Students.Single(s => s.Studienr == "elev1").CardRows).ID);
+
+                Assert.Equal(AbsenceCodes.IllegalAbsence, Open("B-1").Students.Single(s => s.Studienr == "elev1").Appointments.Single().Status);
+                Assert.Equal(AbsenceCodes.IllegalAbsence, Open("B-2").Students.Single(s => s.Studienr == "elev1").Appointments.Single().Status);
+            }
+            finally
+            {
+                Global_asax.AbsenceSettings.AbsenceCardPresent = false;
+            }
+        }
+
+        [Fact]
+        public void The_card_administrations_check_in_of_a_student_is_kept_to_be_counted()
+        {
+            Lesson();
+
+            Open("B-1").CardAdminCheckIn("elev1");
+
+            Assert.Equal(1, site.Db.Count("SELECT COUNT(*) FROM Absence_CardLog WHERE SLI_ID = 11 AND action = 1 AND isCalculated = 0"));
         }
 
         private void Lesson()

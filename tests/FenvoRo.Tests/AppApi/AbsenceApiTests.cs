@@ -101,6 +101,25 @@ INSERT INTO ConfigurationTable (Number, Template, Absence_ID) VALUES (1, 'HF', 1
         }
 
         [Fact]
+        public void A_student_checks_in_with_the_campus_displays_code_and_out_again()
+        {
+            app.Dispose();
+            app = new AppRequests(LicenseTypes.App, LicenseTypes.AccessToAppTimetable);
+            var token = LogIn();
+            Func<bool> checkedIn = () => (bool)JToken.Parse(Text(app.Call(new AbsenceController(), HttpMethod.Get, "/api/Absence/GetCheckInStatus", c => c.GetCheckInStatus(), token)));
+            Global_asax.QrCrypto.AddCode("4711").GetAwaiter().GetResult(); // the manual code the campus display shows
+
+            var checkIn = app.Call(new AbsenceController(), HttpMethod.Post, "/api/Absence/CheckInManual", c => c.CheckInManual("4711"), token);
+            Assert.Equal(HttpStatusCode.OK, checkIn.StatusCode);
+            Assert.True(checkedIn());
+
+            var checkOut = app.Call(new AbsenceController(), HttpMethod.Post, "/api/Absence/CheckOut", c => c.CheckOut(), token);
+            Assert.Equal(HttpStatusCode.OK, checkOut.StatusCode);
+            Assert.False(checkedIn());
+            Assert.Equal(2, app.Db.Count("SELECT COUNT(*) FROM Absence_CardLog WHERE SLI_ID = 11 AND isCalculated = 1"));
+        }
+
+        [Fact]
         public void A_future_absence_overlapping_another_is_refused()
         {
             var token = LogIn();
