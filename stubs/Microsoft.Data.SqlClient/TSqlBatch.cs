@@ -4,7 +4,7 @@
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
 // variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE, UPDATE/DELETE naming their target again in FROM, RETURN,
 // TOP n in a member of a UNION).
-// An UPDATE's SET may take its values from the tables joined in its FROM.
+// An UPDATE's SET may take its values from the tables joined in its FROM; a + beside CHAR(n) or NCHAR(n) joins texts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -800,7 +800,8 @@ namespace Microsoft.Data.SqlClient
                     // LEFT(text, n) / RIGHT(text, n): in SQLite LEFT and RIGHT are join words
                     t[i] = new Token(TokenKind.Word, "TSQL_" + tok.Text.ToUpperInvariant());
                 }
-                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String) || EndsTextCase(t, i - 1)))
+                else if (tok.IsSymbol("+") && ((i > 0 && t[i - 1].Kind == TokenKind.String) || (i + 1 < t.Count && t[i + 1].Kind == TokenKind.String) || EndsTextCase(t, i - 1)
+                    || CharCallAt(t, i + 1) || (i > 0 && t[i - 1].IsSymbol(")") && CharCallAt(t, Open(t, i - 1) - 1))))
                 {
                     t[i] = new Token(TokenKind.Symbol, "||");
                 }
@@ -1051,6 +1052,22 @@ namespace Microsoft.Data.SqlClient
             }
             return t.Count - 1;
         }
+
+        /// <summary>Index of the parenthesis opening the one closing at <paramref name="close"/>.</summary>
+        private static int Open(List<Token> t, int close)
+        {
+            var depth = 0;
+            for (var j = close; j >= 0; j--)
+            {
+                if (t[j].IsSymbol(")")) depth++;
+                else if (t[j].IsSymbol("(") && --depth == 0) return j;
+            }
+            return 0;
+        }
+
+        /// <summary>Whether a CHAR(n) or NCHAR(n) call begins at k: its value is a text, so a + beside it joins texts.</summary>
+        private static bool CharCallAt(List<Token> t, int k) =>
+            k >= 0 && k + 1 < t.Count && (t[k].Is("CHAR") || t[k].Is("NCHAR")) && t[k + 1].IsSymbol("(");
 
         /// <summary>SELECT [DISTINCT] TOP n ... -> SELECT [DISTINCT] ... LIMIT n, at the end of that SELECT.</summary>
         private static int MoveTopToLimit(List<Token> t, int i)

@@ -26,6 +26,8 @@ namespace Microsoft.Data.SqlClient
             c.CreateFunction("FORMAT", (object v, object format, object culture) => IsNull(v) || IsNull(format) ? (object)DBNull.Value : Format(v, (string)format, new CultureInfo((string)culture)), true);
             c.CreateFunction("OBJECT_ID", (object name) => IsNull(name) ? (object)DBNull.Value : Convert.ToString(name, CultureInfo.InvariantCulture).Substring(Convert.ToString(name, CultureInfo.InvariantCulture).LastIndexOf('.') + 1), true);
             c.CreateFunction("TSQL_ADD", (object a, object b) => Add(a, b), true);
+            // NCHAR(n): the character of the code n (SQLite's own CHAR(n) does the same)
+            c.CreateFunction("NCHAR", (object n) => IsNull(n) ? (object)DBNull.Value : char.ConvertFromUtf32(Convert.ToInt32(n, CultureInfo.InvariantCulture)), true);
             c.CreateFunction("YEAR", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Year, true);
             c.CreateFunction("MONTH", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Month, true);
             c.CreateFunction("DAY", (object d) => IsNull(d) ? (object)DBNull.Value : (long)TSqlValues.ToDateTime(d).Day, true);

@@ -75,6 +75,15 @@ namespace FenvoRo.Tests.Dashboard
         }
 
         [Fact]
+        public void The_template_runs_log_ends_with_the_heading_of_the_AddUser_runs()
+        {
+            Ask("Services/JobSchedule.asmx", Admin);
+            new JobSchedule().GetJobLog("runtemplates");
+            var lines = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(Answer());
+            Assert.Equal(new[] { "", "AddUser", "" }, lines.Select(l => (string)l["LogText"]));
+        }
+
+        [Fact]
         public void Without_administrator_rights_or_a_dashboard_key_the_services_answer_no_access()
         {
             Ask("Services/JobSchedule.asmx", new UserVariables { UserName = "teacher1" });
