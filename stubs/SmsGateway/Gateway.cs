@@ -49,8 +49,12 @@ namespace SmsGateway
             {
                 HttpListenerContext context;
                 try { context = listener.GetContext(); } catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception ex) { Answer(context, 500, ex.Message); }
+                // each request on its own thread: the site may send its answer to an incoming SMS while the gateway waits for it
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { Handle(context); }
+                    catch (Exception ex) { Answer(context, 500, ex.Message); }
+                });
             }
         }
 

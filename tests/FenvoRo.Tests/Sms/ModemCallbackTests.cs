@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
@@ -16,12 +17,11 @@ namespace FenvoRo.Tests.Sms
 
         public ModemCallbackTests(SiteFixture site) => this.site = site;
 
-        [Fact]
-        public async Task Incoming_sms_reaches_the_site_and_is_logged_as_received()
+        private async Task Send(string from, string message)
         {
             using (var client = site.NewClient())
             {
-                var sms = new Dictionary<string, string> { ["from"] = "+4561616161", ["message"] = "Syg i dag & i morgen" };
+                var sms = new Dictionary<string, string> { ["from"] = from, ["message"] = message };
                 HttpResponseMessage response = null;
                 // The stand-in starts beside the site; give it a moment.
                 for (int i = 0; i < 30 && response == null; i++)
@@ -31,13 +31,39 @@ namespace FenvoRo.Tests.Sms
                 }
                 Assert.Equal(HttpStatusCode.OK, response?.StatusCode);
             }
+        }
 
+        private object Scalar(string sql)
+        {
             using (var connection = new SqlConnection("Data Source=" + site.Database))
             {
                 connection.Open();
-                var command = new SqlCommand("Select Message From SMSReceiveLog Where ReceivedFrom = '+4561616161'", connection);
-                Assert.Equal("Syg i dag & i morgen", command.ExecuteScalar());
+                return new SqlCommand(sql, connection).ExecuteScalar();
             }
+        }
+
+        [Fact]
+        public async Task Incoming_sms_reaches_the_site_and_is_logged_as_received()
+        {
+            await Send("+4561616161", "Syg i dag & i morgen");
+
+            Assert.Equal("Syg i dag & i morgen", Scalar("Select Message From SMSReceiveLog Where ReceivedFrom = '+4561616161'"));
+        }
+
+        [Fact]
+        public async Task A_students_absence_keyword_by_sms_registers_his_absence_and_is_answered_through_the_gateway()
+        {
+            using (var connection = new SqlConnection("Data Source=" + site.Database))
+            {
+                connection.Open();
+                new SqlCommand(@"INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, MobilePhone) VALUES (41, 'smsgw1', 'SCHOOL', 'Gus Gateway', 'student', '+4562626262');
+INSERT INTO AbsenceSMSSettings (Keyword, AbsenceType, Employee) VALUES ('Syg', 0, 0);", connection).ExecuteNonQuery();
+            }
+
+            await Send("+4562626262", "Syg headache");
+
+            Assert.Equal(1L, Convert.ToInt64(Scalar("Select Count(*) From Absence_FutureStudentAbsence Where SLI_ID = 41 And Reason = 'headache'")));
+            Assert.Equal("Absence registered", Scalar("Select Message From SMSLog Where SendToPhone = '+4562626262'"));
         }
     }
 }

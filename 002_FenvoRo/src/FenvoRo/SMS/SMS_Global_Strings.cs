@@ -25,6 +25,8 @@ namespace FenvoRo
         public string SMSNoNumberEmailSubject = "SMS from <School displayname>";
         public string TimeTableChanges = "There have been changes to your schedule.";
         public string UserNameSMS = "Your username: <Username>";
+        public string ResetPasswordKeyword = "Password";
+        public string ResetPasswordLinkSMS = "Open this link to get a new password for <Username>:\r\n<Link>";
         #endregion
     }
 }
