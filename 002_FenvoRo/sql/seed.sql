@@ -37,3 +37,6 @@ IF NOT EXISTS (Select ID From ErrorMessages Where ID = 22)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (22, 'Skabelonen har ingen konto til gruppemapper', 'The template has no account for group folders');
 IF NOT EXISTS (Select ID From ErrorMessages Where ID = 25)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (25, 'Gruppen findes allerede', 'The group already exists');
+-- The web site's users log in from its domain's directory (LoginFrom.InternalAD), the log-in source the SMS pages handle;
+-- the log-in reads the user from Students as before.
+UPDATE UMSWebGeneralSettings SET UseLoginFrom = 2 WHERE ID = 1;

@@ -69,6 +69,25 @@ namespace FenvoRo.Tests.Sms
             Assert.Contains("there_is_sent 1 emails_hashave_been_sent", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
         }
 
+        [Fact]
+        public void On_the_seeded_site_a_user_without_a_number_is_told_of_and_the_page_shows_what_was_sent()
+        {
+            // the site as the seed sets it up, licensed
+            site.Db.Execute(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "seed.sql")));
+            Global_asax.WebSiteSettings = Global_asax.LoadWebSiteSettings().GetAwaiter().GetResult();
+            Global_asax.WebSiteSettings[0].LicenseError = null;
+            Global_asax.WebSiteSettings[0].SMSLicense = true;
+            site.AddUser("student5", "Sam Student", "20000005");
+            site.AddUser("student6", "Nick Nonumber", null, "nick@school.test");
+
+            var (page, driver) = OpenWithSelected("student5", "student6");
+            Send(page, driver, "Hello");
+
+            Assert.Equal("20000005", Assert.Single(site.Gateway.Sent).To);
+            Assert.Contains("there_is 1 sms_messages_queued_check_the_log_for_status_", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
+            Assert.Contains("there_is_sent0emails_hashave_been_sent", GetControl<System.Web.UI.WebControls.Label>(page, "SendSMSStatus").Text);
+        }
+
         private void Send(SendSMS page, PageDriver driver, string text)
         {
             GetControl<System.Web.UI.WebControls.TextBox>(page, "SMSText").Text = text;
