@@ -45,7 +45,7 @@ namespace ELDANOR.Data.Tests
                 ContactPersonInfo = new ContactPersonInfo { municipalCode = "101", contactFullName = "Karl Hansen" },
                 StudentDays = new[]
                 {
-                    new StudentAbsenceDayWithReasons { Date = new DateTime(2026, 11, 2), AvailableMinutes = 180, AbsenceMinutes = 90, StudentReasons = new[] { "Syg", " Syg " }, TeacherReasons = new[] { "Kom ikke" } },
+                    new StudentAbsenceDayWithReasons { Date = new DateTime(2026, 11, 2), AvailableMinutes = 180, AbsenceMinutes = 90, StudentReasons = new[] { "Syg", " Syg ", "Forkølet" }, TeacherReasons = new[] { "Kom ikke" } },
                     new StudentAbsenceDayWithReasons { Date = new DateTime(2026, 11, 4), AvailableMinutes = 90, AbsenceMinutes = 0 }
                 }
             };
@@ -62,6 +62,7 @@ namespace ELDANOR.Data.Tests
             Assert.Contains("03/11/2026", texts.Select(t => t.Replace('-', '/').Replace('.', '/')));
             Assert.Single(texts, "Syg");
             Assert.Contains("Kom ikke", texts);
+            Assert.Contains("Forkølet", texts);
             Assert.Contains("Fraværende 33" + (1.5.ToString("0.0").Contains(',') ? "," : ".") + "33%", texts);
         }
     }

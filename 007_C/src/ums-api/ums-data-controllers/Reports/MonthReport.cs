@@ -97,7 +97,7 @@ namespace ELDANOR.Data.Controllers.Reports
 				return "";
 
 			// UTF-8 encoded - we need to return ANSI
-			var isoBytes = System.Text.Encoding.Default.GetBytes(input);
+			var isoBytes = Encoding.GetEncoding("iso-8859-1").GetBytes(input);
 			input = Encoding.GetEncoding("iso-8859-1").GetString(isoBytes);
 
 			input = input.Trim().Replace("'", "''");
