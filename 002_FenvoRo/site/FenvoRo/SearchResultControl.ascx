@@ -103,6 +103,7 @@
 <asp:Label ID="CardAdminterminalHeaderLbl" runat="server" />
 <asp:CheckBox ID="Select_All" runat="server" />
 <asp:DataList ID="SearchDataList" runat="server" Visible="false">
+      <HeaderTemplate></HeaderTemplate>
       <ItemTemplate>
         <asp:CheckBox ID="Selected" runat="server" style='<%# Eval("SelectBoxStyle") %>' />
         <asp:Label ID="lblObjectTypeShort" runat="server" Text='<%# Eval("TYPE") %>' Visible="false" />
@@ -345,8 +346,8 @@
 <asp:Button ID="btnAbsenceExcludeAdminShowExclusionsOK" runat="server" />
 <asp:Button ID="btnCardAdminCardDetails" runat="server" />
 <asp:Button ID="CardAdminConfirmOK" runat="server" />
-<asp:Button ID="btnCardAdminCheckIn" runat="server" OnClick="PageFunction_Click" />
-<asp:Button ID="btnCardAdminCheckOut" runat="server" OnClick="PageFunction_Click" />
+<asp:Button ID="btnCardAdminCheckIn" runat="server" OnClick="OKWarning_Click" />
+<asp:Button ID="btnCardAdminCheckOut" runat="server" OnClick="OKWarning_Click" />
 <asp:Button ID="btnSaveNote" runat="server" OnClick="btnSaveNote_Click" />
 <asp:Button ID="btnCancelNote" runat="server" />
 <asp:Button ID="btnCloseCardEntries" runat="server" />
