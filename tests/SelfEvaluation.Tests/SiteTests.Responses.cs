@@ -24,7 +24,6 @@ namespace SelfEvaluation.Tests
             admin.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", e.DepartmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
             admin.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx",
                 UsersWorkbook(UserRow(e.Chief, "Division Chief", department, division), UserRow(e.Faculty, "Faculty", department, division, e.Chief)));
-            Query("UPDATE Users SET ReviewType = 'Annual' WHERE Login = '" + e.Faculty + "'");
             var template = "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
                 + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}}]";
             admin.Post("Evaluations/Build.aspx", new Dictionary<string, string>

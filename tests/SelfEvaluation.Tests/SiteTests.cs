@@ -57,10 +57,11 @@ namespace SelfEvaluation.Tests
             }
         }
 
-        // login, e-mail, number, first, middle, last, role, delegate-eligible, excluded, evaluation required, reason, details, department, division, subdivision, rank, delegates...
+        // login, e-mail, number, first, middle, last, role, delegate-eligible, excluded, evaluation required, reason, details, department, division, subdivision, rank, ten delegates, review type
         private static string[] UserRow(string login, string role, string department, string division, params string[] delegates)
         {
-            return new[] { login, login + "@example.org", "E" + login, "First", "", "Last" + login, role, "No", "No", "Yes", "", "", department, division, "", "Professor" }.Concat(delegates).ToArray();
+            return new[] { login, login + "@example.org", "E" + login, "First", "", "Last" + login, role, "No", "No", "Yes", "", "", department, division, "", "Professor" }
+                .Concat(delegates).Concat(Enumerable.Repeat("", 10 - delegates.Length)).Concat(new[] { "Annual" }).ToArray();
         }
 
         [Fact]
@@ -113,6 +114,7 @@ namespace SelfEvaluation.Tests
                 var row = rows.Single(r => r.Cell("A").GetString() == faculty);
                 Assert.Equal(department, row.Cell("M").GetString());
                 Assert.Equal(chief, row.Cell("Q").GetString());
+                Assert.Equal("Annual", row.Cell("AA").GetString());
                 Assert.DoesNotContain(rows, r => r.Cell("A").GetString() == wizard);
             }
         }
@@ -129,7 +131,6 @@ namespace SelfEvaluation.Tests
             var faculty = Data.Unique("fac");
             browser.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx",
                 UsersWorkbook(UserRow(chief, "Division Chief", department, division), UserRow(faculty, "Faculty", department, division, chief)));
-            Query("UPDATE Users SET ReviewType = 'Annual' WHERE Login = '" + faculty + "'");
 
             var template = "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
                 + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}}]";

@@ -99,6 +99,7 @@ namespace SelfEvaluation.Admin.Users
                         }
 
                         if(row.Cell("P").TryGetValue<string>(out parsedString)) user.HmsRank = parsedString;
+                        if(row.Cell("AA").TryGetValue<string>(out parsedString)) user.ReviewType = parsedString;
 
                         //Save User
                         if (user.UserType.IsNotNullOrEmpty())
@@ -222,6 +223,7 @@ namespace SelfEvaluation.Admin.Users
             userWorksheet.Cell("X1").Value = "Delegate 8";
             userWorksheet.Cell("Y1").Value = "Delegate 9";
             userWorksheet.Cell("Z1").Value = "Delegate 10";
+            userWorksheet.Cell("AA1").Value = "Review Type";
 
             //Add Rows
             int currentRowIndex = 2;
@@ -243,6 +245,7 @@ namespace SelfEvaluation.Admin.Users
                 if (user.PrimaryDivision != null) userWorksheet.Cell("N" + currentRowIndex.ToString()).Value = user.PrimaryDivision.Name;
                 if (user.PrimarySubdivision != null) userWorksheet.Cell("O" + currentRowIndex.ToString()).Value = user.PrimarySubdivision.Name;
                 userWorksheet.Cell("P" + currentRowIndex.ToString()).Value = user.HmsRank;
+                userWorksheet.Cell("AA" + currentRowIndex.ToString()).Value = user.ReviewType;
 
 
                 foreach (var step in user.WorkflowSteps.Where(s => s.Position > 1))
