@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds SelfEvaluation, lays the site out under 006_SelfEvaluation/run/site, creates its SQLite database
 # when absent and serves it with fastcgi-mono-server4 behind nginx on http://127.0.0.1:8016/ .
+# Mail (the reminders) is written to run/site/App_Data/mail.
 set -euo pipefail
 part=$(cd "$(dirname "$0")" && pwd)
 run="${SELFEVAL_RUN:-$part/run}"; site="$run/site"
@@ -11,11 +12,12 @@ if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v nginx >/dev/null
 fi
 
 dotnet build "$part/SelfEvaluation.Plugins.Standard/SelfEvaluation.Plugins.Standard.csproj" -nologo -v q
-mkdir -p "$site/bin" "$site/App_Data" "$run/logs"
+mkdir -p "$site/bin" "$site/App_Data/mail" "$run/logs"
 cp -r "$part/site/." "$site/"
 cp "$part/bin/Debug/"*.dll "$site/bin/"
 cp "$part/SelfEvaluation.Plugins.Standard/bin/Debug/net48/SelfEvaluation.Plugins.Standard.dll" "$site/bin/"
 sed -i "s#Data Source=App_Data/#Data Source=$site/App_Data/#g" "$site/Web.config"
+sed -i "s#pickupDirectoryLocation=\"App_Data/mail\"#pickupDirectoryLocation=\"$site/App_Data/mail\"#" "$site/Web.config"
 
 # the first administrator's password: SELFEVAL_ADMIN_PASSWORD, or a new random one, printed once
 if [ ! -s "$site/App_Data/passwords.txt" ]; then

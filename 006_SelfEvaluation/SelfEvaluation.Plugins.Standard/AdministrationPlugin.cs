@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
+using System.Net.Configuration;
 using System.Net.Mail;
 using SelfEvaluation.Configuration;
 using SelfEvaluation.Domain.Entities;
@@ -11,7 +13,7 @@ namespace SelfEvaluation.Plugins.Standard
 {
     /// <summary>
     /// Workflows built from the organisation (delegate, subdivision chief, division chief, department chair),
-    /// reminder e-mails through the SMTP settings of Web.config, and the administration reports.
+    /// reminder e-mails through the mail settings of Web.config, and the administration reports.
     /// </summary>
     public class AdministrationPlugin : IAdministrationPlugin
     {
@@ -421,6 +423,13 @@ namespace SelfEvaluation.Plugins.Standard
                     using (var client = new SmtpClient())
                     using (var message = new MailMessage { Subject = subject, Body = (bodyTemplate ?? string.Empty).Replace("{name}", recipient.DisplayName), IsBodyHtml = true })
                     {
+                        // Mono's SmtpClient reads the host from Web.config's mail settings but not the delivery method
+                        var mailSettings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                        if (mailSettings?.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                        {
+                            client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                            client.PickupDirectoryLocation = mailSettings.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                        }
                         message.To.Add(address);
                         client.Send(message);
                     }

@@ -223,6 +223,17 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void AReminderIsDeliveredIntoThePickupFolderOfTheSite()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin);
+            admin.Post("Admin/Reminders/Reminders.aspx", new Dictionary<string, string> { { "ddlDepartment", e.DepartmentId }, { "cbSubmitters", "on" }, { "btnSendReminders", "Send reminders" } });
+            Assert.Contains("The reminders were sent.", admin.Body);
+            Assert.DoesNotContain("Last" + e.Faculty + "</td>", admin.Body);
+            Assert.Single(Directory.GetFiles(Path.Combine(site.RunFolder, "site/App_Data/mail"), "*.eml"), mail => File.ReadAllText(mail).Contains("To: " + e.Faculty + "@example.org"));
+        }
+
+        [Fact]
         public void WorkflowProgressShowsEachEvaluationAtItsStep()
         {
             var admin = Administrator();
