@@ -141,14 +141,20 @@ namespace SelfEvaluation.Tests
             return match.Success ? match.Groups[1].Value : name;
         }
 
-        private Browser Send(string path, string contentType, byte[] data)
+        // the page with its scripts running, as a browser shows it
+        public ScriptedPage Open(string path)
         {
-            var request = (HttpWebRequest)WebRequest.Create(address + path);
+            return new ScriptedPage(this, address + path);
+        }
+
+        internal Browser Send(string path, string contentType, byte[] data, string method = "POST")
+        {
+            var request = (HttpWebRequest)WebRequest.Create(path.StartsWith("http") ? path : address + path);
             request.CookieContainer = cookies;
             request.AllowAutoRedirect = false;
             if (data != null)
             {
-                request.Method = "POST";
+                request.Method = method;
                 request.ContentType = contentType;
                 using (var stream = request.GetRequestStream())
                 {

@@ -170,15 +170,15 @@ namespace SelfEvaluation.Tests
             var admin = Administrator();
             var e = Evaluation(admin);
             var evaluationId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + e.DepartmentId).ToString();
-            var copy = new Dictionary<string, string> { { "hfEvaluationId", evaluationId }, { "hfDepartmentId", e.DepartmentId }, { "hfYear", "2027" }, { "hfReviewType", "Annual" }, { "btnCopyEvaluation", "Copy" } };
-            admin.Post("Admin/Evaluations/List.aspx", copy);
+            ScriptedPage Copy() => admin.Open("Admin/Evaluations/List.aspx").Click("tr[data-id='" + evaluationId + "'] a.copy")
+                .Set("ddlDepartmentForCopy", e.DepartmentId).Set("ddlYearForCopy", "2027").Set("ddlReviewTypeForCopy", "Annual").Click("input[id$='btnCopyEvaluation']");
+            Copy();
             var copyId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + e.DepartmentId + " AND Year = 2027 AND Status = 'Pending'").ToString();
             Assert.Equal(1L, Query("SELECT COUNT(*) FROM FormObjects WHERE EvaluationId = " + copyId));
-            Assert.Contains("There is already an evaluation template", admin.Post("Admin/Evaluations/List.aspx", copy).Body);
+            Assert.Contains("There is already an evaluation template", Copy().Body);
 
-            Assert.Contains("can only be deleted when it has a status of pending", admin.Post("Admin/Evaluations/List.aspx",
-                new Dictionary<string, string> { { "hfEvaluationId", evaluationId }, { "btnDeleteEvaluation", "Delete" } }).Body);
-            admin.Post("Admin/Evaluations/List.aspx", new Dictionary<string, string> { { "hfEvaluationId", copyId }, { "btnDeleteEvaluation", "Delete" } });
+            Assert.Contains("can only be deleted when it has a status of pending", admin.Open("Admin/Evaluations/List.aspx").Click("tr[data-id='" + evaluationId + "'] a.delete").Body);
+            admin.Open("Admin/Evaluations/List.aspx").Click("tr[data-id='" + copyId + "'] a.delete");
             Assert.Equal(1L, Query("SELECT COUNT(*) FROM Evaluations WHERE DepartmentId = " + e.DepartmentId));
         }
 

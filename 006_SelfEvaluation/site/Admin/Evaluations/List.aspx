@@ -16,7 +16,8 @@
           <ItemTemplate>
             <asp:PlaceHolder ID="phEditLink" runat="server"><a href="../../Evaluations/Build.aspx?evaluationId=<%# Eval("Id") %>">Edit</a></asp:PlaceHolder>
             <a href="Preview.aspx?evaluationId=<%# Eval("Id") %>">Preview</a>
-            <asp:PlaceHolder ID="phDeleteLink" runat="server"><span class="delete">Delete</span></asp:PlaceHolder>
+            <a href="#" class="copy" onclick="return chooseForCopy(<%# Eval("Id") %>);">Copy</a>
+            <asp:PlaceHolder ID="phDeleteLink" runat="server"><a href="#" class="delete" onclick="return deleteEvaluation(<%# Eval("Id") %>);">Delete</a></asp:PlaceHolder>
           </ItemTemplate>
         </telerik:GridTemplateColumn>
       </Columns>
@@ -26,11 +27,32 @@
   <asp:HiddenField ID="hfDepartmentId" runat="server" />
   <asp:HiddenField ID="hfYear" runat="server" />
   <asp:HiddenField ID="hfReviewType" runat="server" />
-  <fieldset><legend>Copy</legend>
-    <asp:DropDownList ID="ddlDepartmentForCopy" runat="server" />
-    <asp:DropDownList ID="ddlYearForCopy" runat="server" />
-    <asp:DropDownList ID="ddlReviewTypeForCopy" runat="server"><asp:ListItem>Annual</asp:ListItem><asp:ListItem>Promotion</asp:ListItem></asp:DropDownList>
-    <asp:Button ID="btnCopyEvaluation" runat="server" Text="Copy" OnClick="btnCopyEvaluation_Click" />
+  <fieldset id="copyEvaluation" hidden="hidden"><legend>Copy the template to</legend>
+    Department <asp:DropDownList ID="ddlDepartmentForCopy" runat="server" />
+    Year <asp:DropDownList ID="ddlYearForCopy" runat="server" />
+    Review type <asp:DropDownList ID="ddlReviewTypeForCopy" runat="server"><asp:ListItem>Annual</asp:ListItem><asp:ListItem>Promotion</asp:ListItem></asp:DropDownList>
+    <asp:Button ID="btnCopyEvaluation" runat="server" Text="Copy" OnClick="btnCopyEvaluation_Click" OnClientClick="copyChoices();" />
   </fieldset>
-  <asp:Button ID="btnDeleteEvaluation" runat="server" Text="Delete" OnClick="btnDeleteEvaluation_Click" />
+  <asp:Button ID="btnDeleteEvaluation" runat="server" Text="Delete" OnClick="btnDeleteEvaluation_Click" style="display: none" />
+  <script type="text/javascript">
+    // a row's Copy chooses the template and shows where it goes; the copy's choices travel in the hidden fields the page reads
+    function field(id) { return document.getElementById(id); }
+    function chooseForCopy(id) {
+      field('<%= hfEvaluationId.ClientID %>').value = id;
+      field('copyEvaluation').removeAttribute('hidden');
+      return false;
+    }
+    function copyChoices() {
+      field('<%= hfDepartmentId.ClientID %>').value = field('<%= ddlDepartmentForCopy.ClientID %>').value;
+      field('<%= hfYear.ClientID %>').value = field('<%= ddlYearForCopy.ClientID %>').value;
+      field('<%= hfReviewType.ClientID %>').value = field('<%= ddlReviewTypeForCopy.ClientID %>').value;
+    }
+    function deleteEvaluation(id) {
+      if (confirm('Delete this template?')) {
+        field('<%= hfEvaluationId.ClientID %>').value = id;
+        field('<%= btnDeleteEvaluation.ClientID %>').click();
+      }
+      return false;
+    }
+  </script>
 </asp:Content>
