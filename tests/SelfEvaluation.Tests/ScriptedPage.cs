@@ -18,8 +18,9 @@ namespace SelfEvaluation.Tests
     // page then posts, opens or asks for goes to the site with the browser's cookies
     public class ScriptedPage
     {
-        // the page whose scripts run now (the tests run one at a time)
+        // the page whose scripts run now (the tests run one at a time), and its address
         internal static ScriptedPage Current;
+        internal string Address;
 
         private readonly Browser browser;
         private readonly IBrowsingContext context;
@@ -46,10 +47,11 @@ namespace SelfEvaluation.Tests
             get { return Document.DocumentElement.OuterHtml; }
         }
 
-        // the field whose id ends with the name, typed in or chosen
+        // the field whose id ends with the name (or that the selector finds), typed in or chosen
         public ScriptedPage Set(string name, string value)
         {
-            var field = Document.QuerySelector("[id$='" + name + "']");
+            var field = Document.QuerySelector(name.Contains(" ") ? name : "[id$='" + name + "']");
+            Xunit.Assert.True(field != null, "nothing on the page matches " + name);
             if (field is IHtmlSelectElement select)
             {
                 select.Value = value;
@@ -123,6 +125,7 @@ namespace SelfEvaluation.Tests
             protected override Task<IResponse> PerformRequestAsync(Request request, CancellationToken cancel)
             {
                 page.navigations++;
+                page.Address = request.Address.Href;
                 byte[] body = null;
                 if (request.Content != null && request.Method == HttpMethod.Post)
                 {
@@ -159,7 +162,7 @@ namespace SelfEvaluation.Tests
         public void open(string method, string url)
         {
             this.method = method;
-            this.url = new Uri(new Uri(ScriptedPage.Current.Document.Url), url).AbsoluteUri;
+            this.url = new Uri(new Uri(ScriptedPage.Current.Address), url).AbsoluteUri;
         }
 
         public void open(string method, string url, bool async)

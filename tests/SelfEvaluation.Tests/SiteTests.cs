@@ -35,7 +35,7 @@ namespace SelfEvaluation.Tests
 
         private static string IdOf(Browser browser, string kind, string name)
         {
-            return Regex.Match(browser.Body, "data-" + kind + "-id=\"(\\d+)\">" + Regex.Escape(name)).Groups[1].Value;
+            return Regex.Match(browser.Body, "data-" + kind + "-id=\"(\\d+)\"><a[^>]*>" + Regex.Escape(name)).Groups[1].Value;
         }
 
         private static byte[] UsersWorkbook(params string[][] rows)
@@ -85,13 +85,19 @@ namespace SelfEvaluation.Tests
         public void DepartmentsAndDivisionsAreAddedOnTheOrganisationPage()
         {
             var browser = Administrator();
-            var department = CreateDepartment(browser);
+            var department = Data.Unique("Department");
+            var page = browser.Open("Admin/Departments/List.aspx").Set("tbDepartmentName", department).Click("input[id$='btnSaveDepartment']");
             var departmentId = IdOf(browser, "department", department);
             Assert.NotEqual(string.Empty, departmentId);
 
             var division = Data.Unique("Division");
-            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
-            Assert.NotEqual(string.Empty, IdOf(browser, "division", division));
+            page.Click("li[data-department-id='" + departmentId + "'] > a").Set("tbDivisionName", division).Click("input[id$='btnSaveDivision']");
+            Assert.Equal(departmentId, Regex.Match(page.Body, "data-department-id=\"(\\d+)\"><a[^>]*>[^<]*</a>\\s*<ul><li data-division-id=\"\\d+\"><a[^>]*>" + division).Groups[1].Value);
+
+            var renamed = Data.Unique("Division");
+            page.Click("li[data-division-id='" + IdOf(browser, "division", division) + "'] > a").Set("tbDivisionName", renamed).Click("input[id$='btnSaveDivision']");
+            Assert.Contains(">" + renamed + "</a>", page.Body);
+            Assert.DoesNotContain(">" + division + "</a>", page.Body);
         }
 
         [Fact]
@@ -188,6 +194,32 @@ namespace SelfEvaluation.Tests
             browser.Post("Evaluations/Build.aspx", form);
             Assert.Null(browser.Location);
             Assert.Contains("An evaluation already exists", browser.Body);
+        }
+
+        [Fact]
+        public void ATemplateIsBuiltFromObjectsAddedAndSetInTheBuilderAndEditedAgain()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            var division = Data.Unique("Division");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
+            var divisionId = IdOf(browser, "division", division);
+
+            var build = browser.Open("Evaluations/Build.aspx").Set("ddlDepartment", departmentId).Set("ddlDivision", divisionId).Set("ddlYear", "2027").Set("ddlStatus", "Pending");
+            build.Set("newObjectType", "DropDownObject").Click("#addObject").Set("objectKey", "rank").Set("objectLabel", "Academic rank").Set("field-is-required", "on")
+                .Click("#objectRenderedSettings .add-choice-button").Set("#objectRenderedSettings div[data-field-id] input", "Associate Professor").Click("#applySettings");
+            Assert.Contains("Associate Professor</option>", build.Body);
+            build.Set("newObjectType", "SingleLineTextObject").Click("#addObject").Set("objectKey", "title").Set("objectLabel", "Current title").Click("#applySettings")
+                .Click("div[data-object-key='title'] .up").Click("input[id$='btnSaveForm']");
+            Assert.EndsWith("/Admin/Evaluations/List.aspx", build.Document.Url);
+
+            var evaluationId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + departmentId + " AND DivisionId = " + divisionId).ToString();
+            Assert.Equal("title,rank", Query("SELECT group_concat(ObjectKey) FROM (SELECT ObjectKey FROM FormObjects WHERE EvaluationId = " + evaluationId + " ORDER BY Position)"));
+            Assert.Matches("Academic rank<span class=\"required-indicator\">\\*</span>(.|\\s)*Associate Professor</option>", browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + evaluationId).Body);
+
+            browser.Open("Evaluations/Build.aspx?evaluationId=" + evaluationId).Click("div[data-object-key='title'] .remove").Click("input[id$='btnSaveForm']");
+            Assert.Equal("rank", Query("SELECT group_concat(ObjectKey) FROM FormObjects WHERE EvaluationId = " + evaluationId));
         }
 
         private object Query(string sql)
