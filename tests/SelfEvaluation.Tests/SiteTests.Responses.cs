@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
+using SelfEvaluation.Domain.Entities;
 using Xunit;
 
 namespace SelfEvaluation.Tests
@@ -142,6 +143,28 @@ namespace SelfEvaluation.Tests
             Assert.Equal(2L, Query("SELECT COUNT(*) FROM CommentRevisions WHERE CommentId = " + commentId));
             Assert.Contains("A very strong year", chief.Get("ViewResponse.aspx?responseId=" + e.ResponseId).Body);
             Assert.DoesNotContain("A very strong year", faculty.Get("ViewResponse.aspx?responseId=" + e.ResponseId).Body);
+        }
+
+        [Fact]
+        public void AReviewerSavesHisCommentWithTheCommentButtonsEditsAndSubmitsItAndTheAdministratorReadsItOnlyThen()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin);
+            Submitted(e, "Professor");
+            var chief = SignIn(e.Chief, "Chief-pass-1");
+            chief.Open("ViewResponse.aspx?responseId=" + e.ResponseId).Set("tbCommentText", "Please add your grants.").Set("cbVisibleToFacultyMember", "on")
+                .Click("input[id$='btnSaveComment']");
+            var commentId = Query("SELECT Id FROM Comments WHERE ResponseId = " + e.ResponseId).ToString();
+            Assert.Equal((long)CommentStatus.Saved, Query("SELECT Status FROM Comments WHERE Id = " + commentId));
+            var page = chief.Open("ViewResponse.aspx?responseId=" + e.ResponseId);
+            Assert.Contains("Please add your grants.", page.Body);
+            Assert.DoesNotContain("Please add your grants.", admin.Get("ViewResponse.aspx?responseId=" + e.ResponseId).Body);
+
+            page.Click("tr[data-comment-id='" + commentId + "'] a[id*='lbEdit']").Set("tbCommentText", "Please add your grants and patents.").Click("input[id$='btnSubmitComment']");
+            Assert.Equal(1L, Query("SELECT COUNT(*) FROM Comments WHERE ResponseId = " + e.ResponseId));
+            Assert.Equal((long)CommentStatus.Submitted, Query("SELECT Status FROM Comments WHERE Id = " + commentId));
+            Assert.Equal(2L, Query("SELECT COUNT(*) FROM CommentRevisions WHERE CommentId = " + commentId));
+            Assert.Contains("Please add your grants and patents.", admin.Get("ViewResponse.aspx?responseId=" + e.ResponseId).Body);
         }
 
         [Fact]
