@@ -68,11 +68,12 @@ namespace SelfEvaluation.Tests
             {
                 ((IHtmlInputElement)field).Value = value;
             }
+            var before = Document;
+            var count = navigations;
             var change = Document.CreateEvent("event");
             change.Init("change", true, false);
             field.Dispatch(change);
-            Document.WhenStable().Wait();
-            return this;
+            return Settle(before, count);
         }
 
         // a click on the first element the selector finds; a page it opens is waited for
@@ -85,7 +86,12 @@ namespace SelfEvaluation.Tests
             // the user answers yes to what the page asks
             Document.ExecuteScript("window.confirm = function () { return true; };");
             element.DoClick();
-            // the page's handlers run in its event loop; a page they open is loaded after them
+            return Settle(before, count);
+        }
+
+        // the page's handlers run in its event loop; a page they open is loaded after them
+        private ScriptedPage Settle(IDocument before, int count)
+        {
             before.WhenStable().Wait();
             var started = DateTime.Now;
             while (DateTime.Now < started.AddSeconds(60))

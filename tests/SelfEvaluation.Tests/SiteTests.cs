@@ -222,6 +222,30 @@ namespace SelfEvaluation.Tests
             Assert.Equal("rank", Query("SELECT group_concat(ObjectKey) FROM FormObjects WHERE EvaluationId = " + evaluationId));
         }
 
+        [Fact]
+        public void TheQuantifiableQuestionsReportIsOpenedFromTheReportsMenuForTheChosenEvaluationAndQuestions()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            var division = Data.Unique("Division");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
+            var template = "[{\"id\":-1,\"objectType\":\"DropDownObject\",\"objectKey\":\"rank\",\"position\":1,\"properties\":{\"labelText\":\"Academic rank\",\"labelFormatting\":{}},"
+                + "\"field\":{\"id\":-2,\"fieldType\":\"DropDownField\",\"key\":\"rank\",\"properties\":{\"width\":200},\"choices\":[{\"id\":-3,\"text\":\"Associate Professor\",\"position\":1,\"active\":true}]}}]";
+            browser.Post("Evaluations/Build.aspx", new Dictionary<string, string>
+            {
+                { "hfFormObjectsJson", template }, { "hfLastFormScopeUniqueId", "3" }, { "ddlDepartment", departmentId },
+                { "ddlYear", "2026" }, { "ddlReviewType", "Annual" }, { "ddlStatus", "Pending" }, { "btnSaveForm", "Save" }
+            });
+
+            var menu = browser.Open("Admin/Reports/Home.aspx");
+            Assert.DoesNotContain("DataExport.aspx", menu.Body);
+            var report = menu.Click("a[id$='hlQuantifiableQuestions']").Set("ddlDepartment", departmentId).Set("#quantifiableQuestionList input", "on").Click("#quantifiableReport");
+            Assert.Contains("/Admin/Reports/QuantifiableQuestions.aspx?departmentId=" + departmentId, report.Document.Url);
+            Assert.Contains("rank - Academic rank", report.Body);
+            Assert.Matches(division + "</td><td[^>]*>Associate Professor</td><td[^>]*>0</td>", report.Body);
+        }
+
         private object Query(string sql)
         {
             new SelfEvaluation.Helpers.SqliteDriver();
