@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -70,6 +69,7 @@ namespace SelfEvaluation.Tests
             }
             var before = Document;
             var count = navigations;
+            Answer();
             var change = Document.CreateEvent("event");
             change.Init("change", true, false);
             field.Dispatch(change);
@@ -83,10 +83,16 @@ namespace SelfEvaluation.Tests
             Xunit.Assert.True(element != null, "nothing on the page matches " + selector);
             var before = Document;
             var count = navigations;
-            // the user answers yes to what the page asks
-            Document.ExecuteScript("window.confirm = function () { return true; };");
+            Answer();
             element.DoClick();
             return Settle(before, count);
+        }
+
+        // the user answers yes to what the page asks, and what the page puts off (an AutoPostBack's postback) is done at once
+        private void Answer()
+        {
+            Document.ExecuteScript("window.confirm = function () { return true; }; "
+                + "window.setTimeout = function (work) { (typeof work == 'string' ? new Function(work) : work)(); return 0; };");
         }
 
         // the page's handlers run in its event loop; a page they open is loaded after them

@@ -141,10 +141,9 @@
     // an object's buttons; the settings' + adds a choice (or column) after its row, - takes it away
     document.addEventListener('click', function (e) {
       var target = e.target;
-      var index = parseInt(target.parentNode.getAttribute('data-index'), 10);
-      if (target.className == 'edit') editObject(index);
-      if (target.className == 'up') moveObject(index);
-      if (target.className == 'remove') removeObject(index);
+      if (target.className == 'edit') editObject(parseInt(target.parentNode.getAttribute('data-index'), 10));
+      if (target.className == 'up') moveObject(parseInt(target.parentNode.getAttribute('data-index'), 10));
+      if (target.className == 'remove') removeObject(parseInt(target.parentNode.getAttribute('data-index'), 10));
       if (!target.className || target.className.indexOf('button-') < 0) return;
       var row = target.parentNode;
       if (target.className.indexOf('button-increment') >= 0) {
