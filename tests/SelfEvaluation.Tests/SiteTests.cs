@@ -211,15 +211,19 @@ namespace SelfEvaluation.Tests
                 .Click("#objectRenderedSettings .add-choice-button").Set("#objectRenderedSettings div[data-field-id] input", "Associate Professor").Click("#applySettings");
             Assert.Contains("Associate Professor</option>", build.Body);
             build.Set("newObjectType", "SingleLineTextObject").Click("#addObject").Set("objectKey", "title").Set("objectLabel", "Current title").Click("#applySettings")
-                .Click("div[data-object-key='title'] .up").Click("input[id$='btnSaveForm']");
+                .Click("div[data-object-key='title'] .up");
+            build.Set("newObjectType", "PredefinedTextObject").Click("#addObject").Set("objectKey", "welcome").Set("objectBodyText", "<b>Welcome</b> & thanks").Click("#applySettings")
+                .Click("input[id$='btnSaveForm']");
             Assert.EndsWith("/Admin/Evaluations/List.aspx", build.Document.Url);
 
             var evaluationId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + departmentId + " AND DivisionId = " + divisionId).ToString();
-            Assert.Equal("title,rank", Query("SELECT group_concat(ObjectKey) FROM (SELECT ObjectKey FROM FormObjects WHERE EvaluationId = " + evaluationId + " ORDER BY Position)"));
-            Assert.Matches("Academic rank<span class=\"required-indicator\">\\*</span>(.|\\s)*Associate Professor</option>", browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + evaluationId).Body);
+            Assert.Equal("title,rank,welcome", Query("SELECT group_concat(ObjectKey) FROM (SELECT ObjectKey FROM FormObjects WHERE EvaluationId = " + evaluationId + " ORDER BY Position)"));
+            Assert.Matches("Academic rank<span class=\"required-indicator\">\\*</span>[\\s\\S]*Associate Professor</option>[\\s\\S]*<b>Welcome</b> & thanks",
+                browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + evaluationId).Body);
 
             browser.Open("Evaluations/Build.aspx?evaluationId=" + evaluationId).Click("div[data-object-key='title'] .remove").Click("input[id$='btnSaveForm']");
-            Assert.Equal("rank", Query("SELECT group_concat(ObjectKey) FROM FormObjects WHERE EvaluationId = " + evaluationId));
+            Assert.Equal("rank,welcome", Query("SELECT group_concat(ObjectKey) FROM (SELECT ObjectKey FROM FormObjects WHERE EvaluationId = " + evaluationId + " ORDER BY Position)"));
+            Assert.Contains("<b>Welcome</b> & thanks", browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + evaluationId).Body);
         }
 
         [Fact]

@@ -51,17 +51,23 @@
       lastIdField.value = last;
       return -last;
     }
+    // the JSON as it is posted: no "<" that the site would refuse as markup, a predefined text's body HTML-encoded (the page decodes it)
+    function json(value, encodeBodyText) {
+      return JSON.stringify(value, function (key, text) {
+        return key == 'bodyText' && encodeBodyText && text ? text.replace(/&/g, '&amp;').replace(/</g, '&lt;').replace(/>/g, '&gt;').replace(/"/g, '&quot;') : text;
+      }).replace(/</g, '\\u003c');
+    }
     function store() {
       for (var i = 0; i < objects.length; i++) { objects[i].position = i + 1; }
-      objectsField.value = JSON.stringify(objects);
-      deletedObjectsField.value = JSON.stringify(deletedObjects);
+      objectsField.value = json(objects, true);
+      deletedObjectsField.value = json(deletedObjects, true);
     }
     function post(url, formObject, done) {
       var request = new XMLHttpRequest();
       request.open('POST', url);
       request.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
       request.onload = function () { done(request.responseText); };
-      request.send('formObject=' + encodeURIComponent(JSON.stringify(formObject)));
+      request.send('formObject=' + encodeURIComponent(json(formObject, false)));
     }
     function newField(fieldType, key, labelText) {
       return { id: newId(), fieldType: fieldType, key: key, position: 1, choices: [], properties: { width: 300, height: 100, labelText: labelText || '' } };
