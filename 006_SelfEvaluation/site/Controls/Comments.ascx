@@ -31,7 +31,8 @@
 </asp:Panel>
 <script type="text/javascript">
   // the comment typed here is saved as a draft (1) or submitted (2) through the page's HTTP actions CreateComment and
-  // UpdateComment (an edited one keeps its id in hfCommentId); the page is then shown again
+  // UpdateComment (an edited one keeps its id in hfCommentId; no "<" is posted, which the site would refuse as markup); the page
+  // is then shown again
   function commentsOf(element) {
     while (element.className != 'comments') element = element.parentNode;
     return element;
@@ -55,7 +56,7 @@
     };
     commentAction('action=' + (comment.id ? 'UpdateComment' : 'CreateComment')
       + '&response=' + encodeURIComponent(JSON.stringify({ id: parseInt(commentField(comments, 'hfResponseId').value, 10) }))
-      + '&comment=' + encodeURIComponent(JSON.stringify(comment)));
+      + '&comment=' + encodeURIComponent(JSON.stringify(comment).replace(/</g, '\\u003c')));
     return false;
   }
   // Edit puts the comment in the input area, Delete takes it away (DeleteComment, the system administrator's)
