@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
+using SelfEvaluation.Domain.Entities;
 using Xunit;
 
 namespace SelfEvaluation.Tests
@@ -24,7 +25,6 @@ namespace SelfEvaluation.Tests
             admin.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", e.DepartmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
             admin.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx",
                 UsersWorkbook(UserRow(e.Chief, "Division Chief", department, division), UserRow(e.Faculty, "Faculty", department, division, e.Chief)));
-            Query("UPDATE Users SET ReviewType = 'Annual' WHERE Login = '" + e.Faculty + "'");
             var template = "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
                 + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}}]";
             admin.Post("Evaluations/Build.aspx", new Dictionary<string, string>
@@ -146,6 +146,28 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void AReviewerSavesHisCommentWithTheCommentButtonsEditsAndSubmitsItAndTheAdministratorReadsItOnlyThen()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin);
+            Submitted(e, "Professor");
+            var chief = SignIn(e.Chief, "Chief-pass-1");
+            chief.Open("ViewResponse.aspx?responseId=" + e.ResponseId).Set("tbCommentText", "Please add your grants.").Set("cbVisibleToFacultyMember", "on")
+                .Click("input[id$='btnSaveComment']");
+            var commentId = Query("SELECT Id FROM Comments WHERE ResponseId = " + e.ResponseId).ToString();
+            Assert.Equal((long)CommentStatus.Saved, Query("SELECT Status FROM Comments WHERE Id = " + commentId));
+            var page = chief.Open("ViewResponse.aspx?responseId=" + e.ResponseId);
+            Assert.Contains("Please add your grants.", page.Body);
+            Assert.DoesNotContain("Please add your grants.", admin.Get("ViewResponse.aspx?responseId=" + e.ResponseId).Body);
+
+            page.Click("tr[data-comment-id='" + commentId + "'] a[id*='lbEdit']").Set("tbCommentText", "Please add your grants and patents.").Click("input[id$='btnSubmitComment']");
+            Assert.Equal(1L, Query("SELECT COUNT(*) FROM Comments WHERE ResponseId = " + e.ResponseId));
+            Assert.Equal((long)CommentStatus.Submitted, Query("SELECT Status FROM Comments WHERE Id = " + commentId));
+            Assert.Equal(2L, Query("SELECT COUNT(*) FROM CommentRevisions WHERE CommentId = " + commentId));
+            Assert.Contains("Please add your grants and patents.", admin.Get("ViewResponse.aspx?responseId=" + e.ResponseId).Body);
+        }
+
+        [Fact]
         public void OneEvaluationIsPrintedAsPageAndPdfAndSeveralAsAZipOfPdfs()
         {
             var admin = Administrator();
@@ -171,15 +193,15 @@ namespace SelfEvaluation.Tests
             var admin = Administrator();
             var e = Evaluation(admin);
             var evaluationId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + e.DepartmentId).ToString();
-            var copy = new Dictionary<string, string> { { "hfEvaluationId", evaluationId }, { "hfDepartmentId", e.DepartmentId }, { "hfYear", "2027" }, { "hfReviewType", "Annual" }, { "btnCopyEvaluation", "Copy" } };
-            admin.Post("Admin/Evaluations/List.aspx", copy);
+            ScriptedPage Copy() => admin.Open("Admin/Evaluations/List.aspx").Click("tr[data-id='" + evaluationId + "'] a.copy")
+                .Set("ddlDepartmentForCopy", e.DepartmentId).Set("ddlYearForCopy", "2027").Set("ddlReviewTypeForCopy", "Annual").Click("input[id$='btnCopyEvaluation']");
+            Copy();
             var copyId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + e.DepartmentId + " AND Year = 2027 AND Status = 'Pending'").ToString();
             Assert.Equal(1L, Query("SELECT COUNT(*) FROM FormObjects WHERE EvaluationId = " + copyId));
-            Assert.Contains("There is already an evaluation template", admin.Post("Admin/Evaluations/List.aspx", copy).Body);
+            Assert.Contains("There is already an evaluation template", Copy().Body);
 
-            Assert.Contains("can only be deleted when it has a status of pending", admin.Post("Admin/Evaluations/List.aspx",
-                new Dictionary<string, string> { { "hfEvaluationId", evaluationId }, { "btnDeleteEvaluation", "Delete" } }).Body);
-            admin.Post("Admin/Evaluations/List.aspx", new Dictionary<string, string> { { "hfEvaluationId", copyId }, { "btnDeleteEvaluation", "Delete" } });
+            Assert.Contains("can only be deleted when it has a status of pending", admin.Open("Admin/Evaluations/List.aspx").Click("tr[data-id='" + evaluationId + "'] a.delete").Body);
+            admin.Open("Admin/Evaluations/List.aspx").Click("tr[data-id='" + copyId + "'] a.delete");
             Assert.Equal(1L, Query("SELECT COUNT(*) FROM Evaluations WHERE DepartmentId = " + e.DepartmentId));
         }
 
@@ -221,6 +243,17 @@ namespace SelfEvaluation.Tests
             var facultyAdmin = SignIn(login, "Admin-pass-2");
             facultyAdmin.Post("Admin/Reminders/Reminders.aspx", new Dictionary<string, string> { { "cbSubmitters", "on" }, { "btnSendReminders", "Send reminders" } });
             Assert.Contains("You must select a department for this reminder.", facultyAdmin.Body);
+        }
+
+        [Fact]
+        public void AReminderIsDeliveredIntoThePickupFolderOfTheSite()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin);
+            admin.Post("Admin/Reminders/Reminders.aspx", new Dictionary<string, string> { { "ddlDepartment", e.DepartmentId }, { "cbSubmitters", "on" }, { "btnSendReminders", "Send reminders" } });
+            Assert.Contains("The reminders were sent.", admin.Body);
+            Assert.DoesNotContain("Last" + e.Faculty + "</td>", admin.Body);
+            Assert.Single(Directory.GetFiles(Path.Combine(site.RunFolder, "site/App_Data/mail"), "*.eml"), mail => File.ReadAllText(mail).Contains("To: " + e.Faculty + "@example.org"));
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace SelfEvaluation.Tests
 
         private static string IdOf(Browser browser, string kind, string name)
         {
-            return Regex.Match(browser.Body, "data-" + kind + "-id=\"(\\d+)\">" + Regex.Escape(name)).Groups[1].Value;
+            return Regex.Match(browser.Body, "data-" + kind + "-id=\"(\\d+)\"><a[^>]*>" + Regex.Escape(name)).Groups[1].Value;
         }
 
         private static byte[] UsersWorkbook(params string[][] rows)
@@ -57,10 +57,11 @@ namespace SelfEvaluation.Tests
             }
         }
 
-        // login, e-mail, number, first, middle, last, role, delegate-eligible, excluded, evaluation required, reason, details, department, division, subdivision, rank, delegates...
+        // login, e-mail, number, first, middle, last, role, delegate-eligible, excluded, evaluation required, reason, details, department, division, subdivision, rank, ten delegates, review type
         private static string[] UserRow(string login, string role, string department, string division, params string[] delegates)
         {
-            return new[] { login, login + "@example.org", "E" + login, "First", "", "Last" + login, role, "No", "No", "Yes", "", "", department, division, "", "Professor" }.Concat(delegates).ToArray();
+            return new[] { login, login + "@example.org", "E" + login, "First", "", "Last" + login, role, "No", "No", "Yes", "", "", department, division, "", "Professor" }
+                .Concat(delegates).Concat(Enumerable.Repeat("", 10 - delegates.Length)).Concat(new[] { "Annual" }).ToArray();
         }
 
         [Fact]
@@ -84,13 +85,19 @@ namespace SelfEvaluation.Tests
         public void DepartmentsAndDivisionsAreAddedOnTheOrganisationPage()
         {
             var browser = Administrator();
-            var department = CreateDepartment(browser);
+            var department = Data.Unique("Department");
+            var page = browser.Open("Admin/Departments/List.aspx").Set("tbDepartmentName", department).Click("input[id$='btnSaveDepartment']");
             var departmentId = IdOf(browser, "department", department);
             Assert.NotEqual(string.Empty, departmentId);
 
             var division = Data.Unique("Division");
-            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
-            Assert.NotEqual(string.Empty, IdOf(browser, "division", division));
+            page.Click("li[data-department-id='" + departmentId + "'] > a").Set("tbDivisionName", division).Click("input[id$='btnSaveDivision']");
+            Assert.Equal(departmentId, Regex.Match(page.Body, "data-department-id=\"(\\d+)\"><a[^>]*>[^<]*</a>\\s*<ul><li data-division-id=\"\\d+\"><a[^>]*>" + division).Groups[1].Value);
+
+            var renamed = Data.Unique("Division");
+            page.Click("li[data-division-id='" + IdOf(browser, "division", division) + "'] > a").Set("tbDivisionName", renamed).Click("input[id$='btnSaveDivision']");
+            Assert.Contains(">" + renamed + "</a>", page.Body);
+            Assert.DoesNotContain(">" + division + "</a>", page.Body);
         }
 
         [Fact]
@@ -113,6 +120,7 @@ namespace SelfEvaluation.Tests
                 var row = rows.Single(r => r.Cell("A").GetString() == faculty);
                 Assert.Equal(department, row.Cell("M").GetString());
                 Assert.Equal(chief, row.Cell("Q").GetString());
+                Assert.Equal("Annual", row.Cell("AA").GetString());
                 Assert.DoesNotContain(rows, r => r.Cell("A").GetString() == wizard);
             }
         }
@@ -129,7 +137,6 @@ namespace SelfEvaluation.Tests
             var faculty = Data.Unique("fac");
             browser.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx",
                 UsersWorkbook(UserRow(chief, "Division Chief", department, division), UserRow(faculty, "Faculty", department, division, chief)));
-            Query("UPDATE Users SET ReviewType = 'Annual' WHERE Login = '" + faculty + "'");
 
             var template = "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
                 + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}}]";
@@ -187,6 +194,60 @@ namespace SelfEvaluation.Tests
             browser.Post("Evaluations/Build.aspx", form);
             Assert.Null(browser.Location);
             Assert.Contains("An evaluation already exists", browser.Body);
+        }
+
+        [Fact]
+        public void ATemplateIsBuiltFromObjectsAddedAndSetInTheBuilderAndEditedAgain()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            var division = Data.Unique("Division");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
+            var divisionId = IdOf(browser, "division", division);
+
+            var build = browser.Open("Evaluations/Build.aspx").Set("ddlDepartment", departmentId).Set("ddlDivision", divisionId).Set("ddlYear", "2027").Set("ddlStatus", "Pending");
+            build.Set("newObjectType", "DropDownObject").Click("#addObject").Set("objectKey", "rank").Set("objectLabel", "Academic rank").Set("field-is-required", "on")
+                .Click("#objectRenderedSettings .add-choice-button").Set("#objectRenderedSettings div[data-field-id] input", "Associate Professor").Click("#applySettings");
+            Assert.Contains("Associate Professor</option>", build.Body);
+            build.Set("newObjectType", "SingleLineTextObject").Click("#addObject").Set("objectKey", "title").Set("objectLabel", "Current title").Click("#applySettings")
+                .Click("div[data-object-key='title'] .up");
+            build.Set("newObjectType", "PredefinedTextObject").Click("#addObject").Set("objectKey", "welcome").Set("objectBodyText", "<b>Welcome</b> & thanks").Click("#applySettings")
+                .Click("input[id$='btnSaveForm']");
+            Assert.EndsWith("/Admin/Evaluations/List.aspx", build.Document.Url);
+
+            var evaluationId = Query("SELECT Id FROM Evaluations WHERE DepartmentId = " + departmentId + " AND DivisionId = " + divisionId).ToString();
+            Assert.Equal("title,rank,welcome", Query("SELECT group_concat(ObjectKey) FROM (SELECT ObjectKey FROM FormObjects WHERE EvaluationId = " + evaluationId + " ORDER BY Position)"));
+            Assert.Matches("Academic rank<span class=\"required-indicator\">\\*</span>[\\s\\S]*Associate Professor</option>[\\s\\S]*<b>Welcome</b> & thanks",
+                browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + evaluationId).Body);
+
+            browser.Open("Evaluations/Build.aspx?evaluationId=" + evaluationId).Click("div[data-object-key='title'] .remove").Click("input[id$='btnSaveForm']");
+            Assert.Equal("rank,welcome", Query("SELECT group_concat(ObjectKey) FROM (SELECT ObjectKey FROM FormObjects WHERE EvaluationId = " + evaluationId + " ORDER BY Position)"));
+            Assert.Contains("<b>Welcome</b> & thanks", browser.Get("Admin/Evaluations/Preview.aspx?evaluationId=" + evaluationId).Body);
+        }
+
+        [Fact]
+        public void TheQuantifiableQuestionsReportIsOpenedFromTheReportsMenuForTheChosenEvaluationAndQuestions()
+        {
+            var browser = Administrator();
+            var department = CreateDepartment(browser);
+            var departmentId = IdOf(browser, "department", department);
+            var division = Data.Unique("Division");
+            browser.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", departmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
+            var template = "[{\"id\":-1,\"objectType\":\"DropDownObject\",\"objectKey\":\"rank\",\"position\":1,\"properties\":{\"labelText\":\"Academic rank\",\"labelFormatting\":{}},"
+                + "\"field\":{\"id\":-2,\"fieldType\":\"DropDownField\",\"key\":\"rank\",\"properties\":{\"width\":200},\"choices\":[{\"id\":-3,\"text\":\"Associate Professor\",\"position\":1,\"active\":true}]}}]";
+            browser.Post("Evaluations/Build.aspx", new Dictionary<string, string>
+            {
+                { "hfFormObjectsJson", template }, { "hfLastFormScopeUniqueId", "3" }, { "ddlDepartment", departmentId },
+                { "ddlYear", "2026" }, { "ddlReviewType", "Annual" }, { "ddlStatus", "Pending" }, { "btnSaveForm", "Save" }
+            });
+
+            var menu = browser.Open("Admin/Reports/Home.aspx");
+            Assert.DoesNotContain("DataExport.aspx", menu.Body);
+            var report = menu.Click("a[id$='hlQuantifiableQuestions']").Set("ddlDepartment", departmentId).Set("#quantifiableQuestionList input", "on").Click("#quantifiableReport");
+            Assert.Contains("/Admin/Reports/QuantifiableQuestions.aspx?departmentId=" + departmentId, report.Document.Url);
+            Assert.Contains("rank - Academic rank", report.Body);
+            Assert.Matches(division + "</td><td[^>]*>Associate Professor</td><td[^>]*>0</td>", report.Body);
         }
 
         private object Query(string sql)
