@@ -233,16 +233,15 @@ namespace SelfEvaluation.Tests
             var admin = Administrator();
             var e = Evaluation(admin);
             Query("UPDATE Users SET Email = '' WHERE Login = '" + e.Faculty + "'");
-            admin.Post("Admin/Reminders/Reminders.aspx", new Dictionary<string, string> { { "ddlDepartment", e.DepartmentId }, { "cbSubmitters", "on" }, { "btnSendReminders", "Send reminders" } });
-            Assert.Contains("The reminders were sent.", admin.Body);
-            Assert.Contains("Last" + e.Faculty + "</td><td></td><td>Missing</td>", admin.Body);
+            var page = admin.Open("Admin/Reminders/Reminders.aspx").Set("ddlDepartment", e.DepartmentId).Set("cbSubmitters", "on").Click("input[id$='btnSendReminders']");
+            Assert.Contains("The reminders were sent.", page.Body);
+            Assert.Contains("Last" + e.Faculty + "</td><td></td><td>Missing</td>", page.Body);
 
             var login = Data.Unique("fadmin");
             Query("INSERT INTO Users (Login, Email, FirstName, LastName, UserType, CanBeLinkedUser, ExcludeFromWorkflow, EvaluationRequired, DepartmentId) VALUES ('" + login + "', 'a@example.org', 'F', 'A', 'Faculty Administrator', 0, 1, 'No', " + e.DepartmentId + ")");
             site.AddPassword(login, "Admin-pass-2");
             var facultyAdmin = SignIn(login, "Admin-pass-2");
-            facultyAdmin.Post("Admin/Reminders/Reminders.aspx", new Dictionary<string, string> { { "cbSubmitters", "on" }, { "btnSendReminders", "Send reminders" } });
-            Assert.Contains("You must select a department for this reminder.", facultyAdmin.Body);
+            Assert.Contains("You must select a department for this reminder.", facultyAdmin.Open("Admin/Reminders/Reminders.aspx").Set("cbSubmitters", "on").Click("input[id$='btnSendReminders']").Body);
         }
 
         [Fact]
@@ -250,10 +249,12 @@ namespace SelfEvaluation.Tests
         {
             var admin = Administrator();
             var e = Evaluation(admin);
-            admin.Post("Admin/Reminders/Reminders.aspx", new Dictionary<string, string> { { "ddlDepartment", e.DepartmentId }, { "cbSubmitters", "on" }, { "btnSendReminders", "Send reminders" } });
-            Assert.Contains("The reminders were sent.", admin.Body);
-            Assert.DoesNotContain("Last" + e.Faculty + "</td>", admin.Body);
-            Assert.Single(Directory.GetFiles(Path.Combine(site.RunFolder, "site/App_Data/mail"), "*.eml"), mail => File.ReadAllText(mail).Contains("To: " + e.Faculty + "@example.org"));
+            // the department's drop-down posts back the page with its templates' text boxes, then the reminders are sent
+            var page = admin.Open("Admin/Reminders/Reminders.aspx").Set("ddlDepartment", e.DepartmentId).Set("cbSubmitters", "on").Click("input[id$='btnSendReminders']");
+            Assert.Contains("The reminders were sent.", page.Body);
+            Assert.DoesNotContain("Last" + e.Faculty + "</td>", page.Body);
+            Assert.Single(Directory.GetFiles(Path.Combine(site.RunFolder, "site/App_Data/mail"), "*.eml"),
+                mail => File.ReadAllText(mail).Contains("To: " + e.Faculty + "@example.org") && File.ReadAllText(mail).Contains("<p>Dear First Last" + e.Faculty + ",</p>"));
         }
 
         [Fact]
