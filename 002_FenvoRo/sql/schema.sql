@@ -31,6 +31,8 @@ CREATE TABLE IF NOT EXISTS ActivitiesWebMergeLists (ID INT IDENTITY(1,1) PRIMARY
     PrintPreview VARBINARY);
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Activity NVARCHAR(100),
     ActivityShortDescription NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Table_Aktivitet (Aktivitet NVARCHAR(100), Kort_betegnelse NVARCHAR(200));
+ALTER TABLE Students ADD RecordType NVARCHAR(50);
 -- SMS: the modem/gateway settings, the SMS log, incoming SMS, templates, users' numbers and subscriptions, app push hubs
 CREATE TABLE IF NOT EXISTS SMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, ModemType INT, ModemURL NVARCHAR(500), LocalCountryCode NVARCHAR(10),
     BlackListet NVARCHAR(MAX), AllowUCS2 BIT, SendTimeOut INT);
@@ -132,7 +134,13 @@ IF @DeleteRule = 1
 
 -- Passwords and user accounts (issue 9)
 CREATE TABLE IF NOT EXISTS DomainAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, Domain NVARCHAR(100), Username NVARCHAR(100), Password NVARCHAR(200));
-CREATE TABLE IF NOT EXISTS Office365Settings (ID INT IDENTITY(1,1) PRIMARY KEY, TenantId NVARCHAR(100), ClientId NVARCHAR(100), ClientSecret NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Office365Settings (ID INT IDENTITY(1,1) PRIMARY KEY, TenantId NVARCHAR(100), ClientId NVARCHAR(100), ClientSecret NVARCHAR(200),
+    Office365TenantSettings_ID INT);
+CREATE TABLE IF NOT EXISTS Office365TenantSettings (ID INT IDENTITY(1,1) PRIMARY KEY);
+ALTER TABLE ConfigurationTable ADD LiveAtEdu_ID INT;
+-- each template's password settings: whether its users must change the password at their first log-on
+CREATE TABLE IF NOT EXISTS PasswordSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PasswordChangeAtFirstLogon BIT);
+ALTER TABLE ConfigurationTable ADD PasswordSettings_ID INT;
 ALTER TABLE Students ADD ObjectID NVARCHAR(100);
 ALTER TABLE Students ADD Office365Settings_ID INT;
 CREATE TABLE IF NOT EXISTS ITRulesHistory (ID INT IDENTITY(1,1) PRIMARY KEY, ITRule_ID INT, UserName NVARCHAR(100), Domain NVARCHAR(100),
@@ -200,7 +208,7 @@ ALTER TABLE ConfigurationTable ADD FQDNAddUser NVARCHAR(100);
 ALTER TABLE ConfigurationTable ADD InternetBlockSettings_ID INT;
 CREATE TABLE IF NOT EXISTS InternetBlockSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PutInADGroup NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), BlockFrom DATETIME, BlockTo DATETIME,
-    ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100));
+    ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100), SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT);
 -- the service accounts by the number the kiosk and GetDomainAccount read them by
 ALTER TABLE DomainAccounts ADD DomainAccounts_ID INT;
 -- the given names the password kiosk reads with a user found by his civil registration number
@@ -213,7 +221,8 @@ CREATE TABLE IF NOT EXISTS DisableEnableLog (ID INT IDENTITY(1,1) PRIMARY KEY, B
 -- the site's homework and comments per lesson, the web timetable's settings
 CREATE TABLE IF NOT EXISTS SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Subject NVARCHAR(200),
     Teacher NVARCHAR(100), Activity NVARCHAR(100), ActivityDescription NVARCHAR(200), LessonNumber NVARCHAR(20), Dato NVARCHAR(10),
-    RealStartDate DATETIME, RealEndDate DATETIME, RealStartDateTime DATETIME, RealEndDateTime DATETIME, Location NVARCHAR(200), AllDayEvent BIT, RoomID NVARCHAR(50));
+    RealStartDate DATETIME, RealEndDate DATETIME, RealStartDateTime DATETIME, RealEndDateTime DATETIME, Location NVARCHAR(200), AllDayEvent BIT, RoomID NVARCHAR(50),
+    StartTime NVARCHAR(10), EndTime NVARCHAR(10), CPR NVARCHAR(20), Initialer NVARCHAR(20), Fornavne NVARCHAR(100), Efternavn NVARCHAR(100), SKFA_ID NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Students (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), CPR NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS SkemaBrikker_Rooms (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), RoomNumber NVARCHAR(50), RoomName NVARCHAR(200));
@@ -256,9 +265,11 @@ CREATE TABLE IF NOT EXISTS SSOSetting (ID INT IDENTITY(1,1) PRIMARY KEY, Descrip
 CREATE TABLE IF NOT EXISTS SSOSettings_SSOSetting (SSOSettings_ID INT, SSOSetting_ID INT, Enable BIT, Force BIT);
 CREATE TABLE IF NOT EXISTS SSOType (ID INT PRIMARY KEY, Description NVARCHAR(100));
 ALTER TABLE UMSWebGeneralSettings ADD SSOSettings_ID INT;
-CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), UPN NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS LiveAtEdu_Users (UserName NVARCHAR(100), UPN NVARCHAR(200), ObjectID NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS GoogleApps_Learners (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), MailAlias NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), MailAlias NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS itslearning_Learners (UserName NVARCHAR(100), itslearningUserName NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS itslearning_Teachers (UserName NVARCHAR(100), itslearningUserName NVARCHAR(100));
 -- Exams (issue 11): what the exam overview and the exam pop-up keep of a monitored exam (its room, type, settings), the
 -- site's exam settings, editor groups and the files copied to participants.
 ALTER TABLE Exams_Monitored ADD RoomDescription NVARCHAR(200);
@@ -271,9 +282,14 @@ CREATE TABLE IF NOT EXISTS ExamEditor_Groups (ID INT IDENTITY(1,1) PRIMARY KEY, 
 CREATE TABLE IF NOT EXISTS ExamsAdminServers (ExamsAdminServers_ID INT);
 CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT);
 -- the exam service (FenvoRo/Exams.asmx): an exam's printers, shared folder and the participants' drive of its editor group
-CREATE TABLE IF NOT EXISTS Exams_Printers_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, RemoveNetworkPrinters BIT);
+CREATE TABLE IF NOT EXISTS Exams_Printers_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, RemoveNetworkPrinters BIT, Description NVARCHAR(200), AccessADGroup NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Exams_Printers (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Printers_Settings_ID INT, PrinterSharePath NVARCHAR(500), SetAsDefault BIT);
-CREATE TABLE IF NOT EXISTS Exams_SharedFolders (ID INT IDENTITY(1,1) PRIMARY KEY, DriveLetter NVARCHAR(5), UNC NVARCHAR(500));
+CREATE TABLE IF NOT EXISTS Exams_SharedFolders (ID INT IDENTITY(1,1) PRIMARY KEY, DriveLetter NVARCHAR(5), UNC NVARCHAR(500), Description NVARCHAR(200), AccessADGroup NVARCHAR(200));
+-- the exam pop-up's internet blocks and participants' drives, each offered to the members of its access group; the directory groups
+-- an exam's internet block puts its participants in until its end
+CREATE TABLE IF NOT EXISTS Exams_InternetAccessGroups (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), AccessADGroup NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Exams_HomeDrives (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), AccessADGroup NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS Exams_ADGroupsBlock (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, InADGroup BIT, BlockTo DATETIME);
 ALTER TABLE ExamEditor_Groups ADD UMSWebGeneralSettings_ID INT;
 ALTER TABLE UMSWebGeneralSettings ADD ExamDriveLetter NVARCHAR(5);
 ALTER TABLE UMSWebGeneralSettings ADD ExamUNC NVARCHAR(500);
@@ -338,7 +354,8 @@ ALTER TABLE Absence_Stat_TimeTable_Students ADD UseCard BIT DEFAULT 0;
 ALTER TABLE Absence_TimeTableNewEntries ADD LEKTIONSNR NVARCHAR(20);
 ALTER TABLE Absence_TimeTableNewEntries ADD NumberOfParticipants INT;
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD LEKTIONSNR NVARCHAR(20);
-CREATE TABLE IF NOT EXISTS SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID INT PRIMARY KEY, DefaultAbsenceCode INT DEFAULT 0, AppendTeacherNoteToStudentReason BIT DEFAULT 0);
+CREATE TABLE IF NOT EXISTS SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID INT PRIMARY KEY, DefaultAbsenceCode INT DEFAULT 0, AppendTeacherNoteToStudentReason BIT DEFAULT 0, AdminServers_ID INT);
+CREATE TABLE IF NOT EXISTS AdminServers (ID INT IDENTITY(1,1) PRIMARY KEY, AdminSystems_ID INT);
 ALTER TABLE ActivitiesSMSPhoneNumbers ADD PicturePrivacySetting INT;
 ALTER TABLE Absence_SMS ADD message NVARCHAR(4000);
 ALTER TABLE Absence_SMS ADD receivetimestamp DATETIME;
@@ -353,7 +370,7 @@ ALTER TABLE Absence_AdminAbsentNotices ADD WhenWritten2AdminSystem DATETIME;
 ALTER TABLE Absence_SMS ADD keyword NVARCHAR(100);
 ALTER TABLE Absence_SMS ADD IsDeleted BIT DEFAULT 0;
 ALTER TABLE Absence_Stat_Register ADD WhenWritten2AdminSystem DATETIME;
-CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, StartDate DATETIME);
+CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, StartDate DATETIME, EndDate DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_Students_Reason (ID INT IDENTITY(1,1) PRIMARY KEY, SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT,
     reason NVARCHAR(MAX), WhenCreated DATETIME);
 CREATE TABLE IF NOT EXISTS Absence_FutureStudentAbsence (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, StartDateTime DATETIME, EndDateTime DATETIME, Reason NVARCHAR(MAX), WhenCalculated DATETIME);
@@ -445,11 +462,14 @@ CREATE TABLE IF NOT EXISTS GoogleApps_Drives (ID INT IDENTITY(1,1) PRIMARY KEY, 
 CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Learners_Drives (GoogleApps_Drives_ID INT, GoogleApps_Learners_ID INT);
 CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Teachers_Drives (GoogleApps_Drives_ID INT, GoogleApps_Teachers_ID INT);
 CREATE TABLE IF NOT EXISTS PaperCutSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), URL NVARCHAR(200), PortNumber INT, Token NVARCHAR(200));
+ALTER TABLE ConfigurationTable ADD PaperCutSettings_ID INT;
 
 -- Welcome portal, operations dashboard, employee sick leave and the admin pages (issue 12)
 CREATE TABLE IF NOT EXISTS User_Login_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), TimeStamp DATETIME, Success BIT);
 CREATE TABLE IF NOT EXISTS SLI_UsersWihtNoUniLogin (ID INT IDENTITY(1,1) PRIMARY KEY, SSN NVARCHAR(20), BirthDay NVARCHAR(10), WhenAdded DATETIME);
 CREATE TABLE IF NOT EXISTS JobLogs (ID INT IDENTITY(1,1) PRIMARY KEY, ProgramName NVARCHAR(100), RunDate DATETIME, RunStart DATETIME, RunEnd DATETIME, ElapsedSeconds INT, HasErrors BIT, Log NVARCHAR(MAX));
+-- whether the template program maintains the directory for a template
+CREATE TABLE IF NOT EXISTS RunTemplatesSettings (ConfigurationTable_ID INT, Enabled BIT);
 ALTER TABLE Students ADD ID INT;
 CREATE TABLE IF NOT EXISTS Sick_Employee_Systems (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRIMARY KEY, sli_id INT, systems_id INT, startdate DATETIME, enddate DATETIME, ExpectedReturnDate DATETIME,

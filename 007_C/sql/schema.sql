@@ -50,6 +50,8 @@ CREATE TABLE Absence_CardLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, acti
 ALTER TABLE Absence_CardLog ADD Absence_CardServersSettings_ID INT;
 ALTER TABLE Absence_CardLog ADD terminal_id NVARCHAR(100);
 ALTER TABLE Absence_CardLog ADD isCalculated BIT DEFAULT 0;
+-- the card terminals by the name a card reading gives (Absence_CardLog.terminal_id)
+CREATE TABLE Absence_CardTerminals (Name NVARCHAR(100));
 
 CREATE TABLE AppTokens (Id INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Token NVARCHAR(MAX), PushToken NVARCHAR(MAX),
     DeviceId NVARCHAR(200), DeviceName NVARCHAR(200), ExpirationDate DATETIME2, LastUpdated DATETIME, DeviceType INT, AppVersion NVARCHAR(50));

@@ -57,18 +57,27 @@ namespace FenvoRo.Tests.Exams
             SsoSite.Call(overview, "CreateManualButton_Click");
             int id = (int)HttpContext.Current.Session["ID"];
 
-            var context = Request("popups/Exam.aspx");
-            context.Session["ID"] = id;
-            context.Session["FromAdminSystem"] = false;
-            var popup = SsoSite.Open<ExamPopup>(context);
+            var popup = Popup(id);
             ((TextBox)popup.FindControl("ExamNameTxtBox")).Text = name;
             ((TextBox)popup.FindControl("ExamDate")).Text = examDay;
             ((TextBox)popup.FindControl("ExamStarttime")).Text = start;
             ((TextBox)popup.FindControl("ExamEndtime")).Text = end;
             ((TextBox)popup.FindControl("ExamRoomTxt")).Text = "Hall 1";
-            ((DropDownList)popup.FindControl("ddlAccessGroup")).Items.Add(new ListItem("Main school", "1") { Selected = true });
             SsoSite.Call(popup, "CreateButton_Click");
             return ((Label)popup.FindControl("ConfirmHeaderText")).Text;
+        }
+
+        /// <summary>The pop-up the overview opens for the exam, on its first load.</summary>
+        private ExamPopup Popup(int id)
+        {
+            var context = Request("popups/Exam.aspx");
+            context.Session["ID"] = id;
+            var popup = SsoSite.Open<ExamPopup>(context);
+            // the page's form registers itself with the page as the markup's does when the page starts
+            var form = popup.FindControl("form1");
+            typeof(System.Web.UI.HtmlControls.HtmlForm).GetMethod("OnInit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
+            SsoSite.Call(popup, "Page_Load");
+            return popup;
         }
 
         private object Scalar(string sql)
@@ -97,6 +106,26 @@ namespace FenvoRo.Tests.Exams
             Assert.Contains("English B", headers[0]);
             Assert.Contains("15:30", headers[0]);
             Assert.Equal("Hall 1", Scalar("SELECT RoomDescription FROM Exams_Monitored WHERE EventName = 'English B'"));
+        }
+
+        [Fact]
+        public void The_popup_offers_the_drives_internet_blocks_and_printers_of_the_users_access_groups()
+        {
+            site.Db.Execute(@"
+INSERT INTO Exams_HomeDrives (Description, AccessADGroup) VALUES ('Exam drive', 'ExamEditors'), ('Other drive', 'OtherSchool');
+INSERT INTO Exams_SharedFolders (Description, AccessADGroup) VALUES ('Shared texts', 'ExamEditors');
+INSERT INTO Exams_InternetAccessGroups (Description, AccessADGroup) VALUES ('No internet', 'ExamEditors');
+INSERT INTO Exams_Printers_Settings (Description, AccessADGroup) VALUES ('Exam printer', 'ExamEditors'), ('Other printer', 'OtherSchool');");
+            SsoSite.Call(Overview(), "CreateManualButton_Click");
+
+            var popup = Popup((int)HttpContext.Current.Session["ID"]);
+
+            string[] Offered(string list) => ((DropDownList)popup.FindControl(list)).Items.Cast<ListItem>().Select(i => i.Text).ToArray();
+            Assert.Equal(new[] { "-", "Exam drive" }, Offered("HomeDriveDropdown"));
+            Assert.Equal(new[] { "-", "Shared texts" }, Offered("DriveDropdown"));
+            Assert.Equal(new[] { "-", "No internet" }, Offered("BlockInternetDropdown"));
+            Assert.Equal(new[] { "-", "Exam printer" }, Offered("ddlPrinter"));
+            Assert.Equal(new[] { "Main school" }, Offered("ddlAccessGroup"));
         }
 
         [Fact]
