@@ -152,12 +152,15 @@
       </ItemTemplate>
     </asp:DataList>
 <asp:DataList ID="CardAdminDataList" runat="server">
+      <HeaderTemplate></HeaderTemplate>
       <ItemTemplate>
         <asp:CheckBox ID="Selected" runat="server" style='<%# Eval("SelectBoxStyle") %>' />
         <asp:Label ID="lblObjectTypeShort" runat="server" Text='<%# Eval("TYPE") %>' Visible="false" />
         <asp:Label ID="lblLoginName" runat="server" Text='<%# Eval("LOGIN") %>' />
         <span <%# Eval("ActivityClick") %>><asp:Label ID="lblObjectName" runat="server" Text='<%# Eval("DISPLAYNAME") %>' /></span>
         <asp:Label ID="lblObjectType" runat="server" Text='<%# Eval("TypeName") %>' />
+        <asp:Label ID="lblTimeStamp" runat="server" Text='<%# Eval("TimeStamp") %>' />
+        <asp:Label ID="lblTerminalName" runat="server" Text='<%# Eval("TerminalName") %>' />
         <asp:Label ID="lblID" runat="server" Text='<%# Eval("ID") %>' Visible="false" />
         <asp:Label ID="lblBlockFrom" runat="server" Text='<%# Eval("blockFrom") %>' />
         <asp:Label ID="lblBlockTo" runat="server" Text='<%# Eval("blockTo") %>' />

@@ -14,7 +14,8 @@ using Xunit;
 namespace FenvoRo.Tests.Search
 {
     // The search result list of the general search page (SearchResultControl.DataBindGrid) as the page holds it:
-    // the search box in the master's FunctionMenu, the result list beside it, an employee logged in on a licensed site.
+    // the search box in the master's FunctionMenu, the result list beside it, an employee logged in on a licensed site;
+    // and the same list on the card administration, with the day's card readings.
     [Collection("Global_asax")]
     public class SearchResultControlTests : System.IDisposable
     {
@@ -255,6 +256,48 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
                 var found = (DataList)list.FindControl("SearchDataList");
                 return ((Label)list.FindControl("hitCountLbl")).Text + ": " + string.Join(", ", found.Items.Cast<DataListItem>()
                     .Select(i => ((Label)i.FindControl("lblLoginName")).Text + (((CheckBox)i.FindControl("Selected")).Checked ? " checked" : "")));
+            }
+        }
+
+        /// <summary>The card administration's start in the result list as its markup makes it: each card reading of the day listed.</summary>
+        public class CardReadingsFromMarkup : System.MarshalByRefObject
+        {
+            public string[] Readings(string database)
+            {
+                Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = database };
+                Global_asax.SearchAutoComplete = true;
+                Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { AbsenceLicense = true, AbsenceCardsLicense = true } };
+                LoggedInRequest.Begin("Absence_Admin/CardAdmin.aspx");
+                var page = new Page();
+                foreach (var (field, value) in new (string, object)[] { ("_context", HttpContext.Current), ("_request", HttpContext.Current.Request), ("_response", HttpContext.Current.Response) })
+                    typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
+                var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+                page.Controls.Add(menu);
+                menu.Controls.Add(new Box());
+                var list = (SearchResultControl)page.LoadControl("~/FenvoRo/SearchResultControl.ascx");
+                page.Controls.Add(list);
+                // the search the card administration (Absence_Admin/CardAdmin.aspx) sets up
+                list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Absence)
+                    { TypeOfUser = "Absence_Card", SearchType = "Start", InitSearchType = "Start", SubPageID = Global_asax.PageIDs.AbsenceCardAdmin, ShowActiveTimetable = false };
+
+                AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
+
+                return ((DataList)list.FindControl("CardAdminDataList")).Items.Cast<DataListItem>()
+                    .Select(i => string.Join(" ", new[] { "lblLoginName", "lblObjectName", "lblTimeStamp", "lblTerminalName" }.Select(id => ((Label)i.FindControl(id)).Text))).ToArray();
+            }
+        }
+
+        [Fact]
+        public void The_card_administration_lists_a_students_card_readings_of_the_day_with_their_terminal()
+        {
+            string checkIn = System.DateTime.Today.AddHours(7.9).ToString("yyyy-MM-dd HH:mm:ss");
+            db.Execute("INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (21, 'elev1', 'Anna', 'Berg');"
+                + "INSERT INTO Absence_CardTerminals (Name) VALUES ('Main door');"
+                + "INSERT INTO Absence_CardLog (SLI_ID, action, timestamp, terminal_id) VALUES (21, 1, '" + checkIn + "', 'Main door');");
+            using (var site = new MarkupSite("FenvoRo/SearchResultControl.ascx"))
+            {
+                var reading = Assert.Single(site.Host<CardReadingsFromMarkup>().Readings(db.File));
+                Assert.Equal("elev1 Anna Berg " + System.Convert.ToDateTime(checkIn) + " Main door", reading);
             }
         }
 
