@@ -10,8 +10,8 @@ using Xunit;
 
 namespace FenvoRo.Tests.Dashboard
 {
-    // The operations dashboard: the jobs and services of the last 24 hours with their state, the failsafe log, the users
-    // missing a UNI-Login and today's changes in the directory.
+    // The operations dashboard: the page opened from its markup; the jobs and services of the last 24 hours with their state,
+    // the failsafe log, the users missing a UNI-Login and today's changes in the directory.
     [Collection("Global_asax")]
     public class DashboardPanelsTests : IDisposable
     {
@@ -30,6 +30,38 @@ namespace FenvoRo.Tests.Dashboard
                 field.SetValue(panel, Activator.CreateInstance(field.FieldType));
             page.Controls.Add(panel);
             return panel;
+        }
+
+        /// <summary>The dashboard (/Public/UMSDashboard.aspx) requested by a global administrator, its markup compiled as the site hosts it.</summary>
+        public class DashboardFromMarkup : MarshalByRefObject
+        {
+            public string Open(string database)
+            {
+                Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = database };
+                Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
+                Global_asax.objEventLog = new System.Diagnostics.EventLog("Application", ".", "UMS Web");
+                FenvoRo.Tests.Search.LoggedInRequest.Begin("Public/UMSDashboard.aspx");
+                System.Web.HttpContext.Current.Session["UserVariables"] = new UserVariables { UserName = "admin1", GlobalAdmin = true };
+                var page = (Page)System.Web.Compilation.BuildManager.CreateInstanceFromVirtualPath("~/Public/UMSDashboard.aspx", typeof(Page));
+                FenvoRo.Tests.Search.AsyncPageEvent.Run(() => page.ProcessRequest(System.Web.HttpContext.Current));
+                System.Web.HttpContext.Current.Response.Flush();
+                return FenvoRo.Tests.Search.LoggedInRequest.Output.ToString();
+            }
+        }
+
+        [Fact]
+        public void The_dashboard_opens_for_a_global_administrator_with_the_sites_templates()
+        {
+            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'Students'), (2, 'Employees'); INSERT INTO RunTemplatesSettings (ConfigurationTable_ID, Enabled) VALUES (1, 1);"
+                + "INSERT INTO Students (Studienr, TemplateNumber) VALUES ('s1', 1), ('s2', 1), ('t1', 2);");
+            using (var site = new FenvoRo.Tests.Search.MarkupSite("Public/UMSDashboard.aspx", "FenvoRo/UMSDashboard.Master", "_cs/UMSDashBoard/Failsafe.ascx", "_cs/UMSDashBoard/MissingUNILogin.ascx",
+                "_cs/UMSDashBoard/WebActivityMicroChart.ascx", "_cs/UMSDashBoard/SMSOutMicroChart.ascx", "_cs/UMSDashBoard/SMSInMicroChart.ascx", "_cs/UMSDashBoard/GetSkemabrikkerMicroChart.ascx",
+                "_cs/UMSDashBoard/GetStudentsMicroChart.ascx", "_cs/UMSDashBoard/RunTemplatesMicroChart.ascx", "_cs/UMSDashBoard/UserCountInfoPanel.ascx", "_cs/UMSDashBoard/LastRunDetails.ascx"))
+            {
+                string html = site.Host<DashboardFromMarkup>().Open(pages.Db.File);
+                Assert.Contains("UMS Dashboard", html);
+                Assert.DoesNotContain("No active template found", html);
+            }
         }
 
         [Fact]
