@@ -13,7 +13,7 @@ using Xunit;
 
 namespace FenvoRo.Tests.Timetable
 {
-    // The web timetable (/WebTimeTable/default.aspx) driven in process: the page's Page_Load and PreRender with the controls its
+    // The web timetable (/WebTimeTable/default.aspx) driven in process: the page's Page_Load, PreRender and search button with the controls its
     // markup declares, for a user logged in on a site whose settings hold the timetable licence (and on one whose don't).
     [Collection("Global_asax")]
     public class WebTimeTableTests : IDisposable
@@ -36,11 +36,24 @@ namespace FenvoRo.Tests.Timetable
                     field.SetValue(this, control);
                     form.Controls.Add(control);
                 }
+                foreach (var scope in new[] { "all", "course", "student", "teacher", "room", "autocomplete" })
+                    SearchOption.Items.Add(new System.Web.UI.WebControls.ListItem { Value = scope });
             }
 
             public void LoadPage() => Page_Load(this, EventArgs.Empty);
 
             public new System.Web.UI.WebControls.TextBox SearchText => base.SearchText;
+
+            /// <summary>The search button pressed on the text typed, in the search option chosen; the hits the page shows.</summary>
+            public string Search(string option, string text)
+            {
+                SearchOption.ClearSelection();
+                SearchOption.Items.Cast<System.Web.UI.WebControls.ListItem>().First(i => i.Value.Split('|')[0] == option).Selected = true;
+                SearchText.Text = text;
+                Login.Value = DisplayName.Value = ""; // a new text typed, no hit of an earlier search chosen
+                StartSearch_Click(StartSearch, EventArgs.Empty);
+                return SearchHits.Text;
+            }
 
             public string Week()
             {
@@ -108,6 +121,18 @@ INSERT INTO SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_
                 Assert.DoesNotContain("History", week);  // the next week
                 Assert.True(week.IndexOf("Mathematics") < week.IndexOf("English"), "Monday's lesson comes before Friday's");
             }
+        }
+
+        [Fact]
+        public void The_course_search_lists_the_courses_whose_name_begins_with_the_text()
+        {
+            db.Execute("INSERT INTO Table_Aktivitet (Aktivitet, Kort_betegnelse) VALUES ('1a ma', '1a Mathematics'), ('1a en', '1a English'), ('2b bi', '2b Biology');");
+
+            string hits = Open("tite01", "employee", licensed: true).Search("course", "1a");
+
+            Assert.Contains("<b>1a ma</b><br>1a Mathematics", hits);
+            Assert.Contains("<b>1a en</b><br>1a English", hits);
+            Assert.DoesNotContain("Biology", hits);
         }
 
         [Fact]
