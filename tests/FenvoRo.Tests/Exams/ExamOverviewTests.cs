@@ -14,7 +14,8 @@ namespace FenvoRo.Tests.Exams
 {
     // The exam overview (/Exam/default.aspx, class Exam) and its create/modify pop-up (/popups/Exam.aspx, class ExamPopup)
     // driven in process for an exam editor of a site whose settings hold the exam licence: the overview makes a new
-    // monitored exam and opens the pop-up, the pop-up saves its name, date, time and room, and the overview lists it.
+    // monitored exam and opens the pop-up, which offers on its first load what the user's access groups may choose, the pop-up
+    // saves its name, date, time and room, and the overview lists it.
     [Collection("Global_asax")]
     public class ExamOverviewTests : IDisposable
     {
