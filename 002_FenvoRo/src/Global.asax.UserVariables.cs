@@ -50,6 +50,35 @@ namespace FenvoRo
             site.ShowWorkPhone = dr["ShowWorkPhone"] as bool? ?? true;
             site.ShowWorkMobilePhone = dr["ShowWorkMobilePhone"] as bool? ?? true;
             site.ShowAllowNeverReceiveSMS = dr["ShowAllowNeverReceiveSMS"] as bool? ?? true;
+            site.KioskModeGroup = Convert.ToString(dr["KioskModeGroup"]);
+            site.PowersaveGroup = Convert.ToString(dr["PowersaveGroup"]);
+            site.GroupFoldersGroup = Convert.ToString(dr["GroupFoldersGroup"]);
+            site.Subscription_SendNewsGroup = Convert.ToString(dr["Subscription_SendNewsGroup"]);
+            site.UserInfoSelfieEnabledGroup = Convert.ToString(dr["UserInfoSelfieEnabledGroup"]);
+            site.Kiosk_AllowPasswordChangeGroup = Convert.ToString(dr["Kiosk_AllowPasswordChangeGroup"]);
+            site.CSP_MaxUsers = dr["CSP_MaxUsers"] as int? ?? 0;
+            site.UserinfoMailSetting = dr["UserinfoMailSetting"] as int? ?? -1;
+            site.CSP_ShowChangePasswordAtNextLogon = dr["CSP_ShowChangePasswordAtNextLogon"] as bool? ?? false;
+            site.CSP_ForceChangePasswordAtNextLogon = dr["CSP_ForceChangePasswordAtNextLogon"] as bool? ?? false;
+            site.KioskSSNClearText = dr["KioskSSNClearText"] as bool? ?? false;
+            site.ShowMobilephoneStudent = dr["ShowMobilephoneStudent"] as bool? ?? false;
+            site.ShowMobilephoneEmployee = dr["ShowMobilephoneEmployee"] as bool? ?? false;
+            site.ShowWorkphoneEmployee = dr["ShowWorkphoneEmployee"] as bool? ?? false;
+            site.ShowWorkmobilephoneEmployee = dr["ShowWorkmobilephoneEmployee"] as bool? ?? false;
+            site.ShowUniLoginEmployees = dr["ShowUniLoginEmployees"] as bool? ?? false;
+            site.ShowUniLoginStudents = dr["ShowUniLoginStudents"] as bool? ?? false;
+            site.ShowEmployeeSSN = dr["ShowEmployeeSSN"] as bool? ?? false;
+            site.ShowCPR = dr["ShowCPR"] as bool? ?? false;
+            site.ShowBirthdayEmployees = dr["ShowBirthdayEmployees"] as bool? ?? false;
+            site.ShowBirthdayStudents = dr["ShowBirthdayStudents"] as bool? ?? false;
+            site.ShowUPN = dr["ShowUPN"] as bool? ?? false;
+            site.ShowStudentPictures = dr["ShowStudentPictures"] as bool? ?? false;
+            site.ShowEmployeePictures = dr["ShowEmployeePictures"] as bool? ?? false;
+            site.Subscription_ShowNews = dr["Subscription_ShowNews"] as bool? ?? false;
+            site.Subscription_ShowTimeTable = dr["Subscription_ShowTimeTable"] as bool? ?? false;
+            site.Subscription_ShowTimeTableChanges = dr["Subscription_ShowTimeTableChanges"] as bool? ?? false;
+            site.Subscription_ShowGrades = dr["Subscription_ShowGrades"] as bool? ?? false;
+            site.AllowEmployeesToChangeAbsenceStatus = dr["AllowEmployeesToChangeAbsenceStatus"] as bool? ?? false;
 
             var command = new SqlCommand("Select ID, GroupName, Description From ExamEditor_Groups Where UMSWebGeneralSettings_ID = @ID Order By Description", connection);
             command.Parameters.AddWithValue("@ID", site.UMSWebGeneralSettings_ID);
@@ -65,6 +94,20 @@ namespace FenvoRo
         /// <summary>Whether the user is a member of the group (a group of the site's settings; none set: nobody is).</summary>
         private static bool IsMemberOf(UserVariables user, string group) =>
             !string.IsNullOrWhiteSpace(group) && user.ADGroups.Contains(group, StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// A right over the templates (ConfigurationTable) whose group in the column the user is a member of, in the forms the pages read:
+        /// the groups (null for none), the templates as "name|number", the templates, and the condition on Students that keeps to them.
+        /// </summary>
+        private static (List<string> groups, List<string> groupsFor, List<Template> list, string sql) TemplateRight(UserVariables user, DataTable templates, string column)
+        {
+            var rows = templates.Rows.Cast<DataRow>().Where(x => IsMemberOf(user, Convert.ToString(x[column]))).ToList();
+            if (rows.Count == 0)
+                return (null, null, new List<Template>(), "");
+            return (rows.Select(x => Convert.ToString(x[column])).Distinct().ToList(), rows.Select(x => x["Template"] + "|" + x["Number"]).ToList(),
+                rows.Select(x => new Template { Number = Convert.ToInt32(x["Number"]), Name = Convert.ToString(x["Template"]), PrimaryTemplate = true }).ToList(),
+                "And Students.TemplateNumber In (" + string.Join(", ", rows.Select(x => x["Number"])) + ")");
+        }
 
         /// <summary>
         /// Gives the user logging in his groups (GroupMembershipService, by the way his web site logs its users in), the roles
@@ -100,6 +143,11 @@ namespace FenvoRo
             user.ConsentAdmin = IsMemberOf(user, site.ConsentAdmin);
             user.ConsentViewAll = IsMemberOf(user, site.ConsentViewAll);
             user.ExamEditorGroups = site.ExamEditorGroups.Where(x => IsMemberOf(user, x.GroupName)).ToList();
+            user.KioskMode = IsMemberOf(user, site.KioskModeGroup);
+            user.Powersave = IsMemberOf(user, site.PowersaveGroup);
+            user.GroupFolders = IsMemberOf(user, site.GroupFoldersGroup);
+            user.Subscription_SendNews = IsMemberOf(user, site.Subscription_SendNewsGroup);
+            user.UserInfoSelfieEnabled = IsMemberOf(user, site.UserInfoSelfieEnabledGroup);
 
             user.Absence.AbsenceLessonLength = site.AbsenceLessonLength;
             user.Absence.AbsenceDefaultCalculationView = site.AbsenceDefaultCalculationView;
@@ -111,6 +159,30 @@ namespace FenvoRo
             user.ShowWorkMobilePhone = site.ShowWorkMobilePhone;
             user.ShowAllowNeverReceiveSMS = site.ShowAllowNeverReceiveSMS;
             user.SMSAllowUsers2DenySMS = site.ShowAllowNeverReceiveSMS;
+            user.Kiosk_AllowPasswordChangeGroup = site.Kiosk_AllowPasswordChangeGroup;
+            user.CSP_MaxUsers = site.CSP_MaxUsers;
+            user.UserinfoMailSetting = site.UserinfoMailSetting;
+            user.CSP_ShowChangePasswordAtNextLogon = site.CSP_ShowChangePasswordAtNextLogon;
+            user.CSP_ForceChangePasswordAtNextLogon = site.CSP_ForceChangePasswordAtNextLogon;
+            user.KioskSSNClearText = site.KioskSSNClearText;
+            user.ShowMobilephoneStudent = site.ShowMobilephoneStudent;
+            user.ShowMobilephoneEmployee = site.ShowMobilephoneEmployee;
+            user.ShowWorkphoneEmployee = site.ShowWorkphoneEmployee;
+            user.ShowWorkmobilephoneEmployee = site.ShowWorkmobilephoneEmployee;
+            user.ShowUniLoginEmployees = site.ShowUniLoginEmployees;
+            user.ShowUniLoginStudents = site.ShowUniLoginStudents;
+            user.ShowEmployeeSSN = site.ShowEmployeeSSN;
+            user.ShowCPR = site.ShowCPR;
+            user.ShowBirthdayEmployees = site.ShowBirthdayEmployees;
+            user.ShowBirthdayStudents = site.ShowBirthdayStudents;
+            user.ShowUPN = site.ShowUPN;
+            user.ShowStudentPictures = site.ShowStudentPictures;
+            user.ShowEmployeePictures = site.ShowEmployeePictures;
+            user.Subscription_ShowNews = site.Subscription_ShowNews;
+            user.Subscription_ShowTimeTable = site.Subscription_ShowTimeTable;
+            user.Subscription_ShowTimeTableChanges = site.Subscription_ShowTimeTableChanges;
+            user.Subscription_ShowGrades = site.Subscription_ShowGrades;
+            user.Absence.AllowEmployeesToChangeAbsenceStatus = site.AllowEmployeesToChangeAbsenceStatus;
 
             var data = new DataSet();
             using (SqlConnection connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
@@ -156,6 +228,12 @@ From Location
 Join LocationSMSAlerts On LocationSMSAlerts.LocationSettings_ID = Location.ID
 Join SMSTemplates On SMSTemplates.ID = LocationSMSAlerts.SMSTemplates_ID And SMSTemplates.EntryType = 3
 Order By Location.ID;
+
+-- the templates and the groups whose members may reset their users' passwords, disable and enable them, block their internet
+Select Number, Template, CSPADGroup, DisableEnableADGroup, InternetBlockADGroup From ConfigurationTable Order By Template;
+
+-- the STIL institutions and the groups whose members administer them
+Select ID, InstitutionNumber, STILADGroup From UNICAccountSettings Order By ID;
 ", connection);
                 command.Parameters.AddWithValue("@UserName", user.UserName);
                 command.Parameters.AddWithValue("@Domain", user.Domain ?? "");
@@ -188,6 +266,12 @@ Order By Location.ID;
                 else if (Convert.ToString(template["TypeOfStudent"]) == "Multiple Users" && site.MULicense && IsMemberOf(user, Convert.ToString(template["MUADGroup"])))
                     user.MU_Groups.Add(item);
             }
+            // the templates whose group he is a member of: he may reset their users' passwords, disable and enable them, block their internet
+            (user.CSP_Groups, user.CSP_GroupsFor, user.CSP_GroupsForList, user.CSP_GroupsForSQLStr) = TemplateRight(user, data.Tables[7], "CSPADGroup");
+            (user.DisableEnable_Groups, user.DisableEnable_GroupsFor, user.DisableEnable_GroupsForList, user.DisableEnable_GroupsForSQLStr) = TemplateRight(user, data.Tables[7], "DisableEnableADGroup");
+            user.Internet_Block_Groups = TemplateRight(user, data.Tables[7], "InternetBlockADGroup").groups;
+            user.STIL_Groups = data.Tables[8].Rows.Cast<DataRow>().Where(x => IsMemberOf(user, Convert.ToString(x["STILADGroup"])))
+                .Select(x => new STILGroup { UNICAccountSettings_ID = Convert.ToInt32(x["ID"]), InstitutionNumber = Convert.ToString(x["InstitutionNumber"]) }).ToList();
             // the employees may send SMS alerts to the locations that offer them; none: no SMS alerts
             if (user.UserType == "employee" && data.Tables[6].Rows.Count > 0)
             {

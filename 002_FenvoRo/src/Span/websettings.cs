@@ -210,6 +210,36 @@ namespace FenvoRo
         public SSO.LoginFrom UseLoginFrom { get; set; }
         public bool UMSWebRightsForceShow { get; set; }
         public bool AlwaysResetPasswordInAD { get; set; }
+        // The groups whose members get the kiosk, power-save, group folders, SMS news and my-info picture, and the values the log-in gives the user
+        public string KioskModeGroup { get; set; } = "";
+        public string PowersaveGroup { get; set; } = "";
+        public string GroupFoldersGroup { get; set; } = "";
+        public string Subscription_SendNewsGroup { get; set; } = "";
+        public string UserInfoSelfieEnabledGroup { get; set; } = "";
+        public string Kiosk_AllowPasswordChangeGroup { get; set; } = "";
+        public int CSP_MaxUsers { get; set; }
+        public bool CSP_ShowChangePasswordAtNextLogon { get; set; }
+        public bool CSP_ForceChangePasswordAtNextLogon { get; set; }
+        public bool KioskSSNClearText { get; set; }
+        public bool ShowMobilephoneStudent { get; set; }
+        public bool ShowMobilephoneEmployee { get; set; }
+        public bool ShowWorkphoneEmployee { get; set; }
+        public bool ShowWorkmobilephoneEmployee { get; set; }
+        public bool ShowUniLoginEmployees { get; set; }
+        public bool ShowUniLoginStudents { get; set; }
+        public bool ShowEmployeeSSN { get; set; }
+        public bool ShowCPR { get; set; }
+        public bool ShowBirthdayEmployees { get; set; }
+        public bool ShowBirthdayStudents { get; set; }
+        public bool ShowUPN { get; set; }
+        public bool ShowStudentPictures { get; set; }
+        public bool ShowEmployeePictures { get; set; }
+        public bool Subscription_ShowNews { get; set; }
+        public bool Subscription_ShowTimeTable { get; set; }
+        public bool Subscription_ShowTimeTableChanges { get; set; }
+        public bool Subscription_ShowGrades { get; set; }
+        public int UserinfoMailSetting { get; set; } = -1;
+        public bool AllowEmployeesToChangeAbsenceStatus { get; set; }
 
 
         [Serializable]
