@@ -3,18 +3,19 @@ using System.Collections.Generic;
 using System.Data;
 using System.Web.UI.WebControls;
 using ELDANOR.Common;
-using ELDANOR.Common.SSO;
 using ELDANOR.Data.Models;
 using Xunit;
 
 namespace FenvoRo.Tests
 {
     // The search's change-other-password pop-up (/popups/changeOtherPassword.aspx): the selected users of the templates the
-    // user may reset are reset in their domain's directory (the stand-in slapd); others, too many and disabled ones are refused.
+    // user may reset (a member of the template's ConfigurationTable.CSPADGroup, logged in through the log-in page) are reset in their domain's
+    // directory (the stand-in slapd), as the site's settings reset them there (AlwaysResetPasswordInAD); others, too many (the site's
+    // CSP_MaxUsers) and disabled ones are refused.
     [Collection("Global_asax")]
     public class ChangeOtherPasswordPopupTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { CSPLicense = true, DisableEnableLicense = true, UseLoginFrom = LoginFrom.Local });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
         private readonly StandInDirectory directory = new StandInDirectory(
             "dn: cn=anna1\nobjectClass: user\ncn: anna1\nsn: Berg\nsAMAccountName: anna1\ndistinguishedName: cn=anna1\n\n" +
             "dn: cn=bo2\nobjectClass: user\ncn: bo2\nsn: Dahl\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\n");
@@ -22,7 +23,7 @@ namespace FenvoRo.Tests
         public ChangeOtherPasswordPopupTests()
         {
             Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
-            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser) VALUES (1, 'Students', '" + directory.Domain + "');" +
+            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser, CSPADGroup) VALUES (1, 'Students', '" + directory.Domain + "', 'Helpdesk');" +
                              "INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser) VALUES (2, 'Staff', '" + directory.Domain + "');" +
                              "INSERT INTO Students (Studienr, Fullname, TemplateNumber, PrimaryTemplateNumber, UserTypes_ID) VALUES ('anna1', 'Anna Berg', 1, 1, 0);" +
                              "INSERT INTO Students (Studienr, Fullname, TemplateNumber, PrimaryTemplateNumber, UserTypes_ID) VALUES ('bo2', 'Bo Dahl', 1, 1, 0);" +
@@ -37,11 +38,10 @@ namespace FenvoRo.Tests
 
         private changeOtherPassword Open(int maxUsers, params string[] selected)
         {
-            var admin = new UserVariables
-            {
-                UserName = "helpdesk1", CSP_Groups = new List<string> { "helpdesk" }, CSP_MaxUsers = maxUsers,
-                CSP_GroupsForList = new List<Template> { new Template { Number = 1, PrimaryTemplate = true } }
-            };
+            var site = pages.Db.LoadSite("CSP_MaxUsers = " + maxUsers + ", AlwaysResetPasswordInAD = 1");
+            site.CSPLicense = site.DisableEnableLicense = true;
+            var admin = pages.Db.LogIn("helpdesk1", "Helpdesk");
+            Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
             var page = pages.Open(() => new changeOtherPassword(), admin, "popups/changeOtherPassword.aspx", p =>
             {
                 var selection = Global_asax.Init_ResultView();
@@ -76,11 +76,12 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void A_user_of_another_template_is_not_reset_and_too_many_users_are_refused()
+        public void A_user_of_another_template_is_not_offered_and_too_many_users_are_refused()
         {
             var page = Open(0, "carl3");
             AccountPages.Run(page, "ChangeOtherPasswordButton_Click");
-            Assert.Equal("You are not allowed to reset this users password", Rows(page).Rows[0]["Status"]);
+            // the log-in keeps the list to the users of the templates of his group
+            Assert.Empty(Rows(page).Rows);
             Assert.Equal(DBNull.Value, pages.Scalar("SELECT InitialPassword FROM Students WHERE Studienr = 'carl3'"));
 
             page = Open(1, "anna1", "bo2");

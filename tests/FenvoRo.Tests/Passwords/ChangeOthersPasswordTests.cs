@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using ELDANOR.Data.Models;
@@ -7,12 +6,19 @@ using Xunit;
 
 namespace FenvoRo.Tests
 {
-    // Resetting other users' passwords (ChangeOthersPassword): a user with change-password groups on a site with the licence gets
+    // Resetting other users' passwords (ChangeOthersPassword): a member of a template's change-password group (ConfigurationTable.CSPADGroup),
+    // logged in through the log-in page, on a site with the licence gets
     // the search for the users whose password he may reset; one without those groups, or on a site without the licence, is refused.
     [Collection("Global_asax")]
     public class ChangeOthersPasswordTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { CSPLicense = true });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
+
+        public ChangeOthersPasswordTests()
+        {
+            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, CSPADGroup) VALUES (1, 'Students', 'Helpdesk');");
+            pages.Db.LoadSite().CSPLicense = true;
+        }
 
         public void Dispose() => pages.Dispose();
 
@@ -36,7 +42,7 @@ namespace FenvoRo.Tests
         {
             foreach (string name in new[] { "teacher1", "teacher2" })
             {
-                var page = Open(new UserVariables { UserName = name, CSP_Groups = new List<string> { "helpdesk" } });
+                var page = Open(pages.Db.LogIn(name, "Helpdesk"));
                 var grid = AccountPages.Field<SearchResultControl>(page, "SearchResultCtl").dataBindGrid;
                 Assert.Equal(Global_asax.PageIDs.COP, grid.PageID);
                 Assert.Equal("Cop", grid.TypeOfUser);
@@ -47,12 +53,12 @@ namespace FenvoRo.Tests
         [Fact]
         public void A_user_without_change_password_groups_and_a_site_without_the_licence_send_to_the_error_page()
         {
-            var page = Open(new UserVariables { UserName = "student1" });
+            var page = Open(pages.Db.LogIn("student1"));
             Assert.Equal("/ErrorMessage.aspx", page.Response.RedirectLocation);
             Assert.Null(AccountPages.Field<SearchResultControl>(page, "SearchResultCtl").dataBindGrid);
 
             Global_asax.WebSiteSettings[0].CSPLicense = false;
-            page = Open(new UserVariables { UserName = "teacher1", CSP_Groups = new List<string> { "helpdesk" } });
+            page = Open(pages.Db.LogIn("teacher1", "Helpdesk"));
             Assert.Equal("/ErrorMessage.aspx", page.Response.RedirectLocation);
         }
     }

@@ -10,15 +10,17 @@ using Xunit;
 
 namespace FenvoRo.Tests
 {
-    // The power-save statistics: the power, money and CO2 saved by each power-save setting, one chart series each.
+    // The power-save statistics: the power, money and CO2 saved by each power-save setting, one chart series each; open to the members
+    // of the site's power-save group (UMSWebGeneralSettings.PowersaveGroup), who log in through the log-in page.
     [Collection("Global_asax")]
     public class PowerSavePageTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { PowerSaveLicense = true });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
         private readonly DateTime day = DateTime.Now.AddDays(-1);
 
         public PowerSavePageTests()
         {
+            pages.Db.LoadSite("PowersaveGroup = 'Power-Savers'").PowerSaveLicense = true;
             pages.Db.Execute("INSERT INTO Powersave_Settings (description, average_watt, kwh_cost, co2_kwh) VALUES ('Classrooms', 100, 2, 500);" +
                              "INSERT INTO Powersave_Settings (description, average_watt, kwh_cost, co2_kwh) VALUES ('Library', 50, 3, 400);" +
                              "INSERT INTO Powersave_Savings (Powersave_Settings_ID, datetime, saved_seconds) VALUES (1, '" + day.ToString("yyyy-MM-dd 12:00:00") + "', 36000);" +
@@ -41,9 +43,9 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void The_savings_of_each_setting_are_summed_and_charted_by_month()
+        public void A_member_of_the_sites_power_save_group_sees_the_savings_of_each_setting_summed_and_charted_by_month()
         {
-            var page = Open(new UserVariables { UserName = "admin1", Powersave = true, LanguageID = LanguageTypes.en });
+            var page = Open(pages.Db.LogIn("admin1", "Power-Savers"));
 
             Assert.Equal("2", AccountPages.Field<Label>(page, "SavedkWh").Text);
             Assert.Equal("5", AccountPages.Field<Label>(page, "SavedAmount").Text);
@@ -58,9 +60,9 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void A_user_without_power_save_access_is_sent_to_the_error_page()
+        public void A_user_outside_the_sites_power_save_group_is_sent_to_the_error_page()
         {
-            var page = Open(new UserVariables { UserName = "teacher1" });
+            var page = Open(pages.Db.LogIn("teacher1"));
 
             Assert.Equal("/ErrorMessage.aspx", page.Response.RedirectLocation);
             Assert.Equal("", AccountPages.Field<Label>(page, "SavedkWh").Text);
