@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using ELDANOR.Data.Models;
@@ -7,12 +6,19 @@ using Xunit;
 
 namespace FenvoRo.Tests
 {
-    // The internet-block and enable/disable-user pages: a user whose groups allow the job gets the search for it,
-    // one whose groups do not is sent to the error page.
+    // The internet-block and enable/disable-user pages: a user logged in through the log-in page, a member of a template's groups that
+    // allow the job (ConfigurationTable.InternetBlockADGroup, DisableEnableADGroup), gets the search for it; one who is not is sent to the error page.
     [Collection("Global_asax")]
     public class BlockAndDisablePagesTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { InternetBlockLicense = true, DisableEnableLicense = true });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
+
+        public BlockAndDisablePagesTests()
+        {
+            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, InternetBlockADGroup, DisableEnableADGroup) VALUES (1, 'Students', 'Blockers', 'Disablers');");
+            var site = pages.Db.LoadSite();
+            site.InternetBlockLicense = site.DisableEnableLicense = true;
+        }
 
         public void Dispose() => pages.Dispose();
 
@@ -34,7 +40,7 @@ namespace FenvoRo.Tests
         [Fact]
         public void A_user_with_the_jobs_groups_gets_the_search_for_blocking_and_for_disabling()
         {
-            var user = new UserVariables { UserName = "teacher1", Internet_Block_Groups = new List<string> { "block" }, DisableEnable_Groups = new List<string> { "disable" } };
+            var user = pages.Db.LogIn("teacher1", "Blockers", "Disablers");
 
             var block = Open(() => new InternetBlock(), "FenvoRo/Default/InternetBlock/InternetBlock.aspx", user);
             var grid = AccountPages.Field<SearchResultControl>(block, "SearchResultCtl").dataBindGrid;
@@ -51,7 +57,7 @@ namespace FenvoRo.Tests
         [Fact]
         public void A_user_without_the_jobs_groups_is_sent_to_the_error_page()
         {
-            var user = new UserVariables { UserName = "student1" };
+            var user = pages.Db.LogIn("student1");
 
             var block = Open(() => new InternetBlock(), "FenvoRo/Default/InternetBlock/InternetBlock.aspx", user);
             Assert.Equal("/ErrorMessage.aspx", block.Response.RedirectLocation);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.DirectoryServices;
 using System.Web.UI.WebControls;
@@ -10,11 +9,13 @@ namespace FenvoRo.Tests
 {
     // Disabling and enabling the users selected in the search (/popups/ActivateDeactivate.aspx, class ActivateDeactivate, in
     // LibrarySite/DisableEnable.cs): the accounts in their domain's directory (the stand-in slapd) are disabled with the reason
-    // logged, and a user outside the templates the disabler may handle is left as he is.
+    // logged, and a user outside the templates the disabler may handle is left as he is. The disabler, logged in through the log-in
+    // page, is a member of the group of the template Students whose users he may disable (ConfigurationTable.DisableEnableADGroup).
     [Collection("Global_asax")]
     public class DisableEnableTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { DisableEnableLicense = true });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
+        private readonly UserVariables user;
         private readonly StandInDirectory directory = new StandInDirectory(
             "dn: cn=anna1\nobjectClass: user\ncn: anna1\nsn: Berg\nsAMAccountName: anna1\ndistinguishedName: cn=anna1\nuserAccountControl: 512\n\n" +
             "dn: cn=bo2\nobjectClass: user\ncn: bo2\nsn: Holm\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\nuserAccountControl: 512\n\n" +
@@ -22,11 +23,13 @@ namespace FenvoRo.Tests
 
         public DisableEnableTests()
         {
-            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser) VALUES (1, 'Students', '" + directory.Domain + "');" +
+            pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser, DisableEnableADGroup) VALUES (1, 'Students', '" + directory.Domain + "', 'Disablers');" +
                              "INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser) VALUES (2, 'Staff', '" + directory.Domain + "');" +
                              "INSERT INTO Students (Studienr, Fullname, PrimaryTemplateNumber, TemplateNumber) VALUES ('anna1', 'Anna Berg', 1, 1);" +
                              "INSERT INTO Students (Studienr, Fullname, PrimaryTemplateNumber, TemplateNumber) VALUES ('bo2', 'Bo Holm', 1, 1);" +
                              "INSERT INTO Students (Studienr, Fullname, PrimaryTemplateNumber, TemplateNumber) VALUES ('carl3', 'Carl Lund', 2, 2);");
+            pages.Db.LoadSite().DisableEnableLicense = true;
+            user = pages.Db.LogIn("teacher1", "Disablers");
         }
 
         public void Dispose()
@@ -43,11 +46,6 @@ namespace FenvoRo.Tests
             selected.Columns.Add("Type");
             selected.Columns.Add("Disabled", typeof(bool));
             foreach (string userName in userNames) selected.Rows.Add(userName, userName, "S", false);
-            var user = new UserVariables
-            {
-                UserName = "teacher1", DisableEnable_Groups = new List<string> { "disablers" }, DisableEnable_GroupsFor = new List<string> { "students|1" },
-                DisableEnable_GroupsForList = new List<Template> { new Template { Number = 1, PrimaryTemplate = true } }
-            };
             var page = pages.Open(() => new ActivateDeactivate(), user, "popups/ActivateDeactivate.aspx");
             page.Session["SelectedObjects"] = selected;
             AccountPages.Run(page, "Page_Load");
@@ -74,10 +72,11 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void A_user_outside_the_disablers_templates_is_left_enabled()
+        public void A_user_outside_the_disablers_templates_is_not_offered_and_left_enabled()
         {
             var page = Disable("No reason", "carl3");
-            Assert.Equal("Carl Lund fejlede: You are not allowed to disable or enable this user<br />", AccountPages.Field<Label>(page, "ConfirmText").Text);
+            // the log-in keeps the list to the users of the templates of his group
+            Assert.Empty(((DataTable)page.Session["dt" + page.Request.Url.AbsolutePath]).Rows);
             Assert.Equal(512, AccountControl("carl3"));
             Assert.Equal(0L, Convert.ToInt64(pages.Scalar("Select Count(*) From DisableEnableLog")));
         }

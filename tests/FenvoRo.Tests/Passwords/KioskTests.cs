@@ -5,17 +5,25 @@ using Xunit;
 
 namespace FenvoRo.Tests
 {
-    // The password kiosk (/COP/kiosk.aspx): a civil registration number that is too short, or that no user has, resets nothing.
+    // The password kiosk (/COP/kiosk.aspx), opened by the kiosk's account logged in through the log-in page, a member of the site's
+    // kiosk group (UMSWebGeneralSettings.KioskModeGroup): a civil registration number that is too short, or that no user has, resets nothing.
     [Collection("Global_asax")]
     public class KioskTests : IDisposable
     {
         private readonly AccountPages pages = new AccountPages(new WebSettings());
+        private readonly UserVariables kioskAccount;
+
+        public KioskTests()
+        {
+            pages.Db.LoadSite("KioskModeGroup = 'Kiosks'");
+            kioskAccount = pages.Db.LogIn("kiosk", "Kiosks");
+        }
 
         public void Dispose() => pages.Dispose();
 
         private string Reset(string cpr)
         {
-            var page = pages.Open(() => new kiosk(), new UserVariables { UserName = "kiosk", KioskMode = true }, "COP/kiosk.aspx",
+            var page = pages.Open(() => new kiosk(), kioskAccount, "COP/kiosk.aspx",
                 p =>
                 {
                     AccountPages.Field<TextBox>(p, "SearchCPRTextBox").Text = cpr;

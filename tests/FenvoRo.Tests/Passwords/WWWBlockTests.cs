@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web.UI.WebControls;
@@ -10,18 +9,22 @@ using Xunit;
 namespace FenvoRo.Tests
 {
     // Blocking the internet of the users selected on the internet-block page (/popups/wwwblock.aspx, class WWWBlock): the
-    // selection is listed, and a block planned for a day and time is kept for each user with his template's block group.
+    // selection is listed, and a block planned for a day and time is kept for each user with his template's block group. The user who
+    // blocks, logged in through the log-in page, is a member of the template's group that may block its users (ConfigurationTable.InternetBlockADGroup).
     [Collection("Global_asax")]
     public class WWWBlockTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { InternetBlockLicense = true });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
+        private readonly UserVariables user;
 
         public WWWBlockTests()
         {
             pages.Db.Execute("INSERT INTO InternetBlockSettings (PutInADGroup) VALUES ('NoInternet');" +
-                             "INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser, InternetBlockSettings_ID) VALUES (1, 'Students', 'school.test', 1);" +
+                             "INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser, InternetBlockSettings_ID, InternetBlockADGroup) VALUES (1, 'Students', 'school.test', 1, 'Blockers');" +
                              "INSERT INTO Students (Studienr, UserDomain, UserTypes_ID, PrimaryTemplateNumber, TemplateNumber) VALUES ('anna1', 'SCHOOL', 2, 1, 1);" +
                              "INSERT INTO Students (Studienr, UserDomain, UserTypes_ID, PrimaryTemplateNumber, TemplateNumber) VALUES ('bo2', 'SCHOOL', 2, 1, 1);");
+            pages.Db.LoadSite().InternetBlockLicense = true;
+            user = pages.Db.LogIn("teacher1", "Blockers");
         }
 
         public void Dispose() => pages.Dispose();
@@ -30,7 +33,7 @@ namespace FenvoRo.Tests
         {
             var selected = Global_asax.Init_ResultView();
             foreach (string userName in userNames) selected.Rows.Add(userName, userName + " Name", "S");
-            var page = pages.Open(() => new WWWBlock(), new UserVariables { UserName = "teacher1", Internet_Block_Groups = new List<string> { "block" } }, "popups/wwwblock.aspx");
+            var page = pages.Open(() => new WWWBlock(), user, "popups/wwwblock.aspx");
             page.Session["SelectedObjects"] = selected;
             AccountPages.Run(page, "Page_Load");
             return page;
