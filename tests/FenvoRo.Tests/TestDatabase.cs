@@ -49,14 +49,20 @@ VALUES (1, 'ums.school.test', 1, 'SCHOOL', 'school', 'The School', 'DK', 'US', '
             string ldif = "dn: cn=" + userName + "\nobjectClass: user\ncn: " + userName + "\nsn: User\nsAMAccountName: " + userName + "\ndistinguishedName: cn=" + userName + "\n";
             foreach (string group in groups)
                 ldif += "\ndn: cn=" + group + "\nobjectClass: group\ncn: " + group + "\nsAMAccountName: " + group + "\nmember: cn=" + userName + "\n";
-            using (var directory = groups.Length == 0 ? null : new StandInDirectory(ldif))
-            {
-                Global_asax.domainAccounts = directory == null ? new List<DomainAccount>()
-                    : new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
-                Execute("IF NOT EXISTS (Select Studienr From Students Where Studienr = '" + userName + "') INSERT INTO Students (Studienr, Fullname, UserType) VALUES ('" + userName + "', '" + userName + "', 'employee');" +
-                    "UPDATE Students SET InitialPassword = 'Secret-2024'" + (directory == null ? "" : ", UserDomain = '" + directory.Domain + "'") + " WHERE Studienr = '" + userName + "';");
-                return (ELDANOR.Data.Models.UserVariables)LoginPageTests.ClickLogin(userName, "Secret-2024").Session["UserVariables"];
-            }
+            if (groups.Length == 0)
+                return LogIn((StandInDirectory)null, userName);
+            using (var directory = new StandInDirectory(ldif))
+                return LogIn(directory, userName);
+        }
+
+        /// <summary>The user logged in through the log-in page, his groups those of the directory given (none: no directory).</summary>
+        public ELDANOR.Data.Models.UserVariables LogIn(StandInDirectory directory, string userName)
+        {
+            Global_asax.domainAccounts = directory == null ? new List<DomainAccount>()
+                : new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
+            Execute("IF NOT EXISTS (Select Studienr From Students Where Studienr = '" + userName + "') INSERT INTO Students (Studienr, Fullname, UserType) VALUES ('" + userName + "', '" + userName + "', 'employee');" +
+                "UPDATE Students SET InitialPassword = 'Secret-2024'" + (directory == null ? "" : ", UserDomain = '" + directory.Domain + "'") + " WHERE Studienr = '" + userName + "';");
+            return (ELDANOR.Data.Models.UserVariables)LoginPageTests.ClickLogin(userName, "Secret-2024").Session["UserVariables"];
         }
 
         public void Dispose()

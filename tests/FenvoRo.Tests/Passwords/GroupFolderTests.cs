@@ -12,17 +12,21 @@ namespace FenvoRo.Tests
     // Group folders (/ELDANOR-WEB/Public/: the catalog Default.aspx, CreateGroup, ChangeGroup, ApproveGroupFolders): a user sees the
     // group folders he is a member of and asks for new ones with at least two members; the group-folder administrator approves,
     // declines and deletes them. The folder is made by GroupFolderExe.exe of the UMS install folder (Global_asax.UMSInstallLocation),
-    // started with the group's name after the group folder is kept; without the install folder the pages end on that error.
+    // started with the group's name after the group folder is kept; without the install folder the pages end on that error. The users
+    // log in through the log-in page, members of the site's group-folder group (UMSWebGeneralSettings.GroupFoldersGroup).
     [Collection("Global_asax")]
     public class GroupFolderTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings { GCLicense = true });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
         private readonly StandInDirectory directory = new StandInDirectory(
             "dn: cn=anna1\nobjectClass: user\ncn: Anna Berg\nsn: Berg\nsAMAccountName: anna1\ndistinguishedName: cn=anna1\n\n" +
-            "dn: cn=bo2\nobjectClass: user\ncn: Bo Dahl\nsn: Dahl\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\n");
+            "dn: cn=bo2\nobjectClass: user\ncn: Bo Dahl\nsn: Dahl\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\n\n" +
+            "dn: cn=admin1\nobjectClass: user\ncn: admin1\nsn: Admin\nsAMAccountName: admin1\ndistinguishedName: cn=admin1\n\n" +
+            "dn: cn=Group-Folders\nobjectClass: group\ncn: Group-Folders\nsAMAccountName: Group-Folders\nmember: cn=anna1\nmember: cn=bo2\nmember: cn=admin1\n");
 
         public GroupFolderTests()
         {
+            pages.Db.LoadSite("GroupFoldersGroup = 'Group-Folders'").GCLicense = true;
             pages.Db.Execute("INSERT INTO ConfigurationTable (Number, Template, FQDNAddUser, ADStringAddUser, GroupfolderADUsername, GroupFolderADOUTemporary, GroupFolderADOUPermanent, " +
                              "GroupfolderADPermanentGroup, GroupfolderUseAdministratorFunction, GroupFolderPrefixTemporary, GroupFolderDisplayNameTemporary, AutoCreateFoldersTemporary) " +
                              "VALUES (5, 'Staff', '" + directory.Domain + "', 'dc=school', 'gfadmin', 'Groups', 'Folders', 'permanent-gf', 0, 'tmp-', 'Projects', 1);" +
@@ -43,7 +47,8 @@ namespace FenvoRo.Tests
             var master = new MasterPage();
             master.Controls.Add(new HtmlGenericControl("a") { ID = "home_button", Visible = false });
             master.Controls.Add(new HtmlGenericControl("a") { ID = "back_button", Visible = false });
-            var variables = new UserVariables { UserName = user, GroupFolders = true, GroupFolderType = "Temporary" };
+            var variables = pages.Db.LogIn(directory, user);
+            variables.GroupFolderType = "Temporary";
             return pages.Open(create, variables, path, p =>
             {
                 p.MasterPageFile = "~/UserManagement/Site.Master";
