@@ -21,6 +21,14 @@ namespace FenvoRo.Tests.Absence
     public class ProtocolClassListTests : IDisposable
     {
         private readonly AbsencePages site = new AbsencePages();
+        private readonly UserVariables teacher;
+
+        public ProtocolClassListTests()
+        {
+            // the teacher logs in through the log-in page, a member of the site's absence registration group, on a site whose employees may change absence status
+            site.Db.LoadSite("AbsenceRegisterGroup = 'Absence-Registrars', AllowEmployeesToChangeAbsenceStatus = 1").AbsenceLicense = true;
+            teacher = site.Db.LogIn("laerer1", "Absence-Registrars");
+        }
 
         public void Dispose() => site.Dispose();
 
@@ -118,10 +126,7 @@ namespace FenvoRo.Tests.Absence
 
         private ClassList Open(string lessonId, int paintMode = -1)
         {
-            var user = AbsencePages.User("laerer1", 1, "employee");
-            user.AbsenceRegisterGroup = true;
-            user.Absence.AllowEmployeesToChangeAbsenceStatus = true;
-            site.Request("/Absence_protocol/Protocol.aspx", user,
+            site.Request("/Absence_protocol/Protocol.aspx", teacher,
                 "selectedID=" + lessonId + "&selectedAdminServer=3&username=1a&searchscope=activity&currentday=" + DateTime.Today.ToString("dd-MM-yyyy"));
             var context = HttpContext.Current;
             HttpContext.Current = null;

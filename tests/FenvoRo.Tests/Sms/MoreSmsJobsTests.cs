@@ -78,9 +78,10 @@ namespace FenvoRo.Tests.Sms
         {
             site.Db.Execute("INSERT INTO SubscriptionSettings (SMSSendStartTime, SMSSendEndTime) VALUES ('2000-01-01 08:00:00', '2000-01-01 10:00:00');");
             var driver = new PageDriver("webapps/Academics/SMSNews.aspx");
-            var user = site.Teacher();
-            user.Subscription_SendNews = true;
-            driver.Session["UserVariables"] = user;
+            // the sender logs in through the log-in page, a member of the site's SMS news group
+            var settings = site.Db.LoadSite("Subscription_SendNewsGroup = 'News-Senders'");
+            settings.SMSLicense = settings.SMSSubscriptionLicense = true;
+            driver.Session["UserVariables"] = site.Db.LogIn("teacher1", "News-Senders");
             driver.Session["UserName"] = "teacher1";
             driver.Session["Domain"] = "SCHOOL";
             var page = driver.Make<SMSNews>();

@@ -35,7 +35,7 @@ namespace FenvoRo.Tests.Sms
                 {
                     UMSWebGeneralSettings_ID = 1, HostHeaderName = "localhost", DisplayName = "The School", SchoolName = "school",
                     LanguageID = LanguageTypes.en, UseLoginFrom = LoginFrom.ActiveDirectory,
-                    SMSLicense = true, SMSSubscriptionLicense = true, SMSLogViewDaysBack = 2
+                    SMSLicense = true, SMSSubscriptionLicense = true
                 }
             };
             Global_asax.SMSSettings = new SMSFunctions.SMSSettings { ModemURL = "http://127.0.0.1:" + port + "/send", SendTimeOut = 10 };

@@ -7,7 +7,8 @@ using Xunit;
 
 namespace FenvoRo.Tests.Sms
 {
-    // The SMS subscription pop-up (class SMSAbonnement, /SMSAbonnement.aspx): the choices are saved and confirmed by SMS.
+    // The SMS subscription pop-up (class SMSAbonnement, /SMSAbonnement.aspx) of a student logged in through the log-in page, on a site
+    // whose settings offer the school's news (UMSWebGeneralSettings.Subscription_ShowNews): the choices are saved and confirmed by SMS.
     [Collection("Global_asax")]
     public class SubscriptionTests : IDisposable
     {
@@ -18,10 +19,9 @@ namespace FenvoRo.Tests.Sms
         private (SMSAbonnement page, PageDriver driver) Open()
         {
             var driver = new PageDriver("SMSAbonnement.aspx");
-            var user = site.Teacher();
-            user.UserName = "student1";
-            user.Subscription_ShowNews = true;
-            driver.Session["UserVariables"] = user;
+            var settings = site.Db.LoadSite("Subscription_ShowNews = 1");
+            settings.SMSLicense = settings.SMSSubscriptionLicense = true;
+            driver.Session["UserVariables"] = site.Db.LogIn("student1");
             var page = driver.Make<SMSAbonnement>();
             Get<DropDownList>(page, "SMSSkemaupSubscriptionHoursbeforeDropdown").Items.AddRange(new[] { new ListItem("1"), new ListItem("2") });
             driver.Run(() => PageDriver.Call(page, "Page_Load", null, EventArgs.Empty));

@@ -11,7 +11,8 @@ using Xunit;
 
 namespace FenvoRo.Tests.UserInfo
 {
-    // The my-info page (/FenvoRo/_CodeFile/UserInfo/StudentInfo.aspx) driven in process: the logged-in student's info shown and his changes saved.
+    // The my-info page (/FenvoRo/_CodeFile/UserInfo/StudentInfo.aspx) driven in process: the info of the student logged in through the
+    // log-in page shown and his changes saved, as the site's settings (UMSWebGeneralSettings) offer them.
     [Collection("Global_asax")]
     public class StudentInfoTests : IDisposable
     {
@@ -35,7 +36,11 @@ namespace FenvoRo.Tests.UserInfo
             return page;
         }
 
-        private static UserVariables Student() => new UserVariables { UserName = "student1", Domain = "SCHOOL", UserType = "student", LanguageID = LanguageTypes.en, ShowPrivateMail = true, ShowPrivateMobilePhone = true };
+        private UserVariables Student(string settings = null)
+        {
+            site.Db.LoadSite(settings);
+            return site.Db.LogIn("student1");
+        }
 
         private string Read(string sql)
         {
@@ -75,8 +80,7 @@ namespace FenvoRo.Tests.UserInfo
         [Fact]
         public void Mail_forwarding_chosen_is_asked_for_the_private_mail()
         {
-            var user = Student();
-            user.UserinfoMailSetting = 1;
+            var user = Student("UserinfoMailSetting = 1");
             var page = Open(user);
             Control<CheckBox>(page, "chkForwardEmail").Checked = true;
             page.SaveInfo("userinfo").GetAwaiter().GetResult();
