@@ -143,14 +143,15 @@ INSERT INTO STILInstitutionRoles (UNICAccountSettings_ID, SLI_ID, Role, UserType
         [Fact]
         public void The_stil_roles_account_search_lists_the_students_and_employees_found_and_refuses_a_user_without_stil_groups()
         {
-            var user = Admin();
+            // the institution's administrators are the members of its group; the users log in through the log-in page
+            site.Db.Execute("INSERT INTO UNICAccountSettings (ID, InstitutionNumber, STILADGroup) VALUES (1, '101001', 'STIL-Admins');");
+            site.Db.LoadSite().AbsenceLicense = true;
             var search = new Func<UserVariables, List<Models.STIL.STILAccount>>(u =>
                 (List<Models.STIL.STILAccount>)((ViewResult)site.Controller(new Areas.STILRoles.Controllers.AccountsController(), "/STILRoles/Accounts", u).Index("er").GetAwaiter().GetResult()).Model);
 
-            Assert.Empty(search(user));  // no STIL groups: nothing is searched
+            Assert.Empty(search(site.Db.LogIn("laerer1")));  // no STIL groups: nothing is searched
 
-            user.STIL_Groups.Add(new STILGroup { UNICAccountSettings_ID = 1, InstitutionNumber = "101001" });
-            var accounts = search(user);
+            var accounts = search(site.Db.LogIn("laerer1", "STIL-Admins"));
             Assert.Equal(new[] { "Anna Berg", "Tina Teacher" }, accounts.Select(a => a.FirstName + " " + a.LastName));
             Assert.Equal(new[] { (int)ELDANOR.Common.UserTypes.Student, (int)ELDANOR.Common.UserTypes.Employee }, accounts.Select(a => (int)a.UserType));
         }

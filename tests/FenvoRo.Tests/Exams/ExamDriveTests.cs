@@ -12,8 +12,9 @@ using Xunit;
 
 namespace FenvoRo.Tests.Exams
 {
-    // What participants and editors open of an exam, driven in process on a site whose settings hold the exam licence and
-    // an exam folder (ExamUNC): the student exam drive (/UMS_Web/byodBox.aspx) shows a participant's own folder while the
+    // What participants and editors open of an exam, driven in process on a site whose settings hold the exam licence and whose
+    // settings row names an exam folder and the domain account it is reached with (ExamUNC, ExamDomainAccounts_ID): the student
+    // exam drive (/UMS_Web/byodBox.aspx) shows a participant's own folder while the
     // exam runs, and the exam pop-up's upload page (/popups/ExamUpload.aspx) lists the exam's files for its editor.
     [Collection("Global_asax")]
     public class ExamDriveTests : IDisposable
@@ -24,10 +25,8 @@ namespace FenvoRo.Tests.Exams
         public ExamDriveTests()
         {
             Directory.CreateDirectory(examFolder);
-            site.Settings.ExamLicense = true;
-            site.Settings.ExamUNC = examFolder;
-            site.Settings.ExamDomainAccount = new DomainAccount();
             site.Db.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password, DomainAccounts_ID) VALUES ('SCHOOL', 'examadmin', 'Exam-Pass-1', 1);
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, Aktivitet) VALUES
  (1, 'anha01', 'SCHOOL', 'Anna Hansen', 'student', 1, '3a Mathematics'), (2, 'bola02', 'SCHOOL', 'Bo Larsen', 'student', 1, '3b Physics');
 INSERT INTO Exams_Monitored (EventName, ExamDate, StartTime, EndTime, ExtendEndTime) VALUES
@@ -36,6 +35,7 @@ INSERT INTO Exams_Monitored_ManualParticipants (Exams_Monitored_ID, UserName) VA
 INSERT INTO Exams_Monitored_ManualActivities (Exams_Monitored_ID, Activity) VALUES (1, '3b Physics');"
                 .Replace("@Today", "'" + DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00'")
                 .Replace("@Begun", "'00:00'").Replace("@Ends", "'23:58'").Replace("@Later", "'23:59'"));
+            site.Db.LoadSite("ExamUNC = '" + examFolder + "', ExamDomainAccounts_ID = 1").ExamLicense = true;
         }
 
         public void Dispose()

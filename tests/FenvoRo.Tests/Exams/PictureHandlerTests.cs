@@ -14,7 +14,8 @@ namespace FenvoRo.Tests.Exams
 {
     // The picture handlers (/GetImage.ashx and GetImageAnonymous.ashx) driven in process: a user's picture is served as it is
     // stored (the app selfies in the AppSelfieUNC share) at the encrypted address the pages write, and another user's picture
-    // only when the viewer may see it; otherwise the default picture.
+    // only when the viewer may see it (the site's setting ShowStudentPictures); otherwise the default picture. The share is the one the
+    // site's settings row names, the viewers log in through the log-in page.
     [Collection("Global_asax")]
     public class PictureHandlerTests : IDisposable
     {
@@ -31,7 +32,7 @@ namespace FenvoRo.Tests.Exams
 #pragma warning restore CS0618
             noPicture = Global_asax.LocalPath(AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + @"\..\Images\no_pict.png");
             Directory.CreateDirectory(share + "pending");
-            site.Settings.AppSelfieUNC = share;
+            site.Db.LoadSite("AppSelfieUNC = '" + share + "'");
             site.Db.Execute(@"INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID) VALUES
  (1, 'anha01', 'SCHOOL', 'Anna Hansen', 'student', 1), (2, 'bola02', 'SCHOOL', 'Bo Larsen', 'student', 1);");
             using (var bitmap = new Bitmap(4, 4)) bitmap.Save(share + "pending/anha01.jpg", ImageFormat.Jpeg);
@@ -70,8 +71,7 @@ namespace FenvoRo.Tests.Exams
             return request.Body.ToArray();
         }
 
-        private static UserVariables Viewer(string userName, bool studentPictures = false) =>
-            new UserVariables { UserName = userName, WebSiteID = 0, ShowStudentPictures = studentPictures };
+        private UserVariables Viewer(string userName) => site.Db.LogIn(userName);
 
         private static string Address(PictureTypes type, string userName) => Global_asax.userManagement.GetImage(type, userName, false);
 
@@ -84,10 +84,11 @@ namespace FenvoRo.Tests.Exams
         }
 
         [Fact]
-        public void Another_student_s_picture_is_the_default_picture_unless_the_viewer_may_see_student_pictures()
+        public void Another_student_s_picture_is_the_default_picture_unless_the_sites_settings_show_student_pictures()
         {
             byte[] refused = Get(new GetImage(), Address(PictureTypes.Pending, "anha01"), Viewer("bola02"));
-            byte[] allowed = Get(new GetImageAnonymous(), Address(PictureTypes.Pending, "anha01"), Viewer("teacher1", studentPictures: true));
+            site.Db.LoadSite("AppSelfieUNC = '" + share + "', ShowStudentPictures = 1");
+            byte[] allowed = Get(new GetImageAnonymous(), Address(PictureTypes.Pending, "anha01"), Viewer("teacher1"));
 
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, refused.AsSpanStart(4));
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, allowed.AsSpanStart(2));

@@ -14,7 +14,7 @@ using Xunit;
 namespace FenvoRo.Tests.Exams
 {
     // The selfie approval page (/FenvoRo/SelfieImageApproval.aspx) driven in process on a site whose app selfies wait in the
-    // AppSelfieUNC share (pending, approved, rejected): the approver lists the pending selfies, approves or rejects one, and
+    // share its settings row names (AppSelfieUNC: pending, approved, rejected): the approver lists the pending selfies, approves or rejects one, and
     // removes a student's approved picture; a user outside the selfie group is refused.
     [Collection("Global_asax")]
     public class SelfieApprovalTests : IDisposable
@@ -25,7 +25,7 @@ namespace FenvoRo.Tests.Exams
         public SelfieApprovalTests()
         {
             foreach (var folder in new[] { "pending", "approved", "rejected" }) Directory.CreateDirectory(share + folder);
-            site.Settings.AppSelfieUNC = share;
+            site.Db.LoadSite("AppSelfieUNC = '" + share + "'");
             site.Db.Execute(@"INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, Aktivitet) VALUES
  (1, 'anha01', 'SCHOOL', 'Anna Hansen', 'student', 1, '3a'), (2, 'bola02', 'SCHOOL', 'Bo Larsen', 'student', 1, '3b');
 INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber, NeverReceiveSMS) VALUES ('anha01', '+4512345678', 1);");
