@@ -275,10 +275,11 @@ INSERT INTO ParkingSettings_Xref_ParkingPlaces (ParkingSettings_ID, ParkingPlace
         public void The_password_change_gives_the_policy_in_the_users_language_and_checks_the_new_password_before_the_directory()
         {
             Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.AddRange(new[] { LicenseTypes.STUDENT, LicenseTypes.NEW_API_AND_API_KEYS });
-            Global_asax.WebSiteSettings[0].PasswordPolicyDescriptionDK = "Mindst 8 tegn";
-            Global_asax.WebSiteSettings[0].PasswordPolicyDescriptionUS = "At least 8 characters";
-            Global_asax.WebSiteSettings[0].RequireMinimumLength = true;
-            Global_asax.WebSiteSettings[0].MinimumPasswordLength = 8;
+            // the site's password policy as its settings row holds it; the site keeps its licences
+            var licences = Global_asax.WebSiteSettings[0].LicenseManager;
+            app.Db.LoadSite("UseLoginFrom = " + (int)ELDANOR.Common.SSO.LoginFrom.Login + ", PasswordPolicyDescriptionDK = 'Mindst 8 tegn', " +
+                "PasswordPolicyDescriptionUS = 'At least 8 characters', RequireMinimumLength = 1, MinimumPasswordLength = 8")
+                .LicenseManager = licences;
             Func<string, string> policy = language => (string)JObject.Parse(Text(app.Call(new PasswordController(), HttpMethod.Get, "/api/Password/GetChangePasswordSettings",
                 c => c.GetChangePasswordSettings(Base64Url(language)))))["ResetPasswordPolicyDescription"];
 

@@ -42,7 +42,9 @@ INSERT INTO SMSLog (SendToPhone, SendFromUserName, Message, WhenSubmitted, Entry
         public void An_employee_gets_the_alert_templates_and_the_alerts_sent_today()
         {
             AddAlerts();
-            Global_asax.WebSiteSettings[0].AllowCustomTextInSMSAlert = true;
+            // the site's settings row allows its own text in an alert; the site keeps its licences
+            var licences = Global_asax.WebSiteSettings[0].LicenseManager;
+            app.Db.LoadSite("AllowCustomTextInSMSAlert = 1").LicenseManager = licences;
             string token = LogIn("laerer1", "secret2");
 
             var settings = JObject.Parse(app.Call(new SmsAlertController(), HttpMethod.Get, "/api/SmsAlert/GetSmsAlertSettings", c => c.GetSmsAlertSettings(), token).Content.ReadAsStringAsync().Result);

@@ -18,16 +18,15 @@ namespace FenvoRo.Tests
     [Collection("Global_asax")]
     public class ForgotPasswordTests : IDisposable
     {
-        private readonly AccountPages pages = new AccountPages(new WebSettings
-        {
-            UseLoginFrom = LoginFrom.ActiveDirectory, RequireMinimumLength = true, MinimumPasswordLength = 8, RequireNumeric = true
-        });
+        private readonly AccountPages pages = new AccountPages(new WebSettings());
         private readonly StandInDirectory directory = new StandInDirectory(
             "dn: cn=anna1\nobjectClass: user\ncn: anna1\nsn: Berg\nsAMAccountName: anna1\ndistinguishedName: cn=anna1\nuserPassword: Old-Pass-1\n\n" +
             "dn: cn=bo2\nobjectClass: user\ncn: bo2\nsn: Holm\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\nuserPassword: Old-Pass-2\n");
 
         public ForgotPasswordTests()
         {
+            // the site's password policy as its settings row holds it
+            pages.Db.LoadSite("RequireMinimumLength = 1, MinimumPasswordLength = 8, RequireNumeric = 1");
             Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
             foreach (string user in new[] { "anna1", "bo2", "carl3" })
                 pages.Db.Execute("INSERT INTO Students (Studienr, UserDomain, Fullname) VALUES ('" + user + "', '" + directory.Domain + "', '" + user + "');");

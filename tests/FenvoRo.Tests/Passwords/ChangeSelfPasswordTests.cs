@@ -28,13 +28,10 @@ namespace FenvoRo.Tests
             AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
-            Global_asax.WebSiteSettings = new List<WebSettings> { new WebSettings
-            {
-                HostHeaderName = "ums.school.test", LanguageID = LanguageTypes.en, UseLoginFrom = LoginFrom.Database,
-                RequireMinimumLength = true, MinimumPasswordLength = 8, RequireNumeric = true, RequireCapitalAndNonCapital = true,
-                DoNotContainUsername = true, DoNotContainFirstName = true, DoNotContainLastName = true
-            } };
             Global_asax.objEventLog = new EventLog("Application", ".", "UMS Web");
+            // the site's password policy as its settings row holds it
+            db.LoadSite("UseLoginFrom = " + (int)LoginFrom.Database + ", RequireMinimumLength = 1, MinimumPasswordLength = 8, RequireNumeric = 1, RequireCapitalAndNonCapital = 1, " +
+                "DoNotContainUsername = 1, DoNotContainFirstName = 1, DoNotContainLastName = 1");
             db.Execute("INSERT INTO Students (Studienr, UserDomain, GivenName, SurName, Fullname, InitialPassword) VALUES ('anna1', 'SCHOOL', 'Anna', 'Berg', 'Anna Berg', 'Old-Pass-1');" +
                        "INSERT INTO Students (Studienr, UserDomain, GivenName, SurName, Fullname, InitialPassword) VALUES ('bo2', 'SCHOOL', 'Bo', 'Holm', 'Bo Holm', 'Old-Pass-2');");
         }

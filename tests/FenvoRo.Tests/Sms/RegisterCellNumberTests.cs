@@ -19,8 +19,8 @@ namespace FenvoRo.Tests.Sms
             var user = site.Teacher();
             user.UserName = "student1";
             driver.Session["UserVariables"] = user;
-            Global_asax.WebSiteSettings[0].ShowPrivateMobilePhone = true;
-            Global_asax.WebSiteSettings[0].SMSWelComeMessageUS = "Welcome to SMS from The School";
+            // the site's welcome SMS as its settings row holds it
+            site.Db.LoadSite("SMSWelComeMessageUS = 'Welcome to SMS from The School'").SMSLicense = true;
             var page = driver.Make<RegisterCellNumber>();
             driver.Run(() => PageDriver.Call(page, "Page_Load", null, EventArgs.Empty));
             return (page, driver);
