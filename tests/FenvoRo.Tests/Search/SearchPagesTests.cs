@@ -83,6 +83,7 @@ namespace FenvoRo.Tests.Search
         {
             public InfoCard() { FenvoRo.Tests.Absence.AbsencePages.AllControls(this); }
             public string Shown => lblLogin.Text + " | " + lblDisplayname.Text + " | " + lblType.Text + (SchoolComunity.Visible ? " | " + LblSchoolComunity.Text : "");
+            public string Mobile => lblCellNumber.Text;
             public void Open() => FenvoRo.Tests.Absence.AbsencePages.Load(this);
         }
 
@@ -161,6 +162,32 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
                 card.Open();
 
                 Assert.Equal("anha01 | Anna Hansen | student | schoolcommnunity", card.Shown);
+            }
+        }
+
+        [Theory]
+        [InlineData(1, "mobile 20000011")]
+        [InlineData(0, "")]
+        public void The_info_card_shows_a_students_mobile_number_only_when_the_sites_settings_allow_it(int show, string mobile)
+        {
+            using (var db = new TestDatabase())
+            {
+                Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
+                Global_asax.objEventLog = new System.Diagnostics.EventLog("Application", ".", "UMS Web");
+                db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0);
+INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('anha01', '20000011');");
+                // the site's settings row says whether a student's mobile number is shown; the teacher logs in through the log-in page
+                db.LoadSite("ShowMobilephoneStudent = " + show).AbsenceLicense = true;
+                var teacher = db.LogIn("teacher1");
+                LoggedInRequest.Begin("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
+                HttpContext.Current.Session["WebSiteID"] = 0;
+                HttpContext.Current.Session["UserVariables"] = teacher;
+                var card = NewPage<InfoCard>();
+
+                card.Open();
+
+                Assert.Equal(mobile, card.Mobile);
             }
         }
 
