@@ -64,6 +64,7 @@ namespace ELDANOR.Licenses
         ElbekOfVejrup_Fagsystem,
         GoogleAppsDriveSync,
         sso,
-        SMSGuardian
+        SMSGuardian,
+        SMSServerChangePassword
     }
 }
