@@ -45,7 +45,7 @@ CREATE TABLE Absence_Notes (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, note N
 CREATE TABLE Absence_SMS (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, sms NVARCHAR(MAX), sms_keyword NVARCHAR(100),
     sms_receivetimestamp DATETIME, sms_validtimestamp DATETIME);
 CREATE TABLE Absence_AdminAbsentNotices (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, Message NVARCHAR(MAX), StartDate DATETIME, EndDate DATETIME);
-CREATE TABLE Absence_CardLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, action INT, Reason NVARCHAR(500), timestamp DATETIME, create_timestamp DATETIME);
+CREATE TABLE Absence_CardLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, action INT, Reason NVARCHAR(500), timestamp DATETIME, create_timestamp DATETIME DEFAULT (GETDATE()));
 -- a card reading's card server and terminal, and whether the student's presence has been calculated from it (SP_Absence_UpdateCurrentPresenceCard)
 ALTER TABLE Absence_CardLog ADD Absence_CardServersSettings_ID INT;
 ALTER TABLE Absence_CardLog ADD terminal_id NVARCHAR(100);

@@ -224,6 +224,25 @@ UPDATE SkemaBrikkerAdminServers SET DefaultAbsenceCode = 3;");
             Assert.Equal(1, site.Db.Count("SELECT COUNT(*) FROM Absence_CardLog WHERE SLI_ID = 11 AND action = 1 AND isCalculated = 0"));
         }
 
+        [Fact]
+        public void The_class_list_opens_after_the_card_administrations_check_in_with_the_reading_made_now()
+        {
+            Lesson();
+            Global_asax.AbsenceSettings.AbsenceCardPresent = true;
+            try
+            {
+                DateTime before = DateTime.Now.AddSeconds(-1);
+                Open("B-1").CardAdminCheckIn("elev1");
+
+                var reading = Assert.Single(Open("B-1").Students.Single(s => s.Studienr == "elev1").CardRows);
+                Assert.InRange(reading.create_timestamp, before, DateTime.Now);
+            }
+            finally
+            {
+                Global_asax.AbsenceSettings.AbsenceCardPresent = false;
+            }
+        }
+
         private void Lesson()
         {
             site.Lesson("B-1", "Dansk", 8);
