@@ -196,9 +196,9 @@ Order By Location.ID;
             }
 
             // what his search may find: the templates of his access groups, of the guest and multiple users he administers;
-            // the general search is his when the access groups give him one
+            // the general search is an employee's when the access groups give him one
             await SearchAccessGroupsService.SearchAccessGroupsSQL(user);
-            user.AL_Groups = user.SearchAccessGroupsSQL == "" ? null : user.SearchAccessGroupsSQLActivitiesList;
+            user.AL_Groups = user.SearchAccessGroupsSQL == "" || user.UserType != "employee" ? null : user.SearchAccessGroupsSQLActivitiesList;
         }
     }
 }

@@ -43,9 +43,7 @@ Where Studienr = @UserName", connection);
 
             if (context?.Session != null)
             {
-                context.Session["UserVariables"] = userVariables;
-                context.Session["UserName"] = userVariables.UserName;
-                context.Session["WebSiteID"] = userVariables.WebSiteID;
+                Global_asax.KeepLoggedInUser(context.Session, userVariables);
             }
             return userVariables;
         }

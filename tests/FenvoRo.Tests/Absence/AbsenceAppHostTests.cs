@@ -31,8 +31,7 @@ namespace FenvoRo.Tests.Absence
         private string Host(UserVariables user)
         {
             FenvoRo.Tests.Search.LoggedInRequest.Begin("Attendance/Attendance.aspx");
-            HttpContext.Current.Session["UserVariables"] = user;
-            HttpContext.Current.Session["UserName"] = user.UserName;
+            Global_asax.KeepLoggedInUser(HttpContext.Current.Session, user);
             var context = HttpContext.Current;
             HttpContext.Current = null;
             var page = new FenvoRo.Attendance.Attendance();

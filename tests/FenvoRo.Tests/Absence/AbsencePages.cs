@@ -106,9 +106,7 @@ INSERT INTO ConfigurationTable (Number, Template, Absence_ID) VALUES (1, 'HF', 1
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             context.ApplicationInstance = new HttpApplication();
-            context.Session["UserVariables"] = user;
-            context.Session["UserName"] = user.UserName;
-            context.Session["WebSiteID"] = 0;
+            Global_asax.KeepLoggedInUser(context.Session, user);
             HttpContext.Current = context;
             return context;
         }

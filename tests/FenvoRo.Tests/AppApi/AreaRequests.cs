@@ -31,8 +31,7 @@ namespace FenvoRo.Tests.AppApi
             var context = new HttpContext(new HttpRequest("", "http://ums.school.test" + path, ""), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            context.Session["UserVariables"] = user;
-            context.Session["UserName"] = user.UserName;
+            Global_asax.KeepLoggedInUser(context.Session, user);
             HttpContext.Current = context;
             var wrapper = new HttpContextWrapper(context);
             controller.ControllerContext = new ControllerContext(new RequestContext(wrapper, new RouteData()), controller);

@@ -28,6 +28,7 @@ namespace FenvoRo.Tests.Dashboard
 
         private Admin_stat_new Open(UserVariables user, string searchObject = "", string scope = "")
         {
+            user.Domain = "school";
             var page = pages.Open(() => new Admin_stat_new(), user, "_007_Admin/Admin_stat_new.aspx", p =>
             {
                 var master = new MasterPage();
@@ -36,7 +37,6 @@ namespace FenvoRo.Tests.Dashboard
                 p.MasterPageFile = "~/UMSStatistics/UMSStatistics/SickEmployeeMaster.Master";
                 master.Page = p;
                 typeof(Page).GetField("masterPage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, master);
-                p.Session["Domain"] = "school";
             });
             var search = AccountPages.Field<SearchControls>(page, "searchcontrol");
             search.SearchText = new TextBox();

@@ -47,9 +47,7 @@ INSERT INTO Exams_Monitored_ManualActivities (Exams_Monitored_ID, Activity) VALU
         private HttpContext Request(string page, string userName, string userType)
         {
             var context = site.Request(page);
-            context.Session["WebSiteID"] = 0;
-            context.Session["UserName"] = userName;
-            context.Session["UserVariables"] = new UserVariables { UserName = userName, UserType = userType, LanguageID = LanguageTypes.en };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = userName, UserType = userType, LanguageID = LanguageTypes.en });
             return context;
         }
 

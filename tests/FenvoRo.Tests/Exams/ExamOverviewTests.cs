@@ -33,9 +33,7 @@ namespace FenvoRo.Tests.Exams
         private HttpContext Request(string page)
         {
             var context = site.Request(page);
-            context.Session["WebSiteID"] = 0;
-            context.Session["UserName"] = "teacher1";
-            context.Session["UserVariables"] = new UserVariables { UserName = "teacher1", UserType = "employee", LanguageID = LanguageTypes.en, ADGroups = new[] { "ExamEditors" } };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = "teacher1", UserType = "employee", LanguageID = LanguageTypes.en, ADGroups = new[] { "ExamEditors" } });
             return context;
         }
 

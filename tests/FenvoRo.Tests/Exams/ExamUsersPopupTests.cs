@@ -87,8 +87,7 @@ INSERT INTO Exams_Monitored_ManualParticipants (Exams_Monitored_ID, UserName) VA
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
-            context.Session["UserName"] = "tite01";
-            context.Session["UserVariables"] = new UserVariables { UserName = "tite01", UserType = "employee", LanguageID = LanguageTypes.en };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = "tite01", UserType = "employee", LanguageID = LanguageTypes.en });
             // what the exam pop-up keeps when its add-user button opens this one: the exam and its time
             context.Session["ID"] = 1;
             context.Session["ActionType"] = "user";

@@ -32,10 +32,7 @@ namespace FenvoRo.Tests.Exams
         private HttpContext Request(string page, string userName)
         {
             var context = site.Request(page);
-            context.Session["WebSiteID"] = 0;
-            context.Session["UserName"] = userName;
-            context.Session["Username"] = userName;
-            context.Session["UserVariables"] = new UserVariables { UserName = "student1", FullNameDisplay = "Sam Student", LanguageID = LanguageTypes.Danish };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = userName, FullNameDisplay = "Sam Student", LanguageID = LanguageTypes.Danish });
             return context;
         }
 

@@ -58,8 +58,7 @@ namespace FenvoRo.Tests.Exams
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             if (viewer != null)
             {
-                context.Session["UserName"] = viewer.UserName;
-                context.Session["UserVariables"] = viewer;
+                Global_asax.KeepLoggedInUser(context.Session, viewer);
             }
             HttpContext.Current = context;
             var done = new ManualResetEvent(false);

@@ -51,8 +51,7 @@ INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber, NeverReceiveSMS) V
         private SelfieImageApproval Open(string query = "", bool approver = true)
         {
             var context = site.Request("FenvoRo/SelfieImageApproval.aspx", query);
-            context.Session["UserName"] = "teacher1";
-            context.Session["UserVariables"] = new UserVariables { UserName = "teacher1", Domain = "SCHOOL", LanguageID = LanguageTypes.en, AppSelfieAccessGroup = approver };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = "teacher1", Domain = "SCHOOL", LanguageID = LanguageTypes.en, AppSelfieAccessGroup = approver });
             var page = SsoSite.Open<SelfieImageApproval>(context);
             ((RadListView)page.FindControl("GridListView")).EmptyDataTemplate = new Template();
             page.Items[typeof(RadAjaxManager)] = page.FindControl("RadAjaxManager1");

@@ -55,11 +55,11 @@ namespace FenvoRo.Tests
         }
 
         /// <summary>The page of the browser's next request, with its session and cookie, opened up to its PreInit.</summary>
-        private T Open<T>(string path) where T : Page, new()
+        private T Open<T>(string path, string query = "") where T : Page, new()
         {
             HttpContext.Current = null;
             var page = new T();
-            var context = new HttpContext(new BrowserRequest(path, authCookie)) { ApplicationInstance = new HttpApplication() };
+            var context = new HttpContext(new BrowserRequest(path, query, authCookie)) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, session);
             // the site's forms authentication: the user named by the log-in cookie's ticket
             if (authCookie != null)
@@ -112,15 +112,52 @@ namespace FenvoRo.Tests
             Assert.Equal(FormsAuthentication.LoginUrl + "?ReturnUrl=%2fSMSAbonnement.aspx", Open<SMSAbonnement>("SMSAbonnement.aspx").Response.RedirectLocation);
         }
 
+        /// <summary>The log-in page the log-in sends the browser to, loaded; where it sends him on.</summary>
+        private string LogInPageSendsTo()
+        {
+            var page = Open<UMSLogin>("Login/Default.aspx");
+            Absence.AbsencePages.Load(page);
+            return page.Response.RedirectLocation;
+        }
+
+        [Fact]
+        public void After_the_log_in_the_log_in_page_sends_the_user_on_to_the_page_he_came_from()
+        {
+            Answered(LoginPageTests.ClickLogin("SCHOOL\\teacher1", "Teacher-2024", "ReturnUrl=%2fSMSAbonnement.aspx"));
+
+            Assert.Equal("/SMSAbonnement.aspx", LogInPageSendsTo());
+        }
+
+        [Fact]
+        public void After_the_log_in_the_info_card_and_the_sms_pop_up_open_for_the_user()
+        {
+            db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0);");
+            Assert.Equal("/LoggedIn/Default.aspx", LogInPageSendsTo());
+
+            var card = Open<InfoPage>("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
+            Absence.AbsencePages.AllControls(card);
+            Absence.AbsencePages.Load(card);
+            Assert.Null(card.Response.RedirectLocation);
+            Assert.Equal("Anna Hansen", AccountPages.Field<Label>(card, "lblDisplayname").Text);
+
+            var sms = Open<SendSMS>("Popups/SendSMS.aspx");
+            Absence.AbsencePages.AllControls(sms);
+            Absence.AbsencePages.Load(sms);
+            Assert.Null(sms.Response.RedirectLocation);
+        }
+
         // A request of the browser to the site's host name, with its log-in cookie when it holds one.
         private class BrowserRequest : System.Web.Hosting.SimpleWorkerRequest
         {
             private readonly HttpCookie cookie;
 
-            public BrowserRequest(string page, HttpCookie cookie) : base("/", Path.GetTempPath(), page, "", new StringWriter())
+            public BrowserRequest(string page, string query, HttpCookie cookie) : base("/", Path.GetTempPath(), page, query, new StringWriter())
             {
                 this.cookie = cookie;
             }
+
+            public override bool IsSecure() => true;
 
             public override string GetKnownRequestHeader(int index)
             {

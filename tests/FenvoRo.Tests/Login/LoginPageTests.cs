@@ -35,14 +35,14 @@ namespace FenvoRo.Tests
 
         public void Dispose() => db.Dispose();
 
-        internal static HttpContext ClickLogin(string userName, string password)
+        internal static HttpContext ClickLogin(string userName, string password, string query = "")
         {
             // What a hosted site reads from its configuration, read here before the request is made.
             HttpContext.Current = null;
             System.Web.Security.FormsAuthentication.Initialize();
             System.Web.Security.FormsAuthentication.Encrypt(new System.Web.Security.FormsAuthenticationTicket("-", false, 1));
             var page = new UMSLogin { ClientIDMode = System.Web.UI.ClientIDMode.AutoID };
-            var context = new HttpContext(new LoginRequest()) { ApplicationInstance = new HttpApplication() };
+            var context = new HttpContext(new LoginRequest(query)) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
@@ -83,7 +83,7 @@ namespace FenvoRo.Tests
         // A request of the log-in page, sent to the site's host name.
         private class LoginRequest : System.Web.Hosting.SimpleWorkerRequest
         {
-            public LoginRequest() : base("/", Path.GetTempPath(), "Login/Default.aspx", "", new StringWriter()) { }
+            public LoginRequest(string query) : base("/", Path.GetTempPath(), "Login/Default.aspx", query, new StringWriter()) { }
 
             public override string GetKnownRequestHeader(int index) => index == HeaderHost ? "ums.school.test" : base.GetKnownRequestHeader(index);
         }
@@ -127,21 +127,54 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserType
                 // the general search page opens for him
                 using (var pages = new AccountPages(new WebSettings()))
                 {
-                    var master = new Site();
-                    master.Controls.Add(new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "home_button", Visible = false });
-                    master.Controls.Add(new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "back_button", Visible = false });
-                    var page = pages.Open(() => new SearchPage(), user, "ELDANOR_web/Search_Page/SearchPage.aspx", p =>
-                    {
-                        p.MasterPageFile = "~/UserManagement/Site.Master";
-                        master.Page = p;
-                        typeof(System.Web.UI.Page).GetField("masterPage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, master);
-                    });
-                    AccountPages.Run(page, "Page_Load");
+                    var page = OpenSearchPage(pages, user);
 
                     Assert.Null(page.Response.RedirectLocation);
                     Assert.Equal(Global_asax.PageIDs.Search, AccountPages.Field<SearchResultControl>(page, "SearchResultCtl").dataBindGrid.PageID);
                 }
             }
+        }
+
+        [Fact]
+        public void A_students_general_search_is_refused_though_his_group_gives_a_search()
+        {
+            using (var directory = new StandInDirectory(
+                "dn: cn=student2\nobjectClass: user\ncn: student2\nsn: Student\nsAMAccountName: student2\ndistinguishedName: cn=student2\n\n" +
+                "dn: cn=Searchers-HF\nobjectClass: group\ncn: Searchers-HF\nsAMAccountName: Searchers-HF\nmember: cn=student2\n"))
+            {
+                Global_asax.WebSiteSettings[0].UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.InternalAD;
+                Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
+                db.Execute(@"
+INSERT INTO ConfigurationTable (Number, Template, ActivitiesADGroupName, TypeOfStudent) VALUES (1, 'HF', 'Searchers-HF', 'Students');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, InitialPassword) VALUES (9, 'student2', '" + directory.Domain + @"', 'Sue Student', 'student', 1, 'Student-2025');");
+
+                var user = Assert.IsType<UserVariables>(ClickLogin("student2", "Student-2025").Session["UserVariables"]);
+                HttpContext.Current = null;
+
+                using (var pages = new AccountPages(new WebSettings()))
+                {
+                    var page = OpenSearchPage(pages, user);
+
+                    Assert.Equal("/ErrorMessage.aspx", page.Response.RedirectLocation);
+                    Assert.Equal("34", ((string[])page.Session["ErrorMessage"])[0]);
+                }
+            }
+        }
+
+        // The general search page in its master, opened by the user.
+        private static SearchPage OpenSearchPage(AccountPages pages, UserVariables user)
+        {
+            var master = new Site();
+            master.Controls.Add(new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "home_button", Visible = false });
+            master.Controls.Add(new System.Web.UI.HtmlControls.HtmlGenericControl("span") { ID = "back_button", Visible = false });
+            var page = pages.Open(() => new SearchPage(), user, "ELDANOR_web/Search_Page/SearchPage.aspx", p =>
+            {
+                p.MasterPageFile = "~/UserManagement/Site.Master";
+                master.Page = p;
+                typeof(System.Web.UI.Page).GetField("masterPage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p, master);
+            });
+            AccountPages.Run(page, "Page_Load");
+            return page;
         }
 
         [Fact]

@@ -47,9 +47,7 @@ namespace FenvoRo.Tests
             var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", Path.GetTempPath(), path, query, new StringWriter())) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            context.Session["UserVariables"] = user;
-            context.Session["UserName"] = user.UserName;
-            context.Session["WebSiteID"] = user.WebSiteID;
+            Global_asax.KeepLoggedInUser(context.Session, user);
             HttpContext.Current = context;
             typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
             for (var type = typeof(T); type != typeof(System.Web.UI.Page); type = type.BaseType)

@@ -62,7 +62,7 @@ namespace FenvoRo.Tests
             Assert.Equal(2L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM GuestUsersLog WHERE Action = 'Create' AND PerformedBy = 'office1'")));
             Assert.Equal(102, Convert.ToInt32(pages.Scalar("SELECT GUStartingNumber FROM ConfigurationTable WHERE Number = 1")));
 
-            var print = pages.Open(() => new GUPrintPage(), admin, "GU/GUPrintPage.aspx?User=gst100&TemplateID=1", p => p.Session["Username"] = "office1");
+            var print = pages.Open(() => new GUPrintPage(), admin, "GU/GUPrintPage.aspx?User=gst100&TemplateID=1");
             AccountPages.Run(print, "Page_Load");
             Assert.Equal("Eva Holm", AccountPages.Field<Label>(print, "FullNameLbl").Text);
             Assert.Equal("school.test", AccountPages.Field<Label>(print, "DomainLbl").Text);

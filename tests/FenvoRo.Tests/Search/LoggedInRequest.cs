@@ -30,8 +30,7 @@ namespace FenvoRo.Tests.Search
                 HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
             SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, session);
             HttpContext.Current.ApplicationInstance = new HttpApplication();
-            HttpContext.Current.Session["UserName"] = "teacher1";
-            HttpContext.Current.Session["UserVariables"] = new UserVariables { UserName = "teacher1", UserType = "employee" };
+            Global_asax.KeepLoggedInUser(HttpContext.Current.Session, new UserVariables { UserName = "teacher1", UserType = "employee" });
             // the log-in's forms ticket, which the site's forms authentication makes the request's user
             HttpContext.Current.User = new System.Security.Principal.GenericPrincipal(
                 new System.Web.Security.FormsIdentity(new System.Web.Security.FormsAuthenticationTicket("teacher1", false, 60)), new string[0]);

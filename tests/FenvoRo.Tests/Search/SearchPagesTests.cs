@@ -138,7 +138,6 @@ namespace FenvoRo.Tests.Search
 
             Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { MergeListLicense = false } };
             LoggedInRequest.Begin("FenvoRo/PrintPage.aspx");
-            HttpContext.Current.Session["WebSiteID"] = 0;
             NewPage<MergeListSearch>().Open();
             Assert.Equal("6", ((string[])HttpContext.Current.Session["ErrorMessage"])[0]);
             Assert.Equal("/ErrorMessage.aspx", HttpContext.Current.Response.RedirectLocation);
@@ -155,7 +154,6 @@ namespace FenvoRo.Tests.Search
                 db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting, SchoolCommunityHome) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0, 1);");
                 LoggedInRequest.Begin("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
-                HttpContext.Current.Session["WebSiteID"] = 0;
                 var card = NewPage<InfoCard>();
 
                 card.Open();
@@ -181,7 +179,6 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
                 }
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { MergeListLicense = licensed } };
                 LoggedInRequest.Begin("print/ReadPreviewImage.aspx", "Template=Letter&EntryType=0");
-                HttpContext.Current.Session["WebSiteID"] = 0;
 
                 NewPage<PreviewImage>().Open();
                 HttpContext.Current.Response.Flush();

@@ -56,9 +56,7 @@ namespace FenvoRo.Tests.Sms
             site.AddUser("student1", "Sam Student", "20000001");
             site.Db.Execute("UPDATE Students SET Guardian1MobilePhoneNumber = '30000001', Guardian2MobilePhoneNumber = '30000002' WHERE Studienr = 'student1'");
             var driver = new PageDriver("popups/SendMessageGuardians.aspx");
-            driver.Session["UserVariables"] = site.Teacher();
-            driver.Session["UserName"] = "teacher1";
-            driver.Session["WebSiteID"] = 0;
+            Global_asax.KeepLoggedInUser(driver.Session, site.Teacher());
             var selected = new DataTable();
             selected.Columns.Add("UserName");
             selected.Columns.Add("Type");
@@ -80,9 +78,7 @@ namespace FenvoRo.Tests.Sms
             var driver = new PageDriver("webapps/Academics/SMSNews.aspx");
             var user = site.Teacher();
             user.Subscription_SendNews = true;
-            driver.Session["UserVariables"] = user;
-            driver.Session["UserName"] = "teacher1";
-            driver.Session["Domain"] = "SCHOOL";
+            Global_asax.KeepLoggedInUser(driver.Session, user);
             var page = driver.Make<SMSNews>();
             Get<DropDownList>(page, "NewsDropDown").Items.Add(new ListItem("new", "-1"));
             driver.Run(() => PageDriver.Call(page, "Page_Load", null, EventArgs.Empty));

@@ -22,8 +22,7 @@ namespace FenvoRo.Tests.Sms
         private (SendSMS page, PageDriver driver) OpenWithSelected(params string[] userNames)
         {
             var driver = new PageDriver("Popups/SendSMS.aspx");
-            driver.Session["UserVariables"] = site.Teacher();
-            driver.Session["UserName"] = "teacher1";
+            Global_asax.KeepLoggedInUser(driver.Session, site.Teacher());
             var selected = new DataTable();
             selected.Columns.Add("UserName");
             selected.Columns.Add("Type");
@@ -129,8 +128,7 @@ namespace FenvoRo.Tests.Sms
             site.AddUser("student3", "Tom Other", "20000003", activity: "2y");
             site.Db.Execute("INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'Students');");
             var driver = new PageDriver("Popups/SendSMS.aspx");
-            driver.Session["UserVariables"] = site.Teacher();
-            driver.Session["UserName"] = "teacher1";
+            Global_asax.KeepLoggedInUser(driver.Session, site.Teacher());
             var selected = new DataTable();
             selected.Columns.Add("UserName");
             selected.Columns.Add("Type");
@@ -152,8 +150,7 @@ namespace FenvoRo.Tests.Sms
         {
             Global_asax.WebSiteSettings[0].SMSLicense = false;
             var driver = new PageDriver("Popups/SendSMS.aspx");
-            driver.Session["UserVariables"] = site.Teacher();
-            driver.Session["UserName"] = "teacher1";
+            Global_asax.KeepLoggedInUser(driver.Session, site.Teacher());
             var page = driver.Make<SendSMS>();
 
             driver.Run(() => PageDriver.Call(page, "Page_Load", null, EventArgs.Empty));

@@ -43,8 +43,7 @@ INSERT INTO Students (Studienr, UserDomain, UserTypes_ID, TemplateNumber, Mobile
         private (SMSAlert page, PageDriver driver) Open(UserVariables user)
         {
             var driver = new PageDriver("FenvoRo/SMSAlert/SMSAlert.aspx");
-            driver.Session["UserVariables"] = user;
-            driver.Session["UserName"] = user.UserName;
+            Global_asax.KeepLoggedInUser(driver.Session, user);
             var page = driver.Make<SMSAlert>();
             driver.Run(() => PageDriver.Call(page, "Page_Load", page, EventArgs.Empty));
             return (page, driver);

@@ -22,9 +22,7 @@ namespace FenvoRo.Tests.Sms
         private (SMSCenter.SMS page, PageDriver driver) Open(ELDANOR.Data.Models.UserVariables user)
         {
             var driver = new PageDriver("FenvoRo/SMSCenter/SMS.aspx");
-            driver.Session["UserVariables"] = user;
-            driver.Session["UserName"] = user.UserName;
-            driver.Session["Domain"] = user.Domain;
+            Global_asax.KeepLoggedInUser(driver.Session, user);
             var page = driver.Make<SMSCenter.SMS>();
             Control<HtmlTableCell>(page, "WarningCell").Visible = false; // as the markup has it
             var master = new MasterPage();

@@ -20,9 +20,7 @@ namespace FenvoRo.Tests.Sms
             var driver = new PageDriver("LanreTia-Web/SMSTemplates.aspx");
             var user = site.Teacher();
             user.GlobalAdmin = true;
-            driver.Session["UserVariables"] = user;
-            driver.Session["UserName"] = user.UserName;
-            driver.Session["WebSiteID"] = 0;
+            Global_asax.KeepLoggedInUser(driver.Session, user);
             var page = driver.Make<SMSTemplates>();
             page.Items[typeof(RadAjaxManager)] = new RadAjaxManager();
             PageDriver.Call(page, "Page_Load", null, EventArgs.Empty);

@@ -103,8 +103,7 @@ INSERT INTO SkemaBrikker_Students (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
-            context.Session["Username"] = "anha01";
-            context.Session["UserVariables"] = new UserVariables { UserName = "anha01", UserType = "student", LanguageID = LanguageTypes.en };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = "anha01", UserType = "student", LanguageID = LanguageTypes.en });
             typeof(Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
             return page;
         }

@@ -85,8 +85,7 @@ INSERT INTO SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
-            context.Session["UserName"] = userName;
-            context.Session["UserVariables"] = new UserVariables { UserName = userName, UserType = userType, FullNameDisplay = userName, LanguageID = LanguageTypes.en };
+            Global_asax.KeepLoggedInUser(context.Session, new UserVariables { UserName = userName, UserType = userType, FullNameDisplay = userName, LanguageID = LanguageTypes.en });
             // the week view of the week of 7 December, as the page keeps the view chosen
             context.Session["currentViewDate"] = Monday.AddDays(2);
             context.Session["currentViewType"] = "SchemaView";

@@ -60,6 +60,16 @@ namespace FenvoRo
                     return;
                 }
 
+                // a user logged in (every log-in ends here) is kept in the session as the pages read him and sent on
+                if (Session["UserVariables"] != null && Request.IsAuthenticated)
+                {
+                    Global_asax.KeepLoggedInUser(Session, (UserVariables)Session["UserVariables"]);
+                    string fromHTTP = HttpUtility.UrlDecode(Convert.ToString(Session["FromHTTP"]));
+                    Response.Redirect(string.IsNullOrEmpty(fromHTTP) ? "/LoggedIn/Default.aspx" : fromHTTP, false);
+                    Context.ApplicationInstance.CompleteRequest();
+                    return;
+                }
+
                 txtUsername.Focus();
 
                 int webSiteID = Global_asax.GetWebSiteIDFromHostHeaderName(HttpContext.Current.Request.ServerVariables["HTTP_HOST"]);
