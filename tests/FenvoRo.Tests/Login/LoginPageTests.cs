@@ -111,7 +111,6 @@ namespace FenvoRo.Tests
                 // a site whose users log in from the directory; HF's users are searched by the members of Teachers-HF, STX's by those of Teachers-STX
                 Global_asax.WebSiteSettings[0].UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.InternalAD;
                 Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
-                Global_asax.SearchAutoComplete = true;
                 db.Execute(@"
 INSERT INTO ConfigurationTable (Number, Template, ActivitiesADGroupName, TypeOfStudent) VALUES (1, 'HF', 'Teachers-HF', 'Students'), (2, 'STX', 'Teachers-STX', 'Students');
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, InitialPassword) VALUES (8, 'teacher2', '" + directory.Domain + @"', 'Tom Teacher', 'employee', 0, 'Teacher-2025');

@@ -29,6 +29,9 @@ namespace FenvoRo.Tests.Search
             }
         }
 
+        /// <summary>The site's folder.</summary>
+        public string Folder => folder;
+
         public T Host<T>() where T : MarshalByRefObject => (T)ApplicationHost.CreateApplicationHost(typeof(T), "/", folder);
 
         public void Dispose()

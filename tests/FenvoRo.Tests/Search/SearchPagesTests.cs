@@ -149,7 +149,6 @@ namespace FenvoRo.Tests.Search
             using (var db = new TestDatabase())
             {
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
-                Global_asax.SearchAutoComplete = true;
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { AbsenceLicense = true } };
                 db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting, SchoolCommunityHome) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0, 1);");

@@ -128,7 +128,6 @@ namespace FenvoRo.Tests.Search
         public SearchResultControlTests()
         {
             Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
-            Global_asax.SearchAutoComplete = true;
             db.Execute(@"
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID) VALUES
  (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1),
@@ -237,7 +236,6 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             public string Search(string database, string text)
             {
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = database };
-                Global_asax.SearchAutoComplete = true;
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
                 LoggedInRequest.Begin("Search_Page/SearchPage.aspx");
                 var page = new Page();
@@ -261,7 +259,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
         [Fact]
         public void A_search_with_one_hit_lists_it_checked()
         {
-            using (var site = new MarkupSite("FenvoRo/SearchResultControl.ascx"))
+            using (var site = new MarkupSite("Web.config", "FenvoRo/SearchResultControl.ascx"))
             {
                 var list = site.Host<SearchFromMarkup>();
                 Assert.Equal("1: cila03 checked", list.Search(db.File, "Larsen"));

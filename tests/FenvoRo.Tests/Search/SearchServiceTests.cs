@@ -15,7 +15,6 @@ namespace FenvoRo.Tests.Search
         public SearchServiceTests()
         {
             Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
-            Global_asax.SearchAutoComplete = true;
             db.Execute(@"
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID) VALUES
  (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1),
