@@ -8,7 +8,6 @@ namespace FenvoRo.Tests
     /// its domain name as the site's settings give it is 127.0.0.1:port, its service account cn=admin.</summary>
     public sealed class StandInDirectory : IDisposable
     {
-        private static int nextPort = 3890;
         private readonly string folder = Path.Combine(Path.GetTempPath(), "fenvoro-ad-" + Guid.NewGuid().ToString("N"));
         private readonly int pid;
 
@@ -18,7 +17,11 @@ namespace FenvoRo.Tests
 
         public StandInDirectory(string ldif)
         {
-            int port = System.Threading.Interlocked.Increment(ref nextPort);
+            // a port no other program holds (other test runs start stand-in directories of their own)
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
             Domain = "127.0.0.1:" + port;
             System.IO.Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "seed.ldif"), ldif);

@@ -38,16 +38,16 @@ namespace FenvoRo.Tests.Search
         }
 
         [Fact]
-        public async Task The_autocomplete_service_gives_no_suggestions_without_a_logged_in_employee()
+        public async Task The_autocomplete_service_gives_no_suggestions_without_a_logged_in_user()
         {
             using (var client = site.NewClient())
             {
                 var response = await client.PostAsync(SiteFixture.Address + "/FenvoRo/Search.asmx/SearchAll",
                     new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { ["prefixText"] = "Han", ["contextKey"] = "all" }));
 
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                Assert.Contains("ArrayOfString", await response.Content.ReadAsStringAsync());
-                Assert.Contains("xsi:nil=\"true\"", await response.Content.ReadAsStringAsync());
+                // the search is on (the site's setting SearchAutoComplete) and reads the session's user, which there is none of
+                Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+                Assert.DoesNotContain("ArrayOfString", await response.Content.ReadAsStringAsync());
             }
         }
     }

@@ -79,7 +79,6 @@ namespace FenvoRo.Tests.Sso
             var context = new HttpContext(lastRequest) { ApplicationInstance = new HttpApplication() };
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            context.Session["websiteID"] = 0;
             HttpContext.Current = context;
             return context;
         }
