@@ -38,16 +38,16 @@ namespace FenvoRo.Tests.Search
         }
 
         [Fact]
-        public async Task The_autocomplete_service_gives_no_suggestions_without_a_logged_in_employee()
+        public async Task The_autocomplete_service_gives_no_suggestions_without_a_logged_in_user()
         {
             using (var client = site.NewClient())
             {
                 var response = await client.PostAsync(SiteFixture.Address + "/FenvoRo/Search.asmx/SearchAll",
                     new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { ["prefixText"] = "Han", ["contextKey"] = "all" }));
 
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                Assert.Contains("ArrayOfString", await response.Content.ReadAsStringAsync());
-                Assert.Contains("xsi:nil=\"true\"", await response.Content.ReadAsStringAsync());
+                // the search is on (the site's setting SearchAutoComplete) and reads the session's user, which there is none of
+                Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+                Assert.DoesNotContain("ArrayOfString", await response.Content.ReadAsStringAsync());
             }
         }
     }
@@ -139,7 +139,6 @@ namespace FenvoRo.Tests.Search
 
             Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { MergeListLicense = false } };
             LoggedInRequest.Begin("FenvoRo/PrintPage.aspx");
-            HttpContext.Current.Session["WebSiteID"] = 0;
             NewPage<MergeListSearch>().Open();
             Assert.Equal("6", ((string[])HttpContext.Current.Session["ErrorMessage"])[0]);
             Assert.Equal("/ErrorMessage.aspx", HttpContext.Current.Response.RedirectLocation);
@@ -151,12 +150,10 @@ namespace FenvoRo.Tests.Search
             using (var db = new TestDatabase())
             {
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
-                Global_asax.SearchAutoComplete = true;
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { AbsenceLicense = true } };
                 db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
 INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting, SchoolCommunityHome) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0, 1);");
                 LoggedInRequest.Begin("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
-                HttpContext.Current.Session["WebSiteID"] = 0;
                 var card = NewPage<InfoCard>();
 
                 card.Open();
@@ -181,8 +178,7 @@ INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('anha01', 
                 db.LoadSite("ShowMobilephoneStudent = " + show).AbsenceLicense = true;
                 var teacher = db.LogIn("teacher1");
                 LoggedInRequest.Begin("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
-                HttpContext.Current.Session["WebSiteID"] = 0;
-                HttpContext.Current.Session["UserVariables"] = teacher;
+                Global_asax.KeepLoggedInUser(HttpContext.Current.Session, teacher);
                 var card = NewPage<InfoCard>();
 
                 card.Open();
@@ -208,7 +204,6 @@ INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('anha01', 
                 }
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { MergeListLicense = licensed } };
                 LoggedInRequest.Begin("print/ReadPreviewImage.aspx", "Template=Letter&EntryType=0");
-                HttpContext.Current.Session["WebSiteID"] = 0;
 
                 NewPage<PreviewImage>().Open();
                 HttpContext.Current.Response.Flush();

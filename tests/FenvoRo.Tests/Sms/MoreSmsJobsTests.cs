@@ -56,9 +56,7 @@ namespace FenvoRo.Tests.Sms
             site.AddUser("student1", "Sam Student", "20000001");
             site.Db.Execute("UPDATE Students SET Guardian1MobilePhoneNumber = '30000001', Guardian2MobilePhoneNumber = '30000002' WHERE Studienr = 'student1'");
             var driver = new PageDriver("popups/SendMessageGuardians.aspx");
-            driver.Session["UserVariables"] = site.Teacher();
-            driver.Session["UserName"] = "teacher1";
-            driver.Session["WebSiteID"] = 0;
+            Global_asax.KeepLoggedInUser(driver.Session, site.Teacher());
             var selected = new DataTable();
             selected.Columns.Add("UserName");
             selected.Columns.Add("Type");
@@ -81,9 +79,7 @@ namespace FenvoRo.Tests.Sms
             // the sender logs in through the log-in page, a member of the site's SMS news group
             var settings = site.Db.LoadSite("Subscription_SendNewsGroup = 'News-Senders'");
             settings.SMSLicense = settings.SMSSubscriptionLicense = true;
-            driver.Session["UserVariables"] = site.Db.LogIn("teacher1", "News-Senders");
-            driver.Session["UserName"] = "teacher1";
-            driver.Session["Domain"] = "SCHOOL";
+            Global_asax.KeepLoggedInUser(driver.Session, site.Db.LogIn("teacher1", "News-Senders"));
             var page = driver.Make<SMSNews>();
             Get<DropDownList>(page, "NewsDropDown").Items.Add(new ListItem("new", "-1"));
             driver.Run(() => PageDriver.Call(page, "Page_Load", null, EventArgs.Empty));
