@@ -29,19 +29,19 @@
 
   <asp:Button ID="ChangeConfirmOK" runat="server" style="display:none" />
   <asp:Panel ID="ChangeConfirmPopup" runat="server">
-    <asp:Label ID="ConfirmText" runat="server" /><asp:Button ID="ChangeConfirm_Close" runat="server" Text="OK" />
+    <asp:Label ID="ConfirmText" runat="server" /><asp:Button ID="ChangeConfirm_Close" runat="server" Text="OK" OnClick="ChangeConfirm_Close_Click" />
   </asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="ChangeConfirmDialog" runat="server" TargetControlID="ChangeConfirmOK" PopupControlID="ChangeConfirmPopup" />
 
   <asp:Button ID="NotloggedOutOK" runat="server" style="display:none" />
   <asp:Panel ID="NotLoggedOutPopup" runat="server">
-    <asp:Label ID="NotloggedOutHeader" runat="server" /><asp:Label ID="NotloggedOutText" runat="server" /><asp:Button ID="NotloggedOut_Close" runat="server" />
+    <asp:Label ID="NotloggedOutHeader" runat="server" /><asp:Label ID="NotloggedOutText" runat="server" /><asp:Button ID="NotloggedOut_Close" runat="server" OnClick="NotloggedOut_Close_Click" />
   </asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="NotLoggedOutDialog" runat="server" TargetControlID="NotloggedOutOK" PopupControlID="NotLoggedOutPopup" />
 
   <asp:Button ID="ShowButton" runat="server" style="display:none" />
   <asp:Panel ID="TimeoutPopup" runat="server">
-    <asp:Label ID="SessionTimeoutHeaderTextLbl" runat="server" /><asp:Label ID="SessionTimeoutLabel" runat="server" /><asp:Button ID="TimeOut_OKButton" runat="server" />
+    <asp:Label ID="SessionTimeoutHeaderTextLbl" runat="server" /><asp:Label ID="SessionTimeoutLabel" runat="server" /><asp:Button ID="TimeOut_OKButton" runat="server" OnClick="TimeOut_OKButton_Click" />
   </asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="sessionTimeout" runat="server" TargetControlID="ShowButton" PopupControlID="TimeoutPopup" />
 </asp:Content>

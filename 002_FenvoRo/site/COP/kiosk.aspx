@@ -22,7 +22,7 @@
   <asp:Panel ID="ShowChangeConfirmPopup" runat="server">
     <h3><asp:Label ID="ChangeConfirmHeaderLbl" runat="server" /></h3>
     <p><asp:Label ID="ChangeConfirmTextLbl" runat="server" /></p>
-    <asp:Button ID="Confirm_Close" runat="server" OnClientClick="top.location.replace('kiosk.aspx'); return false;" />
+    <asp:Button ID="Confirm_Close" runat="server" OnClick="Confirm_Close_Click" />
   </asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="ChangeConfirmDialog" runat="server" TargetControlID="ShowChangeConfirmButton" PopupControlID="ShowChangeConfirmPopup" />
 </form>

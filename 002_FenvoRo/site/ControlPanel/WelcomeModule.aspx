@@ -64,7 +64,7 @@
   <asp:Label ID="lblNewPortalHeadline" runat="server" />
   <asp:Label ID="lblNewPortalDescription" runat="server" />
   <asp:TextBox ID="txtPortalDescription" runat="server" />
-  <asp:Button ID="btnAddPortal" runat="server" />
+  <asp:Button ID="btnAddPortal" runat="server" OnClick="btnAddSetting_Click" />
   <asp:Button ID="btnPortalCancel" runat="server" />
   <telerik:RadWindow ID="newStyleWindow" runat="server" />
   <asp:Label ID="lblStyleHeadline" runat="server" />

@@ -8,9 +8,9 @@
 <div id="LeftContentDiv" runat="server"></div>
 <div id="HeaderLeftSideDiv" runat="server"></div>
 <div id="ListTopBar" runat="server"></div>
-<a id="A1" runat="server"></a>
+<a id="A1" runat="server" onserverclick="SortByLogin"></a>
 <img id="A1_image" runat="server" alt="" />
-<a id="A2" runat="server"></a>
+<a id="A2" runat="server" onserverclick="SortByDisplayName"></a>
 <img id="A2_image" runat="server" alt="" />
 <div id="Admin_overview" runat="server"></div>
 <div id="overviewTodayWidget" runat="server"></div>
@@ -290,12 +290,20 @@
 <asp:DropDownList ID="ddlPreviousCheckins" runat="server" />
 <asp:DropDownList ID="ddlPreviousCheckouts" runat="server" />
 <asp:DropDownList ID="cboSortType" runat="server" ><asp:ListItem Value="asc" Selected="True">asc</asp:ListItem><asp:ListItem Value="desc">desc</asp:ListItem></asp:DropDownList>
-<asp:Repeater ID="Timeline" runat="server"><ItemTemplate></ItemTemplate></asp:Repeater>
-<asp:Repeater ID="ClassListRepeater" runat="server"><ItemTemplate></ItemTemplate></asp:Repeater>
-<asp:Repeater ID="ActivityGroupRepeater" runat="server"><ItemTemplate></ItemTemplate></asp:Repeater>
-<asp:CheckBox ID="MarkToDay" runat="server" />
-<asp:CheckBox ID="chkShowPictures" runat="server" />
-<asp:CheckBox ID="chkGroupByActivity" runat="server" />
+<asp:Repeater ID="Timeline" runat="server" OnItemDataBound="Timeline_ItemDataBound"><ItemTemplate><span><%# Eval("TimeText") %> <%# Eval("DisplayText") %></span></ItemTemplate><FooterTemplate><asp:Label ID="lblNoRecordsFound" runat="server" Visible="false" /></FooterTemplate></asp:Repeater>
+<asp:Repeater ID="ClassListRepeater" runat="server" OnItemDataBound="ClassListRepeater_ItemDataBound"><ItemTemplate>
+  <div><span id="INFO" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span><span id="INFOONE" runat="server"></span>
+  <asp:Repeater ID="AppointmentsOnStudentRepeater" runat="server"><ItemTemplate><span><%# Eval("Status") %></span></ItemTemplate></asp:Repeater></div>
+</ItemTemplate></asp:Repeater>
+<asp:Repeater ID="ActivityGroupRepeater" runat="server" OnItemDataBound="ActivityGroupRepeater_ItemDataBound"><ItemTemplate>
+  <div><%# Eval("DisplayText") %><asp:Repeater ID="ActivityStudentsRepeater" runat="server"><ItemTemplate>
+    <div><span id="INFO_Activity" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span>
+    <asp:Repeater ID="AppointmentsOnActivityStudentRepeater" runat="server"><ItemTemplate><span><%# Eval("Status") %></span></ItemTemplate></asp:Repeater></div>
+  </ItemTemplate></asp:Repeater></div>
+</ItemTemplate></asp:Repeater>
+<asp:CheckBox ID="MarkToDay" runat="server" AutoPostBack="true" OnCheckedChanged="MarkAllAppointmentsToday" />
+<asp:CheckBox ID="chkShowPictures" runat="server" AutoPostBack="true" OnCheckedChanged="ShowHidePictures" />
+<asp:CheckBox ID="chkGroupByActivity" runat="server" AutoPostBack="true" OnCheckedChanged="GroupByActivity_CheckedChanged" />
 <asp:CheckBox ID="chkNoteVisibleForStudent" runat="server" />
 <asp:CheckBox ID="chkPreviousCheckins" runat="server" />
 <asp:CheckBox ID="chkCheckinStudentCreateTeacherNote" runat="server" />
@@ -311,14 +319,14 @@
 <asp:Image ID="imgLegalAbsencePaint" runat="server" />
 <asp:Image ID="imgIllegalAbsencePaint" runat="server" />
 <asp:Image ID="OldImage" runat="server" />
-<asp:LinkButton ID="ApproveLink" runat="server" />
-<asp:LinkButton ID="ScrollPrevASPButton" runat="server" />
-<asp:LinkButton ID="ScrollNextASPButton" runat="server" />
-<asp:LinkButton ID="JumpToDay" runat="server" />
-<asp:LinkButton ID="PresentPaint" runat="server" />
-<asp:LinkButton ID="LatePaint" runat="server" />
-<asp:LinkButton ID="LegalAbsencePaint" runat="server" />
-<asp:LinkButton ID="IllegalAbsencePaint" runat="server" />
+<asp:LinkButton ID="ApproveLink" runat="server" OnClick="ApproveSelected" />
+<asp:LinkButton ID="ScrollPrevASPButton" runat="server" OnClick="ScrollPrevDate" />
+<asp:LinkButton ID="ScrollNextASPButton" runat="server" OnClick="ScrollNextDate" />
+<asp:LinkButton ID="JumpToDay" runat="server" OnClick="GoToToday" />
+<asp:LinkButton ID="PresentPaint" runat="server" OnClick="ChangePaint" />
+<asp:LinkButton ID="LatePaint" runat="server" OnClick="ChangePaint" />
+<asp:LinkButton ID="LegalAbsencePaint" runat="server" OnClick="ChangePaint" />
+<asp:LinkButton ID="IllegalAbsencePaint" runat="server" OnClick="ChangePaint" />
 <asp:ImageButton ID="CardAdminCloseButton" runat="server" />
 <asp:ImageButton ID="ImageButton1" runat="server" />
 <asp:ImageButton ID="ibtnShowFullErrorDescription" runat="server" />
@@ -329,7 +337,7 @@
 <asp:Button ID="btnWarningOK" runat="server" />
 <asp:Button ID="AbsenceProtocolMinutesLateSaveButton" runat="server" OnClick="PageFunction_Click" />
 <asp:Button ID="btnCancelMinutesOnLate" runat="server" />
-<asp:Button ID="DrillDownNew" runat="server" />
+<asp:Button ID="DrillDownNew" runat="server" OnClick="DrillDownNew_Click" />
 <asp:Button ID="NoneConfirm_Close" runat="server" />
 <asp:Button ID="AddToShoppingCart" runat="server" OnClick="PageFunction_Click" />
 <asp:Button ID="CheckShoppingCart" runat="server" OnClick="PageFunction_Click" />
@@ -450,10 +458,10 @@
 <ajaxToolkit:ModalPopupExtender ID="COPPopupDialog" runat="server" TargetControlID="noEnter" PopupControlID="COPPopup" />
 <ajaxToolkit:ModalPopupExtender ID="SearchByPaperCutPopupDialog" runat="server" TargetControlID="noEnter" PopupControlID="SearchByPaperCutIDPanel" />
 <telerik:RadListView ID="radListOfExclusions" runat="server" />
-<telerik:RadToolTipManager ID="RadToolTipManager_AbsenceDetails" runat="server" />
+<telerik:RadToolTipManager ID="RadToolTipManager_AbsenceDetails" runat="server" OnAjaxUpdate="OnAjaxUpdate" />
 <telerik:RadToolTipManager ID="radTooltipNotesTest" runat="server" />
 <telerik:RadWindowManager ID="RadWindowManager1" runat="server" />
-<telerik:RadDatePicker ID="radGotoDate" runat="server" />
+<telerik:RadDatePicker ID="radGotoDate" runat="server" AutoPostBack="true" OnSelectedDateChanged="radGotoDate_SelectedDateChanged" />
 <telerik:RadAjaxLoadingPanel ID="Notes" runat="server" />
 <telerik:RadWindow ID="createNote" runat="server" />
 <telerik:RadAjaxLoadingPanel ID="MinutesOnLate" runat="server" />
@@ -470,7 +478,7 @@
 <telerik:RadScriptBlock ID="radScriptBlock" runat="server" />
 <telerik:RadWindow ID="RadTakePhoto" runat="server" />
 <telerik:RadWindow ID="RadUploadPhoto" runat="server" />
-<telerik:RadAsyncUpload ID="radUploadForm" runat="server" />
+<telerik:RadAsyncUpload ID="radUploadForm" runat="server" OnFileUploaded="radUploadForm_FileUploaded" />
 <telerik:RadWindow ID="ErrorWindow" runat="server" />
 <telerik:RadCodeBlock ID="rcbScripts" runat="server" />
 <asp:HiddenField ID="hfvSLI_ID" runat="server" />

@@ -9,7 +9,7 @@
 <form id="form1" runat="server">
 <telerik:RadScriptManager ID="ScriptManager1" runat="server" />
 <div id="headerElement" runat="server"><asp:Label ID="lblHeader" runat="server" /></div>
-<telerik:RadScheduler ID="Scheduler" runat="server" />
+<telerik:RadScheduler ID="Scheduler" runat="server" OnNavigationComplete="Scheduler_NavigationComplete" OnAppointmentContextMenuItemClicking="Scheduler_AppointmentContextMenuItemClicking" OnAppointmentDataBound="scheduler_AppointmentDataBound" />
 <telerik:RadSchedulerContextMenu ID="CreateAll" runat="server" />
 <telerik:RadSchedulerContextMenu ID="EditHomework" runat="server" />
 <telerik:RadSchedulerContextMenu ID="EditNote" runat="server" />

@@ -33,6 +33,7 @@
   <div id="TemplateList_Holder" runat="server">
     <telerik:RadListView ID="RadTemplateList" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></telerik:RadListView>
     <div id="NoActiveTemplateFound" runat="server" visible="false">No active template found</div>
+    <asp:Button ID="btnExportTemplateCSV" runat="server" OnClick="btnExportTemplateCSV_Click" />
   </div>
   <asp:LinkButton ID="lblDisableAutoRefresh" runat="server" OnClick="lblDisableAutoRefresh_Click" />
   <asp:HiddenField ID="hfvAutoRefresh" runat="server" Value="1" />

@@ -303,7 +303,7 @@ Where
 			}
 		}
 
-		private void Confirm_Close_Click(object sender, EventArgs e)
+		protected void Confirm_Close_Click(object sender, EventArgs e)
 		{
 			Response.Write("<script>top.location.replace('kiosk.aspx');</script>");
 		}

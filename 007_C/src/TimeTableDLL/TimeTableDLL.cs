@@ -87,7 +87,9 @@ Order By {entries}.RealStartDateTime", connection);
     {
         private System.Data.Common.DbConnectionStringBuilder ConnectionString()
         {
-            var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = Server, ["Database"] = DatabaseName };
+            // A server given as a relative path lies under the site's folder, as the site's own connections resolve it.
+            string server = !string.IsNullOrEmpty(Server) && !System.IO.Path.IsPathRooted(Server) ? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Server) : Server;
+            var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = server, ["Database"] = DatabaseName };
             if (!string.IsNullOrEmpty(User))
             {
                 builder["User ID"] = User;

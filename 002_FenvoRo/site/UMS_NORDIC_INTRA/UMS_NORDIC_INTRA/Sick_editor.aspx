@@ -11,7 +11,7 @@
 <telerik:RadAjaxManager ID="radAjaxmanager" runat="server" />
 <telerik:RadAjaxPanel ID="SickOnSelectedDayPanel" runat="server"></telerik:RadAjaxPanel>
 <asp:Label ID="SickDayList_Header" runat="server" />
-<telerik:RadCalendar ID="SickOverview_Calender" runat="server" OnSelectionChanged="SickOverview_Calender_SelectionChanged" />
+<telerik:RadCalendar ID="SickOverview_Calender" runat="server" OnSelectionChanged="SickOverview_Calender_SelectionChanged" OnDefaultViewChanged="SickEmployeeOverview_Calender_DefaultViewChanged" />
 <telerik:RadDatePicker ID="CsvStartDate" runat="server" />
 <telerik:RadDatePicker ID="CsvEndDate" runat="server" />
 <asp:Button ID="btnGenerateCSV" runat="server" Text="btnGenerateCSV" OnClick="btnGenerateCSV_Click" />

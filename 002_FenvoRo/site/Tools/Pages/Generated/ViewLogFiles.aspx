@@ -8,7 +8,13 @@
   <telerik:RadAjaxPanel ID="radAjaxPanel1" runat="server">
     <asp:Label ID="lblHeadline" runat="server" />
     <telerik:RadGrid ID="RadLogFiles" runat="server" AllowPaging="true" AllowSorting="true" OnNeedDataSource="RadLogFiles_NeedDataSource"
-      OnPageIndexChanged="RadGrid1_PageIndexChanged" OnPageSizeChanged="RadGrid1_PageSizeChanged" OnSortCommand="RadGrid1_SortCommand" />
+      OnPageIndexChanged="RadGrid1_PageIndexChanged" OnPageSizeChanged="RadGrid1_PageSizeChanged" OnSortCommand="RadGrid1_SortCommand"
+      OnInit="RadLogFiles_Init" OnPreRender="RadLogFiles_PreRender">
+      <MasterTableView><Columns>
+        <telerik:GridBoundColumn DataField="ID" /><telerik:GridBoundColumn DataField="ProgramName" />
+        <telerik:GridTemplateColumn UniqueName="LogTemplateColumn"><ItemTemplate><a href='?id=<%# Eval("ID") %>&action=1'>log</a></ItemTemplate></telerik:GridTemplateColumn>
+      </Columns></MasterTableView>
+    </telerik:RadGrid>
   </telerik:RadAjaxPanel>
   <telerik:RadWindow ID="ErrorWindow" runat="server">
     <ContentTemplate>

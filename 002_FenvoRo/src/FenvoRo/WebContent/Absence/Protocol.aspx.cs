@@ -64,7 +64,7 @@ namespace FenvoRo
 
             if (SearchResultCtl.dataBindGrid == null)
             {
-                SearchResultCtl.dataBindGrid = (Global_asax.dataBindGridCls)Session["dataBindGrid" + ((int)Global_asax.PageIDs.AbsenceProtocol).ToString()];
+                SearchResultCtl.dataBindGrid = (Global_asax.dataBindGridCls)Session["dataBindGrid" + ((int)Global_asax.PageIDs.Absence).ToString()];
             }
         }
 

@@ -168,7 +168,7 @@ namespace FenvoRo
             }
         }
 
-        private void RadLogFiles_Init(object sender, EventArgs e)
+        protected void RadLogFiles_Init(object sender, EventArgs e)
         {
             GridFilterMenu menu = RadLogFiles.FilterMenu;
             int i = 0;
@@ -192,7 +192,7 @@ namespace FenvoRo
             getLogFiles(false);
         }
 
-        private void RadLogFiles_PreRender(object sender, EventArgs e)
+        protected void RadLogFiles_PreRender(object sender, EventArgs e)
         {
 
             RadLogFiles.MasterTableView.GetColumn("ID").Visible = false;

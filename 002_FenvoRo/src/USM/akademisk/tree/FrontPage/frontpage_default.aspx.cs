@@ -228,7 +228,7 @@ namespace FenvoRo
             }
         }
 
-        private void ChangeConfirm_Close_Click(object sender, EventArgs e)
+        protected void ChangeConfirm_Close_Click(object sender, EventArgs e)
         {
             int iLanguageID = GetLanguageID();
             
@@ -322,7 +322,7 @@ namespace FenvoRo
             }
         }
 
-        private void NotloggedOut_Close_Click(object sender, EventArgs e)
+        protected void NotloggedOut_Close_Click(object sender, EventArgs e)
         {
             if (Convert.ToString(Session["UserName"]) == "")
             {
@@ -331,7 +331,7 @@ namespace FenvoRo
             }
         }
 
-        private void TimeOut_OKButton_Click(object sender, EventArgs e)
+        protected void TimeOut_OKButton_Click(object sender, EventArgs e)
         {
             sessionTimeout.Hide();
             Session.Contents.RemoveAll();
