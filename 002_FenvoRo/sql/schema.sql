@@ -191,6 +191,8 @@ ALTER TABLE SLI ADD Primary_Template_Employees NVARCHAR(50);
 ALTER TABLE SLI ADD Primary_Template_Students NVARCHAR(50);
 CREATE TABLE IF NOT EXISTS DashboardApiKeys (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), ApiKey NVARCHAR(100), ExpirationDate DATETIME,
     CreatedBy NVARCHAR(100));
+-- the templates whose users the user program maintains in the directory (the dashboard's template counts)
+CREATE TABLE IF NOT EXISTS RunTemplatesSettings (ID INT IDENTITY(1,1) PRIMARY KEY, ConfigurationTable_ID INT, Enabled BIT);
 CREATE TABLE IF NOT EXISTS UMSWebGlobalSettings (UseAuthForWebTimeTable BIT);
 -- the user program's log of directory objects made and deleted (support center's user activity)
 CREATE TABLE IF NOT EXISTS AddUserLog (ID INT IDENTITY(1,1) PRIMARY KEY, ObjectName NVARCHAR(200), Domain NVARCHAR(100), TimeStamp DATETIME,

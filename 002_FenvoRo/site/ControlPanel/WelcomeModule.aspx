@@ -100,7 +100,7 @@
   <asp:ImageButton ID="ImageButton3" runat="server" />
   <asp:ImageButton ID="ImageButton4" runat="server" />
   <telerik:RadWindow ID="RadWindowWithEditor" runat="server" />
-  <telerik:RadTabStrip ID="RadTabStrip1" runat="server" />
+  <telerik:RadTabStrip ID="RadTabStrip1" runat="server"><Tabs><telerik:RadTab Value="0" /><telerik:RadTab Value="1" /><telerik:RadTab Value="2" /></Tabs></telerik:RadTabStrip>
   <telerik:RadMultiPage ID="RadMultiPage1" runat="server" />
   <telerik:RadPageView ID="RadPageView1" runat="server" />
   <telerik:RadEditor ID="RadEditorDK" runat="server" />

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace FenvoRo.Tests.Absence
+{
+    // The absence protocol of a lesson on the site as it is hosted (its markup, modules and Global.asax start), behind the
+    // licence check: a teacher of the absence register group (his group in the directory) logs in with the log-in form and
+    // opens the protocol of his lesson of today with three students, as the timetables link it.
+    [Collection("Global_asax")]
+    public class ProtocolSiteTests : IDisposable
+    {
+        private readonly StandInDirectory directory = new StandInDirectory(
+            "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n\n" +
+            "dn: cn=Absence-Registrators\nobjectClass: group\ncn: Absence-Registrators\nsAMAccountName: Absence-Registrators\nmember: cn=teacher1\n");
+        private readonly HostedSite site = new HostedSite();
+        private Browser browser;
+
+        public ProtocolSiteTests()
+        {
+            try { Begin(); } catch { Dispose(); throw; }
+        }
+
+        private void Begin()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), day = DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
+            site.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
+UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
+UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators';
+INSERT INTO SLI (ID, SLI_ID_Student, CPR, GivenName, SurName) VALUES (11, 'elev1', '0101001111', 'Anna', 'Berg'), (12, 'elev2', '0202002222', 'Bo', 'Dahl'), (13, 'elev3', '0303003333', 'Carl', 'Eng');
+INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode, AppendTeacherNoteToStudentReason) VALUES (3, 0, 0);");
+            foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
+                site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, verified, Activity, Course) VALUES ('B-1', 3, 'Dansk', 'teacher1', '"
+                    + day + "', '" + day + "', '" + today + " 08:00:00', '" + today + " 08:45:00', 0, '1a', 'Dansk')");
+            foreach (var table in new[] { "Absence_TimeTable_Students", "Absence_Stat_TimeTable_Students" })
+                site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID, CPR, Activity) VALUES ('B-1', 3, 11, '0101001111', '1a'), ('B-1', 3, 12, '0202002222', '1a'), ('B-1', 3, 13, '0303003333', '1a')");
+            browser = site.LogIn("teacher1", "Teacher-2024", "AbsenceLicense");
+        }
+
+        public void Dispose()
+        {
+            site.Dispose();
+            directory.Dispose();
+        }
+
+        private Answer Protocol() =>
+            browser.Get("/Absence_protocol/Protocol.aspx?selectedID=B-1&selectedAdminServer=3&username=1a&searchscope=activity&currentday=" + DateTime.Today.ToString("dd-MM-yyyy"));
+
+        /// <summary>The class list as the page shows it: each student with the status of his lesson.</summary>
+        private static string[] ClassList(Answer page) =>
+            Regex.Matches(page.Body, "ClassListRepeater_ctl\\d+_INFO_\\d+\">([^<]*)</span>.*?<span>([^<]*)</span>", RegexOptions.Singleline)
+                .Cast<Match>().Select(m => m.Groups[1].Value + ": " + m.Groups[2].Value).ToArray();
+
+        /// <summary>The day the protocol shows (its date picker).</summary>
+        private static string Day(Answer page) => Regex.Match(page.Body, "name=\"[^\"]*radGotoDate\" value=\"([^\"]*)\"").Groups[1].Value;
+
+        [Fact]
+        public void The_protocol_of_a_lesson_lists_its_three_students_with_their_status()
+        {
+            var page = Protocol();
+
+            Assert.Equal(new[] { "elev1 Anna Berg: Present", "elev2 Bo Dahl: Present", "elev3 Carl Eng: Present" }, ClassList(page));
+        }
+
+        [Fact]
+        public void A_student_painted_absent_and_the_lesson_approved_is_saved_absent_and_the_lesson_verified()
+        {
+            Protocol();
+
+            // the illegal absence paint, a click on Bo in the class list (the page's script fills the change-status fields; employees may
+            // change a status on this site), approve
+            browser.Post(new Dictionary<string, string>(), "IllegalAbsencePaint");
+            browser.EmployeesMayChangeAbsenceStatus();
+            browser.Post(new Dictionary<string, string>
+            {
+                ["changeStatusSLI_ID"] = "12", ["changeStatusID"] = "B-1", ["changeStatusAdminServer"] = "3", ["changeStatusStatus"] = "0",
+                ["AbsenceProtocolChangeStatusButton"] = ""
+            });
+            var page = browser.Post(new Dictionary<string, string>(), "ApproveLink");
+
+            Assert.Equal(200, page.Status);
+            Assert.Equal(3L, Convert.ToInt64(site.Scalar("SELECT status FROM Absence_Register WHERE SLI_ID = 12 AND SkemaBegivenhed_ID = 'B-1' AND owner = 'teacher1'")));
+            Assert.Equal(0L, Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM Absence_Register WHERE SLI_ID <> 12")));
+            Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT verified FROM Absence_TimeTableNewEntries WHERE SkemaBegivenhed_ID = 'B-1'")));
+            Assert.Contains("elev2 Bo Dahl: Absent", ClassList(Protocol()));
+        }
+
+        [Fact]
+        public void The_next_and_previous_day_buttons_change_the_day_shown()
+        {
+            var today = DateTime.Today;
+            var next = today.AddDays(1);
+            while (next.DayOfWeek == DayOfWeek.Saturday || next.DayOfWeek == DayOfWeek.Sunday) next = next.AddDays(1);
+            Assert.Equal(today.ToString("yyyy-MM-dd"), Day(Protocol()));
+
+            Assert.Equal(next.ToString("yyyy-MM-dd"), Day(browser.Post(new Dictionary<string, string>(), "ScrollNextASPButton")));
+            Assert.Equal(today.ToString("yyyy-MM-dd"), Day(browser.Post(new Dictionary<string, string>(), "ScrollPrevASPButton")));
+        }
+    }
+}
