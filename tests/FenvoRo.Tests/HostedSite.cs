@@ -89,7 +89,12 @@ namespace FenvoRo.Tests
         public void Dispose()
         {
             Browser.Close();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
+            // the site's event log is written to as the site stops
+            for (int i = 0; i < 5 && Directory.Exists(folder); i++)
+            {
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+                Thread.Sleep(1000);
+            }
         }
     }
 
