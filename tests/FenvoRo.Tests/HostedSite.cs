@@ -65,8 +65,9 @@ namespace FenvoRo.Tests
             Browser.Get("/Login/Default.aspx");
             var answer = Browser.Post(new Dictionary<string, string> { ["txtUsername"] = userName, ["txtPassword"] = password, ["btnLogin"] = "Login" });
             if (answer.Status != 302) throw new InvalidOperationException("The log-in was refused: " + answer.Body);
-            // on to the log-in page, which keeps him in the session as the pages read him and sends him on
-            Browser.Get(new Uri(new Uri("http://127.0.0.1/Login/Default.aspx"), answer.Location).PathAndQuery);
+            // on to the log-in page where the post sends him (..\login\default.aspx, its file's path in any letter case), which keeps him
+            // in the session as the pages read him and sends him on
+            Browser.Get("/Login/Default.aspx");
             return Browser;
         }
 
