@@ -14,7 +14,7 @@ namespace FenvoRo.Tests
 {
     /// <summary>
     /// The site laid out as its start command lays it out (the site folder's markup, Web.config and Global.asax, the assemblies
-    /// in bin/, its database App_Data/UMS.db made from the schemas and the seed) and hosted in process as ASP.NET hosts it:
+    /// in bin/, its database App_Data/UMS.db made from the schemas, the seed and the texts) and hosted in process as ASP.NET hosts it:
     /// each request goes through the site's modules and pages in an application domain of that folder. The site starts as it
     /// does on a server (Global.asax), without a valid licence key.
     /// </summary>
@@ -40,7 +40,7 @@ namespace FenvoRo.Tests
                     File.Copy(dll, Path.Combine(folder, "bin", Path.GetFileName(dll)));
             }
             Directory.CreateDirectory(Path.Combine(folder, "App_Data"));
-            foreach (string sql in new[] { "eldanor-schema.sql", "schema.sql", "seed.sql" })
+            foreach (string sql in new[] { "eldanor-schema.sql", "schema.sql", "seed.sql", "translations.sql" })
             {
                 Execute(File.ReadAllText(Path.Combine(here, "sql", sql)));
             }
