@@ -291,7 +291,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             db.Execute("INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (21, 'elev1', 'Anna', 'Berg');"
                 + "INSERT INTO Absence_CardTerminals (Name) VALUES ('Main door');"
                 + "INSERT INTO Absence_CardLog (SLI_ID, action, timestamp, terminal_id) VALUES (21, 1, '" + checkIn + "', 'Main door');");
-            using (var site = new MarkupSite("FenvoRo/SearchResultControl.ascx"))
+            using (var site = new MarkupSite("Web.config", "FenvoRo/SearchResultControl.ascx"))
             {
                 var reading = Assert.Single(site.Host<CardReadingsFromMarkup>().Readings(db.File));
                 Assert.Equal("elev1 Anna Berg " + System.Convert.ToDateTime(checkIn) + " Main door", reading);
