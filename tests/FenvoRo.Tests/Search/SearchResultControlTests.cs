@@ -231,6 +231,24 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             }
         }
 
+        /// <summary>The result list as its markup makes it, beside the master's search box on the page given, loaded with the search given.</summary>
+        private static SearchResultControl Loaded(string path, Global_asax.dataBindGridCls search)
+        {
+            LoggedInRequest.Begin(path);
+            var page = new Page();
+            foreach (var (field, value) in new (string, object)[] { ("_context", HttpContext.Current), ("_request", HttpContext.Current.Request), ("_response", HttpContext.Current.Response) })
+                typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
+            var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
+            page.Controls.Add(menu);
+            menu.Controls.Add(new Box());
+            var list = (SearchResultControl)page.LoadControl("~/FenvoRo/SearchResultControl.ascx");
+            page.Controls.Add(list);
+            list.dataBindGrid = search;
+
+            AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
+            return list;
+        }
+
         /// <summary>A search in the result list as its markup (site/FenvoRo/SearchResultControl.ascx) makes it, on the general search page.</summary>
         public class SearchFromMarkup : System.MarshalByRefObject
         {
@@ -238,18 +256,8 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             {
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = database };
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings() };
-                LoggedInRequest.Begin("Search_Page/SearchPage.aspx");
-                var page = new Page();
-                foreach (var (field, value) in new (string, object)[] { ("_context", HttpContext.Current), ("_request", HttpContext.Current.Request), ("_response", HttpContext.Current.Response) })
-                    typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
-                var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
-                page.Controls.Add(menu);
-                menu.Controls.Add(new Box());
-                var list = (SearchResultControl)page.LoadControl("~/FenvoRo/SearchResultControl.ascx");
-                page.Controls.Add(list);
-                list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = text, SearchScope = "student" };
-
-                AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
+                var list = Loaded("Search_Page/SearchPage.aspx",
+                    new Global_asax.dataBindGridCls(Global_asax.PageIDs.Search) { TypeOfUser = "Search", SearchObject = text, SearchScope = "student" });
 
                 var found = (DataList)list.FindControl("SearchDataList");
                 return ((Label)list.FindControl("hitCountLbl")).Text + ": " + string.Join(", ", found.Items.Cast<DataListItem>()
@@ -264,20 +272,9 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             {
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = database };
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { AbsenceLicense = true, AbsenceCardsLicense = true } };
-                LoggedInRequest.Begin("Absence_Admin/CardAdmin.aspx");
-                var page = new Page();
-                foreach (var (field, value) in new (string, object)[] { ("_context", HttpContext.Current), ("_request", HttpContext.Current.Request), ("_response", HttpContext.Current.Response) })
-                    typeof(Page).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(page, value);
-                var menu = new ContentPlaceHolder { ID = "FunctionMenu" };
-                page.Controls.Add(menu);
-                menu.Controls.Add(new Box());
-                var list = (SearchResultControl)page.LoadControl("~/FenvoRo/SearchResultControl.ascx");
-                page.Controls.Add(list);
                 // the search the card administration (Absence_Admin/CardAdmin.aspx) sets up
-                list.dataBindGrid = new Global_asax.dataBindGridCls(Global_asax.PageIDs.Absence)
-                    { TypeOfUser = "Absence_Card", SearchType = "Start", InitSearchType = "Start", SubPageID = Global_asax.PageIDs.AbsenceCardAdmin, ShowActiveTimetable = false };
-
-                AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
+                var list = Loaded("Absence_Admin/CardAdmin.aspx", new Global_asax.dataBindGridCls(Global_asax.PageIDs.Absence)
+                    { TypeOfUser = "Absence_Card", SearchType = "Start", InitSearchType = "Start", SubPageID = Global_asax.PageIDs.AbsenceCardAdmin, ShowActiveTimetable = false });
 
                 return ((DataList)list.FindControl("CardAdminDataList")).Items.Cast<DataListItem>()
                     .Select(i => string.Join(" ", new[] { "lblLoginName", "lblObjectName", "lblTimeStamp", "lblTerminalName" }.Select(id => ((Label)i.FindControl(id)).Text))).ToArray();
