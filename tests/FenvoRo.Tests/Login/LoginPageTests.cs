@@ -137,26 +137,20 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserType
         [Fact]
         public void A_students_general_search_is_refused_though_his_group_gives_a_search()
         {
-            using (var directory = new StandInDirectory(
-                "dn: cn=student2\nobjectClass: user\ncn: student2\nsn: Student\nsAMAccountName: student2\ndistinguishedName: cn=student2\n\n" +
-                "dn: cn=Searchers-HF\nobjectClass: group\ncn: Searchers-HF\nsAMAccountName: Searchers-HF\nmember: cn=student2\n"))
-            {
-                Global_asax.WebSiteSettings[0].UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.InternalAD;
-                Global_asax.domainAccounts = new List<DomainAccount> { new DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
-                db.Execute(@"
+            Global_asax.WebSiteSettings[0].UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.InternalAD;
+            db.Execute(@"
 INSERT INTO ConfigurationTable (Number, Template, ActivitiesADGroupName, TypeOfStudent) VALUES (1, 'HF', 'Searchers-HF', 'Students');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, UserTypes_ID, InitialPassword) VALUES (9, 'student2', '" + directory.Domain + @"', 'Sue Student', 'student', 1, 'Student-2025');");
+INSERT INTO Students (SLI_ID, Studienr, Fullname, UserType, UserTypes_ID) VALUES (9, 'student2', 'Sue Student', 'student', 1);");
 
-                var user = Assert.IsType<UserVariables>(ClickLogin("student2", "Student-2025").Session["UserVariables"]);
-                HttpContext.Current = null;
+            var user = db.LogIn("student2", "Searchers-HF");
+            HttpContext.Current = null;
 
-                using (var pages = new AccountPages(new WebSettings()))
-                {
-                    var page = OpenSearchPage(pages, user);
+            using (var pages = new AccountPages(new WebSettings()))
+            {
+                var page = OpenSearchPage(pages, user);
 
-                    Assert.Equal("/ErrorMessage.aspx", page.Response.RedirectLocation);
-                    Assert.Equal("34", ((string[])page.Session["ErrorMessage"])[0]);
-                }
+                Assert.Equal("/ErrorMessage.aspx", page.Response.RedirectLocation);
+                Assert.Equal("34", ((string[])page.Session["ErrorMessage"])[0]);
             }
         }
 
