@@ -291,6 +291,9 @@ CREATE TABLE IF NOT EXISTS Exams_InternetAccessGroups (ID INT IDENTITY(1,1) PRIM
 CREATE TABLE IF NOT EXISTS Exams_HomeDrives (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), AccessADGroup NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Exams_ADGroupsBlock (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, InADGroup BIT, BlockTo DATETIME);
 ALTER TABLE ExamEditor_Groups ADD UMSWebGeneralSettings_ID INT;
+-- the exam overview's removal ("Yes") marks an exam's settings, which its list then leaves out; copying an exam copies them
+ALTER TABLE Exams_Monitored_Settings ADD MarkedForDeletion BIT DEFAULT 0;
+ALTER TABLE Exams_Monitored_Settings ADD RemovePermissions BIT;
 ALTER TABLE UMSWebGeneralSettings ADD ExamDriveLetter NVARCHAR(5);
 ALTER TABLE UMSWebGeneralSettings ADD ExamUNC NVARCHAR(500);
 -- the selfie approval page (FenvoRo/SelfieImageApproval.aspx): each app selfie approved or rejected, by whom and with what message
