@@ -46,7 +46,7 @@ CREATE TABLE IF NOT EXISTS SMSTemplates (ID INT IDENTITY(1,1) PRIMARY KEY, Descr
     EntryType INT, LanguageID INT, EntryID INT, DaysBeforeStart INT, confidential BIT);
 CREATE TABLE IF NOT EXISTS ActivitiesSMSPhoneNumbers (UserName NVARCHAR(100), PhoneNumber NVARCHAR(50), Email NVARCHAR(200), NeverReceiveSMS BIT DEFAULT 0,
     Language INT DEFAULT 0, SubNews BIT DEFAULT 0, SubTimeTable BIT DEFAULT 0, SubTimeTableChanges BIT DEFAULT 0, SubGrades BIT DEFAULT 0,
-    SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0);
+    SubTimeTableHoursbefore INT DEFAULT 1, SMSSendCopyChecked BIT DEFAULT 0, SMSAllowReplyChecked BIT DEFAULT 0, AbsenceShowPicts BIT DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200), HubConnectionString NVARCHAR(MAX));
 -- SMS alerts: the location of a template's users and their app's push settings
 ALTER TABLE ConfigurationTable ADD Location_ID INT;
@@ -208,7 +208,7 @@ ALTER TABLE ConfigurationTable ADD FQDNAddUser NVARCHAR(100);
 ALTER TABLE ConfigurationTable ADD InternetBlockSettings_ID INT;
 CREATE TABLE IF NOT EXISTS InternetBlockSettings (ID INT IDENTITY(1,1) PRIMARY KEY, PutInADGroup NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), BlockFrom DATETIME, BlockTo DATETIME,
-    ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), Old BIT, Activity NVARCHAR(100), SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT);
+    ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), RemovedFromADGroup BIT, Old BIT, Activity NVARCHAR(100), SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT);
 -- the service accounts by the number the kiosk and GetDomainAccount read them by
 ALTER TABLE DomainAccounts ADD DomainAccounts_ID INT;
 -- the given names the password kiosk reads with a user found by his civil registration number
@@ -280,7 +280,7 @@ CREATE TABLE IF NOT EXISTS Exams_Monitored_Settings (ID INT IDENTITY(1,1) PRIMAR
 CREATE TABLE IF NOT EXISTS Exams_Settings (MinutesBeforeStart INT, MailGroup NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS ExamEditor_Groups (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), GroupName NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS ExamsAdminServers (ExamsAdminServers_ID INT);
-CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT);
+CREATE TABLE IF NOT EXISTS Exams_Monitored_CopiedParticipant_Files (Exams_Monitored_ID INT, UserName NVARCHAR(100), DeleteFiles BIT, UpdateFiles BIT);
 -- the exam service (FenvoRo/Exams.asmx): an exam's printers, shared folder and the participants' drive of its editor group
 CREATE TABLE IF NOT EXISTS Exams_Printers_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, RemoveNetworkPrinters BIT, Description NVARCHAR(200), AccessADGroup NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Exams_Printers (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Printers_Settings_ID INT, PrinterSharePath NVARCHAR(500), SetAsDefault BIT);
@@ -445,7 +445,10 @@ ALTER TABLE Students ADD EmployeeDepartmentStreet NVARCHAR(200);
 ALTER TABLE Students ADD EmployeeDepartmentPostalCode NVARCHAR(20);
 ALTER TABLE Students ADD EmployeeDepartmentCity NVARCHAR(100);
 ALTER TABLE Students ADD PrimaryEmployment NVARCHAR(10);
-ALTER TABLE Students ADD PicturePrivacySetting INT;
+ALTER TABLE Students ADD PicturePrivacySetting INT DEFAULT 0;
+-- an activity's course as the data export lists it (UsersOnActivities)
+ALTER TABLE Students ADD Course_ID NVARCHAR(100);
+ALTER TABLE Students ADD Skolefag_Kort_Betegnelse NVARCHAR(200);
 -- The Office 365, Google and PaperCut pages (issue 14)
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebooks (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), oneNoteWebUrl NVARCHAR(500), IsCreated BIT, NotActive DATETIME);
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebook_Learners (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
@@ -470,6 +473,9 @@ ALTER TABLE ConfigurationTable ADD PaperCutSettings_ID INT;
 -- Welcome portal, operations dashboard, employee sick leave and the admin pages (issue 12)
 CREATE TABLE IF NOT EXISTS User_Login_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), TimeStamp DATETIME, Success BIT);
 CREATE TABLE IF NOT EXISTS SLI_UsersWihtNoUniLogin (ID INT IDENTITY(1,1) PRIMARY KEY, SSN NVARCHAR(20), BirthDay NVARCHAR(10), WhenAdded DATETIME);
+-- the users the template program read before its criteria, which the dashboard names when they miss a UNI-Login and the progress check searches
+CREATE TABLE IF NOT EXISTS Students_Before_Criteria (CPR NVARCHAR(20), STUDIENR NVARCHAR(100), Fornavne NVARCHAR(100), Efternavn NVARCHAR(100),
+    PostNummer NVARCHAR(20), AfdelingsNavn NVARCHAR(200), SLUTDATO NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS JobLogs (ID INT IDENTITY(1,1) PRIMARY KEY, ProgramName NVARCHAR(100), RunDate DATETIME, RunStart DATETIME, RunEnd DATETIME, ElapsedSeconds INT, HasErrors BIT, Log NVARCHAR(MAX));
 -- whether the template program maintains the directory for a template
 CREATE TABLE IF NOT EXISTS RunTemplatesSettings (ConfigurationTable_ID INT, Enabled BIT);
@@ -477,7 +483,7 @@ ALTER TABLE Students ADD ID INT;
 CREATE TABLE IF NOT EXISTS Sick_Employee_Systems (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Registrations (ID INT IDENTITY(1,1) PRIMARY KEY, sli_id INT, systems_id INT, startdate DATETIME, enddate DATETIME, ExpectedReturnDate DATETIME,
     message NVARCHAR(MAX), status INT, sickchild BIT, flex BIT, last_modified DATETIME, checktimestamp DATETIME);
-CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
+CREATE TABLE IF NOT EXISTS Sick_Employee_Notes (ID INT IDENTITY(1,1) PRIMARY KEY, Sick_Employee_RegistrationsID INT, Note NVARCHAR(MAX));
 CREATE TABLE IF NOT EXISTS Sick_Employee_Log (ID INT IDENTITY(1,1) PRIMARY KEY, Log_Time DATETIME, SLI_ID INT, SystemID INT, EndDate DATETIME, StartDate DATETIME, Message NVARCHAR(MAX), Status INT, SickChild BIT, EditedBy INT);
 CREATE TABLE IF NOT EXISTS AppNews_Recipients (ID INT IDENTITY(1,1) PRIMARY KEY, AppNews_ID INT, Activity NVARCHAR(100));
 -- the sick leave module's set-up: its settings (the Students column of the departments, keywords, events, times, the watch

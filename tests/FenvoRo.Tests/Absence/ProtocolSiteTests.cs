@@ -88,6 +88,18 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
         }
 
         [Fact]
+        public void Show_pictures_is_kept_as_the_teachers_choice_and_shown_checked_when_the_protocol_opens_again()
+        {
+            site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001');");
+            Protocol();
+
+            browser.Post(new Dictionary<string, string> { ["chkShowPictures"] = "on" }, "chkShowPictures");
+
+            Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT AbsenceShowPicts FROM ActivitiesSMSPhoneNumbers WHERE UserName = 'teacher1'")));
+            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
+        }
+
+        [Fact]
         public void The_next_and_previous_day_buttons_change_the_day_shown()
         {
             var today = DateTime.Today;

@@ -52,6 +52,18 @@ UPDATE UMSWebGeneralSettings SET GlobalAdmin = 'UMS-Admins';");
         }
 
         [Fact]
+        public void The_dashboard_opens_with_the_users_the_uni_sync_found_missing_a_UNI_Login_since_yesterday()
+        {
+            site.Execute("INSERT INTO UniSyncSettings (UseUniSync) VALUES (1);"
+                + "INSERT INTO Students_Before_Criteria (CPR, Fornavne, Efternavn) VALUES ('0101051111', 'Anna', 'Berg');"
+                + "INSERT INTO SLI_UsersWihtNoUniLogin (SSN, BirthDay, WhenAdded) VALUES ('0101051111', '010105', '" + DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss") + "');");
+
+            var dashboard = site.LogIn("teacher1", "Teacher-2024").Get("/Public/UMSDashboard.aspx");
+
+            Assert.Contains(DateTime.Today.AddDays(-2).ToString("dd-MM-yyyy") + " Anna Berg 010105-XXXX<br>", dashboard.Body);
+        }
+
+        [Fact]
         public void The_welcome_admins_new_portal_is_saved_with_the_first_style()
         {
             site.Execute("INSERT INTO WelcomeStyles (Description, IsSystem) VALUES ('Standard', 1), ('Dark', 0);");

@@ -107,8 +107,7 @@ namespace FenvoRo.Tests.Dashboard
         [Fact]
         public void The_users_missing_a_uni_login_since_yesterday_and_todays_directory_changes_are_listed()
         {
-            pages.Db.Execute("CREATE TABLE Students_Before_Criteria (CPR NVARCHAR(20), Fornavne NVARCHAR(100), Efternavn NVARCHAR(100));"
-                + "INSERT INTO Students_Before_Criteria VALUES ('0101051111', 'Anna', 'Berg'), ('0202052222', 'Bo', 'Dahl'), ('0303053333', 'Carl', 'Eg');"
+            pages.Db.Execute("INSERT INTO Students_Before_Criteria (CPR, Fornavne, Efternavn) VALUES ('0101051111', 'Anna', 'Berg'), ('0202052222', 'Bo', 'Dahl'), ('0303053333', 'Carl', 'Eg');"
                 + "INSERT INTO SLI_UsersWihtNoUniLogin (SSN, BirthDay, WhenAdded) VALUES ('0101051111', '010105', '" + At(-48) + "'), ('0202052222', '020205', '" + At(-30) + "'), ('0303053333', '030305', '" + At(0) + "');"
                 + "INSERT INTO AddUserLog (ObjectName, ObjectType, Created, Deleted, TimeStamp) VALUES ('s1', 8, 1, 0, '" + At(0) + "'), ('s2', 8, 1, 0, '" + At(0) + "'), ('1a', 7, 0, 1, '" + At(0) + "'), ('s0', 8, 1, 0, '" + At(-48) + "');");
             var page = Dashboard();

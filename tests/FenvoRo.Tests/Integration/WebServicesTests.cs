@@ -122,6 +122,21 @@ namespace FenvoRo.Tests.Integration
         }
 
         [Fact]
+        public void DataExport_lists_the_users_of_the_activity_asked_for_with_its_course()
+        {
+            site.AddUser("s1", 1, "0101011111", "Anna", "Berg", "pupils", "1a", ", Course_ID, Skolefag, Skolefag_Kort_Betegnelse", ", 'K1', 'Dansk', 'DA'");
+            site.AddUser("s2", 1, "0202022222", "Bo", "Dahl", "pupils", "1a", ", Course_ID, Skolefag, Skolefag_Kort_Betegnelse", ", 'K1', 'Dansk', 'DA'");
+            site.AddUser("s3", 1, "0303033333", "Cia", "Eg", "pupils", "1b");
+
+            var result = new DataExport().UsersOnActivities("system6", "secret6", new DataExport.ActivityRequest { AllDepartments = true, AllActivities = false, Activities = new[] { "1a" } }, DataExport.UserRecordType.All);
+
+            Assert.Equal((0, ""), (result.ErrCode, result.ErrorMessage));
+            var activity = Assert.Single(result.Activities);
+            Assert.Equal(new[] { "s1", "s2" }, activity.Participants.Select(x => x.UserName));
+            Assert.Equal(("Dansk", "DA"), (activity.Courses.Single().CourseField, activity.Courses.Single().Course_ShortDescription));
+        }
+
+        [Fact]
         public void Bibliomatik_lists_the_users_of_the_tags_asked_for_and_refuses_a_wrong_password()
         {
             const string hash = "YOUR_DECRYPTION_KEY";
