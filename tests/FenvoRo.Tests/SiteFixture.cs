@@ -53,7 +53,7 @@ namespace FenvoRo.Tests
             }
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -13,7 +13,7 @@ namespace SelfEvaluation.Tests
     public class RunningSite : IDisposable
     {
         public const string AdminPassword = "Admin-pass-7";
-        public readonly string Address = "http://127.0.0.1:8116/";
+        public readonly string Address = "http://127.0.0.1:" + FreePort() + "/";
         public readonly string RunFolder;
 
         public RunningSite()
@@ -29,8 +29,8 @@ namespace SelfEvaluation.Tests
 
             var start = new ProcessStartInfo("bash", Path.Combine(part, "start.sh")) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.EnvironmentVariables["SELFEVAL_RUN"] = RunFolder;
-            start.EnvironmentVariables["SELFEVAL_PORT"] = "8116";
-            start.EnvironmentVariables["SELFEVAL_FASTCGI_PORT"] = "9116";
+            start.EnvironmentVariables["SELFEVAL_PORT"] = new Uri(Address).Port.ToString();
+            start.EnvironmentVariables["SELFEVAL_FASTCGI_PORT"] = FreePort().ToString();
             start.EnvironmentVariables["SELFEVAL_ADMIN_PASSWORD"] = AdminPassword;
             using (var process = Process.Start(start))
             {
@@ -64,6 +64,15 @@ namespace SelfEvaluation.Tests
         public void Dispose()
         {
             Stop();
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private void Stop()

@@ -14,8 +14,6 @@ namespace FenvoRo.Tests.Sms
     /// </summary>
     public sealed class SmsSite : IDisposable
     {
-        private static int nextPort = 8470;
-
         public TestDatabase Db { get; } = new TestDatabase();
         public SmsGateway.Gateway Gateway { get; }
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "fenvoro-sms-" + Guid.NewGuid().ToString("N"));
@@ -23,7 +21,7 @@ namespace FenvoRo.Tests.Sms
         public SmsSite(string callback = null)
         {
             Directory.CreateDirectory(Folder);
-            int port = System.Threading.Interlocked.Increment(ref nextPort);
+            int port = SiteFixture.FreePort();
             Gateway = new SmsGateway.Gateway(port, Path.Combine(Folder, "sent.txt"), callback);
 
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Folder, "eventlog"));
