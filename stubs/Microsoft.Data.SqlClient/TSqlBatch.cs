@@ -3,7 +3,7 @@
 // date-part keywords, CAST to date and time types, schema-qualified table names, information_schema.columns, IDENTITY columns, case-insensitive text columns, 'True'/'False' written
 // to bit columns, table-valued parameters and table variables as temporary tables, INSERT ... OUTPUT ... INTO a table
 // variable, WHILE, #temporary tables made by SELECT ... INTO #name, MERGE, UPDATE/DELETE naming their target again in FROM, RETURN,
-// TOP n in a member of a UNION).
+// TOP n in a member of a UNION, a bracketed query as the statement or a member of a UNION, schema.table.column names).
 // An UPDATE's SET may take its values from the tables joined in its FROM; a + beside CHAR(n) or NCHAR(n) joins texts.
 using System;
 using System.Collections.Generic;
@@ -770,6 +770,19 @@ namespace Microsoft.Data.SqlClient
                 {
                     // a SQL Server schema ([dbo].Table) has no place in one SQLite file: the table is named alone
                     t.RemoveRange(i + 1, 2);
+                }
+                else if (tok.Kind == TokenKind.Word && i + 4 < t.Count && t[i + 1].IsSymbol(".") && t[i + 2].Kind == TokenKind.Word && t[i + 3].IsSymbol(".")
+                    && t[i + 4].Kind == TokenKind.Word && !(i > 0 && t[i - 1].IsSymbol(".")) && !SqliteSchemas.Contains(tok.Text.Trim('"')))
+                {
+                    // schema.table.column (dbo.students.STUDIENR): the column is named by its table alone
+                    t.RemoveRange(i, 2);
+                }
+                else if (tok.IsSymbol("(") && i + 1 < t.Count && t[i + 1].Is("SELECT")
+                    && (i == 0 || t[i - 1].Is("UNION") || t[i - 1].Is("EXCEPT") || t[i - 1].Is("INTERSECT") || (t[i - 1].Is("ALL") && i > 1 && t[i - 2].Is("UNION"))))
+                {
+                    // a bracketed query standing as the statement or as a member of a UNION is a subquery in SQLite: SELECT * FROM (SELECT ...)
+                    t.InsertRange(i, Tokenize("SELECT * FROM"));
+                    i += 3;
                 }
                 else if (tok.Is("CAST") && Next(t, i, "(") && CastToDateType(t, i))
                 {

@@ -16,7 +16,7 @@ namespace FenvoRo.Tests.Timetable
     // The web timetable (/WebTimeTable/default.aspx) driven in process: the page's Page_Load, PreRender and search button with the controls its
     // markup declares, for a user logged in on a site whose settings hold the timetable licence (and on one whose don't).
     [Collection("Global_asax")]
-    public class WebTimeTableTests : IDisposable
+    public partial class WebTimeTableTests : IDisposable
     {
         private readonly TestDatabase db = new TestDatabase();
         private static readonly DateTime Monday = new DateTime(2026, 12, 7);
