@@ -21,7 +21,6 @@ CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY 
 ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
 ALTER TABLE Students ADD Kort_betegnelse NVARCHAR(200);
 ALTER TABLE Students ADD CPR NVARCHAR(20);
-ALTER TABLE Students ADD MobilePhone NVARCHAR(50);
 CREATE TABLE IF NOT EXISTS GuestUsers (UserName NVARCHAR(100), FirstName NVARCHAR(100), LastName NVARCHAR(100), UserDomain NVARCHAR(100),
     MailAddress NVARCHAR(200), CompanyName NVARCHAR(200), Remarks NVARCHAR(500), StartDato DATETIME, EndDato DATETIME, ConfigurationTable_ID INT);
 CREATE TABLE IF NOT EXISTS MultipleUsers (UserName NVARCHAR(100), UserDomain NVARCHAR(100), GroupName NVARCHAR(100), StartDato DATETIME, EndDato DATETIME,
@@ -407,11 +406,8 @@ ALTER TABLE ConfigurationTable ADD DocuNoteSettings_ID INT;
 ALTER TABLE ConfigurationTable ADD UNICAccountSettings_ID INT;
 ALTER TABLE Students ADD Efternavn NVARCHAR(100);
 ALTER TABLE Students ADD PreferedName NVARCHAR(200);
-ALTER TABLE Students ADD Adresse NVARCHAR(200);
 ALTER TABLE Students ADD Sted NVARCHAR(100);
-ALTER TABLE Students ADD PostNummer NVARCHAR(20);
 ALTER TABLE Students ADD City NVARCHAR(100);
-ALTER TABLE Students ADD PhoneNumber NVARCHAR(50);
 ALTER TABLE Students ADD PrivateMobilePhone NVARCHAR(50);
 ALTER TABLE Students ADD WorkPhoneNumber NVARCHAR(50);
 ALTER TABLE Students ADD WorkMail NVARCHAR(200);
@@ -426,7 +422,6 @@ ALTER TABLE Students ADD AdminSystem NVARCHAR(100);
 ALTER TABLE Students ADD IDFromAdministrativeSystem NVARCHAR(100);
 ALTER TABLE Students ADD AlternativID NVARCHAR(100);
 ALTER TABLE Students ADD UNILogin NVARCHAR(100);
-ALTER TABLE Students ADD Birthday NVARCHAR(10);
 ALTER TABLE Students ADD Age INT;
 ALTER TABLE Students ADD Employee_Type NVARCHAR(100);
 ALTER TABLE Students ADD Skolekode NVARCHAR(50);

@@ -10,9 +10,10 @@ INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES
     (1, 'Der kunne ikke oprettes forbindelse til databasen', 'Could not connect to the database'),
     (33, 'Hjemmesiden kunne ikke findes ud fra adressen, eller dens licens er ikke gyldig', 'The web site could not be found from its address, or its licence is not valid');
 
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserType, InitialPassword) VALUES
-    (1, 'teacher1', 'SCHOOL', 'Tina', 'Teacher', 'Tina Teacher', 'employee', 'Teacher-2024'),
-    (2, 'student1', 'SCHOOL', 'Sam', 'Student', 'Sam Student', 'student', 'Student-2024');
+INSERT INTO SLI (ID, SLI_ID_Employee, SLI_ID_Student, GivenName, SurName) VALUES (1, 'teacher1', NULL, 'Tina', 'Teacher'), (2, NULL, 'student1', 'Sam', 'Student');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, InitialPassword) VALUES
+    (1, 'teacher1', 'SCHOOL', 'Tina Teacher', 'employee', 'Teacher-2024'),
+    (2, 'student1', 'SCHOOL', 'Sam Student', 'student', 'Student-2024');
 
 -- SMS: the modem is the gateway stand-in that start.sh runs on 127.0.0.1:8097 (stubs/SmsGateway).
 INSERT INTO SMSSettings (ModemType, ModemURL, LocalCountryCode, BlackListet, AllowUCS2, SendTimeOut)

@@ -106,8 +106,9 @@ namespace FenvoRo
             // access: the user's search access (UserVariables.SearchAccessGroupsSQL), a condition on the user's template
             private static Task<List<T>> GetPersons<T>(string text, UserTypes userType, int max, bool precise, string access = "") where T : Person, new() =>
                 Read($@"
-Select Distinct Top {max} Students.SLI_ID, Students.Studienr, Students.GivenName, Students.SurName, Students.FullName, Students.UserDomain
+Select Distinct Top {max} Students.SLI_ID, Students.Studienr, SLI.GivenName, SLI.SurName, Students.FullName, Students.UserDomain
 From Students
+Left Join SLI On (SLI.ID = Students.SLI_ID)
 Left Join ConfigurationTable On (Students.TemplateNumber = ConfigurationTable.Number)
 Where (Students.UserTypes_ID = {(int)userType}) And {Match("Students.FullName", "Students.Studienr", precise)}
 {access}
@@ -225,8 +226,9 @@ Order By Description", text, r => new SickEmployeeDepartment { DepartmentID = St
             // A manager is an employee that a sick-employee department names as its manager.
             public static Task<List<SickEmployeeBoss>> GetSickEmployeeBosses(string text, bool precise = false) =>
                 Read($@"
-Select Distinct Students.Studienr, Students.GivenName, Students.SurName, Students.FullName, Students.UserDomain
+Select Distinct Students.Studienr, SLI.GivenName, SLI.SurName, Students.FullName, Students.UserDomain
 From Students
+Left Join SLI On (SLI.ID = Students.SLI_ID)
 Join Sick_Employee_Departments On (Sick_Employee_Departments.Manager = Students.Studienr)
 Where (Students.UserTypes_ID = {(int)UserTypes.Employee}) And {Match("Students.FullName", "Students.Studienr", precise)}
 Order By Students.FullName", text, r => new SickEmployeeBoss
@@ -243,6 +245,7 @@ Order By Students.FullName", text, r => new SickEmployeeBoss
                 Read($@"
 Select Distinct SLI_ID, Studienr, GivenName, SurName, FullName, UserDomain
 From Students
+Left Join SLI On (SLI.ID = Students.SLI_ID)
 Where (UserTypes_ID = {(int)userType}) And SLI_ID = @Text", sliId.ToString(), r => new T
                 {
                     SLI_ID = Convert.ToInt32(r["SLI_ID"]),

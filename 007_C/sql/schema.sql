@@ -1,15 +1,20 @@
 -- Tables of ELDANOR.Data (part 007_C): the columns its SQL reads and writes.
 -- T-SQL as for SQL Server; the SQL Server stand-in (stubs/Microsoft.Data.SqlClient) runs it on SQLite.
 
-CREATE TABLE Students (SLI_ID INT, Studienr NVARCHAR(100), UserDomain NVARCHAR(100), GivenName NVARCHAR(100), SurName NVARCHAR(100),
+CREATE TABLE Students (SLI_ID INT, Studienr NVARCHAR(100), UserDomain NVARCHAR(100), MobilePhone NVARCHAR(50), PhoneNumber NVARCHAR(50),
+    Adresse NVARCHAR(200), PostNummer NVARCHAR(20), Birthday NVARCHAR(10),
     Fullname NVARCHAR(200), PrivateMail NVARCHAR(200), Template NVARCHAR(50), TemplateNumber INT, ELEV_I_SKOLEFORLOB_StartDato DATETIME,
     UserTypes_ID INT, AdminSystems_ID INT, RowType NVARCHAR(100), Internship_MunicipalCode NVARCHAR(100), Internship_CategoryCode NVARCHAR(100),
-    Internship_ContactName NVARCHAR(100), Internship_ContactSurName NVARCHAR(100), ExtraDateField1 DATETIME, Current_Education_StartDate DATETIME,
+    Internship_ContactName NVARCHAR(100), Internship_ContactSurName NVARCHAR(100), Internship_CompanyName NVARCHAR(200), Internship_Adress NVARCHAR(200),
+    Internship_PostalCode NVARCHAR(20), Internship_City NVARCHAR(100), Internship_ContactMobilePhone NVARCHAR(50), Internship_ContactMail NVARCHAR(200),
+    Guardian1Name NVARCHAR(100), Guardian1SurName NVARCHAR(100), Guardian1PhoneNumber NVARCHAR(50), Guardian2Name NVARCHAR(100), Guardian2SurName NVARCHAR(100),
+    Guardian2PhoneNumber NVARCHAR(50), SchoolCommunityHomeRoomNumber NVARCHAR(50), SchoolCommunityHomeDepartment NVARCHAR(200),
+    SchoolCommunityHomeStartDate DATETIME, SchoolCommunityHomeEndDate DATETIME, ExtraDateField1 DATETIME, Current_Education NVARCHAR(200),
+    Current_Education_StartDate DATETIME, Current_Education_EndDate DATETIME, Current_SchoolPeriod_StartDate DATETIME, Current_SchoolPeriod_EndDate DATETIME,
     skolefag NVARCHAR(100), SkoleFag_betegnelse NVARCHAR(200), slutdato NVARCHAR(20));
 CREATE TABLE Employees (UserName NVARCHAR(100), UserDomain NVARCHAR(100), Template NVARCHAR(50));
 CREATE TABLE SLI (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID_Student NVARCHAR(100), SLI_ID_Employee NVARCHAR(100), CPR NVARCHAR(20),
-    GivenName NVARCHAR(100), SurName NVARCHAR(100), BirthDay NVARCHAR(20), Adresse NVARCHAR(200), City NVARCHAR(100), PostNummer NVARCHAR(20),
-    PhoneNumber NVARCHAR(50), MobilePhone NVARCHAR(50), IDFromAdministrativeSystem NVARCHAR(100));
+    GivenName NVARCHAR(100), SurName NVARCHAR(100), City NVARCHAR(100), IDFromAdministrativeSystem NVARCHAR(100));
 CREATE TABLE ConfigurationTable (Number INT, Template NVARCHAR(50), Absence_ID INT, MIRETIASettings_ID INT, ParkZoneSettings_ID INT);
 -- SMS alerts: the locations (their extra numbers and mail addresses, one a line; whether all employees are alerted) and the alert templates each offers
 CREATE TABLE Location (ID INT IDENTITY(1,1) PRIMARY KEY, SMS_Alert_ExtraNumbers NVARCHAR(MAX), SMS_Alert_ExtraMails NVARCHAR(MAX),

@@ -13,8 +13,8 @@ namespace ELDANOR.Data.Tests
         private static void SeedBlock(TestDatabase db, DateTime start)
         {
             db.Execute(@"
-INSERT INTO Students (SLI_ID, Studienr, GivenName, SurName, UserDomain, Template) VALUES (1, 'elev1', 'Anna', 'Berg', 'school', 'HF')
-INSERT INTO SLI (SLI_ID_Student) VALUES ('elev1')
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Template) VALUES (1, 'elev1', 'school', 'HF')
+INSERT INTO SLI (SLI_ID_Student, GivenName, SurName) VALUES ('elev1', 'Anna', 'Berg')
 INSERT INTO Absence_TimeTableNewEntries (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, verified)
 VALUES ('B-1', 3, 'Dansk', 'laerer1', @start, 1)
 INSERT INTO Absence_TimeTable_Students (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID) VALUES ('B-1', 3, 1)

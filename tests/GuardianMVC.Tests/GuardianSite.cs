@@ -101,9 +101,10 @@ VALUES (@UserName, @Pin, @Key, @Salt, @Mobile, @Email, 'Given', 'Sur', @IsAdmin,
         /// <summary>A student connected to the guardian user, with one lesson a day on the given past days, absent from those in absentDays.</summary>
         protected int AddStudent(int papUserId, string username, string givenName, string surName, string cpr, int[] lessonDaysAgo, int[] absentDaysAgo)
         {
-            Execute("INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName, BirthDay) VALUES (@username, @cpr, @givenName, @surName, @birthDay)",
-                new { username, cpr, givenName, surName, birthDay = cpr.Substring(0, 6) });
+            Execute("INSERT INTO SLI (SLI_ID_Student, CPR, GivenName, SurName) VALUES (@username, @cpr, @givenName, @surName)",
+                new { username, cpr, givenName, surName });
             var sliId = Scalar<int>("SELECT ID FROM SLI WHERE SLI_ID_Student = @username", new { username });
+            Execute("INSERT INTO Students (SLI_ID, Studienr, Birthday) VALUES (@sliId, @username, @birthDay)", new { sliId, username, birthDay = cpr.Substring(0, 6) });
             Execute("INSERT INTO PAP_Connections (PAP_Users_ID, SLI_ID, CategoryCode, Active, Automatic) VALUES (@papUserId, @sliId, 'K1', 1, 0)", new { papUserId, sliId });
             foreach (var daysAgo in lessonDaysAgo)
             {

@@ -25,6 +25,7 @@ Select Top 1 GivenName, SurName, FullName, UserDomain
 , (Select Count(*) From ParkingSettings Join ParkingSettings_Xref_ParkingPlaces On ParkingSettings_Xref_ParkingPlaces.ParkingSettings_ID = ParkingSettings.ID
    Where ParkingSettings.Template = Students.Template) As Places
 From Students
+Left Join SLI On SLI.ID = Students.SLI_ID
 Where Studienr = @UserName", connection);
                 command.Parameters.AddWithValue("@UserName", userVariables.UserName);
                 using (SqlDataReader reader = await command.ExecuteReaderAsync())

@@ -14,14 +14,14 @@ namespace UserManagement
             (await GeneratePassword(new List<string> { userName }, !storeAsInitialPassword || LocalSQLDBConnection == null, LocalSQLDBConnection)).First().Value;
 
         /// <summary>
-        /// Puts the guest users (GuestUsers) among the site's users (Students, user type 3) under their template, with their names,
+        /// Puts the guest users (GuestUsers) among the site's users (Students, user type 3) under their template, with their full names,
         /// domain (the template's FQDNAddUser) and initial password: those not there yet, or all anew when replaceAll is set.
         /// </summary>
         public async Task CopyGuestUsersToTables(bool replaceAll, SqlConnection LocalSQLDBConnection)
         {
             var command = new SqlCommand((replaceAll ? "Delete From Students Where UserTypes_ID = 3\r\n" : "") + @"
-Insert Into Students (Studienr, GivenName, SurName, FullName, UserDomain, InitialPassword, TemplateNumber, PrimaryTemplateNumber, UserTypes_ID)
-Select GuestUsers.UserName, GuestUsers.FirstName, GuestUsers.LastName, GuestUsers.FirstName + ' ' + GuestUsers.LastName, ConfigurationTable.FQDNAddUser,
+Insert Into Students (Studienr, FullName, UserDomain, InitialPassword, TemplateNumber, PrimaryTemplateNumber, UserTypes_ID)
+Select GuestUsers.UserName, GuestUsers.FirstName + ' ' + GuestUsers.LastName, ConfigurationTable.FQDNAddUser,
     GuestUsers.InitialPassword, GuestUsers.ConfigurationTable_ID, GuestUsers.ConfigurationTable_ID, 3
 From GuestUsers
 Join ConfigurationTable On (ConfigurationTable.Number = GuestUsers.ConfigurationTable_ID)

@@ -27,7 +27,7 @@ namespace UserManagement
             var users = new DataTable();
             using (SqlConnection connection = await Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
-                var command = new SqlCommand("Select * From Students Where Studienr = @UserName", connection);
+                var command = new SqlCommand("Select Students.*, SLI.GivenName, SLI.SurName From Students Left Join SLI On (SLI.ID = Students.SLI_ID) Where Studienr = @UserName", connection);
                 command.Parameters.AddWithValue("@UserName", userNames?.FirstOrDefault() ?? "");
                 new SqlDataAdapter(command).Fill(users);
             }

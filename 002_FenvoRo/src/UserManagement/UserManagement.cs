@@ -375,11 +375,11 @@ Where (MobilePhone = @PhoneNumber) Or (StudieNr In (Select UserName From Activit
                 if (userNames != null && userNames.Length > 0)
                 {
                     var names = userNames.Select((name, i) => { command.Parameters.AddWithValue("@User" + i, name ?? ""); return "@User" + i; });
-                    command.CommandText = "Select * From Students Where Studienr In (" + string.Join(", ", names) + ")";
+                    command.CommandText = "Select Students.*, SLI.GivenName, SLI.SurName From Students Left Join SLI On (SLI.ID = Students.SLI_ID) Where Studienr In (" + string.Join(", ", names) + ")";
                 }
                 else
                 {
-                    command.CommandText = "Select * From Students Where (Aktivitet = @Activity)" +
+                    command.CommandText = "Select Students.*, SLI.GivenName, SLI.SurName From Students Left Join SLI On (SLI.ID = Students.SLI_ID) Where (Aktivitet = @Activity)" +
                         (includeFuture ? "" : " And (ELEV_I_SKOLEFORLOB_StartDato Is Null Or ELEV_I_SKOLEFORLOB_StartDato <= GetDate())");
                     command.Parameters.AddWithValue("@Activity", activity ?? "");
                 }

@@ -35,8 +35,8 @@ namespace Dallefen.Common
         public UserInfo(SqlConnection connection, string userName)
         {
             Username = userName;
-            var command = new SqlCommand(@"Select Top 1 GivenName, SurName, Adresse, Sted, PostNummer, City, PrivateMail, MobilePhone, PrivateMobilePhone,
-WorkPhoneNumber, PhoneNumber, NeverReceiveSMS From Students Where Studienr = @UserName", connection);
+            var command = new SqlCommand(@"Select Top 1 GivenName, SurName, Adresse, Sted, PostNummer, Students.City, PrivateMail, MobilePhone, PrivateMobilePhone,
+WorkPhoneNumber, PhoneNumber, NeverReceiveSMS From Students Left Join SLI On SLI.ID = Students.SLI_ID Where Studienr = @UserName", connection);
             command.Parameters.AddWithValue("@UserName", userName ?? "");
             using (SqlDataReader reader = command.ExecuteReader())
             {

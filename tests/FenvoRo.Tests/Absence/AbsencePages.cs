@@ -34,10 +34,10 @@ namespace FenvoRo.Tests.Absence
             Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = Db.File };
             Global_asax.WebSiteSettings = new List<WebSettings> { new WebSettings { HostHeaderName = "ums.school.test", AbsenceLicense = true } };
             Db.Execute(@"
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Template, UserType) VALUES
-    (1, 'laerer1', 'SCHOOL', 'Tina', 'Teacher', 'HF', 'employee'),
-    (11, 'elev1', 'SCHOOL', 'Anna', 'Berg', 'HF', 'student'),
-    (12, 'elev2', 'SCHOOL', 'Bo', 'Dahl', 'HF', 'student');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Template, UserType) VALUES
+    (1, 'laerer1', 'SCHOOL', 'HF', 'employee'),
+    (11, 'elev1', 'SCHOOL', 'HF', 'student'),
+    (12, 'elev2', 'SCHOOL', 'HF', 'student');
 INSERT INTO AbsenceSettings (ID, AllowStudentsReason, TooLate, ShowPercentOnStudentStat, UseCutoffDay, CutoffDayOfMonth, DaysBack,
     StudentReasonDaysBack, UseCards, ShowCourse, ShowActivity, ShowGrades, TimeIntervalForCalculation, ViewAccessDaysBack, ViewAccessDaysForward)
 VALUES (1, 1, 10, 1, 0, 0, 7, 7, 0, 1, 1, 0, 4, 0, 0);

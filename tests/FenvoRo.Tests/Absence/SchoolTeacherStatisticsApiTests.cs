@@ -30,7 +30,7 @@ namespace FenvoRo.Tests.Absence
         public SchoolTeacherStatisticsApiTests()
         {
             site.Db.Execute(@"
-UPDATE Students SET UserTypes_ID = 1, Fullname = GivenName || ' ' || SurName WHERE SLI_ID IN (11, 12);
+UPDATE Students SET UserTypes_ID = 1, Fullname = CASE SLI_ID WHEN 11 THEN 'Anna Berg' ELSE 'Bo Dahl' END WHERE SLI_ID IN (11, 12);
 INSERT INTO SLI (SLI_ID_Employee, GivenName, SurName) VALUES ('laerer1', 'Tina', 'Teacher');
 INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode) VALUES (3, 0);");
         }

@@ -9,6 +9,7 @@ using ELDANOR.Common.Absence;
 using ELDANOR.Data.Controllers.Absence;
 using ELDANOR.Data.Models;
 using ELDANOR.Data.Models.Absence;
+using ELDANOR.Data.Models.UserManagement;
 using FenvoRo.Controllers.Absence;
 using FenvoRo.Dallefen.Graphs.StudenNotes;
 using FenvoRo.Models;
@@ -64,6 +65,17 @@ namespace FenvoRo.Tests.Absence
             // an exclusion rule takes the absent lesson out of elev2's count
             site.Db.Execute("INSERT INTO Absence_ExcludedTimeTableStudents (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID, Absence_ExcludeRules_ID) VALUES ('B-1', 3, 12, 1)");
             Assert.Equal("0 of 45 minutes absent", await OwnAbsence("elev2"));
+        }
+
+        [Fact]
+        public async Task The_students_card_shows_his_name_and_address()
+        {
+            site.Db.Execute("INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (12, 'elev2', 'Bo', 'Dahl'); UPDATE Students SET Adresse = 'School Street 2' WHERE Studienr = 'elev2'");
+
+            var card = Content<StudentBase>(await Controller("elev2", AccessLevel.Student).GetStudentInfo("elev2"));
+
+            Assert.Equal("Bo Dahl", card.DisplayName);
+            Assert.Equal("School Street 2", card.Address.Trim());
         }
 
         [Fact]

@@ -37,9 +37,9 @@ namespace FenvoRo.Tests.AppApi
             Db.Execute(@"
 INSERT INTO UMSWebGeneralSettings (ID, HostHeaderName, LanguageID, DefaultDomain, SchoolName, DisplayName) VALUES (1, '" + Host + @"', 1030, 'SCHOOL', 'School', 'School');
 INSERT INTO SLI (ID, SLI_ID_Student, SLI_ID_Employee, GivenName, SurName) VALUES (11, 'elev1', NULL, 'Anna', 'Berg'), (1, NULL, 'laerer1', 'Tina', 'Teacher');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, FullName, UserTypes_ID, UserType, Template, CPR, InitialPassword, PrivateMail) VALUES
-    (11, 'elev1', 'SCHOOL', 'Anna', 'Berg', 'Anna Berg', 1, 'student', 'HF', '0101', 'secret1', 'anna@home.test'),
-    (1, 'laerer1', 'SCHOOL', 'Tina', 'Teacher', 'Tina Teacher', 0, 'employee', 'Staff', '0303', 'secret2', 'tina@home.test');");
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, FullName, UserTypes_ID, UserType, Template, CPR, InitialPassword, PrivateMail) VALUES
+    (11, 'elev1', 'SCHOOL', 'Anna Berg', 1, 'student', 'HF', '0101', 'secret1', 'anna@home.test'),
+    (1, 'laerer1', 'SCHOOL', 'Tina Teacher', 0, 'employee', 'Staff', '0303', 'secret2', 'tina@home.test');");
         }
 
         /// <summary>Runs the action on a request of the path (with the JSON body and the token, when given) and returns the answer.</summary>

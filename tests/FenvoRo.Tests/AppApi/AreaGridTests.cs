@@ -19,11 +19,11 @@ namespace FenvoRo.Tests.AppApi
             site.Db.Execute(@"
 INSERT INTO SLI (ID, SLI_ID_Student, SLI_ID_Employee, GivenName, SurName) VALUES (11, 'elev1', NULL, 'Anna', 'Berg'), (12, 'elev2', NULL, 'Bo', 'Dahl'), (13, 'elev3', NULL, 'Carl', 'Eng'),
     (1, NULL, 'laerer1', 'Tina', 'Teacher');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, FullName, UserTypes_ID, TemplateNumber, Skolekode, DepartmentCode, Department, Internship_CategoryCode) VALUES
-    (11, 'elev1', 'SCHOOL', 'Anna', 'Berg', 'Anna Berg', 1, 1, '101', 'D1', 'North', 'K1'),
-    (12, 'elev2', 'SCHOOL', 'Bo', 'Dahl', 'Bo Dahl', 1, 2, '102', 'D2', 'South', 'K2'),
-    (13, 'elev3', 'SCHOOL', 'Carl', 'Eng', 'Carl Eng', 1, 1, '101', 'D1', 'North', 'K1'),
-    (1, 'laerer1', 'SCHOOL', 'Tina', 'Teacher', 'Tina Teacher', 0, 3, '', NULL, NULL, NULL);
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, FullName, UserTypes_ID, TemplateNumber, Skolekode, DepartmentCode, Department, Internship_CategoryCode) VALUES
+    (11, 'elev1', 'SCHOOL', 'Anna Berg', 1, 1, '101', 'D1', 'North', 'K1'),
+    (12, 'elev2', 'SCHOOL', 'Bo Dahl', 1, 2, '102', 'D2', 'South', 'K2'),
+    (13, 'elev3', 'SCHOOL', 'Carl Eng', 1, 1, '101', 'D1', 'North', 'K1'),
+    (1, 'laerer1', 'SCHOOL', 'Tina Teacher', 0, 3, '', NULL, NULL, NULL);
 INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF'), (2, 'STX'), (3, 'Staff');");
         }
 

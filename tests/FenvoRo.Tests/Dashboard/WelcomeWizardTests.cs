@@ -18,7 +18,7 @@ namespace FenvoRo.Tests.Dashboard
         public WelcomeWizardTests()
         {
             pages.Db.Execute("INSERT INTO WelcomeStyles (Description, IsSystem, CSS, BackGroundImage) VALUES ('Standard', 1, 'std.css', 'bg.png');"
-                + "INSERT INTO Students (Studienr, GivenName, UserTypes_ID) VALUES ('s1', 'Anna', 1);");
+                + "INSERT INTO SLI (ID, SLI_ID_Student, GivenName) VALUES (1, 's1', 'Anna'); INSERT INTO Students (SLI_ID, Studienr, UserTypes_ID) VALUES (1, 's1', 1);");
             // the portal made in the admin: two custom pages, written in its editor and put in the portal in order
             var admin = Wire(pages.Open(() => new FenvoRo.WelcomeModule.WelcomeModule(), new UserVariables { UserName = "admin1", UserType = "employee", WelcomeAdmin = true }, "ControlPanel/WelcomeModule.aspx"));
             AccountPages.Field<System.Web.UI.UpdatePanel>(admin, "ErrorUpdatePanel").UpdateMode = System.Web.UI.UpdatePanelUpdateMode.Conditional;
@@ -102,7 +102,7 @@ namespace FenvoRo.Tests.Dashboard
         [Fact]
         public void The_user_info_page_refuses_a_private_mobile_that_is_no_phone_number_and_saves_a_good_one()
         {
-            pages.Db.Execute("UPDATE WelcomePages SET PageType = 2 WHERE ID = 1; UPDATE Students SET SurName = 'Berg', PrivateMobilePhone = '' WHERE Studienr = 's1';");
+            pages.Db.Execute("UPDATE WelcomePages SET PageType = 2 WHERE ID = 1; UPDATE SLI SET SurName = 'Berg' WHERE ID = 1; UPDATE Students SET PrivateMobilePhone = '' WHERE Studienr = 's1';");
             var page = Open(Student(), "1");
             AccountPages.Run(page, "Page_Load");
             Assert.Equal("Anna Berg", AccountPages.Field<Label>(page, "lblName").Text);

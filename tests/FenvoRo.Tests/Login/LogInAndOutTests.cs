@@ -132,7 +132,7 @@ namespace FenvoRo.Tests
         public void After_the_log_in_the_info_card_and_the_sms_pop_up_open_for_the_user()
         {
             db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0);");
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting) VALUES (11, 'anha01', 'SCHOOL', 'Anna Hansen', 1, 1, 0);");
             Assert.Equal("/LoggedIn/Default.aspx", LogInPageSendsTo());
 
             var card = Open<InfoPage>("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");

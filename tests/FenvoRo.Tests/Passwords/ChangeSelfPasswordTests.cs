@@ -32,8 +32,9 @@ namespace FenvoRo.Tests
             // the site's password policy as its settings row holds it
             db.LoadSite("UseLoginFrom = " + (int)LoginFrom.Database + ", RequireMinimumLength = 1, MinimumPasswordLength = 8, RequireNumeric = 1, RequireCapitalAndNonCapital = 1, " +
                 "DoNotContainUsername = 1, DoNotContainFirstName = 1, DoNotContainLastName = 1");
-            db.Execute("INSERT INTO Students (Studienr, UserDomain, GivenName, SurName, Fullname, InitialPassword) VALUES ('anna1', 'SCHOOL', 'Anna', 'Berg', 'Anna Berg', 'Old-Pass-1');" +
-                       "INSERT INTO Students (Studienr, UserDomain, GivenName, SurName, Fullname, InitialPassword) VALUES ('bo2', 'SCHOOL', 'Bo', 'Holm', 'Bo Holm', 'Old-Pass-2');");
+            db.Execute("INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (1, 'anna1', 'Anna', 'Berg'), (2, 'bo2', 'Bo', 'Holm');" +
+                       "INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, InitialPassword) VALUES (1, 'anna1', 'SCHOOL', 'Anna Berg', 'Old-Pass-1');" +
+                       "INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, InitialPassword) VALUES (2, 'bo2', 'SCHOOL', 'Bo Holm', 'Old-Pass-2');");
         }
 
         public void Dispose() => db.Dispose();

@@ -29,9 +29,9 @@ namespace FenvoRo.Tests.Search
             Global_asax.objEventLog = new System.Diagnostics.EventLog("Application", ".", "UMS Web");
             Directory.CreateDirectory(pickup);
             db.Execute(@"
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, PrivateMail, TemplateNumber, CPR) VALUES
- (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 'anna@home.test', 1, '0101001111'),
- (12, 'bohn02', 'SCHOOL', 'Bo', 'Hansen', 'Bo Hansen', NULL, 1, '0202002222');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, PrivateMail, TemplateNumber, CPR) VALUES
+ (11, 'anha01', 'SCHOOL', 'Anna Hansen', 'anna@home.test', 1, '0101001111'),
+ (12, 'bohn02', 'SCHOOL', 'Bo Hansen', NULL, 1, '0202002222');
 INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
 INSERT INTO ActivitiesWebMergeLists (Description, EntryType, ShowOnWeb, ADGroup, HTML) VALUES
  ('Welcome', 0, 1, '', '<p>Dear [Fullname], your user name is [Studienr]</p>'),

@@ -152,7 +152,7 @@ namespace FenvoRo.Tests.Search
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
                 Global_asax.WebSiteSettings = new System.Collections.Generic.List<WebSettings> { new WebSettings { AbsenceLicense = true } };
                 db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting, SchoolCommunityHome) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0, 1);");
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting, SchoolCommunityHome) VALUES (11, 'anha01', 'SCHOOL', 'Anna Hansen', 1, 1, 0, 1);");
                 LoggedInRequest.Begin("Website/InfoPage.aspx", "TYPE=S&LOGIN=anha01");
                 var card = NewPage<InfoCard>();
 
@@ -172,7 +172,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
                 Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
                 Global_asax.objEventLog = new System.Diagnostics.EventLog("Application", ".", "UMS Web");
                 db.Execute(@"INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting) VALUES (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1, 1, 0);
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, PrimaryTemplateNumber, PicturePrivacySetting) VALUES (11, 'anha01', 'SCHOOL', 'Anna Hansen', 1, 1, 0);
 INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('anha01', '20000011');");
                 // the site's settings row says whether a student's mobile number is shown; the teacher logs in through the log-in page
                 db.LoadSite("ShowMobilephoneStudent = " + show).AbsenceLicense = true;

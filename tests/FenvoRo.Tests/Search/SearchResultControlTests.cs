@@ -130,10 +130,10 @@ namespace FenvoRo.Tests.Search
         {
             Global_asax.userManagement = new UserManagement.UserManagement { StudentsServer = db.File };
             db.Execute(@"
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID) VALUES
- (11, 'anha01', 'SCHOOL', 'Anna', 'Hansen', 'Anna Hansen', 1),
- (12, 'bohn02', 'SCHOOL', 'Bo', 'Hansen', 'Bo Hansen', 1),
- (13, 'cila03', 'SCHOOL', 'Cilla', 'Larsen', 'Cilla Larsen', 1);");
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID) VALUES
+ (11, 'anha01', 'SCHOOL', 'Anna Hansen', 1),
+ (12, 'bohn02', 'SCHOOL', 'Bo Hansen', 1),
+ (13, 'cila03', 'SCHOOL', 'Cilla Larsen', 1);");
 
             LoggedInRequest.Begin("Search_Page/SearchPage.aspx");
         }

@@ -19,8 +19,8 @@ namespace FenvoRo.Tests.Search
             using (var connection = new SqlConnection("Data Source=" + site.Database))
             {
                 connection.Open();
-                new SqlCommand(@"INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID) VALUES
- (9101, 'sise01', 'SCHOOL', 'Sif', 'Searle', 'Sif Searle', 1), (9102, 'tose02', 'SCHOOL', 'Tor', 'Searle', 'Tor Searle', 1);", connection).ExecuteNonQuery();
+                new SqlCommand(@"INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID) VALUES
+ (9101, 'sise01', 'SCHOOL', 'Sif Searle', 1), (9102, 'tose02', 'SCHOOL', 'Tor Searle', 1);", connection).ExecuteNonQuery();
             }
             using (var markup = new MarkupSite("FenvoRo/SearchResultControl.ascx"))
             {

@@ -53,7 +53,7 @@ Where (Absence_Stat_TimeTable_Teachers.SLI_ID = @SLI_ID)
         public static async Task<Student> GetStudentFromSLI(int SLI_ID)
         {
             using (var connection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
-            using (var cmd = new SqlCommand("Select Top 1 SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname From Students Where (SLI_ID = @SLI_ID) And (Studienr Is Not Null)", connection))
+            using (var cmd = new SqlCommand("Select Top 1 SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname From Students Left Join SLI On SLI.ID = Students.SLI_ID Where (SLI_ID = @SLI_ID) And (Studienr Is Not Null)", connection))
             {
                 cmd.Parameters.AddWithValue("SLI_ID", SLI_ID);
                 using (var reader = await cmd.ExecuteReaderAsync())

@@ -1,6 +1,6 @@
 -- The students of the activity (class) with lessons over the period: name, login, birthday, address, phone and mail;
 -- with @activeOnly only students still active.
-Select Distinct Students.GivenName, Students.SurName, Students.Studienr As StudieNr, IsNull(Students.Birthday, '') As BirthDay,
+Select Distinct SLI.GivenName, SLI.SurName, Students.Studienr As StudieNr, IsNull(Students.Birthday, '') As BirthDay,
     IsNull(Students.Adresse, '') As Adresse, IsNull(Students.Sted, '') As Sted, IsNull(Students.PostNummer, '') As PostNummer,
     IsNull(Students.City, '') As City, IsNull(Students.PhoneNumber, '') As PhoneNumber, IsNull(Students.PrivateMail, '') As PrivateMail
 From Absence_Stat_TimeTable_Students
@@ -13,4 +13,4 @@ Where
 And (Absence_Stat_TimeTableNewEntries.RealStartDate >= @startDate)
 And (Absence_Stat_TimeTableNewEntries.RealStartDate <= @endDate)
 And (@activeOnly = 0 Or IsNull(SLI.SLI_Student_Active, 1) = 1)
-Order By Students.GivenName, Students.SurName
+Order By SLI.GivenName, SLI.SurName

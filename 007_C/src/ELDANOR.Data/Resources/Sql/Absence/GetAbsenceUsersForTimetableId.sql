@@ -3,8 +3,8 @@
 Select
     Absence_TimeTable_Students.SLI_ID,
     SLI.SLI_ID_Student,
-    Students.GivenName,
-    Students.SurName,
+    SLI.GivenName,
+    SLI.SurName,
     IsNull(Absence_Register.status, 0) As status,
     IsNull(Absence_Register.TooLate, IsNull(Absence_TimeTable_Students.TooLate, 0)) As toolate,
     Case When IsNull(Absence_Register.autoregister, 0) = 1 Then 'False' Else 'True' End As AllowChange,
