@@ -30,6 +30,9 @@ IF NOT EXISTS (Select ID From ErrorMessages Where ID = 41)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (41, 'Du har ikke adgang til fraværsadministrationen', 'You have no access to the absence administration');
 -- Single sign-on: the kinds of identity provider the SSO set-up page offers (ELDANOR.Common.SSO.SSOTypes).
 INSERT INTO SSOType (ID, Description) VALUES (1, 'UNI-C'), (2, 'ADFS'), (3, 'UNI-Login'), (4, 'WAYF'), (5, 'Azure AD');
+-- The search: the general search page refuses a user whose groups give him no search.
+IF NOT EXISTS (Select ID From ErrorMessages Where ID = 34)
+    INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (34, 'Du har ikke adgang til søgningen', 'You have no access to the search');
 -- Group folders: the error messages their pages show.
 IF NOT EXISTS (Select ID From ErrorMessages Where ID = 10)
     INSERT INTO ErrorMessages (ID, MessageDK, MessageUS) VALUES (10, 'En gruppe skal have mindst to medlemmer', 'A group must have at least two members');

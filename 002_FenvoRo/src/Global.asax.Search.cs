@@ -123,10 +123,14 @@ Order By Students.FullName, Students.Studienr", text, r => new T
                 });
 
             public static Task<List<Student>> GetStudents(UserVariables UserVariablesObject, string text, bool DisregardAccessGroups = false, bool COP = false, bool DisableEnable = false, int max = 300, bool precise = false) =>
-                GetPersons<Student>(text, UserTypes.Student, max, precise, DisregardAccessGroups ? "" : UserVariablesObject?.SearchAccessGroupsSQL ?? "");
+                GetPersons<Student>(text, UserTypes.Student, max, precise, (DisregardAccessGroups ? "" : UserVariablesObject?.SearchAccessGroupsSQL ?? "") + Rights(UserVariablesObject, COP, DisableEnable));
 
             public static Task<List<Employee>> GetEmployees(UserVariables UserVariablesObject, string text, bool DisregardAccessGroups = false, bool COP = false, bool DisableEnable = false, int max = 300, bool precise = false) =>
-                GetPersons<Employee>(text, UserTypes.Employee, max, precise, DisregardAccessGroups ? "" : UserVariablesObject?.SearchAccessGroupsSQL ?? "");
+                GetPersons<Employee>(text, UserTypes.Employee, max, precise, (DisregardAccessGroups ? "" : UserVariablesObject?.SearchAccessGroupsSQL ?? "") + Rights(UserVariablesObject, COP, DisableEnable));
+
+            // COP, DisableEnable: only the users of the templates whose passwords the user may reset, whom he may disable and enable
+            private static string Rights(UserVariables UserVariablesObject, bool COP, bool DisableEnable) =>
+                (COP ? " " + UserVariablesObject?.CSP_GroupsForSQLStr : "") + (DisableEnable ? " " + UserVariablesObject?.DisableEnable_GroupsForSQLStr : "");
 
             public static async Task<Student> GetStudent(string login) => (await GetPersons<Student>(login, UserTypes.Student, 1, true)).FirstOrDefault();
 

@@ -16,7 +16,7 @@
 <ajaxToolkit:AutoCompleteExtender ID="SearchAutoCompleteExtender" runat="server" TargetControlID="SearchText"
   ServicePath="~/FenvoRo/Search.asmx" ServiceMethod="SearchAll" ContextKey="all" />
 <asp:TextBox ID="LanguageID" runat="server" Style="display:none" />
-<input id="Login" runat="server" type="hidden" />
-<input id="DisplayName" runat="server" type="hidden" />
+<input id="Login" runat="server" type="text" style="display:none" />
+<input id="DisplayName" runat="server" type="text" style="display:none" />
 <input id="Type" runat="server" type="text" />
-<input id="SearchPrefix" runat="server" type="hidden" />
+<input id="SearchPrefix" runat="server" type="text" style="display:none" />

@@ -1,6 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="false" Inherits="FenvoRo.SearchResultControl" %>
 <%@ Register TagPrefix="telerik" Namespace="Telerik.Web.UI" Assembly="Telerik.Web.UI" %>
 <%@ Register TagPrefix="ajaxToolkit" Namespace="AjaxControlToolkit" Assembly="AjaxControlToolkit" %>
+<%@ Register TagPrefix="html" Namespace="System.Web.UI.HtmlControls" Assembly="FenvoRo" %>
 <asp:Button ID="noEnter" runat="server" Style="display:none" OnClientClick="return false;" />
 <div id="Wrapper" runat="server"></div>
 <div id="LeftSideDiv" runat="server"></div>
@@ -75,17 +76,17 @@
 <div id="clearPhotoText" runat="server"></div>
 <div id="showOverlayText" runat="server"></div>
 <div id="closeCameraWindowText" runat="server"></div>
-<iframe id="iframe_holder_CreateBlock" runat="server"></iframe>
-<iframe id="iframe_holder_ShowStudentsBlocks" runat="server"></iframe>
-<iframe id="iframe_holder_CreateAbsenceExcludeAdmin" runat="server"></iframe>
-<iframe id="iframe_holder_SMS" runat="server"></iframe>
-<iframe id="iframe_holder_ChangeOther" runat="server"></iframe>
-<iframe id="iframe_holder_activate" runat="server"></iframe>
-<iframe id="iframe_holder_print" runat="server"></iframe>
-<iframe id="iframe_holder_guestusers" runat="server"></iframe>
-<iframe id="iframe_holder_multiusers" runat="server"></iframe>
-<iframe id="iframe_holder_COP" runat="server"></iframe>
-<iframe id="iframe_holder_SearchByPaperCutID" runat="server"></iframe>
+<html:HtmlIframe ID="iframe_holder_CreateBlock" runat="server" />
+<html:HtmlIframe ID="iframe_holder_ShowStudentsBlocks" runat="server" />
+<html:HtmlIframe ID="iframe_holder_CreateAbsenceExcludeAdmin" runat="server" />
+<html:HtmlIframe ID="iframe_holder_SMS" runat="server" />
+<html:HtmlIframe ID="iframe_holder_ChangeOther" runat="server" />
+<html:HtmlIframe ID="iframe_holder_activate" runat="server" />
+<html:HtmlIframe ID="iframe_holder_print" runat="server" />
+<html:HtmlIframe ID="iframe_holder_guestusers" runat="server" />
+<html:HtmlIframe ID="iframe_holder_multiusers" runat="server" />
+<html:HtmlIframe ID="iframe_holder_COP" runat="server" />
+<html:HtmlIframe ID="iframe_holder_SearchByPaperCutID" runat="server" />
 <asp:Label ID="searchResultPrefixLbl" runat="server" />
 <asp:Label ID="hitCountLbl" runat="server" />
 <asp:Label ID="searchResultPostfixLbl" runat="server" />

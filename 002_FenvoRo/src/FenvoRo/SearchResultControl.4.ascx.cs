@@ -23,7 +23,7 @@ namespace FenvoRo
 
         public SearchResultControl()
         {
-            this.Load += new EventHandler(Page_Load);
+            this.PreRender += new EventHandler(Page_Load);
             this.PreRender += new EventHandler(Page_PreRender);
         }
 

@@ -433,7 +433,7 @@ MultipleUsers.GroupName = @GroupName
 
             var aAppointments = TimetableObject.TimeTable(SkemaControlOptions);
 
-            if (aAppointments != null)
+            if (aAppointments != null && aAppointments.Count > 0)
             {
                 string SQLStr = "";
 

@@ -72,7 +72,7 @@ namespace FenvoRo.Tests.Absence
 
             public void Hide() => SearchDataList.Visible = false;
 
-            public void Open() => FenvoRo.Tests.Search.AsyncPageEvent.Run(() => OnLoad(EventArgs.Empty));
+            public void Open() => FenvoRo.Tests.Search.AsyncPageEvent.Run(() => OnPreRender(EventArgs.Empty));
 
             /// <summary>A click on a student's lesson in the class list: the protocol's change-status button with the lesson and student.</summary>
             public void ChangeStatus(int sliId, string lessonId, AbsenceCodes current)

@@ -87,16 +87,32 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             Assert.Contains("elev2 Bo Dahl: Absent", ClassList(Protocol()));
         }
 
+        /// <summary>The lessons of the day the protocol's timeline shows.</summary>
+        private static string[] Lessons(Answer page) =>
+            Regex.Matches(page.Body, "<span>(\\d\\d:\\d\\d-\\d\\d:\\d\\d [^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+
         [Fact]
-        public void The_next_and_previous_day_buttons_change_the_day_shown()
+        public void The_next_and_previous_day_buttons_change_the_day_shown_and_its_lessons()
         {
             var today = DateTime.Today;
             var next = today.AddDays(1);
             while (next.DayOfWeek == DayOfWeek.Saturday || next.DayOfWeek == DayOfWeek.Sunday) next = next.AddDays(1);
-            Assert.Equal(today.ToString("yyyy-MM-dd"), Day(Protocol()));
+            // the teacher's lesson of the next day
+            string day = next.ToString("yyyy-MM-dd"), date = next.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
+            foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
+                site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, verified, Activity, Course) VALUES ('B-2', 3, 'Matematik', 'teacher1', '"
+                    + date + "', '" + date + "', '" + day + " 10:00:00', '" + day + " 10:45:00', 0, '1a', 'Matematik')");
+            var page = Protocol();
+            Assert.Equal(today.ToString("yyyy-MM-dd"), Day(page));
+            Assert.Equal(new[] { "08:00-08:45 Dansk" }, Lessons(page));
 
-            Assert.Equal(next.ToString("yyyy-MM-dd"), Day(browser.Post(new Dictionary<string, string>(), "ScrollNextASPButton")));
-            Assert.Equal(today.ToString("yyyy-MM-dd"), Day(browser.Post(new Dictionary<string, string>(), "ScrollPrevASPButton")));
+            page = browser.Post(new Dictionary<string, string>(), "ScrollNextASPButton");
+            Assert.Equal(next.ToString("yyyy-MM-dd"), Day(page));
+            Assert.Equal(new[] { "10:00-10:45 Matematik" }, Lessons(page));
+
+            page = browser.Post(new Dictionary<string, string>(), "ScrollPrevASPButton");
+            Assert.Equal(today.ToString("yyyy-MM-dd"), Day(page));
+            Assert.Equal(new[] { "08:00-08:45 Dansk" }, Lessons(page));
         }
     }
 }

@@ -86,7 +86,8 @@ namespace FenvoRo.Tests.Search
                 }
             }
 
-            public void Load() => AsyncPageEvent.Run(() => OnLoad(System.EventArgs.Empty));
+            // the list is made at the page's PreRender, after the clicks' handlers
+            public void Load() => AsyncPageEvent.Run(() => OnPreRender(System.EventArgs.Empty));
 
             public DataList List => SearchDataList;
 
@@ -245,7 +246,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname
             page.Controls.Add(list);
             list.dataBindGrid = search;
 
-            AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
+            AsyncPageEvent.Run(() => typeof(Control).GetMethod("OnPreRender", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty }));
             return list;
         }
 

@@ -168,6 +168,10 @@ namespace FenvoRo
         {
             #region  prologue
 
+            // the page has refused the user (it gave the list no search) and sends him to the error page
+            if (dataBindGrid == null)
+                return;
+
             UserVariables UserVariables = (UserVariables)Session["UserVariables"];
 
             if (!IsPostBack)

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace FenvoRo.Tests.Search
+{
+    // The pages that host the shared search on the site as it is hosted (its markup, modules and Global.asax start), behind the
+    // licence check: a teacher of the search group, template A's reset-password and internet-block groups, the SMS senders and
+    // the absence administrators (his groups in the directory) logs in with the log-in form; students Mia Dahl (template A),
+    // Emil Dahl (template B) and Noah Friis (A).
+    [Collection("Global_asax")]
+    public class SearchHostedSiteTests : IDisposable
+    {
+        private readonly StandInDirectory directory = new StandInDirectory(
+            "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n" + string.Concat(
+            new[] { "Searchers", "Reset-A", "Block-A", "SMS-Senders", "Absence-Admins" }.Select(g => "\ndn: cn=" + g + "\nobjectClass: group\ncn: " + g + "\nsAMAccountName: " + g + "\nmember: cn=teacher1\n")));
+        private readonly HostedSite site = new HostedSite();
+
+        public SearchHostedSiteTests()
+        {
+            try
+            {
+                site.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
+UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
+UPDATE UMSWebGeneralSettings SET SMSAccessGroup = 'SMS-Senders', AbsenceAdminGroup = 'Absence-Admins';
+INSERT INTO ConfigurationTable (Number, Template, TypeOfStudent, ActivitiesADGroupName, CSPADGroup, InternetBlockADGroup) VALUES (1, 'A', 'Students', 'Searchers', 'Reset-A', 'Block-A'), (2, 'B', 'Students', 'Searchers', 'Reset-B', 'Block-B');
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, GivenName, SurName, Fullname, UserTypes_ID, TemplateNumber, PrimaryTemplateNumber, MobilePhone, NeverReceiveSMS) VALUES
+ (11, 'midah1', 'SCHOOL', 'Mia', 'Dahl', 'Mia Dahl', 1, 1, 1, '20000011', 0), (12, 'emdah2', 'SCHOOL', 'Emil', 'Dahl', 'Emil Dahl', 1, 2, 2, '20000012', 0),
+ (13, 'nofri3', 'SCHOOL', 'Noah', 'Friis', 'Noah Friis', 1, 1, 1, '20000013', 0);");
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        public void Dispose()
+        {
+            site.Dispose();
+            directory.Dispose();
+        }
+
+        /// <summary>The logins the page's result list shows.</summary>
+        private static string[] Found(Answer page) =>
+            Regex.Matches(page.Body, "_lblLoginName[^\"]*\">([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+
+        /// <summary>The search box filled in and the search button clicked.</summary>
+        private static Answer Search(Browser browser, string text) =>
+            browser.Post(new Dictionary<string, string> { ["SearchText"] = text, ["StartSearch"] = "search" });
+
+        [Fact]
+        public void The_general_search_for_Dahl_lists_both_and_a_chosen_suggestion_opens_his_precise_result()
+        {
+            var browser = site.LogIn("teacher1", "Teacher-2024");
+            browser.Get("/ELDANOR_web/Search_Page/SearchPage.aspx");
+
+            Assert.Equal(new[] { "emdah2", "midah1" }, Found(Search(browser, "Dahl")).OrderBy(x => x));
+
+            // the suggestion "Mia Dahl" chosen: the page's script fills in the search's hidden fields and clicks
+            var chosen = browser.Post(new Dictionary<string, string>
+                { ["SearchText"] = "Mia Dahl", ["Login"] = "midah1", ["DisplayName"] = "Mia Dahl", ["Type"] = "student", ["SearchPrefix"] = "Mia", ["StartSearchOnSelect"] = "" });
+            Assert.Equal(new[] { "midah1" }, Found(chosen));
+        }
+
+        [Fact]
+        public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him()
+        {
+            int port = FreePort();
+            site.Execute("UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:" + port + "/send';");
+            using (var gateway = new SmsGateway.Gateway(port, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "sent.txt")))
+            {
+                var browser = site.LogIn("teacher1", "Teacher-2024", "SMSLicense");
+                browser.Get("/FenvoRo/SMSCenter/SMS.aspx");
+                Assert.Equal(new[] { "midah1" }, Found(Search(browser, "Mia")));
+
+                // Mia checked, "send SMS": the send pop-up opens in its frame, at the address the frame names from the page's
+                var page = browser.Post(new Dictionary<string, string> { ["Selected"] = "on", ["SMSButton"] = "" });
+                string popup = Regex.Match(Regex.Match(page.Body, "<iframe[^>]*iframe_holder_SMS[^>]*>").Value, "src=\"([^\"]*)\"").Groups[1].Value;
+                Assert.Equal(200, browser.Get(new Uri(new Uri("http://127.0.0.1/FenvoRo/SMSCenter/SMS.aspx"), popup).AbsolutePath).Status);
+                browser.Post(new Dictionary<string, string> { ["SMSText"] = "Hello Mia", ["SendSMSButton"] = "" });
+
+                Assert.Equal(new[] { "20000011|Hello Mia" }, gateway.Sent.Select(x => x.To + "|" + x.Message));
+                Assert.Equal("midah1", site.Scalar("SELECT SendToUserName FROM SMSLog"));
+            }
+        }
+
+        [Fact]
+        public void The_reset_password_search_of_a_template_A_group_member_finds_Mia_not_Emil()
+        {
+            var browser = site.LogIn("teacher1", "Teacher-2024", "CSPLicense");
+            browser.Get("/PedagogueAcademiaWebSite/ChangeOthersPassword.aspx");
+
+            Assert.Equal(new[] { "midah1" }, Found(Search(browser, "Dahl")));
+        }
+
+        [Fact]
+        public void The_card_administrations_search_finds_a_students_readings()
+        {
+            string day = DateTime.Today.ToString("yyyy-MM-dd ");
+            site.Execute("INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (11, 'midah1', 'Mia', 'Dahl'), (13, 'nofri3', 'Noah', 'Friis');"
+                + "INSERT INTO Absence_CardTerminals (Name) VALUES ('Main door');"
+                + "INSERT INTO Absence_CardLog (SLI_ID, action, timestamp, terminal_id) VALUES (11, 1, '" + day + "07:55:00', 'Main door'), (11, 2, '" + day + "15:05:00', 'Main door'), (13, 1, '" + day + "08:01:00', 'Main door');");
+            var browser = site.LogIn("teacher1", "Teacher-2024", "AbsenceLicense", "AbsenceCardsLicense");
+            Assert.Equal(3, Found(browser.Get("/Absence_Admin/CardAdmin.aspx")).Length);
+
+            var chosen = browser.Post(new Dictionary<string, string>
+                { ["SearchText"] = "Mia Dahl", ["Login"] = "midah1", ["DisplayName"] = "Mia Dahl", ["Type"] = "student", ["SearchPrefix"] = "mid", ["StartSearchOnSelect"] = "" });
+
+            Assert.Equal(new[] { "midah1", "midah1" }, Found(chosen));
+        }
+
+        [Fact]
+        public void The_internet_block_page_opens_for_a_member_of_a_templates_block_group_without_lessons_today()
+        {
+            var browser = site.LogIn("teacher1", "Teacher-2024", "InternetBlockLicense", "WebSchemaLicense");
+
+            Assert.Equal(200, browser.Get("/FenvoRo/Default/InternetBlock/InternetBlock.aspx").Status);
+        }
+
+        [Fact]
+        public void A_student_on_the_search_page_lands_on_the_error_page_with_its_message()
+        {
+            var browser = site.LogIn("student1", "Student-2024");
+
+            var refused = browser.Get("/ELDANOR_web/Search_Page/SearchPage.aspx");
+
+            Assert.Equal(302, refused.Status);
+            Assert.Equal("/ErrorMessage.aspx", refused.Location);
+            Assert.Contains("You have no access to the search", browser.Get(refused.Location).Body);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
