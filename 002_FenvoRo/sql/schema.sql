@@ -274,7 +274,6 @@ CREATE TABLE IF NOT EXISTS itslearning_Teachers (UserName NVARCHAR(100), itslear
 -- site's exam settings, editor groups and the files copied to participants.
 ALTER TABLE Exams_Monitored ADD RoomDescription NVARCHAR(200);
 ALTER TABLE Exams_Monitored ADD EvaluationFormShortDescription NVARCHAR(200);
-ALTER TABLE Exams_Monitored ADD MarkedForDeletion BIT DEFAULT 0;
 CREATE TABLE IF NOT EXISTS Exams_Monitored_Settings (ID INT IDENTITY(1,1) PRIMARY KEY, Exams_Monitored_ID INT, ActivitiesWebMergeListsID INT,
     Exams_InternetAccessGroups_ID INT, Exams_HomeDrives_ID INT, Exams_SharedFolders_ID INT, Exams_Printers_Settings_ID INT, ExamEditor_Groups_ID INT);
 CREATE TABLE IF NOT EXISTS Exams_Settings (MinutesBeforeStart INT, MailGroup NVARCHAR(200));

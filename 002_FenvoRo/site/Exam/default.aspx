@@ -1,6 +1,7 @@
 <%@ Page Language="C#" AutoEventWireup="false" Async="true" MasterPageFile="~/UserManagement/Site.Master" Inherits="FenvoRo.Exam" %>
 <%@ Register TagPrefix="ajaxToolkit" Namespace="AjaxControlToolkit" Assembly="AjaxControlToolkit" %>
 <%@ Register TagPrefix="telerik" Namespace="Telerik.Web.UI" Assembly="Telerik.Web.UI" %>
+<%@ Register TagPrefix="html" Namespace="System.Web.UI.HtmlControls" Assembly="FenvoRo" %>
 <asp:Content ContentPlaceHolderID="DisplayResult" runat="server">
   <asp:ScriptManager ID="ToolkitScriptManager1" runat="server" />
   <h1><asp:Label ID="module_header" runat="server" /></h1>
@@ -18,7 +19,7 @@
         <telerik:RadDatePicker ID="radDatePicker" runat="server" />
         <asp:CheckBox ID="chkShowOld" runat="server" />
         <asp:Button ID="btnApplyFilter" runat="server" OnClick="btnApplyFilter_Click" />
-        <asp:UpdateProgress ID="updateProgress" runat="server" />
+        <asp:UpdateProgress ID="updateProgress" runat="server"><ProgressTemplate>...</ProgressTemplate></asp:UpdateProgress>
         <asp:UpdatePanel ID="upSelectedChangedAndLoad" runat="server"><ContentTemplate>
           <asp:Button ID="btnSelectedIndexChanged" runat="server" OnClick="btnSelectedIndexChanged_Click" style="display:none" />
           <asp:Label ID="AdminListHeader" runat="server" />
@@ -67,9 +68,9 @@
     <asp:Button ID="btnCopyExamWithOptions" runat="server" Text="OK" OnClick="btnCopyExamWithOptions_Click" /></asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="ShowCopySelectDialog" runat="server" TargetControlID="ShowCopySelectPopup" PopupControlID="ShowCopyPanel" />
   <asp:Button ID="ShowEditExamButton" runat="server" style="display:none" />
-  <asp:Panel ID="EditExamPopup" runat="server"><iframe id="iframe_holder_EditExam" runat="server"></iframe></asp:Panel>
+  <asp:Panel ID="EditExamPopup" runat="server"><html:HtmlIframe ID="iframe_holder_EditExam" runat="server" /></asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="EditExamPopupDialog" runat="server" TargetControlID="ShowEditExamButton" PopupControlID="EditExamPopup" />
   <asp:Button ID="ShowCreateExamButton" runat="server" style="display:none" />
-  <asp:Panel ID="CreateExamPopup" runat="server"><iframe id="iframe_holder_CreateExam" runat="server"></iframe></asp:Panel>
+  <asp:Panel ID="CreateExamPopup" runat="server"><html:HtmlIframe ID="iframe_holder_CreateExam" runat="server" /></asp:Panel>
   <ajaxToolkit:ModalPopupExtender ID="CreateExamPopupDialog" runat="server" TargetControlID="ShowCreateExamButton" PopupControlID="CreateExamPopup" />
 </asp:Content>

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+namespace FenvoRo.Tests.Exams
+{
+    // The exam overview (/Exam/default.aspx) on the site as it is hosted (its markup, modules and Global.asax start), behind the
+    // licence check: an editor of the site's exam editor group (his group in the directory) logs in with the log-in form.
+    [Collection("Global_asax")]
+    public class ExamOverviewSiteTests : IDisposable
+    {
+        private readonly StandInDirectory directory = new StandInDirectory(
+            "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n\n" +
+            "dn: cn=exam-editors\nobjectClass: group\ncn: exam-editors\nsAMAccountName: exam-editors\nmember: cn=teacher1\n");
+        private readonly HostedSite site = new HostedSite();
+
+        public void Dispose()
+        {
+            site.Dispose();
+            directory.Dispose();
+        }
+
+        [Fact]
+        public void The_editors_exam_is_listed_and_its_yes_removes_it_from_the_list()
+        {
+            // his exam of next week, whose participants are held in an internet block group
+            site.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
+UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
+INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'exam-editors', 1);
+INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
+                + DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
+INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);
+INSERT INTO Exams_ADGroupsBlock (Exams_Monitored_ID, InADGroup) VALUES (1, 1);");
+            var browser = site.LogIn("teacher1", "Teacher-2024", "ExamLicense");
+
+            var overview = browser.Get("/Exam/default.aspx");
+            Assert.Equal(200, overview.Status);
+            Assert.Contains("Mathematics A", overview.Body);
+
+            // the exam clicked in the list, the delete button, "Yes"
+            browser.Post(new Dictionary<string, string> { ["__EVENTARGUMENT"] = "0" }, "AdminExamPaneHolder");
+            browser.Post(new Dictionary<string, string> { ["DeleteButton"] = "" });
+            Assert.Equal("/Exam/default.aspx", browser.Post(new Dictionary<string, string> { ["btnPopupYes"] = "Yes" }).Location);
+
+            Assert.DoesNotContain("Mathematics A", browser.Get("/Exam/default.aspx").Body);
+            Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT MarkedForDeletion FROM Exams_Monitored_Settings WHERE Exams_Monitored_ID = 1")));
+        }
+    }
+}
