@@ -31,7 +31,7 @@
     <telerik:RadListView ID="RADServiceStatusList" runat="server"><ItemTemplate><div class='<%# Eval("cssClass") %>' title='<%# Eval("ToolTip") %>'><%# Eval("ProgramName") %> <%# Eval("DisplayTime") %></div></ItemTemplate></telerik:RadListView>
   </div>
   <div id="TemplateList_Holder" runat="server">
-    <telerik:RadListView ID="RadTemplateList" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></telerik:RadListView>
+    <telerik:RadListView ID="RadTemplateList" runat="server"><ItemTemplate><div class='<%# Eval("Class") %>' title='<%# Eval("Title") %>'><%# Eval("Template") %> <%# Eval("UserCount") %></div></ItemTemplate></telerik:RadListView>
     <div id="NoActiveTemplateFound" runat="server" visible="false">No active template found</div>
     <asp:Button ID="btnExportTemplateCSV" runat="server" OnClick="btnExportTemplateCSV_Click" />
   </div>

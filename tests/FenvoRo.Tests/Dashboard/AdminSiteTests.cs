@@ -52,6 +52,21 @@ UPDATE UMSWebGeneralSettings SET GlobalAdmin = 'UMS-Admins';");
         }
 
         [Fact]
+        public void The_dashboards_template_panel_shows_each_templates_name_and_user_count()
+        {
+            site.Execute(@"
+INSERT INTO ConfigurationTable (Number, Template) VALUES (1, 'HF'), (2, 'Staff');
+UPDATE Students SET TemplateNumber = 2 WHERE Studienr = 'teacher1';
+UPDATE Students SET TemplateNumber = 1 WHERE Studienr = 'student1';
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserType, TemplateNumber) VALUES (3, 'student2', 'SCHOOL', 'Sue Student', 'student', 1);");
+
+            var page = site.LogIn("teacher1", "Teacher-2024").Get("/Public/UMSDashboard.aspx");
+
+            Assert.Contains(">HF 2</div>", page.Body);
+            Assert.Contains(">Staff 1</div>", page.Body);
+        }
+
+        [Fact]
         public void The_welcome_admins_new_portal_is_saved_with_the_first_style()
         {
             site.Execute("INSERT INTO WelcomeStyles (Description, IsSystem) VALUES ('Standard', 1), ('Dark', 0);");
