@@ -65,7 +65,7 @@
   <asp:Label ID="SearchHeaderLbl" runat="server" /><asp:Label ID="SearchHits" runat="server" />
 </asp:Panel>
 <ajaxToolkit:ModalPopupExtender ID="SearchResultsDialog" runat="server" TargetControlID="SearchResultsButton" PopupControlID="SearchResultsPopup" />
-<ajaxToolkit:AutoCompleteExtender ID="SearchAutoCompleteExtender" runat="server" TargetControlID="SearchText" ServicePath="/FenvoRo/Search.asmx" />
+<ajaxToolkit:AutoCompleteExtender ID="SearchAutoCompleteExtender" runat="server" TargetControlID="SearchText" ServicePath="/FenvoRo/Search.asmx" ServiceMethod="SearchAll" />
 <div id="ActionDiv" runat="server">
   <asp:Table ID="ActionHeaderTabel" runat="server" />
   <div id="CloseActionPopup" runat="server"><asp:Image ID="ActionDivCloseButton" runat="server" /></div>

@@ -1199,7 +1199,8 @@ And (SkemaBrikkerNewEntries.SkemaBegivenhed_ID = @SchemaID)
                     Login.Value = Convert.ToString(rsSearchHits.Tables[0].Rows[0]["Login"]);
                     SearchText.Text = Convert.ToString(rsSearchHits.Tables[0].Rows[0]["DISPLAYNAME"]);
                     DisplayName.Value = rsSearchHits.Tables[0].Rows[0]["DISPLAYNAME"].ToString().Replace("'", "\\'");
-                    Type.Value = ((ObjectTypes)rsSearchHits.Tables[0].Rows[0]["UserTypes_ID"]).ToString().ToLower();
+                    DataRow hit = rsSearchHits.Tables[0].Rows[0];
+                    Type.Value = ((ObjectTypes)hit["ObjectType"] == ObjectTypes.Student ? (ObjectTypes)hit["UserTypes_ID"] : (ObjectTypes)hit["ObjectType"]).ToString().ToLower();
                 }
                 else
                 {

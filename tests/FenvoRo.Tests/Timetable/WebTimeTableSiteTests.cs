@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace FenvoRo.Tests.Timetable
+{
+    // The web timetable (/WebTimeTable/default.aspx) on the site as it is hosted (its markup, modules and Global.asax start), behind the
+    // licence check: a teacher (his account in the directory) logs in with the log-in form and searches the timetable of today, on which
+    // a colleague teaches two lessons of two courses.
+    [Collection("Global_asax")]
+    public class WebTimeTableSiteTests : IDisposable
+    {
+        private readonly StandInDirectory directory = new StandInDirectory(
+            "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n");
+        private readonly HostedSite site = new HostedSite();
+        private Browser browser;
+
+        public WebTimeTableSiteTests()
+        {
+            try { Begin(); } catch { Dispose(); throw; }
+        }
+
+        private void Begin()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd ");
+            site.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
+UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, Efternavn, CPR, UserTypes_ID) VALUES (3, 'tith01', 'SCHOOL', 'Tilde Thomsen', 'Thomsen', '0303', 0);
+INSERT INTO Table_Aktivitet (Aktivitet, Kort_betegnelse) VALUES ('1a ma', '1a Mathematics'), ('2b bi', '2b Biology');
+INSERT INTO SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID, Subject, Activity, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, Location) VALUES
+ (1, 'L1', 'Mathematics', '1a ma', '" + today + "00:00:00.0000000', '" + today + "00:00:00.0000000', '" + today + "08:00:00.0000000', '" + today + @"09:30:00.0000000', 'Room 12'),
+ (1, 'L2', 'English', '1a en', '" + today + "00:00:00.0000000', '" + today + "00:00:00.0000000', '" + today + "10:00:00.0000000', '" + today + @"11:30:00.0000000', 'Room 14');
+INSERT INTO SkemaBrikker_Teachers (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID, CPR) VALUES (1, 'L1', '0303'), (1, 'L2', '0303');
+INSERT INTO SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID, SkemaBegivenhed_ID, Activity) VALUES (1, 'L1', '1a ma'), (1, 'L2', '1a en');");
+            browser = site.LogIn("teacher1", "Teacher-2024", "WebSchemaLicense");
+        }
+
+        public void Dispose()
+        {
+            site.Dispose();
+            directory.Dispose();
+        }
+
+        /// <summary>The text typed in the search box of the timetable, in the search option chosen, and the search button.</summary>
+        private Answer Search(string option, string text)
+        {
+            var page = browser.Get("/WebTimeTable/default.aspx");
+            string value = Regex.Match(page.Body, "<option[^>]*value=\"(" + option + "\\|[^\"]*)\"").Groups[1].Value;
+            return browser.Post(new Dictionary<string, string> { ["SearchOption"] = value, ["SearchText"] = text, ["StartSearch"] = "" });
+        }
+
+        /// <summary>The lessons the timetable draws.</summary>
+        private static string[] Lessons(Answer page) =>
+            Regex.Matches(page.Body, "AppointmentID&#39;\\)\\.value=&#39;([^&]*)&#164;").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToArray();
+
+        [Fact]
+        public void A_course_search_with_one_hit_selects_that_course()
+        {
+            var page = Search("course", "1a");
+
+            Assert.Equal(200, page.Status);
+            Assert.Contains("value=\"1a Mathematics\" name=\"SearchText\"", page.Body);
+            Assert.Equal(new[] { "L1" }, Lessons(page));
+        }
+    }
+}
