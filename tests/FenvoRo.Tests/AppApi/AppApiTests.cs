@@ -203,7 +203,7 @@ INSERT INTO Parking_Users (SLI_ID, RegNo, ParkingPlaces_ID, WhenCreated) VALUES 
         [Fact]
         public void A_plate_registered_from_the_app_is_sent_to_the_parking_service_for_each_of_the_users_places_and_deleted_there_again()
         {
-            int port = FreePort();
+            int port = SiteFixture.FreePort();
             using (var service = new ParkingService.Service(port, null, new[] { "Zone North", "Zone South" }))
             {
                 app.Db.Execute(@"INSERT INTO ParkingAdminServers (ID, SystemType, Url, UserName, Password) VALUES (1, 3, 'http://127.0.0.1:" + port + @"/', '', '');
@@ -299,15 +299,6 @@ INSERT INTO ParkingSettings_Xref_ParkingPlaces (ParkingSettings_ID, ParkingPlace
             Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.Remove(LicenseTypes.NEW_API_AND_API_KEYS);
             Assert.Equal(HttpStatusCode.Forbidden, app.Call(new PasswordController(), HttpMethod.Get, "/api/Password/GetChangePasswordSettings",
                 c => c.GetChangePasswordSettings(Base64Url("en"))).StatusCode);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static string Base64Url(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');

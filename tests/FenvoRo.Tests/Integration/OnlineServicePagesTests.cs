@@ -117,22 +117,13 @@ INSERT INTO GoogleAppsXRef_Learners_Drives VALUES (1, 1);");
             System.Web.HttpContext.Current = null;
             System.Net.WebRequest.Create("http://127.0.0.1/");
             _ = System.Net.ServicePointManager.DefaultConnectionLimit;
-            int port1 = FreePort(), port2 = FreePort();
+            int port1 = SiteFixture.FreePort(), port2 = SiteFixture.FreePort();
             schoolServer = new PaperCutServer.Server(port1, "token-a");
             libraryServer = new PaperCutServer.Server(port2, "token-b");
             schoolServer.AddUser("s1", ("full-name", "Anna Berg"), ("primary-card-number", "00001234"));
             libraryServer.AddUser("guest7", ("full-name", "Gert Hald"), ("secondary-card-number", "00001234"));
             pages.Db.Execute("INSERT INTO PaperCutSettings (Description, URL, PortNumber, Token) VALUES ('School', '127.0.0.1', " + port1 + ", 'token-a'), ('Library', '127.0.0.1', " + port2 + ", 'token-b');"
                 + "INSERT INTO Students (Studienr, UserDomain, Fullname, HomeGroupName) VALUES ('s1', 'SCHOOL', 'Anna Berg', '1a');");
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()

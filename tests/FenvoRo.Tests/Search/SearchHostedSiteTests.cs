@@ -70,7 +70,7 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         [Fact]
         public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him()
         {
-            int port = FreePort();
+            int port = SiteFixture.FreePort();
             site.Execute("UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:" + port + "/send';");
             using (var gateway = new SmsGateway.Gateway(port, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "sent.txt")))
             {
@@ -131,15 +131,6 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
             Assert.Equal(302, refused.Status);
             Assert.Equal("/ErrorMessage.aspx", refused.Location);
             Assert.Contains("You have no access to the search", browser.Get(refused.Location).Body);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

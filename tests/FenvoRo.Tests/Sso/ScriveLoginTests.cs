@@ -18,7 +18,7 @@ namespace FenvoRo.Tests.Sso
         private const string Token = "hub-token";
         private static readonly Guid TinaMitId = Guid.NewGuid();
         private readonly SsoSite site = new SsoSite();
-        private readonly ScriveHub.Hub hub = new ScriveHub.Hub(FreePort(), Token);
+        private readonly ScriveHub.Hub hub = new ScriveHub.Hub(SiteFixture.FreePort(), Token);
 
         public ScriveLoginTests()
         {
@@ -36,15 +36,6 @@ namespace FenvoRo.Tests.Sso
             ScriveService.HubAddress = null;
             hub.Dispose();
             site.Dispose();
-        }
-
-        private static int FreePort()
-        {
-            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
 
         /// <summary>A MitID log-in begun from the log-in page; the person logs in at the hub (or cancels): the page's query.</summary>
