@@ -50,7 +50,7 @@ CREATE TABLE IF NOT EXISTS AppPushSettings (CustomerID INT, HubName NVARCHAR(200
 -- SMS alerts: the location of a template's users and their app's push settings
 ALTER TABLE ConfigurationTable ADD Location_ID INT;
 ALTER TABLE ConfigurationTable ADD AppPushNotificationSettings_ID INT;
-ALTER TABLE Students ADD NeverReceiveSMS BIT;
+ALTER TABLE Students ADD NeverReceiveSMS BIT DEFAULT 0;
 ALTER TABLE Students ADD PrimaryTemplate NVARCHAR(50);
 ALTER TABLE Students ADD PrimaryTemplateNumber INT;
 ALTER TABLE Students ADD Guardian1MobilePhoneNumber NVARCHAR(50);
@@ -210,6 +210,8 @@ CREATE TABLE IF NOT EXISTS InternetBlock (ID INT IDENTITY(1,1) PRIMARY KEY, User
     ByUserName NVARCHAR(100), PutInADGroup NVARCHAR(100), RemovedFromADGroup BIT, Old BIT, Activity NVARCHAR(100), SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT);
 -- the service accounts by the number the kiosk and GetDomainAccount read them by
 ALTER TABLE DomainAccounts ADD DomainAccounts_ID INT;
+-- the mail account (MailAccounts) a domain's users send through
+ALTER TABLE DomainAccounts ADD MailAccounts_ID INT;
 -- the given names the password kiosk reads with a user found by his civil registration number
 ALTER TABLE Students ADD FORNAVNE NVARCHAR(100);
 -- users enabled and disabled, by whom and why (LibrarySite/DisableEnable)

@@ -2,7 +2,10 @@
 // async void event handlers (Page_Load, button clicks) went on on the thread pool after the page was rendered, and an
 // exception thrown in one ended the whole server process. This module gives each page request such a context, as
 // ASP.NET does: the handlers' continuations run on the request's thread, the page waits for them before it renders
-// (PreRenderComplete), and what they throw is the request's error. Registered in Web.config (system.web/httpModules).
+// (PreRenderComplete), and what they throw is the request's error. Mono keeps HttpContext.Current in the thread's call
+// context, which a continuation run in the execution context captured at its await does not have: the execution context's
+// flow is suppressed while the page runs, so the continuations run in the request thread's own context and find the
+// request. Registered in Web.config (system.web/httpModules).
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -22,8 +25,13 @@ namespace FenvoRo.Mono
                     var previous = SynchronizationContext.Current;
                     var context = new PageSynchronizationContext();
                     SynchronizationContext.SetSynchronizationContext(context);
+                    var flow = ExecutionContext.SuppressFlow();
                     page.PreRenderComplete += (s, a) => context.Run();
-                    page.Unload += (s, a) => SynchronizationContext.SetSynchronizationContext(previous);
+                    page.Unload += (s, a) =>
+                    {
+                        SynchronizationContext.SetSynchronizationContext(previous);
+                        flow.Undo();
+                    };
                 }
             };
         }

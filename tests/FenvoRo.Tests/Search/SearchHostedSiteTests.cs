@@ -14,7 +14,7 @@ namespace FenvoRo.Tests.Search
     public class SearchHostedSiteTests : IDisposable
     {
         private readonly StandInDirectory directory = new StandInDirectory(
-            "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n" + string.Concat(
+            "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\nmail: teacher1@school.test\ndistinguishedName: cn=teacher1\n" + string.Concat(
             new[] { "Searchers", "Reset-A", "Block-A", "SMS-Senders", "Absence-Admins" }.Select(g => "\ndn: cn=" + g + "\nobjectClass: group\ncn: " + g + "\nsAMAccountName: " + g + "\nmember: cn=teacher1\n")));
         private readonly HostedSite site = new HostedSite();
 
@@ -28,9 +28,9 @@ UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 't
 UPDATE UMSWebGeneralSettings SET SMSAccessGroup = 'SMS-Senders', AbsenceAdminGroup = 'Absence-Admins';
 INSERT INTO ConfigurationTable (Number, Template, TypeOfStudent, ActivitiesADGroupName, CSPADGroup, InternetBlockADGroup) VALUES (1, 'A', 'Students', 'Searchers', 'Reset-A', 'Block-A'), (2, 'B', 'Students', 'Searchers', 'Reset-B', 'Block-B');
 INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (11, 'midah1', 'Mia', 'Dahl'), (12, 'emdah2', 'Emil', 'Dahl'), (13, 'nofri3', 'Noah', 'Friis');
-INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, TemplateNumber, PrimaryTemplateNumber, MobilePhone, NeverReceiveSMS) VALUES
- (11, 'midah1', 'SCHOOL', 'Mia Dahl', 1, 1, 1, '20000011', 0), (12, 'emdah2', 'SCHOOL', 'Emil Dahl', 1, 2, 2, '20000012', 0),
- (13, 'nofri3', 'SCHOOL', 'Noah Friis', 1, 1, 1, '20000013', 0);");
+INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, TemplateNumber, PrimaryTemplateNumber, MobilePhone) VALUES
+ (11, 'midah1', 'SCHOOL', 'Mia Dahl', 1, 1, 1, '20000011'), (12, 'emdah2', 'SCHOOL', 'Emil Dahl', 1, 2, 2, '20000012'),
+ (13, 'nofri3', 'SCHOOL', 'Noah Friis', 1, 1, 1, '20000013');");
             }
             catch
             {
@@ -68,10 +68,12 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         }
 
         [Fact]
-        public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him()
+        public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him_with_a_copy_to_the_senders_mail()
         {
             int port = SiteFixture.FreePort();
-            site.Execute("UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:" + port + "/send';");
+            string pickup = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "mail")).FullName;
+            site.Execute("UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:" + port + "/send';"
+                + "INSERT INTO MailAccounts (ID, MailServer, MailAccountFrom) VALUES (5, '" + pickup + "', 'ums@school.test'); UPDATE DomainAccounts SET MailAccounts_ID = 5;");
             using (var gateway = new SmsGateway.Gateway(port, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "sent.txt")))
             {
                 var browser = site.LogIn("teacher1", "Teacher-2024", "SMSLicense");
@@ -82,11 +84,40 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
                 var page = browser.Post(new Dictionary<string, string> { ["Selected"] = "on", ["SMSButton"] = "" });
                 string popup = Regex.Match(Regex.Match(page.Body, "<iframe[^>]*iframe_holder_SMS[^>]*>").Value, "src=\"([^\"]*)\"").Groups[1].Value;
                 Assert.Equal(200, browser.Get(new Uri(new Uri("http://127.0.0.1/FenvoRo/SMSCenter/SMS.aspx"), popup).AbsolutePath).Status);
-                browser.Post(new Dictionary<string, string> { ["SMSText"] = "Hello Mia", ["SendSMSButton"] = "" });
+                var sent = browser.Post(new Dictionary<string, string> { ["SMSText"] = "Hello Mia", ["chkSendCopyToMail"] = "on", ["SendSMSButton"] = "" });
 
+                Assert.Equal(200, sent.Status);
+                Assert.Contains("1 emails", sent.Body);
                 Assert.Equal(new[] { "20000011|Hello Mia" }, gateway.Sent.Select(x => x.To + "|" + x.Message));
                 Assert.Equal("midah1", site.Scalar("SELECT SendToUserName FROM SMSLog"));
+                string mail = System.IO.File.ReadAllText(System.IO.Directory.GetFiles(pickup).Single());
+                Assert.Contains("teacher1@school.test", mail);
+                Assert.Contains("Hello Mia", mail);
             }
+        }
+
+        [Fact]
+        public void The_merge_letter_of_two_courses_found_by_the_merge_list_search_is_mailed_to_the_teacher_once_for_each()
+        {
+            string pickup = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "mail")).FullName;
+            site.Execute("INSERT INTO MailAccounts (ID, MailServer, MailAccountFrom) VALUES (5, '" + pickup + "', 'ums@school.test'); INSERT INTO Table_DatabaseInformation (GlobalMailAddress) VALUES (5);"
+                + "INSERT INTO ActivitiesWebMergeLists (Description, EntryType, ShowOnWeb, ADGroup, HTML) VALUES ('Welcome', 0, 1, '', '<p>Dear [Fullname]</p>');"
+                + "INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, TemplateNumber, PrimaryTemplateNumber, Aktivitet, Kort_betegnelse) VALUES"
+                + " (11, 'midah1', 'SCHOOL', 'Mia Dahl', 1, 1, 1, 'Ma7x', 'Math 7x'), (13, 'nofri3', 'SCHOOL', 'Noah Friis', 1, 1, 1, 'Ma7y', 'Math 7y');");
+            var browser = site.LogIn("teacher1", "Teacher-2024", "MergeListLicense");
+            browser.Get("/FenvoRo/PrintPage.aspx");
+            var found = Search(browser, "Math 7");
+
+            // both courses checked, "print": the merge-letter pop-up, whose "mail to me" mails each course's letter
+            var fields = Regex.Matches(found.Body, "name=\"([^\"]*\\$Selected)\"").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => "on");
+            Assert.Equal(2, fields.Count);
+            fields["PrintButton"] = "";
+            browser.Post(fields);
+            browser.Get("/popups/Print.aspx");
+            var mailed = browser.Post(new Dictionary<string, string> { ["MergeLetter"] = "Welcome", ["MailButton"] = "" });
+
+            Assert.Equal(200, mailed.Status);
+            Assert.Equal(2, System.IO.Directory.GetFiles(pickup).Length);
         }
 
         [Fact]
