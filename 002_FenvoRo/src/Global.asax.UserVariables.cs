@@ -198,8 +198,8 @@ Join ConfigurationTable On ConfigurationTable.Template = Students.Template
 Join AbsenceSettings On AbsenceSettings.ID = ConfigurationTable.Absence_ID
 Where Students.Studienr = @UserName;
 
--- his choices kept with his number: the send pop-up's, the welcome portals accepted
-Select Top 1 SMSSendCopyChecked, SMSAllowReplyChecked, WelcomeAccepted_IDs From ActivitiesSMSPhoneNumbers Where UserName = @UserName;
+-- his choices kept with his number: the send pop-up's, the welcome portals accepted, the absence protocol's pictures shown
+Select Top 1 SMSSendCopyChecked, SMSAllowReplyChecked, WelcomeAccepted_IDs, AbsenceShowPicts From ActivitiesSMSPhoneNumbers Where UserName = @UserName;
 
 -- his mail forwarded to his private mail, his template's IT rule accepted
 Select (Select Count(*) From MailForwardings Where UserName = @UserName And Domain = @Domain And CreateForwarding = 1) As Forwardings
@@ -253,6 +253,7 @@ Select ID, InstitutionNumber, STILADGroup From UNICAccountSettings Order By ID;
             {
                 user.smsSendCopyChecked = choices["SMSSendCopyChecked"] as bool? ?? false;
                 user.smsAllowReplyChecked = choices["SMSAllowReplyChecked"] as bool? ?? false;
+                user.Absence.AbsenceShowPicts = choices["AbsenceShowPicts"] as bool? ?? false;
                 user.WelcomeAccepted_IDs = Convert.ToString(choices["WelcomeAccepted_IDs"]).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
             }
             user.UserinfoMailContactExists = Convert.ToInt32(data.Tables[3].Rows[0]["Forwardings"]) > 0;

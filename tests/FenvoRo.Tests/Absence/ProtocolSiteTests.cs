@@ -92,7 +92,7 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             Regex.Matches(page.Body, "<span>(\\d\\d:\\d\\d-\\d\\d:\\d\\d [^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 
         [Fact]
-        public void Show_pictures_is_kept_as_the_teachers_choice_and_shown_checked_when_the_protocol_opens_again()
+        public void Show_pictures_is_kept_as_the_teachers_choice_and_shown_checked_when_the_protocol_opens_again_and_after_a_new_log_in()
         {
             site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001');");
             Protocol();
@@ -100,6 +100,11 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             browser.Post(new Dictionary<string, string> { ["chkShowPictures"] = "on" }, "chkShowPictures");
 
             Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT AbsenceShowPicts FROM ActivitiesSMSPhoneNumbers WHERE UserName = 'teacher1'")));
+            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
+
+            // the log-out link, the log-in form again
+            browser.Get("/SAMLSSO/SLOService.aspx");
+            browser = site.LogIn("teacher1", "Teacher-2024", "AbsenceLicense");
             Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
         }
 
