@@ -86,7 +86,7 @@ namespace FenvoRo
             {
                 while (reader.Read())
                 {
-                    site.ExamEditorGroups.Add(new ExamEditorGroup { ID = (int)reader["ID"], GroupName = Convert.ToString(reader["GroupName"]), Description = Convert.ToString(reader["Description"]) });
+                    site.ExamEditorGroups.Add(new ExamEditorGroup { ID = (int)reader["ID"], GroupName = Convert.ToString(reader["GroupName"]).ToLower(), Description = Convert.ToString(reader["Description"]) });
                 }
             }
         }

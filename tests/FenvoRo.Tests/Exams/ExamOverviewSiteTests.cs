@@ -5,13 +5,13 @@ using Xunit;
 namespace FenvoRo.Tests.Exams
 {
     // The exam overview (/Exam/default.aspx) on the site as it is hosted (its markup, modules and Global.asax start), behind the
-    // licence check: an editor of the site's exam editor group (his group in the directory) logs in with the log-in form.
+    // licence check: an editor of the site's exam editor group (his group in the directory, named with capitals) logs in with the log-in form.
     [Collection("Global_asax")]
     public class ExamOverviewSiteTests : IDisposable
     {
         private readonly StandInDirectory directory = new StandInDirectory(
             "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n\n" +
-            "dn: cn=exam-editors\nobjectClass: group\ncn: exam-editors\nsAMAccountName: exam-editors\nmember: cn=teacher1\n");
+            "dn: cn=ExamEd-U\nobjectClass: group\ncn: ExamEd-U\nsAMAccountName: ExamEd-U\nmember: cn=teacher1\n");
         private readonly HostedSite site = new HostedSite();
 
         public void Dispose()
@@ -21,13 +21,13 @@ namespace FenvoRo.Tests.Exams
         }
 
         [Fact]
-        public void The_editors_exam_is_listed_and_its_yes_removes_it_from_the_list()
+        public void The_exam_of_an_editor_group_named_with_capitals_is_listed_and_its_yes_removes_it_from_the_list()
         {
             // his exam of next week, whose participants are held in an internet block group
             site.Execute(@"
 INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
 UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'exam-editors', 1);
+INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'ExamEd-U', 1);
 INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
                 + DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
 INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);
