@@ -284,6 +284,8 @@ Select ID, InstitutionNumber, STILADGroup From UNICAccountSettings Order By ID;
             // the general search is an employee's when the access groups give him one
             await SearchAccessGroupsService.SearchAccessGroupsSQL(user);
             user.AL_Groups = user.SearchAccessGroupsSQL == "" || user.UserType != "employee" ? null : user.SearchAccessGroupsSQLActivitiesList;
+            // a teacher of the absence statistics' teacher group: the students and activities of his lessons
+            await SearchResultControl.LoadAllowedAbsenceObjects(user);
         }
     }
 }

@@ -207,13 +207,14 @@ namespace FenvoRo.Tests
 
             private readonly string path;
 
-            private string Path => path;
+            // the file of the path; a web service's method follows it (/Services/AbsenceService.asmx/GetStudentInfo)
+            private string Path => Regex.Match(path, "^.*?\\.asmx(?=/)|^.*").Value;
 
-            public override string GetUriPath() => Path;
+            public override string GetUriPath() => path;
 
             public override string GetFilePath() => Path;
 
-            public override string GetPathInfo() => "";
+            public override string GetPathInfo() => path.Substring(Path.Length);
 
             public override string GetFilePathTranslated() => System.IO.Path.Combine(GetAppPathTranslated(), Path.TrimStart('/'));
 

@@ -454,7 +454,7 @@ And NumberOfParticipants > 0
             removeUnwantedAbsenceTypesAndSetsColors();
         }
 
-        private static async Task LoadAllowedAbsenceObjects(UserVariables UserVariablesObject)
+        internal static async Task LoadAllowedAbsenceObjects(UserVariables UserVariablesObject)
         {
             if(UserVariablesObject.AbsenceStatTeacherGroup && UserVariablesObject.AllowedAbsenceUsers == null && UserVariablesObject.AllowedAbsenceActivities == null)
             {

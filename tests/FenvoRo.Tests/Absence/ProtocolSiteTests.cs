@@ -7,8 +7,8 @@ using Xunit;
 namespace FenvoRo.Tests.Absence
 {
     // The absence protocol of a lesson on the site as it is hosted (its markup, modules and Global.asax start), behind the
-    // licence check: a teacher of the absence register group (his group in the directory) logs in with the log-in form and
-    // opens the protocol of his lesson of today with three students, as the timetables link it.
+    // licence check: a teacher of the absence register group and the statistics' teacher group (his group in the directory)
+    // logs in with the log-in form and opens the protocol of his lesson of today with three students, as the timetables link it.
     [Collection("Global_asax")]
     public class ProtocolSiteTests : IDisposable
     {
@@ -29,7 +29,8 @@ namespace FenvoRo.Tests.Absence
             site.Execute(@"
 INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
 UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators', AllowEmployeesToChangeAbsenceStatus = 1;
+UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators', AbsenceStatTeacherGroup = 'Absence-Registrators', AllowEmployeesToChangeAbsenceStatus = 1;
+INSERT INTO Absence_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID) VALUES ('B-1', 3, 1);
 INSERT INTO SLI (ID, SLI_ID_Student, CPR, GivenName, SurName) VALUES (11, 'elev1', '0101001111', 'Anna', 'Berg'), (12, 'elev2', '0202002222', 'Bo', 'Dahl'), (13, 'elev3', '0303003333', 'Carl', 'Eng');
 INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode, AppendTeacherNoteToStudentReason) VALUES (3, 0, 0);");
             foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
@@ -85,6 +86,15 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             Assert.Equal(0L, Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM Absence_Register WHERE SLI_ID <> 12")));
             Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT verified FROM Absence_TimeTableNewEntries WHERE SkemaBegivenhed_ID = 'B-1'")));
             Assert.Contains("elev2 Bo Dahl: Absent", ClassList(Protocol()));
+        }
+
+        [Fact]
+        public void The_teachers_first_call_of_the_absence_apps_student_card_answers_the_card_of_his_student()
+        {
+            var card = browser.Get("/Services/AbsenceService.asmx/GetStudentInfo?student=elev2");
+
+            Assert.Equal(200, card.Status);
+            Assert.Contains("Bo Dahl", card.Body);
         }
 
         /// <summary>The lessons of the day the protocol's timeline shows.</summary>
