@@ -7,8 +7,8 @@ using Xunit;
 namespace FenvoRo.Tests.Absence
 {
     // The absence protocol of a lesson on the site as it is hosted (its markup, modules and Global.asax start), behind the
-    // licence check: a teacher of the absence register group (his group in the directory) logs in with the log-in form and
-    // opens the protocol of his lesson of today with three students, as the timetables link it.
+    // licence check: a teacher of the absence register group and the statistics' teacher group (his group in the directory)
+    // logs in with the log-in form and opens the protocol of his lesson of today with three students, as the timetables link it.
     [Collection("Global_asax")]
     public class ProtocolSiteTests : IDisposable
     {
@@ -29,7 +29,8 @@ namespace FenvoRo.Tests.Absence
             site.Execute(@"
 INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
 UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators', AllowEmployeesToChangeAbsenceStatus = 1;
+UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators', AbsenceStatTeacherGroup = 'Absence-Registrators', AllowEmployeesToChangeAbsenceStatus = 1;
+INSERT INTO Absence_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID) VALUES ('B-1', 3, 1);
 INSERT INTO SLI (ID, SLI_ID_Student, CPR, GivenName, SurName) VALUES (11, 'elev1', '0101001111', 'Anna', 'Berg'), (12, 'elev2', '0202002222', 'Bo', 'Dahl'), (13, 'elev3', '0303003333', 'Carl', 'Eng');
 INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode, AppendTeacherNoteToStudentReason) VALUES (3, 0, 0);");
             foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
@@ -87,12 +88,21 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             Assert.Contains("elev2 Bo Dahl: Absent", ClassList(Protocol()));
         }
 
+        [Fact]
+        public void The_teachers_first_call_of_the_absence_apps_student_card_answers_the_card_of_his_student()
+        {
+            var card = browser.Get("/Services/AbsenceService.asmx/GetStudentInfo?student=elev2");
+
+            Assert.Equal(200, card.Status);
+            Assert.Contains("Bo Dahl", card.Body);
+        }
+
         /// <summary>The lessons of the day the protocol's timeline shows.</summary>
         private static string[] Lessons(Answer page) =>
             Regex.Matches(page.Body, "<span>(\\d\\d:\\d\\d-\\d\\d:\\d\\d [^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 
         [Fact]
-        public void Show_pictures_is_kept_as_the_teachers_choice_and_shown_checked_when_the_protocol_opens_again()
+        public void Show_pictures_is_kept_as_the_teachers_choice_and_shown_checked_when_the_protocol_opens_again_and_after_a_new_log_in()
         {
             site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001');");
             Protocol();
@@ -100,6 +110,11 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             browser.Post(new Dictionary<string, string> { ["chkShowPictures"] = "on" }, "chkShowPictures");
 
             Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT AbsenceShowPicts FROM ActivitiesSMSPhoneNumbers WHERE UserName = 'teacher1'")));
+            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
+
+            // the log-out link, the log-in form again
+            browser.Get("/SAMLSSO/SLOService.aspx");
+            browser = site.LogIn("teacher1", "Teacher-2024", "AbsenceLicense");
             Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
         }
 
