@@ -68,7 +68,7 @@ namespace FenvoRo.Tests.Absence
         }
 
         [Fact]
-        public async Task The_students_card_shows_his_name_and_address()
+        public async Task The_students_card_shows_his_name_and_address_to_him_and_not_to_another_student()
         {
             site.Db.Execute("INSERT INTO SLI (ID, SLI_ID_Student, GivenName, SurName) VALUES (12, 'elev2', 'Bo', 'Dahl'); UPDATE Students SET Adresse = 'School Street 2' WHERE Studienr = 'elev2'");
 
@@ -76,6 +76,7 @@ namespace FenvoRo.Tests.Absence
 
             Assert.Equal("Bo Dahl", card.DisplayName);
             Assert.Equal("School Street 2", card.Address.Trim());
+            Assert.IsType<UnauthorizedResult>(await Controller("elev1", AccessLevel.Student).GetStudentInfo("elev2"));
         }
 
         [Fact]

@@ -459,12 +459,12 @@ And DateDiff(day, StartDate, GetDate()) <= @StudentReasonDaysBack
         {
             if ((student ?? "") != (UserVariablesObject.UserName ?? ""))
             {
-                ControllerExtensions.EnsureAccess(this, AccessLevel.TeacherGroup);
+                if (!ControllerExtensions.EnsureAccess(this, AccessLevel.TeacherGroup)) return Unauthorized();
             }
         }
         else
         {
-            ControllerExtensions.EnsureAccess(this, AccessLevel.TeacherGroup);
+            if (!ControllerExtensions.EnsureAccess(this, AccessLevel.TeacherGroup)) return Unauthorized();
         }
 
         await ControllerExtensions.CheckIfAllowed(this, student, true);
