@@ -792,6 +792,13 @@ namespace Microsoft.Data.SqlClient
                 {
                     // CAST(x AS INT) compared with a text: SQL Server turns the text into an int and compares numbers, as here now
                 }
+                else if ((tok.Is("YEAR") || tok.Is("MONTH") || tok.Is("DAY")) && Next(t, i, "("))
+                {
+                    // YEAR(d), MONTH(d), DAY(d) are ints: as a CAST to INTEGER a text compared with them is read as a number, as SQL Server does
+                    t.InsertRange(Close(t, i + 1) + 1, new[] { new Token(TokenKind.Word, "AS"), new Token(TokenKind.Word, "INTEGER"), new Token(TokenKind.Symbol, ")") });
+                    t.InsertRange(i, new[] { new Token(TokenKind.Word, "CAST"), new Token(TokenKind.Symbol, "(") });
+                    i += 2;
+                }
                 else if (tok.Is("SCOPE_IDENTITY") && Next(t, i, "("))
                 {
                     t[i] = new Token(TokenKind.Word, "last_insert_rowid");

@@ -46,5 +46,24 @@ INSERT INTO Exams_ADGroupsBlock (Exams_Monitored_ID, InADGroup) VALUES (1, 1);")
             Assert.DoesNotContain("Mathematics A", browser.Get("/Exam/default.aspx").Body);
             Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT MarkedForDeletion FROM Exams_Monitored_Settings WHERE Exams_Monitored_ID = 1")));
         }
+
+        [Fact]
+        public void The_year_filter_lists_an_exam_of_that_year()
+        {
+            DateTime date = DateTime.Today.AddDays(7);
+            site.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
+UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
+INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'exam-editors', 1);
+INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
+                + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
+INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);");
+            var browser = site.LogIn("teacher1", "Teacher-2024", "ExamLicense");
+            browser.Get("/Exam/default.aspx");
+
+            var filtered = browser.Post(new Dictionary<string, string> { ["ddlYear"] = date.Year.ToString(), ["btnApplyFilter"] = "" });
+
+            Assert.Contains("Mathematics A", filtered.Body);
+        }
     }
 }
