@@ -39,7 +39,7 @@
   <asp:ImageButton ID="MonthViewButton" runat="server" OnClick="MonthViewButton_Click" />
   <asp:ImageButton ID="PrintViewButton" runat="server" OnClick="PrintViewButton_Click" />
 </div>
-<asp:TextBox ID="SearchText" runat="server" />
+<asp:TextBox ID="SearchText" runat="server" oninput="document.getElementById('Login').value='';document.getElementById('DisplayName').value='';" />
 <asp:DropDownList ID="SearchOption" runat="server" AutoPostBack="true" OnSelectedIndexChanged="SearchOption_SelectedIndexChanged">
   <asp:ListItem Value="all" /><asp:ListItem Value="course" /><asp:ListItem Value="student" /><asp:ListItem Value="teacher" /><asp:ListItem Value="room" /><asp:ListItem Value="autocomplete" />
 </asp:DropDownList>

@@ -67,6 +67,23 @@ INSERT INTO SkemaBrikker_Activities (SkemaBrikkerAdminServers_ID, SkemaBegivenhe
         }
 
         [Fact]
+        public void A_second_search_after_a_one_hit_search_finds_its_hit()
+        {
+            var page = Search("course", "1a");
+
+            // "2b" typed in the search box, whose script runs on the new text; the pick's fields then go as the script leaves them
+            string box = System.Web.HttpUtility.HtmlDecode(Regex.Match(page.Body, "<input[^>]*name=\"SearchText\"[^>]*>").Value);
+            var fields = new[] { "Login", "DisplayName" }.ToDictionary(f => f, f => Regex.Match(page.Body, "name=\"" + f + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value);
+            foreach (Match emptied in Regex.Matches(box, "getElementById\\('(\\w+)'\\)\\.value=''"))
+                fields[emptied.Groups[1].Value] = "";
+            fields["SearchOption"] = Regex.Match(page.Body, "<option selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+            fields["SearchText"] = "2b";
+            fields["StartSearch"] = "";
+
+            Assert.Contains("value=\"2b Biology\" name=\"SearchText\"", browser.Post(fields).Body);
+        }
+
+        [Fact]
         public void A_teacher_found_by_the_search_shows_her_lessons_of_the_day()
         {
             var page = Search("teacher", "Tilde");
