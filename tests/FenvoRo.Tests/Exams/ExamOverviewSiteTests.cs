@@ -54,7 +54,7 @@ INSERT INTO Exams_ADGroupsBlock (Exams_Monitored_ID, InADGroup) VALUES (1, 1);")
             site.Execute(@"
 INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
 UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'exam-editors', 1);
+INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'ExamEd-U', 1);
 INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
                 + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
 INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);");
