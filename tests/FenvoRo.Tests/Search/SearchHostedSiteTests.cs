@@ -68,6 +68,18 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         }
 
         [Fact]
+        public void The_general_search_sorts_its_result_by_name_after_a_box_is_checked()
+        {
+            var browser = site.LogIn("teacher1", "Teacher-2024");
+            browser.Get("/ELDANOR_web/Search_Page/SearchPage.aspx");
+            Search(browser, "Dahl");
+
+            var sorted = browser.Post(new Dictionary<string, string> { ["SearchText"] = "Dahl", ["Type"] = "all", ["Selected"] = "on" }, "A2");
+
+            Assert.Equal(new[] { "midah1", "emdah2" }, Found(sorted));
+        }
+
+        [Fact]
         public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him()
         {
             int port = SiteFixture.FreePort();

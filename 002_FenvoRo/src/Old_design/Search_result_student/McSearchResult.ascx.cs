@@ -264,7 +264,7 @@ namespace FenvoRo
         /// <param name="ColumnName">string</param>
         public void SortBy(string ColumnName)
         {
-            DataTable selectedIDs = (DataTable)Session["SelectedIDs"];
+            DataTable selectedIDs = (DataTable)Session["SelectedIDs"] ?? Global_asax.Init_ResultView();
             hiddenCatIDs.Text = Global_asax.SaveCheckboxes(selectedIDs, SearchDataList, false);
             Session["SelectedIDs"] = selectedIDs;
             if (cboSortType.SelectedItem.Value == "asc")
