@@ -155,7 +155,8 @@ namespace AjaxControlToolkit
 
         public string ServiceMethod { get; set; }
 
-        public string ContextKey { get; set; }
+        /// <summary>Kept in the view state, as the toolkit keeps its extenders' properties across post-backs.</summary>
+        public string ContextKey { get => (string)ViewState["ContextKey"]; set => ViewState["ContextKey"] = value; }
 
         public int MinimumPrefixLength { get; set; } = 3;
 
