@@ -48,7 +48,7 @@ namespace FenvoRo.Tests
             Assert.Equal("Block", grid.TypeOfUser);
             Assert.True(block.Master.FindControl("back_button").Visible);
 
-            var disable = Open(() => new EnableDisable(), "USM/universitet/enabledisable_user.aspx", user);
+            var disable = Open(() => new EnableDisable(), "enabledisable/default.aspx", user);
             grid = AccountPages.Field<SearchResultControl>(disable, "SearchResultCtl").dataBindGrid;
             Assert.Equal(Global_asax.PageIDs.EnableDisable, grid.PageID);
             Assert.Equal("enabledisable", grid.TypeOfUser);
@@ -63,7 +63,7 @@ namespace FenvoRo.Tests
             Assert.Equal("/ErrorMessage.aspx", block.Response.RedirectLocation);
             Assert.Null(AccountPages.Field<SearchResultControl>(block, "SearchResultCtl").dataBindGrid);
 
-            var disable = Open(() => new EnableDisable(), "USM/universitet/enabledisable_user.aspx", user);
+            var disable = Open(() => new EnableDisable(), "enabledisable/default.aspx", user);
             Assert.Equal("/ErrorMessage.aspx", disable.Response.RedirectLocation);
         }
     }

@@ -27,7 +27,7 @@ namespace FenvoRo.Tests
             var master = new MasterPage();
             master.Controls.Add(new HtmlGenericControl("a") { ID = "home_button", Visible = false });
             master.Controls.Add(new HtmlGenericControl("a") { ID = "back_button", Visible = false });
-            var page = pages.Open(() => new ChangeOthersPassword(), user, "PedagogueAcademiaWebSite/ChangeOthersPassword.aspx", p =>
+            var page = pages.Open(() => new ChangeOthersPassword(), user, "COP/default.aspx", p =>
             {
                 p.MasterPageFile = "~/UserManagement/Site.Master";
                 master.Page = p;

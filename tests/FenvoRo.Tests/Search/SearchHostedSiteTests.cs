@@ -102,12 +102,15 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         }
 
         [Fact]
-        public void The_reset_password_search_of_a_template_A_group_member_finds_Mia_not_Emil()
+        public void The_reset_password_search_of_a_template_A_group_member_suggests_and_finds_Mia_not_Emil()
         {
             var browser = site.LogIn("teacher1", "Teacher-2024", "CSPLicense");
-            browser.Get("/PedagogueAcademiaWebSite/ChangeOthersPassword.aspx");
+            browser.Get("/COP/default.aspx");
 
-            Assert.Equal(new[] { "midah1" }, Found(Search(browser, "Dahl")));
+            var page = Search(browser, "Dahl");
+            string suggestions = Regex.Match(page.Body, "<datalist.*?</datalist>", RegexOptions.Singleline).Value;
+            Assert.Equal(new[] { "Mia Dahl" }, Regex.Matches(suggestions, "value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+            Assert.Equal(new[] { "midah1" }, Found(page));
         }
 
         [Fact]
