@@ -68,6 +68,18 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         }
 
         [Fact]
+        public void The_general_search_sorts_its_result_by_name_after_a_box_is_checked()
+        {
+            var browser = site.LogIn("teacher1", "Teacher-2024");
+            browser.Get("/ELDANOR_web/Search_Page/SearchPage.aspx");
+            Search(browser, "Dahl");
+
+            var sorted = browser.Post(new Dictionary<string, string> { ["SearchText"] = "Dahl", ["Type"] = "all", ["Selected"] = "on" }, "A2");
+
+            Assert.Equal(new[] { "midah1", "emdah2" }, Found(sorted));
+        }
+
+        [Fact]
         public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him_with_a_copy_to_the_senders_mail()
         {
             int port = SiteFixture.FreePort();
@@ -121,12 +133,15 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         }
 
         [Fact]
-        public void The_reset_password_search_of_a_template_A_group_member_finds_Mia_not_Emil()
+        public void The_reset_password_search_of_a_template_A_group_member_suggests_and_finds_Mia_not_Emil()
         {
             var browser = site.LogIn("teacher1", "Teacher-2024", "CSPLicense");
-            browser.Get("/PedagogueAcademiaWebSite/ChangeOthersPassword.aspx");
+            browser.Get("/COP/default.aspx");
 
-            Assert.Equal(new[] { "midah1" }, Found(Search(browser, "Dahl")));
+            var page = Search(browser, "Dahl");
+            string suggestions = Regex.Match(page.Body, "<datalist.*?</datalist>", RegexOptions.Singleline).Value;
+            Assert.Equal(new[] { "Mia Dahl" }, Regex.Matches(suggestions, "value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+            Assert.Equal(new[] { "midah1" }, Found(page));
         }
 
         [Fact]
