@@ -1,4 +1,4 @@
-<%@ Control Language="C#" AutoEventWireup="false" Inherits="FenvoRo.SearchControls" %>
+<%@ Control Language="C#" AutoEventWireup="false" Inherits="FenvoRo.SearchControls" ClientIDMode="Predictable" %>
 <%@ Register TagPrefix="ajaxToolkit" Namespace="AjaxControlToolkit" Assembly="AjaxControlToolkit" %>
 <asp:ScriptManager ID="ScriptManager" runat="server" />
 <asp:TextBox ID="SearchText" runat="server" />
