@@ -484,7 +484,14 @@
 <telerik:RadWindow ID="RadUploadPhoto" runat="server" />
 <telerik:RadAsyncUpload ID="radUploadForm" runat="server" OnFileUploaded="radUploadForm_FileUploaded" />
 <telerik:RadWindow ID="ErrorWindow" runat="server" />
-<telerik:RadCodeBlock ID="rcbScripts" runat="server" />
+<telerik:RadCodeBlock ID="rcbScripts" runat="server"><script type="text/javascript">
+function drillDownNew(login, type, name) {
+  document.getElementById('FunctionMenu_searchcontrol_Login').value = login;
+  document.getElementById('FunctionMenu_searchcontrol_Type').value = { S: 'student', E: 'employee', M: 'mass' }[type] || type;
+  document.getElementById('<%= DrillDown.ClientID %>').checked = true;
+  document.getElementById('<%= DrillDownNew.ClientID %>').click();
+}
+</script></telerik:RadCodeBlock>
 <asp:HiddenField ID="hfvSLI_ID" runat="server" />
 <asp:HiddenField ID="hfvMinutesSLI_ID" runat="server" />
 <asp:HiddenField ID="hfvCheckinStudentSLI_ID" runat="server" />
