@@ -13,6 +13,27 @@ namespace FenvoRo.Tests.Exams
             "dn: cn=teacher1\nobjectClass: user\ncn: teacher1\nsn: Teacher\nsAMAccountName: teacher1\ndistinguishedName: cn=teacher1\n\n" +
             "dn: cn=ExamEd-U\nobjectClass: group\ncn: ExamEd-U\nsAMAccountName: ExamEd-U\nmember: cn=teacher1\n");
         private readonly HostedSite site = new HostedSite();
+        private readonly DateTime examDate = DateTime.Today.AddDays(7);
+
+        // his exam of next week
+        public ExamOverviewSiteTests()
+        {
+            try
+            {
+                site.Execute(@"
+INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
+UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
+INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'ExamEd-U', 1);
+INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
+                + examDate.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
+INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);");
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
 
         public void Dispose()
         {
@@ -23,15 +44,8 @@ namespace FenvoRo.Tests.Exams
         [Fact]
         public void The_exam_of_an_editor_group_named_with_capitals_is_listed_and_its_yes_removes_it_from_the_list()
         {
-            // his exam of next week, whose participants are held in an internet block group
-            site.Execute(@"
-INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
-UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'ExamEd-U', 1);
-INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
-                + DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
-INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);
-INSERT INTO Exams_ADGroupsBlock (Exams_Monitored_ID, InADGroup) VALUES (1, 1);");
+            // its participants held in an internet block group
+            site.Execute("INSERT INTO Exams_ADGroupsBlock (Exams_Monitored_ID, InADGroup) VALUES (1, 1);");
             var browser = site.LogIn("teacher1", "Teacher-2024", "ExamLicense");
 
             var overview = browser.Get("/Exam/default.aspx");
@@ -50,18 +64,10 @@ INSERT INTO Exams_ADGroupsBlock (Exams_Monitored_ID, InADGroup) VALUES (1, 1);")
         [Fact]
         public void The_year_filter_lists_an_exam_of_that_year()
         {
-            DateTime date = DateTime.Today.AddDays(7);
-            site.Execute(@"
-INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
-UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-INSERT INTO ExamEditor_Groups (Description, GroupName, UMSWebGeneralSettings_ID) VALUES ('Main school', 'ExamEd-U', 1);
-INSERT INTO Exams_Monitored (Exam_ID, EventName, ExamDate, StartTime, EndTime, RoomDescription) VALUES (1, 'Mathematics A', '"
-                + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + @"', '09:00:00', '12:00:00', 'Hall 1');
-INSERT INTO Exams_Monitored_Settings (Exams_Monitored_ID, ExamEditor_Groups_ID) VALUES (1, 1);");
             var browser = site.LogIn("teacher1", "Teacher-2024", "ExamLicense");
             browser.Get("/Exam/default.aspx");
 
-            var filtered = browser.Post(new Dictionary<string, string> { ["ddlYear"] = date.Year.ToString(), ["btnApplyFilter"] = "" });
+            var filtered = browser.Post(new Dictionary<string, string> { ["ddlYear"] = examDate.Year.ToString(), ["btnApplyFilter"] = "" });
 
             Assert.Contains("Mathematics A", filtered.Body);
         }

@@ -53,6 +53,14 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         private static Answer Search(Browser browser, string text) =>
             browser.Post(new Dictionary<string, string> { ["SearchText"] = text, ["StartSearch"] = "search" });
 
+        /// <summary>Mail account 5, which delivers to a pickup folder beside the site's database; the folder.</summary>
+        private string AddPickupMailAccount()
+        {
+            string pickup = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "mail")).FullName;
+            site.Execute("INSERT INTO MailAccounts (ID, MailServer, MailAccountFrom) VALUES (5, '" + pickup + "', 'ums@school.test');");
+            return pickup;
+        }
+
         [Fact]
         public void The_general_search_for_Dahl_lists_both_and_a_chosen_suggestion_opens_his_precise_result()
         {
@@ -83,9 +91,8 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         public void An_sms_written_in_the_pop_up_of_the_sms_page_to_a_student_found_there_is_queued_for_him_with_a_copy_to_the_senders_mail()
         {
             int port = SiteFixture.FreePort();
-            string pickup = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "mail")).FullName;
-            site.Execute("UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:" + port + "/send';"
-                + "INSERT INTO MailAccounts (ID, MailServer, MailAccountFrom) VALUES (5, '" + pickup + "', 'ums@school.test'); UPDATE DomainAccounts SET MailAccounts_ID = 5;");
+            string pickup = AddPickupMailAccount();
+            site.Execute("UPDATE SMSSettings SET ModemURL = 'http://127.0.0.1:" + port + "/send'; UPDATE DomainAccounts SET MailAccounts_ID = 5;");
             using (var gateway = new SmsGateway.Gateway(port, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "sent.txt")))
             {
                 var browser = site.LogIn("teacher1", "Teacher-2024", "SMSLicense");
@@ -111,8 +118,8 @@ INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, Temp
         [Fact]
         public void The_merge_letter_of_two_courses_found_by_the_merge_list_search_is_mailed_to_the_teacher_once_for_each()
         {
-            string pickup = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(site.Database), "mail")).FullName;
-            site.Execute("INSERT INTO MailAccounts (ID, MailServer, MailAccountFrom) VALUES (5, '" + pickup + "', 'ums@school.test'); INSERT INTO Table_DatabaseInformation (GlobalMailAddress) VALUES (5);"
+            string pickup = AddPickupMailAccount();
+            site.Execute("INSERT INTO Table_DatabaseInformation (GlobalMailAddress) VALUES (5);"
                 + "INSERT INTO ActivitiesWebMergeLists (Description, EntryType, ShowOnWeb, ADGroup, HTML) VALUES ('Welcome', 0, 1, '', '<p>Dear [Fullname]</p>');"
                 + "INSERT INTO Students (SLI_ID, Studienr, UserDomain, Fullname, UserTypes_ID, TemplateNumber, PrimaryTemplateNumber, Aktivitet, Kort_betegnelse) VALUES"
                 + " (11, 'midah1', 'SCHOOL', 'Mia Dahl', 1, 1, 1, 'Ma7x', 'Math 7x'), (13, 'nofri3', 'SCHOOL', 'Noah Friis', 1, 1, 1, 'Ma7y', 'Math 7y');");
