@@ -92,6 +92,13 @@ namespace FenvoRo.Tests
         public void Dispose()
         {
             Browser.Close();
+            // the folder goes once the site's domain has unloaded (a call into it then fails): its files deleted while it unloads set its
+            // watchers' work going there, which the unload stops halfway, and the unload, and the test run's end with it, waits for ever
+            for (int i = 0; i < 120; i++)
+            {
+                try { Browser.InitializeLifetimeService(); } catch (AppDomainUnloadedException) { break; }
+                Thread.Sleep(500);
+            }
             // the site's event log is written to as the site stops
             for (int i = 0; i < 5 && Directory.Exists(folder); i++)
             {
