@@ -167,10 +167,9 @@ namespace FenvoRo
             /// <summary>Checks a user's password in his domain by binding to the directory as him; throws when it fails.</summary>
             public static void CheckLogin(string userName, string password, string domain)
             {
-                using (var entry = new DirectoryEntry("LDAP://" + domain, domain + "\\" + userName, password))
-                {
-                    _ = entry.NativeObject;
-                }
+                SearchResult user = GetUserInfoNew(userName, userManagement.Connect2Domain(domain)) ?? throw new UMSException("User '" + userName + "' not found in " + domain, UMSExceptionCode.UserNotFound);
+                string dn = Convert.ToString(user.Properties["distinguishedName"][0]);
+                BindAndModify(domain, dn, password, dn);
             }
         }
     }

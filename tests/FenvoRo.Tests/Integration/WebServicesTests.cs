@@ -122,6 +122,20 @@ namespace FenvoRo.Tests.Integration
         }
 
         [Fact]
+        public void DataExport_checks_a_users_password_by_binding_to_his_domain_as_him()
+        {
+            using (var directory = new StandInDirectory("dn: cn=t1\nobjectClass: user\ncn: t1\nsn: Eg\nsAMAccountName: t1\ndistinguishedName: cn=t1\nuserPassword: Pass-t1\n"))
+            {
+                Assert.Equal(0, new DataExport().CheckLogin("system6", "secret6", "t1", "Pass-t1", directory.Domain).ErrCode);
+
+                site.Call();
+                var refused = new DataExport().CheckLogin("system6", "secret6", "t1", "Not-Pass-t1", directory.Domain);
+                Assert.NotEqual(0, refused.ErrCode);
+                Assert.Equal("Invalid Credentials", refused.ErrorMessage);
+            }
+        }
+
+        [Fact]
         public void DataExport_lists_the_users_of_the_activity_asked_for_with_its_course()
         {
             site.AddUser("s1", 1, "0101011111", "Anna", "Berg", "pupils", "1a", ", Course_ID, Skolefag, Skolefag_Kort_Betegnelse", ", 'K1', 'Dansk', 'DA'");

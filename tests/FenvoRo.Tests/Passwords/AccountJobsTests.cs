@@ -14,14 +14,14 @@ using Xunit;
 namespace FenvoRo.Tests
 {
     // The expired-password page before log-in (/Login/ForgotPassword.aspx): the user is looked up in the site and in his
-    // domain's directory (the stand-in slapd), the new password is held to the site's policy, the old one is checked by the directory.
+    // domain's directory (the stand-in slapd), the new password is held to the site's policy, the directory changes it from the old one.
     [Collection("Global_asax")]
     public class ForgotPasswordTests : IDisposable
     {
         private readonly AccountPages pages = new AccountPages(new WebSettings());
         private readonly StandInDirectory directory = new StandInDirectory(
-            "dn: cn=anna1\nobjectClass: user\ncn: anna1\nsn: Berg\nsAMAccountName: anna1\ndistinguishedName: cn=anna1\nuserPassword: Old-Pass-1\n\n" +
-            "dn: cn=bo2\nobjectClass: user\ncn: bo2\nsn: Holm\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\nuserPassword: Old-Pass-2\n");
+            "dn: cn=anna1\nobjectClass: user\ncn: anna1\nsn: Berg\nsAMAccountName: anna1\ndistinguishedName: cn=anna1\nuserPassword: Old-Pass-1\nunicodePwd:: " + Convert.ToBase64String(StandInDirectory.UnicodePwd("Old-Pass-1")) + "\n\n" +
+            "dn: cn=bo2\nobjectClass: user\ncn: bo2\nsn: Holm\nsAMAccountName: bo2\ndistinguishedName: cn=bo2\nuserPassword: Old-Pass-2\nunicodePwd:: " + Convert.ToBase64String(StandInDirectory.UnicodePwd("Old-Pass-2")) + "\n");
 
         public ForgotPasswordTests()
         {
@@ -53,11 +53,13 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
-        public void The_directory_finds_each_user_and_refuses_an_old_password_it_does_not_take()
+        public void The_directory_changes_a_users_password_from_his_old_one_and_refuses_an_old_password_that_is_not_his()
         {
-            // The stand-in directory binds by distinguished name only, so the account name of the old-password check is refused.
-            Assert.Contains("wrong_old_password", Change("anna1", "Not-Hers-1", "New-Pass-11"));
+            Assert.Contains("password_changed_successfully", Change("anna1", "Old-Pass-1", "New-Pass-11"));
+            Assert.Equal(StandInDirectory.UnicodePwd("New-Pass-11"), directory.Read("cn=anna1", "unicodePwd"));
+
             Assert.Contains("wrong_old_password", Change("bo2", "Not-His-2", "New-Pass-22"));
+            Assert.Equal(StandInDirectory.UnicodePwd("Old-Pass-2"), directory.Read("cn=bo2", "unicodePwd"));
             // A user of the site that his directory does not hold
             Assert.Contains("wrong_username", Change("carl3", "Old-Pass-3", "New-Pass-33"));
         }

@@ -10,7 +10,7 @@ namespace FenvoRo.Tests
 {
     // The search's change-other-password pop-up (/popups/changeOtherPassword.aspx): the selected users of the templates the
     // user may reset (a member of the template's ConfigurationTable.CSPADGroup, logged in through the log-in page) are reset in their domain's
-    // directory (the stand-in slapd), as the site's settings reset them there (AlwaysResetPasswordInAD); others, too many (the site's
+    // directory (the stand-in slapd) and the site's database, as the site's settings reset them there (AlwaysResetPasswordInAD); others, too many (the site's
     // CSP_MaxUsers) and disabled ones are refused.
     [Collection("Global_asax")]
     public class ChangeOtherPasswordPopupTests : IDisposable
@@ -62,17 +62,19 @@ namespace FenvoRo.Tests
             Assert.Equal("you_have_selected 2 users", AccountPages.Field<Label>(page, "ChangeOtherPasswordHeaderLbl").Text);
             Assert.Equal(new[] { "anna1", "bo2" }, new[] { Rows(page).Rows[0]["UserName"], Rows(page).Rows[1]["UserName"] });
 
+            AccountPages.Field<CheckBox>(page, "ShowChangePasswordAtNextLogon").Checked = true;
             AccountPages.Run(page, "ChangeOtherPasswordButton_Click");
             foreach (DataRow row in Rows(page).Rows)
             {
-                Assert.Equal(true, row["Allowed"]);
-                Assert.Equal(true, row["FoundByTemplate"]);
-                // each reached his directory; the stand-in takes no password bytes from Mono's client, so the page reports its refusal
-                Assert.NotEqual("You are not allowed to reset this users password", row["Status"]);
-                Assert.DoesNotContain("domain", Convert.ToString(row["Status"]));
+                // each one's new password, shown to the user, set in his directory as its service account reads it and stored for his log-in
+                string user = (string)row["UserName"];
+                Assert.Equal(row["Password"], row["Status"]);
+                Assert.Equal(StandInDirectory.UnicodePwd((string)row["Password"]), directory.Read("cn=" + user, "unicodePwd"));
+                Assert.Equal(row["Password"], pages.Scalar("SELECT InitialPassword FROM Students WHERE Studienr = '" + user + "'"));
+                // to be changed at his next log-on
+                Assert.Equal("0", System.Text.Encoding.UTF8.GetString(directory.Read("cn=" + user, "pwdLastSet")));
             }
-            Assert.StartsWith("error_during_reset_of_password", AccountPages.Field<Label>(page, "ConfirmText").Text);
-            Assert.Equal(0L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM ResetPasswordLog")));
+            Assert.Equal(2L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM ResetPasswordLog WHERE ByUserName = 'helpdesk1' AND UserName IN ('anna1', 'bo2')")));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text;
 
 namespace FenvoRo.Tests
 {
@@ -31,6 +33,20 @@ namespace FenvoRo.Tests
             string output = start.StandardOutput.ReadToEnd().Trim();
             start.WaitForExit();
             pid = int.Parse(output.Substring(output.LastIndexOf('\n') + 1));
+        }
+
+        /// <summary>The value Active Directory holds as unicodePwd for a password: its quoted text in UTF-16.</summary>
+        public static byte[] UnicodePwd(string password) => Encoding.Unicode.GetBytes("\"" + password + "\"");
+
+        /// <summary>The value of an entry's attribute as the service account reads it (its bytes), or null when it has none.</summary>
+        public byte[] Read(string dn, string attribute)
+        {
+            var search = Process.Start(new ProcessStartInfo("ldapsearch", "-x -LLL -o ldif-wrap=no -H ldap://" + Domain + " -D " + ServiceAccount + " -w " + ServicePassword + " -b \"" + dn + "\" -s base " + attribute)
+            { RedirectStandardOutput = true, UseShellExecute = false });
+            string line = search.StandardOutput.ReadToEnd().Split('\n').FirstOrDefault(x => x.StartsWith(attribute + ":"));
+            search.WaitForExit();
+            // ldapsearch gives bytes that are not plain text as "attribute:: base64"
+            return line == null ? null : line.StartsWith(attribute + "::") ? Convert.FromBase64String(line.Substring(attribute.Length + 2).Trim()) : Encoding.UTF8.GetBytes(line.Substring(attribute.Length + 1).Trim());
         }
 
         public void Dispose()
