@@ -296,12 +296,12 @@
 <asp:DropDownList ID="cboSortType" runat="server" ><asp:ListItem Value="asc" Selected="True">asc</asp:ListItem><asp:ListItem Value="desc">desc</asp:ListItem></asp:DropDownList>
 <asp:Repeater ID="Timeline" runat="server" OnItemDataBound="Timeline_ItemDataBound"><ItemTemplate><span><%# Eval("TimeText") %> <%# Eval("DisplayText") %></span></ItemTemplate><FooterTemplate><asp:Label ID="lblNoRecordsFound" runat="server" Visible="false" /></FooterTemplate></asp:Repeater>
 <asp:Repeater ID="ClassListRepeater" runat="server" OnItemDataBound="ClassListRepeater_ItemDataBound"><ItemTemplate>
-  <div><span id="INFO" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span><span id="INFOONE" runat="server"></span>
+  <div class="<%# (bool)Eval("ShowPictures") && Eval("Picture") != null ? Eval("CssClassPerson") : Eval("CssClassPersonNoPicture") %>"><asp:Image runat="server" ImageUrl='<%# Eval("Picture") %>' Visible='<%# (bool)Eval("ShowPictures") && Eval("Picture") != null %>' /><span id="INFO" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span><span id="INFOONE" runat="server"></span>
   <asp:Repeater ID="AppointmentsOnStudentRepeater" runat="server"><ItemTemplate><span><%# Eval("Status") %></span></ItemTemplate></asp:Repeater></div>
 </ItemTemplate></asp:Repeater>
 <asp:Repeater ID="ActivityGroupRepeater" runat="server" OnItemDataBound="ActivityGroupRepeater_ItemDataBound"><ItemTemplate>
   <div><%# Eval("DisplayText") %><asp:Repeater ID="ActivityStudentsRepeater" runat="server"><ItemTemplate>
-    <div><span id="INFO_Activity" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span>
+    <div class="<%# (bool)Eval("ShowPictures") && Eval("Picture") != null ? Eval("CssClassPerson") : Eval("CssClassPersonNoPicture") %>"><asp:Image runat="server" ImageUrl='<%# Eval("Picture") %>' Visible='<%# (bool)Eval("ShowPictures") && Eval("Picture") != null %>' /><span id="INFO_Activity" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span>
     <asp:Repeater ID="AppointmentsOnActivityStudentRepeater" runat="server"><ItemTemplate><span><%# Eval("Status") %></span></ItemTemplate></asp:Repeater></div>
   </ItemTemplate></asp:Repeater></div>
 </ItemTemplate></asp:Repeater>

@@ -101,21 +101,46 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
         private static string[] Lessons(Answer page) =>
             Regex.Matches(page.Body, "<span>(\\d\\d:\\d\\d-\\d\\d:\\d\\d [^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 
+        /// <summary>The cards of the class list as the page shows them: each student with his card's class and the address of his picture (none where no picture is shown).</summary>
+        private static string[] Cards(Answer page) =>
+            Regex.Matches(page.Body, "<div class=\"([^\"]*)\">(?:<img src=\"([^\"]*)\"[^>]*>)?<span id=\"[^\"]*ClassListRepeater_ctl\\d+_INFO_\\d+\">([^<]*)</span>")
+                .Cast<Match>().Select(m => m.Groups[3].Value + ": " + m.Groups[1].Value + " " + System.Web.HttpUtility.HtmlDecode(m.Groups[2].Value)).ToArray();
+
         [Fact]
-        public void Show_pictures_is_kept_as_the_teachers_choice_and_shown_checked_when_the_protocol_opens_again_and_after_a_new_log_in()
+        public void Show_pictures_is_kept_as_the_teachers_choice_and_the_class_list_shows_the_pictures_its_students_allow_when_checked()
         {
-            site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001');");
-            Protocol();
+            // Bo's privacy setting denies his picture
+            site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001'); INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PicturePrivacySetting) VALUES ('elev2', 2);");
+            Assert.DoesNotContain("GetImage.ashx", Protocol().Body);
 
             browser.Post(new Dictionary<string, string> { ["chkShowPictures"] = "on" }, "chkShowPictures");
 
             Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT AbsenceShowPicts FROM ActivitiesSMSPhoneNumbers WHERE UserName = 'teacher1'")));
-            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
+            var page = Protocol();
+            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", page.Body);
+            var cards = Cards(page);
+            Assert.Equal(3, cards.Length);
+            Assert.StartsWith("elev1 Anna Berg: PersonCard_0 /GetImage.ashx?type=", cards[0]);
+            Assert.Equal("elev2 Bo Dahl: PersonCardNoPict_0 ", cards[1]);
+            Assert.StartsWith("elev3 Carl Eng: PersonCard_0 /GetImage.ashx?type=", cards[2]);
+            Assert.NotEqual(cards[0].Split(' ').Last(), cards[2].Split(' ').Last());
 
             // the log-out link, the log-in form again
-            browser.Get("/SAMLSSO/SLOService.aspx");
+            string logOut = Regex.Match(page.Body, "<a id=\"[^\"]*LogOutLink\"[^>]*href=\"([^\"]*)\"").Groups[1].Value;
+            Assert.Equal("/SAMLSSO/SLOService.aspx", logOut);
+            browser.Get(logOut);
             browser = site.LogIn("teacher1", "Teacher-2024", "AbsenceLicense");
-            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", Protocol().Body);
+            page = Protocol();
+            Assert.Matches("<input id=\"[^\"]*chkShowPictures\" type=\"checkbox\" name=\"[^\"]*\" checked=\"checked\"", page.Body);
+            Assert.Equal(2, Cards(page).Count(card => card.Contains("/GetImage.ashx?type=")));
+
+            // unchecked again
+            browser.Post(new Dictionary<string, string>(), "chkShowPictures");
+
+            Assert.Equal(0L, Convert.ToInt64(site.Scalar("SELECT AbsenceShowPicts FROM ActivitiesSMSPhoneNumbers WHERE UserName = 'teacher1'")));
+            page = Protocol();
+            Assert.Equal(new[] { "elev1 Anna Berg: PersonCardNoPict_0 ", "elev2 Bo Dahl: PersonCardNoPict_0 ", "elev3 Carl Eng: PersonCardNoPict_0 " }, Cards(page));
+            Assert.DoesNotContain("GetImage.ashx", page.Body);
         }
 
         [Fact]
