@@ -116,6 +116,8 @@ namespace FenvoRo.Tests
         public string Location;
         public string ContentType;
         public string Body;
+        /// <summary>The answer's bytes (a picture's).</summary>
+        public byte[] Bytes;
     }
 
     /// <summary>
@@ -181,7 +183,7 @@ namespace FenvoRo.Tests
             if (!request.Done.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("The site did not answer " + pathAndQuery);
             foreach (var cookie in request.Cookies)
                 cookies[cookie.Key] = cookie.Value;
-            var answer = new Answer { Status = request.Status, Location = request.Location, ContentType = request.ContentType, Body = request.Body.ToString() };
+            var answer = new Answer { Status = request.Status, Location = request.Location, ContentType = request.ContentType, Body = Encoding.UTF8.GetString(request.Body.ToArray()), Bytes = request.Body.ToArray() };
             if (answer.Status == 200 && (answer.ContentType ?? "text/html").StartsWith("text/html"))
             {
                 last = answer;
@@ -197,7 +199,7 @@ namespace FenvoRo.Tests
             private readonly byte[] body;
             private readonly string cookie;
             public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
-            public readonly StringBuilder Body = new StringBuilder();
+            public readonly MemoryStream Body = new MemoryStream();
             public readonly Dictionary<string, string> Cookies = new Dictionary<string, string>();
             public int Status = 200;
             public string Location;
@@ -273,7 +275,7 @@ namespace FenvoRo.Tests
                 Cookies[pair.Substring(0, eq).Trim()] = pair.Substring(eq + 1);
             }
 
-            public override void SendResponseFromMemory(byte[] data, int length) => Body.Append(Encoding.UTF8.GetString(data, 0, length));
+            public override void SendResponseFromMemory(byte[] data, int length) => Body.Write(data, 0, length);
 
             public override void FlushResponse(bool finalFlush)
             {

@@ -63,8 +63,6 @@
 <div id="RightSchemaPanel" runat="server"></div>
 <div id="classListDiv" runat="server"></div>
 <div id="GroupByActivityCell" runat="server"></div>
-<div id="ClassThingy" runat="server"></div>
-<div id="ActivityGroupWrapper" runat="server"></div>
 <div id="lblNoteVisibleInfo" runat="server"></div>
 <div id="PreviousCheckinsDiv" runat="server"></div>
 <div id="PreviousCheckoutsDiv" runat="server"></div>
@@ -295,16 +293,16 @@
 <asp:DropDownList ID="ddlPreviousCheckouts" runat="server" />
 <asp:DropDownList ID="cboSortType" runat="server" ><asp:ListItem Value="asc" Selected="True">asc</asp:ListItem><asp:ListItem Value="desc">desc</asp:ListItem></asp:DropDownList>
 <asp:Repeater ID="Timeline" runat="server" OnItemDataBound="Timeline_ItemDataBound"><ItemTemplate><span><%# Eval("TimeText") %> <%# Eval("DisplayText") %></span></ItemTemplate><FooterTemplate><asp:Label ID="lblNoRecordsFound" runat="server" Visible="false" /></FooterTemplate></asp:Repeater>
-<asp:Repeater ID="ClassListRepeater" runat="server" OnItemDataBound="ClassListRepeater_ItemDataBound"><ItemTemplate>
+<div id="ClassThingy" runat="server"><asp:Repeater ID="ClassListRepeater" runat="server" OnItemDataBound="ClassListRepeater_ItemDataBound"><ItemTemplate>
   <div class="<%# (bool)Eval("ShowPictures") && Eval("Picture") != null ? Eval("CssClassPerson") : Eval("CssClassPersonNoPicture") %>"><asp:Image runat="server" ImageUrl='<%# Eval("Picture") %>' Visible='<%# (bool)Eval("ShowPictures") && Eval("Picture") != null %>' /><span id="INFO" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span><span id="INFOONE" runat="server"></span>
   <asp:Repeater ID="AppointmentsOnStudentRepeater" runat="server"><ItemTemplate><span><%# Eval("Status") %></span></ItemTemplate></asp:Repeater></div>
-</ItemTemplate></asp:Repeater>
-<asp:Repeater ID="ActivityGroupRepeater" runat="server" OnItemDataBound="ActivityGroupRepeater_ItemDataBound"><ItemTemplate>
+</ItemTemplate></asp:Repeater></div>
+<div id="ActivityGroupWrapper" runat="server"><asp:Repeater ID="ActivityGroupRepeater" runat="server" OnItemDataBound="ActivityGroupRepeater_ItemDataBound"><ItemTemplate>
   <div><%# Eval("DisplayText") %><asp:Repeater ID="ActivityStudentsRepeater" runat="server"><ItemTemplate>
     <div class="<%# (bool)Eval("ShowPictures") && Eval("Picture") != null ? Eval("CssClassPerson") : Eval("CssClassPersonNoPicture") %>"><asp:Image runat="server" ImageUrl='<%# Eval("Picture") %>' Visible='<%# (bool)Eval("ShowPictures") && Eval("Picture") != null %>' /><span id="INFO_Activity" runat="server"><%# Eval("Studienr") %> <%# Eval("Fornavne") %> <%# Eval("Efternavn") %></span>
     <asp:Repeater ID="AppointmentsOnActivityStudentRepeater" runat="server"><ItemTemplate><span><%# Eval("Status") %></span></ItemTemplate></asp:Repeater></div>
   </ItemTemplate></asp:Repeater></div>
-</ItemTemplate></asp:Repeater>
+</ItemTemplate></asp:Repeater></div>
 <asp:CheckBox ID="MarkToDay" runat="server" AutoPostBack="true" OnCheckedChanged="MarkAllAppointmentsToday" />
 <asp:CheckBox ID="chkShowPictures" runat="server" AutoPostBack="true" OnCheckedChanged="ShowHidePictures" />
 <asp:CheckBox ID="chkGroupByActivity" runat="server" AutoPostBack="true" OnCheckedChanged="GroupByActivity_CheckedChanged" />

@@ -450,9 +450,9 @@ namespace ELDANOR.Common
         OriginalRejected = 2,
         OriginalPending = 3,
         NoPicture = 4,
-        // The picture of a student, of any user
-        Student = 5,
-        User = 6,
+        // The picture of a student, of any user: the user's picture the picture handler serves
+        Student = Thumbnail,
+        User = Thumbnail,
         // The name the consent module's student list uses
         UserPicture = User,
         // The name the absence statistics' student card uses

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ELDANOR.Common;
 using Xunit;
 
 namespace FenvoRo.Tests.Absence
@@ -18,6 +22,10 @@ namespace FenvoRo.Tests.Absence
         private readonly HostedSite site = new HostedSite();
         private Browser browser;
 
+        /// <summary>The lesson's day: today, or on a weekend the Friday before, the day the page shows when weekends are not shown.</summary>
+        private static readonly DateTime SchoolDay = DateTime.Today.AddDays(
+            DateTime.Today.DayOfWeek == DayOfWeek.Saturday ? -1 : DateTime.Today.DayOfWeek == DayOfWeek.Sunday ? -2 : 0);
+
         public ProtocolSiteTests()
         {
             try { Begin(); } catch { Dispose(); throw; }
@@ -25,17 +33,14 @@ namespace FenvoRo.Tests.Absence
 
         private void Begin()
         {
-            string today = DateTime.Today.ToString("yyyy-MM-dd"), day = DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
             site.Execute(@"
 INSERT INTO DomainAccounts (Domain, Username, Password) VALUES ('" + directory.Domain + "', '" + StandInDirectory.ServiceAccount + "', '" + StandInDirectory.ServicePassword + @"');
 UPDATE Students SET UserDomain = '" + directory.Domain + @"' WHERE Studienr = 'teacher1';
-UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators', AbsenceStatTeacherGroup = 'Absence-Registrators', AllowEmployeesToChangeAbsenceStatus = 1;
+UPDATE UMSWebGeneralSettings SET AbsenceRegisterGroup = 'Absence-Registrators', AbsenceStatTeacherGroup = 'Absence-Registrators', AllowEmployeesToChangeAbsenceStatus = 1, ShowStudentPictures = 1;
 INSERT INTO Absence_TimeTable_Teachers (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID) VALUES ('B-1', 3, 1);
 INSERT INTO SLI (ID, SLI_ID_Student, CPR, GivenName, SurName) VALUES (11, 'elev1', '0101001111', 'Anna', 'Berg'), (12, 'elev2', '0202002222', 'Bo', 'Dahl'), (13, 'elev3', '0303003333', 'Carl', 'Eng');
 INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenceCode, AppendTeacherNoteToStudentReason) VALUES (3, 0, 0);");
-            foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
-                site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, verified, Activity, Course) VALUES ('B-1', 3, 'Dansk', 'teacher1', '"
-                    + day + "', '" + day + "', '" + today + " 08:00:00', '" + today + " 08:45:00', 0, '1a', 'Dansk')");
+            Lesson("B-1", "Dansk", SchoolDay, "08");
             foreach (var table in new[] { "Absence_TimeTable_Students", "Absence_Stat_TimeTable_Students" })
                 site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, SLI_ID, CPR, Activity) VALUES ('B-1', 3, 11, '0101001111', '1a'), ('B-1', 3, 12, '0202002222', '1a'), ('B-1', 3, 13, '0303003333', '1a')");
             browser = site.LogIn("teacher1", "Teacher-2024", "AbsenceLicense");
@@ -47,8 +52,18 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             directory.Dispose();
         }
 
+        /// <summary>The teacher's lesson of activity 1a on the day at the hour (45 minutes), as the timetable import writes it.</summary>
+        private void Lesson(string id, string subject, DateTime date, string hour)
+        {
+            string day = date.ToString("yyyy-MM-dd");
+            foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
+                site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, verified, Activity, Course) VALUES ('"
+                    + id + "', 3, '" + subject + "', 'teacher1', '" + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + "', '" + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + "', '"
+                    + day + " " + hour + ":00:00', '" + day + " " + hour + ":45:00', 0, '1a', '" + subject + "')");
+        }
+
         private Answer Protocol() =>
-            browser.Get("/Absence_protocol/Protocol.aspx?selectedID=B-1&selectedAdminServer=3&username=1a&searchscope=activity&currentday=" + DateTime.Today.ToString("dd-MM-yyyy"));
+            browser.Get("/Absence_protocol/Protocol.aspx?selectedID=B-1&selectedAdminServer=3&username=1a&searchscope=activity&currentday=" + SchoolDay.ToString("dd-MM-yyyy"));
 
         /// <summary>The class list as the page shows it: each student with the status of his lesson.</summary>
         private static string[] ClassList(Answer page) =>
@@ -106,10 +121,16 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             Regex.Matches(page.Body, "<div class=\"([^\"]*)\">(?:<img src=\"([^\"]*)\"[^>]*>)?<span id=\"[^\"]*ClassListRepeater_ctl\\d+_INFO_\\d+\">([^<]*)</span>")
                 .Cast<Match>().Select(m => m.Groups[3].Value + ": " + m.Groups[1].Value + " " + System.Web.HttpUtility.HtmlDecode(m.Groups[2].Value)).ToArray();
 
+        private static Color[] Pixels(Bitmap picture) =>
+            Enumerable.Range(0, picture.Width * picture.Height).Select(i => picture.GetPixel(i % picture.Width, i / picture.Width)).ToArray();
+
         [Fact]
         public void Show_pictures_is_kept_as_the_teachers_choice_and_the_class_list_shows_the_pictures_its_students_allow_when_checked()
         {
-            // Bo's privacy setting denies his picture
+            // Anna's picture as the site keeps it (the picture handler's folder, the size the class list asks for); Bo's privacy setting denies his
+            string pictures = Path.GetFullPath(Path.Combine(site.Database, "../../Pictures"));
+            Directory.CreateDirectory(pictures);
+            using (var anna = new Bitmap(3, 2)) { using (var paint = Graphics.FromImage(anna)) paint.Clear(Color.FromArgb(200, 40, 40)); anna.Save(Path.Combine(pictures, "elev1-" + PictureSize.Large + ".jpg"), ImageFormat.Jpeg); }
             site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001'); INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PicturePrivacySetting) VALUES ('elev2', 2);");
             Assert.DoesNotContain("GetImage.ashx", Protocol().Body);
 
@@ -124,6 +145,11 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             Assert.Equal("elev2 Bo Dahl: PersonCardNoPict_0 ", cards[1]);
             Assert.StartsWith("elev3 Carl Eng: PersonCard_0 /GetImage.ashx?type=", cards[2]);
             Assert.NotEqual(cards[0].Split(' ').Last(), cards[2].Split(' ').Last());
+            // Anna's picture, fetched as the browser fetches it
+            var picture = browser.Get(cards[0].Split(' ').Last());
+            using (var shown = new Bitmap(new MemoryStream(picture.Bytes)))
+            using (var stored = new Bitmap(Path.Combine(pictures, "elev1-" + PictureSize.Large + ".jpg")))
+                Assert.Equal(Pixels(stored), Pixels(shown));
 
             // the log-out link, the log-in form again
             string logOut = Regex.Match(page.Body, "<a id=\"[^\"]*LogOutLink\"[^>]*href=\"([^\"]*)\"").Groups[1].Value;
@@ -144,16 +170,29 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
         }
 
         [Fact]
+        public void Grouped_by_activity_the_protocol_of_the_days_lessons_shows_each_activitys_students_and_not_the_whole_class_list()
+        {
+            // the teacher's second lesson of the day with the class
+            Lesson("B-2", "Matematik", SchoolDay, "10");
+            Protocol();
+
+            // all the day's lessons marked, then grouped by activity
+            browser.Post(new Dictionary<string, string> { ["MarkToDay"] = "on" }, "MarkToDay");
+            var page = browser.Post(new Dictionary<string, string> { ["MarkToDay"] = "on", ["chkGroupByActivity"] = "on" }, "chkGroupByActivity");
+
+            Assert.Equal(new[] { "1a" }, Regex.Matches(page.Body, "<div>(\\w+)\\s*<div class").Cast<Match>().Select(m => m.Groups[1].Value));
+            Assert.Equal(new[] { "elev1 Anna Berg", "elev2 Bo Dahl", "elev3 Carl Eng" }, Regex.Matches(page.Body, "INFO_Activity_\\d+\">([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value));
+            Assert.Empty(ClassList(page));
+        }
+
+        [Fact]
         public void The_next_and_previous_day_buttons_change_the_day_shown_and_its_lessons()
         {
-            var today = DateTime.Today;
+            var today = SchoolDay;
             var next = today.AddDays(1);
             while (next.DayOfWeek == DayOfWeek.Saturday || next.DayOfWeek == DayOfWeek.Sunday) next = next.AddDays(1);
             // the teacher's lesson of the next day
-            string day = next.ToString("yyyy-MM-dd"), date = next.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
-            foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
-                site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, verified, Activity, Course) VALUES ('B-2', 3, 'Matematik', 'teacher1', '"
-                    + date + "', '" + date + "', '" + day + " 10:00:00', '" + day + " 10:45:00', 0, '1a', 'Matematik')");
+            Lesson("B-2", "Matematik", next, "10");
             var page = Protocol();
             Assert.Equal(today.ToString("yyyy-MM-dd"), Day(page));
             Assert.Equal(new[] { "08:00-08:45 Dansk" }, Lessons(page));

@@ -83,6 +83,16 @@ namespace FenvoRo.Tests.Exams
         }
 
         [Fact]
+        public void The_picture_of_a_user_the_search_and_the_class_list_link_is_his_picture_in_the_sites_pictures_folder()
+        {
+            Directory.CreateDirectory(share + "Pictures");
+            using (var bitmap = new Bitmap(3, 3)) bitmap.Save(share + "Pictures/anha01.jpg", ImageFormat.Jpeg);
+            site.Db.LoadSite("AppSelfieUNC = '" + share + "', ShowStudentPictures = 1");
+
+            Assert.Equal(File.ReadAllBytes(share + "Pictures/anha01.jpg"), Get(new GetImage(), Address(PictureTypes.User, "anha01"), Viewer("teacher1")));
+        }
+
+        [Fact]
         public void Another_student_s_picture_is_the_default_picture_unless_the_sites_settings_show_student_pictures()
         {
             byte[] refused = Get(new GetImage(), Address(PictureTypes.Pending, "anha01"), Viewer("bola02"));
