@@ -167,6 +167,9 @@ namespace FenvoRo
             /// <summary>Checks a user's password in his domain by binding to the directory as him; throws when it fails.</summary>
             public static void CheckLogin(string userName, string password, string domain)
             {
+                // a bind with a name and no password is an anonymous bind, which the directory lets through
+                if (string.IsNullOrEmpty(password))
+                    throw new Novell.Directory.Ldap.LdapException("Invalid Credentials", Novell.Directory.Ldap.LdapException.INVALID_CREDENTIALS, null);
                 SearchResult user = GetUserInfoNew(userName, userManagement.Connect2Domain(domain)) ?? throw new UMSException("User '" + userName + "' not found in " + domain, UMSExceptionCode.UserNotFound);
                 string dn = Convert.ToString(user.Properties["distinguishedName"][0]);
                 BindAndModify(domain, dn, password, dn);

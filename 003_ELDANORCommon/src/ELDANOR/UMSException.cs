@@ -110,7 +110,6 @@ namespace ELDANOR
         UnknownCarrier,
         NumberNotAllowed,
         ADUserNotFound,
-        ADBadPasswordError,
         ADVerifyPasswordMatch,
         ADBadCredentials,
         ADVerifyPasswordComplexity,
@@ -138,6 +137,8 @@ namespace ELDANOR
         // resetting other users' passwords: the policy refused the new one
         NewPasswordNotStrongEnough = PasswordNotStrongEnough,
         WriteToADException = WrongOldPassword,
+        // the welcome portal's name of the directory's refusal of the old password
+        ADBadPasswordError = WrongOldPassword,
         UserDoesNotExist = UserNotFound,
         // a guest user the site's database does not hold (yet)
         UMS_general_cannot_locate_user_in_database = UserNotFound,

@@ -70,6 +70,25 @@ namespace FenvoRo.Tests.Dashboard
 
         private static UserVariables Student() => new UserVariables { UserName = "s1", LanguageID = ELDANOR.Common.LanguageTypes.en };
 
+        // the student's own directory (the stand-in slapd), his old password in it Old-Pass-1
+        private static StandInDirectory Directory() => new StandInDirectory("dn: cn=s1\nobjectClass: user\ncn: s1\nsn: Berg\nsAMAccountName: s1\ndistinguishedName: cn=s1\nuserPassword: Old-Pass-1\nunicodePwd:: "
+            + Convert.ToBase64String(StandInDirectory.UnicodePwd("Old-Pass-1")) + "\n");
+
+        // the change-your-password pop-up of a site that logs in from its own directory: the answer it shows
+        private string ChangePassword(StandInDirectory directory, string oldPassword, string newPassword, string repeat)
+        {
+            Global_asax.WebSiteSettings[0].UseLoginFrom = ELDANOR.Common.SSO.LoginFrom.LocalAD;
+            Global_asax.domainAccounts = new List<ELDANOR.Common.DomainAccount> { new ELDANOR.Common.DomainAccount { Domain = directory.Domain, Username = StandInDirectory.ServiceAccount, Password = StandInDirectory.ServicePassword } };
+            var user = Student();
+            user.Domain = directory.Domain;
+            var page = Open(user, "1");
+            AccountPages.Field<TextBox>(page, "ChangeYourPasswordOldPass").Text = oldPassword;
+            AccountPages.Field<TextBox>(page, "ChangeYourPasswordNewPass").Text = newPassword;
+            AccountPages.Field<TextBox>(page, "ChangeYourPasswordNewPassRepeat").Text = repeat;
+            AccountPages.Run(page, "ChangePassword_OKButton_Click");
+            return AccountPages.Field<Label>(page, "lblSuccesChangePassword").Text;
+        }
+
         [Fact]
         public void A_user_walks_the_portals_pages_in_order_and_the_portal_is_accepted_after_the_last()
         {
@@ -117,6 +136,26 @@ namespace FenvoRo.Tests.Dashboard
             AccountPages.Field<CheckBox>(page, "chkDontAllowSms").Checked = true;
             AccountPages.Run(page, "EditUserInfoButton_Click");
             Assert.Equal("+4512345678:+4512345678:1", pages.Scalar("SELECT PrivateMobilePhone || ':' || MobilePhone || ':' || NeverReceiveSMS FROM Students WHERE Studienr = 's1'"));
+        }
+
+        [Fact]
+        public void A_password_change_whose_repeat_differs_or_whose_new_password_is_empty_is_refused_and_the_old_one_kept()
+        {
+            pages.Db.Execute("UPDATE Students SET InitialPassword = 'Old-Pass-1' WHERE Studienr = 's1';");
+            using (var directory = Directory())
+            {
+                Assert.Equal("the_password_entered_are_not_identical", ChangePassword(directory, "Old-Pass-1", "Lars-Nyt-87", "Lars-Nyt-88"));
+                Assert.DoesNotContain("password_changed_successfully", ChangePassword(directory, "Old-Pass-1", "", ""));
+                Assert.Equal(StandInDirectory.UnicodePwd("Old-Pass-1"), directory.Read("cn=s1", "unicodePwd"));
+                Assert.Equal("Old-Pass-1", pages.Scalar("SELECT InitialPassword FROM Students WHERE Studienr = 's1'"));
+            }
+        }
+
+        [Fact]
+        public void A_password_change_from_an_old_password_that_is_not_the_users_answers_wrong_old_password()
+        {
+            using (var directory = Directory())
+                Assert.Equal("wrong_old_password", ChangePassword(directory, "Not-His-1", "Lars-Nyt-87", "Lars-Nyt-87"));
         }
     }
 }

@@ -132,6 +132,11 @@ namespace FenvoRo.Tests.Integration
                 var refused = new DataExport().CheckLogin("system6", "secret6", "t1", "Not-Pass-t1", directory.Domain);
                 Assert.NotEqual(0, refused.ErrCode);
                 Assert.Equal("Invalid Credentials", refused.ErrorMessage);
+
+                // no password: refused as a wrong one, not let through as an anonymous bind
+                site.Call();
+                var empty = new DataExport().CheckLogin("system6", "secret6", "t1", "", directory.Domain);
+                Assert.Equal((refused.ErrCode, "Invalid Credentials"), (empty.ErrCode, empty.ErrorMessage));
             }
         }
 
