@@ -183,7 +183,8 @@ namespace FenvoRo.Tests
             if (!request.Done.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("The site did not answer " + pathAndQuery);
             foreach (var cookie in request.Cookies)
                 cookies[cookie.Key] = cookie.Value;
-            var answer = new Answer { Status = request.Status, Location = request.Location, ContentType = request.ContentType, Body = Encoding.UTF8.GetString(request.Body.ToArray()), Bytes = request.Body.ToArray() };
+            byte[] bytes = request.Body.ToArray();
+            var answer = new Answer { Status = request.Status, Location = request.Location, ContentType = request.ContentType, Body = Encoding.UTF8.GetString(bytes), Bytes = bytes };
             if (answer.Status == 200 && (answer.ContentType ?? "text/html").StartsWith("text/html"))
             {
                 last = answer;

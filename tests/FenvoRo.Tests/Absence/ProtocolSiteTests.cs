@@ -55,10 +55,10 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
         /// <summary>The teacher's lesson of activity 1a on the day at the hour (45 minutes), as the timetable import writes it.</summary>
         private void Lesson(string id, string subject, DateTime date, string hour)
         {
-            string day = date.ToString("yyyy-MM-dd");
+            string day = date.ToString("yyyy-MM-dd"), stamp = date.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
             foreach (var table in new[] { "Absence_TimeTableNewEntries", "Absence_Stat_TimeTableNewEntries" })
                 site.Execute("INSERT INTO " + table + " (SkemaBegivenhed_ID, SkemaBrikkerAdminServers_ID, Subject, Teacher, RealStartDate, RealEndDate, RealStartDateTime, RealEndDateTime, verified, Activity, Course) VALUES ('"
-                    + id + "', 3, '" + subject + "', 'teacher1', '" + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + "', '" + date.ToString("yyyy-MM-dd HH:mm:ss.fffffff") + "', '"
+                    + id + "', 3, '" + subject + "', 'teacher1', '" + stamp + "', '" + stamp + "', '"
                     + day + " " + hour + ":00:00', '" + day + " " + hour + ":45:00', 0, '1a', '" + subject + "')");
         }
 
