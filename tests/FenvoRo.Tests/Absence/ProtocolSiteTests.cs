@@ -128,9 +128,9 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
         public void Show_pictures_is_kept_as_the_teachers_choice_and_the_class_list_shows_the_pictures_its_students_allow_when_checked()
         {
             // Anna's picture as the site keeps it (the picture handler's folder, the size the class list asks for); Bo's privacy setting denies his
-            string pictures = Path.GetFullPath(Path.Combine(site.Database, "../../Pictures"));
+            string pictures = Path.GetFullPath(Path.Combine(site.Database, "../../Pictures")), annasPicture = Path.Combine(pictures, "elev1-" + PictureSize.Large + ".jpg");
             Directory.CreateDirectory(pictures);
-            using (var anna = new Bitmap(3, 2)) { using (var paint = Graphics.FromImage(anna)) paint.Clear(Color.FromArgb(200, 40, 40)); anna.Save(Path.Combine(pictures, "elev1-" + PictureSize.Large + ".jpg"), ImageFormat.Jpeg); }
+            using (var anna = new Bitmap(3, 2)) { using (var paint = Graphics.FromImage(anna)) paint.Clear(Color.FromArgb(200, 40, 40)); anna.Save(annasPicture, ImageFormat.Jpeg); }
             site.Execute("INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PhoneNumber) VALUES ('teacher1', '20000001'); INSERT INTO ActivitiesSMSPhoneNumbers (UserName, PicturePrivacySetting) VALUES ('elev2', 2);");
             Assert.DoesNotContain("GetImage.ashx", Protocol().Body);
 
@@ -148,7 +148,7 @@ INSERT INTO SkemaBrikkerAdminServers (SkemaBrikkerAdminServers_ID, DefaultAbsenc
             // Anna's picture, fetched as the browser fetches it
             var picture = browser.Get(cards[0].Split(' ').Last());
             using (var shown = new Bitmap(new MemoryStream(picture.Bytes)))
-            using (var stored = new Bitmap(Path.Combine(pictures, "elev1-" + PictureSize.Large + ".jpg")))
+            using (var stored = new Bitmap(annasPicture))
                 Assert.Equal(Pixels(stored), Pixels(shown));
 
             // the log-out link, the log-in form again
