@@ -94,7 +94,12 @@ http {
 CONF
 
 export MONO_EVENTLOG_TYPE=local:$OUT/eventlog
-fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT > "$OUT/fastcgi.log" 2>&1 &
+# Mono's LDAP client (under System.DirectoryServices) throws now and then on its reader thread or in a connection's finalizer,
+# and Mono ends the whole process on an exception thrown there: the site's host is started from a copy whose configuration
+# keeps the legacy policy, which goes on, as test.sh starts its test runner
+cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe /usr/lib/mono/4.5/fastcgi-mono-server4.exe.config "$OUT/"
+sed -i 's|</configuration>|<runtime><legacyUnhandledExceptionPolicy enabled="1" /></runtime></configuration>|' "$OUT/fastcgi-mono-server4.exe.config"
+mono "$OUT/fastcgi-mono-server4.exe" /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT > "$OUT/fastcgi.log" 2>&1 &
 FCGI_PID=$!
 /usr/sbin/nginx -c "$OUT/nginx/nginx.conf" -p "$OUT/nginx" &
 NGINX_PID=$!

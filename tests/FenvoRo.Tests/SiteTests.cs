@@ -1,10 +1,12 @@
+using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace FenvoRo.Tests
 {
-    // What a visitor of the started site gets from the error page, paths in another letter case and the log-out.
+    // What a visitor of the started site gets from the error page, paths in another letter case and the log-out; the site's
+    // host going on when a thread of its own throws.
     [Collection("Site")]
     public class SiteTests
     {
@@ -53,6 +55,30 @@ namespace FenvoRo.Tests
                 Assert.Equal(HttpStatusCode.Found, response.StatusCode);
                 Assert.Equal("/no_logout.aspx", response.Headers.Location.OriginalString);
                 Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.Contains("AUTH=;"));
+            }
+        }
+
+        [Fact]
+        public async Task The_site_goes_on_serving_after_a_background_thread_and_a_finalizer_of_its_host_throw()
+        {
+            // as Mono's directory client's reader thread and its connection's finalizer throw now and then
+            string page = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(site.Database)), "Throwing.aspx");
+            File.WriteAllText(page, @"<%@ Page Language=""C#"" %>
+<script runat=""server"">
+class Connection { ~Connection() { throw new NullReferenceException(); } }
+void Page_Load(object sender, EventArgs e)
+{
+    var reader = new System.Threading.Thread(() => { new Connection(); throw new ObjectDisposedException(""stream""); });
+    reader.Start(); reader.Join();
+    GC.Collect(); GC.WaitForPendingFinalizers();
+    Response.Write(""thrown"");
+}
+</script>");
+            using (var client = site.NewClient())
+            {
+                var response = await client.GetAsync(SiteFixture.Address + "/Throwing.aspx");
+                Assert.Equal("thrown", await response.Content.ReadAsStringAsync());
+                Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(SiteFixture.Address + "/ErrorMessage.aspx")).StatusCode);
             }
         }
     }
