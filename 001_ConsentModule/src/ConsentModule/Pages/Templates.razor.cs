@@ -79,6 +79,10 @@ namespace ConsentModule.Pages
             else {
                 templates = await Http.GetFromJsonAsync<List<TemplatesModel>>("api/GetTemplates");
                 selectedTemplate = templates.FirstOrDefault() ?? null;
+                if (selectedTemplate == null)
+                {
+                    return;
+                }
                 questionList = await Http.GetFromJsonAsync<QuestionListModel>($"api/GetTemplateQuestions?id={selectedTemplate.Number}");
 
                 existingSelectedTemplate = templates.FirstOrDefault() ?? null;
@@ -184,16 +188,23 @@ namespace ConsentModule.Pages
 
         protected async void SaveQuestions()
         {
-            var response = await Http.PostAsJsonAsync("api/LinkQuestionWithTemplate", questionList, ProgramVariables.jsonOptions);
-            response.EnsureSuccessStatusCode();
-            PendingChanges = false;
-            Notify.ShowSuccessNotification(Loc["QuestionSaved"]);
+            try
+            {
+                var response = await Http.PostAsJsonAsync("api/LinkQuestionWithTemplate", questionList, ProgramVariables.jsonOptions);
+                response.EnsureSuccessStatusCode();
+                PendingChanges = false;
+                Notify.ShowSuccessNotification(Loc["QuestionSaved"]);
+            }
+            catch (Exception ex)
+            {
+                Notify.ShowInfoNotification(ex.Message);
+            }
         }
 
         protected async Task DeleteQuestion(QuestionsModel question)
         {
             var currentQuestionText = questionList.QuestionsHeading.FirstOrDefault(x => x.TemplateQuestionId == question.TemplateQuestionId && x.LanguageID == LangManager.SelectedLanguage.LCID);
-            var confirmed = await Dialogs.ConfirmAsync($"{Loc["QuestionDeleteConfirmText"]} '{currentQuestionText.QuestionHeading}'?", Loc["QuestionDeleteConfirmHeader"]);
+            var confirmed = await Dialogs.ConfirmAsync($"{Loc["QuestionDeleteConfirmText"]} '{currentQuestionText?.QuestionHeading}'?", Loc["QuestionDeleteConfirmHeader"]);
 
             if (confirmed)
             {
@@ -247,6 +258,16 @@ namespace ConsentModule.Pages
                     {
                         var currentQuestionHeading = questionList.QuestionsHeading.FirstOrDefault(x => x.LanguageID == item.LCID && x.TemplateQuestionId == question.TemplateQuestionId);
                         var currentQuestionText = questionList.QuestionsText.FirstOrDefault(x => x.LanguageID == item.LCID && x.TemplateQuestionId == question.TemplateQuestionId);
+                        if (currentQuestionHeading == null)
+                        {
+                            currentQuestionHeading = new QuestionsHeadingModel { LanguageID = item.LCID, TemplateQuestionId = question.TemplateQuestionId };
+                            questionList.QuestionsHeading.Add(currentQuestionHeading);
+                        }
+                        if (currentQuestionText == null)
+                        {
+                            currentQuestionText = new QuestionsTextModel { LanguageID = item.LCID, TemplateQuestionId = question.TemplateQuestionId };
+                            questionList.QuestionsText.Add(currentQuestionText);
+                        }
                         currentQuestionHeading.QuestionHeading = Questions.FirstOrDefault(x => x.LanguageID == item.LCID).QuestionHeading;
                         currentQuestionText.QuestionText = Questions.FirstOrDefault(x => x.LanguageID == item.LCID).QuestionText;
                     }
@@ -622,7 +643,7 @@ namespace ConsentModule.Pages
                     {
                         windowContent.OpenElement(195, "option");
                         windowContent.AddAttribute(196, "value", question.TemplateQuestionId);
-                        windowContent.AddContent(197, existingQuestionList.QuestionsHeading.FirstOrDefault(x => x.TemplateQuestionId == question.TemplateQuestionId && x.LanguageID == LangManager.SelectedLanguage.LCID).QuestionHeading);
+                        windowContent.AddContent(197, existingQuestionList.QuestionsHeading.FirstOrDefault(x => x.TemplateQuestionId == question.TemplateQuestionId && x.LanguageID == LangManager.SelectedLanguage.LCID)?.QuestionHeading);
                         windowContent.CloseElement();
                     }
                     windowContent.CloseElement();
