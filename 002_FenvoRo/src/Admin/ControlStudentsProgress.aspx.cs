@@ -203,7 +203,7 @@ public partial class ControlStudentsProgress : UMSPage {
             }
 
         } catch (Exception) {
-            return null;
+            return foundTables;
         }
 
         return foundTables;
