@@ -79,11 +79,13 @@ Select LCID, Description, Culture
 , Convert(bit, (Case When UMSWebGeneralSettings_Xref_Languages.ID Is Null Then 'False' Else 'True' End)) As Active
 FROM Languages
 LEFT JOIN UMSWebGeneralSettings_Xref_Languages ON UMSWebGeneralSettings_Xref_Languages.Languages_LCID = Languages.LCID
+And UMSWebGeneralSettings_Xref_Languages.UMSWebGeneralSettings_ID = @WebID
 WHERE
 Languages.AllowedOnWeb = 'True'
 ";
 
             using (var SQLcmd = new SqlCommand(SQLString, LocalSQLDBConnection)) {
+                SQLcmd.Parameters.AddWithValue("WebID", Global_asax.WebSiteSettings[((UserVariables)Session["UserVariables"]).WebSiteID].UMSWebGeneralSettings_ID);
                 using (var SQLReader = SQLcmd.ExecuteReader()) {
                     if (SQLReader.HasRows) {
                         while (SQLReader.Read()) {
