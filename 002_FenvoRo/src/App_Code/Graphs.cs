@@ -42,7 +42,7 @@ namespace FenvoRo.Dallefen.Graphs
 			if(!ColumnExists(reader, fieldName)){
 				return null;
 			}
-			return reader.SafeGetNumber(reader.GetOrdinal(fieldName).ToString());
+			return Convert.ToString(reader.GetValue(reader.GetOrdinal(fieldName)));
 		}
 
 		public static double SafeGetNumber(this DataRow row, string fieldName)
