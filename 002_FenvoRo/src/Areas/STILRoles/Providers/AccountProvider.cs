@@ -161,9 +161,11 @@ And SLI_ID = @SLI_ID
 				await SQLCmd.ExecuteNonQueryAsync();
 			}
 
+			STILAccounts.Find(x => x.SLI_ID == SLI_ID)?
+				.STILinstitution.RemoveAll(y => y.UNICAccountSettings_ID == UNICAccountSettings_ID);
 			STILAccounts.RemoveAll(x =>
 				x.SLI_ID == SLI_ID &&
-				x.STILinstitution.Any(y => y.UNICAccountSettings_ID == UNICAccountSettings_ID)
+				x.STILinstitution.Count == 0
 			);
 		}
 
