@@ -55,8 +55,8 @@ namespace FenvoRo.Attendance
 
             if (userVariables.LoginFrom == ELDANOR.Common.SSO.LoginFrom.SFTP)
             {
-                userVariables.ExternalLoginID = userVariables.ExternalLoginID;
-                userVariables.FoundInUMSDB = userVariables.FoundInUMSDB;
+                tokenUserVariables.ExternalLoginID = userVariables.ExternalLoginID;
+                tokenUserVariables.FoundInUMSDB = userVariables.FoundInUMSDB;
             }
 
             tokenUserVariables.Absence.WatermarkLevel = userVariables.Absence.WatermarkLevel;
