@@ -157,9 +157,12 @@ namespace FenvoRo
         private void CleanUp()
         {
             var dsIDs = new System.Data.DataSet();
+            var uservariables = (ELDANOR.Data.Models.UserVariables)Session["UserVariables"];
             using (SqlConnection oCon = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))
             {
-                var objCmd = new SqlCommand("Delete From AppNews Where Title = '' OR PublishEndDate <= DATEADD(day, -30, GETDATE())", oCon);
+                var objCmd = new SqlCommand("Delete From AppNews Where (Title = '' AND createdbyusername = @Username AND createdbydomain = @Domain) OR PublishEndDate <= DATEADD(day, -30, GETDATE())", oCon);
+                objCmd.Parameters.AddWithValue("Username", uservariables.UserName ?? string.Empty);
+                objCmd.Parameters.AddWithValue("Domain", uservariables.Domain ?? string.Empty);
                 objCmd.ExecuteNonQuery();
 
                 objCmd = new SqlCommand("Select ID From AppNews", oCon);
@@ -473,7 +476,7 @@ ID = @ID", oCon);
                 }
                 else
                 {
-                    if (DateTime.ParseExact(StartDate.Text, "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture) < DateTime.Now)
+                    if (DateTime.ParseExact(StartDate.Text, "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture) < DateTime.Today)
                     {
                         lblErrorHeader.Text = Global_asax.GetTranslationText("save");
                         lblErrorMessage.Text = Global_asax.GetTranslationText("the_end_date_of_the_news_must_be_a_future_date");
