@@ -127,9 +127,9 @@ namespace FenvoRo
                 usrVars.GroupFolderMembership = MemberOfs.ToArray();
 
 
-                foreach (string ADGroup in usrVars.ADGroups)
+                foreach (string ADGroup in usrVars.ADGroups ?? Enumerable.Empty<string>())
                 {
-                    if (ADGroup.ToLower() == Session["GroupfolderADPermanentGroup"].ToString().ToLower())
+                    if (ADGroup.Split(new string[] { "\r\n" }, StringSplitOptions.None)[0].ToLower() == Session["GroupfolderADPermanentGroup"].ToString().ToLower())
                     {
                         usrVars.GroupFolderType = "Permanent";
                         break;
@@ -176,8 +176,8 @@ namespace FenvoRo
 
                 string strTemp;
 
-                string GroupFolderADOUTemporary = "OU=" + Session["GroupFolderADOUTemporary"].ToString() + "," + Session["ADStringAddUser"].ToString().ToLower();
-                string GroupFolderADOUPermanent = "OU=" + Session["GroupFolderADOUPermanent"].ToString() + "," + Session["ADStringAddUser"].ToString().ToLower();
+                string GroupFolderADOUTemporary = ("OU=" + Session["GroupFolderADOUTemporary"].ToString() + "," + Session["ADStringAddUser"].ToString()).ToLower();
+                string GroupFolderADOUPermanent = ("OU=" + Session["GroupFolderADOUPermanent"].ToString() + "," + Session["ADStringAddUser"].ToString()).ToLower();
 
                 foreach (string ug in usrVars.GroupFolderMembership)
                 {
@@ -192,6 +192,7 @@ namespace FenvoRo
                 SqlDataAdapter grpAdapter = new SqlDataAdapter(new SqlCommand("Select * From dbo.GroupFolder Order By GroupFolderName", MyConn));
                 DataSet grpDataSet = new DataSet();
                 grpAdapter.Fill(grpDataSet);
+                MyConn.Close();
 
                 foreach (DataRow row in grpDataSet.Tables[0].Rows)
                 {
