@@ -264,7 +264,7 @@ namespace FenvoRo
                 LocalSQLDBConnection.Close();
                 Users.ErrCode = SQLSelectErrorCode;
                 Users.ErrorMessage = Ex.Message;
-                return null;
+                return Users;
             }
 
             try
@@ -435,6 +435,7 @@ namespace FenvoRo
                     }
 
                     if (
+                        (OldUserTypeID == UserTypes.Students) && (Student != null) &&
                         (NewActivity != OldActivity) &&
                         (!string.IsNullOrEmpty(NewActivity))
                     )
