@@ -204,7 +204,7 @@ namespace FenvoRo
 Select 
 (Case 
     When SLI_Employee_Active = 1 And SLI_ID_Employee Is Not Null And SLI_ID_Employee <> '' Then SLI_ID_Employee
-    When SLI_ID_Parent = 1 And SLI_ID_Parent Is Not Null And SLI_ID_Parent <> '' And @EmployeeLogin = 'False' Then SLI_ID_Parent
+    When SLI_ID_Parent Is Not Null And SLI_ID_Parent <> '' And @EmployeeLogin = 'False' Then SLI_ID_Parent
     When SLI_Student_Active = 1 And SLI_ID_Student Is Not Null And SLI_ID_Student <> '' And @EmployeeLogin = 'False' Then SLI_ID_Student
 Else '' End) As UserName
 From SLI
