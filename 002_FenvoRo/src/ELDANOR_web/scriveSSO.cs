@@ -50,7 +50,16 @@ namespace FenvoRo
 
             }
 
-            var foundRequest = ScriveTransactionRequests.FirstOrDefault(x => x.Guid == guid);
+            ScriveTransactionRequest foundRequest;
+            await RequestAsyncLock.WaitAsync();
+            try
+            {
+                foundRequest = ScriveTransactionRequests.FirstOrDefault(x => x.Guid == guid);
+            }
+            finally
+            {
+                RequestAsyncLock.Release();
+            }
             if (foundRequest != null)
             {
                 return foundRequest;
@@ -61,18 +70,18 @@ namespace FenvoRo
         public async Task DeleteRequest(Guid guid)
         {
             await CleanUp();
-            var FoundRequest = ScriveTransactionRequests.FirstOrDefault(x => x.Guid == guid);
-            if (FoundRequest != null)
+            await RequestAsyncLock.WaitAsync();
+            try
             {
-                await RequestAsyncLock.WaitAsync();
-                try
+                var FoundRequest = ScriveTransactionRequests.FirstOrDefault(x => x.Guid == guid);
+                if (FoundRequest != null)
                 {
                     ScriveTransactionRequests.Remove(FoundRequest);
                 }
-                finally
-                {
-                    RequestAsyncLock.Release();
-                }
+            }
+            finally
+            {
+                RequestAsyncLock.Release();
             }
         }
         public async Task CleanUp()
