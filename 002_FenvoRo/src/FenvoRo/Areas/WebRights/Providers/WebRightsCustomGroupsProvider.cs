@@ -182,7 +182,7 @@ namespace FenvoRo.Areas.WebRights.Providers
 
             string query;
 
-            if (Username != null && Domain != null)
+            if (Username != null && Domain != null && (!string.IsNullOrWhiteSpace(Username) || string.IsNullOrWhiteSpace(SLI_ID)))
             {
                 query = @"
 INSERT INTO UMSWebRightsCustomGroups_Users
@@ -204,7 +204,7 @@ VALUES
                 using (SqlCommand command = new SqlCommand(query, mySqlConnection))
                 {
                     command.Parameters.AddWithValue("Id", Id);
-                    if (Username != null && Domain != null)
+                    if (Username != null && Domain != null && (!string.IsNullOrWhiteSpace(Username) || string.IsNullOrWhiteSpace(SLI_ID)))
                     {
                         command.Parameters.AddWithValue("Username", Username);
                         command.Parameters.AddWithValue("Domain", Domain);
