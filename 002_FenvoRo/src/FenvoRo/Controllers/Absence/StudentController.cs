@@ -492,6 +492,15 @@ And DateDiff(day, StartDate, GetDate()) <= @StudentReasonDaysBack
     [Obsolete("Is not used")]
     public async Task<IHttpActionResult> GetStudentReportIntervals(string Student)
     {
+        // Check acccess
+        if (!EnsureStudent(Student))
+        {
+            return Unauthorized();
+        }
+
+        // Check if allowed to open student
+        await ControllerExtensions.CheckIfAllowed(this, Student, true);
+
         List<ReportInterval> Result = ReportIntervalGenerator.GetStudentReportIntervals(Student);
         return Ok(Result);
     }
@@ -886,6 +895,8 @@ And DateDiff(day, StartDate, GetDate()) <= @StudentReasonDaysBack
         {
             return Unauthorized();
         }
+        // Check if allowed to open student
+        await ControllerExtensions.CheckIfAllowed(this, searchObject, true);
         CourseInfo[] result = FenvoRo.Dallefen.Graphs.StudentAbsence.StudentAbsenceGenerator.GenerateStudentCourseFuture(searchObject, startDate, endDate);
         return Ok(result);
     }
