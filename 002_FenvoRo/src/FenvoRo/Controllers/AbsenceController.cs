@@ -1139,7 +1139,7 @@ And DateDiff(MINUTE, @GetDate, StartDateTime) > 10
             var serverTimeOffset = DateTimeOffset.UtcNow;
             var timeDifference = serverTimeOffset.Subtract(tokenTimeOffset);
 
-            if (timeDifference.TotalMinutes >= 0 && timeDifference.TotalMinutes < 10)
+            if (timeDifference.TotalMinutes > -10)
             {
                 return BadRequest(Global_asax.GetUMSErrorStr(UMSExceptionCode.AbsenceUpdateError, null));
             }
@@ -1212,7 +1212,7 @@ End
             var firstServerTimeOffset = DateTimeOffset.UtcNow;
             var firstTimeDifference = firstServerTimeOffset.Subtract(firstTokenTimeOffset);
 
-            if (firstTimeDifference.TotalMinutes >= 0 && firstTimeDifference.TotalMinutes < 10)
+            if (firstTimeDifference.TotalMinutes > -10)
             {
                 return BadRequest(Global_asax.GetUMSErrorStr(UMSExceptionCode.AbsenceUpdateError, null));
             }
