@@ -228,6 +228,8 @@ namespace FenvoRo
                 WindowsShare.Items.Add(item);
             }
 
+            sqlConnection.Close();
+
             if (WindowsShare.Items.Count == 1)
             {
                 WindowsShare.Rows = 2;
@@ -255,67 +257,67 @@ namespace FenvoRo
         {
             if (Str.Contains("<"))
             {
-                return Str.Replace("<", "");
+                Str = Str.Replace("<", "");
             }
 
             if (Str.Contains(">"))
             {
-                return Str.Replace(">", "");
+                Str = Str.Replace(">", "");
             }
 
             if (Str.Contains("/"))
             {
-                return Str.Replace("/", "");
+                Str = Str.Replace("/", "");
             }
 
             if (Str.Contains("\\"))
             {
-                return Str.Replace("\\", "");
+                Str = Str.Replace("\\", "");
             }
 
             if (Str.Contains("["))
             {
-                return Str.Replace("[", "");
+                Str = Str.Replace("[", "");
             }
 
             if (Str.Contains("]"))
             {
-                return Str.Replace("]", "");
+                Str = Str.Replace("]", "");
             }
 
             if (Str.Contains(":"))
             {
-                return Str.Replace(":", "");
+                Str = Str.Replace(":", "");
             }
 
             if (Str.Contains(";"))
             {
-                return Str.Replace(";", "");
+                Str = Str.Replace(";", "");
             }
 
             if (Str.Contains("|"))
             {
-                return Str.Replace("|", "");
+                Str = Str.Replace("|", "");
             }
 
             if (Str.Contains("="))
             {
-                return Str.Replace("=", "");
+                Str = Str.Replace("=", "");
             }
 
             if (Str.Contains(","))
             {
-                return Str.Replace(",", "");
+                Str = Str.Replace(",", "");
             }
 
             if (Str.Contains("+"))
             {
-                return Str.Replace("+", "");
+                Str = Str.Replace("+", "");
             }
 
             if (Str.Contains("?"))
             {
-                return Str.Replace("?", "");
+                Str = Str.Replace("?", "");
             }
 
             return Str;
@@ -332,6 +334,7 @@ namespace FenvoRo
 
             if (myReader.HasRows)
             {
+                myReader.Read();
                 string GroupFolderPrefix = "", GroupFolderShareTemplateName = "";
 
                 if ((GroupFolderType.Text ?? "") == (Global_asax.GetTranslationText("temporary") ?? ""))
@@ -363,7 +366,7 @@ namespace FenvoRo
 
             if (GroupName.Text.Contains("'"))
             {
-                GroupName.Text = GroupName.Text.Replace("'", "");
+                GroupName.Text = ReplaceNonAllowedADCharsInStr(GroupName.Text.Replace("'", ""));
 
                 return;
             }
@@ -374,7 +377,7 @@ namespace FenvoRo
         {
             var UserVariablesObject = (UserVariables)Session["UserVariables"];
 
-            if (UserVariablesObject.GroupFolderType.ToLower() == "temporary")
+            if (UserVariablesObject != null && UserVariablesObject.GroupFolderType.ToLower() == "temporary")
             {
                 GroupFolderTypeLabel.Visible = false;
                 GroupFolderType.Visible = false;
