@@ -111,6 +111,7 @@ namespace FenvoRo.Dallefen.SMS
             //Uses a string array to an easy way find out if the same recipient already has been sent a message. Doesn have to be string, but int didnt seem quite right to be able to index a char in the phonenumber/message string combined.
             string[] sendSMSArr = new string[smsTo.Count + 1];
             var counter = 0;
+            var sentCount = 0;
             if (string.IsNullOrEmpty(UserVariablesObject.UserName))
             {
                 return 0;
@@ -153,6 +154,7 @@ namespace FenvoRo.Dallefen.SMS
                         {
                             var smsID = await Global_asax.SMS.SendSMS2User(Global_asax.SMSSettings, newSMS);
                             newSMS.SMS_ID = smsID;
+                            sentCount += 1;
                             newSMS.Status = ELDANOR.Common.SMS.SMSStatus.Sent;
                             newSMS.WhenSent = DateTime.Now;
                             await Global_asax.SMS.WriteSMS2Log(Global_asax.SMSSettings, newSMS);
@@ -193,7 +195,7 @@ namespace FenvoRo.Dallefen.SMS
                     counter += 1;
                 }
             }
-            return counter;
+            return sentCount;
         }
 
     }
