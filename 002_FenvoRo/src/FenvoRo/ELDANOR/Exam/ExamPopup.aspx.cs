@@ -1457,7 +1457,7 @@ Or (((DATEADD(day, DATEDIFF(day, 0, ExamDate), Cast(Starttime as datetime2))) >=
 Union
 
 ----Automatic Exams
-Select Top 1 Exams_Monitored.ID, Exams.Exam_ID, Exams.ExamsAdminServers_ID
+Select Exams_Monitored.ID, Exams.Exam_ID, Exams.ExamsAdminServers_ID
 From Exams
 Join Exams_Monitored On (Exams.Exam_ID = Exams_Monitored.Exam_ID) And (Exams.ExamsAdminServers_ID = Exams_Monitored.ExamsAdminServers_ID) 
 Where 
@@ -1714,26 +1714,35 @@ And Exams_Monitored_ID = @ExamMonitoredID
             var usersList = (List<Global_asax.ExamsUsersFound>)Session["ExamsUsersToHandle"];
             string SQLStr = "";
             string valueStr = "";
+            var valueParams = new List<SqlParameter>();
+            var handledValues = new HashSet<string>();
+            int index = 0;
 
             foreach (Global_asax.ExamsUsersFound UserRow in usersList)
             {
                 if (string.IsNullOrEmpty(UserRow.Activity))
                 {
-                    SQLStr = "INSERT INTO Exams_Monitored_ManualParticipants (Exams_Monitored_ID, UserName) VALUES (@ExamMonitoredID, @Value)";
+                    if (!handledValues.Add("user|" + UserRow.UserName))
+                        continue;
+                    SQLStr += string.Format("INSERT INTO Exams_Monitored_ManualParticipants (Exams_Monitored_ID, UserName) VALUES (@ExamMonitoredID, @Value_{0})\n", index);
                     valueStr = UserRow.UserName;
                 }
                 else
                 {
-                    SQLStr = "INSERT INTO Exams_Monitored_ManualActivities (Exams_Monitored_ID, Activity) VALUES (@ExamMonitoredID, @Value)";
+                    if (!handledValues.Add("activity|" + UserRow.Activity))
+                        continue;
+                    SQLStr += string.Format("INSERT INTO Exams_Monitored_ManualActivities (Exams_Monitored_ID, Activity) VALUES (@ExamMonitoredID, @Value_{0})\n", index);
                     valueStr = UserRow.Activity;
                 }
+                valueParams.Add(new SqlParameter(string.Format("Value_{0}", index), valueStr ?? ""));
+                index++;
             }
 
             using (var localSQLDBConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
             {
                 SqlCommand sqlCmd = new SqlCommand(SQLStr, localSQLDBConnection);
                 sqlCmd.Parameters.AddWithValue("ExamMonitoredID", Convert.ToInt32(Session["ID"]));
-                sqlCmd.Parameters.AddWithValue("Value", valueStr ?? "");
+                sqlCmd.Parameters.AddRange(valueParams.ToArray());
                 await sqlCmd.ExecuteNonQueryAsync();
             }
         }
