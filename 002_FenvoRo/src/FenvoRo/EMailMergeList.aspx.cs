@@ -477,8 +477,6 @@ namespace FenvoRo
 
                 if (Datarw["Type"].ToString() == "A")
                 {
-                    UserNames = null;
-
                     await Global_asax.MailMergeList(
                         HttpContext.Current.Request.Url.AbsolutePath,
                         UserVariablesObject,
@@ -831,7 +829,7 @@ namespace FenvoRo
 
                 foreach (StudentsInformation studentsInformation in listOfNoSentToUsers)
                 {
-                    noSent += "(" + studentsInformation.StudieNr + ") " + studentsInformation.FullName + " - " + studentsInformation.ErrorMessage + "<br />";
+                    noSent += "(" + HttpUtility.HtmlEncode(studentsInformation.StudieNr) + ") " + HttpUtility.HtmlEncode(studentsInformation.FullName) + " - " + studentsInformation.ErrorMessage + "<br />";
                 }
 
                 lblNotSentContent.Text = noSent;
