@@ -74,7 +74,7 @@ And (DateAdd(mi, Exams_Monitored.ExtendEndTime, (DATEADD(day, DATEDIFF(day, 0, E
 Union
 
 --Automatic Exams
-Select Top 1 Exams_Monitored.ID, Exams.Exam_ID, Exams.ExamsAdminServers_ID
+Select Exams_Monitored.ID, Exams.Exam_ID, Exams.ExamsAdminServers_ID
 , DATEADD(day, DATEDIFF(day, 0, Exams.ExamDate), Cast(Exams.StartTime as datetime2)) as ExamStart
 , DateAdd(mi, Exams_Monitored.ExtendEndTime, DATEADD(day, DATEDIFF(day, 0, Exams.ExamDate), Cast(Exams.EndTime as datetime2))) as ExamEnd
 From Exams
