@@ -172,7 +172,7 @@ Select IsNull((Select Top 1 PicturePrivacySetting From ActivitiesSMSPhoneNumbers
             try
             {
                 Microsoft.Data.SqlClient.SqlCommand Command = new Microsoft.Data.SqlClient.SqlCommand(SQLString, Con);
-                Command.Parameters.AddWithValue("Username", username);
+                Command.Parameters.AddWithValue("Username", (object)_id ?? DBNull.Value);
                 Command.Parameters.AddWithValue("LogonUsername", LogonUsername);
 
                 Reader = Command.ExecuteReader();
@@ -192,7 +192,7 @@ Select IsNull((Select Top 1 PicturePrivacySetting From ActivitiesSMSPhoneNumbers
 
                 Reader.Close();
 
-                if (pictureType == PictureTypes.Thumbnail && PicturePrivacySetting == PicturePrivacySettings.OnlyYourOwnSchool && LogonUsername != username)
+                if (pictureType == PictureTypes.Thumbnail && PicturePrivacySetting == PicturePrivacySettings.OnlyYourOwnSchool && LogonUsername != _id)
                 {
                     pictureType = PictureTypes.Default;
                 }
@@ -202,7 +202,7 @@ Select IsNull((Select Top 1 PicturePrivacySetting From ActivitiesSMSPhoneNumbers
                     ShowStudentPictures = true;
                 }
                 //Tjek om anden bruger end den angivne har adgang og log
-                if (!String.Equals(LogonUsername, username, StringComparison.OrdinalIgnoreCase))
+                if (!String.Equals(LogonUsername, _id, StringComparison.OrdinalIgnoreCase))
                 {
                     if ((SelectedPictureUserType != UserTypes.Student) || ShowStudentPictures)
                     {
