@@ -178,7 +178,7 @@ And ITRule_ID = @ITRuleID
                         les.Parameters.AddWithValue("ITRuleID", ITRule_ID);
                         les.ExecuteNonQuery();
 
-                        query = @"SELECT ADGroupName FROM ITRulesSettings WHERE ActivitiesWebMergeListsID = @ITRuleID";
+                        query = @"SELECT ADGroupName FROM ITRulesSettings WHERE ID = @ITRuleID";
                         var lol = new SqlCommand(query, LocalSQLDBConnection);
                         lol.Parameters.AddWithValue("ITRuleID", ITRule_ID);
                         reader = lol.ExecuteReader();
@@ -340,7 +340,8 @@ Where
 Join ConfigurationTable ON Students.TemplateNumber = ConfigurationTable.Number
 Join ITRulesSettings ON ConfigurationTable.ITRules_ID = ITRulesSettings.ID
 Join ActivitiesWebMergeLists ON ITRulesSettings.ActivitiesWebMergeListsID = ActivitiesWebMergeLists.ID
-Left JOIN ITRulesHistory ON ITRulesSettings.ID = ITRulesHistory.ITRule_ID
+Left JOIN ITRulesHistory ON ITRulesSettings.ID = ITRulesHistory.ITRule_ID And ITRulesHistory.UserName = @Username
+" + (!string.IsNullOrWhiteSpace(Domain) ? "And (ITRulesHistory.Domain = @Domain)" : "") + @"
 
 WHERE
 (ConfigurationTable.ITRules_ID IS NOT NULL)
