@@ -59,10 +59,11 @@ namespace FenvoRo
         private void BindDataToView()
         {
             var userVariables = (UserVariables)Session["UserVariables"];
-            var connection = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web");
-
-            GridListView.DataSource = ELDANOR.Data.Controllers.Lending.GetLendingItems(connection, userVariables.UserName).OrderByDescending(x => x.Recalled);
-            GridListView.DataBind();
+            using (var connection = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))
+            {
+                GridListView.DataSource = ELDANOR.Data.Controllers.Lending.GetLendingItems(connection, userVariables.UserName).OrderByDescending(x => x.Recalled);
+                GridListView.DataBind();
+            }
         }
 
         private void ChangeLanguage()
