@@ -73,8 +73,8 @@ namespace FenvoRo
                 // Læs fra DB:
                 objFLReader.Read();
 
-                StartWorkHour = System.Convert.ToInt32(objFLReader["StartWorkHour"].ToString().Replace(":", "").Replace("0", ""));
-                EndWorkHour = System.Convert.ToInt32(objFLReader["EndWorkHour"].ToString().Replace(":", "").Replace("0", ""));
+                StartWorkHour = System.Convert.ToInt32(objFLReader["StartWorkHour"].ToString().Split(':')[0].Trim());
+                EndWorkHour = System.Convert.ToInt32(objFLReader["EndWorkHour"].ToString().Split(':')[0].Trim());
                 objFLReader.Close();
             }
         }
@@ -119,7 +119,7 @@ namespace FenvoRo
                     System.DateTime StartWeek = new System.DateTime();
                     System.DateTime EndWeek = new System.DateTime();
 
-                    StartWeek = System.Convert.ToDateTime(dDate.AddDays(-(int)dDate.DayOfWeek + 1));
+                    StartWeek = System.Convert.ToDateTime(dDate.AddDays(-(((int)dDate.DayOfWeek + 6) % 7)));
                     EndWeek = StartWeek.AddDays(5);
                     EndWeek = EndWeek.AddDays(-1);
 
@@ -144,7 +144,7 @@ namespace FenvoRo
                     System.DateTime StartWeek2 = new System.DateTime();
                     System.DateTime EndWeek2 = new System.DateTime();
 
-                    StartWeek2 = System.Convert.ToDateTime(dDate.AddDays(-(int)dDate.DayOfWeek + 1));
+                    StartWeek2 = System.Convert.ToDateTime(dDate.AddDays(-(((int)dDate.DayOfWeek + 6) % 7)));
                     EndWeek2 = StartWeek2.AddDays(7);
                     EndWeek2 = EndWeek2.AddDays(-1);
 
@@ -197,7 +197,7 @@ namespace FenvoRo
 
             DateTime displaydate = dStartDate;
             ELDANOR.Data.Models.UserVariables objFLVariables = (ELDANOR.Data.Models.UserVariables)Session["UserVariables"];
-            ELDANOR.Data.Models.TimetableItem[] oFLAppointments = GetAppointments(dStartDate.Date, dStartDate.AddMonths(1).Date);
+            ELDANOR.Data.Models.TimetableItem[] oFLAppointments = GetAppointments(dStartDate.Date, firstDayOfMonth.AddMonths(1).AddDays(6).Date);
             if (oFLAppointments != null)
             {
                 while (!((displaydate.Month > dViewDate.Month && displaydate.Year == dViewDate.Year) || (displaydate.Year != dViewDate.Year && displaydate.Month < dViewDate.Month)))
@@ -452,7 +452,7 @@ namespace FenvoRo
                                 for (int i = 0; i <= oFLAppointments.GetUpperBound(0); i++)
                                 {
                                     DateTime dStartTime = Convert.ToDateTime(oFLAppointments[i].StartTime);
-                                    if (dStartTime.Hour == iFLTimeCounter)
+                                    if (iFLCellCounter < (StartWorkHour * 2) ? dStartTime.Hour < StartWorkHour : dStartTime.Hour >= EndWorkHour)
                                     {
                                         objFLStringBuilder.Append(MakeAppointmentText("dayview", oFLAppointments, i));
                                     }
