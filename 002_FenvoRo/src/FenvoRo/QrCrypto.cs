@@ -44,7 +44,12 @@ namespace FenvoRo
                         var bytes = Encoding.UTF8.GetBytes(text);
                         crypto.Write(bytes, 0, bytes.Length);
                     }
-                    return Convert.ToBase64String(output.ToArray()).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                    var data = output.ToArray();
+                    var tag = Mac(data, data.Length);
+                    var result = new byte[data.Length + tag.Length];
+                    Buffer.BlockCopy(data, 0, result, 0, data.Length);
+                    Buffer.BlockCopy(tag, 0, result, data.Length, tag.Length);
+                    return Convert.ToBase64String(result).TrimEnd('=').Replace('+', '-').Replace('/', '_');
                 }
             }
         }
@@ -53,6 +58,13 @@ namespace FenvoRo
         {
             var base64 = code.Replace('-', '+').Replace('_', '/');
             var bytes = Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='));
+            const int tagLength = 32;
+            if (bytes.Length < tagLength) throw new CryptographicException();
+            var length = bytes.Length - tagLength;
+            var expected = Mac(bytes, length);
+            var diff = 0;
+            for (var i = 0; i < tagLength; i++) diff |= expected[i] ^ bytes[length + i];
+            if (diff != 0) throw new CryptographicException();
             using (var aes = Aes.Create())
             {
                 aes.Key = key;
@@ -61,7 +73,7 @@ namespace FenvoRo
                 aes.IV = iv;
                 using (var decryptor = aes.CreateDecryptor())
                 {
-                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, iv.Length, bytes.Length - iv.Length));
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, iv.Length, length - iv.Length));
                 }
             }
         }
@@ -84,5 +96,13 @@ namespace FenvoRo
         }
 
         private bool IsValid(DateTime shown) => DateTime.Now - shown < TimeSpan.FromSeconds(RefreshTimer + RefreshDeadzone);
+
+        private byte[] Mac(byte[] data, int count)
+        {
+            using (var hmac = new HMACSHA256(key))
+            {
+                return hmac.ComputeHash(data, 0, count);
+            }
+        }
     }
 }
