@@ -131,24 +131,27 @@ namespace FenvoRo
             ChangeSMSEmailExtEmailLbl.CssClass = "";
 
             bool isInternationalNumber = false;
+            bool isNumeric = true;
             string smsEmailPhoneNumber = ChangeSMSEmailCellNumber.Text;
             smsEmailPhoneNumber = smsEmailPhoneNumber.Replace(" ", "");
 
             if (smsEmailPhoneNumber.StartsWith("+"))
             {
                 isInternationalNumber = true;
-                if (Global_asax.userManagement.IsNumeric(smsEmailPhoneNumber.Substring(0, Global_asax.userManagement.LowestLength(1, smsEmailPhoneNumber))))
+                if (!Global_asax.userManagement.IsNumeric(smsEmailPhoneNumber.Substring(1)))
                 {
+                    isNumeric = false;
                 }
             }else if(smsEmailPhoneNumber.StartsWith("00"))
             {
                 isInternationalNumber = true;
-                smsEmailPhoneNumber = smsEmailPhoneNumber.Substring(0, Global_asax.userManagement.LowestLength(3, smsEmailPhoneNumber));
+                smsEmailPhoneNumber = smsEmailPhoneNumber.Substring(2);
+                isNumeric = Global_asax.userManagement.IsNumeric(smsEmailPhoneNumber);
                 smsEmailPhoneNumber = "+" + smsEmailPhoneNumber;
             }
             else
             {
-                Global_asax.userManagement.IsNumeric(smsEmailPhoneNumber);
+                isNumeric = Global_asax.userManagement.IsNumeric(smsEmailPhoneNumber);
             }
 
             bool numberOK;
@@ -174,6 +177,11 @@ namespace FenvoRo
             }
 
             if (Global_asax.SMSSettings.BlackListet.Contains(smsEmailPhoneNumber))
+            {
+                numberOK = false;
+            }
+
+            if (!isNumeric)
             {
                 numberOK = false;
             }
