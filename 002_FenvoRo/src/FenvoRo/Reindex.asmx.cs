@@ -80,13 +80,18 @@ namespace FenvoRo
 
             Global_asax.objEventLog.WriteEntry("Webservice Called (" + Global_asax.userManagement.GetActualAsyncMethodName() + ").\r\n" + Convert.ToString(DateTime.Now), System.Diagnostics.EventLogEntryType.Information);
 
-            UserResult = Task.Run(async () =>
+            try
             {
-                return await RetrieveData(LocalSQLDBConnection, CustomerID);
-            }).GetAwaiter().GetResult();
-
-            //Close SQL connection
-            LocalSQLDBConnection.Close();
+                UserResult = Task.Run(async () =>
+                {
+                    return await RetrieveData(LocalSQLDBConnection, CustomerID);
+                }).GetAwaiter().GetResult();
+            }
+            finally
+            {
+                //Close SQL connection
+                LocalSQLDBConnection.Close();
+            }
 
             return UserResult;
         }
@@ -203,7 +208,7 @@ Where
 (Students.Aktivitet Is Not Null)
 And (TempTable.StudieNr = Students.StudieNr)
 {Regex.Replace(Global_asax.userManagement.UsersOnActivityStr, "ConfigurationTable.", "", RegexOptions.IgnoreCase)}
-Order by SSN, UserTypes_ID, Activity, Tag
+Order by SSN, UserName, UserTypes_ID, Activity, Tag
 ";
 
             try
@@ -406,7 +411,7 @@ Order by SSN, UserTypes_ID, Activity, Tag
             }
             catch (SqlException sqlEx)
             {
-                Global_asax.objEventLog.WriteEntry("(" + HttpContext.Current.Request.Url.AbsolutePath + ")(" + Global_asax.userManagement.GetActualAsyncMethodName() + ") Webservice make Student data for Reindex.\r\n"
+                Global_asax.objEventLog.WriteEntry("(" + HttpContext.Current?.Request.Url.AbsolutePath + ")(" + Global_asax.userManagement.GetActualAsyncMethodName() + ") Webservice make Student data for Reindex.\r\n"
                   + string.Join("\r\n", new object[] { sqlEx }) + "\r\n" + SQLstr, System.Diagnostics.EventLogEntryType.Error);
                 LocalSQLDBConnection.Close();
                 Result.ErrCode = SQLSelectErrorCode;
@@ -414,7 +419,7 @@ Order by SSN, UserTypes_ID, Activity, Tag
             }
             catch (Exception ex)
             {
-                Global_asax.objEventLog.WriteEntry("(" + HttpContext.Current.Request.Url.AbsolutePath + ")(" + Global_asax.userManagement.GetActualAsyncMethodName() + ").\r\n"
+                Global_asax.objEventLog.WriteEntry("(" + HttpContext.Current?.Request.Url.AbsolutePath + ")(" + Global_asax.userManagement.GetActualAsyncMethodName() + ").\r\n"
                   + string.Join("\r\n", new object[] { ex }) + "\r\n" + SQLstr, System.Diagnostics.EventLogEntryType.Error);
                 Result.ErrCode = ReadSQLResultErrorCode;
                 Result.ErrorMessage = ex.Message;
