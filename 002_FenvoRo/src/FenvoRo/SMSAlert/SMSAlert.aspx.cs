@@ -123,7 +123,7 @@ namespace FenvoRo
         {
             UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"]!;
 
-            var sqlConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web");
+            using var sqlConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web");
             var webSiteId = Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].UMSWebGeneralSettings_ID;
 
             var activeAlerts = SmsAlert.GetActiveAlerts(sqlConnection, webSiteId);
@@ -225,7 +225,7 @@ namespace FenvoRo
 
             SMSAlertMsg.Items.Clear();
 
-            var sqlConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web");
+            using var sqlConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web");
             List<SmsAlertTemplateItem> smsAlertTemplates;
             if (Convert.ToDouble(SMSAlertAddress.SelectedValue) != -1)
             {
