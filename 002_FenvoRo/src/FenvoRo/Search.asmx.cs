@@ -220,7 +220,7 @@ namespace FenvoRo
             DataTable ResultDataTable = Global_asax.DefineSearchDataTable(TypeOfUser);
 
             var Result = SearchAllLocal(UserVariablesObject, prefixText, contextKey, returnNothingFound: false, precise :precise);
-            foreach (var item in Result)
+            foreach (var item in Result ?? Array.Empty<string>())
             {
                 SearchAllObject Singleitem = System.Text.Json.JsonSerializer.Deserialize<FenvoRo.Search.SearchAllObject>(item);
 
