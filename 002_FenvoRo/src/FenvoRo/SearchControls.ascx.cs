@@ -217,6 +217,12 @@ namespace FenvoRo
         protected void StartSearch_Click(object sender, System.EventArgs e)
         {
             UserVariables uservariables = (UserVariables)Session["UserVariables"];
+
+            if (uservariables == null)
+            {
+                return;
+            }
+
             uservariables.ShowShoppingCart = false;
 
             var drillDown = (CheckBox)GetSearchResultControl()?.FindControl("DrillDown");
@@ -248,6 +254,12 @@ namespace FenvoRo
         protected void StartSearchOnSelect_Click(object sender, System.EventArgs e)
         {
             UserVariables uservariables = (UserVariables)Session["UserVariables"];
+
+            if (uservariables == null)
+            {
+                return;
+            }
+
             uservariables.ShowShoppingCart = false;
 
             var drillDown = (CheckBox)GetSearchResultControl()?.FindControl("DrillDown");
