@@ -306,9 +306,9 @@ And NumberOfParticipants > 0
                 {
                     if (dv.Count == 1 || Precise.Checked)
                     {
-                        dataBindGrid.SearchObject = dv.Table.Rows[0]["login"].ToString();
-                        dataBindGrid.SearchScope = dv.Table.Rows[0]["type"].ToString();
-                        this.GetDisplayName().Value = dv.Table.Rows[0]["displayname"].ToString();
+                        dataBindGrid.SearchObject = dv[0]["login"].ToString();
+                        dataBindGrid.SearchScope = dv[0]["type"].ToString();
+                        this.GetDisplayName().Value = dv[0]["displayname"].ToString();
                         SearchText.Text = dataBindGrid.SearchObject;
 
 
