@@ -81,7 +81,7 @@ namespace FenvoRo
             {
                 ListItem item1 = new ListItem(GetTranslationText("departments"), "man_depart|");
 
-                searchControl.SearchOption.Items.Insert(searchControl.SearchOption.Items.IndexOf(searchControl.SearchOption.Items.FindByValue("autocomplete")), item1);
+                searchControl.SearchOption.Items.Insert(searchControl.SearchOption.Items.IndexOf(searchControl.SearchOption.Items.Cast<ListItem>().FirstOrDefault(i => i.Value.Split('|')[0] == "autocomplete")), item1);
             }
 
             var AutoCompleteExtender = (AjaxControlToolkit.AutoCompleteExtender)GetSearchControl().FindControl("SearchAutoCompleteExtender");
