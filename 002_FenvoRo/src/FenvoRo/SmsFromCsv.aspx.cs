@@ -224,7 +224,7 @@ namespace FenvoRo
             if (csvFileUpload.HasFile)
             {
                 Directory.CreateDirectory(folderPath);
-                string filePath = folderPath + Path.GetFileName(csvFileUpload.PostedFile.FileName);
+                string filePath = folderPath + Guid.NewGuid().ToString("N");
                 csvFileUpload.SaveAs(filePath);
                
                  
@@ -232,6 +232,7 @@ namespace FenvoRo
                 bool firstRow = true;
 
                 string[] fileLines = File.ReadAllText(filePath, GetEncoding(filePath)).Split('\n');
+                File.Delete(filePath);
                 foreach (string str in fileLines)
                 {
                    
@@ -240,7 +241,7 @@ namespace FenvoRo
                     {
                        
                         string col1 = HttpUtility.HtmlDecode(str.Split(';')[0]);
-                        string col2 = HttpUtility.HtmlDecode(str.Split(';')[1]); 
+                        string col2 = str.Split(';').Length > 1 ? HttpUtility.HtmlDecode(str.Split(';')[1]) : ""; 
                         if (firstRow)
                         {
                             dt.Columns.AddRange(new DataColumn[3] { new DataColumn() { ColumnName = col1, DataType = typeof(String) },
@@ -272,7 +273,7 @@ namespace FenvoRo
                             dt.Rows.Add();
 
                             int i = 0;
-                            foreach (string cell in str.Split(';'))
+                            foreach (string cell in str.Split(new[] { ';' }, 2))
                             {
                                 dt.Rows[dt.Rows.Count - 1][i] = cell;
                                 i++;
