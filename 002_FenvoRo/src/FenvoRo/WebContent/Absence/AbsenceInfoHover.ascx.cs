@@ -94,7 +94,7 @@ namespace FenvoRo
                     AbsenceData stat = StudentAbsenceGenerator.GenerateStudentAbsence(LocalSQLDBConnection, SLI_ID, range.FromDate, range.ToDate);
                     if (stat != null)
                     {
-                        decimal Percent = (decimal)((double)((stat.TotalMinutes - stat.Present) * 100) / stat.TotalMinutes);
+                        decimal Percent = stat.TotalMinutes == 0 ? 0m : (decimal)((double)((stat.TotalMinutes - stat.Present) * 100) / stat.TotalMinutes);
                         int trend = stat.Trend;
 
                         if (trend < 0)
