@@ -884,8 +884,8 @@ And (SkemaBrikkerNewEntries.SkemaBegivenhed_ID = @SchemaID)
 
                 ServerInfo.Read();
 
-                StartWorkHour = Convert.ToInt32(Convert.ToString(ServerInfo["StartWorkHour"]).Replace(":", "").Replace("0", ""));
-                EndWorkHour = Convert.ToInt32(Convert.ToString(ServerInfo["EndWorkHour"]).Replace(":", "").Replace("0", ""));
+                StartWorkHour = Convert.ToInt32(Convert.ToString(ServerInfo["StartWorkHour"]).Split(':')[0]);
+                EndWorkHour = Convert.ToInt32(Convert.ToString(ServerInfo["EndWorkHour"]).Split(':')[0]);
                 IsSaturdayOffHour = Convert.ToBoolean(!(Convert.ToBoolean(ServerInfo["SaturdayOffHour"])));
                 IsSundayOffHour = Convert.ToBoolean(!(Convert.ToBoolean(ServerInfo["SundayOffHour"])));
                 strStartupView = Convert.ToString(ServerInfo["StartupView"]);
@@ -3114,6 +3114,10 @@ AND RealStartDate Between CONVERT(Date, '{0:dd-MM-yyyy}', 105) And CONVERT(Date,
                 Type.Value = strChoice.Split('¤')[1].ToLower();
             }
             Session["SearchObject"] = Login.Value;
+            if (string.IsNullOrEmpty(strChoice))
+            {
+                return;
+            }
             switch ((ObjectTypes)Convert.ToInt32(Type.Value))
             {
                 case ObjectTypes.Activity:
@@ -3132,6 +3136,11 @@ AND RealStartDate Between CONVERT(Date, '{0:dd-MM-yyyy}', 105) And CONVERT(Date,
 
         protected async void btnSaveHomework_Click(object sender, EventArgs e)
         {
+            UserVariables lvUserVariables = (UserVariables)Session["UserVariables"];
+            if (lvUserVariables == null || lvUserVariables.UserType != "employee")
+            {
+                return;
+            }
             //Convert all links to a href for homework text
             txtHomework.Text = ELDANOR.Common.GlobalUMSVariables.ConvertLinksToHref(txtHomework.Text).Trim();
 
@@ -3243,7 +3252,7 @@ VALUES (@Comments, @AdminID, @BlockID)
 
                 foreach (var single in tempLinks)
                 {
-                    AppointmentHoverClick.Append("var a = document.createElement('a');a.setAttribute('href','" + single.link + "');a.setAttribute('target','_blank');a.innerHTML = '" + single.linktitle + "';document.getElementById('lblLinks').appendChild(a);");
+                    AppointmentHoverClick.Append("var a = document.createElement('a');a.setAttribute('href','" + HttpUtility.JavaScriptStringEncode(single.link) + "');a.setAttribute('target','_blank');a.innerHTML = '" + HttpUtility.JavaScriptStringEncode(single.linktitle) + "';document.getElementById('lblLinks').appendChild(a);");
                 }
                 return true;
             }
