@@ -47,9 +47,9 @@ namespace FenvoRo
                     GetAppointmentsFromTimetable(person);
 
                     if (person.objectType == ObjectTypes.Activities)
-                        lblHeader.Text = person.Username + " - " + person.fullname;
+                        lblHeader.Text = HttpUtility.HtmlEncode(person.Username + " - " + person.fullname);
                     else
-                        lblHeader.Text = person.fullname;
+                        lblHeader.Text = HttpUtility.HtmlEncode(person.fullname);
                 }
                 else
                 {
@@ -181,13 +181,12 @@ If @@ROWCOUNT = 0
                 Command.Parameters.AddWithValue("@ExternalUsername", username);
                 using (SqlDataReader reader = Command.ExecuteReader())
                 {
-                    if (!reader.HasRows)
-                        return "";
-                    else
+                    do
                     {
-                        reader.Read();
-                        return Convert.ToString(reader["UserName"]);
-                    }
+                        if (reader.Read())
+                            return Convert.ToString(reader["UserName"]);
+                    } while (reader.NextResult());
+                    return "";
                 }
             }
         }
@@ -978,6 +977,11 @@ SkemaBrikkerNewEntries.SkemaBegivenhed_ID = @TimeTableId
 
         protected void btnSaveHomework_Click(object sender, EventArgs e)
         {
+            UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"];
+            if (UserVariablesObject == null || UserVariablesObject.UserType != "employee")
+            {
+                return;
+            }
             txtHomework.Text = GlobalUMSVariables.ConvertLinksToHref(txtHomework.Text).Trim();
             txtHomework.Text = txtHomework.Text.Replace("\r\n", "<br />");
 
@@ -1010,9 +1014,9 @@ IF @@ROWCOUNT = 0
                 GetAppointmentsFromTimetable(person);
                 
                 if (person.objectType == ObjectTypes.Activities)
-                    lblHeader.Text = person.Username + " - " + person.fullname;
+                    lblHeader.Text = HttpUtility.HtmlEncode(person.Username + " - " + person.fullname);
                 else
-                    lblHeader.Text = person.fullname;
+                    lblHeader.Text = HttpUtility.HtmlEncode(person.fullname);
             }
             else
             {
@@ -1055,9 +1059,9 @@ If @@ROWCOUNT = 0
                 GetAppointmentsFromTimetable(person);
                 
                 if (person.objectType == ObjectTypes.Activities)
-                    lblHeader.Text = person.Username + " - " + person.fullname;
+                    lblHeader.Text = HttpUtility.HtmlEncode(person.Username + " - " + person.fullname);
                 else
-                    lblHeader.Text = person.fullname;
+                    lblHeader.Text = HttpUtility.HtmlEncode(person.fullname);
             }
             else
             {
@@ -1082,8 +1086,8 @@ If @@ROWCOUNT = 0
                     end = selectedDate;
                     break;
                 case SchedulerViewType.WeekView:
-                    start = selectedDate.AddDays(-((int)selectedDate.DayOfWeek - firstDayOfWeekIndex));
-                    end = selectedDate.AddDays(-((int)selectedDate.DayOfWeek - firstDayOfWeekIndex) + 6);
+                    start = selectedDate.AddDays(-(((int)selectedDate.DayOfWeek - firstDayOfWeekIndex + 7) % 7));
+                    end = selectedDate.AddDays(-(((int)selectedDate.DayOfWeek - firstDayOfWeekIndex + 7) % 7) + 6);
                     break;
                 case SchedulerViewType.MonthView:
                     selectedDate = new DateTime(this.Scheduler.SelectedDate.Year, this.Scheduler.SelectedDate.Month, 1);
