@@ -397,11 +397,12 @@ namespace FenvoRo
                         {
                             fontSize = 124;
                         }
-                        if (UserVariablesObject.LanguageID == LanguageTypes.Danish)
+                        bool showPending = !Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieAutoApprovePictures;
+                        if (showPending && UserVariablesObject.LanguageID == LanguageTypes.Danish)
                         {
                             graphics.DrawString("Afventer godkendelse", new Font("Arial", fontSize, FontStyle.Bold), Brushes.White, rect, SF);
                         }
-                        else
+                        else if (showPending)
                         {
                             graphics.DrawString("Pending approval", new Font("Arial", fontSize, FontStyle.Bold), Brushes.White, rect, SF);
                         }
@@ -909,6 +910,10 @@ namespace FenvoRo
                             BadNumberDialog.Show();
                             return;
                         }
+
+                        BadNumberTextLbl.Text = UMSEx.Message;
+                        BadNumberDialog.Show();
+                        return;
                     }
                     catch (Exception ex)
                     {
@@ -1480,6 +1485,8 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
             if (SelfieImageImpersonateUser != null)
             {
 
+                try
+                {
                 if (Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].SavePicturesWithSSN)
                 {
                     string cpr = Task.Run(async () => await Global_asax.GetCPR(UserVariablesObject.UserName)).GetAwaiter().GetResult();
@@ -1489,8 +1496,11 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
                 {
                     e.File.SaveAs(radUploadForm.TargetFolder + UserVariablesObject.UserName + ".jpg", true);
                 }
-
+                }
+                finally
+                {
                 SelfieImageImpersonateUser.Dispose();
+                }
             }
 
             if (!Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieAutoApprovePictures)
@@ -1559,6 +1569,11 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
                 {
 
                     string fileExtension = Path.GetExtension(FileUpload1.FileName);
+                    if (!fileExtension.Equals(".jpg", StringComparison.OrdinalIgnoreCase) && !fileExtension.Equals(".jpeg", StringComparison.OrdinalIgnoreCase))
+                    {
+                        SelfieImageImpersonateUser.Dispose();
+                        return;
+                    }
                     if (Global_asax.WebSiteSettings[UserVariablesObject.WebSiteID].SavePicturesWithSSN)
                     {
                         string cpr = Task.Run(async () => await Global_asax.GetCPR(UserVariablesObject.UserName)).GetAwaiter().GetResult();
@@ -1589,7 +1604,7 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
 
         protected void btnCreateEmployeeNote_Click(object sender, EventArgs e)
         {
-            txtEmployeeNote.Text = lblEmployeeNote.Text;
+            txtEmployeeNote.Text = System.Web.HttpUtility.HtmlDecode(lblEmployeeNote.Text);
             EmployeeNoteDialog.Show();
         }
 
@@ -1600,7 +1615,7 @@ VALUES (@UserName, @Domain, @OldEmail, 'false', 'true')
 Update ActivitiesSMSPhoneNumbers Set UserInfo_Note1 = @Note1
 Where UserName = @UserName
 IF @@ROWCOUNT = 0
-INSERT INTO ActivitiesSMSPhoneNumbers (UserName) Values (@UserName)
+INSERT INTO ActivitiesSMSPhoneNumbers (UserName, UserInfo_Note1) Values (@UserName, @Note1)
 ";
             using (SqlConnection localSQLDBConnection = Global_asax.userManagement.Connect2SQLServerNoErrorHandling(""))
             {
@@ -1611,7 +1626,7 @@ INSERT INTO ActivitiesSMSPhoneNumbers (UserName) Values (@UserName)
                     sqlCmd.ExecuteNonQuery();
                 }
             }
-            lblEmployeeNote.Text = txtEmployeeNote.Text;
+            lblEmployeeNote.Text = System.Web.HttpUtility.HtmlEncode(txtEmployeeNote.Text);
         }
 
         private async Task<string> LoadEmployeeNote()
