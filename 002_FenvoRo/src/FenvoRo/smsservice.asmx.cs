@@ -81,7 +81,7 @@ namespace FenvoRo
                 String CountryCode = UserInfo.CountryCode;
                 if (CountryCode.StartsWith("00"))
                 {
-                    CountryCode = "+" + CountryCode.Substring(0, FenvoRo.Global_asax.userManagement.LowestLength(3, CountryCode));
+                    CountryCode = "+" + CountryCode.Substring(2);
                 }
 
                 if (!SendSMSArr.Contains(CountryCode+"\r\n"+UserInfo.MobileNumber+"\r\n"+Message)& !string.IsNullOrEmpty(UserInfo.MobileNumber) & !string.IsNullOrEmpty(Message.Trim()))
@@ -145,6 +145,8 @@ namespace FenvoRo
 
                     if (SMSModemError)
                     {
+                        NewUser.ReturnCode = 1;
+                        NewUser.ReturnMessage = "Could not send SMS.";
                         try
                         {
                             SMSInfo.Status = SMSStatus.SendError;
