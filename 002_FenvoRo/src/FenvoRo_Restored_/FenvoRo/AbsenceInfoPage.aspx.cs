@@ -139,6 +139,7 @@ and Absence_Register.SkemaBrikkerAdminServers_ID = @AdminId";
                     {
                         while (ReaderCheckStatus.Read())
                         {
+                            if (ReaderCheckStatus["status"] != DBNull.Value)
                             switch ((AbsenceCodes)ReaderCheckStatus["status"])
                             {
                                 case AbsenceCodes.IllegalAbsence:
@@ -151,6 +152,7 @@ and Absence_Register.SkemaBrikkerAdminServers_ID = @AdminId";
                                     absencereason.Text = Global_asax.GetAbsenceStatusName(AbsenceCodes.Attended);
                                     break;
                             }
+                            if (ReaderCheckStatus["timestamp"] != DBNull.Value)
                             absenceowner.Text = Global_asax.GetTranslationText("registered")
                                 + " "
                                 + Convert.ToDateTime(ReaderCheckStatus["timestamp"])
