@@ -387,6 +387,8 @@ namespace FenvoRo
 
             await Global_asax.InsertPasswordIntoDB(UserVariablesObject.UserName, txtPassword.Text);
 
+            Session["UserHasChangedPassword"] = true;
+
             Global_asax.objEventLog.WriteEntry("(" + Request.Url.AbsolutePath + ")(" + Global_asax.userManagement.GetActualAsyncMethodName() + ")\r\n" + "Reset own password.\r\n" + "User : " + UserVariablesObject.UserName + "\r\n" + "Domain : " + UserVariablesObject.Domain, System.Diagnostics.EventLogEntryType.Information);
             createErrorMessage(Global_asax.GetTranslationText("info"), Global_asax.GetTranslationText("password_changed_successfully"), "check-circle", false, "SendBackToLogin");
         }
