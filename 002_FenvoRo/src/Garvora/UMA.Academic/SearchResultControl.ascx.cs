@@ -469,7 +469,9 @@ Order By timestamp
                 {
                     await FenvoRo.Services.AppointmentPausesService.EnsurePausesLoaded(AbsenceList.SelectMany(e => e.Appointments.Where(a => !a.DummyBlock).Select(a => AppointmentToStudentEvent(a))));
 
-                    AbsenceList.ForEach(e => e.Appointments.ForEach(async a => a.Pauses = (await FenvoRo.Services.AppointmentPausesService.GetPausesForEvent(AppointmentToStudentEvent(a))).ToList()));
+                    foreach (var student in AbsenceList)
+                        foreach (var appt in student.Appointments)
+                            appt.Pauses = (await FenvoRo.Services.AppointmentPausesService.GetPausesForEvent(AppointmentToStudentEvent(appt))).ToList();
                 }
 
                 Session["AbsenceListItem"] = AbsenceList;
