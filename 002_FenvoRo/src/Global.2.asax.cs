@@ -51,7 +51,7 @@ namespace FenvoRo
         
         public static void LoadSAMLConfigurationProgrammatically(int websiteID)
         {
-            if (WebSiteSettings[websiteID].ssoSettings.Count > 0 && SAMLController.Configurations.Configurations.Count == 0)
+            if (WebSiteSettings[websiteID].ssoSettings.Count > 0 && !SAMLController.Configurations.Configurations.Any(c => c.ID != null && c.ID.StartsWith(websiteID.ToString() + "_")))
             {
                 string httpPrefix = "";
                 // Read and cache the local SAML server's configuration parameters (i.e. be the SAML Service Provider or Identity Provider...).
