@@ -73,6 +73,18 @@ namespace FenvoRo
                 return slash < 0 ? domain.Path : domain.Path.Substring(0, slash);
             }
 
+            // a value as it may stand in an LDAP search filter (RFC 4515)
+            private static string EscapeFilterValue(string value)
+            {
+                var text = new System.Text.StringBuilder();
+                foreach (char c in value ?? "")
+                    if (c == '\\' || c == '*' || c == '(' || c == ')' || c == '\0')
+                        text.Append('\\').Append(((int)c).ToString("x2"));
+                    else
+                        text.Append(c);
+                return text.ToString();
+            }
+
             private static DirectoryEntry FindGroup(string groupName, DirectoryEntry domain) =>
                 new DirectorySearcher(domain, "(&(objectClass=group)(cn=" + groupName + "))").FindOne()?.GetDirectoryEntry();
 
@@ -83,7 +95,7 @@ namespace FenvoRo
             public static List<string> GetMemberOfGroups(string loginName, DirectoryEntry domain)
             {
                 var groups = new List<string>();
-                SearchResult user = new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + loginName + "))", new[] { "memberOf" }).FindOne();
+                SearchResult user = new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + EscapeFilterValue(loginName) + "))", new[] { "memberOf" }).FindOne();
                 // (Mono's directory client gives no collection for an attribute the entry lacks)
                 if (user?.Properties["memberOf"] != null)
                     foreach (object group in user.Properties["memberOf"])
