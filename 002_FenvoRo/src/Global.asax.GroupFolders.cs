@@ -32,7 +32,7 @@ namespace FenvoRo
             /// </summary>
             public static List<string> GetMembersInGroupNoErrorHandling(string groupName, DirectoryEntry domain)
             {
-                SearchResult group = new DirectorySearcher(domain, "(&(objectClass=group)(cn=" + groupName + "))", new[] { "member" }).FindOne();
+                SearchResult group = new DirectorySearcher(domain, "(&(objectClass=group)(cn=" + EscapeGroupNameForFilter(groupName) + "))", new[] { "member" }).FindOne();
                 if (group == null)
                     return null;
                 var members = new List<string>();
@@ -45,6 +45,24 @@ namespace FenvoRo
                             members.Add(Convert.ToString(user.Properties["cn"][0]) + "\r\n" + Convert.ToString(user.Properties["sAMAccountName"][0]));
                     }
                 return members;
+            }
+
+            private static string EscapeGroupNameForFilter(string value)
+            {
+                var sb = new System.Text.StringBuilder();
+                foreach (char c in value ?? "")
+                {
+                    switch (c)
+                    {
+                        case '\\': sb.Append("\\5c"); break;
+                        case '*': sb.Append("\\2a"); break;
+                        case '(': sb.Append("\\28"); break;
+                        case ')': sb.Append("\\29"); break;
+                        case '\0': sb.Append("\\00"); break;
+                        default: sb.Append(c); break;
+                    }
+                }
+                return sb.ToString();
             }
         }
     }
