@@ -35,6 +35,8 @@ namespace FenvoRo
                 foreach (DataRow row in selected.Rows)
                 {
                     string userName = Convert.ToString(row["UserName"]);
+                    if (Convert.ToString(row["Type"]) == "A" && includeFuture != null)
+                        includeFuture.Visible = true;
                     if (recipients.Rows.Cast<DataRow>().Any(r => Convert.ToString(r["UserName"]) == userName && Convert.ToString(r["Type"]) == Convert.ToString(row["Type"])))
                         continue;
 
