@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Net;
 using Microsoft.Data.SqlClient;
 using System.Reflection;
 using ELDANOR.Data.Models.Absence;
@@ -32,15 +33,21 @@ namespace FenvoRo.Dallefen.Graphs.StudentAbsence
       };
       var sql = FenvoRo.My.Resources.Resources.CreateMonitored;
       var conn = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web");
-      var cmd = new SqlCommand(sql, conn);
-      foreach (PropertyInfo property in setting.GetType().GetProperties())
+      try
       {
-        var value = property.GetValue(setting);
-        var parameter = new SqlParameter("@" + property.Name, Global_asax.userManagement.ConvertTypeToSQLType(property.PropertyType)) { Value = value };
-        cmd.Parameters.Add(parameter);
+        var cmd = new SqlCommand(sql, conn);
+        foreach (PropertyInfo property in setting.GetType().GetProperties())
+        {
+          var value = property.GetValue(setting);
+          var parameter = new SqlParameter("@" + property.Name, Global_asax.userManagement.ConvertTypeToSQLType(property.PropertyType)) { Value = value };
+          cmd.Parameters.Add(parameter);
+        }
+        cmd.ExecuteNonQuery();
       }
-      cmd.ExecuteNonQuery();
-      conn.Close();
+      finally
+      {
+        conn.Close();
+      }
     }
 
     public static StudentInfo[] GenerateActivityClassStudents(string searchObject, DateTime startDate, DateTime endDate, bool activeOnly)
@@ -230,7 +237,7 @@ namespace FenvoRo.Dallefen.Graphs.StudentAbsence
       info.SurName = Convert.ToString(row["SurName"]);
       info.StudieNr = Convert.ToString(row["StudieNr"]);
       info.BirthDay = Convert.ToString(row["BirthDay"]);
-      info.Adresse = row["Adresse"].ToString() + ((row["Sted"].ToString().Length > 0) ? "<br/>" + row["Sted"].ToString() : "") + "<br/>" + row["PostNummer"].ToString() + ", " + row["City"].ToString();
+      info.Adresse = WebUtility.HtmlEncode(row["Adresse"].ToString()) + ((row["Sted"].ToString().Length > 0) ? "<br/>" + WebUtility.HtmlEncode(row["Sted"].ToString()) : "") + "<br/>" + WebUtility.HtmlEncode(row["PostNummer"].ToString()) + ", " + WebUtility.HtmlEncode(row["City"].ToString());
       info.PhoneNumber = Convert.ToString(row["PhoneNumber"]);
       info.PrivateMail = Convert.ToString(row["PrivateMail"]);
       return info;
