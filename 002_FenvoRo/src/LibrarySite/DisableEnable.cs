@@ -517,7 +517,7 @@ namespace FenvoRo
                      (UserVariablesObject.DisableEnable_GroupsForList.Count > 0 && Templates.Count > 0 ? ", IsNull((Select Top 1 1 From ConfigurationTable Where (Number In (" + string.Join(", ", Templates.Select(x => x.TemplateNumber)) + ") And ConfigurationTable.Number = Students.TemplateNumber)), 0) As FoundByTemplate" : ", 0 As FoundByTemplate") + "\n" +
                      "From Students\n" +
                      "Where\n" +
-                     "(TemplateNumber In (" + string.Join(", ", UserVariablesObject.DisableEnable_GroupsForList.Select(x => x.TemplateNumber)) + "))\n" +
+                     (UserVariablesObject.DisableEnable_GroupsForList.Count > 0 ? "(TemplateNumber In (" + string.Join(", ", UserVariablesObject.DisableEnable_GroupsForList.Select(x => x.TemplateNumber)) + "))" : "(1 = 0)") + "\n" +
                      "And (StudieNr In (" + string.Join(", ", dt.AsEnumerable().Select(x => "'" + x["UserName"].ToString().Replace("'", "''") + "'").ToList()) + "))\n" +
                      "", LocalSQLDBConnection).ExecuteReaderAsync();
 
@@ -674,7 +674,6 @@ namespace FenvoRo
             Session["dt" + HttpContext.Current.Request.Url.AbsolutePath] = dt;
 
             UpdateDatabind();
-            await Write2DatabaseLog();
         }
 
         public async Task Write2DatabaseLog()
