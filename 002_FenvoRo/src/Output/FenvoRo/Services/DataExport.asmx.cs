@@ -343,6 +343,8 @@ namespace FenvoRo
                 CheckLoginRet.ErrorMessage = exc.Message;
             }
 
+            LocalSQLDBConnection.Close();
+
             return CheckLoginRet;
         }
 
@@ -812,7 +814,7 @@ Where
                         Employment NewEmployment = new Employment();
                         NewEmployment.EmploymentNumber = Convert.ToString(myReader["EmploymentNumber"]);
                         NewEmployment.PrimaryEmployment = Convert.ToBoolean(myReader["PrimaryEmployment"]);
-                        NewEmployment.EmploymentNumber = Convert.ToString(myReader["EmploymentNumber"]);
+                        NewEmployment.Title = Convert.ToString(myReader["Title"]);
                         NewEmployment.JobEmployment_Description = Convert.ToString(myReader["JobEmployment_Description"]);
                         NewEmployment.StartDate = Convert.ToDateTime(myReader["Employment_StartDate"]);
                         NewEmployment.EndDate = Convert.ToDateTime(myReader["Employment_EndDate"]);
