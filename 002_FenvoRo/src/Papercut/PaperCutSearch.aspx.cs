@@ -41,7 +41,7 @@ namespace FenvoRo
             if (uservariables.UserType != "employee")
             {
                 Session["ErrorMessage"] = Global_asax.SetErrorMessage(23);
-                Response.Redirect("/ErrorMessage.aspx", false);
+                Response.Redirect("/ErrorMessage.aspx", true);
                 this.Context.ApplicationInstance.CompleteRequest();
                 return;
             }
@@ -98,6 +98,8 @@ namespace FenvoRo
                             string URL = Convert.ToString(myReader["URL"]);
                             int portnumber = Convert.ToInt32(myReader["PortNumber"]);
                             string token = Convert.ToString(myReader["Token"]);
+                            userName = "";
+                            fullName = "";
                             try
                             {
                                 //Connection object
