@@ -46,7 +46,7 @@ namespace FenvoRo
 		{
 			#region Security
 
-			if ((Session["UserVariables"] != null && !((UserVariables)Session["UserVariables"]).KioskMode))
+			if ((Session["UserVariables"] == null || !((UserVariables)Session["UserVariables"]).KioskMode))
 			{
 				Session["ErrorMessage"] = Global_asax.SetErrorMessage(23);
 				Response.Write("<script>top.location.replace('/ErrorMessage.aspx');</script>");
