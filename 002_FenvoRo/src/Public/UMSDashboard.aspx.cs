@@ -231,6 +231,8 @@ namespace FenvoRo
 			var LogRows = DashboardStatObject.Joblog_Last24H_Dataset.Tables[0].Select(SQLFilter, SortExpression);
 
 			var ProgramName = "";
+			if (LogRows.GetUpperBound(0) < 0)
+				DoExtraChecks(isService, DashboardStatObject);
 			if (LogRows.GetUpperBound(0) >= 0)
 			{
 				foreach (var Row in LogRows)
@@ -395,6 +397,11 @@ namespace FenvoRo
 			var DashboardStatObject = (UMSDashboardObject)Session["DashboardStat"];
 
 			DashboardStatObject.JobServiceStatus_DataList.Clear();
+
+			foreach (var Key in DashboardStatObject.ExtraCheckServices.Keys.ToList())
+				DashboardStatObject.ExtraCheckServices[Key] = true;
+			foreach (var Key in DashboardStatObject.ExtraCheckJobs.Keys.ToList())
+				DashboardStatObject.ExtraCheckJobs[Key] = true;
 
 			FailsafePanel.Visible = await FailsafeCheckActive();
 			if (!FailsafePanel.Visible)
