@@ -65,7 +65,7 @@ namespace FenvoRo
                 langID = (int)((UserVariablesCore)(UserVariables)(Session["UserVariables"])).LanguageID;
             }
 
-            logo.ImageUrl = Global_asax.WebSiteSettings[Convert.ToInt32(Session["WebSiteID"])].LogoFileName;
+            logo.ImageUrl = Global_asax.WebSiteSettings[Math.Max(Convert.ToInt32(Session["WebSiteID"]), 0)].LogoFileName;
 
             if (Global_asax.WebSiteSettings[0] == null || Session["WebSiteID"] == null || (int)Session["WebSiteID"] == -1)
             {
