@@ -57,10 +57,10 @@ namespace FenvoRo
             Global_asax.LoadSAMLConfigurationProgrammatically(webSiteID);
 
             // Activates the first Enabled SLO sso for the incoming SamlIdServiceProviderConfig loaded by Global_asax.LoadSAMLConfigurationProgrammatically(webSiteID); 
-            Global_asax.ChangeCurrentSamlConfiguration(webSiteID, Global_asax.WebSiteSettings[Convert.ToInt32(Session["websiteID"])].ssoSettings.FirstOrDefault(x => x.SSOType == ELDANOR.Common.SSO.SSOTypes.ADFSExternal && x.Enabled));
+            Global_asax.ChangeCurrentSamlConfiguration(webSiteID, Global_asax.WebSiteSettings[webSiteID].ssoSettings.FirstOrDefault(x => x.SSOType == ELDANOR.Common.SSO.SSOTypes.ADFSExternal && x.Enabled));
 
             //Get current config
-            var currentSsoSetting = Global_asax.WebSiteSettings[Convert.ToInt32(Session["websiteID"])].ssoSettings.FirstOrDefault(x => x.SSOType == ELDANOR.Common.SSO.SSOTypes.ADFSExternal && x.Enabled);
+            var currentSsoSetting = Global_asax.WebSiteSettings[webSiteID].ssoSettings.FirstOrDefault(x => x.SSOType == ELDANOR.Common.SSO.SSOTypes.ADFSExternal && x.Enabled);
             try
             {
                 //receive the logout message, validate the signature if present and check if the identity provider has initiated the SLO
