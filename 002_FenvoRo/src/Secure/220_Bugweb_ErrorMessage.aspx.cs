@@ -55,7 +55,8 @@ namespace FenvoRo
 
                 ChangeLanguage();
                 ErrorMessageBox.Text = System.Convert.ToString(((string[])Session["ErrorMessage"])[0]);
-                ErrorMessageBox.Text = Global_asax.SetErrorMessageUS(Convert.ToInt32(((string[])Session["ErrorMessage"])[0][0])).ToString();
+                if (Global_asax.userManagement.IsNumeric(((string[])Session["ErrorMessage"])[0]))
+                    ErrorMessageBox.Text = Global_asax.SetErrorMessageUS(Convert.ToInt32(((string[])Session["ErrorMessage"])[0]))[0];
             }
         }
     }
