@@ -76,6 +76,13 @@ namespace FenvoRo
         private void PopulateDrives()
         {
             UserVariables uv = (UserVariables)Session["UserVariables"];
+            if (uv == null)
+            {
+                Session["FromHTTP"] = HttpContext.Current.Request.Url.AbsolutePath;
+                Response.Redirect("/Login/Default.aspx", false);
+                Context.ApplicationInstance.CompleteRequest();
+                return;
+            }
 
             System.Data.DataTable dtDrives = new System.Data.DataTable();
             dtDrives.Columns.Add("Description", typeof(string));
