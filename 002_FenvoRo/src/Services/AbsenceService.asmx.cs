@@ -234,6 +234,16 @@ namespace FenvoRo
         {
             EnsureAccess(AccessLevel.TeacherPublished);
 
+            UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"];
+            if (UserVariablesObject.AbsenceStatTeacherGroup)
+            {
+                //check if it is one of the users
+                if (!UserVariablesObject.AllowedAbsenceActivities.Contains(searchObject) &&
+                    !UserVariablesObject.AllowedAbsenceUsers.ContainsValue(searchObject) &&
+                    UserVariablesObject.UserName != searchObject)
+                    throw new Exception("Unauthorized");
+            }
+
             this.WriteJsonResponse(() => Dallefen.Graphs.StudentAbsence.StudentAbsenceGenerator.GenerateStudentCourseFuture(searchObject, startDate, endDate));
         }
 
@@ -466,6 +476,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void SendMessageToStudent(string Message, string UserName, bool confidential, bool AllowReply, bool isSMS, bool isEmail, string EmailSubject)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             var context = HttpContext.Current;
             int SMSCount = 0;
             int MailCount = 0;
@@ -496,6 +507,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void SendMessageToStudents(string Message, string[] UserNames, bool confidential, bool AllowReply, bool isSMS, bool isEmail, string EmailSubject)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             int SMSCount = 0;
             int MailCount = 0;
             UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"];
@@ -563,6 +575,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void MarkFollowUp(string Message, string[] UserNames, string EmailSubject)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"];
             foreach (string UserName in UserNames)
             {
@@ -576,6 +589,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void SendSMSToStudent(string Message, string UserName, bool confidential, bool AllowReply)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             var context = HttpContext.Current;
             UserVariables userVariable = (UserVariables)Session["UserVariables"];
 
@@ -592,6 +606,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void SendSMSToStudents(string Message, string[] UserNames, bool confidential, bool AllowReply)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             var context = HttpContext.Current;
             UserVariables userVariable = (UserVariables)Session["UserVariables"];
 
@@ -640,7 +655,9 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void CreateBeAwareNote(string notetext, int SLI_ID, int OWNER_SLI_ID)
         {
-            Dallefen.Absence.Notes.CreateBeAwareNote(notetext, SLI_ID, OWNER_SLI_ID);
+            EnsureAccess(AccessLevel.TeacherPublished);
+            UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"];
+            Dallefen.Absence.Notes.CreateBeAwareNote(notetext, SLI_ID, (int)UserVariablesObject.SLI_ID);
 
             Global_asax.LastAbsenceChange = DateTime.Now;
             this.WriteJsonResponse(() => new { Success = 0 });
@@ -661,6 +678,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void UpdateAbsenceNote(int id, string notetext, int SLI_ID, NoteType notetype, string userGroup, bool isVisibleForStudent)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             var timeTableInfo = Dallefen.Absence.Notes.GetTimetableInformationOnNote(id);
             UserVariables UserVariablesObject = (UserVariables)Session["UserVariables"];
 
@@ -688,6 +706,7 @@ namespace FenvoRo
         [ScriptMethod(ResponseFormat = ResponseFormat.Json, UseHttpGet = false)]
         public void DeleteEntityByID(int id, string entityType, int SLI_ID)
         {
+            EnsureAccess(AccessLevel.TeacherPublished);
             Global_asax.LastAbsenceChange = DateTime.Now;
             var timeTableInfo = Dallefen.Absence.Notes.GetTimetableInformationOnNote(id);
             this.WriteJsonResponse(() => {
