@@ -215,7 +215,7 @@ namespace FenvoRo
             Session["action"] = "deleteMail";
             Session["SelectedID"] = ddlMails.SelectedItem.Value;
             string script = "function f(){$find(\"" + ConfirmWindow.ClientID +
-                "\"); Sys.Application.remove_load(f);}Sys.Application.add_load(f);";
+                "\").show(); Sys.Application.remove_load(f);}Sys.Application.add_load(f);";
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(),
                 "key", script, true);
         }
@@ -248,7 +248,7 @@ namespace FenvoRo
 
         protected void btnDeleteKeywords_Click(object sender, System.EventArgs e)
         {
-            if (Convert.ToDouble(ddlKeywords.SelectedValue) != -1)
+            if (!String.IsNullOrEmpty(ddlKeywords.SelectedValue) && Convert.ToDouble(ddlKeywords.SelectedValue) != -1)
             {
                 lblYesNoHeadline.Text = "Er du sikker?";
                 lblYesNoDescription.Text = "Er du sikker på at du vil slette den valgte keyword indstilling?";
@@ -1039,7 +1039,7 @@ AND [Sick_Employee_EventID] = @MyEventID_{1}
 
             sbSQL.AppendLine("UPDATE Sick_Employee_Settings set");
 
-            if (ddlWatchMailTemplate.SelectedIndex != -1)
+            if (ddlWatchMailTemplate.SelectedIndex != -1 && ddlWatchMailTemplate.SelectedItem.Value != "null")
             {
                 sbSQL.AppendLine("WatchMailTemplatesID = @WatchMailTemplatesID,");
                 myCommand.Parameters.AddWithValue("@WatchMailTemplatesID", Convert.ToInt32(ddlWatchMailTemplate.SelectedItem.Value));
@@ -1069,7 +1069,7 @@ AND [Sick_Employee_EventID] = @MyEventID_{1}
                 sbSQL.AppendLine("WatchSickPeriods = NULL,");
             }
 
-            if (ddlWatchRecipient.SelectedIndex != -1)
+            if (ddlWatchRecipient.SelectedIndex != -1 && ddlWatchRecipient.SelectedItem.Value != "null")
             {
                 sbSQL.AppendLine("WatchRecipientID = @WatchRecipientID,");
                 myCommand.Parameters.AddWithValue("@WatchRecipientID", Convert.ToInt32(ddlWatchRecipient.SelectedItem.Value));
@@ -2532,7 +2532,7 @@ LEFT OUTER JOIN Sick_Employee_MailTemplates On Sick_Employee_Events.MailTemplate
             SqlConnection conn = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web");
             SqlCommand myCommand = new SqlCommand();
 
-            if (ddlKeywords.SelectedValue != null)
+            if (!String.IsNullOrEmpty(ddlKeywords.SelectedValue))
             {
                 myCommand.CommandText = "Select id, Description, Sick_DK, Sick_UK, Child_DK, Child_UK, Healthy_DK, Healthy_UK from Sick_Employee_SMSkeywords WHERE ID = @ID ORDER BY DESCRIPTION";
                 myCommand.Parameters.AddWithValue("@ID", Convert.ToInt32(ddlKeywords.SelectedValue));
@@ -2541,6 +2541,7 @@ LEFT OUTER JOIN Sick_Employee_MailTemplates On Sick_Employee_Events.MailTemplate
             {
                 ShowError("Mangler input", "Mangler input",
                     "Mangler input", false, false);
+                conn.Close();
                 return;
             }
 
