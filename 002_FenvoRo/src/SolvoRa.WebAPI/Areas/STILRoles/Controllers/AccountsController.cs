@@ -239,6 +239,13 @@ namespace FenvoRo.Areas.STILRoles.Controllers
         [HttpPost]
         public async Task<ActionResult> Delete(int id, int UNICAccountSettings_ID)
         {
+            var UserVariablesObject = (UserVariables)Session["UserVariables"];
+
+            if (UserVariablesObject.STIL_Groups.FindIndex(x => x.UNICAccountSettings_ID == UNICAccountSettings_ID) < 0)
+            {
+                throw new Exception("Institution not found");
+            }
+
             try
             {
                 await AccountProvider.DeletePerson(id, UNICAccountSettings_ID);
