@@ -194,6 +194,8 @@ namespace FenvoRo
             var _impossonateUser = new UserManagement.ImpersonateUser(domainAccount.Username, domainAccount.Password, domainAccount.Domain, Impersonation.LogonType.NewCredentialsSameToken);
             if (_impossonateUser != null)
             {
+                try
+                {
                 // Convert byte[] to Image
                 using (var memory_stream = new MemoryStream(imageBytes)) // Original image
                 {
@@ -213,7 +215,11 @@ namespace FenvoRo
                     image.Save(outputPath, ImageFormat.Jpeg);
 
                 }
+                }
+                finally
+                {
                 _impossonateUser.Dispose();
+                }
             }
 
             return true;
@@ -296,6 +302,8 @@ namespace FenvoRo
                     var _impossonateUser = new UserManagement.ImpersonateUser(domainAccount.Username, domainAccount.Password, domainAccount.Domain, Impersonation.LogonType.NewCredentialsSameToken);
                     if (_impossonateUser != null)
                     {
+                        try
+                        {
                         if (WebSiteSettings[userVariables.WebSiteID].SavePicturesWithSSN)
                         {
                             string SSN = Task.Run(async () => await GetCPR(targetusername)).GetAwaiter().GetResult();
@@ -305,8 +313,11 @@ namespace FenvoRo
                         {
                             e.File.SaveAs(radUploadForm.TargetFolder + targetusername + e.File.GetExtension(), true);
                         }
-
+                        }
+                        finally
+                        {
                         _impossonateUser.Dispose();
+                        }
                     }
                 }
             }
@@ -520,6 +531,8 @@ namespace FenvoRo
                 var _impossonateUser = new UserManagement.ImpersonateUser(domainAccount.Username, domainAccount.Password, domainAccount.Domain, Impersonation.LogonType.NewCredentialsSameToken);
                 if (_impossonateUser != null)
                 {
+                    try
+                    {
                     Bitmap myImage = new Bitmap(UserImagesPath);
                     Bitmap obj_Graphics = new Bitmap(myImage.Width, myImage.Height); // Create a new image
                     Graphics objGraphics = Graphics.FromImage(obj_Graphics);
@@ -550,9 +563,13 @@ namespace FenvoRo
                     objGraphics.Dispose();
                     obj_Graphics.Dispose();
                     myImage.Dispose();
-                    _impossonateUser.Dispose();
                     originalImage.Dispose();
                     return "data:image/jpeg;base64," + base64; // Return base64 string
+                    }
+                    finally
+                    {
+                    _impossonateUser.Dispose();
+                    }
                 }
             }
             catch (FileNotFoundException)
