@@ -384,7 +384,7 @@ namespace FenvoRo
                     throw new NotSupportedException("Unsupported value in boss tester");
             }
         }
-        protected void btnTestUMSWeb_Click(object sender, EventArgs e)
+        protected async void btnTestUMSWeb_Click(object sender, EventArgs e)
         {
             DataExport obj = new DataExport();
             string rtnStr = "";
@@ -429,7 +429,7 @@ namespace FenvoRo
                 }
 
                 Task<DataExport.StudentResult> task = obj.StudentPersonalInfo(Global_asax.WebServiceAnonymousUserName, Global_asax.WebServiceAnonymousPassword, reqUsers);
-                rtnStr = Global_asax.userManagement.ConvertObjectToXmlString(task);
+                rtnStr = Global_asax.userManagement.ConvertObjectToXmlString(await task);
             }
             if (ddlUMSWeb.SelectedItem.Value == "EmployeeEmploymentInfo")
             {
@@ -455,7 +455,7 @@ namespace FenvoRo
                 }
 
                 Task<DataExport.EmployeeResult> task = obj.EmployeePersonalInfo(Global_asax.WebServiceAnonymousUserName, Global_asax.WebServiceAnonymousPassword, reqUsers);
-                rtnStr = Global_asax.userManagement.ConvertObjectToXmlString(task);
+                rtnStr = Global_asax.userManagement.ConvertObjectToXmlString(await task);
             }
 
             Response.Clear();
