@@ -93,7 +93,7 @@ namespace FenvoRo
             {
                 if (GroupName.Selected)
                 {
-                    var GroupFolderName = GroupName.Value.Replace("'", "''");
+                    var GroupFolderName = GroupName.Value;
                     GroupFolderName = GroupFolderName.Split(new[] { " - " }, StringSplitOptions.None)[0];
                     using (var ConnectionString = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))
                     {
@@ -174,7 +174,7 @@ namespace FenvoRo
             {
                 if (GroupName.Selected)
                 {
-                    var GroupFolderName = GroupName.Value.Replace("'", "''");
+                    var GroupFolderName = GroupName.Value;
                     GroupFolderName = GroupFolderName.Split(new[] { " - " }, StringSplitOptions.None)[0];
                     var DeleteGroupCommand = new SqlCommand("Delete dbo.GroupFolder Where GroupFolderName = @GroupName", ConnectionString);
                     DeleteGroupCommand.Parameters.AddWithValue("GroupName", GroupFolderName);
@@ -210,7 +210,7 @@ namespace FenvoRo
 
             if (GroupNames.SelectedItem != null)
             {
-                string groupFolderName = GroupNames.SelectedItem.Value.Replace("'", "''").Split(new[] { " - " }, StringSplitOptions.None)[0];
+                string groupFolderName = GroupNames.SelectedItem.Value.Split(new[] { " - " }, StringSplitOptions.None)[0];
 
                 UserNames.Items.Clear();
 
