@@ -220,7 +220,7 @@ namespace FenvoRo
 
             if (RadASyncUpload.UploadedFiles.Count > 0)
             {
-                filename = RadASyncUpload.UploadedFiles[0].FileName;
+                filename = Path.GetFileName(RadASyncUpload.UploadedFiles[0].FileName);
             }
 
             try
@@ -237,7 +237,7 @@ namespace FenvoRo
             }
 
             var sqlStr = @"
-UPDATE LINKS SET LinkText=@LinkText, Description=@Description, URL=@URL, Picture=@Picture, SSO=@SSO
+UPDATE LINKS SET LinkText=@LinkText, Description=@Description, URL=@URL, Picture=ISNULL(@Picture, Picture), SSO=@SSO
 WHERE ID = @ID
 
 IF @@ROWCOUNT=0
@@ -269,7 +269,7 @@ End
 
             try
             {
-                if (File.Exists(Server.MapPath($"../LinkPictures/{id}.png")))
+                if (parPicture.Value != DBNull.Value && File.Exists(Server.MapPath($"../LinkPictures/{id}.png")))
                 {
                     File.Delete(Server.MapPath($"../LinkPictures/{id}.png"));
                 }
