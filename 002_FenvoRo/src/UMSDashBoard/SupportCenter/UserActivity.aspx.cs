@@ -47,11 +47,12 @@ namespace FenvoRo {
 				FillObjectList();
 				FillChart();
 			}
-			lblStartdate.Text = logStartDate.SelectedDate.Value.ToShortDateString();
-			lblEnddate.Text = logEndDate.SelectedDate.Value.ToShortDateString();
+			lblStartdate.Text = logStartDate.SelectedDate.HasValue ? logStartDate.SelectedDate.Value.ToShortDateString() : "";
+			lblEnddate.Text = logEndDate.SelectedDate.HasValue ? logEndDate.SelectedDate.Value.ToShortDateString() : "";
 		}
 
 		public void FillObjectList() {
+			if (!logStartDate.SelectedDate.HasValue || !logEndDate.SelectedDate.HasValue) return;
 			string ToExec = @"
         Select
         ObjectName, log.domain, TimeStamp, style, objectstyle,
@@ -201,29 +202,31 @@ namespace FenvoRo {
 					ADActivityChart.PlotArea.XAxis.MinorGridLines.Visible = false;
 					ADActivityChart.PlotArea.YAxis.MinorGridLines.Visible = false;
 					DateTime ThisDate = DateTime.Now.AddMonths(-6);
+					SeriesItem addedSeries = null;
+					SeriesItem deletedSeries = null;
 					foreach (DataRow rs in ds.Tables[0].Rows) {
 						if (ThisDate != (DateTime)rs["stat_date"]) {
 							AxisItem NewAxisDate = new AxisItem();
 							NewAxisDate.LabelText = Convert.ToDateTime(rs["stat_date"]).ToShortDateString();
 							ADActivityChart.PlotArea.XAxis.Items.Add(NewAxisDate);
 							ThisDate = Convert.ToDateTime(rs["stat_date"]);
+							addedSeries = new SeriesItem();
+							deletedSeries = new SeriesItem();
+							addedSeries.YValue = 0;
+							deletedSeries.YValue = 0;
+							MyAddedSeries.Items.Add(addedSeries);
+							MyDeletedSeries.Items.Add(deletedSeries);
 						}
-						SeriesItem addedSeries = new SeriesItem();
-						SeriesItem deletedSeries = new SeriesItem();
 						switch (rs["action"].ToString().ToLower()) {
 							case "added":
 								addedSeries.YValue = (decimal)rs["count"];
-								MyAddedSeries.Items.Add(addedSeries);
 								break;
 							case "deleted":
 								deletedSeries.YValue = (decimal)rs["count"];
-								MyDeletedSeries.Items.Add(deletedSeries);
 								break;
 							default:
 								addedSeries.YValue = 0;
-								MyAddedSeries.Items.Add(addedSeries);
 								deletedSeries.YValue = 0;
-								MyDeletedSeries.Items.Add(deletedSeries);
 								break;
 						}
 					}
@@ -244,13 +247,13 @@ namespace FenvoRo {
 		}
 
 		protected void logStartDate_SelectedDateChanged(object sender, SelectedDateChangedEventArgs e) {
-			lblStartdate.Text = Convert.ToString(logStartDate.SelectedDate.Value);
+			lblStartdate.Text = Convert.ToString(logStartDate.SelectedDate);
 			FillObjectList();
 			FillChart();
 		}
 
 		protected void logEndDate_SelectedDateChanged(object sender, SelectedDateChangedEventArgs e) {
-			lblEnddate.Text = Convert.ToString(logEndDate.SelectedDate.Value);
+			lblEnddate.Text = Convert.ToString(logEndDate.SelectedDate);
 			FillObjectList();
 			FillChart();
 		}
