@@ -64,13 +64,13 @@ namespace FenvoRo
                 langID = (int)((UserVariablesCore)(UserVariables)(Session["UserVariables"])).LanguageID;
             }
 
-            Logo.Src = Global_asax.WebSiteSettings[Convert.ToInt32(Session["WebSiteID"])].LogoFileName;
-
-            if (Global_asax.WebSiteSettings[0] == null || (int)Session["WebSiteID"] == -1)
+            if (Global_asax.WebSiteSettings[0] == null || Convert.ToInt32(Session["WebSiteID"]) == -1)
             {
                 Session["WebSiteID"] = 0;
                 return;
             }
+
+            Logo.Src = Global_asax.WebSiteSettings[Convert.ToInt32(Session["WebSiteID"])].LogoFileName;
 
             if (!String.IsNullOrEmpty(Global_asax.WebSiteSettings[Convert.ToInt32(Session["WebSiteID"])].ErrorMessage)
                 && Global_asax.CheckIfStringIsNumberAndLargerThanValue(Global_asax.WebSiteSettings[Convert.ToInt32(Session["WebSiteID"])].ErrorMessage, 5)
