@@ -88,6 +88,8 @@ namespace FenvoRo
 
         protected async void btnDeleteKey_Command(object sender, CommandEventArgs e)
         { 
+            if (!IsGlobalAdmin())
+                return;
             int Id = Convert.ToInt32(e.CommandArgument);
 
             string sqlStr = @"Delete From DashboardApiKeys Where ID = @ID";
@@ -110,6 +112,8 @@ namespace FenvoRo
         protected async void btbSetAuth_Click(object sender, EventArgs e)
         {
             var UserVariablesObject = (ELDANOR.Data.Models.UserVariables)Session["UserVariables"];
+            if (!IsGlobalAdmin())
+                return;
             lblAuthResult.Text = "";
             
             string SQLStr = "\nUpdate UMSWebGeneralSettings\nSet Auth_Forms = @Auth_Forms\n, Auth_WIA = @Auth_WIA\n, ShowRememberMe = @ShowRememberMe\n, ShowLogoOnLogin = @ShowLogoOnLogin\nwhere\nID = @WebsiteId\n";
@@ -137,6 +141,8 @@ namespace FenvoRo
         protected async void btnCreateKey_Click(object sender, EventArgs e)
         {
             var UserVariablesObject = (ELDANOR.Data.Models.UserVariables)Session["UserVariables"];
+            if (!IsGlobalAdmin())
+                return;
             var numberOfDays = Convert.ToInt32(ddlExpires.SelectedValue);
 
             using (var localSQLDBConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync())
@@ -170,6 +176,8 @@ namespace FenvoRo
         #region webtimetable
         protected async void btnSetTimetableAuth_Click(object sender, EventArgs e)
         {
+            if (!IsGlobalAdmin())
+                return;
             lblTimetableResult.Text = "";
 
             using (SqlConnection localSQLDBConnection = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync())
@@ -230,6 +238,12 @@ namespace FenvoRo
             DashboardClientKeys.DataBind();
 
             await UMSDashboardKeyValidator.LoadKeys();
+        }
+
+        private bool IsGlobalAdmin()
+        {
+            var UserVariablesObject = (ELDANOR.Data.Models.UserVariables)Session["UserVariables"];
+            return UserVariablesObject != null && UserVariablesObject.GlobalAdmin;
         }
 
         private void populateMainAuth()
