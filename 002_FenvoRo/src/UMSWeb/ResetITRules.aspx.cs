@@ -113,6 +113,7 @@ namespace FenvoRo
                 ChangeConfirmDialog.Show();
 
             }
+            localSQLDBConnection.Close();
         }
         #endregion
 
