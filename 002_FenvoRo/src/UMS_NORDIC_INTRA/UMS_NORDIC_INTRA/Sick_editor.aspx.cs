@@ -607,7 +607,7 @@ INSERT INTO Sick_Employee_Log (Log_Time, SLI_ID, SystemID, EndDate, StartDate, M
 Values (GETDATE(), (Select ID From SLI Where SLI_ID_Employee = @SearchObject), (SELECT TOP 1 ID FROM Sick_Employee_Systems WHERE Description = 'web'), {1}, Convert(Datetime, '{2:dd-MM-yyyy}', 105), 'Slettet sygemeldning via web.', {3}, '{4}', @EditedBy)
 
 DELETE FROM Sick_Employee_Registrations WHERE id = @SickID
-DELETE FROM Sick_Employee_Notes WHERE id = @SickID
+DELETE FROM Sick_Employee_Notes WHERE Sick_Employee_RegistrationsID = @SickID
 ", Session["SearchObject"], sEnddate, Convert.ToDateTime(employeeEditSickDay_startdate.SelectedDate), iNewStatus, employeeEditSickDay_SickChildchk.Checked, userVariables.SLI_ID);
 
             using (SqlConnection Connection = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("UMS Web"))
