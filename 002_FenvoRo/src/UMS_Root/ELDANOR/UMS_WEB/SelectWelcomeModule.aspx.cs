@@ -126,14 +126,21 @@ Where ID in ({0})
             else
             {
 				Global_asax.objEventLog.WriteEntry("Close window because websitesetting is not found.");
+				connection.Close();
 				CloseThisWindow();
 				return;
             }
 
 
             Microsoft.Data.SqlClient.SqlDataAdapter adSchoolsHeader = new Microsoft.Data.SqlClient.SqlDataAdapter(new Microsoft.Data.SqlClient.SqlCommand(sql, connection));
-            adSchoolsHeader.Fill(dsSchools);
-            connection.Close();
+            try
+            {
+                adSchoolsHeader.Fill(dsSchools);
+            }
+            finally
+            {
+                connection.Close();
+            }
             if (dsSchools.Tables[0].Rows.Count == 0)
             {
                 CloseThisWindow();
