@@ -644,7 +644,8 @@ namespace FenvoRo
                 Session["UserVariables"] = await Global_asax.GetRealLoginInformation(UMSPrograms.Login, txtUsername.Text, txtPassword.Text);
                 UserVariables userVariables = (UserVariables)Session["UserVariables"];
 
-                Session["FromHTTP"] = Request.QueryString["ReturnURL"];
+                string returnUrl = Request.QueryString["ReturnURL"];
+                Session["FromHTTP"] = IsLocalReturnUrl(returnUrl) ? returnUrl : null;
                 if (chkRememberMe.Checked)
                 {
                     FormsAuthentication.SetAuthCookie(userVariables.Domain + "\\" + userVariables.UserName, true);
@@ -681,6 +682,18 @@ namespace FenvoRo
                 System.Web.UI.ScriptManager.RegisterStartupScript(Page, Page.GetType(), "ShakeScript", script, true);
                 Global_asax.objEventLog.WriteEntry("(" + HttpContext.Current.Request.Url.AbsolutePath + ") The user '" + txtUsername.Text + " - (Logon) - " + String.Join(",", ex) + "\r\n", EventLogEntryType.Warning);
             }
+        }
+
+        private static bool IsLocalReturnUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+                return false;
+            string decoded = HttpUtility.UrlDecode(url).Trim();
+            Uri relativeUri;
+            return Uri.TryCreate(decoded, UriKind.Relative, out relativeUri)
+                && !decoded.StartsWith("//")
+                && !decoded.StartsWith("/\\")
+                && !decoded.StartsWith("\\");
         }
 
         protected void btnWindowsAuth_Click(object sender, EventArgs e)
