@@ -257,11 +257,13 @@ namespace FenvoRo
 
             using (var impersonateUser = new ImpersonateUser(domainUser, domainPass, domain, LogonType.NewCredentials))
             {
-                if ((impersonateUser != null) && File.Exists(this.path.Value + "/" + this.filepath.Value))
+                var rootPath = Path.GetFullPath(Global_asax.WebSiteSettings[userVariablesObject.WebSiteID].ExamUNC + "Participants\\" + userVariablesObject.ExamsID + "\\" + userVariablesObject.UserName);
+                var fullPath = Path.GetFullPath(rootPath + "/" + this.filepath.Value);
+                if ((impersonateUser != null) && fullPath.StartsWith(rootPath + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) && File.Exists(fullPath))
                 {
                     Response.Clear();
-                    var file = new FileInfo(this.path.Value + "/" + this.filepath.Value);
-                    var stream = new FileStream(this.path.Value + "/" + this.filepath.Value, FileMode.Open, FileAccess.Read, FileShare.Read);
+                    var file = new FileInfo(fullPath);
+                    var stream = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read);
                     Response.ContentType = "application/octet-stream";
                     Response.AddHeader("Content-Disposition", "attachment; filename=" + HttpUtility.UrlEncode(file.Name));
                     stream.CopyTo(Response.OutputStream);
