@@ -30,6 +30,10 @@ namespace UserManagement
     public class ImpersonateUser : IDisposable
     {
         private readonly WindowsImpersonationContext context;
+        private readonly WindowsIdentity identity;
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr handle);
 
         [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         private static extern bool LogonUser(string user, string domain, string password, int logonType, int logonProvider, out IntPtr token);
@@ -41,7 +45,15 @@ namespace UserManagement
             // LOGON32_PROVIDER_WINNT50 (3) is the provider that supports NewCredentials
             if (!LogonUser(userName, domain, password, (int)logonType, 3, out IntPtr token))
                 throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
-            context = new WindowsIdentity(token).Impersonate();
+            try
+            {
+                identity = new WindowsIdentity(token);
+                context = identity.Impersonate();
+            }
+            finally
+            {
+                CloseHandle(token);
+            }
         }
 
         public ImpersonateUser(string userName, string password, string domain, ELDANOR.Common.Impersonation.LogonType logonType)
@@ -49,6 +61,10 @@ namespace UserManagement
         {
         }
 
-        public void Dispose() => context?.Undo();
+        public void Dispose()
+        {
+            context?.Undo();
+            identity?.Dispose();
+        }
     }
 }
