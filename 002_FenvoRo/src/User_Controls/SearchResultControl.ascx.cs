@@ -411,6 +411,7 @@ MultipleUsers.GroupName = @GroupName
         private async Task MakeSchemaPanel()
         {
             StringBuilder ulList = new StringBuilder();
+            List<string> allowedHours = new List<string>();
 
             bool FoundHoursToday = false;
             var UserVariablesObject = ((UserVariables)Session["UserVariables"]);
@@ -474,34 +475,35 @@ And (
 
                     if (!ReadOnly)
                     {
-                        ulList.Append("onclick=\"var ClickedHour=document.getElementById('DisplayResult_SearchResultCtl_ClickedHour');var btn=document.getElementById('DisplayResult_SearchResultCtl_BlockHour');if (btn){ClickedHour.value='" + item.TimeTableBlocked.ToString() + "," + item.TimetableId + "," + item.AdminServerId.ToString() + "';btn.click();return false;};\" ");
+                        allowedHours.Add(item.TimetableId + "," + item.AdminServerId.ToString());
+                        ulList.Append("onclick=\"var ClickedHour=document.getElementById('DisplayResult_SearchResultCtl_ClickedHour');var btn=document.getElementById('DisplayResult_SearchResultCtl_BlockHour');if (btn){ClickedHour.value='" + item.TimeTableBlocked.ToString() + "," + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(item.TimetableId)) + "," + item.AdminServerId.ToString() + "';btn.click();return false;};\" ");
                     }
 
-                    string toolTip = item.StartTime + "-" + item.EndTime + "\r\n" + item.Body.Replace("<br>", "&#10;");
+                    string toolTip = item.StartTime + "-" + item.EndTime + "\r\n" + item.Body.Replace("<br>", "\n");
 
                     if (!item.TimeTableBlocked)
                     {
                         if (ReadOnly)
                         {
                             toolTip = Global_asax.GetTranslationText("you_do_not_have_access_to_block_this_class");
-                            ulList.Append("title='" + toolTip + "'>");
+                            ulList.Append("title='" + HttpUtility.HtmlAttributeEncode(toolTip) + "'>");
                             ulList.Append("<a class=''><span class=''></span><span class='schemaBtnReadOnly'>");
                         }
                         else
                         {
                             toolTip += Global_asax.GetTranslationText("click_to_block_this_hour");
-                            ulList.Append("title='" + toolTip + "'>");
+                            ulList.Append("title='" + HttpUtility.HtmlAttributeEncode(toolTip) + "'>");
                             ulList.Append("<a href=\"#\" class=''><span class=''></span><span class=''>");
                         }
                     }
                     else
                     {
                         toolTip += Global_asax.GetTranslationText("click_to_unblock");
-                        ulList.Append("title='" + toolTip + "'>");
+                        ulList.Append("title='" + HttpUtility.HtmlAttributeEncode(toolTip) + "'>");
                         ulList.Append("<a href=\"#\" class='schemaBtnRedSelected'><span class=''></span><span class=''>");
                     }
 
-                    ulList.Append(item.StartTime + "-" + item.EndTime + " " + item.Subject);
+                    ulList.Append(HttpUtility.HtmlEncode(item.StartTime + "-" + item.EndTime + " " + item.Subject));
                     ulList.Append("</span></a></li>");
 
                     FoundHoursToday = true;
@@ -510,6 +512,7 @@ And (
                 ulList.Append("</ul>");
             }
 
+            Session["InternetBlockAllowedHours"] = allowedHours;
             SchemaHoursList.Text = ulList.ToString();
             InternetBlockDiv.Visible = FoundHoursToday;
         }
@@ -524,6 +527,10 @@ And (
 
             string schemaID = aValues[1];
             string adminID = aValues[2];
+
+            var allowedHours = Session["InternetBlockAllowedHours"] as List<string>;
+            if (allowedHours == null || !allowedHours.Contains(schemaID + "," + adminID))
+                return;
 
             if (!Convert.ToBoolean(aValues[0]))
             {
