@@ -46,13 +46,13 @@ namespace FenvoRo.Areas.WebRights.Controllers
         public JsonResult CustomGroups_Read(string text, int Id)
         {
             var currentCustomGroups = WebRightsAccessGroupsProvider.GetAllCustomGroups(Id);
-            var res = WebRightsCustomGroupsProvider.GetAllCustomGroups().Where(x => x.Name.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0 && !currentCustomGroups.Contains(x)).ToList();
+            var res = WebRightsCustomGroupsProvider.GetAllCustomGroups().Where(x => x.Name.IndexOf(text ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0 && !currentCustomGroups.Contains(x)).ToList();
             return Json(res, JsonRequestBehavior.AllowGet);
         }
         public JsonResult Templates_Read(string text, int Id, string type)
         {
             var currentTemplates = type == "access" ? WebRightsAccessGroupsProvider.GetAllAssignedTemplates(Id) : WebRightsCustomGroupsProvider.GetAllAssignedTemplates(Id);
-            var res = WebRightsCustomGroupsProvider.GetAllConfigurationTable().Where(x => x.Name.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0 && !currentTemplates.Select(a => a.Number).Contains(x.Number)).ToList();
+            var res = WebRightsCustomGroupsProvider.GetAllConfigurationTable().Where(x => x.Name.IndexOf(text ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0 && !currentTemplates.Select(a => a.Number).Contains(x.Number)).ToList();
             return Json(res, JsonRequestBehavior.AllowGet);
         }
         public ActionResult Assign(int Id)
@@ -76,7 +76,7 @@ namespace FenvoRo.Areas.WebRights.Controllers
             {
                 TempData["Error"] = string.Join(", ", ex);
             }
-            return RedirectToAction("Assign");
+            return RedirectToAction("Assign", new { Id });
         }
         [HttpPost]
         public ActionResult AssignCustomGroup(int Id, int selectedCustomGroupId)
