@@ -282,7 +282,7 @@ Order By StudieNr
                     while (reader.Read())
                     {
 
-                        if (oldUsername != reader["StudieNr"].ToString())
+                        if (oldUsername != reader["StudieNr"].ToString() && dt.Rows.Find(reader["StudieNr"]) == null)
                         {
                             DataRow dr = dt.NewRow();
 
@@ -372,6 +372,7 @@ Where
 And (StudieNr In (" + String.Join(", ", dt.AsEnumerable().Select(x => "'" + x["UserName"].ToString().Replace("'", "''") + "'").ToList()) + @"))
 ", LocalSQLDBConnection);
 
+                if (UserVariablesObject.CSP_GroupsForList.Count > 0 && dt.Rows.Count > 0)
                 using (SqlDataReader reader = await SQLCmd.ExecuteReaderAsync())
                 {
                     while (reader.Read())
@@ -566,9 +567,16 @@ And (StudieNr In (" + String.Join(", ", dt.AsEnumerable().Select(x => "'" + x["U
                                 ErrorCount++;
                             }
 
-                            NewPassword.Text = Password;
-                            Datarw["Status"] = Password;
-                            Datarw["Password"] = Password;
+                            if (PermissionsOK)
+                            {
+                                NewPassword.Text = Password;
+                                Datarw["Status"] = Password;
+                                Datarw["Password"] = Password;
+                            }
+                            else
+                            {
+                                Datarw["Status"] = "Insufficient privileges on graph client";
+                            }
 
                         }
                         catch (UMSException UMSEx)
