@@ -493,7 +493,7 @@ Where
             {
                 sql += $"(ConsentTemplateQuestions_ID = {question.TemplateQuestionId} And LCID = {(int)languageId}) Or ";
             }
-            sql = sql.Remove(sql.Length - 4);
+            sql = trueFalseQuestions.Any() ? sql.Remove(sql.Length - 4) : sql + "1 = 0";
             sql += ")";
             var row = SqlUtils.ReadSqlDataset(sql, null);
             foreach (DataRow dr in row.Tables[0].Rows)
