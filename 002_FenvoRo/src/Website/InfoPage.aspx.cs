@@ -186,7 +186,7 @@ AND (UserName = @UserName)
                 //Information om tidsrum for internetblokering bliver vist
                 DatesDiv.Visible = false;
                 BlockedDiv.Visible = true;
-                LblBlocked.Text = "Blokeret: " + blockFrom + " til " + blockTo;
+                LblBlocked.Text = "Blokeret: " + HttpUtility.HtmlEncode(blockFrom) + " til " + HttpUtility.HtmlEncode(blockTo);
             }
         }
 
@@ -674,9 +674,9 @@ Order By WhenPerformed Desc
             myReader.Close();
 
             if (name.Length > 30)
-                lblDisplayname.Text = name.Substring(0, Global_asax.userManagement.LowestLength(30, name)) + "...";
+                lblDisplayname.Text = HttpUtility.HtmlEncode(name.Substring(0, Global_asax.userManagement.LowestLength(30, name))) + "...";
             else
-                lblDisplayname.Text = name;
+                lblDisplayname.Text = HttpUtility.HtmlEncode(name);
 
             if (UserTypes_ID == UserTypes.MultipleUser)
             {
