@@ -518,9 +518,9 @@ id = @ID
                 {
                     SqlCommand sqlCommand = new SqlCommand(sbSql.ToString(), conn);
 
-                    sqlCommand.Parameters.AddWithValue("HTML_DK", RadEditorDK.Content.Replace("'", ""));
-                    sqlCommand.Parameters.AddWithValue("HTML_US", RadEditorENG.Content.Replace("'", ""));
-                    sqlCommand.Parameters.AddWithValue("HTML_DE", RadEditorDE.Content.Replace("'", ""));
+                    sqlCommand.Parameters.AddWithValue("HTML_DK", RadEditorDK.Content);
+                    sqlCommand.Parameters.AddWithValue("HTML_US", RadEditorENG.Content);
+                    sqlCommand.Parameters.AddWithValue("HTML_DE", RadEditorDE.Content);
                     sqlCommand.Parameters.AddWithValue("ID", Convert.ToInt32(Session["editPageID"]));
 
                     if (sqlCommand.ExecuteNonQuery() == 0)
@@ -681,7 +681,7 @@ AllowCopy = 'True'
 
                         Session["SelectedSetting"] = ddlSettings.SelectedValue;
 
-                        lblLinkToTestPortal.Text = "<p><a href='..\\WelcomeModule\\Default.aspx?id=" + Session["SelectedSetting"].ToString() + "' target='_blank'>Test portal: " + ddlSettings.SelectedText + "</a></p>";
+                        lblLinkToTestPortal.Text = "<p><a href='..\\WelcomeModule\\Default.aspx?id=" + Session["SelectedSetting"].ToString() + "' target='_blank'>Test portal: " + Server.HtmlEncode(ddlSettings.SelectedText) + "</a></p>";
 
                     }
                     else
@@ -1252,7 +1252,7 @@ Select Top 1 @Description as Description, id From WelcomeStyles Order By id
             PopulateStyleDropDown();
             PopulatePortalSettings();
 
-            lblLinkToTestPortal.Text = "<p><a href='..\\WelcomeModule\\Default.aspx?id=" + Session["SelectedSetting"].ToString() + "' target='_blank'>Test portal: " + ddlSettings.SelectedText + "</a></p>";
+            lblLinkToTestPortal.Text = "<p><a href='..\\WelcomeModule\\Default.aspx?id=" + Session["SelectedSetting"].ToString() + "' target='_blank'>Test portal: " + Server.HtmlEncode(ddlSettings.SelectedText) + "</a></p>";
         }
 
         protected void ActiveList_Transferred(object sender, RadListBoxTransferredEventArgs e)
@@ -1429,10 +1429,11 @@ Select Top 1 @Description as Description, id From WelcomeStyles Order By id
                     if (fileInfo.Exists)
                     {
                         fileInfo.Delete();
-                        e.File.SaveAs(filePath);
-                        Session["cssFile"] = fileName;
                     }
+                    e.File.SaveAs(filePath);
+                    Session["cssFile"] = fileName;
                 }
+                impersonate.Dispose();
             }
 
         }
@@ -1462,10 +1463,11 @@ Select Top 1 @Description as Description, id From WelcomeStyles Order By id
                     if (fileInfo.Exists)
                     {
                         fileInfo.Delete();
-                        e.File.SaveAs(filePath);
-                        Session["backgroundFile"] = fileName;
                     }
+                    e.File.SaveAs(filePath);
+                    Session["backgroundFile"] = fileName;
                 }
+                impersonate.Dispose();
             }
         }
 
