@@ -275,7 +275,10 @@ Order by OrderNumber asc
 
         private string ReplaceStuff(string content, bool reverse = false)
         {
-            content = replacePlings(content);
+            if (!reverse)
+            {
+                content = replacePlings(content);
+            }
             content = replaceCustomTags(content, reverse);
             content = ReplaceBreaks(content, reverse);
             return content;
@@ -675,6 +678,11 @@ IF @@ROWCOUNT = 0
                             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "key", show, true);
                             return;
                         }
+
+                        WarningHeaderLbl.Text = ex.Message;
+                        string showWarning = "function f(){$find(\"" + WarningPopup.ClientID + "\").show(); Sys.Application.remove_load(f);}Sys.Application.add_load(f);";
+                        ScriptManager.RegisterStartupScript(Page, Page.GetType(), "key", showWarning, true);
+                        return;
                     }
                     catch (Exception ex)
                     {
@@ -1248,6 +1256,7 @@ ID IN (
                         lang = "Danish";
                         break;
                     case LanguageTypes.English:
+                    case LanguageTypes.OldEnglish:
                         lang = "English";
                         break;
                     default:
@@ -1257,13 +1266,13 @@ ID IN (
                 {
                     XmlDocument AcceptButtonText = new XmlDocument();
                     AcceptButtonText.LoadXml(ReturnXML.GetElementsByTagName("AcceptButtonText").Item(0).InnerText);
-                    AgreeButton.Text = AcceptButtonText.GetElementsByTagName(lang).Item(0).InnerText;
+                    AgreeButton.Text = AcceptButtonText.GetElementsByTagName(lang).Item(0)?.InnerText ?? AgreeButton.Text;
                 }
                 if (ReturnXML.GetElementsByTagName("DeclineButtonText").Item(0) != null)
                 {
                     XmlDocument DeclineButtonText = new XmlDocument();
                     DeclineButtonText.LoadXml(ReturnXML.GetElementsByTagName("DeclineButtonText").Item(0).InnerText);
-                    DisagreeButton.Text = DeclineButtonText.GetElementsByTagName(lang).Item(0).InnerText;
+                    DisagreeButton.Text = DeclineButtonText.GetElementsByTagName(lang).Item(0)?.InnerText ?? DisagreeButton.Text;
                 }
 
                 using (SqlConnection LocalSQLDBConnection = await userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
@@ -1659,13 +1668,12 @@ And (IsNull(MobilePhone, '') <> '')
                     imageLocation = WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieUNC + "pending\\" + UserVariablesObject.UserName + ".jpg";
                 }
 
-                System.Drawing.Image files = System.Drawing.Image.FromFile(imageLocation);
-
                 //Uses Impersonator
                 DomainAccount Account = userManagement.GetDomainAccount(WebSiteSettings[UserVariablesObject.WebSiteID].AppSelfieDomainAccounts_ID) ?? new DomainAccount();
-                ImpersonateUser Impersonator = new ImpersonateUser(Account.Username, Account.Password, Account.Domain, ELDANOR.Common.Impersonation.LogonType.NewCredentials);
+                using ImpersonateUser Impersonator = new ImpersonateUser(Account.Username, Account.Password, Account.Domain, ELDANOR.Common.Impersonation.LogonType.NewCredentials);
                 if (Impersonator != null)
                 {
+                    System.Drawing.Image files = System.Drawing.Image.FromFile(imageLocation);
                     Bitmap bitmap = new Bitmap(imageLocation);
                     Bitmap myBitmap = new Bitmap(bitmap.Width, bitmap.Height);
                     Graphics g = Graphics.FromImage(myBitmap);
@@ -1696,7 +1704,6 @@ And (IsNull(MobilePhone, '') <> '')
                     g.Dispose();
                     bitmap.Dispose();
                     myBitmap.Dispose();
-                    Impersonator.Dispose();
                     files.Dispose();
                     return "data:image/jpeg;base64," + base64String;
                 }
