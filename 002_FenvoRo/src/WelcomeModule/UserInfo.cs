@@ -93,9 +93,10 @@ namespace ELDANOR.Common
                 throw new ELDANOR.UMSException("The number chosen for SMS is not a phone number: " + given.MobilePhone, ELDANOR.UMSExceptionCode.PrivateNumberNotAllowed);
             var info = new global::Dallefen.Common.UserInfo(connection, userName)
             {
-                MobilePhone = (given.MobilePhone ?? "").Replace(" ", ""),
+                MobilePhone = given.MobilePhone?.Replace(" ", ""),
                 PrivateMobilePhone = (given.PrivateMobilePhone ?? "").Replace(" ", ""),
-                PrivateMail = (given.PrivateMail ?? "").Trim()
+                PrivateMail = (given.PrivateMail ?? "").Trim(),
+                NeverReceiveSMS = given.NeverReceiveSMS
             };
             return info;
         }
