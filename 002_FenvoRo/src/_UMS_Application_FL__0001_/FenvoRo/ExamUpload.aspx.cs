@@ -66,7 +66,7 @@ namespace FenvoRo
 
             if (!string.IsNullOrEmpty(Request.QueryString["rid"]))
             {
-                string filename = Request.QueryString["rid"];
+                string filename = Path.GetFileName(Request.QueryString["rid"]);
                 RemoveFile(filename);
             }
         }//Page_Load
@@ -197,7 +197,7 @@ namespace FenvoRo
             {
                 try
                 {
-                    e.File.SaveAs(AsyncUpload1.TargetFolder + e.File.FileName, true);
+                    e.File.SaveAs(AsyncUpload1.TargetFolder + Path.GetFileName(e.File.FileName), true);
                 }
                 catch (Exception ex)
                 {
