@@ -361,7 +361,8 @@ Where
                 if (listOfUsers.Count > 0)
                 {
                     foreach (string csvrow in listOfUsers.ToList()) { 
-                        string[] columns = csvrow.Split(';');
+                        string[] columns = (csvrow + ";;;;;").Split(';').Take(6).ToArray();
+                        listOfUsers[listOfUsers.IndexOf(csvrow)] = string.Join(";", columns);
 
                         if (columns[0] == "")
                         {
@@ -625,6 +626,8 @@ Values (@Username, @FirstName, @LastName, @StartDate, @EndDate, @InitialPassword
 					catch (Exception ex)
 					{
 						Global_asax.objEventLog.WriteEntry("Guest user creation error. Username = " + UserNameLabel.Text + "\r\n" + ex.Message, System.Diagnostics.EventLogEntryType.Error);
+						if (string.IsNullOrEmpty(UserNameLabel.Text) || !await GuestUserNameExists(UserNameLabel.Text))
+							throw;
 					}
 				}
 				
@@ -1353,7 +1356,6 @@ Delete ActivitiesSMSPhoneNumbers Where (UserName = @Username)
                 {
                     Username = Convert.ToString(GetUserName());
                     var UserPassword = await Global_asax.userManagement.GeneratePassword(Username, "", TemplatesDropDownList.Text, false, null);
-                    listOfUsers[foundUser] = listOfUsers[foundUser] + ";" + Username + ";" + UserPassword;
   
 
                     var SQLDBSTRING =
@@ -1381,11 +1383,14 @@ Values (@Username, @FirstName, @LastName, @StartDate, @EndDate, @NewPassword, @C
 
         
                         await SQLDBCommand.ExecuteNonQueryAsync();
+                        listOfUsers[foundUser] = listOfUsers[foundUser] + ";" + Username + ";" + UserPassword;
                         break;
                     }
                     catch (Exception ex)
                     {
                         Global_asax.objEventLog.WriteEntry("Guest user creation error. Username = " + Username + "\r\n" + ex.Message, System.Diagnostics.EventLogEntryType.Error);
+                        if (string.IsNullOrEmpty(Username) || !await GuestUserNameExists(Username))
+                            throw;
                     }
                 }
                 await Global_asax.userManagement.CopyGuestUsersToTables(false, LocalSQLDBConnection);
@@ -1409,6 +1414,16 @@ Values (@Username, @FirstName, @LastName, @StartDate, @EndDate, @NewPassword, @C
             }
             Session["CSVUsers"] = listOfUsers;
             
+        }
+
+        private async Task<bool> GuestUserNameExists(string UserName)
+        {
+            using (var con = await Global_asax.userManagement.Connect2SQLServerNoErrorHandlingAsync("UMS Web"))
+            using (var cmd = new Microsoft.Data.SqlClient.SqlCommand("Select Count(*) From GuestUsers Where (UserName = @Username)", con))
+            {
+                cmd.Parameters.AddWithValue("Username", UserName);
+                return Convert.ToInt32(await cmd.ExecuteScalarAsync()) > 0;
+            }
         }
 
         protected void ChangeConfirm_Close_Click(object sender, EventArgs e)
