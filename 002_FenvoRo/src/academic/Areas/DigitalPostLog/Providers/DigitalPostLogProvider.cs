@@ -117,7 +117,7 @@ FROM DigitalPostLog
 " + (UserVariablesObject.AbsenceIgnoreSearchRestrictionsGroup ? "" : "Join @SLI_IDs As SLI_IDs On SLI_IDs.ID = DigitalPostLog.SLI_ID") + @"
 WHERE
 (DigitalPostLog.ID = @id)
-AND (@scopedSliId = 0 OR DigitalPostLog.SLI_ID = @scopedSliId)
+AND (@scopedSliId = 0 OR DigitalPostLog.SenderSLI_ID = @scopedSliId)
 ", sqlConn))
         {
             sqlCmdTemp.Parameters.AddWithValue("id", id);
