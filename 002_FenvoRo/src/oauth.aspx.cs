@@ -110,6 +110,8 @@ namespace FenvoRo
             var authorizationHeader = HttpContext.Current.Request.Headers.Get("Authorization");
             if (String.IsNullOrWhiteSpace(authorizationHeader))
                 throw new Exception("Auth header is missing in oauth");
+            if (authorizationHeader.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+                authorizationHeader = authorizationHeader.Substring("Bearer ".Length).Trim();
 
             return authorizationHeader;
         }
@@ -143,9 +145,9 @@ select top 1 UserName from LiveAtEdu_Users where UPN = @UPN
                     sqlCommandText =
                     @"
 if Exists(select top 1 1 from GoogleApps_Learners where MailAlias = @UPN)
-	Select 1
+	Select top 1 UserName from GoogleApps_Learners where MailAlias = @UPN
 Else
-	Select top 1 1 from GoogleApps_Teachers where MailAlias = @UPN
+	Select top 1 UserName from GoogleApps_Teachers where MailAlias = @UPN
 ";
                 }
 
