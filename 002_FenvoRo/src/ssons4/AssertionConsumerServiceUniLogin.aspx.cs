@@ -49,7 +49,7 @@ namespace FenvoRo
                 }
 
                 Global_asax.LoadSAMLConfigurationProgrammatically(web_site_id);
-                Global_asax.ChangeCurrentSamlConfiguration(web_site_id, Global_asax.WebSiteSettings[Convert.ToInt32(Session["websiteID"])].ssoSettings.Where(x => x.SSOType == ELDANOR.Common.SSO.SSOTypes.unilogin && x.Enabled).FirstOrDefault());
+                Global_asax.ChangeCurrentSamlConfiguration(web_site_id, Global_asax.WebSiteSettings[web_site_id].ssoSettings.Where(x => x.SSOType == ELDANOR.Common.SSO.SSOTypes.unilogin && x.Enabled).FirstOrDefault());
 
                 SAMLServiceProvider.ReceiveSSO(Request, out isPassive, out partnerIdpName, out sessionIndex, out username, out userAttributes, out relayState);
                 if (String.IsNullOrWhiteSpace(username))
