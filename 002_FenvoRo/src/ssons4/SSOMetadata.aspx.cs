@@ -101,7 +101,8 @@ namespace FenvoRo
             }
             catch (Exception ex)
             {
-                Response.Write("<span style='color:red;'>" + string.Join(",", ex) + "</span><br />");
+                Global_asax.objEventLog.WriteEntry("(" + System.Web.HttpContext.Current.Request.Url.AbsolutePath + ") - " + ex.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                Response.Write("<span style='color:red;'>" + HttpUtility.HtmlEncode(ex.Message) + "</span><br />");
             }
         }
 
