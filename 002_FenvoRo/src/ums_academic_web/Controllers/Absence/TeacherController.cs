@@ -60,6 +60,7 @@ public class TeacherController : ApiController
     {
         if (!this.EnsureAccess(AccessLevel.Teacher))
             return Unauthorized();
+        await this.CheckIfAllowed(searchObject, true, false);
         var data = TendencyGenerator.GenerateTeacherTendency(searchObject, startDate, endDate, activeOnly);
 
         return Ok(data);
@@ -74,7 +75,7 @@ public class TeacherController : ApiController
         if (string.IsNullOrWhiteSpace(searchObject))
             return Ok(new List<FenvoRo.Dallefen.Graphs.StudentAbsence.AbsenceData>());
 
-        if (CheckAllowed)
+        if (CheckAllowed || !this.GetLoginVariables().Item1.UserName.Equals(searchObject, StringComparison.OrdinalIgnoreCase))
             await this.CheckIfAllowed(searchObject, true, false);
 
         var data = StudentAbsenceGenerator.GenerateTeacherStudents(searchObject, startDate, endDate, activeOnly);
@@ -88,6 +89,8 @@ public class TeacherController : ApiController
     {
         if (!this.EnsureAccess(AccessLevel.Teacher))
             return Unauthorized();
+
+        await this.CheckIfAllowed(searchObject, true, false);
 
         var data = StudentAbsenceGenerator.GenerateTeacherStudents(searchObject, startDate, endDate, activeOnly);
 
