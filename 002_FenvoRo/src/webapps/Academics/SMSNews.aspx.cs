@@ -88,7 +88,7 @@ namespace FenvoRo
 
             if (!IsPostBack)
             {
-                if (!thisUsersVariables.Subscription_SendNews)
+                if (thisUsersVariables != null && !thisUsersVariables.Subscription_SendNews)
                 {
                     Session["ErrorMessage"] = Global_asax.SetErrorMessage(23);
                     Response.Redirect("/ErrorMessage.aspx", false);
@@ -261,8 +261,10 @@ namespace FenvoRo
 
         protected async void NewsSubcriptionUpdateButton_Click(object sender, EventArgs e)
         {
-            if (DateTime.ParseExact(SendDate.Text, "dd-MM-yyyy", CultureInfo.InvariantCulture) < DateTime.Today ||
-                DateTime.ParseExact(SendDate.Text, "dd-MM-yyyy", CultureInfo.InvariantCulture) == DateTime.Today && DateTime.Parse(TimeDropdown.SelectedItem.Text).TimeOfDay <= DateTime.Now.TimeOfDay)
+            DateTime parsedSendDate;
+            if (!DateTime.TryParseExact(SendDate.Text, "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedSendDate) ||
+                parsedSendDate < DateTime.Today ||
+                parsedSendDate == DateTime.Today && DateTime.Parse(TimeDropdown.SelectedItem.Text).TimeOfDay <= DateTime.Now.TimeOfDay)
             {
                 ConfirmHeaderText.Text = "Ugyldig indtastning";
                 ConfirmText.Text = "Afsendelses tidspunkt skal ligge i fremtiden";
