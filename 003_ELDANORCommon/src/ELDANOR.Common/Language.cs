@@ -3,7 +3,7 @@ namespace ELDANOR.Common
     /// <summary>The languages an SMS subscriber can choose for the SMS texts; the numbers are those of LanguageTypes.</summary>
     public enum Language
     {
-        Danish = LanguageTypes.da_DK,
-        English = LanguageTypes.en
+        Danish = (int)LanguageTypes.da_DK,
+        English = (int)LanguageTypes.en
     }
 }
