@@ -17,7 +17,14 @@ namespace GuardianWeb.Providers
 
         static UserProvider()
         {
-            RefreshPapUsers();
+            try
+            {
+                RefreshPapUsers();
+            }
+            catch (Exception)
+            {
+                // Loaded on the next call to GetOtherUsers instead.
+            }
         }
 
         private static void RefreshPapUsers()
