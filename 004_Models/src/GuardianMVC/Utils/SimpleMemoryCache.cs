@@ -17,7 +17,7 @@ namespace GuardianMVC.Utils
                 return item;
             }
             item = createItem();
-            cache.Set(k, item, DateTimeOffset.Now.Add(LifeTime));
+            if (item != null) cache.Set(k, item, DateTimeOffset.Now.Add(LifeTime));
             return item;
         }
     }
