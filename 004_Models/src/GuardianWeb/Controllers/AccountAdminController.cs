@@ -498,6 +498,8 @@ PAP_Users.ID = @Id
         [Authorize]
         public JsonResult GetConnectedStudents(int PAP_UserID)
         {
+            var user = SqlUtil.GetUser(this);
+            if (user.ID != PAP_UserID) CheckForAccess(user);
             IEnumerable<Student> students = PAPUserProvider.GetConnectedStudents(PAP_UserID);
             return Json(new { Succes = true, data = students }, JsonRequestBehavior.AllowGet);
         }
@@ -507,6 +509,7 @@ PAP_Users.ID = @Id
         public JsonResult ConnectStudentToPAP_User(string SLI_ID, int PAP_UserID)
         {
             var user = SqlUtil.GetUser(this);
+            if (user.ID != PAP_UserID) CheckForAccess(user);
 
             int i = ConnectStudentToPAPUser(SLI_ID, PAP_UserID);
 
@@ -529,6 +532,7 @@ PAP_Users.ID = @Id
         public JsonResult DeleteConnectedStudent(int PAP_UserID, int SLI_ID)
         {
             var user = SqlUtil.GetUser(this);
+            if (user.ID != PAP_UserID) CheckForAccess(user);
 
             int i = PAPUserProvider.DeleteConnectedStudent(PAP_UserID, SLI_ID);
 
@@ -549,6 +553,8 @@ PAP_Users.ID = @Id
         [Authorize]
         public JsonResult SearchStudent(int Pap_UserID)
         {
+            var user = SqlUtil.GetUser(this);
+            if (user.ID != Pap_UserID) CheckForAccess(user);
             try
             {
                 var students = new List<Student>();
