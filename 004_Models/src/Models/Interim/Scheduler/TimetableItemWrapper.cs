@@ -66,27 +66,31 @@ namespace GuardianMVC.Models.Scheduler
             }
         }
 
+        private string startTimezone = "Europe/Copenhagen";
+
         public string StartTimezone
         {
             get
             {
-                return "Europe/Copenhagen";
+                return startTimezone;
             }
             set
             {
-                TimetableItem.StartTime = value;
+                startTimezone = value;
             }
         }
+
+        private string endTimezone = "Europe/Copenhagen";
 
         public string EndTimezone
         {
             get
             {
-                return "Europe/Copenhagen";
+                return endTimezone;
             }
             set
             {
-                TimetableItem.EndTime = value;
+                endTimezone = value;
             }
         }
 
