@@ -147,7 +147,9 @@ namespace GuardianWeb.Controllers
         {
             try
             {
-                var temp = Path.GetTempFileName() + ".zip";
+                var tempFile = Path.GetTempFileName();
+                System.IO.File.Delete(tempFile);
+                var temp = tempFile + ".zip";
                 // Get logged in user
 
                 var user = SqlUtil.GetUser(this, username);
