@@ -41,7 +41,7 @@ namespace GuardianWebCore.Providers
                             };
                 var student = (await SQLFunctions.Connect()).ReadToModelList(sqlq, parameters, ReaderToStudent).FirstOrDefault();
 
-                if (settings.LanguageCenterFeatures)
+                if (settings.LanguageCenterFeatures && student != null)
                 {
                     student.LastName = RemoveAppendedExtraInfo(student.LastName);
                     student.FullName = RemoveAppendedExtraInfo(student.FullName);
