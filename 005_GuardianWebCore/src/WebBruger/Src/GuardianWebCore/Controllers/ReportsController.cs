@@ -120,7 +120,9 @@ namespace GuardianWebCore.Controllers
             var guardianSettings = Settings.WebSettings[user.WebsiteID];
 
             var tempPath = Path.Combine(Path.Combine(Path.GetTempPath(), "guardian"), user.Username);
-            var destFile = Path.GetTempFileName().Replace(".tmp", "") + ".zip";
+            var tempFile = Path.GetTempFileName();
+            Delete(tempFile);
+            var destFile = tempFile.Replace(".tmp", "") + ".zip";
             var dirToZip = Directory.CreateDirectory(tempPath);
 
             var localreportInterval = reportInterval ?? guardianSettings.ReportIntervalEnum;
@@ -529,8 +531,11 @@ SLI.ID In (Select ID From @IDs)
 
             // Save pdf with student ssn on separate file
             var pdfxp = new PdfFormatProvider();
-            var ssn = UseCPR ? student.ssn : student.ssn.Substring(0,6);
-            using var fs = System.IO.File.OpenWrite(Path.Combine(tempPath, ssn + ".pdf"));
+            var ssn = student.ssn ?? "";
+            ssn = UseCPR ? ssn : ssn.Substring(0, Math.Min(6, ssn.Length));
+            var pdfFileName = Path.Combine(tempPath, ssn + ".pdf");
+            if (Exists(pdfFileName)) pdfFileName = Path.Combine(tempPath, ssn + "_" + student.SLI_ID + ".pdf");
+            using var fs = System.IO.File.Create(pdfFileName);
             pdfxp.Export(doc, fs, TimeSpan.FromSeconds(30));
             fs.Close();
         }
