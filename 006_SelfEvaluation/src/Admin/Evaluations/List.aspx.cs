@@ -46,6 +46,10 @@ namespace SelfEvaluation.Admin.Evaluations
 
             EvaluationRepository evaluationRepository = new EvaluationRepository();
             Evaluation evaluationBeingCopied = evaluationRepository.GetById(evaluationIdToCopy.Value);
+            if (!CanManageDepartment(evaluationBeingCopied.Department.Id) || !CanManageDepartment(departmentIdForCopy.Value))
+            {
+                Response.Redirect("~/Error.aspx?errorKey=permissionError");
+            }
             List<Evaluation> evaluationsForDepartment = evaluationRepository.EvaluationsForDepartment(departmentIdForCopy.Value);
             Evaluation existingTemplateForCopy = evaluationsForDepartment.SingleOrDefault(evaluation => evaluation.Department.Id == departmentIdForCopy && evaluation.Year == yearForCopy && evaluation.ReviewType == reviewTypeForCopy);
 
@@ -72,6 +76,10 @@ namespace SelfEvaluation.Admin.Evaluations
             {
                 EvaluationRepository evaluationRepository = new EvaluationRepository();
                 Evaluation evaluationToDelete = evaluationRepository.GetById(evaluationIdToDelete.Value);
+                if (!CanManageDepartment(evaluationToDelete.Department.Id))
+                {
+                    Response.Redirect("~/Error.aspx?errorKey=permissionError");
+                }
 
                 List<string> errors = new List<string>();
 
@@ -213,6 +221,12 @@ namespace SelfEvaluation.Admin.Evaluations
 
                 work.Commit();
             }
+        }
+
+        private bool CanManageDepartment(int departmentId)
+        {
+            if (currentUser.UserType != "Faculty Administrator") return true;
+            return assignments.Any(x => x.Department.Id == departmentId && x.Division == null && x.Subdivision == null);
         }
         #endregion
 
