@@ -160,7 +160,7 @@ namespace SelfEvaluation.Admin.Reports
         private void PrintFieldRows(Table table, List<QuantifiableQuestionsReportItem> items, FormObjectBase formObject, FormFieldBase formField, bool isExport)
         {
             // Subdivision level
-            if (selectedSubdivisionId.HasValue)
+            if (selectedSubdivisionId.HasValue && selectedDivisionId.HasValue)
             {
                 Department department = departments.FirstOrDefault(x => x.Id == selectedDepartmentId);
                 Division division = department.Divisions.FirstOrDefault(x => x.Id == selectedDivisionId);
@@ -212,11 +212,16 @@ namespace SelfEvaluation.Admin.Reports
                     double parentPercent = 0;
 
                     QuantifiableQuestionsReportItem firstMatch = items.FirstOrDefault(x => x.DivisionId == division.Id && x.FieldId == formField.Id);
+                    QuantifiableQuestionsReportItem parentMatch = items.FirstOrDefault(x => x.DepartmentId == division.Department.Id && x.FieldId == formField.Id);
 
                     if (firstMatch != null)
                     {
                         unitPercent = Math.Round(((double)unitCount / (double)firstMatch.DivisionResponseCount.Value) * 100, 2);
-                        parentPercent = Math.Round(((double)parentCount / (double)firstMatch.DepartmentResponseCount.Value) * 100, 2);
+                    }
+
+                    if (parentMatch != null)
+                    {
+                        parentPercent = Math.Round(((double)parentCount / (double)parentMatch.DepartmentResponseCount.Value) * 100, 2);
                     }
 
                     table.Rows.Add(GetTableDataRow(division.Name, choice.Text, unitCount, unitPercent, parentCount, parentPercent, isExport));
@@ -238,11 +243,16 @@ namespace SelfEvaluation.Admin.Reports
                 double parentPercent = 0;
 
                 QuantifiableQuestionsReportItem firstMatch = items.FirstOrDefault(x => x.DivisionId == division.Id && x.FieldId == formField.Id);
+                QuantifiableQuestionsReportItem parentMatch = items.FirstOrDefault(x => x.DepartmentId == division.Department.Id && x.FieldId == formField.Id);
 
                 if (firstMatch != null)
                 {
                     unitPercent = Math.Round(((double)unitCount / (double)firstMatch.DivisionResponseCount.Value) * 100, 2);
-                    parentPercent = Math.Round(((double)parentCount / (double)firstMatch.DepartmentResponseCount.Value) * 100, 2);
+                }
+
+                if (parentMatch != null)
+                {
+                    parentPercent = Math.Round(((double)parentCount / (double)parentMatch.DepartmentResponseCount.Value) * 100, 2);
                 }
 
                 table.Rows.Add(GetTableDataRow(division.Name, checkbox.Properties.LabelText, unitCount, unitPercent, parentCount, parentPercent, isExport));
