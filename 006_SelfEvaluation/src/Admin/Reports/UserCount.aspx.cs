@@ -105,7 +105,7 @@ namespace SelfEvaluation.Admin.Reports
               this.currentUser, this.selectedDepartmentId, this.selectedDivisionId, 
               null, excludeSecondaryMembers, reviewType);
 
-            if (selectedSubdivisionId != null)
+            if (selectedSubdivisionId != null && selectedDivisionId != null)
             {
                 Department department = departments.FirstOrDefault(x => x.Id == selectedDepartmentId);
                 Division division = department.Divisions.FirstOrDefault(x => x.Id == selectedDivisionId);
