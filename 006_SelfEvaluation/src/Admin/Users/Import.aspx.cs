@@ -143,6 +143,7 @@ namespace SelfEvaluation.Admin.Users
                                 if (row.Cell(stepName).TryGetValue<string>(out parsedString) && parsedString.IsNotNullOrEmpty())
                                 {
                                     var stepUser = userRepo.GetByLogin(parsedString);
+                                    if (stepUser == null) continue;
 
                                     user.WorkflowSteps.Add(new WorkflowStep() { WorkflowType = "Primary", WorkflowUser = user, StepUser = stepUser, Position = position });
                                     position++;
@@ -248,7 +249,7 @@ namespace SelfEvaluation.Admin.Users
                 userWorksheet.Cell("AA" + currentRowIndex.ToString()).Value = user.ReviewType;
 
 
-                foreach (var step in user.WorkflowSteps.Where(s => s.Position > 1))
+                foreach (var step in user.WorkflowSteps.Where(s => s.Position > 1 && s.WorkflowType == "Primary"))
                 {
                     var cellName = "";
 
