@@ -92,7 +92,7 @@ namespace SelfEvaluation.Forms.Partials
 									x => x.Field.Id == ViewModel.Fields[fieldIndex].Id);
 
 							// Determine the markup we want to generate
-							var markup = "<label class=\"checkbox {0}\">" + ViewModel.Fields[fieldIndex].Properties.LabelText + "</label>";
+							var markup = "<label class=\"checkbox {0}\">" + (ViewModel.Fields[fieldIndex].Properties.LabelText ?? "").Replace("{", "{{").Replace("}", "}}") + "</label>";
 							var isChecked = checkBoxValue != null && checkBoxValue.BoolValue.HasValue ? checkBoxValue.BoolValue.Value : false;
 
 							if (isChecked)
