@@ -92,7 +92,8 @@ namespace SelfEvaluation.Domain.Entities
                     commandText.Append("    ResponseValues ");
                     commandText.Append("WHERE ");
                     commandText.Append("    FormObjectId = " + formObject.Id.ToString() + " ");
-                    commandText.Append("    AND FieldId NOT IN (" + String.Join(",", checkboxIds.ToArray<string>()) + ") ");
+                    if (checkboxIds.Count > 0)
+                        commandText.Append("    AND FieldId NOT IN (" + String.Join(",", checkboxIds.ToArray<string>()) + ") ");
 
                     // Update the labels
                     foreach (var field in ((CheckboxesObject)formObject).Fields)
@@ -119,7 +120,8 @@ namespace SelfEvaluation.Domain.Entities
                     commandText.Append("    ResponseValues ");
                     commandText.Append("WHERE ");
                     commandText.Append("    FormObjectId = " + formObject.Id.ToString() + " ");
-                    commandText.Append("    AND FieldId NOT IN (" + String.Join(",", textBoxFieldIds.ToArray<string>()) + ") ");
+                    if (textBoxFieldIds.Count > 0)
+                        commandText.Append("    AND FieldId NOT IN (" + String.Join(",", textBoxFieldIds.ToArray<string>()) + ") ");
                 }
                 else if (formObject is DropDownObject)
                 {
@@ -130,7 +132,8 @@ namespace SelfEvaluation.Domain.Entities
                     commandText.Append("    ResponseValues ");
                     commandText.Append("WHERE ");
                     commandText.Append("    FormObjectId = " + formObject.Id.ToString() + " ");
-                    commandText.Append("    AND IntValue NOT IN (" + String.Join(",", choiceIds.ToArray<string>()) + ") ");
+                    if (choiceIds.Count > 0)
+                        commandText.Append("    AND IntValue NOT IN (" + String.Join(",", choiceIds.ToArray<string>()) + ") ");
 
                     // Update the labels
                     foreach (Choice choice in ((DropDownObject)formObject).Field.Choices)
