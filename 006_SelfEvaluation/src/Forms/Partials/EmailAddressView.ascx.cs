@@ -45,7 +45,7 @@ namespace SelfEvaluation.Forms.Partials
 
                 if (this.SubmittedValue != null)
                 {
-                    panel.Controls.Add(new System.Web.UI.WebControls.Literal() { Text = this.SubmittedValue.StringValue });
+                    panel.Controls.Add(new System.Web.UI.WebControls.Literal() { Text = System.Web.HttpUtility.HtmlEncode(this.SubmittedValue.StringValue) });
                 }
 
                 this.phField.Controls.Add(panel);
