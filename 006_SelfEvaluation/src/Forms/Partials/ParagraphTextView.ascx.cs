@@ -48,7 +48,7 @@ namespace SelfEvaluation.Forms.Partials
 
                 if (this.SubmittedValue != null)
                 {
-                    panel.Controls.Add(new System.Web.UI.WebControls.Literal() { Text = this.SubmittedValue.StringValue });
+                    panel.Controls.Add(new System.Web.UI.WebControls.Literal() { Text = this.SubmittedValue.StringValue, Mode = System.Web.UI.WebControls.LiteralMode.Encode });
                 }
 
                 this.phField.Controls.Add(panel);
