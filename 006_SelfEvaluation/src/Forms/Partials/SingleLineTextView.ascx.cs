@@ -41,7 +41,7 @@ namespace SelfEvaluation.Forms.Partials {
 
                 if (SubmittedValue != null) {
                     Literal ltrField = new Literal();
-                    ltrField.Text = SubmittedValue.StringValue;
+                    ltrField.Text = System.Web.HttpUtility.HtmlEncode(SubmittedValue.StringValue);
                     divField.Controls.Add(ltrField);
                 }
 
