@@ -75,6 +75,7 @@ namespace SelfEvaluation.Forms.Partials {
                         ResponseValue submittedValue = SubmittedValues.Find(x => x.Field.Id == ViewModel.Fields[fieldIndex].Id);
                         if (submittedValue != null) {
                             Literal ltrField = new Literal();
+                            ltrField.Mode = LiteralMode.Encode;
                             ltrField.Text = submittedValue.StringValue;
                             phFields.Controls.Add(ltrField);
                         }
