@@ -22,9 +22,17 @@ namespace SelfEvaluation.Helpers
                 return value;
             }
 
-            var html = Regex.Replace(value, @"<(script|style)[^>]*>.*?</\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            html = Regex.Replace(html, @"<!--.*?-->", string.Empty, RegexOptions.Singleline);
-            html = Regex.Replace(html, @"\s+on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", string.Empty, RegexOptions.IgnoreCase);
+            var html = value;
+            string previous;
+            do
+            {
+                previous = html;
+                html = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                html = Regex.Replace(html, @"</?(script|style)\b[^>]*>?", string.Empty, RegexOptions.IgnoreCase);
+                html = Regex.Replace(html, @"<!--.*?-->", string.Empty, RegexOptions.Singleline);
+                html = Regex.Replace(html, @"(?<=[\s/""'])on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", string.Empty, RegexOptions.IgnoreCase);
+                html = Regex.Replace(html, @"(j\s*a\s*v\s*a|v\s*b)\s*s\s*c\s*r\s*i\s*p\s*t\s*:", string.Empty, RegexOptions.IgnoreCase);
+            } while (html != previous);
             return html;
         }
     }
