@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Specialized;
 using SelfEvaluation.Domain;
 using SelfEvaluation.Domain.Dto;
@@ -19,11 +20,12 @@ namespace SelfEvaluation.HttpActions
             var commentRevisionRepository = new CommentRevisionRepository();
 
             var comment = commentRepository.GetById(commentDto.Id);
+            if (!loginUser.Aliases.Any(x => x.Id == comment.User.Id)) return null;
             CommentRevision commentRevision = new CommentRevision();
 
             using (UnitOfWork unitOfWork = UnitOfWork.Start())
             {
-                if (comment.Status == CommentStatus.Saved  || commentDto.Status == CommentStatus.Submitted) // only save changes on draft comments
+                if (comment.Status == CommentStatus.Saved) // only save changes on draft comments
                 {
                     comment.Status = commentDto.Status;
                     comment.Text = commentDto.Text;
