@@ -52,10 +52,10 @@ namespace SelfEvaluation.Domain.Queries
                 user.FirstName = sqlReader["FirstName"].ToString();
                 user.LastName = sqlReader["LastName"].ToString();
                 user.Email = sqlReader["Email"].ToString();
-                user.Department = new Department { Id = DBValue.ToNullableInt(sqlReader["DepartmentId"]).Value };
-                user.PrimaryDivision = new Division { Id = DBValue.ToNullableInt(sqlReader["PrimaryDivisionId"]).Value };
-                user.PrimaryDelegate = new User { Id = DBValue.ToNullableInt(sqlReader["PrimaryDelegateId"]).Value };
-                user.SecondaryDivision = new Division { Id = DBValue.ToNullableInt(sqlReader["SecondaryDivisionId"]).Value };
+                user.Department = sqlReader["DepartmentId"] != DBNull.Value ? new Department { Id = DBValue.ToNullableInt(sqlReader["DepartmentId"]).Value } : null;
+                user.PrimaryDivision = sqlReader["PrimaryDivisionId"] != DBNull.Value ? new Division { Id = DBValue.ToNullableInt(sqlReader["PrimaryDivisionId"]).Value } : null;
+                user.PrimaryDelegate = sqlReader["PrimaryDelegateId"] != DBNull.Value ? new User { Id = DBValue.ToNullableInt(sqlReader["PrimaryDelegateId"]).Value } : null;
+                user.SecondaryDivision = sqlReader["SecondaryDivisionId"] != DBNull.Value ? new Division { Id = DBValue.ToNullableInt(sqlReader["SecondaryDivisionId"]).Value } : null;
                 user.UserType = sqlReader["UserType"].ToString();
                 user.ExcludeFromWorkflow = DBValue.ToBool(sqlReader["ExcludeFromWorkflow"]);
                 user.HmsRank = sqlReader["HmsRank"].ToString();
