@@ -98,7 +98,12 @@ namespace SelfEvaluation
 
                     pdfConverter.SavePdfFromHtmlStringToStream(stringWriter.ToString(), Request.Url.AbsoluteUri.Replace(Request.Url.PathAndQuery, string.Empty),  stream);
 
-                    zip.AddEntry(string.Format("Evaluation-{0}.pdf", response.User.EmployeeNumber), stream.ToArray());
+                    string entryName = string.Format("Evaluation-{0}.pdf", response.User.EmployeeNumber);
+                    if (zip.ContainsEntry(entryName))
+                    {
+                        entryName = string.Format("Evaluation-{0}-{1}.pdf", response.User.EmployeeNumber, response.Id);
+                    }
+                    zip.AddEntry(entryName, stream.ToArray());
                 }
 
                 System.IO.MemoryStream outputStream = new System.IO.MemoryStream();
