@@ -182,6 +182,7 @@ namespace SelfEvaluation.Admin.Users
 
         protected void btnDeleteUser_Click(object sender, EventArgs e)
         {
+            if (currentUser.UserType == "Faculty Administrator") return;
             UserRepository userRepository = new UserRepository();
             User user = userRepository.GetById(hfUserId.Value.ToNullableInt().Value);
             List<string> errors = new List<string>();
@@ -387,7 +388,7 @@ namespace SelfEvaluation.Admin.Users
             {
                 foreach (Division division in divisions)
                 {
-                    if (assignments.Count(x => x.Division.Id == division.Id) > 0)
+                    if (assignments.Count(x => x.Division != null && x.Division.Id == division.Id) > 0)
                     {
                         ddlDivision.Items.Add(new ListItem(division.Name, division.Id.ToString()));
                     }
@@ -409,7 +410,7 @@ namespace SelfEvaluation.Admin.Users
             ddlSubdivision.Items.Clear();
             if (currentUser.UserType == "System Administrator" ||
                 assignments.Count(x => x.Department.Id == selectedDepartmentId && x.Division == null) > 0 ||
-                assignments.Count(x => x.Division.Id == selectedDivisionId && x.Subdivision == null) > 0)
+                assignments.Count(x => x.Division != null && x.Division.Id == selectedDivisionId && x.Subdivision == null) > 0)
             {
                 if (subdivisions.Count > 0) ddlSubdivision.Items.Add(new ListItem("Any", string.Empty));
                 foreach (Subdivision subdivision in subdivisions)
@@ -421,7 +422,7 @@ namespace SelfEvaluation.Admin.Users
             {
                 foreach (Subdivision subdivision in subdivisions)
                 {
-                    if (assignments.Count(x => x.Subdivision.Id == subdivision.Id) > 0)
+                    if (assignments.Count(x => x.Subdivision != null && x.Subdivision.Id == subdivision.Id) > 0)
                     {
                         ddlSubdivision.Items.Add(new ListItem(subdivision.Name, subdivision.Id.ToString()));
                     }
