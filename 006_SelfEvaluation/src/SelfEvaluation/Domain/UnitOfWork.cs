@@ -6,7 +6,11 @@ namespace SelfEvaluation.Domain
 {
     public class UnitOfWork : IDisposable
     {
-        private static UnitOfWork currentUnitOfWork;
+        private static UnitOfWork currentUnitOfWork
+        {
+            get { return HttpContext.Current == null ? null : (UnitOfWork)HttpContext.Current.Items["UnitOfWork"]; }
+            set { HttpContext.Current.Items["UnitOfWork"] = value; }
+        }
 
         /// <summary>
         /// Current UnitOfWork
