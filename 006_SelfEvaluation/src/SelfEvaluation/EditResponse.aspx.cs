@@ -88,7 +88,7 @@ namespace SelfEvaluation
 
     protected override void OnLoad(EventArgs e)
     {
-      if (response == null)
+      if (response == null || !phControls.Visible)
         return;
 
       hfResponseId.Value = response.Id.ToString();
@@ -290,7 +290,7 @@ namespace SelfEvaluation
       // of the data.
 
       // Save a copy of the existing response values
-      List<ResponseValue> existingValues = response.ResponseValues.Select(rv => rv).ToList();
+      List<ResponseValue> existingValues = response.ResponseValues.Select(rv => new ResponseValue { Field = rv.Field, StringValue = rv.StringValue }).ToList();
 
       foreach (IFormObjectView view in phFormObjects.Controls)
       {
@@ -549,6 +549,8 @@ namespace SelfEvaluation
             destinationValue.Object = destinationObject;
             // We iterate over the fields in the destination object to find the matching one
             destinationValue.Field = MapFieldFromPreviousYear(sourceValue, sourceObject, destinationObject);
+            if (destinationValue.Field == null)
+              continue;
             destinationValue.IntValue = sourceValue.IntValue;
             destinationValue.Choice = MapChoiceFromPreviousYear(sourceValue, sourceObject, destinationObject);
             destinationValue.StringValue = sourceValue.StringValue.CleanHtml();
