@@ -162,7 +162,7 @@ namespace SelfEvaluation.Evaluations
 		
 		protected void LoadForm()
 		{
-			this.hfFormId.Value = this.evaluationId.Value.ToString();
+			this.hfFormId.Value = this.evaluation.Id.ToString();
 			
 			this.hfFormObjectsJson.Value = JsonHelper.Serialize(
 				this.evaluation.FormObjects.OrderBy(x => x.Position)
@@ -533,12 +533,22 @@ namespace SelfEvaluation.Evaluations
 				{
 					var field = (formObject as TableObject).Fields.FirstOrDefault(x => x.Id == dirtyField.Id);
 					
-					field.Id = (field.Id < 0) ? 0 : field.Id;
-					field.FormObject = formObject;
-					field.Key = dirtyField.Key;
-					field.Name = dirtyField.Name;
-					field.Properties = dirtyField.Properties;
-					field.Position = dirtyField.Position;
+					if (field != null)
+					{
+						field.Id = (field.Id < 0) ? 0 : field.Id;
+						field.FormObject = formObject;
+						field.Key = dirtyField.Key;
+						field.Name = dirtyField.Name;
+						field.Properties = dirtyField.Properties;
+						field.Position = dirtyField.Position;
+					}
+					else
+					{
+						field = dirtyField;
+						field.Id = 0;
+						field.FormObject = formObject;
+						(formObject as TableObject).Fields.Add(field);
+					}
 				}
 			}
 		}
