@@ -29,7 +29,7 @@ namespace SelfEvaluation.HttpActions
             if (loginUser.UserType == "Faculty Administrator")
             {
                 WorkflowStep responseStep = responseWorkflowSteps.FirstOrDefault(x => x.Position == response.WorkflowPosition);
-                secondaryUser = loginUser.Aliases.FirstOrDefault(x => x.Id == responseStep.StepUser.Id);
+                secondaryUser = responseStep == null ? null : loginUser.Aliases.FirstOrDefault(x => x.Id == responseStep.StepUser.Id);
 
                 if (secondaryUser == null)
                 {
