@@ -73,7 +73,7 @@ namespace SelfEvaluation
             Session["AlterEgoLogin"] = null;
 
             var redirect = Request.QueryString["redirect"];
-            if (!string.IsNullOrEmpty(redirect) && redirect.StartsWith("/") && !redirect.StartsWith("//"))
+            if (!string.IsNullOrEmpty(redirect) && redirect.StartsWith("/") && !redirect.StartsWith("//") && !redirect.StartsWith("/\\"))
             {
                 Response.Redirect(redirect);
             }
