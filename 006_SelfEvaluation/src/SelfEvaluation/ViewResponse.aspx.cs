@@ -181,7 +181,7 @@ namespace SelfEvaluation
 
                 var userRepository = new UserRepository();
                 IWorkflowPlugin workflowPlugin = PluginLoader.GetWorkflowPlugin();
-                if (this.currentUser.UserType == "System Administrator")
+                if (this.currentUser.UserType == "System Administrator" || (this.currentUser.UserType == "Faculty Administrator" && ddlMoveNextTop.Items.Count > 0))
                 {
                     User toUser = null;
                     if (e.CommandArgument.ToString() == "Top")
@@ -189,7 +189,12 @@ namespace SelfEvaluation
                     else
                         toUser = userRepository.GetById(Convert.ToInt32(ddlMoveNextBottom.SelectedValue));
                     workflowPlugin.MoveToStep(this.response, this.currentUser.AliasOrSelf, toUser);
-                    Response.Redirect("~/SystemQueue.aspx");
+                    if (this.currentUser.UserType == "System Administrator")
+                        Response.Redirect("~/SystemQueue.aspx");
+                    else if (this.response.User.Id == this.currentUser.AliasOrSelf.Id)
+                        Response.Redirect("~/FacultyProfile.aspx");
+                    else
+                        Response.Redirect("~/DelegateQueue.aspx");
                 }
                 else
                 {
@@ -301,7 +306,7 @@ namespace SelfEvaluation
                 if (item.IsDefault)
                     li.Selected = true;
                 ddlMoveNextTop.Items.Add(li);
-                ddlMoveNextBottom.Items.Add(li);
+                ddlMoveNextBottom.Items.Add(new ListItem(li.Text, li.Value) { Selected = li.Selected });
             }
         }
 
@@ -319,7 +324,7 @@ namespace SelfEvaluation
                 if (item.IsDefault)
                     li.Selected = true;
                 ddlMovePreviousTop.Items.Add(li);
-                ddlMovePreviousBottom.Items.Add(li);
+                ddlMovePreviousBottom.Items.Add(new ListItem(li.Text, li.Value) { Selected = li.Selected });
             }
         }
 
