@@ -126,7 +126,7 @@ namespace SelfEvaluation.Controls
         // Get the faculty administrator for the step in which the response is currently in
         WorkflowStep responseStep = steps.FirstOrDefault(x => x.Position == Response.WorkflowPosition);
 
-        enteringUser = CurrentUser.Aliases.FirstOrDefault(x => x.Id == responseStep.StepUser.Id);
+        enteringUser = (responseStep == null) ? null : CurrentUser.Aliases.FirstOrDefault(x => x.Id == responseStep.StepUser.Id);
         // if not, somehow things got out of sync, so just assign the entering user that the administrator has permission to enter relating to any step and cross fingers
         if (enteringUser == null) 
         {
@@ -177,6 +177,7 @@ namespace SelfEvaluation.Controls
         else
         {
           comment = repo.GetById(SimpleTypeExtensions.ToInt(hfCommentId.Value));
+          if (enteringUser == null || comment.User.Id != enteringUser.Id) return;
           if (comment.Status == CommentStatus.Saved)
           {
             comment.Status = CommentStatus.Saved;
