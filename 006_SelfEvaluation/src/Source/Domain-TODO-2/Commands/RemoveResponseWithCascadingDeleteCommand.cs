@@ -46,6 +46,7 @@ namespace SelfEvaluation.Domain.Commands
             command.CommandText = sql.ToString();
             command.Parameters.Add("@responseId", System.Data.SqlDbType.Int).Value = _responseId;
             SqlDataReader dataReader = command.ExecuteReader();
+            dataReader.Close();
         }
     }
 }
