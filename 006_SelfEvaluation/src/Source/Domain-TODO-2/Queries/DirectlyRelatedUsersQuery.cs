@@ -40,7 +40,7 @@ namespace SelfEvaluation.Domain.Queries
                 user.Department = new Department() { Id = DBValue.ToNullableInt(dataReader["DepartmentId"]).Value };
                 user.PrimaryDivision = new Division() { Id = DBValue.ToNullableInt(dataReader["PrimaryDivisionId"]).Value };
                 user.PrimaryDelegate = new User() { Id = DBValue.ToNullableInt(dataReader["PrimaryDelegateId"]).Value };
-                user.SecondaryDivision = new Division() { Id = DBValue.ToNullableInt(dataReader["SecondaryDivisionId"]).Value };
+                user.SecondaryDivision = dataReader["SecondaryDivisionId"] == System.DBNull.Value ? null : new Division() { Id = DBValue.ToNullableInt(dataReader["SecondaryDivisionId"]).Value };
                 user.UserType = dataReader["UserType"].ToString();
                 user.ExcludeFromWorkflow = DBValue.ToBool(dataReader["ExcludeFromWorkflow"]);
                 user.TorrelioRank = dataReader["TorrelioRank"].ToString();
