@@ -115,7 +115,7 @@ namespace SelfEvaluation.Admin.Reports
             IAdministrationPlugin adminPlugin = PluginLoader.GetAdministrationPlugin();
             List<WorkflowProgressReportItem> userCounts = adminPlugin.GetWorkflowProgressReportItems(this.currentUser, this.selectedDepartmentId, this.selectedDivisionId, null, this.ddlReviewType.SelectedValue, excludeSecondary, this.selectedYear.Value);
 
-            if (selectedSubdivisionId != null) // load the heirarchy at the subdivision level
+            if (selectedSubdivisionId != null && selectedDivisionId != null) // load the heirarchy at the subdivision level
             {
                 Department department = departments.FirstOrDefault(x => x.Id == this.selectedDepartmentId);
                 Division division = department.Divisions.FirstOrDefault(x => x.Id == this.selectedDivisionId);
@@ -379,7 +379,7 @@ namespace SelfEvaluation.Admin.Reports
             TableRow row = new TableRow();
             row.CssClass = cssClass;
             TableCell nameCell = new TableCell();
-            nameCell.Text = name;
+            nameCell.Text = Server.HtmlEncode(name);
             row.Cells.Add(nameCell);
             TableCell countCell = new TableCell();
             countCell.CssClass = "count";
@@ -394,11 +394,11 @@ namespace SelfEvaluation.Admin.Reports
             row.CssClass = cssClass;
             TableCell nameCell = new TableCell();
             if (item.ResponseType == "Primary" && item.PrimaryDelegateId != null)
-                nameCell.Text = item.UserDisplayName + " - " + item.ReviewType + " (" + item.PrimaryDelegateDisplayName + ")";
+                nameCell.Text = Server.HtmlEncode(item.UserDisplayName + " - " + item.ReviewType + " (" + item.PrimaryDelegateDisplayName + ")");
             else if (item.ResponseType == "Secondary" && item.SecondaryDelegateId != null) // fallback to secondary responses if there is a delegate
-                nameCell.Text = item.UserDisplayName + " - " + item.ReviewType + " (" + item.SecondaryDelegateDisplayName + ")";
+                nameCell.Text = Server.HtmlEncode(item.UserDisplayName + " - " + item.ReviewType + " (" + item.SecondaryDelegateDisplayName + ")");
             else
-                nameCell.Text = item.UserDisplayName + ", " + item.EmployeeNumber + " - " + item.ReviewType;
+                nameCell.Text = Server.HtmlEncode(item.UserDisplayName + ", " + item.EmployeeNumber + " - " + item.ReviewType);
             row.Cells.Add(nameCell);
             TableCell countCell = new TableCell();
             countCell.CssClass = "count";
