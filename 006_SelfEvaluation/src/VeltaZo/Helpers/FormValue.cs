@@ -2,6 +2,7 @@ namespace SelfEvaluation.Helpers;
 
 using System.Collections.Specialized;
 using System;
+using System.Globalization;
 
 public static class FormValue
 {
@@ -70,7 +71,7 @@ public static class FormValue
     {
         if (dateValue.HasValue)
         {
-            return "'" + dateValue.ToString() + "'";
+            return "'" + dateValue.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + "'";
         }
         else
         {
