@@ -480,6 +480,14 @@ Values (@miretiaUserId, @sliId, @regNo, @permissionGroup, @miretiaSettingsId, @m
                 // of a connection issue.
                 throw;
             }
+            catch (ELDANORException ex) when (ex.ExceptionCode == ELDANORExceptionCode.InvalidInput)
+            {
+                throw;
+            }
+            catch (HttpRequestException ex) when (ex.Data.Contains("StatusCode"))
+            {
+                throw;
+            }
             catch (Exception)
             {
                 if (insertNotCreate)
@@ -618,7 +626,7 @@ And(MIRETIASettings.PermissionGroup = @permission)
 
                 if (string.IsNullOrEmpty(content))
                 {
-                    throw new ELDANORException(ELDANORExceptionCode.ThisItemDoesntExist);
+                    throw new ELDANORException(ELDANORExceptionCode.NoAvailableConnectionToThirdParty);
                 }
 
                 Errors errors = JsonSerializer.Deserialize<Errors>(content);
