@@ -106,6 +106,10 @@ Delete From Parking_Users Where ID = @id";
         private static async Task<string> Send(HttpMethod method, ParkingConnectionSettings settings, string path, Registration registration)
         {
             var request = new HttpRequestMessage(method, settings.Url.TrimEnd('/') + "/" + path);
+            if (!string.IsNullOrEmpty(settings.UserName))
+            {
+                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(settings.UserName + ":" + settings.Password)));
+            }
             if (registration != null)
             {
                 request.Content = new StringContent(JsonSerializer.Serialize(registration), Encoding.UTF8, "application/json");
