@@ -52,8 +52,8 @@ Where Absence_AdminAbsentNotices.StartDate < @endDate And Absence_AdminAbsentNot
                 Days = student.GroupBy(l => ((DateTime)l["RealStartDate"]).Date).Select(day => new StudentAbsenceDayWithReasons
                 {
                     Date = day.Key,
-                    AvailableMinutes = day.Sum(l => Convert.ToDouble(l["AvailableMinutes"])),
-                    AbsenceMinutes = day.Sum(l => Convert.ToDouble(l["AbsenceMinutes"])),
+                    AvailableMinutes = day.Sum(l => l["AvailableMinutes"] is DBNull ? 0 : Convert.ToDouble(l["AvailableMinutes"])),
+                    AbsenceMinutes = day.Sum(l => l["AbsenceMinutes"] is DBNull ? 0 : Convert.ToDouble(l["AbsenceMinutes"])),
                     StudentReasons = day.Select(l => l.SafeGetString("StudentReason")).Where(r => !string.IsNullOrWhiteSpace(r)).ToArray(),
                     TeacherReasons = notes.Where(n => Convert.ToInt32(n["SLI_ID"]) == student.Key && ((DateTime)n["note_date"]).Date == day.Key)
                         .Select(n => n.SafeGetString("note")).ToArray(),
