@@ -90,10 +90,16 @@ Order By {entries}.RealStartDateTime", connection);
             // A server given as a relative path lies under the site's folder, as the site's own connections resolve it.
             string server = !string.IsNullOrEmpty(Server) && !System.IO.Path.IsPathRooted(Server) ? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Server) : Server;
             var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = server, ["Database"] = DatabaseName };
+            builder["Encrypt"] = Encryption;
+            builder["TrustServerCertificate"] = TrustServerCertificate;
             if (!string.IsNullOrEmpty(User))
             {
                 builder["User ID"] = User;
                 builder["Password"] = Password;
+            }
+            else
+            {
+                builder["Integrated Security"] = true;
             }
             return builder;
         }
