@@ -67,6 +67,9 @@ namespace ELDANOR.Data.Controllers.Absence
                     users.Add(currentUser);
 
                     currentUserNumber = row["SLI_ID_Student"].ToString();
+                    prevNoteText = "";
+                    prevSmsText = "";
+                    prevAbsentNoteText = "";
                 }
 
                 if (row["note"].ToString() != prevNoteText && row["note"].ToString() != "")
