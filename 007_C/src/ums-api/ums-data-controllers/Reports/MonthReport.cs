@@ -210,6 +210,7 @@ namespace ELDANOR.Data.Controllers.Reports
 		private void Tlm_NewContainer(object oSender, Root.Reports.TlmBase.NewContainerEventArgs ea)
 		{
 			new Root.Reports.Page(this);
+			topOffset = rPosTop;
 			var container = ea.container;
 			var studentInfo = settings.StudentInfo;
 			var contactPersonInfo = settings.ContactPersonInfo;
