@@ -17,7 +17,7 @@ ALTER TABLE Students ADD LanguageID INT;
 CREATE TABLE Languages (LCID INT PRIMARY KEY, Description NVARCHAR(100), Culture NVARCHAR(20), AllowedOnWeb BIT);
 CREATE TABLE UMSWebGeneralSettings_Xref_Languages (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebGeneralSettings_ID INT, Languages_LCID INT);
 
--- Shared search (issue 6): activity rows of Students, guest and multiple users, sick-employee departments, timetable activities
+-- Shared search: activity rows of Students, guest and multiple users, sick-employee departments, timetable activities
 ALTER TABLE Students ADD Aktivitet NVARCHAR(100);
 ALTER TABLE Students ADD Kort_betegnelse NVARCHAR(200);
 ALTER TABLE Students ADD CPR NVARCHAR(20);
@@ -131,7 +131,7 @@ IF @DeleteRule = 1
     Delete From Absence_ExcludeRules Where ID = @Rule_ID
 ');
 
--- Passwords and user accounts (issue 9)
+-- Passwords and user accounts
 CREATE TABLE IF NOT EXISTS DomainAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, Domain NVARCHAR(100), Username NVARCHAR(100), Password NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Office365Settings (ID INT IDENTITY(1,1) PRIMARY KEY, TenantId NVARCHAR(100), ClientId NVARCHAR(100), ClientSecret NVARCHAR(200),
     Office365TenantSettings_ID INT);
@@ -218,7 +218,7 @@ ALTER TABLE Students ADD FORNAVNE NVARCHAR(100);
 CREATE TABLE IF NOT EXISTS DisableEnableLog (ID INT IDENTITY(1,1) PRIMARY KEY, ByUserName NVARCHAR(100), UserName NVARCHAR(100), Action NVARCHAR(20),
     Reason NVARCHAR(MAX), TimeStamp DATETIME);
 
--- Exams, timetable, grades and the user's own pages (issue 11): the timetable's lessons with their students, teachers, rooms,
+-- Exams, timetable, grades and the user's own pages: the timetable's lessons with their students, teachers, rooms,
 -- the site's homework and comments per lesson, the web timetable's settings
 CREATE TABLE IF NOT EXISTS SkemaBrikkerNewEntries (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), Subject NVARCHAR(200),
     Teacher NVARCHAR(100), Activity NVARCHAR(100), ActivityDescription NVARCHAR(200), LessonNumber NVARCHAR(20), Dato NVARCHAR(10),
@@ -240,7 +240,7 @@ CREATE TABLE IF NOT EXISTS MailAccounts (ID INT IDENTITY(1,1) PRIMARY KEY, MailS
     MailServerPassword NVARCHAR(200), MailAccountFrom NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Table_DatabaseInformation (GlobalMailAddress INT);
 
--- Consent module (issue 19): the questions of each template (ConfigurationTable.Number), their texts per language
+-- Consent module: the questions of each template (ConfigurationTable.Number), their texts per language
 -- (heading, text, option), the options, the students' answers and the module's settings per language.
 CREATE TABLE IF NOT EXISTS ConsentTemplateQuestions (ID INT IDENTITY(1,1) PRIMARY KEY, ConfigurationTable_Number INT, MasterQuestionId INT,
     IsSingleAnswer BIT DEFAULT 0, IsTrueFalse BIT DEFAULT 0, IsMandatory BIT DEFAULT 0, IsDeleted BIT DEFAULT 0,
@@ -255,7 +255,7 @@ CREATE TABLE IF NOT EXISTS ConsentStudentAnswers (ID INT IDENTITY(1,1) PRIMARY K
     ConsentQuestionOptions_ID INT, TrueFalseAnswer BIT, IsDeleted BIT DEFAULT 0, Created DATETIME);
 CREATE TABLE IF NOT EXISTS ConsentSettings (LCID INT PRIMARY KEY, InfoText NVARCHAR(MAX), AlertForNoConsent NVARCHAR(MAX), EmailSubject NVARCHAR(500),
     EmailBodyPre NVARCHAR(MAX), EmailBodyPost NVARCHAR(MAX));
--- Single sign-on (issue 10): the SSO set-ups (SSOSettings), their identity providers (SSOSetting, enabled and forced per
+-- Single sign-on: the SSO set-ups (SSOSettings), their identity providers (SSOSetting, enabled and forced per
 -- set-up in SSOSettings_SSOSetting), the kinds of provider (SSOType), the set-up each web site uses; the OAuth users.
 CREATE TABLE IF NOT EXISTS SSOSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS SSOSetting (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), Name NVARCHAR(500),
@@ -271,7 +271,7 @@ CREATE TABLE IF NOT EXISTS GoogleApps_Learners (ID INT IDENTITY(1,1) PRIMARY KEY
 CREATE TABLE IF NOT EXISTS GoogleApps_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), MailAlias NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS itslearning_Learners (UserName NVARCHAR(100), itslearningUserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS itslearning_Teachers (UserName NVARCHAR(100), itslearningUserName NVARCHAR(100));
--- Exams (issue 11): what the exam overview and the exam pop-up keep of a monitored exam (its room, type, settings), the
+-- Exams: what the exam overview and the exam pop-up keep of a monitored exam (its room, type, settings), the
 -- site's exam settings, editor groups and the files copied to participants.
 ALTER TABLE Exams_Monitored ADD RoomDescription NVARCHAR(200);
 ALTER TABLE Exams_Monitored ADD EvaluationFormShortDescription NVARCHAR(200);
@@ -305,14 +305,14 @@ ALTER TABLE SLI ADD SLI_ID_Parent NVARCHAR(100);
 -- the Scrive settings a web site uses (UMSWebGeneralSettings.ScriveSettings_ID): the access token of the Scrive eID hub
 CREATE TABLE IF NOT EXISTS ScriveSettings (ID INT IDENTITY(1,1) PRIMARY KEY, AccessToken NVARCHAR(1000));
 ALTER TABLE UMSWebGeneralSettings ADD ScriveSettings_ID INT;
--- Lending (issue 11): the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
+-- Lending: the items lent to each user (ELDANOR.Common.LendingType: the school's own or the library system's).
 CREATE TABLE IF NOT EXISTS LendingItems (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Title NVARCHAR(200), LendingType INT,
     LendingDate DATETIME, ReturnDate DATETIME, Recalled BIT);
--- Grades (issue 11): the students' grades as the administrative system gives them.
+-- Grades: the students' grades as the administrative system gives them.
 CREATE TABLE IF NOT EXISTS Grades (UserName NVARCHAR(100), DueDate DATETIME, EducationDescription NVARCHAR(200), CourseDescription NVARCHAR(200),
     CourseLevel NVARCHAR(20), GradeValue NVARCHAR(20), EvaluationFormDescription NVARCHAR(200), EvaluationFormShortDescription NVARCHAR(50),
     Comment NVARCHAR(MAX), ECTS NVARCHAR(20));
--- Absence e-mail reports (issue 7): the reports, their content elements and the order of the elements in each report;
+-- Absence e-mail reports: the reports, their content elements and the order of the elements in each report;
 -- the welcome-portal settings, styles and pages the report editor also reads
 CREATE TABLE IF NOT EXISTS Absence_EmailReports (ID INT IDENTITY(1,1) PRIMARY KEY, ReportName NVARCHAR(200) UNIQUE, ReportDescription NVARCHAR(MAX), published BIT);
 CREATE TABLE IF NOT EXISTS Absence_EmailReports_ContentElements (ID INT IDENTITY(1,1) PRIMARY KEY, Element_type INT, Element_Name_DK NVARCHAR(200),
@@ -324,7 +324,7 @@ CREATE TABLE IF NOT EXISTS WelcomeSettings (ID INT IDENTITY(1,1) PRIMARY KEY, De
 CREATE TABLE IF NOT EXISTS WelcomeStyles (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), IsSystem BIT, CSS NVARCHAR(MAX), BackGroundImage NVARCHAR(500));
 CREATE TABLE IF NOT EXISTS WelcomePages (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), HTML_DK NVARCHAR(MAX), HTML_US NVARCHAR(MAX),
     PageType INT, IsSystem BIT, AllowCopy BIT, UMSWebGeneralSettings_ID INT);
--- Absence notes (issue 7): the notes' kind, day, visibility and lesson as the site writes them; the extended municipality
+-- Absence notes: the notes' kind, day, visibility and lesson as the site writes them; the extended municipality
 -- access dates saved with them
 ALTER TABLE Absence_Notes ADD notetype INT;
 ALTER TABLE Absence_Notes ADD notedate DATETIME;
@@ -336,17 +336,17 @@ ALTER TABLE Absence_Notes ADD SkemaBegivenhed_ID NVARCHAR(100);
 ALTER TABLE Absence_Notes ADD SkemaBrikkerAdminServers_ID INT;
 CREATE TABLE IF NOT EXISTS ExtendedMunicipalityAccess (SLI_ID INT PRIMARY KEY, SearchableCV DATE, SearchableCV_ModifiedBy INT,
     SearchableCV_LastModified DATETIME, IndependentUseOfJobLog DATE, IndependentUseOfJobLog_ModifiedBy INT, IndependentUseOfJobLog_LastModified DATETIME);
--- Merge letters (issue 6): the letter's text, whether it is offered on the web and to which group; the Digital Post log
+-- Merge letters: the letter's text, whether it is offered on the web and to which group; the Digital Post log
 ALTER TABLE ActivitiesWebMergeLists ADD HTML NVARCHAR(4000);
 ALTER TABLE ActivitiesWebMergeLists ADD ShowOnWeb BIT;
 ALTER TABLE ActivitiesWebMergeLists ADD ADGroup NVARCHAR(200);
 CREATE TABLE IF NOT EXISTS DigitalPostLog (ID INT IDENTITY(1,1) PRIMARY KEY, SLI_ID INT, SenderSLI_ID INT, Confidential BIT, Status INT, StatusMessage NVARCHAR(MAX),
     SendToMail NVARCHAR(200), WhenSubmitted DATETIMEOFFSET, WhenSent DATETIMEOFFSET, SendStartTime DATETIMEOFFSET, UUID UNIQUEIDENTIFIER, Label NVARCHAR(500),
     Message NVARCHAR(MAX), DigitalPostStatusMessage NVARCHAR(MAX), SenderSystem INT, DigitalPostSettings_ID INT);
--- Absence statistics (issue 7): whether a student is still active
+-- Absence statistics: whether a student is still active
 ALTER TABLE SLI ADD SLI_Student_Active BIT DEFAULT 1;
 ALTER TABLE Students ADD ELEV_I_SKOLEFORLOB_SlutDato DATETIME;
--- Absence protocol's class list (issue 7): the lessons' teachers, the students' CPR and card use, the lesson number, the
+-- Absence protocol's class list: the lessons' teachers, the students' CPR and card use, the lesson number, the
 -- admin servers' default status, the SMS sick reports, students' reasons and announced future absence as the list reads them
 CREATE TABLE IF NOT EXISTS Absence_TimeTable_Teachers (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, CPR NVARCHAR(20));
 CREATE TABLE IF NOT EXISTS Absence_Stat_TimeTable_Teachers (SkemaBegivenhed_ID NVARCHAR(100), SkemaBrikkerAdminServers_ID INT, SLI_ID INT, CPR NVARCHAR(20));
@@ -388,7 +388,7 @@ ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityDescription NVARCHAR(20
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD LessonNumber NVARCHAR(20);
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD RealEndDateTime DATETIME;
 CREATE TABLE IF NOT EXISTS TimeTable_PausesPrStudentPrBlock (SkemaBrikkerAdminServers_ID INT, SkemaBegivenhed_ID NVARCHAR(100), SLI_ID INT, StartTime DATETIME, EndTime DATETIME);
--- Integration web services for other systems (issue 14): Reindex, Safeticket, NorvoRix, DataExport, Bibliomatik
+-- Integration web services for other systems: Reindex, Safeticket, NorvoRix, DataExport, Bibliomatik
 CREATE TABLE IF NOT EXISTS WebLogins (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Password NVARCHAR(100), ModuleType INT, Description NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS Reindex (ID INT IDENTITY(1,1) PRIMARY KEY, CustomerID INT, EmailType NVARCHAR(10), TAG NVARCHAR(100), ReindexMailAlias NVARCHAR(100), ReindexMailDomain NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Safeticket (ID INT IDENTITY(1,1) PRIMARY KEY, EmailType INT, SafeticketMailAlias NVARCHAR(100), SafeticketMailDomain NVARCHAR(100));
@@ -445,7 +445,7 @@ ALTER TABLE Students ADD PicturePrivacySetting INT DEFAULT 0;
 -- an activity's course as the data export lists it (UsersOnActivities)
 ALTER TABLE Students ADD Course_ID NVARCHAR(100);
 ALTER TABLE Students ADD Skolefag_Kort_Betegnelse NVARCHAR(200);
--- The Office 365, Google and PaperCut pages (issue 14)
+-- The Office 365, Google and PaperCut pages
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebooks (ID INT IDENTITY(1,1) PRIMARY KEY, Title NVARCHAR(200), oneNoteWebUrl NVARCHAR(500), IsCreated BIT, NotActive DATETIME);
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebook_Learners (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS Office365OneNoteClassNotebook_Teachers (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100));
@@ -466,7 +466,7 @@ CREATE TABLE IF NOT EXISTS GoogleAppsXRef_Teachers_Drives (GoogleApps_Drives_ID 
 CREATE TABLE IF NOT EXISTS PaperCutSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200), URL NVARCHAR(200), PortNumber INT, Token NVARCHAR(200));
 ALTER TABLE ConfigurationTable ADD PaperCutSettings_ID INT;
 
--- Welcome portal, operations dashboard, employee sick leave and the admin pages (issue 12)
+-- Welcome portal, operations dashboard, employee sick leave and the admin pages
 CREATE TABLE IF NOT EXISTS User_Login_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), TimeStamp DATETIME, Success BIT);
 CREATE TABLE IF NOT EXISTS SLI_UsersWihtNoUniLogin (ID INT IDENTITY(1,1) PRIMARY KEY, SSN NVARCHAR(20), BirthDay NVARCHAR(10), WhenAdded DATETIME);
 -- the users the template program read before its criteria, which the dashboard names when they miss a UNI-Login and the progress check searches
@@ -522,7 +522,7 @@ CREATE TABLE IF NOT EXISTS Links (ID INT IDENTITY(1,1) PRIMARY KEY, Description 
 CREATE TABLE IF NOT EXISTS LinksSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Description NVARCHAR(200));
 CREATE TABLE IF NOT EXISTS LinksSettings_Links_Xref (ID INT IDENTITY(1,1) PRIMARY KEY, LinksSettings_ID INT, Links_ID INT, SortOrder INT);
 ALTER TABLE ConfigurationTable ADD LinksSettings_ID INT;
--- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights (issue 13)
+-- MVC areas: the absence warning log, Digital Post log, STIL roles and web rights
 ALTER TABLE Students ADD DepartmentCode NVARCHAR(100);
 ALTER TABLE Students ADD Department NVARCHAR(200);
 ALTER TABLE Students ADD AktivitetsID NVARCHAR(100);
@@ -538,7 +538,7 @@ CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Users (ID INT IDENTITY(1,1) 
 CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_Activities (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, Activity_ID NVARCHAR(100));
 CREATE TABLE IF NOT EXISTS UMSWebRightsCustomGroups_ConfigurationTable (ID INT IDENTITY(1,1) PRIMARY KEY, UMSWebRightsCustomGroups_ID INT, ConfigurationTable_ID INT);
 
--- The mobile app's API (issue 13): its menus and each user's order, the database version, the app's pictures and colours,
+-- The mobile app's API: its menus and each user's order, the database version, the app's pictures and colours,
 -- the school information pages, the reasons of calling in sick
 CREATE TABLE IF NOT EXISTS AppMenus (ID INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(100), SortOrder INT, LicenseType INT);
 CREATE TABLE IF NOT EXISTS AppMenuOrder (UserName NVARCHAR(100), AppMenus_ID INT, SortOrder INT);
@@ -546,7 +546,7 @@ CREATE TABLE IF NOT EXISTS DatabaseVersion (ID INT IDENTITY(1,1) PRIMARY KEY, Ve
 CREATE TABLE IF NOT EXISTS AppImages (Resource INT, Image VARBINARY(8000), LastChanged DATETIME);
 ALTER TABLE UMSWebGeneralSettings ADD AppColorPrimary NVARCHAR(20);
 ALTER TABLE UMSWebGeneralSettings ADD AppColorSecondary NVARCHAR(20);
--- The log-in (issue 24): the site's groups whose members get a role, and the settings the logged-in user is given
+-- The log-in: the site's groups whose members get a role, and the settings the logged-in user is given
 ALTER TABLE UMSWebGeneralSettings ADD GlobalAdmin NVARCHAR(200);
 ALTER TABLE UMSWebGeneralSettings ADD WelcomeAdmin NVARCHAR(200);
 ALTER TABLE UMSWebGeneralSettings ADD SickEmployee_Admin NVARCHAR(200);
@@ -578,7 +578,7 @@ ALTER TABLE UMSWebGeneralSettings ADD ShowPrivateMobilePhone BIT DEFAULT 1;
 ALTER TABLE UMSWebGeneralSettings ADD ShowWorkPhone BIT DEFAULT 1;
 ALTER TABLE UMSWebGeneralSettings ADD ShowWorkMobilePhone BIT DEFAULT 1;
 ALTER TABLE UMSWebGeneralSettings ADD ShowAllowNeverReceiveSMS BIT DEFAULT 1;
--- The rights and settings of the site (issue 32): per template the groups whose members may reset its users' passwords, disable
+-- The rights and settings of the site: per template the groups whose members may reset its users' passwords, disable
 -- and enable them and block their internet; the site's groups whose members get the kiosk, power-save, group folders, SMS news and
 -- my-info picture; the STIL institutions' administrator groups; the values given to the user; the site's own settings (NULL: the default)
 ALTER TABLE ConfigurationTable ADD CSPADGroup NVARCHAR(200);
@@ -669,13 +669,13 @@ CREATE TABLE IF NOT EXISTS Failsafe (GetStudentsAllow2Run INT);
 CREATE TABLE IF NOT EXISTS Failsafe_Log (ID INT IDENTITY(1,1) PRIMARY KEY, UMSProgram NVARCHAR(100), ErrorText NVARCHAR(MAX), WhenCreated DATETIME);
 CREATE TABLE IF NOT EXISTS UniSyncSettings (ID INT IDENTITY(1,1) PRIMARY KEY, UseUniSync BIT);
 ALTER TABLE SLI ADD SLI_Employee_Active BIT;
--- Apple School Manager (issue 13): the activities each teacher exports; the directory groups of the templates
+-- Apple School Manager: the activities each teacher exports; the directory groups of the templates
 CREATE TABLE IF NOT EXISTS AppleSchoolActivities (ID INT IDENTITY(1,1) PRIMARY KEY, UserName NVARCHAR(100), Activity NVARCHAR(100));
 ALTER TABLE ConfigurationTable ADD ActivitiesADGroupName NVARCHAR(200);
 ALTER TABLE ConfigurationTable ADD TypeOfStudent NVARCHAR(50);
 ALTER TABLE ConfigurationTable ADD GUADGroup NVARCHAR(200);
 ALTER TABLE ConfigurationTable ADD MUADGroup NVARCHAR(200);
--- The absence statistics (issue 7): the students a user watches, and each student's contact teacher (his CPR)
+-- The absence statistics: the students a user watches, and each student's contact teacher (his CPR)
 CREATE TABLE IF NOT EXISTS Absence_MonitorStudents (owner_sli INT, monitored_sli INT, Reason NVARCHAR(MAX), TooLate BIT, Lagal BIT, illegal BIT,
     enddate DATETIME, WantEmails BIT, WantSMS BIT, isAbsenceLimit BIT, absenceLimit INT, absenceLimitFrom DATETIME, absenceLimitTo DATETIME);
 ALTER TABLE Students ADD ContactTeacherSSN NVARCHAR(20);
@@ -690,11 +690,11 @@ ALTER TABLE Absence_Stat_TimeTableNewEntries ADD ActivityShortDescription NVARCH
 ALTER TABLE Absence_Stat_TimeTableNewEntries ADD Excluded BIT DEFAULT 0;
 ALTER TABLE Absence_Stat_TimeTable_Students ADD Excluded BIT DEFAULT 0;
 CREATE TABLE IF NOT EXISTS Users_GeoCode (SLI_ID INT, lat DECIMAL(9,6), long DECIMAL(9,6));
--- The app's absence (issue 13): the absence SMS keywords (kind 0 sick, 1 available; a student's or an employee's) and the
+-- The app's absence: the absence SMS keywords (kind 0 sick, 1 available; a student's or an employee's) and the
 -- municipality's Danish education module test status of a student
 CREATE TABLE IF NOT EXISTS AbsenceSMSSettings (ID INT IDENTITY(1,1) PRIMARY KEY, Keyword NVARCHAR(50), AbsenceType INT, Employee BIT DEFAULT 0);
 ALTER TABLE ExtendedMunicipalityAccess ADD DanishEducationModuleTestStatus NVARCHAR(100);
--- The welcome portal's wizard (issue 12): the portals a user has accepted, one id a line
+-- The welcome portal's wizard: the portals a user has accepted, one id a line
 ALTER TABLE ActivitiesSMSPhoneNumbers ADD WelcomeAccepted_IDs NVARCHAR(4000);
 -- my info (the user's own info page): the work mobile, the employee's note, the mail forwardings to the private mail and the changes queued for the admin system
 ALTER TABLE Students ADD WorkMobilePhone NVARCHAR(50);
