@@ -1,4 +1,4 @@
-// Namespaces of the UMS API that Global.2.asax.cs and the log-in page import without using a type of them.
+// Namespaces of the UMS API that Global.asax.SamlAndLogin.cs and the log-in page import without using a type of them.
 namespace UMS.API.Controllers { }
 namespace UMS.API.ControllersV2 { }
 namespace UMS.API.Helper { }
