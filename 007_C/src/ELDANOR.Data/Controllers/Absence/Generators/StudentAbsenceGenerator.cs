@@ -66,8 +66,8 @@ Group By Absence_Stat_TimeTable_Students.SLI_ID, Absence_Stat_TimeTableNewEntrie
                 SLI_ID = Convert.ToInt32(row["SLI_ID"]),
                 activity = row.SafeGetString("activity"),
                 activityType = row.SafeGetString("activityType"),
-                AvailableMinutes = Convert.ToDouble(row["AvailableMinutes"]),
-                AbsenceMinutes = Convert.ToDouble(row["AbsenceMinutes"]),
+                AvailableMinutes = row["AvailableMinutes"] is DBNull ? 0 : Convert.ToDouble(row["AvailableMinutes"]),
+                AbsenceMinutes = row["AbsenceMinutes"] is DBNull ? 0 : Convert.ToDouble(row["AbsenceMinutes"]),
             });
         }
 
