@@ -48,6 +48,10 @@ namespace UserManagement
                 builder["User ID"] = StudentsServerUser;
                 builder["Password"] = StudentsServerPassword;
             }
+            else
+            {
+                builder["Integrated Security"] = true;
+            }
             if (!string.IsNullOrEmpty(applicationName))
             {
                 builder["Application Name"] = applicationName;
