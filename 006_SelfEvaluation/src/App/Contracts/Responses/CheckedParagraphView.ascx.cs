@@ -98,7 +98,7 @@ namespace SelfEvaluation.Forms.Partials
 				// Handle CheckBox
 
 				// text
-				var checkBoxMarkup = "<label class=\"checkbox {0}\">" + ViewModel.Checkbox.Properties.LabelText +
+				var checkBoxMarkup = "<label class=\"checkbox {0}\">" + (ViewModel.Checkbox.Properties.LabelText ?? "").Replace("{", "{{").Replace("}", "}}") +
 				                     "</label>";
 
 				// add the right checkbox class
@@ -114,6 +114,7 @@ namespace SelfEvaluation.Forms.Partials
 				if (textAreaValue != null)
 				{
 					var textAreaLiteral = new Literal();
+					textAreaLiteral.Mode = LiteralMode.Encode;
 					textAreaLiteral.Text = textAreaValue.StringValue;
 					textAreaPanel.Controls.Add(textAreaLiteral);
 				}
