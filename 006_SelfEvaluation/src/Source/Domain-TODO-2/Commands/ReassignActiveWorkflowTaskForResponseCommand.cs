@@ -36,6 +36,7 @@ namespace SelfEvaluation.Domain.Commands
             command.Parameters.Add("@task", System.Data.SqlDbType.VarChar, 50).Value = "Review";
             command.Parameters.Add("@createdOn", System.Data.SqlDbType.DateTime).Value = DateTime.Now;
             SqlDataReader dataReader = command.ExecuteReader();
+            dataReader.Close();
         }
     }
 }
