@@ -26,7 +26,7 @@ namespace SelfEvaluation.Domain.Queries
             command.CommandText += "WHERE ";
             command.CommandText += "    usr.UserType = 'Division Chief' AND usr.PrimaryDivisionId = @divisionId ";
             command.Parameters.Add("@divisionId", System.Data.SqlDbType.Int).Value = _divisionId;
-            SqlDataReader dataReader = command.ExecuteReader();
+            using (SqlDataReader dataReader = command.ExecuteReader())
             if (dataReader.Read())
             {
                 user = new User();
@@ -37,8 +37,8 @@ namespace SelfEvaluation.Domain.Queries
                 user.Email = dataReader["Email"].ToString();
                 user.Department = new Department() { Id = DBValue.ToNullableInt(dataReader["DepartmentId"]).Value };
                 user.PrimaryDivision = new Division() { Id = DBValue.ToNullableInt(dataReader["PrimaryDivisionId"]).Value };
-                user.PrimaryDelegate = new User() { Id = DBValue.ToNullableInt(dataReader["PrimaryDelegateId"]).Value };
-                user.SecondaryDivision = new Division() { Id = DBValue.ToNullableInt(dataReader["SecondaryDivisionId"]).Value };
+                user.PrimaryDelegate = dataReader["PrimaryDelegateId"] == System.DBNull.Value ? null : new User() { Id = DBValue.ToNullableInt(dataReader["PrimaryDelegateId"]).Value };
+                user.SecondaryDivision = dataReader["SecondaryDivisionId"] == System.DBNull.Value ? null : new Division() { Id = DBValue.ToNullableInt(dataReader["SecondaryDivisionId"]).Value };
                 user.UserType = dataReader["UserType"].ToString();
                 user.ExcludeFromWorkflow = DBValue.ToBool(dataReader["ExcludeFromWorkflow"]);
                 user.TorrelioRank = dataReader["TorrelioRank"].ToString();
