@@ -27,7 +27,7 @@ namespace SelfEvaluation.Domain.Queries
             command.CommandText += "ORDER BY ";
             command.CommandText += "    div.Name ASC ";
             command.Parameters.Add("@departmentId", System.Data.SqlDbType.Int).Value = _departmentId;
-            SqlDataReader dataReader = command.ExecuteReader();
+            using (SqlDataReader dataReader = command.ExecuteReader())
             while (dataReader.Read())
             {
                 Division division = new Division();
