@@ -53,29 +53,36 @@ namespace FenvoRo
                 throw new ArgumentNullException("guid can't be null.");
             }
 
-            ChangePasswordRequest FoundRequest =
-                SMSResetPasswordRequests.FirstOrDefault(x => x.Guid == guid) ??
-                throw new Exception("Request not found");
-            return FoundRequest;
+            ChangePasswordRequest FoundRequest;
+            await SMSResetPasswordRequestsAsyncLock.WaitAsync();
+            try
+            {
+                FoundRequest = SMSResetPasswordRequests.FirstOrDefault(x => x.Guid == guid);
+            }
+            finally
+            {
+                SMSResetPasswordRequestsAsyncLock.Release();
+            }
+            return FoundRequest ?? throw new Exception("Request not found");
         }
 
         public async Task DeleteRequest(Guid guid)
         {
             await CleanUp();
 
-            ChangePasswordRequest FoundRequest = SMSResetPasswordRequests.FirstOrDefault(x => x.Guid == guid);
-
-            if (FoundRequest != null)
+            await SMSResetPasswordRequestsAsyncLock.WaitAsync();
+            try
             {
-                await SMSResetPasswordRequestsAsyncLock.WaitAsync();
-                try
+                ChangePasswordRequest FoundRequest = SMSResetPasswordRequests.FirstOrDefault(x => x.Guid == guid);
+
+                if (FoundRequest != null)
                 {
                     SMSResetPasswordRequests.Remove(FoundRequest);
                 }
-                finally
-                {
-                    SMSResetPasswordRequestsAsyncLock.Release();
-                }
+            }
+            finally
+            {
+                SMSResetPasswordRequestsAsyncLock.Release();
             }
         }
 
@@ -83,19 +90,19 @@ namespace FenvoRo
         {
             await CleanUp();
 
-            ChangePasswordRequest FoundRequest = SMSResetPasswordRequests.FirstOrDefault(x => (x.UserName ?? "") == (UserName ?? ""));
-
-            if (FoundRequest != null)
+            await SMSResetPasswordRequestsAsyncLock.WaitAsync();
+            try
             {
-                await SMSResetPasswordRequestsAsyncLock.WaitAsync();
-                try
+                ChangePasswordRequest FoundRequest = SMSResetPasswordRequests.FirstOrDefault(x => (x.UserName ?? "") == (UserName ?? ""));
+
+                if (FoundRequest != null)
                 {
                     SMSResetPasswordRequests.Remove(FoundRequest);
                 }
-                finally
-                {
-                    SMSResetPasswordRequestsAsyncLock.Release();
-                }
+            }
+            finally
+            {
+                SMSResetPasswordRequestsAsyncLock.Release();
             }
         }
 
