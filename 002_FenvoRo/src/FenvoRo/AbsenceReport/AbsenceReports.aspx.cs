@@ -124,9 +124,9 @@ namespace FenvoRo.AbsenceReports
                 if (TheFile.Exists)
                 {
                     TheFile.Delete();
-                    e.File.SaveAs(filePath);
-                    Session["backgroundFile"] = TheFile.Name;
                 }
+                e.File.SaveAs(filePath);
+                Session["backgroundFile"] = TheFile.Name;
 
             }
 
@@ -149,9 +149,9 @@ namespace FenvoRo.AbsenceReports
                 if (TheFile.Exists)
                 {
                     TheFile.Delete();
-                    e.File.SaveAs(filePath);
-                    Session["cssFile"] = TheFile.Name;
                 }
+                e.File.SaveAs(filePath);
+                Session["cssFile"] = TheFile.Name;
 
             }
 
@@ -561,8 +561,8 @@ namespace FenvoRo.AbsenceReports
                 {
 
                     SqlCommand myCommand = new SqlCommand(sbSql.ToString(), myConnection);
-                    myCommand.Parameters.AddWithValue("@HtmlDK", RadEditorDK.Content.Replace("'", ""));
-                    myCommand.Parameters.AddWithValue("@HtmlUS", RadEditorENG.Content.Replace("'", ""));
+                    myCommand.Parameters.AddWithValue("@HtmlDK", RadEditorDK.Content);
+                    myCommand.Parameters.AddWithValue("@HtmlUS", RadEditorENG.Content);
                     myCommand.Parameters.AddWithValue("@EditPageId", Session["editPageID"].ToString());
                     int result = myCommand.ExecuteNonQuery();
                     if (result == 0)
