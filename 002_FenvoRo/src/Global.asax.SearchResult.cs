@@ -174,7 +174,7 @@ Order By FullName", connection);
         public static partial class AD_WEB
         {
             public static SearchResult GetUserInfoNew(string loginName, DirectoryEntry domain) =>
-                new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + loginName + "))").FindOne();
+                new DirectorySearcher(domain, "(&(objectClass=user)(sAMAccountName=" + EscapeFilterValue(loginName) + "))").FindOne();
 
             public static bool IsUserDisabledInAD(string loginName, DirectoryEntry domain)
             {
