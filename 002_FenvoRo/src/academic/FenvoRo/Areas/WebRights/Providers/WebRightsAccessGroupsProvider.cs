@@ -136,7 +136,7 @@ namespace FenvoRo.Areas.WebRights.Providers
         {
             string SQLSentence;
 
-            if (Username != null && Domain != null)
+            if (Username != null && Domain != null && (!string.IsNullOrWhiteSpace(Username) || string.IsNullOrWhiteSpace(SLI_ID)))
             {
                 SQLSentence = @"
 INSERT INTO UMSWebRightsUsers
@@ -159,7 +159,7 @@ VALUES
 				{
                     AssignEmployeeCommand.Parameters.AddWithValue("Id", Id);
                     
-                    if (Username != null && Domain != null)
+                    if (Username != null && Domain != null && (!string.IsNullOrWhiteSpace(Username) || string.IsNullOrWhiteSpace(SLI_ID)))
                     {
                         AssignEmployeeCommand.Parameters.AddWithValue("Username", Username);
                         AssignEmployeeCommand.Parameters.AddWithValue("Domain", Domain);
