@@ -21,9 +21,9 @@ namespace FenvoRo.Tests.Dashboard
 
         public void Dispose() => pages.Dispose();
 
-        private APPNews_new Open(string userType = "employee")
+        private APPNews_new Open(string userType = "employee", string userName = "t1")
         {
-            var page = pages.Open(() => new APPNews_new(), new UserVariables { UserName = "t1", UserType = userType }, "App/APPNews.aspx");
+            var page = pages.Open(() => new APPNews_new(), new UserVariables { UserName = userName, UserType = userType }, "App/APPNews.aspx");
             PageRequest.Give(page, "/C/Projects/FenvoRo/App/APPNews.aspx");
             AccountPages.Run(page, "Page_Load");
             return page;
@@ -82,6 +82,19 @@ namespace FenvoRo.Tests.Dashboard
             Open();
             Assert.Equal(1L, Convert.ToInt64(pages.Scalar("SELECT COUNT(*) FROM AppNews")));
             Assert.Equal("", pages.Scalar("SELECT Title FROM AppNews"));
+        }
+
+        [Fact]
+        public void A_news_being_written_is_saved_though_a_colleague_opens_the_editor_meanwhile()
+        {
+            var page = Open();
+            Open(userName: "t2");
+            AccountPages.Field<TextBox>(page, "NewsTitel").Text = "Sports day";
+            AccountPages.Field<TextBox>(page, "MessageText").Text = "Bring shoes";
+            AccountPages.Field<TextBox>(page, "StartDate").Text = Day(1);
+            AccountPages.Field<TextBox>(page, "EndDate").Text = Day(10);
+            AccountPages.Run(page, "APPNewsUpdateButton_Click");
+            Assert.Equal("Bring shoes", pages.Scalar("SELECT Description FROM AppNews WHERE Title = 'Sports day' AND Published = 1"));
         }
 
         [Fact]

@@ -78,6 +78,17 @@ namespace FenvoRo.Tests.UserInfo
         }
 
         [Fact]
+        public void An_employee_s_first_note_is_saved()
+        {
+            site.Db.LoadSite();
+            var page = Open(site.Db.LogIn("teacher1"));
+            Control<TextBox>(page, "txtEmployeeNote").Text = "Back on Monday";
+            typeof(StudentInfo).GetMethod("btnSaveEmployeeNote_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { page, EventArgs.Empty });
+
+            Assert.Equal("Back on Monday", Read("Select UserInfo_Note1 From ActivitiesSMSPhoneNumbers Where UserName = 'teacher1'"));
+        }
+
+        [Fact]
         public void Mail_forwarding_chosen_is_asked_for_the_private_mail()
         {
             var user = Student("UserinfoMailSetting = 1");
