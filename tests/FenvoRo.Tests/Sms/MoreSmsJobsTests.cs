@@ -124,6 +124,20 @@ namespace FenvoRo.Tests.Sms
         }
 
         [Fact]
+        public void External_sms_web_service_sends_to_a_country_code_written_with_00()
+        {
+            site.Db.Execute("INSERT INTO Students (Studienr, UserDomain, Fullname, UserType, InitialPassword) VALUES ('intranet', 'SCHOOL', 'Intranet', 'employee', 'Secret-1');");
+            Global_asax.WebSiteSettings[0].SMSWebserviceLicense = true;
+            new PageDriver("FenvoRo/smsservice.asmx");
+            var recipients = new SMSservice.SMSRecipientsRequest();
+            recipients.Recipients.Add(new SMSservice.SMSRecipientRequest { CountryCode = "0045", MobileNumber = "40000001" });
+
+            new SMSservice().SendSMS("intranet", "Secret-1", "The School", "Closed today", "Intranet", recipients);
+
+            Assert.Equal(new[] { "+4540000001" }, site.Gateway.Sent.Select(x => x.To));
+        }
+
+        [Fact]
         public void External_sms_web_service_refuses_a_wrong_password()
         {
             site.Db.Execute("INSERT INTO Students (Studienr, UserDomain, Fullname, UserType, InitialPassword) VALUES ('intranet', 'SCHOOL', 'Intranet', 'employee', 'Secret-1');");
