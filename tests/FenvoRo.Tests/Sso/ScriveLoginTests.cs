@@ -69,6 +69,21 @@ namespace FenvoRo.Tests.Sso
         }
 
         [Fact]
+        public void A_parent_whose_MitID_is_linked_is_logged_in_as_the_parent()
+        {
+            var paulMitId = Guid.NewGuid();
+            hub.AddPerson("paul", paulMitId, "0202701234");
+            site.Db.Execute("INSERT INTO Students (Studienr, UserDomain, Fullname, UserType) VALUES ('parent1', 'SCHOOL', 'Paul Parent', 'parent');"
+                + "INSERT INTO SLI (ID, SLI_ID_Parent, CPR) VALUES (8, 'parent1', '0202701234');"
+                + "INSERT INTO SLI_MitID (SLI_ID, MitID) VALUES (8, '" + paulMitId.ToString().ToUpperInvariant() + "');");
+
+            var page = Back(Begin("paul"));
+
+            Assert.Equal("parent1", ((UserVariables)page.Session["UserVariables"])?.UserName);
+            Assert.EndsWith("login\\default.aspx", page.Response.RedirectLocation.ToLowerInvariant().Replace("/", "\\"));
+        }
+
+        [Fact]
         public void An_unlinked_MitID_is_linked_by_the_person_s_own_CPR_and_logged_in()
         {
             string query = Begin("tina");
