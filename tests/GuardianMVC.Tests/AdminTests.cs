@@ -113,6 +113,18 @@ namespace GuardianMVC.Tests
             Assert.Equal(1, Scalar<int>("SELECT COUNT(*) FROM PAP_Connections_Log WHERE SLI_ID = @sli AND PAP_Users_ID = @id AND EndDate IS NOT NULL", new { sli, id }));
         }
 
+        [Fact]
+        public void A_user_who_is_not_an_admin_cannot_list_or_disconnect_the_students_of_another_user()
+        {
+            AddUser("kommune", pin: "1");
+            var other = AddUser("anden", pin: "1");
+            var sli = AddStudent(other, "s1", "Hans", "Hansen", "0101001234", new int[0], new int[0]);
+
+            Assert.Equal("User not allowed!", Assert.Throws<Exception>(() => Controller<AccountAdminController>("kommune").GetConnectedStudents(other)).Message);
+            Assert.Equal("User not allowed!", Assert.Throws<Exception>(() => Controller<AccountAdminController>("kommune").DeleteConnectedStudent(other, sli)).Message);
+            Assert.Equal(1, Scalar<int>("SELECT COUNT(*) FROM PAP_Connections WHERE PAP_Users_ID = @other", new { other }));
+        }
+
         private List<Student> PAP(int id)
         {
             var json = Controller<AccountAdminController>("kommune").GetConnectedStudents(id).Data;
