@@ -95,6 +95,17 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void AnAutosaveByAnotherUserIntoTheOwnersEvaluationIsNotSaved()
+        {
+            var e = Evaluation(Administrator());
+            var field = TitleField(SignIn(e.Faculty, "Faculty-pass-1"), e);
+            var chief = SignIn(e.Chief, "Chief-pass-1");
+            chief.Post("EditResponse.aspx?responseId=" + e.ResponseId, new Dictionary<string, string> { { "action", "SaveValues" }, { field, "Professor" } });
+            Assert.DoesNotContain("Response saved successfully", chief.Body);
+            Assert.Equal(0L, Query("SELECT COUNT(*) FROM AuditEntries WHERE UserId = (SELECT Id FROM Users WHERE Login = '" + e.Chief + "')"));
+        }
+
+        [Fact]
         public void TheFacultyQueueRecallsASubmittedEvaluation()
         {
             var e = Evaluation(Administrator());
