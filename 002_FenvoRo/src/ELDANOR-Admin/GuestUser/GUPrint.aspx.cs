@@ -26,7 +26,8 @@ namespace FenvoRo
                 return;
             }
             this.ChangeLanguage();
-            if (!string.IsNullOrEmpty(Request.QueryString["User"]))
+            // only a user who may make guest users of the template prints its guests' log-ins
+            if (!string.IsNullOrEmpty(Request.QueryString["User"]) && ((UserVariables)Session["UserVariables"]).GU_Groups.Exists(x => x.Value == Request.QueryString["TemplateID"]))
             {
                 using (SqlConnection LocalSQLDBConnection = Global_asax.userManagement.Connect2SQLServerNoErrorHandling("ELDANOR Web"))
                 {
