@@ -39,7 +39,7 @@ namespace FenvoRo.Controllers.Absence
         /// </summary>
         public async Task<IHttpActionResult> GetCourseActivitiesReport(string searchObject, DateTime startDate, DateTime endDate, bool activeOnly)
         {
-            if (!this.EnsureAccess(AccessLevel.Student))
+            if (!this.EnsureAccess(AccessLevel.Teacher))
                 return Unauthorized();
             var result = ActivitesGenerator.GetCourseActivitiesStudentAbsence(searchObject, startDate, endDate, activeOnly);
             return Ok(result);
@@ -50,7 +50,7 @@ namespace FenvoRo.Controllers.Absence
         /// </summary>
         public async Task<IHttpActionResult> GetCourseStudents(string searchObject, DateTime startDate, DateTime endDate, bool activeOnly)
         {
-            if (!this.EnsureAccess(AccessLevel.Student))
+            if (!this.EnsureAccess(AccessLevel.Teacher))
                 return Unauthorized();
             var result = StudentAbsenceGenerator.GenerateCourseStudents(searchObject, startDate, endDate, activeOnly);
             return Ok(result);
