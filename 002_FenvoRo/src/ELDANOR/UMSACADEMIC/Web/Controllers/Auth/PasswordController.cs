@@ -107,6 +107,12 @@ public class PasswordController : ApiController
             }
             else if (LoginFrom == LoginFrom.Azure365)
             {
+                // A cloud user's old password is Microsoft's to check: the user logged in to the app (his token) sets a new one, repeated alike.
+                using (var tokenConnection = await GetSqlConnectionAsync())
+                    if (!string.Equals(TokenManager.DecodeToken(tokenConnection, Request).GetUsername(), username, StringComparison.OrdinalIgnoreCase))
+                        throw new ELDANOR.ELDANORException("Not the user logged in: " + username, ELDANOR.ELDANORExceptionCode.Username);
+                if (newPassword != repeatNewPassword)
+                    throw new ELDANOR.ELDANORException("The new password and its repeat differ", ELDANOR.ELDANORExceptionCode.PasswordsDoNotMatch);
                 UserVariablesObject = new ELDANOR.Data.Models.UserVariables { UserName = username, Domain = "" };
                 await Global_asax.Office365ResetPasswordForUser(username, newPassword, false);
             }
