@@ -63,6 +63,7 @@ JOIN Absence_SMS ON Absence_SMS.SLI_ID = SLI.ID
 {(((UserVariablesCore)UserVariablesObject).AbsenceIgnoreSearchRestrictionsGroup ? "" : "Join @SLI_IDs As SLI_IDs On SLI_IDs.ID = SLI.ID")}
 WHERE
 Convert(Date, Absence_SMS.validtimestamp) Between @StartDate And @EndDate
+And IsNull(Absence_SMS.IsDeleted, 0) = 0
 {searchStrSql}
 
 SELECT DISTINCT Absence_AdminAbsentNotices.SLI_ID, {(int)InfoType.AbsentNotices} As InfoType
@@ -184,6 +185,7 @@ Join (Select Absence_SMS.SLI_ID, max(Absence_SMS.ID) as last_id
     From Absence_SMS
 	Where
 	Convert(Date, Absence_SMS.validtimestamp) Between @StartDate And @EndDate
+	And IsNull(Absence_SMS.IsDeleted, 0) = 0
     {(SLI_ID != 0 ? "And (Absence_SMS.SLI_ID = @SLI_ID)" : "")}
     Group by Absence_SMS.SLI_ID, Absence_SMS.validtimestamp
     ) as MaxReasonID On (Absence_SMS.id = MaxReasonID.last_id) And (Absence_SMS.SLI_ID = MaxReasonID.SLI_ID)
@@ -438,7 +440,7 @@ Set IsDeleted = 'True'
 From Absence_SMS
 {(((UserVariablesCore)UserVariablesObject).AbsenceIgnoreSearchRestrictionsGroup ? "" : "Join @SLI_IDs As SLI_IDs On SLI_IDs.ID = Absence_SMS.SLI_ID")}
 Where 
-ID = @ID
+Absence_SMS.ID = @ID
 ", LocalSQLDBConnection);
 
                 cmd.Parameters.AddWithValue("ID", ID);
@@ -464,7 +466,7 @@ Delete Absence_AdminAbsentNotices
 From Absence_AdminAbsentNotices
 {(((UserVariablesCore)UserVariablesObject).AbsenceIgnoreSearchRestrictionsGroup ? "" : "Join @SLI_IDs As SLI_IDs On SLI_IDs.ID = Absence_AdminAbsentNotices.SLI_ID")}
 Where
-(ID = @ID)
+(Absence_AdminAbsentNotices.ID = @ID)
 ", LocalSQLDBConnection);
 
                 cmd.Parameters.AddWithValue("ID", ID);
