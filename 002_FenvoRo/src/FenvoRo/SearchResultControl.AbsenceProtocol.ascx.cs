@@ -151,6 +151,7 @@ SELECT count(SLI_ID) AS sick_count
 FROM Absence_SMS
 Where
 DateDiff(Day, validtimestamp, GetDate()) = 0
+And IsNull(IsDeleted, 0) = 0
 ";
                 using (SqlCommand SQLCmd = new SqlCommand(SQLStr, LocalSQLDBConnection))
                 {
