@@ -187,7 +187,7 @@ Join SkemaBrikkerAdminServers On SkemaBrikkerAdminServers.SkemaBrikkerAdminServe
 
 Left Join ActivitiesSMSPhoneNumbers On (#FullTable.SLI_ID_Student = ActivitiesSMSPhoneNumbers.UserName) And (ActivitiesSMSPhoneNumbers.PicturePrivacySetting = 2)
 
-Left Join Absence_SMS ON (#FullTable.SLI_ID = Absence_SMS.SLI_ID) And (DateDiff(Day, Absence_SMS.validtimestamp, @CurrentDate) = 0)
+Left Join Absence_SMS ON (#FullTable.SLI_ID = Absence_SMS.SLI_ID) And (DateDiff(Day, Absence_SMS.validtimestamp, @CurrentDate) = 0) And (IsNull(Absence_SMS.IsDeleted, 0) = 0)
 
 Left Join Absence_AdminAbsentNotices ON (#FullTable.SLI_ID = Absence_AdminAbsentNotices.SLI_ID) 
     And (@CurrentDate Between Absence_AdminAbsentNotices.StartDate And Absence_AdminAbsentNotices.EndDate)
