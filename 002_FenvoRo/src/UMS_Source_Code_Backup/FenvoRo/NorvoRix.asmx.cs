@@ -360,6 +360,10 @@ And (PrimaryEmployment = 'True') -- Skal der norm på andre afdelinger med skal 
                 {
                     SQLString = SQLString + @" And (StudieNr In ({students}))";
                 }
+                if (Employees.ActiveUsersOnly)
+                {
+                    SQLString = SQLString + IntegrationCall.ActiveUsersOnly;
+                }
 
                 SQLString = SQLString + " Order By UserName, DepartmentCode, AccountingStartDate \r\n";
 
