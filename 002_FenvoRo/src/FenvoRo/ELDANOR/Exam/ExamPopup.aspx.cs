@@ -673,12 +673,13 @@ exams_monitored_ID = {2}",
                     ExamType.SelectedValue = Convert.ToString(Convert.ToBoolean(Session["FromAdminSystem"]) ? Datareader["Exams_EvaluationFormShortDescription"] != DBNull.Value ? Datareader["Exams_EvaluationFormShortDescription"] : "" : Datareader["EvaluationFormShortDescription"] != DBNull.Value ? Datareader["EvaluationFormShortDescription"] : "");
                     if (!string.IsNullOrEmpty(ExamNameTxtBox.Text))
                     {
-                        HomeDriveDropdown.SelectedValue = Convert.ToString(Datareader["Exams_HomeDrives_ID"] != DBNull.Value ? Datareader["Exams_HomeDrives_ID"] : 0);
-                        DriveDropdown.SelectedValue = Convert.ToString(Datareader["Exams_SharedFolders_ID"] != DBNull.Value ? Datareader["Exams_SharedFolders_ID"] : 0);
-                        BlockInternetDropdown.SelectedValue = Convert.ToString(Datareader["Exams_InternetAccessGroups_ID"] != DBNull.Value ? Datareader["Exams_InternetAccessGroups_ID"] : 0);
-                        RulesDropdown.SelectedValue = Convert.ToString(Datareader["ActivitiesWebMergeListsID"] != DBNull.Value ? Datareader["ActivitiesWebMergeListsID"] : 0);
-                        ddlPrinter.SelectedValue = Convert.ToString(Datareader["Exams_Printers_Settings_ID"] != DBNull.Value ? Datareader["Exams_Printers_Settings_ID"] : 0);
-                        ddlAccessGroup.SelectedValue = Convert.ToString(Datareader["ExamEditor_Groups_ID"] != DBNull.Value ? Datareader["ExamEditor_Groups_ID"] : 0);
+                        // each list holds only what the user's groups may choose, which an exam of another school's editors may lack
+                        HomeDriveDropdown.SelectedIndex = HomeDriveDropdown.Items.IndexOf(HomeDriveDropdown.Items.FindByValue(Convert.ToString(Datareader["Exams_HomeDrives_ID"] != DBNull.Value ? Datareader["Exams_HomeDrives_ID"] : 0)));
+                        DriveDropdown.SelectedIndex = DriveDropdown.Items.IndexOf(DriveDropdown.Items.FindByValue(Convert.ToString(Datareader["Exams_SharedFolders_ID"] != DBNull.Value ? Datareader["Exams_SharedFolders_ID"] : 0)));
+                        BlockInternetDropdown.SelectedIndex = BlockInternetDropdown.Items.IndexOf(BlockInternetDropdown.Items.FindByValue(Convert.ToString(Datareader["Exams_InternetAccessGroups_ID"] != DBNull.Value ? Datareader["Exams_InternetAccessGroups_ID"] : 0)));
+                        RulesDropdown.SelectedIndex = RulesDropdown.Items.IndexOf(RulesDropdown.Items.FindByValue(Convert.ToString(Datareader["ActivitiesWebMergeListsID"] != DBNull.Value ? Datareader["ActivitiesWebMergeListsID"] : 0)));
+                        ddlPrinter.SelectedIndex = ddlPrinter.Items.IndexOf(ddlPrinter.Items.FindByValue(Convert.ToString(Datareader["Exams_Printers_Settings_ID"] != DBNull.Value ? Datareader["Exams_Printers_Settings_ID"] : 0)));
+                        ddlAccessGroup.SelectedIndex = ddlAccessGroup.Items.IndexOf(ddlAccessGroup.Items.FindByValue(Convert.ToString(Datareader["ExamEditor_Groups_ID"] != DBNull.Value ? Datareader["ExamEditor_Groups_ID"] : 0)));
                     }
                 }
                 Datareader.Close();
