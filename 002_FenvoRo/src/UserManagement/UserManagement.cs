@@ -29,9 +29,9 @@ namespace UserManagement
 
         private string ConnectionString(string applicationName)
         {
-            // A server given as a relative path lies under the site's folder.
+            // A server given as a relative path of a file under the site's folder lies there; a server's host or instance name stays as it is.
             string server = StudentsServer;
-            if (!string.IsNullOrEmpty(server) && !Path.IsPathRooted(server))
+            if (!string.IsNullOrEmpty(server) && !Path.IsPathRooted(server) && File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, server)))
             {
                 server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, server);
             }
