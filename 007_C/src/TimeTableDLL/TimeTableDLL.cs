@@ -87,8 +87,8 @@ Order By {entries}.RealStartDateTime", connection);
     {
         private System.Data.Common.DbConnectionStringBuilder ConnectionString()
         {
-            // A server given as a relative path lies under the site's folder, as the site's own connections resolve it.
-            string server = !string.IsNullOrEmpty(Server) && !System.IO.Path.IsPathRooted(Server) ? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Server) : Server;
+            // A server given as a relative path of a file under the site's folder lies there, as the site's own connections resolve it.
+            string server = !string.IsNullOrEmpty(Server) && !System.IO.Path.IsPathRooted(Server) && System.IO.File.Exists(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Server)) ? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Server) : Server;
             var builder = new System.Data.Common.DbConnectionStringBuilder { ["Server"] = server, ["Database"] = DatabaseName };
             builder["Encrypt"] = Encryption;
             builder["TrustServerCertificate"] = TrustServerCertificate;
