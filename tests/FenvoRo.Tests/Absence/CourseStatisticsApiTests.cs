@@ -101,6 +101,16 @@ namespace FenvoRo.Tests.Absence
         }
 
         [Fact]
+        public async Task A_student_gets_no_other_students_absence_in_a_course()
+        {
+            site.Lesson("B-1", "Dansk", 8, daysAgo: 1);
+            await Register("B-1", 1, AbsenceCodes.Attended, AbsenceCodes.IllegalAbsence);
+
+            Assert.IsType<UnauthorizedResult>(await Controller("elev1", AccessLevel.Student).GetCourseStudents("Dansk", From, To, true));
+            Assert.IsType<UnauthorizedResult>(await Controller("elev1", AccessLevel.Student).GetCourseActivitiesReport("Dansk", From, To, true));
+        }
+
+        [Fact]
         public async Task The_whole_schools_courses_are_only_for_the_school_administration()
         {
             site.Lesson("B-1", "Dansk", 8, daysAgo: 1);

@@ -97,6 +97,21 @@ INSERT INTO Absence_AdminAbsentNotices (SLI_ID, Message, StartDate, EndDate, Abs
         }
 
         [Fact]
+        public void An_administrator_with_search_restrictions_deletes_his_students_sms_and_notice_and_they_are_no_longer_listed()
+        {
+            As(Admin(false));
+            AbsenceAdminProvider.CreateModifyAbsenctNotice(new AdminAbsentNotice { SLI_ID = 11, Message = "Sports day", StartDate = Day, EndDate = Day, AbsenceStatus = AbsenceCodes.ApprovedAbsence }).GetAwaiter().GetResult();
+            var anna = AbsenceAdminProvider.LoadPerson(Day, Day, 11, AbsenceAdminProvider.InfoType.SMS).GetAwaiter().GetResult();
+
+            AbsenceAdminProvider.DeleteSMS((int)Assert.Single(anna.TextMessages).ID).GetAwaiter().GetResult();
+            AbsenceAdminProvider.Delete((int)AbsenceAdminProvider.LoadPerson(Day, Day, 11, AbsenceAdminProvider.InfoType.AbsentNotices).GetAwaiter().GetResult().AdminAbsentNotices.Single().ID).GetAwaiter().GetResult();
+
+            Assert.Empty(AbsenceAdminProvider.LoadPerson(Day, Day, 11, AbsenceAdminProvider.InfoType.SMS).GetAwaiter().GetResult().TextMessages);
+            Assert.Empty(AbsenceAdminProvider.LoadPerson(Day, Day, 11, AbsenceAdminProvider.InfoType.AbsentNotices).GetAwaiter().GetResult().AdminAbsentNotices);
+            Assert.DoesNotContain("Anna Berg", AbsenceAdminProvider.LoadPersons(Day, Day, "", "").GetAwaiter().GetResult().Select(p => p.Fullname));
+        }
+
+        [Fact]
         public void The_absence_apps_get_the_administrations_texts_in_the_users_language()
         {
             As(Admin());

@@ -301,6 +301,23 @@ INSERT INTO ParkingSettings_Xref_ParkingPlaces (ParkingSettings_ID, ParkingPlace
                 c => c.GetChangePasswordSettings(Base64Url("en"))).StatusCode);
         }
 
+        [Fact]
+        public void On_a_cloud_log_in_site_only_the_user_logged_in_to_the_app_changes_his_password_with_the_repeat_alike()
+        {
+            Global_asax.WebSiteSettings[0].LicenseManager.LicenseTypesList.AddRange(new[] { LicenseTypes.STUDENT, LicenseTypes.NEW_API_AND_API_KEYS });
+            var licences = Global_asax.WebSiteSettings[0].LicenseManager;
+            app.Db.LoadSite("UseLoginFrom = " + (int)ELDANOR.Common.SSO.LoginFrom.Azure365).LicenseManager = licences;
+            string student = LogIn("elev1", "secret1"), teacher = LogIn("laerer1", "secret2", "device-2");
+            Func<string, string, HttpResponseMessage> change = (token, repeat) => app.Call(new PasswordController(), HttpMethod.Post, "/api/Password/ChangePassword",
+                c => c.ChangePassword(Base64Url("elev1"), Base64Url("en"), Base64Url("old"), Base64Url("Longer-secret-9"), Base64Url(repeat)), token);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, change(null, "Longer-secret-9").StatusCode);
+            Assert.DoesNotContain("Microsoft 365", Text(change(teacher, "Longer-secret-9")));
+            Assert.DoesNotContain("Microsoft 365", Text(change(student, "Longer-secret-8")));
+            // the student's own change goes on to his Microsoft 365 account, which this site's users have none of
+            Assert.Contains("No Microsoft 365 user elev1", Text(change(student, "Longer-secret-9")));
+        }
+
         private static string Base64Url(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
     }
 }

@@ -96,6 +96,18 @@ namespace FenvoRo.Tests.Integration
         }
 
         [Fact]
+        public void NorvoRix_leaves_out_an_employee_whose_employment_has_ended_when_asked_for_active_users_only()
+        {
+            const string hash = "HASH_KEY_PLACEHOLDER";
+            site.AddUser("t1", 0, "0303033333", "Carl", "Eg", "staff", null, ", Aktiviteter_SlutDato", ", '31-12-2999'");
+            site.AddUser("t2", 0, "0404044444", "Dina", "Fog", "staff", null, ", Aktiviteter_SlutDato", ", '31-12-2020'");
+
+            var result = new NorvoRix().Fagsystem_RetrieveEmployees(Enc("system4", hash), Enc("secret4", hash), new NorvoRix.UserRequest { AllUsers = true, ActiveUsersOnly = true });
+
+            Assert.Equal(new[] { "t1" }, result.Employees.Select(x => x.UserName));
+        }
+
+        [Fact]
         public void DataExport_exports_the_employees_with_an_initial_password_they_can_log_in_with()
         {
             site.AddUser("t1", 0, "0303033333", "Carl", "Eg", "staff", null, ", WorkMail", ", 'carl@school.test'");

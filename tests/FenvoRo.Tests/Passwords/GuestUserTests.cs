@@ -70,6 +70,16 @@ namespace FenvoRo.Tests
         }
 
         [Fact]
+        public void A_colleague_who_may_not_make_the_templates_guest_users_gets_no_print_of_their_log_in()
+        {
+            Create("Eva", "Holm", 7, 3);
+
+            var print = pages.Open(() => new GUPrintPage(), new UserVariables { UserName = "teacher2" }, "GU/GUPrintPage.aspx?User=gst100&TemplateID=1");
+            AccountPages.Run(print, "Page_Load");
+            Assert.Equal("", AccountPages.Field<Label>(print, "PasswordLbl").Text);
+        }
+
+        [Fact]
         public void A_period_too_long_or_reversed_a_missing_name_and_a_wrong_mail_address_make_no_guest_user()
         {
             Assert.Equal("duration_exceeded_max_allowed_number_of_days_are14", Create("Eva", "Holm", 7, 15));
