@@ -22,6 +22,10 @@ namespace SelfEvaluation.Admin.Departments
                 Response.Redirect(String.Format("~/Login.aspx?redirect={0}", Request.Url.PathAndQuery));
             }
                         
+            if (currentUser.UserType != "System Administrator")
+            {
+                Response.Redirect("~/Error.aspx?errorKey=permissionError");
+            }
         }
 
         protected override void OnLoad(EventArgs e)
