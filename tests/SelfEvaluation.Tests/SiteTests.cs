@@ -101,6 +101,17 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void AFacultyMemberCannotAddADepartmentOnTheOrganisationPage()
+        {
+            var e = Evaluation(Administrator());
+            var faculty = SignIn(e.Faculty, "Faculty-pass-1");
+            var department = Data.Unique("Department");
+            faculty.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "tbDepartmentName", department }, { "btnSaveDepartment", "Save" } });
+            Assert.Equal("/Error.aspx?errorKey=permissionError", faculty.Location);
+            Assert.Equal(0L, Query("SELECT COUNT(*) FROM Departments WHERE Name = '" + department + "'"));
+        }
+
+        [Fact]
         public void UsersAreImportedFromExcelWithTheirDelegatesAndExportedAgain()
         {
             var browser = Administrator();
