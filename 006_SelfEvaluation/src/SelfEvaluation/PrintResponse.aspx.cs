@@ -47,6 +47,12 @@ namespace SelfEvaluation
             ResponseRepository rep = new ResponseRepository();
             this.response = rep.GetById(responseId.Value);
 
+            IPrivilegeManager privilegePlugin = PluginLoader.GetPrivilegeManagerPlugin();
+            if (!privilegePlugin.GetUserPrivilegesForResponse(currentUser.AliasOrSelf, this.response).Has(ResponsePrivilege.View))
+            {
+                Response.Redirect("~/Error.aspx?errorKey=permissionError");
+            }
+
             EvaluationRepository erep = new EvaluationRepository();
             var evaluation = erep.GetById(response.Evaluation.Id);
 
