@@ -199,6 +199,21 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void AnEvaluationIsPrintedByItsOwnerAndReviewerButNotByAnotherEmployee()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin);
+            var other = Evaluation(admin);
+            var faculty = Submitted(e, "Clinical Professor");
+
+            Assert.Contains("Clinical Professor", faculty.Get("PrintResponse.aspx?responseId=" + e.ResponseId).Body);
+            Assert.Contains("Clinical Professor", SignIn(e.Chief, "Chief-pass-1").Get("PrintResponse.aspx?responseId=" + e.ResponseId).Body);
+            var stranger = SignIn(other.Faculty, "Faculty-pass-1");
+            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get("PrintResponse.aspx?responseId=" + e.ResponseId).Location);
+            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get("PrintResponse.aspx?responseId=" + e.ResponseId + "&mode=pdf").Location);
+        }
+
+        [Fact]
         public void ATemplateIsCopiedOnceForAYearAndOnlyAPendingOneIsDeleted()
         {
             var admin = Administrator();
