@@ -1,11 +1,14 @@
 using System;
 using System.Web;
+using System.Web.SessionState;
+using SelfEvaluation.Domain.Entities;
 using SelfEvaluation.Domain.Repositories;
 using SelfEvaluation.Helpers;
+using SelfEvaluation.Plugins;
 
 namespace SelfEvaluation
 {
-    public class CvFileDownload : IHttpHandler
+    public class CvFileDownload : IHttpHandler, IReadOnlySessionState
     {
         public void ProcessRequest(HttpContext context)
         {
@@ -14,6 +17,13 @@ namespace SelfEvaluation
             ResponseRepository rep = new ResponseRepository();
 
             var response = rep.GetById(responseId.Value);
+
+            User currentUser = UserSession.Current.LoginUser;
+            if (currentUser == null || !PluginLoader.GetPrivilegeManagerPlugin().GetUserPrivilegesForResponse(currentUser.AliasOrSelf, response).Has(ResponsePrivilege.View))
+            {
+                context.Response.Redirect("~/Error.aspx?errorKey=permissionError");
+                return;
+            }
 
             if (response.CvFile == null)
             {
