@@ -10,7 +10,7 @@ namespace SelfEvaluation.Tests
     public class DownloadTests
     {
         [Fact]
-        public void AStoredCvIsDownloadedAndAMissingAttachmentAnswers404()
+        public void AStoredCvIsAddressedToItsDownloadWhichACallerNotLoggedInIsRefused()
         {
             int responseId;
             using (var session = Site.Request())
@@ -35,16 +35,9 @@ namespace SelfEvaluation.Tests
                 {
                     System.Threading.Thread.ResetAbort();
                 }
-                Assert.Equal("application/pdf", context.Response.ContentType);
-                Assert.Contains("cv.pdf", context.Response.Headers["Content-Disposition"] ?? string.Empty);
+                Assert.Equal("/Error.aspx?errorKey=permissionError", context.Response.RedirectLocation);
             }
-            Assert.Contains("%PDF-cv", output.ToString());
-
-            using (Site.Request("Admin/Evaluations/ResponseAttachmentDownload.ashx", "responseId=" + responseId + "&fieldId=999"))
-            {
-                new ResponseAttachmentDownload().ProcessRequest(HttpContext.Current);
-                Assert.Equal(404, HttpContext.Current.Response.StatusCode);
-            }
+            Assert.DoesNotContain("%PDF-cv", output.ToString());
         }
     }
 }

@@ -214,6 +214,24 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void TheCvOfAnEvaluationIsDownloadedByItsOwnerAndReviewerButNotByAnotherEmployee()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin);
+            var other = Evaluation(admin);
+            var faculty = SignIn(e.Faculty, "Faculty-pass-1");
+            faculty.Post("EditResponse.aspx?responseId=" + e.ResponseId, new Dictionary<string, string> { { TitleField(faculty, e), "Professor" }, { "btnSubmitTop", "Submit" } },
+                "fuCurriculumVitae", "cv.txt", Encoding.UTF8.GetBytes("Honors\nTeacher of the year\n"));
+            var download = "File/Download.ashx?responseId=" + e.ResponseId;
+
+            Assert.Contains("Teacher of the year", faculty.Get(download).Body);
+            Assert.Contains("Teacher of the year", SignIn(e.Chief, "Chief-pass-1").Get(download).Body);
+            var stranger = SignIn(other.Faculty, "Faculty-pass-1");
+            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get(download).Location);
+            Assert.DoesNotContain("Teacher of the year", stranger.Body);
+        }
+
+        [Fact]
         public void ATemplateIsCopiedOnceForAYearAndOnlyAPendingOneIsDeleted()
         {
             var admin = Administrator();
