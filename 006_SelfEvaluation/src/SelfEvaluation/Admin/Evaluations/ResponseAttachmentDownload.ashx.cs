@@ -7,10 +7,11 @@ using SelfEvaluation.Domain.Entities;
 using SelfEvaluation.Domain.Entities.FormObjects;
 using SelfEvaluation.Domain.Repositories;
 using SelfEvaluation.Helpers;
+using SelfEvaluation.Plugins;
 
 namespace SelfEvaluation
 {
-    public class ResponseAttachmentDownload : IHttpHandler
+    public class ResponseAttachmentDownload : IHttpHandler, IReadOnlySessionState
     {
         public void ProcessRequest(HttpContext context)
         {
@@ -20,6 +21,13 @@ namespace SelfEvaluation
             ResponseRepository rep = new ResponseRepository();
 
             Response response = rep.GetById(responseId.Value);
+
+            User currentUser = UserSession.Current.LoginUser;
+            if (currentUser == null || !PluginLoader.GetPrivilegeManagerPlugin().GetUserPrivilegesForResponse(currentUser.AliasOrSelf, response).Has(ResponsePrivilege.View))
+            {
+                context.Response.Redirect("~/Error.aspx?errorKey=permissionError");
+                return;
+            }
 
             ResponseValue rv = response.ResponseValues.FirstOrDefault(rv2 => rv2.Field.Id == fieldId);
 
