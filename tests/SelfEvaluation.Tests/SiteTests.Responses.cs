@@ -17,7 +17,7 @@ namespace SelfEvaluation.Tests
         }
 
         // a department with a division, its chief and a faculty member under him, and an active template that gives him a response
-        private Evaluated Evaluation(Browser admin)
+        private Evaluated Evaluation(Browser admin, string template = null)
         {
             var department = CreateDepartment(admin);
             var e = new Evaluated { DepartmentId = IdOf(admin, "department", department), Chief = Data.Unique("chief"), Faculty = Data.Unique("fac") };
@@ -25,7 +25,7 @@ namespace SelfEvaluation.Tests
             admin.Post("Admin/Departments/List.aspx", new Dictionary<string, string> { { "hfDepartmentId", e.DepartmentId }, { "tbDivisionName", division }, { "btnSaveDivision", "Save" } });
             admin.Post("Admin/Users/Import.aspx", new Dictionary<string, string> { { "btnImportUsers", "Import" } }, "fuUserFile", "users.xlsx",
                 UsersWorkbook(UserRow(e.Chief, "Division Chief", department, division), UserRow(e.Faculty, "Faculty", department, division, e.Chief)));
-            var template = "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
+            template = template ?? "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
                 + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}}]";
             admin.Post("Evaluations/Build.aspx", new Dictionary<string, string>
             {
@@ -229,6 +229,29 @@ namespace SelfEvaluation.Tests
             var stranger = SignIn(other.Faculty, "Faculty-pass-1");
             Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get(download).Location);
             Assert.DoesNotContain("Teacher of the year", stranger.Body);
+        }
+
+        [Fact]
+        public void AnAttachedFileIsDownloadedByItsOwnerAndReviewerButNotByAnotherEmployee()
+        {
+            var admin = Administrator();
+            var e = Evaluation(admin, "[{\"id\":-1,\"objectType\":\"SingleLineTextObject\",\"objectKey\":\"title\",\"position\":1,\"properties\":{\"labelText\":\"Current title\",\"labelFormatting\":{}},"
+                + "\"field\":{\"id\":-2,\"fieldType\":\"TextBoxField\",\"key\":\"title\",\"properties\":{\"width\":300}}},"
+                + "{\"id\":-3,\"objectType\":\"FileUploadObject\",\"objectKey\":\"grants\",\"position\":2,\"properties\":{\"labelText\":\"Grants\",\"labelFormatting\":{}},"
+                + "\"field\":{\"id\":-4,\"fieldType\":\"FileUploadField\",\"key\":\"grants\",\"properties\":{\"width\":300}}}]");
+            var other = Evaluation(admin);
+            var faculty = SignIn(e.Faculty, "Faculty-pass-1");
+            var fields = Regex.Matches(faculty.Get("EditResponse.aspx?responseId=" + e.ResponseId).Body, "name=\"[^\"]*\\$Field(\\d+)\"");
+            faculty.Post("EditResponse.aspx?responseId=" + e.ResponseId, new Dictionary<string, string> { { "Field" + fields[0].Groups[1].Value, "Professor" }, { "btnSubmitTop", "Submit" } },
+                "Field" + fields[1].Groups[1].Value, "grants.txt", Encoding.UTF8.GetBytes("Research grant R01"));
+            var download = "Admin/Evaluations/ResponseAttachmentDownload.ashx?responseId=" + e.ResponseId + "&fieldId=" + fields[1].Groups[1].Value;
+
+            Assert.Contains("Research grant R01", faculty.Get(download).Body);
+            Assert.Equal(404, faculty.Get("Admin/Evaluations/ResponseAttachmentDownload.ashx?responseId=" + e.ResponseId + "&fieldId=999").Status);
+            Assert.Contains("Research grant R01", SignIn(e.Chief, "Chief-pass-1").Get(download).Body);
+            var stranger = SignIn(other.Faculty, "Faculty-pass-1");
+            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get(download).Location);
+            Assert.DoesNotContain("Research grant R01", stranger.Body);
         }
 
         [Fact]
