@@ -41,10 +41,18 @@ public class FormObjectHelper
         var reader = new StringReader(value);
         var nextChar = 0;
         var openBracesCount = 0;
+        var inString = false;
+        var escaped = false;
         var formObject = new StringBuilder();
         while ((nextChar = reader.Read()) >= 0)
         {
-            if (nextChar == '{')
+            if (nextChar == '"' && !escaped)
+            {
+                inString = !inString;
+            }
+            escaped = inString && !escaped && nextChar == '\\';
+
+            if (nextChar == '{' && !inString)
             {
                 openBracesCount++;
             }
@@ -54,7 +62,7 @@ public class FormObjectHelper
                 formObject.Append((char)nextChar);
             }
 
-            if (nextChar == '}')
+            if (nextChar == '}' && !inString)
             {
                 openBracesCount--;
             }
