@@ -46,6 +46,22 @@ namespace SelfEvaluation.Tests
         }
 
         [Fact]
+        public void ObjectsWhoseTextsHoldABraceAreReadWhole()
+        {
+            var objects = FormObjectHelper.DeserializeFromJsonArray(@"[
+ {""id"": -1, ""objectType"": ""SingleLineTextObject"", ""objectKey"": ""papers"", ""position"": 1,
+  ""properties"": {""labelText"": ""Papers (first-author ones marked {)"", ""labelFormatting"": {}},
+  ""field"": {""id"": -2, ""fieldType"": ""TextBoxField"", ""key"": ""papers"", ""properties"": {""width"": 300}}},
+ {""id"": -3, ""objectType"": ""PredefinedTextObject"", ""objectKey"": ""note"", ""position"": 2,
+  ""properties"": {""bodyText"": ""Close each entry with \""}\"" and a new line."", ""labelFormatting"": {}}}
+]");
+
+            Assert.Equal(2, objects.Count);
+            Assert.Equal("Papers (first-author ones marked {)", Assert.IsType<SingleLineTextObject>(objects[0]).Properties.LabelText);
+            Assert.Equal("Close each entry with \"}\" and a new line.", Assert.IsType<PredefinedTextObject>(objects[1]).Properties.BodyText);
+        }
+
+        [Fact]
         public void DeletedFieldsFromTheBuilderAreReadAsFieldsOfTheirType()
         {
             var fields = FormFieldHelper.DeserializeFromJsonArray(@"[{""id"": 12, ""fieldType"": ""CheckboxField"", ""key"": ""a""}, {""id"": 13, ""fieldType"": ""TextAreaField""}]");
