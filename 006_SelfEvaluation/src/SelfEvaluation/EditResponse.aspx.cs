@@ -556,7 +556,7 @@ namespace SelfEvaluation
             destinationValue.StringValue = sourceValue.StringValue.CleanHtml();
             destinationValue.BoolValue = sourceValue.BoolValue;
             destinationValue.DateTimeValue = sourceValue.DateTimeValue;
-            destinationValue.FileValue = sourceValue.FileValue;
+            destinationValue.FileValue = sourceValue.FileValue == null ? null : new ResponseAttachment { ResponseValue = destinationValue, Filename = sourceValue.FileValue.Filename, Extension = sourceValue.FileValue.Extension, Type = sourceValue.FileValue.Type, Size = sourceValue.FileValue.Size, Data = sourceValue.FileValue.Data, CreatedAt = sourceValue.FileValue.CreatedAt, UpdatedAt = sourceValue.FileValue.UpdatedAt };
 
             destination.AddResponseValue(destinationValue);
           }
