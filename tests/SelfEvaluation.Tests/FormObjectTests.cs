@@ -81,6 +81,51 @@ namespace SelfEvaluation.Tests
             Assert.Null(FormFieldHelper.GetValueByFieldId(7, form));
         }
 
+        private class LastYearsResponse : EditResponse
+        {
+            public void Fill(Response source, Response destination)
+            {
+                AutoPopulateResponseValues(source, destination);
+            }
+        }
+
+        private static FileUploadObject Grants(Evaluation evaluation)
+        {
+            var grants = (FileUploadObject)FormObjectHelper.DeserializeFromJsonArray(@"[{""id"": -1, ""objectType"": ""FileUploadObject"", ""objectKey"": ""grants"", ""position"": 1,
+  ""properties"": {""labelText"": ""Grants"", ""labelFormatting"": {}}, ""field"": {""id"": -2, ""fieldType"": ""FileUploadField"", ""key"": ""grants"", ""properties"": {""width"": 300}}}]")[0];
+            grants.Id = 0;
+            grants.Field.Id = 0;
+            grants.Evaluation = evaluation;
+            evaluation.FormObjects.Add(grants);
+            return grants;
+        }
+
+        [Fact]
+        public void AResponseFilledInFromLastYearsGetsItsOwnCopyOfTheAttachedFile()
+        {
+            using (var session = Site.Request())
+            {
+                var department = Data.Department(session);
+                var owner = Data.User(session, "Faculty", department);
+                var lastYear = Data.Response(session, Data.Evaluation(session, department, 2025), owner);
+                var thisYear = Data.Response(session, Data.Evaluation(session, department), owner, 1, "Not Started");
+                var grants = Grants(lastYear.Evaluation);
+                Grants(thisYear.Evaluation);
+                var kept = new ResponseValue { Evaluation = lastYear.Evaluation, Object = grants, Field = grants.Field, StringValue = "grants.pdf" };
+                kept.FileValue = new ResponseAttachment { ResponseValue = kept, Filename = "grants.pdf", Extension = "pdf", Type = "application/pdf", Size = 11, Data = System.Text.Encoding.ASCII.GetBytes("%PDF-grants") };
+                lastYear.AddResponseValue(kept);
+                session.Flush();
+
+                // the page's method alone: System.Web builds no page outside a site
+                ((LastYearsResponse)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(LastYearsResponse))).Fill(lastYear, thisYear);
+
+                var copied = thisYear.ResponseValues.Single();
+                Assert.Equal("grants.pdf", copied.FileValue.Filename);
+                Assert.Same(copied, copied.FileValue.ResponseValue);
+                Assert.Same(kept, kept.FileValue.ResponseValue);
+            }
+        }
+
         [Fact]
         public void ATemplateIsSavedWithItsPropertiesAndCopiedWithNewObjects()
         {
