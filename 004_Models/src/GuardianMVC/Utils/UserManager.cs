@@ -77,7 +77,8 @@ namespace GuardianMVC.Utils
         {
             var pin = NewPin();
             var text = "Din pinkode til " + Settings.WebSettings[user.WebsiteID].DisplayName + " er: " + pin;
-            SqlUtil.ExecuteSql(Resources.GenerateNewPassword, new { user.ID, Password = pin });
+            var keyAndSalt = PasswordUtil.GenerateKeyAndSalt(pin);
+            SqlUtil.ExecuteSql(Resources.GenerateNewPassword, new { user.ID, Key = keyAndSalt.key, Salt = keyAndSalt.salt });
             if (IsMail(phoneOrMail) || string.IsNullOrWhiteSpace(user.MobilePhone))
             {
                 using (var smtp = new SmtpClient())
