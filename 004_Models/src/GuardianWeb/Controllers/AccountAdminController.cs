@@ -272,7 +272,7 @@ PAP_Users.ID = @Id
                 var updatePassword = !string.IsNullOrWhiteSpace(password);
 
                 string sql = updatePassword
-                    ? "Update PAP_Users Set Username = @UserName, Email = @Email, MobilePhone = @MobilePhone, GivenName = @GivenName, SurName = @SurName, rfKey = @key, rfSalt = @salt, IsAdmin = @IsAdmin, Comment = @Comment Where id = @Id"
+                    ? "Update PAP_Users Set Username = @UserName, Email = @Email, MobilePhone = @MobilePhone, GivenName = @GivenName, SurName = @SurName, rfKey = @key, rfSalt = @salt, Password = Null, IsAdmin = @IsAdmin, Comment = @Comment Where id = @Id"
                     : "Update PAP_Users Set Username = @UserName, Email = @Email, MobilePhone = @MobilePhone, GivenName = @GivenName, SurName = @SurName, IsAdmin = @IsAdmin, Comment = @Comment Where id = @Id";
 
                 var username = collection["Username"];
@@ -520,7 +520,7 @@ PAP_Users.ID = @Id
 
             if (i > 0)
             {
-                CreateUpdateLog(user, SLI_ID);
+                CreateUpdateLog(SqlUtil.GetUser(this, SqlUtil.ReadSql("Select UserName From PAP_Users Where ID = @PAP_UserID", new { PAP_UserID }, reader => reader.Read() ? reader["UserName"].ToString() : null)), SLI_ID);
                 return Json(new { Succes = true }, JsonRequestBehavior.AllowGet);
             }
 
@@ -543,7 +543,7 @@ PAP_Users.ID = @Id
 
             if (i > 0)
             {
-                SetEnddateLog(user, SLI_ID);
+                SetEnddateLog(SqlUtil.GetUser(this, SqlUtil.ReadSql("Select UserName From PAP_Users Where ID = @PAP_UserID", new { PAP_UserID }, reader => reader.Read() ? reader["UserName"].ToString() : null)), SLI_ID);
                 return Json(new { Succes = true }, JsonRequestBehavior.AllowGet);
             }
 
