@@ -68,7 +68,14 @@ namespace GuardianWebCore.Controllers
 
                     if (reader["Password"] != DBNull.Value && reader["Password"].ToString() != "")
                     {
-                        return reader["Password"].ToString() == password;
+                        // a password still kept in plain text is checked and then kept as the salted key only
+                        var keyAndSalt = PasswordUtil.GenerateKeyAndSalt(reader["Password"].ToString());
+                        if (!PasswordUtil.IsPasswordValid(password, keyAndSalt.key, keyAndSalt.salt))
+                        {
+                            return false;
+                        }
+                        SqlUtil.ReadSql(Resources.ResetPassword, new { UserName = username, Key = keyAndSalt.key, Salt = keyAndSalt.salt }, _ => { }).GetAwaiter().GetResult();
+                        return true;
                     }
                     else
                     {
