@@ -12,6 +12,12 @@ namespace GuardianWebCore.Utils
 
         public static byte[] KeyBuffer => new byte[32];
 
+        public static (byte[] key, byte[] salt) GenerateKeyAndSalt(string password)
+        {
+            var salt = RandomNumberGenerator.GetBytes(SaltBuffer.Length);
+            return (Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password), salt, Iterations, HashAlgorithmName.SHA256, KeyBuffer.Length), salt);
+        }
+
         public static bool IsPasswordValid(string password, byte[] key, byte[] salt)
         {
             var computed = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password), salt, Iterations, HashAlgorithmName.SHA256, key.Length);
