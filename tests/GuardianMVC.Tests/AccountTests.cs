@@ -62,8 +62,27 @@ namespace GuardianMVC.Tests
                 var sms = gateway.Sent.Single();
                 Assert.Equal("87654321", sms.To);
                 var pin = sms.Message.Split(' ').Last();
-                Assert.Equal(pin, Scalar<string>("SELECT Password FROM PAP_Users WHERE UserName = 'bo'"));
+                Assert.Equal(0, Scalar<int>("SELECT COUNT(*) FROM PAP_Users WHERE UserName = 'bo' AND Password IS NOT NULL"));
                 Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "bo", Password = pin }, null)));
+            }
+        }
+
+        [Fact]
+        public async Task A_user_who_logs_in_with_a_stored_pin_or_gets_a_new_pin_keeps_no_readable_password()
+        {
+            AddUser("frida", pin: "246810", mobile: "44556677");
+
+            Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "frida", Password = "246810" }, null)));
+            Assert.Equal(0, Scalar<int>("SELECT COUNT(*) FROM PAP_Users WHERE UserName = 'frida' AND Password IS NOT NULL"));
+            Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "frida", Password = "246810" }, null)));
+
+            using (var gateway = Gateway())
+            {
+                await Controller<AccountController>(null).ResetPassword(new User { Username = "44556677" });
+
+                var pin = gateway.Sent.Single().Message.Split(' ').Last();
+                Assert.Equal(0, Scalar<int>("SELECT COUNT(*) FROM PAP_Users WHERE UserName = 'frida' AND Password IS NOT NULL"));
+                Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "frida", Password = pin }, null)));
             }
         }
 
@@ -91,9 +110,10 @@ namespace GuardianMVC.Tests
             Assert.Equal("Dit password er blevet nulstillet, din nye pinkode er blevet sendt!", account.TempData["ResetSuccess"]);
             var mail = Directory.GetFiles(GuardianSite.MailFolder).OrderBy(File.GetLastWriteTimeUtc).Last();
             Assert.Equal(before + 1, Directory.GetFiles(GuardianSite.MailFolder).Length);
-            var pin = Scalar<string>("SELECT Password FROM PAP_Users WHERE UserName = 'carl@school.test'");
+            var pin = File.ReadAllText(mail).Split(' ').Last().Trim();
             Assert.Contains("carl@school.test", File.ReadAllText(mail));
             Assert.Contains(pin, File.ReadAllText(mail));
+            Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "carl@school.test", Password = pin }, null)));
             Assert.Equal("Login", Action(Controller<AccountController>(null).LoginAction(new User { Username = "carl@school.test", Password = "Gammel-1" }, null)));
 
             var unknown = Controller<AccountController>(null);
@@ -112,8 +132,9 @@ namespace GuardianMVC.Tests
                 await account.ResetPassword(new User { Username = "55667788" });
 
                 Assert.Equal("Dit password er blevet nulstillet, din nye pinkode er blevet sendt!", account.TempData["ResetSuccess"]);
-                var pin = Scalar<string>("SELECT Password FROM PAP_Users WHERE UserName = 'emil'");
+                var pin = File.ReadAllLines(SmsRecord).Last().Split(' ').Last();
                 Assert.EndsWith("\t55667788\tDin pinkode til Skolen er: " + pin, File.ReadAllLines(SmsRecord).Last());
+                Assert.Equal("Index", Action(Controller<AccountController>(null).LoginAction(new User { Username = "emil", Password = pin }, null)));
             }
         }
 
