@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
+using GuardianMVC.Controllers;
 using GuardianMVC.Models;
 using GuardianWeb.Controllers;
 using Xunit;
@@ -123,6 +124,34 @@ namespace GuardianMVC.Tests
             Assert.Equal("User not allowed!", Assert.Throws<Exception>(() => Controller<AccountAdminController>("kommune").GetConnectedStudents(other)).Message);
             Assert.Equal("User not allowed!", Assert.Throws<Exception>(() => Controller<AccountAdminController>("kommune").DeleteConnectedStudent(other, sli)).Message);
             Assert.Equal(1, Scalar<int>("SELECT COUNT(*) FROM PAP_Connections WHERE PAP_Users_ID = @other", new { other }));
+        }
+
+        [Fact]
+        public void An_admin_who_connects_a_student_to_another_user_logs_the_connection_under_that_user()
+        {
+            var admin = AddUser("admin", isAdmin: true, pin: "1");
+            var id = AddUser("kommune", pin: "1", mobile: "22334455", email: "kommune@school.test");
+            var sli = AddStudent(AddUser("anden", pin: "1"), "s1", "Hans", "Hansen", "0101001234", new int[0], new int[0]);
+
+            Controller<AccountAdminController>("admin").ConnectStudentToPAP_User(sli.ToString(), id);
+            Assert.Equal(1, Scalar<int>("SELECT COUNT(*) FROM PAP_Connections_Log WHERE SLI_ID = @sli AND PAP_Users_ID = @id AND EndDate IS NULL AND eMail = 'kommune@school.test' AND MobilePhone = '22334455'", new { sli, id }));
+
+            Controller<AccountAdminController>("admin").DeleteConnectedStudent(id, sli);
+            Assert.Equal(1, Scalar<int>("SELECT COUNT(*) FROM PAP_Connections_Log WHERE SLI_ID = @sli AND PAP_Users_ID = @id AND EndDate IS NOT NULL", new { sli, id }));
+            Assert.Equal(0, Scalar<int>("SELECT COUNT(*) FROM PAP_Connections_Log WHERE PAP_Users_ID = @admin", new { admin }));
+        }
+
+        [Fact]
+        public void An_admins_new_password_for_a_user_with_a_pin_replaces_the_pin()
+        {
+            AddUser("admin", isAdmin: true, pin: "1");
+            var id = AddUser("eva", pin: "135790");
+
+            Controller<AccountAdminController>("admin").Edit(id, false, Form("Username", "eva", "Email", "", "MobilePhone", "", "GivenName", "Eva", "SurName", "Lund", "Comment", "", "Password", "Ny-kode-7"));
+
+            Assert.Equal(0, Scalar<int>("SELECT COUNT(*) FROM PAP_Users WHERE UserName = 'eva' AND Password IS NOT NULL"));
+            Assert.Equal("Login", ((RedirectToRouteResult)Controller<AccountController>(null).LoginAction(new User { Username = "eva", Password = "135790" }, null)).RouteValues["action"]);
+            Assert.Equal("Index", ((RedirectToRouteResult)Controller<AccountController>(null).LoginAction(new User { Username = "eva", Password = "Ny-kode-7" }, null)).RouteValues["action"]);
         }
 
         private List<Student> PAP(int id)
