@@ -35,6 +35,20 @@ namespace GuardianWebCore.Tests
         }
 
         [Fact]
+        public async Task A_guardian_who_logs_in_with_a_stored_plain_password_has_it_kept_as_a_salted_key_only()
+        {
+            var first = await TestSite.Controller(new AccountController()).Login(new User { Username = "dan", Password = "dan-pw" }, null);
+            var stored = await GuardianWebCore.Utils.SqlUtil.ReadSql("SELECT COUNT(*) FROM PAP_Users WHERE UserName = 'dan' AND Password IS NOT NULL", new { }, r => r.Read() ? Convert.ToInt32(r[0]) : -1);
+            var again = await TestSite.Controller(new AccountController()).Login(new User { Username = "dan", Password = "dan-pw" }, null);
+            var wrong = await TestSite.Controller(new AccountController()).Login(new User { Username = "dan", Password = "anna-pw" }, null);
+
+            Assert.Equal("Index", Assert.IsType<RedirectToActionResult>(first).ActionName);
+            Assert.Equal(0, stored);
+            Assert.Equal("Index", Assert.IsType<RedirectToActionResult>(again).ActionName);
+            Assert.Equal("Login", Assert.IsType<RedirectToActionResult>(wrong).ActionName);
+        }
+
+        [Fact]
         public async Task The_student_list_shows_the_guardians_students_a_page_at_a_time_with_their_absence()
         {
             var home = TestSite.Controller(new HomeController(), "anna");
