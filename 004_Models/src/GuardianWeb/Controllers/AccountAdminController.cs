@@ -520,7 +520,7 @@ PAP_Users.ID = @Id
 
             if (i > 0)
             {
-                CreateUpdateLog(SqlUtil.GetUser(this, SqlUtil.ReadSql("Select UserName From PAP_Users Where ID = @PAP_UserID", new { PAP_UserID }, reader => reader.Read() ? reader["UserName"].ToString() : null)), SLI_ID);
+                CreateUpdateLog(PapUser(PAP_UserID), SLI_ID);
                 return Json(new { Succes = true }, JsonRequestBehavior.AllowGet);
             }
 
@@ -543,7 +543,7 @@ PAP_Users.ID = @Id
 
             if (i > 0)
             {
-                SetEnddateLog(SqlUtil.GetUser(this, SqlUtil.ReadSql("Select UserName From PAP_Users Where ID = @PAP_UserID", new { PAP_UserID }, reader => reader.Read() ? reader["UserName"].ToString() : null)), SLI_ID);
+                SetEnddateLog(PapUser(PAP_UserID), SLI_ID);
                 return Json(new { Succes = true }, JsonRequestBehavior.AllowGet);
             }
 
@@ -586,6 +586,9 @@ PAP_Users.ID = @Id
             TempData["Error"] = ex.Message;
             LogUtil.Write2Log(string.Join(",", ex), EventLogEntryType.Error);
         }
+
+        /// <summary>The PAP user with the ID, whom the log of his connections names.</summary>
+        private User PapUser(int id) => SqlUtil.GetUser(this, SqlUtil.ReadSql("Select UserName From PAP_Users Where ID = @ID", new { ID = id }, reader => reader.Read() ? reader["UserName"].ToString() : null));
 
         private void CreateUpdateLog(User user, string SLI_ID)
         {
