@@ -224,11 +224,17 @@ namespace SelfEvaluation.Tests
                 "fuCurriculumVitae", "cv.txt", Encoding.UTF8.GetBytes("Honors\nTeacher of the year\n"));
             var download = "File/Download.ashx?responseId=" + e.ResponseId;
 
-            Assert.Contains("Teacher of the year", faculty.Get(download).Body);
-            Assert.Contains("Teacher of the year", SignIn(e.Chief, "Chief-pass-1").Get(download).Body);
+            OnlyOwnerAndReviewerGet(e, other, faculty, download, "Teacher of the year");
+        }
+
+        // the address answers the evaluation's owner and its reviewer (the chief) with the text, and sends another employee to the permission error
+        private void OnlyOwnerAndReviewerGet(Evaluated e, Evaluated other, Browser owner, string address, string text)
+        {
+            Assert.Contains(text, owner.Get(address).Body);
+            Assert.Contains(text, SignIn(e.Chief, "Chief-pass-1").Get(address).Body);
             var stranger = SignIn(other.Faculty, "Faculty-pass-1");
-            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get(download).Location);
-            Assert.DoesNotContain("Teacher of the year", stranger.Body);
+            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get(address).Location);
+            Assert.DoesNotContain(text, stranger.Body);
         }
 
         [Fact]
@@ -246,12 +252,8 @@ namespace SelfEvaluation.Tests
                 "Field" + fields[1].Groups[1].Value, "grants.txt", Encoding.UTF8.GetBytes("Research grant R01"));
             var download = "Admin/Evaluations/ResponseAttachmentDownload.ashx?responseId=" + e.ResponseId + "&fieldId=" + fields[1].Groups[1].Value;
 
-            Assert.Contains("Research grant R01", faculty.Get(download).Body);
+            OnlyOwnerAndReviewerGet(e, other, faculty, download, "Research grant R01");
             Assert.Equal(404, faculty.Get("Admin/Evaluations/ResponseAttachmentDownload.ashx?responseId=" + e.ResponseId + "&fieldId=999").Status);
-            Assert.Contains("Research grant R01", SignIn(e.Chief, "Chief-pass-1").Get(download).Body);
-            var stranger = SignIn(other.Faculty, "Faculty-pass-1");
-            Assert.Equal("/Error.aspx?errorKey=permissionError", stranger.Get(download).Location);
-            Assert.DoesNotContain("Research grant R01", stranger.Body);
         }
 
         [Fact]
